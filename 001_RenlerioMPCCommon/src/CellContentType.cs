@@ -1,0 +1,12 @@
+namespace Renlerio.MPC.Common
+{
+    /// <summary>
+    /// Byte-backed, so only values 0 to 255 fit.
+    /// </summary>
+    internal enum CellContentType : byte
+    {
+        Formula = 0,
+
+        Literal = 1,
+    }
+}

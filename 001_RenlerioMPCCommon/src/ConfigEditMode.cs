@@ -1,0 +1,14 @@
+namespace Renlerio.MPC.Common
+{
+    /// <summary>
+    /// The config edit mode
+    /// </summary>
+    public enum ConfigEditMode
+    {
+        /// <summary>
+        /// New is 0, so an unset value reads as New.
+        /// </summary>
+        New= 0,
+        Existing= 1,
+    }
+}

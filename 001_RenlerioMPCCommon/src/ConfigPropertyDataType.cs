@@ -1,0 +1,19 @@
+using System;
+
+namespace Renlerio.MPC.Common
+{
+    /// <summary> Flags. </summary>
+    [Flags]
+    public enum ConfigPropertyDataType
+    {
+        None = 0,
+        Number = 1,
+        Boolean = 2,
+        Text = 4,
+
+        /// <summary>
+        /// -1 sets every bit, so All contains every flag, including any added later.
+        /// </summary>
+        All = -1
+    }
+}

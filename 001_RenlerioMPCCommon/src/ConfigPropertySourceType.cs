@@ -1,0 +1,31 @@
+using System;
+
+namespace Renlerio.MPC.Common
+{
+    /// <summary> Flags.
+    ///  </summary>
+    [Flags]
+    public enum ConfigPropertySourceType
+    {
+        None = 0x0,
+        Constant = 0x1,
+        Formula = 0x2,
+        Input = 0x4,
+        List = 0x8,
+        Lookup = 0x0010,
+        Match = 0x0020,
+        Range = 0x0040,
+        Field = 0x0080,
+        Query = 0x0100,
+        System = 0x0200,
+        /// <summary>
+        /// BuiltIn is 0x3FF, the ten flags below 0x400; the Special flags are deliberately outside
+        /// it.
+        /// </summary>
+        BuiltIn = Constant | Formula | Input | List | Lookup | Match | Range | Field | Query | System,
+        Special_Mpc = 0x0400,
+        Special_Context = 0x0800,
+
+        All = -1
+    }
+}

@@ -1,0 +1,14 @@
+using System.Configuration;
+
+namespace Renlerio.MPC.Common.Integration.MSCrm.Configuration
+{
+    /// <summary>
+    /// Whether the integrator runs on the server or the client side.
+    /// </summary>
+    public enum IntegratorMode
+    {
+        Server,
+
+        Client
+    }
+}

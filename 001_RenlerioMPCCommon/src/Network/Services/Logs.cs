@@ -1,0 +1,180 @@
+namespace Renlerio.MPC.Common.Network.Services;
+
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.ServiceModel;
+
+[MessageContract(WrapperName = "LogParameters", WrapperNamespace = "http://services.renlerio.example/2011/07/publisher", IsWrapped = true)]
+[EditorBrowsable(EditorBrowsableState.Advanced)]
+[DebuggerStepThrough]
+[GeneratedCode("System.ServiceModel", "4.0.0.0")]
+public class LogParameters
+{
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string BatchSize;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool CompileOption;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string ConnectionString;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool ConnectionStringEncrypted;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool CreateArchive;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public Guid? DesignStudioDatabaseId;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool DisplayCoercedData;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string[] Exclude;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string Include;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string JwtBearerToken;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool NoCircularRefDetection;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public Guid? OrganizationId;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool PreCompile;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool PublishEmptyColumns;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public Guid? PublishId;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string[] Selective;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string SeriesList;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string ServiceAccountPassword;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string ServiceAccountUserName;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string ServiceOAuthAccessToken;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string StatusUrl;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public string TargetSiteTemplateUrl;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool UpdateServerDbRef;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool UseIntegratedCredentials;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public bool Verbosity;
+
+    public LogParameters() { }
+
+    public LogParameters(
+        string BatchSize,
+        bool CompileOption,
+        string ConnectionString,
+        bool ConnectionStringEncrypted,
+        bool CreateArchive,
+        Guid? DesignStudioDatabaseId,
+        bool DisplayCoercedData,
+        string[] Exclude,
+        string Include,
+        string JwtBearerToken,
+        bool NoCircularRefDetection,
+        Guid? OrganizationId,
+        bool PreCompile,
+        bool PublishEmptyColumns,
+        Guid? PublishId,
+        string[] Selective,
+        string SeriesList,
+        string ServiceAccountPassword,
+        string ServiceAccountUserName,
+        string ServiceOAuthAccessToken,
+        string StatusUrl,
+        string TargetSiteTemplateUrl,
+        bool UpdateServerDbRef,
+        bool UseIntegratedCredentials,
+        bool Verbosity)
+    {
+        this.BatchSize = BatchSize;
+        this.CompileOption = CompileOption;
+        this.ConnectionString = ConnectionString;
+        this.ConnectionStringEncrypted = ConnectionStringEncrypted;
+        this.CreateArchive = CreateArchive;
+        this.DesignStudioDatabaseId = DesignStudioDatabaseId;
+        this.DisplayCoercedData = DisplayCoercedData;
+        this.Exclude = Exclude;
+        this.Include = Include;
+        this.JwtBearerToken = JwtBearerToken;
+        this.NoCircularRefDetection = NoCircularRefDetection;
+        this.OrganizationId = OrganizationId;
+        this.PreCompile = PreCompile;
+        this.PublishEmptyColumns = PublishEmptyColumns;
+        this.PublishId = PublishId;
+        this.Selective = Selective;
+        this.SeriesList = SeriesList;
+        this.ServiceAccountPassword = ServiceAccountPassword;
+        this.ServiceAccountUserName = ServiceAccountUserName;
+        this.ServiceOAuthAccessToken = ServiceOAuthAccessToken;
+        this.StatusUrl = StatusUrl;
+        this.TargetSiteTemplateUrl = TargetSiteTemplateUrl;
+        this.UpdateServerDbRef = UpdateServerDbRef;
+        this.UseIntegratedCredentials = UseIntegratedCredentials;
+        this.Verbosity = Verbosity;
+    }
+}
+
+[MessageContract(WrapperName = "GetLogsResults", WrapperNamespace = "http://services.renlerio.example/2011/07/publisher", IsWrapped = true)]
+[EditorBrowsable(EditorBrowsableState.Advanced)]
+[DebuggerStepThrough]
+[GeneratedCode("System.ServiceModel", "4.0.0.0")]
+public class GetLogsResults
+{
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public int Length;
+
+    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    public int LogFileCount;
+
+    [MessageBodyMember(Namespace = "http://services.renlerio.example/2011/07/publisher", Order = 0)]
+    public Stream Logs;
+
+    public GetLogsResults() { }
+
+    public GetLogsResults(int Length, int LogFileCount, Stream Logs)
+    {
+        this.Length = Length;
+        this.LogFileCount = LogFileCount;
+        this.Logs = Logs;
+    }
+}
+
+[MessageContract(IsWrapped = false)]
+[EditorBrowsable(EditorBrowsableState.Advanced)]
+[DebuggerStepThrough]
+[GeneratedCode("System.ServiceModel", "4.0.0.0")]
+public class ClearLogsResponse
+{
+    public ClearLogsResponse() { }
+}

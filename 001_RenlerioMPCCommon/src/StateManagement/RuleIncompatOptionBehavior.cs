@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace Renlerio.MPC.Common.StateManagement
+{
+    /// <summary>
+    /// The XmlEnum name keeps the space, so XML holds "Cat Default" and not the member name.
+    /// </summary>
+    public enum RuleIncompatOptionBehavior
+    {
+        [XmlEnum("Cat Default")]
+        CatDefault = 0,
+        Hide = 1,
+        Disable = 2,
+        Allow = 3
+    }
+}

@@ -1,0 +1,12 @@
+namespace Renlerio.MPC.Common
+{
+    public enum TrackedChangeType : byte
+    {
+        /// <summary>
+        /// Backed by a byte; the values start at zero.
+        /// </summary>
+        Add = 0,
+        Remove,
+        Update,
+    }
+}

@@ -1,0 +1,48 @@
+using Renlerio.Common.IO;
+using System.Collections.Generic;
+using Renlerio.MPC.Common.Integration;
+using Renlerio.Common.DataAccess;
+using Renlerio.Common;
+
+namespace Renlerio.MPC.Utilities.Publish.Support
+{
+    /// <summary>
+    /// Builds the context from a publish set GUID alone, which is used for offline unpublish.
+    /// </summary>
+    internal sealed class GuidContext : PublishContextBase 
+    {
+        internal GuidContext(TargetSite targetSite, GuidDataSource sourceData, DirectoryProvisioner dirProv, List<PublishSetIdentifier> publishedSetIds)
+            : base(targetSite, sourceData, publishedSetIds)
+        {
+            // Service targets get a fixed version string and a null name with set ID -1.
+            if (targetSite.UsesPublisherService)
+            { this.TargetInfo = CreatePublishSetServiceTargetInfo(sourceData.PublishSetGuid, null, "06.00.0000");  }
+            else
+            {
+                // PublishSetIdentifier(Guid) is built while DataContext points at the target
+                // database. Clear then resets DataContext before anything else runs.
+                DataContext.Current = DataContext.InitFromConnectionString(targetSite.CopyDatabaseCredentials().GetConnectionString());
+                var pubSetId = new PublishSetIdentifier(sourceData.PublishSetGuid);
+                DataContext.Clear();
+
+                this.TargetInfo = new PublishSetTargetInfo(pubSetId, "08.00.0038");
+                DataContext.Clear();
+            }
+
+            this.RootStagingFolder = dirProv.CreateSubDirectory(sourceData.PublishSetGuid.ToString());
+        }
+    }
+
+    /// <summary>
+    /// Has no source and no published set list, so TargetInfo stays null. It gets a fresh staging
+    /// subdirectory with a generated name.
+    /// </summary>
+    internal sealed class TargetOnlyContext : PublishContextBase
+    {
+        internal TargetOnlyContext(TargetSite targetSite, DirectoryProvisioner dirProv)
+            : base(targetSite, null, null) 
+        {
+            this.RootStagingFolder = dirProv.CreateSubDirectory();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Renlerio.MPC.Utilities.Publish.Support {
+    /// <summary>
+    /// Kind of event a publisher reports while it runs.
+    /// </summary>
+    public enum PublishEventType {
+        Detail,
+        Phase,
+        ItemProgress,
+        Warning,
+        Error,
+        TaskRelated
+    }
+}

@@ -1,0 +1,9 @@
+namespace Renlerio.MPC.Utilities.Publish.Support {
+    /// <summary>
+    /// Output detail level.
+    /// </summary>
+    public enum Verbosity {
+        Default,
+        Verbose
+    }
+}

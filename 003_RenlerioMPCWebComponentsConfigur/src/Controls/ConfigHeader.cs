@@ -1,0 +1,23 @@
+#region
+
+using Renlerio.Common.Configuration.Settings;
+using Renlerio.Common.Web;
+using Renlerio.MPC.Common;
+using Renlerio.MPC.Common.Integration;
+using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Web;
+using System.Web;
+using System.Web.UI;
+using LogoPosition = Renlerio.Common.Configuration.Settings.LogoPosition;
+
+#endregion
+
+namespace Renlerio.MPC.WebComponents.Configurator.Controls
+{
+	/// <summary>
+	///		The web control that provides the header surface; anchoring the left and right aspects of the UI collectively.
+	/// </summary>
+	public class ConfigHeader : PageHeaderBase
+	{
+	}
+}

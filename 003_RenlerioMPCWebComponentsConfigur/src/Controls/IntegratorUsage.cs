@@ -1,0 +1,11 @@
+using System;
+
+namespace Renlerio.MPC.WebComponents.Configurator.Controls
+{
+    [Obsolete( "Deprecated" )]
+    public enum IntegratorUsage
+    {
+        None,
+        Full
+    }
+}

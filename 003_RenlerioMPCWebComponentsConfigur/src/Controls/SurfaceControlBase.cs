@@ -1,0 +1,23 @@
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace Renlerio.MPC.WebComponents.Configurator.Controls
+{
+    /// <summary>
+    /// The base for all surface control components
+    /// </summary>
+    public abstract class SurfaceControlBase : WebControl
+    {
+		protected SurfaceControlBase(string tag, string defaultCssClass) : base(tag)
+		{
+			CssClass = defaultCssClass;
+		}
+
+        protected string GetCssString()
+        {
+            // The class value is written unquoted, so a CssClass with spaces would split into
+            // extra attributes; empty or null gives no attribute.
+            return string.IsNullOrEmpty(CssClass) ? string.Empty : " class=" + CssClass;
+        }
+    }
+}

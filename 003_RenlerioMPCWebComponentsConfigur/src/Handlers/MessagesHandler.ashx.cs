@@ -1,0 +1,430 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+using System.Web;
+using System.Web.SessionState;
+
+using Newtonsoft.Json;
+
+using Renlerio.Common.Web;
+using Renlerio.Common.Configuration.Settings;
+using Renlerio.Common.Utility;
+using Renlerio.MPC.Common;
+using Renlerio.MPC.Common.StateManagement;
+
+namespace Renlerio.MPC.WebComponents.Configurator.Handlers
+{
+    /// <summary>
+    /// Returns the engine's current rule messages as JSON groups, one per message type, ordered and
+    /// filtered by the message dialog settings. Failures are logged and still return an empty or
+    /// partial result.
+    /// </summary>
+    public class MessagesHandler : IHttpHandler, IRequiresSessionState
+    {
+        const string QS_AllMessages = "allMessages";
+
+        private sealed class MessageItem
+        {
+            [JsonProperty("text")]
+            public MPC.Common.FormatString Text
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("newValue")]
+            public string NewValue
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("target")]
+            public IClientIdentifier Target
+            {
+                get;
+                set;
+            }
+
+            public MessageItem(UIMessageItem uiMessageItem)
+            {
+                // String references stay as they are; any other reference becomes a client
+                // identifier. The resolver is optional and may be null.
+                Text = new FormatString(uiMessageItem.Text, (reference, resolver) => new FormatString.FormatParameter(reference is String ? reference : ClientIdentifier.New(reference), resolver?.Invoke(reference)));
+                Target = uiMessageItem.Target;
+                NewValue = uiMessageItem.NewValue;
+            }
+        }
+
+        private sealed class Message
+        {
+            [JsonProperty("ruleId")]
+            public String RuleId
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("text")]
+            public String Text
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("autoSelect")]
+            public Boolean AutoSelect
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("affectedItems")]
+            public IList<MessageItem> AffectedItems
+            {
+                get;
+            }
+
+            public Message(UIMessage uiMessage)
+            {
+                Text = uiMessage.Text;
+
+                if (ExpSettings.Site.UserInterface.Dialogs.MessageDialog.ShowRuleIds)
+                {
+                    RuleId = uiMessage.RuleId;
+                }
+
+                AutoSelect = uiMessage.RuleAutoFix;
+                AffectedItems = new List<MessageItem>();
+
+                // Items with the same text are merged, keeping the first of each.
+                foreach (var item in uiMessage.Items.GroupBy(i => i.Text.ToString()).Select(g => g.First()))
+                {
+                    AffectedItems.Add(new MessageItem(item));
+                }
+            }
+        }
+
+        private sealed class Group
+        {
+            [JsonProperty("type")]
+            public UIMessageType Type
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("isPriority")]
+            public Boolean IsPriority
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("messages")]
+            public IList<Message> Messages
+            {
+                get;
+            }
+
+            public Group()
+            {
+                Messages = new List<Message>();
+            }
+        }
+
+        private sealed class MessagesResult
+        {
+            [JsonProperty("hasMixedPriorityGroups")]
+            public Boolean HasMixedPriorityGroups
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("totalMessageCount")]
+            public Int32 TotalMessageCount
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("showOptionIds")]
+            public Boolean ShowOptionIds
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("showRuleIds")]
+            public Boolean ShowRuleIds
+            {
+                get;
+                set;
+            }
+
+            [JsonProperty("groups")]
+            public IList<Group> Groups
+            {
+                get;
+            }
+
+            public MessagesResult()
+            {
+                Groups = new List<Group>();
+                ShowOptionIds = ExpSettings.Site.UserInterface.Dialogs.MessageDialog.ShowOptionIds;
+                ShowRuleIds = ExpSettings.Site.UserInterface.Dialogs.MessageDialog.ShowRuleIds;
+            }
+        }
+
+        bool IHttpHandler.IsReusable => false;
+
+        /// <summary>
+        /// Maps a setting type to the message types it covers; Error covers both Error and Fatal.
+        /// Unlisted setting types yield nothing.
+        /// </summary>
+        private static IEnumerable<UIMessageType> convertMessageType(MessageSettingType settingType)
+        {
+            switch (settingType)
+            {
+                case MessageSettingType.Info:
+                    yield return UIMessageType.Info;
+                    break;
+                case MessageSettingType.Promote:
+                    yield return UIMessageType.ListSetToSingle;
+                    break;
+                case MessageSettingType.ValueSet:
+                    yield return UIMessageType.ValueUpdated;
+                    break;
+                case MessageSettingType.ListValueAdded:
+                    yield return UIMessageType.ListValueAdded;
+                    break;
+                case MessageSettingType.ListValueRemoved:
+                    yield return UIMessageType.ListValueRemoved;
+                    break;
+                case MessageSettingType.Warning:
+                    yield return UIMessageType.Warning;
+                    break;
+                case MessageSettingType.Error:
+                    yield return UIMessageType.Error;
+                    yield return UIMessageType.Fatal;
+                    break;
+                case MessageSettingType.ExecutionMessage:
+                    yield return UIMessageType.ExecutionMessage;
+                    break;
+                case MessageSettingType.ExecutionLog:
+                    yield return UIMessageType.ExecutionLog;
+                    break;
+
+            }
+        }
+
+        /// <summary>
+        /// Reverse map. Types with no setting return null, so they cannot be filtered or marked
+        /// priority. An undefined value throws.
+        /// </summary>
+        private static MessageSettingType? getMessageSettingType(UIMessageType type)
+        {
+            switch (type)
+            {
+                case UIMessageType.Info:
+                    return MessageSettingType.Info;
+                case UIMessageType.ListSetToMultiple:
+                    return MessageSettingType.Promote;
+                case UIMessageType.ListSetToSingle:
+                    return MessageSettingType.Promote;
+                case UIMessageType.ValueUpdated:
+                    return MessageSettingType.ValueSet;
+                case UIMessageType.ListValueAdded:
+                    return MessageSettingType.ListValueAdded;
+                case UIMessageType.ListValueRemoved:
+                    return MessageSettingType.ListValueRemoved;
+                case UIMessageType.Warning:
+                    return MessageSettingType.Warning;
+                case UIMessageType.Error:
+                case UIMessageType.Fatal:
+                    return MessageSettingType.Error;
+                case UIMessageType.ExecutionLog:
+                    return MessageSettingType.ExecutionLog;
+                case UIMessageType.ExecutionMessage:
+                    return null;
+                case UIMessageType.Showcase:
+                    return null;
+                case UIMessageType.Uncategorized:
+                    return null;
+                case UIMessageType.Unknown:
+                    return null;
+                default:
+                    throw new InvalidEnumArgumentException(nameof(type), (int) type, typeof(UIMessageType));
+            }
+        }
+
+        void IHttpHandler.ProcessRequest(HttpContext context)
+        {
+            var response = context.Response;
+
+            response.Buffer = true;
+            response.ContentType = "application/json";
+            response.Cache.SetCacheability(HttpCacheability.NoCache);
+
+            var result = new MessagesResult();
+
+            try
+            {
+                var userState    = UserState.Get();
+                var compatEngine = userState.CompatEngineGraph?.CompatEngine;
+
+                if (compatEngine == null)
+                {
+                    throw new Exception("The Renlerio Compatibility Engine has not been initialized.");
+                }
+
+                var messageSet = compatEngine.MessageSet;
+
+                if (!messageSet.Messages.Any())
+                {
+                    response.Write(JsonConvert.SerializeObject(result));
+
+                    return;
+                }
+
+                var queryString = context.Request.QueryString;
+                var includeAll = getIncludeAllMessages(queryString);
+                var messageSettings = ExpSettings.Site.UserInterface.Dialogs.MessageDialog.MessageSettings;
+                // Order values from settings are cast straight to message types, so each
+                // configured value must match a UIMessageType. Duplicates would make ToDictionary
+                // throw, which the outer catch logs.
+                var messageOrderMap = messageSettings?.Order?.Cast<int>().ToDictionary(x => (UIMessageType) x) ?? new Dictionary<UIMessageType, Int32>();
+
+                // Ensure Fatal message type is first; typically there's only one.
+                messageOrderMap[UIMessageType.Fatal] = 1;
+
+                // Fill orders for those missing in dialog settings
+                foreach (MessageSettingType messageSettingType in Enum.GetValues(typeof(MessageSettingType)))
+                {
+                    foreach (var messageType in convertMessageType(messageSettingType))
+                    {
+                        if (!messageOrderMap.ContainsKey(messageType))
+                        {
+                            // Count + 1 gives the next order after every type already present.
+                            // Types missing from the settings therefore sort after the configured
+                            // ones, in enum order.
+                            messageOrderMap[messageType] = messageOrderMap.Count + 1;
+                        }
+                    }
+                }
+
+                // Fill orders for those missing in settings map
+                foreach (UIMessageType messageType in Enum.GetValues(typeof(UIMessageType)))
+                {
+	                if (!messageOrderMap.ContainsKey(messageType))
+	                {
+		                messageOrderMap[messageType] = messageOrderMap.Count + 1;
+                    }
+                }
+
+                // Every type has an order by now; the -1 fallback would only sort unknown types
+                // first. OrderBy is stable, so message order within a type is kept.
+                var messages = messageSet.Messages.OrderBy(x => messageOrderMap.ContainsKey(x.Type) ? messageOrderMap[x.Type] : -1).ToList();
+
+                // If user didn't ask to see all messages, filter out the ones the XML says not to show.
+                if (!includeAll)
+                {
+                    // Keeps only types whose setting is not flagged as priority. Types with no
+                    // setting type are always dropped here, including ExecutionMessage.
+                    messages = messages.Where(x =>
+                    {
+                        // See if this is potentially filterable
+                        var messageSettingType = getMessageSettingType(x.Type);
+
+                        if (messageSettingType != null)
+                        {
+                            // If it was in the messageType->MessageSettingType map, 
+                            // then see if the settings say it should be shown.
+                            return messageSettings?.Priority?.Contains(messageSettingType.Value) != true;
+                        }
+
+                        return false;
+                    }).ToList();
+                }
+
+                // GroupBy keeps the order in which each type first appears, so the groups follow
+                // the sort above.
+                var groups = messages.GroupBy(x => x.Type);
+
+                bool? priority = null;
+                var mixedPriority = false;
+
+                foreach (var messageGroup in groups)
+                {
+                    var group = new Group {Type = messageGroup.Key};
+
+                    // Priority and mixed-priority tracking only apply when dialog settings exist.
+                    if (messageSettings != null)
+                    {
+                        var groupMessageSettingType = getMessageSettingType(group.Type);
+
+                        if (groupMessageSettingType != null)
+                        {
+                            // This dereferences Priority without a null check, unlike the filter
+                            // above; a null Priority list throws here and is logged by the outer
+                            // catch.
+                            group.IsPriority = messageSettings.Priority.Contains(groupMessageSettingType.Value);
+                        }
+
+                        if (priority == null)
+                        {
+                            priority = group.IsPriority;
+                        }
+                        else if (group.IsPriority != priority.Value)
+                        {
+                            mixedPriority = true;
+                        }
+                    }
+
+                    foreach (var message in messageGroup.AsEnumerable())
+                    {
+                        group.Messages.Add(new Message(message));
+                    }
+
+                    result.Groups.Add(group);
+                }
+
+                // With mixed groups, a non-empty Fatal group is always flagged priority.
+                if (mixedPriority)
+                {
+                    result.HasMixedPriorityGroups = true;
+
+                    // Force finalization group to be last
+                    var finalizationGroup = result.Groups.FirstOrDefault(g => g.Type == UIMessageType.Fatal);
+
+                    if (finalizationGroup?.Messages.Count > 0)
+                    {
+                        finalizationGroup.IsPriority = true;
+                    }
+                }
+
+                // Counts messages after filtering, not the engine total.
+                result.TotalMessageCount = messages.Count;
+            }
+            catch (Exception e)
+            {
+                Log.WriteException(e);
+            }
+
+            response.Write(JsonConvert.SerializeObject(result));
+        }
+
+        private static Boolean getIncludeAllMessages(NameValueCollection queryString)
+        {
+            // A missing parameter defaults to "True". The value is parsed as JSON, so only
+            // lowercase or JSON-compatible booleans parse; anything else throws and goes to the
+            // outer catch.
+            var allMessages = WebCommon.GetQueryStringValue(queryString, QS_AllMessages, Boolean.TrueString);
+
+            return JsonConvert.DeserializeObject<Boolean>(allMessages);
+        }
+    }
+}

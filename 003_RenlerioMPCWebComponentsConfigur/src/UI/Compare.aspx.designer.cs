@@ -1,0 +1,7 @@
+namespace Renlerio.MPC.WebComponents.Configurator.UI
+{
+	public partial class Compare
+	{
+		protected global::System.Web.UI.WebControls.PlaceHolder styles;
+	}
+}

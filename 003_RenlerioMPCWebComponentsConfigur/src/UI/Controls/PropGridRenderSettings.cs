@@ -1,0 +1,28 @@
+using Renlerio.Common.Security;
+using Renlerio.Core.Mpc.Contracts;
+using Renlerio.MPC.Common.Web;
+using Renlerio.MPC.Common.UI;
+using Renlerio.MPC.Common.Formula;
+using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.State;
+using Renlerio.MPC.WebComponents.Configurator.UI.Paging;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Size = Renlerio.Core.Mpc.Contracts.Size;
+using Point = System.Drawing.Point;
+using Renlerio.MPC.Common;
+
+namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
+{
+	/// <summary>
+	/// Holds the section, its settings, the user's access and the containing cell passed together
+	/// into grid rendering.
+	/// </summary>
+	public class PropGridRenderSettings
+	{
+		public CategoryPageSection CatSection;
+		public PageSectionSettings CatSectionSettings;
+		public UserAccess UserAccess;
+		public TableCell Container;
+	}
+}

@@ -1,0 +1,11 @@
+using System.Web.UI;
+
+namespace Renlerio.MPC.WebComponents.Configurator.UI
+{
+    /// <summary>
+    /// No code-behind logic; the markup does all the work.
+    /// </summary>
+    public class IntermediatePage : Page
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Renlerio.MPC.WebComponents.Configurator.UI
+{
+
+
+    /// <summary>
+    /// LoadingSplash class.
+    /// </summary>
+    /// <remarks>
+    /// Auto-generated class.
+    /// </remarks>
+    public partial class LoadingSplash
+    {
+    }
+}

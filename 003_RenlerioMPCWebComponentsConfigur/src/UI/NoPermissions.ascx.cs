@@ -1,0 +1,11 @@
+using System.Web.UI;
+
+namespace Renlerio.MPC.WebComponents.Configurator.UI
+{
+    /// <summary>
+    /// Markup-only control with no code-behind logic.
+    /// </summary>
+    public class NoPermissions : UserControl
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Renlerio.MPC.WebComponents.Configurator.UI
+{
+    /// <summary>
+    /// All behaviour is inherited from PageHeaderBase.
+    /// </summary>
+    public class SeriesHeader : PageHeaderBase
+    {
+    }
+}

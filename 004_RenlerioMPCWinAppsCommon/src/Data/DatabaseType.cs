@@ -1,0 +1,22 @@
+using Renlerio.Common;
+
+namespace Renlerio.MPC.WinApps.Common.Data
+{
+	/// <summary>
+	/// Describes a type of database
+	/// </summary>
+	public enum DatabaseType
+	{
+		/// <summary>
+		/// EnumDisplay gives each member its display text and order.
+		/// </summary>
+		[EnumDisplay("Renlerio_CONFIG", 0)]
+		CONFIG = 0,
+		
+		[EnumDisplay("Web Configurator", 1)]
+		WebConfigurator,
+		
+		[EnumDisplay("Design Center", 2)]
+		DesignCenter,
+	}
+}

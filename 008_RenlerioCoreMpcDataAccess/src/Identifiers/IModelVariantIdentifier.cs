@@ -1,0 +1,13 @@
+namespace Renlerio.Core.Mpc.DataAccess.Identifiers
+{
+    /// <summary>
+    /// Model reference
+    /// </summary>
+    public interface IModelVariantIdentifier : IModelIdentifier
+    {
+        /// <summary>
+        /// ModelVariantId
+        /// </summary>
+        string ModelVariantId { get; }
+    }
+}

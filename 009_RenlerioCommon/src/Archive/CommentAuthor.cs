@@ -1,0 +1,17 @@
+namespace Renlerio.Common.Archive
+{
+	/// <summary>
+	/// Enumeration of possible comment authors.
+	/// </summary>
+	public enum CommentAuthor
+	{
+		/// <summary>
+		/// Author will be an anonymous user.
+		/// </summary>
+		Anonymous = 0,
+		/// <summary>
+		/// Author will be the currently logged in user.
+		/// </summary>
+		CurrentUser = 1
+	}
+}

@@ -1,0 +1,15 @@
+namespace Renlerio.Common.Configuration
+{
+	public enum ConsistencyModel
+	{
+		/// <summary>
+		/// Only this member carries an EnumDisplay attribute.
+		/// </summary>
+		[EnumDisplay("Host-dependent", 0)]
+		HostDependent, 
+		
+		HostIndependent, 
+
+		Eventual
+	}
+}

@@ -1,0 +1,14 @@
+namespace Renlerio.Common.Configuration.Settings
+{
+	public enum ActionPanelState
+	{
+		/// <summary>
+		/// Hidden is 0, so an unset state means Hidden.
+		/// </summary>
+		Hidden,
+		
+		Minimized, 
+		
+		Normal
+	}
+}

@@ -1,0 +1,12 @@
+namespace Renlerio.Common.Configuration.Settings
+{
+	public enum AllowConfigLock
+	{
+		/// <summary>
+		/// The values are explicit, so reordering members leaves them unchanged.
+		/// </summary>
+		No = 0,
+		Yes = 1,
+		OnSave = 2
+	}
+}

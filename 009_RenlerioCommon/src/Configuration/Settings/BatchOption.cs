@@ -1,0 +1,11 @@
+namespace Renlerio.Common.Configuration.Settings
+{
+	public enum BatchOption
+	{
+		/// <summary>
+		/// RecalcOnEnd is 0, the default when unset.
+		/// </summary>
+		RecalcOnEnd = 0,
+		RecalcOnEach = 1
+	}
+}

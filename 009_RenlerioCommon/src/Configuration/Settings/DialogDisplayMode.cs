@@ -1,0 +1,16 @@
+using System;
+
+namespace Renlerio.Common.Configuration.Settings
+{
+	public enum DialogDisplayMode
+	{
+		Default = 0,
+		Overlay = 1,
+		/// <summary>
+		/// This is an error-level Obsolete, so naming Dialog fails to compile, but casting 2 still
+		/// yields it.
+		/// </summary>
+		[Obsolete("Enumeration member no longer supported and will be removed in a future version.", true)]
+		Dialog = 2
+	}
+}

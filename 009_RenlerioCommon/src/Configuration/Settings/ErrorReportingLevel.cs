@@ -1,0 +1,12 @@
+namespace Renlerio.Common.Configuration.Settings
+{
+	public enum ErrorReportingLevel
+	{
+		/// <summary>
+		/// None is 0, the default. The values are explicit.
+		/// </summary>
+		None = 0,
+		Simple = 1,
+		Debug = 2
+	}
+}

@@ -1,0 +1,14 @@
+namespace Renlerio.Common.Configuration.Settings
+{
+	public enum ModelChangeBehavior
+	{
+		/// <summary>
+		/// Default (0) is distinct from the four explicit behaviors.
+		/// </summary>
+		Default = 0,
+		Restart = 1,
+		Preserve = 2,
+		Prompt = 3,
+		Disallow = 4
+	}
+}

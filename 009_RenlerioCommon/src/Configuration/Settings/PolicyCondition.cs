@@ -1,0 +1,11 @@
+namespace Renlerio.Common.Configuration.Settings
+{
+	public enum PolicyCondition
+	{
+		/// <summary>
+		/// Always is 0, the default when unset.
+		/// </summary>
+		Always = 0,
+		OnDemand = 1
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+
+namespace Renlerio.Common.Configurator
+{
+	/// <summary>
+	/// Enum to help set what type of product parent/child nests to return.  Use bitwise
+	/// operations to easily set what you want returned.  Example:  to get General and
+	/// Child nests, set myNestType = NestType.General | NestType.Child
+	/// </summary>
+	[Flags]
+	public enum NestType
+	{
+		/// <summary>
+		/// General (no usages define as parent or child) nests.
+		/// </summary>
+		General = 0,
+		/// <summary>
+		/// Parent nests.
+		/// </summary>
+		Parent = 1,
+		/// <summary>
+		/// Child nests.
+		/// </summary>
+		Child = 2,
+		/// <summary>
+		/// Any nests.
+		/// </summary>
+		Any = Parent | Child
+	}
+}

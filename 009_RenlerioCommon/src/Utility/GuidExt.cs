@@ -1,0 +1,29 @@
+using System;
+
+namespace Renlerio.Common.Utility {
+    [System.Diagnostics.DebuggerStepThrough]
+    public static class GuidExt {
+        public static Guid GetGuid(string guid, Guid defaultValue) {
+            try {
+                return string.IsNullOrEmpty(guid) ? defaultValue : new Guid(guid);
+            } catch (Exception) {
+                return defaultValue;
+            }
+        }
+
+        public static bool TryParse(string s, out Guid result) {
+            bool success = true;
+            try {
+                result = new Guid(s);
+            } catch (Exception) {
+                success = false;
+                result = Guid.Empty;
+            }
+            return success;
+        }
+
+        public static bool IsEmpty(this Guid guid) {
+            return guid.CompareTo(Guid.Empty) == 0;
+        }
+    }
+}

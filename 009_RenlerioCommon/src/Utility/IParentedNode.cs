@@ -1,0 +1,15 @@
+namespace Renlerio.Common.Utility
+{
+	/// <summary>
+	/// Describes the properties of a parented node.
+	/// </summary>
+	public interface IParentedNode
+	{
+        // ReSharper disable once UnusedMemberInSuper.Global
+        /// <summary>
+        /// Gets the node's parent.
+        /// </summary>
+        IParentedNode Parent { get; }
+	}
+
+}

@@ -1,0 +1,18 @@
+namespace Renlerio.Common.Utility
+{
+	/// <summary>
+	/// Represents null (or empty string) treatment logic for ValueDelimiterList.Add
+	/// </summary>
+	public enum NullEmptyTreatment
+	{
+		/// <summary>
+		/// Use this value for Skip cases to let the next value take effect, including a delimiter.
+		/// </summary>
+		IncludeDelimiter = 0,
+
+		/// <summary>
+		/// Use this value for Skip cases to let the next value take effect excluding a delimiter.
+		/// </summary>
+		ExcludeDelimiter = 1
+	}
+}

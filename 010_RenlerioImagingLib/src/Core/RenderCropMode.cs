@@ -1,0 +1,11 @@
+namespace Renlerio.Imaging.Lib.Core
+{
+    /// <summary>
+    /// Cropping strategy applied during rendering.
+    /// </summary>
+    public enum RenderCropMode
+    {
+        Default,
+        SmartCrop,
+    }
+}
