@@ -1,14 +1,25 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Renlerio.Examples
 {
     /// <summary>One short example a library, one subcommand each (see README.md).</summary>
     public static class Program
     {
+        // One line a library: command name -> example (each in its own file beside this one).
+        static readonly Dictionary<string, Func<string[], int>> Commands = new Dictionary<string, Func<string[], int>>
+        {
+        };
+
         public static int Main(string[] args)
         {
-            Console.Error.WriteLine("usage: Renlerio.Examples <command> ARGS... (see README.md)");
-            return 2;
+            if (args.Length == 0 || !Commands.ContainsKey(args[0]))
+            {
+                Console.Error.WriteLine("usage: Renlerio.Examples <" + string.Join("|", Commands.Keys) + "> ARGS... (see README.md)");
+                return 2;
+            }
+            return Commands[args[0]](args.Skip(1).ToArray());
         }
     }
 }
