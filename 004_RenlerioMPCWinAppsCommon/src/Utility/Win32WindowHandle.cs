@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Renlerio.Common.Diagnostics;
 
 namespace Renlerio.MPC.WinApps.Common.Utility
 {

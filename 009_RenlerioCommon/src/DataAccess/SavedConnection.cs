@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.Common.DataAccess
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.Common.Utility {
     [DebuggerStepThrough]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.Common.Utility {
 

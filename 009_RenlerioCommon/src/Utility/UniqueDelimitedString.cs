@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.Common.Utility {
 	[DebuggerStepThrough]

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility.Collections
 {
   /// <summary>
   /// Keys match ignoring case, using invariant-culture rules.

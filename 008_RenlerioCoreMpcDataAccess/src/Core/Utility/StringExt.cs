@@ -13,7 +13,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
     [DebuggerStepThrough]
     public static class StringExt
@@ -21,7 +21,7 @@ namespace Renlerio.Common.Utility
         
         #region Comparisons
 
-        public static bool AreEqual(string s1, string s2)
+        public static bool AreEqual(this string s1, string s2)
         {
             return (string.Compare(s1, s2, StringComparison.InvariantCultureIgnoreCase) == 0);
         }
@@ -36,7 +36,7 @@ namespace Renlerio.Common.Utility
             return candidates.Any(s => s.IsEqualTo(s1));
         }
 
-        public static bool IsNullOrWhitespace(string s)
+        public static bool IsNullOrWhitespace(this string s)
         {
             return ((s == null) || !s.Any(c => !Char.IsWhiteSpace(c)));
         }
@@ -129,7 +129,7 @@ namespace Renlerio.Common.Utility
             return CultureInfo.CurrentCulture.CompareInfo.IndexOf(source, value, CompareOptions.IgnoreCase);
         }
 
-        public static bool Contains(string source, string value, StringComparison comparison = StringComparison.InvariantCultureIgnoreCase)
+        public static bool Contains(this string source, string value, StringComparison comparison = StringComparison.InvariantCultureIgnoreCase)
         {
             return (source != null && source.IndexOf(value, comparison) >= 0);
         }

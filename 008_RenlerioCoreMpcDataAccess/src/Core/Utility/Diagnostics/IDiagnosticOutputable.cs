@@ -1,4 +1,4 @@
-namespace Renlerio.Common.Diagnostics
+namespace Renlerio.Core.Utility.Diagnostics
 {
 	public interface IDiagnosticOutputable
 	{

@@ -3,7 +3,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace Renlerio.Common.Utility {
+namespace Renlerio.Core.Utility.Xml {
 	public static class XLinqExt {
 		public static XAttribute Attr<T>(this XElement elem, string attributeName) {
 			var curAtt = elem.Attribute(XName.Get(attributeName));
@@ -66,6 +66,16 @@ namespace Renlerio.Common.Utility {
 			XmlNode retval = parentNode.OwnerDocument.ImportNode(node, true);
 			retval = parentNode.AppendChild(retval);
 			return retval;
+		}
+
+		public static T GetAttrValue<T>(this XElement elem, string attributeName) {
+			return GetAttrValue(elem, attributeName, default(T));
+		}
+
+		public static T GetAttrValue<T>(this XElement elem, string attributeName, T defaultValue) {
+			var attr = elem.Attribute(XName.Get(attributeName));
+			if (attr == null) return defaultValue;
+			return (T)Convert.ChangeType(attr.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static string GetAttrValue(this XElement elem, string attributeName) {

@@ -1,7 +1,7 @@
 using System;
-using Renlerio.Common.Diagnostics;
+using Renlerio.Core.Utility.Diagnostics;
 
-namespace Renlerio.Common
+namespace Renlerio.Core.Utility
 {
    /// <summary>
    /// Abstract root of this library's exceptions. It derives from ApplicationException, so a

@@ -1,4 +1,4 @@
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
 	/// <summary>
 	/// Describes the properties of a parented node.

@@ -1,4 +1,4 @@
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
 	/// <summary>
 	/// Walking a given hierarchy of parented nodes, particularly items derived from DesignTreeNode.

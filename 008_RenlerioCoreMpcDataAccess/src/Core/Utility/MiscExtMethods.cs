@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
 	public static class IEnumerableExt
 	{
