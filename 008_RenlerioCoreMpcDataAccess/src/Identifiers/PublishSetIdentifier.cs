@@ -67,7 +67,7 @@ namespace Renlerio.Core.Mpc.DataAccess.Identifiers
             PublishSetName = publishSetName;
             // Only an id of exactly -1 marks the set unresolved; lower values are clamped to -1 by
             // the setter first, so they count as unresolved too.
-            Unresolved = (publishSetId == UnspecifiedId);
+            Unresolved = (PublishSetId == UnspecifiedId);
         }
 
         /// <summary>
