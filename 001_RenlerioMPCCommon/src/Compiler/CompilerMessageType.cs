@@ -1,4 +1,3 @@
-using Renlerio.MPC.Common.Log;
 
 namespace Renlerio.MPC.Common.Compiler
 {

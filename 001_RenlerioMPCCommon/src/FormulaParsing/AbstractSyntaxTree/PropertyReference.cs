@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Renlerio.MPC.Common.FormulaParsing.Parser;
 using Renlerio.MPC.Common.FormulaParsing.Visitors;
 
 namespace Renlerio.MPC.Common.FormulaParsing.AbstractSyntaxTree {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.Core.Utility.Extensions;
 
 namespace Renlerio.MPC.Common.FormulaParsing.TypeChecking {
   internal sealed class FunctionTypeRegistry {

@@ -1,7 +1,8 @@
+// Replacement of the PEG parser runtime (Peg.Base) that the generated DCFormula grammar runs on: the
+// enums that came with the product, beside the parser base written from its callers (PegCharParser.cs).
 #pragma warning disable 219, 162, 1591
 
 namespace Peg.Base {
-    using Renlerio.MPC.Common.RuntimeExtensibility.Plugin;
 
 	/// <summary>
 	/// Members carry implicit values 0, 1 and 2 in declaration order, so inserting a member shifts
