@@ -1,0 +1,23 @@
+using System;
+
+namespace Renlerio.Salesforce.Core.Contracts
+{
+	/// <summary>The OAuth token endpoint's answer. <see cref="Empty"/> stands for "no token".</summary>
+	public class TokenResponse
+	{
+		public static readonly TokenResponse Empty = new TokenResponse();
+
+		public String access_token { get; set; }
+
+		public String instance_url { get; set; }
+
+		/// <summary>The identity URL of the signed-in user.</summary>
+		public String id { get; set; }
+
+		public String token_type { get; set; }
+
+		public String issued_at { get; set; }
+
+		public String signature { get; set; }
+	}
+}
