@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Renlerio.Salesforce.Core.Framework;
-using Renlerio.Salesforce.Core.MemoryCache;
 using Renlerio.Salesforce.Core.Sdk.Util;
 using Xunit;
 

@@ -53,6 +53,11 @@ namespace Renlerio.Salesforce.Core.Sdk
 		/// <summary>
 		/// Salesforce Limits URI
 		/// </summary>
-		Limits
+		Limits,
+
+		/// <summary>
+		/// The versioned REST root (/services/data/{version}/), with no type segment
+		/// </summary>
+		Root
 	}
 }

@@ -312,10 +312,10 @@ namespace Renlerio.Salesforce.Core.Sdk {
       var xml = chunks.Aggregate(String.Empty, (current, chunk) => current + chunk.GetString("Renlerio__ChunkData__c", ""));
       var configuration = xml;
 
-      if (compress) {
-        // The return value of DecompressFromBase64 is not checked, so the configuration is
-        // whatever the out parameter holds when decompression fails.
-        CompressionUtil.DecompressFromBase64(xml, out configuration);
+      // Text that does not decompress (stored uncompressed, e.g. while compression was off or
+      // after compression failed) is returned as it is stored.
+      if (compress && !CompressionUtil.DecompressFromBase64(xml, out configuration)) {
+        configuration = xml;
       }
 
       return configuration;
@@ -443,9 +443,9 @@ namespace Renlerio.Salesforce.Core.Sdk {
 
     private String doCompress(String configuration) {
       String temporaryFilename;
-      // When compression does not succeed, the uncompressed text is stored instead. The header's
+      // When compression fails, the uncompressed text is stored instead. The header's
       // CompressedLength__c still records its length whenever compression is enabled.
-      return CompressionUtil.CompressToBase64(configuration, out temporaryFilename) != CompressionResult.Success ? configuration : temporaryFilename;
+      return CompressionUtil.CompressToBase64(configuration, out temporaryFilename) == CompressionResult.Failure ? configuration : temporaryFilename;
     }
 
     private Int32 getCurrentRevisionNo(SalesforceEntity cfgHeader) {
