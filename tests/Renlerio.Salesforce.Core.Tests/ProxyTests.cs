@@ -12,6 +12,7 @@ using Renlerio.Salesforce.Core.Sdk;
 using Renlerio.Salesforce.Core.Sdk.Contracts;
 using Renlerio.Salesforce.Core.Sdk.Products;
 using Renlerio.Salesforce.Core.Sdk.TimeZone;
+using Renlerio.Salesforce.Interop;
 using Xunit;
 
 namespace Renlerio.Salesforce.Core.Tests
@@ -171,6 +172,39 @@ namespace Renlerio.Salesforce.Core.Tests
             var license = sf.GetLicense();
             Assert.Equal(2, license.RenlerioUserCount);
             Assert.Equal(2, license.LicensedUserCount);
+        }
+
+        [Fact]
+        public void ProductServiceListsPagesAndMapsProducts()
+        {
+            var standard = _server.Org.Insert("Pricebook2", new JObject { ["Name"] = "Standard", ["IsStandard"] = true });
+            foreach (var p in new[] { "Oak 100%", "Oak table", "Pine table" })
+            {
+                var id = _server.Org.Insert("Product2", new JObject { ["Name"] = p, ["ProductCode"] = p.Replace(" ", "-").ToUpperInvariant(), ["Family"] = "Furniture" });
+                _server.Org.Insert("PricebookEntry", new JObject { ["Pricebook2Id"] = standard, ["Product2Id"] = id, ["UnitPrice"] = p.Length });
+            }
+            var service = new SalesforceProductService(proxy());
+            var filters = new[] { "oak", " " };
+            var oak = service.GetAllProducts(ref filters);
+            Assert.Equal(new[] { "oak" }, filters);
+            Assert.Equal(new[] { "Oak 100%", "Oak table" }, oak.Select(p => p.ProductName));
+            Assert.Equal(8m, oak[0].ProductPrice);
+            var percent = new[] { "100%" };
+            Assert.Equal("OAK-100%", service.GetAllProducts(ref percent).Single().ProductNumber);
+
+            string token = null;
+            var none = new string[0];
+            Assert.Equal(2, service.GetProducts(2, 0, ref token, ref none).Length);
+            Assert.Equal("1", token);
+            Assert.Equal("Pine table", service.GetProducts(2, 0, ref token, ref none).Single().ProductName);
+            Assert.Null(token);
+
+            var numbers = new[] { "PINE-TABLE", "NO-SUCH" };
+            Assert.Equal(10m, service.GetAutoMapProducts(ref numbers).Single().Price);
+            Assert.Equal(new[] { "NO-SUCH" }, numbers);
+            var ids = new[] { oak[1].ProductInternalId, "01t999999999999AAA" };
+            Assert.Equal("Oak table", service.VerifyProductMappings(ref ids).Single().Name);
+            Assert.Equal(new[] { oak[1].ProductInternalId }, ids);
         }
 
         [Fact]
