@@ -68,8 +68,7 @@ namespace Renlerio.Salesforce.Core
 			{
 				access_token = accessToken,
 				id = (String)userInfo["sub"],
-				instance_url = restUrl == null ? null : new Uri(restUrl).GetLeftPart(UriPartial.Authority),
-				token_type = "Bearer"
+				instance_url = restUrl == null ? null : new Uri(restUrl).GetLeftPart(UriPartial.Authority)
 			});
 		}
 

@@ -7,15 +7,7 @@ namespace Renlerio.Salesforce.Core.Contracts
 	{
 		public String name { get; set; }
 
-		public String label { get; set; }
-
 		public Boolean custom { get; set; }
-
-		public Boolean createable { get; set; }
-
-		public Boolean updateable { get; set; }
-
-		public Boolean queryable { get; set; }
 
 		public SalesforceEntity[] fields { get; set; }
 	}
@@ -23,10 +15,6 @@ namespace Renlerio.Salesforce.Core.Contracts
 	/// <summary>The global describe (sobjects): every SObject of the org.</summary>
 	public class SalesforceEntityMetadataSet
 	{
-		public String encoding { get; set; }
-
-		public Int32 maxBatchSize { get; set; }
-
 		public SalesforceEntityMetadata[] sobjects { get; set; }
 	}
 }

@@ -13,11 +13,5 @@ namespace Renlerio.Salesforce.Core.Contracts
 
 		/// <summary>The identity URL of the signed-in user.</summary>
 		public String id { get; set; }
-
-		public String token_type { get; set; }
-
-		public String issued_at { get; set; }
-
-		public String signature { get; set; }
 	}
 }

@@ -8,8 +8,6 @@ namespace Renlerio.Salesforce.Core.Models
 		public String message { get; set; }
 
 		public String errorCode { get; set; }
-
-		public String[] fields { get; set; }
 	}
 
 	/// <summary>The body of an OAuth error: {"error": …, "error_description": …}.</summary>
