@@ -32,9 +32,8 @@ namespace Renlerio.NetSuite.Core.Sdk
 
         /// <summary>
         /// Builds the SOAP endpoint for an account, e.g. dataCenterUrl plus
-        /// "/services/NetSuitePort_2014_1?c=" plus accountId. An unknown version returns a message
-        /// string rather than throwing, so callers must not treat the result as a valid URL
-        /// unchecked.
+        /// "/services/NetSuitePort_2014_1?c=" plus accountId. An unknown version throws
+        /// NotSupportedException.
         /// </summary>
         public static string GetWebServiceUrlFromVersion(MPC.Common.Integration.NetSuite.NsVersion version, string dataCenterUrl, string accountId)
         {
@@ -66,16 +65,15 @@ namespace Renlerio.NetSuite.Core.Sdk
                     return dataCenterUrl + NetSuiteWebServiceUrl_2018_1 + "?c=" + accountId;
                 case MPC.Common.Integration.NetSuite.NsVersion.NetSuite2018_2:
                     return dataCenterUrl + NetSuiteWebServiceUrl_2018_2 + "?c=" + accountId;
-                // Returned as a plain string, not an exception; a new version needs a case here
-                // and a matching constant above.
+                // A new version needs a case here and a matching constant above.
                 default:
-                    return "Version not supported.";
+                    throw new NotSupportedException($"NetSuite version {version} is not supported.");
             }
         }
 
         /// <summary>
         /// Every listed version shares one listener path, so only the data center URL varies.
-        /// Unknown versions return the same message string as the web service lookup.
+        /// Unknown versions throw, as in the web service lookup.
         /// </summary>
         public static string GetSsoVerifyUrlFromVersion(MPC.Common.Integration.NetSuite.NsVersion version, string dataCenterUrl)
         {
@@ -96,7 +94,7 @@ namespace Renlerio.NetSuite.Core.Sdk
                 case MPC.Common.Integration.NetSuite.NsVersion.NetSuite2018_2:
                     return dataCenterUrl + NetSuiteSsoVerifyUrl;
                 default:
-                    return "Version not supported.";
+                    throw new NotSupportedException($"NetSuite version {version} is not supported.");
             }
         }
 

@@ -4,10 +4,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Collections.Generic;
-using Renlerio.NetSuite.Core.Sdk.Static;
 using Renlerio.NetSuite.Core.Sdk.Svc;
 using Renlerio.NetSuite.Core.Sdk.Svc.Proxy;
-using Renlerio.NetSuite.Core.Common;
 using Renlerio.MPC.Common.Integration.NetSuite;
 #endregion
 
@@ -228,6 +226,14 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
             // The metadata is labelled with the generic item type even though its standard fields
             // come from InventoryItem.
             return new NsMetaDataRecord(NsRecordType.item, properties.ToArray(), null);
+        }
+
+        /// <summary>
+        /// An empty inventory item, the kind whose fields the metadata describes.
+        /// </summary>
+        public override NsRecord Create(ServiceContext context)
+        {
+            return Create(context, NsRecordType.inventoryItem);
         }
 
         /// <summary>

@@ -50,7 +50,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
 
                 // Types not listed here fall back to DefaultRepository rather than throwing.
                 default:
-                    return new DefaultRepository();
+                    return new DefaultRepository(nsRecordType);
             }
         }
     }

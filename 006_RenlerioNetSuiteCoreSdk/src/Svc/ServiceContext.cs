@@ -69,7 +69,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Svc
                     partnerUserId = ssoEmail,
                     partnerAccount = identifier.Account,
                     authenticationToken = oauthHeader,
-                    partnerId = "PARTNER_ID_PLACEHOLDER"
+                    partnerId = NetSuiteSettings.PartnerId
                 };
                 // GetAvailableUserRoles logs in with the passport only when one is already set. In
                 // this constructor the passport is assigned only after this block, so the call can

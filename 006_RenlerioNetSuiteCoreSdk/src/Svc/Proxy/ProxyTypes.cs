@@ -102,6 +102,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Svc.Proxy {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.3081.0")]
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace=Xmlns.Core)]
+    [System.Xml.Serialization.XmlRootAttribute("passport", Namespace=Xmlns.Messages, IsNullable=false)]
     public partial class Passport : System.Web.Services.Protocols.SoapHeader {
         public string email { get; set; }
         public string password { get; set; }
@@ -217,6 +218,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Svc.Proxy {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.3081.0")]
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace=Xmlns.Messages)]
+    [System.Xml.Serialization.XmlRootAttribute("preferences", Namespace=Xmlns.Messages, IsNullable=false)]
     public partial class Preferences : System.Web.Services.Protocols.SoapHeader {
         public bool warningAsError { get; set; }
         [System.Xml.Serialization.XmlIgnoreAttribute()]
@@ -229,6 +231,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Svc.Proxy {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.3081.0")]
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace=Xmlns.Messages)]
+    [System.Xml.Serialization.XmlRootAttribute("searchPreferences", Namespace=Xmlns.Messages, IsNullable=false)]
     public partial class SearchPreferences : System.Web.Services.Protocols.SoapHeader {
         public bool bodyFieldsOnly { get; set; }
         public bool returnSearchColumns { get; set; }
