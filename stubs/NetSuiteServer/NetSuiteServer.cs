@@ -118,7 +118,7 @@ namespace NetSuiteServer
                 XmlAttributes = new XmlAttributes(p)
             }).ToArray();
             var request = XmlSerializer.FromMappings(new[] { importer.ImportMembersMapping(operation.LocalName, Xmlns.Messages, members, true) })[0];
-            call.Arguments = (object[])request.Deserialize(new XmlNodeReader(operation));
+            call.Arguments = (object[])request.Deserialize(reader(operation));
 
             var result = Account.Invoke(call);
             if (call.NewSessionId != null)
@@ -140,10 +140,16 @@ namespace NetSuiteServer
             return text.ToString();
         }
 
+        /// <summary>
+        /// A reader over the element's own text: Mono's XmlNodeReader does not resolve an
+        /// unprefixed xsi:type against a default namespace declared on the same element.
+        /// </summary>
+        private static XmlReader reader(XmlElement element) => XmlReader.Create(new StringReader(element.OuterXml));
+
         private static T readHeader<T>(XmlElement element)
         {
             var serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(element.LocalName) { Namespace = element.NamespaceURI });
-            return (T)serializer.Deserialize(new XmlNodeReader(element));
+            return (T)serializer.Deserialize(reader(element));
         }
     }
 

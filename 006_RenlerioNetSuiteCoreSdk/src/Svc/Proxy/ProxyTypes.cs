@@ -1330,6 +1330,8 @@ namespace Renlerio.NetSuite.Core.Sdk.Svc.Proxy {
     public abstract partial class CustomFieldType : Record {
         public string label { get; set; }
         public CustomizationFieldType fieldType { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool fieldTypeSpecified { get; set; }
         public RecordRef selectRecordType { get; set; }
         public bool isMandatory { get; set; }
         [System.Xml.Serialization.XmlAttributeAttribute()]
