@@ -51,7 +51,7 @@ namespace NetSuiteServer
         /// <summary>Stores a record (items, customers, employees, transactions...) and returns its internal id.</summary>
         public string AddRecord(Record record)
         {
-            lock (_lock) return store(record);
+            lock (_lock) return store(record, (string)get(record, "internalId"));
         }
 
         /// <summary>Stores a custom record type, custom list or custom field and returns its internal id.</summary>
@@ -188,7 +188,7 @@ namespace NetSuiteServer
         {
             var missing = missingFields(record);
             if (missing != null) return new WriteResponse { status = error("USER_ERROR", "Please enter value(s) for: " + missing) };
-            var id = store(record);
+            var id = store(record, null);
             return new WriteResponse { status = ok(), baseRef = refOf(record, id) };
         }
 
@@ -223,9 +223,10 @@ namespace NetSuiteServer
                 : new ReadResponse { status = ok(), record = record };
         }
 
-        private string store(Record record)
+        /// <summary>Keeps the record under the given id, or a new one (as every add gets).</summary>
+        private string store(Record record, string id)
         {
-            var id = (string)get(record, "internalId") ?? (_nextId++).ToString();
+            id = string.IsNullOrEmpty(id) ? (_nextId++).ToString() : id;
             set(record, "internalId", id);
             _records[keyOf(record, id)] = record;
             return id;

@@ -90,6 +90,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Tests
             Assert.Equal(string.Empty, proxy.GetConfig(estimate));
 
             var id = proxy.SaveConfig("<config v=\"1\"/>", string.Empty, estimate);
+            Assert.False(string.IsNullOrEmpty(id));
             string readId;
             Assert.Equal("<config v=\"1\"/>", proxy.GetConfig(estimate, out readId));
             Assert.Equal(id, readId);
