@@ -477,7 +477,7 @@ namespace NetSuiteServer
                 .Where(r =>
                 {
                     var source = (RecordRef)get(r, "createdFrom");
-                    var sourceRecord = _records.Values.FirstOrDefault(s => (string)get(s, "internalId") == source.internalId && get(s, "createdFrom") != r);
+                    var sourceRecord = _records.Values.FirstOrDefault(s => (string)get(s, "internalId") == source.internalId);
                     return join == null || (matches(join.internalId, source.internalId, x => x.internalId)
                         && matches(join.recordType, sourceRecord == null ? null : typeName(sourceRecord.GetType())));
                 })
