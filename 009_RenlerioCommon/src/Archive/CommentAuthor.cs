@@ -12,6 +12,8 @@ namespace Renlerio.Common.Archive
 		/// <summary>
 		/// Author will be the currently logged in user.
 		/// </summary>
-		CurrentUser = 1
+		CurrentUser = 1,
+		/// <summary> Written by the system: no author is recorded, as for <see cref="Anonymous"/>. </summary>
+		System = Anonymous
 	}
 }

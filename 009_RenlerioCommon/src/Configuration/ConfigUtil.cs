@@ -7,6 +7,7 @@ using System.Text;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Xml;
 using System.Xml;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.Common.Configuration
 {

@@ -7,6 +7,8 @@ using System.Xml.XPath;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Xml;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.Common.Configuration
 {

@@ -3,9 +3,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Web.Configuration;
 using Renlerio.Common.Utility;
-using Renlerio.Common.ValueAdapters;
 using Renlerio.Common.Diagnostics;
-using Renlerio.Common.Pipeline;
 using Renlerio.Common.Configurator;
 
 namespace Renlerio.Common.Configuration

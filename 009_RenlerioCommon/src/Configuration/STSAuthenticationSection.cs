@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Xml.Serialization;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Configuration
 {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Configuration
 {

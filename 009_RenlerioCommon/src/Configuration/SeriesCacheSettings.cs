@@ -5,6 +5,8 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.Common.Configuration
 {
@@ -213,13 +215,13 @@ namespace Renlerio.Common.Configuration
 				{
 					XElement element = XElement.Parse(src);
           
-					var version = element.Attr<string>("version", "1.0");
+					var version = (string)element.Attr<string>("version", "1.0");
 					if (version == "2.0")
 					{
-						var globalPreload = element.Attr<bool>("preload", SeriesCacheInfoLookup.DefaultCachePreload);
-						var globalDisable = element.Attr<bool>("disabled", SeriesCacheInfoLookup.DefaultCacheDisabled);
-						var globalAutoFill = element.Attr<bool>("autoFill", SeriesCacheInfoLookup.DefaultAutoFillCache);
-						var globalSize = element.Attr<int>("size", SeriesCacheInfoLookup.DefaultInitialCacheSize);
+						var globalPreload = (bool)element.Attr<bool>("preload", SeriesCacheInfoLookup.DefaultCachePreload);
+						var globalDisable = (bool)element.Attr<bool>("disabled", SeriesCacheInfoLookup.DefaultCacheDisabled);
+						var globalAutoFill = (bool)element.Attr<bool>("autoFill", SeriesCacheInfoLookup.DefaultAutoFillCache);
+						var globalSize = (int)element.Attr<int>("size", SeriesCacheInfoLookup.DefaultInitialCacheSize);
 
 						// The global entry records IsCacheDisabled, not the "disabled" attribute;
 						// that attribute only sets the default for series.
@@ -228,14 +230,14 @@ namespace Renlerio.Common.Configuration
 						{
 							// Every series in a set shares one publish-set identifier built from
 							// the set's guid.
-							var publishSetId = new PublishSetIdentifier(0, publishSetElement.Attr<Guid>("guid"), "PRECACHE");
+							var publishSetId = new PublishSetIdentifier(0, (Guid)publishSetElement.Attr<Guid>("guid"), "PRECACHE");
 							foreach (var seriesElement in publishSetElement.Elements("series"))
 							{
 								var seriesId = new SeriesIdentifier(publishSetId, (string) seriesElement.Attribute("id"));
 								SeriesCacheInfo sci;
 
-								var preload = seriesElement.Attr<bool>("preload", globalPreload);
-								var disable = seriesElement.Attr<bool>("disabled", globalDisable);
+								var preload = (bool)seriesElement.Attr<bool>("preload", globalPreload);
+								var disable = (bool)seriesElement.Attr<bool>("disabled", globalDisable);
 								// A disabled series gets no preload, no auto-fill and a size of 0,
 								// but its models are still read.
 								if (disable)
@@ -245,8 +247,8 @@ namespace Renlerio.Common.Configuration
 								}
 								else
 								{
-									var autoFill = seriesElement.Attr<bool>("autoFill", globalAutoFill);
-									var size = seriesElement.Attr<int>("size", globalSize);
+									var autoFill = (bool)seriesElement.Attr<bool>("autoFill", globalAutoFill);
+									var size = (int)seriesElement.Attr<int>("size", globalSize);
 									sci = new SeriesCacheInfo(seriesId, preload, false, autoFill, size);
 									scil.Add(sci);
 								}
@@ -259,10 +261,10 @@ namespace Renlerio.Common.Configuration
 									// skipped.
 									if (Int32.TryParse((string) modelPriceListElement.Attribute("priceListId"), out priceListId))
 									{
-										var modId = new ModelIdentifier(seriesId.SeriesId, modelId);
+										var modId = new ModelIdentifier(seriesId, modelId);
 										// Model preload inherits the series preload, which is read
 										// even when the series is disabled.
-										var modelPreload = modelPriceListElement.Attr<bool>("preload", preload);
+										var modelPreload = (bool)modelPriceListElement.Attr<bool>("preload", preload);
 
 										var mci = new ModelCacheInfo(modId, priceListId, modelPreload);
 										sci.AddModel(mci);

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Configuration
 {

@@ -25,6 +25,18 @@ namespace Renlerio.Common.Configurator
 		/// <summary>
 		/// Any nests.
 		/// </summary>
-		Any = Parent | Child
+		Any = Parent | Child,
+		/// <summary>
+		/// Same as <see cref="General"/>: no parent or child usage.
+		/// </summary>
+		Unspecified = General,
+		/// <summary>
+		/// Same as <see cref="Parent"/>.
+		/// </summary>
+		ParentOnly = Parent,
+		/// <summary>
+		/// Same as <see cref="Child"/>.
+		/// </summary>
+		ChildOnly = Child
 	}
 }

@@ -20,6 +20,8 @@ namespace Renlerio.Common.Configurator
 		/// <summary> Option SubCategoryId </summary>
 		SubCategory		= 6,
 		/// <summary> Option SortProperty </summary>
-		SortProperty	= 7
+		SortProperty	= 7,
+		/// <summary> The value of a property named by the sort field </summary>
+		PropertyValue	= 8
 	}
 }

@@ -3,6 +3,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Renlerio.Common.Diagnostics;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility.Diagnostics;
 
 namespace Renlerio.Common.Configurator
 {

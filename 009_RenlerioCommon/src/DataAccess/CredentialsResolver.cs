@@ -2,7 +2,8 @@ using System;
 using System.Text;
 using System.Data;
 
-using Renlerio.Common.Configuration.DataConfigSettings;
+using static Renlerio.Common.Configuration.DataConfigSettings;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.Common.DataAccess
 {

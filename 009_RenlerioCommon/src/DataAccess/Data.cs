@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Security.Permissions;
 using Renlerio.Common;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.Common.DataAccess
 {
@@ -329,6 +332,60 @@ namespace Renlerio.Common.DataAccess
                 cn?.Dispose();
                 cm.Connection = null;
             }
+        }
+
+        /// <summary>
+        /// Runs the query and maps each row with fnRow. The rows are read as the result is
+        /// enumerated, and the reader and its connection are closed when the enumeration ends. A
+        /// null connectionInfo uses the current data context's credentials.
+        /// </summary>
+        public static IEnumerable<T> GetDataRows<T>(string sql, Func<SqlDataReader, T> fnRow) => GetDataRows(sql, null, null, fnRow);
+
+        public static IEnumerable<T> GetDataRows<T>(string sql, ParameterList parameters, Func<SqlDataReader, T> fnRow) => GetDataRows(sql, parameters, null, fnRow);
+
+        public static IEnumerable<T> GetDataRows<T>(string sql, DataConnectionInfo connectionInfo, Func<SqlDataReader, T> fnRow) => GetDataRows(sql, null, connectionInfo, fnRow);
+
+        public static IEnumerable<T> GetDataRows<T>(string sql, ParameterList parameters, DataConnectionInfo connectionInfo, Func<SqlDataReader, T> fnRow)
+        {
+            using (DataCommand cm = createCommand(sql, parameters, connectionInfo))
+            using (SqlDataReader dr = GetDataReader(cm))
+            {
+                while (dr.Read())
+                    yield return fnRow(dr);
+            }
+        }
+
+        /// <summary>
+        /// The first column of the first row, or the default when there is no row or the value is
+        /// NULL; see <see cref="GetValue{T}(DataCommand, T)"/>.
+        /// </summary>
+        public static T GetValue<T>(string sql, ParameterList parameters, DataConnectionInfo connectionInfo, T defaultValue)
+        {
+            using (DataCommand cm = createCommand(sql, parameters, connectionInfo))
+                return GetValue(cm, defaultValue);
+        }
+
+        /// <summary>
+        /// A text command with the parameters (null values sent as DBNull) and, when given, the
+        /// credentials and timeout of connectionInfo.
+        /// </summary>
+        private static DataCommand createCommand(string sql, ParameterList parameters, DataConnectionInfo connectionInfo)
+        {
+            var cm = new DataCommand(sql, CommandType.Text);
+            if (connectionInfo != null)
+            {
+                cm.Credentials = connectionInfo.DatabaseCredentials;
+                cm.CommandTimeout = connectionInfo.CommandTimeout;
+            }
+
+            foreach (ParameterItem item in parameters ?? new ParameterList())
+            {
+                SqlParameter p = cm.AddParameter(item.Name, item.Value ?? DBNull.Value);
+                if (item.Type.HasValue) p.SqlDbType = item.Type.Value;
+                if (item.Size.HasValue) p.Size = item.Size.Value;
+            }
+
+            return cm;
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Renlerio.Common.DataAccess
             {
                 using (DataCommand dm = new DataCommand("CP_GetCollation", System.Data.CommandType.StoredProcedure))
                 {
-                    using (System.Data.SqlClient.SqlDataReader dr = Data.GetDataReader(dm))
+                    using (Microsoft.Data.SqlClient.SqlDataReader dr = Data.GetDataReader(dm))
                     {
                         if (dr.Read())
                         {

@@ -1,8 +1,9 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Security.Permissions;
-using Renlerio.Common.Configuration.DataConfigSettings;
+using static Renlerio.Common.Configuration.DataConfigSettings;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.Common.DataAccess
 {

@@ -1,8 +1,9 @@
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Runtime.Remoting.Messaging;
 using System.Security.Permissions;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.Common.DataAccess
 {

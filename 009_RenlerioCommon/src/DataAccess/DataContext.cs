@@ -1,9 +1,11 @@
 using System;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Security.Permissions;
-using Renlerio.Common.Configuration.DataConfigSettings;
+using static Renlerio.Common.Configuration.DataConfigSettings;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.DataAccess
 {

@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 
 namespace Renlerio.Common.DataAccess

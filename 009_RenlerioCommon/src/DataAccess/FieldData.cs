@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.Common.DataAccess
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -11,6 +11,8 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.DataAccess
 {
@@ -170,7 +172,7 @@ namespace Renlerio.Common.DataAccess
     {
       try
       {
-        var cxnType = SavedConnection.ResolveConnectionType(connectionString);
+        var cxnType = SavedConnection.ResolveDbConnectionType(connectionString);
         var cxnSet = loadFromDatabaseImpl(
           () => new SavedConnectionSet(SavedConnectionsSourceType.DatabaseConnectionString, connectionString, publishSetId, SavedConnectionFilter.Standard),
           () => getConnection(cxnType, connectionString),
@@ -199,7 +201,7 @@ namespace Renlerio.Common.DataAccess
         if (!DataUtil.IsDesignCenterDatabase(connectionString))
           throw new Exception("The specified database is not a Design Center database; unable to retrieve family connections.");
 
-        var cxnType = SavedConnection.ResolveConnectionType(connectionString);
+        var cxnType = SavedConnection.ResolveDbConnectionType(connectionString);
         var cxnSet = loadFromDatabaseImpl(
           () => new SavedConnectionSet(SavedConnectionsSourceType.DatabaseFamily, connectionString, 0, SavedConnectionFilter.Family),
           () => getConnection(cxnType, connectionString),
@@ -240,7 +242,7 @@ namespace Renlerio.Common.DataAccess
 
       try
       {
-        var cxnType = SavedConnection.ResolveConnectionType(connectionString);
+        var cxnType = SavedConnection.ResolveDbConnectionType(connectionString);
         var cn = getConnection(cxnType, connectionString);
         cxn = retrieveSingleFromDatabase(cn, cxnType, publishSetId, connectionId);
       }
@@ -380,7 +382,7 @@ namespace Renlerio.Common.DataAccess
 
         foreach (var item in cxn.EnumConnectionStrings())
         {
-          cxnStringBuilder.Append("ENV:" + item.environment + ",CXN:" + item.connectionString);
+          cxnStringBuilder.Append("ENV:" + item.Item1 + ",CXN:" + item.Item2);
         }
 
         return StringEncryptor.Encrypt(cxnStringBuilder.ToString());
@@ -454,7 +456,7 @@ namespace Renlerio.Common.DataAccess
     /// </summary>
     private void saveToDatabase(string connectionString, int publishSetId, SavedConnectionFilter filter)
     {
-      var cxnType = SavedConnection.ResolveConnectionType(connectionString);
+      var cxnType = SavedConnection.ResolveDbConnectionType(connectionString);
 
       using (IDbConnection cn = getConnection(cxnType, connectionString))
       {

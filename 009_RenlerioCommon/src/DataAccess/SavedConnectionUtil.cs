@@ -2,9 +2,10 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.OleDb;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data.Odbc;
 using System.Text.RegularExpressions;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.Common.DataAccess
 {

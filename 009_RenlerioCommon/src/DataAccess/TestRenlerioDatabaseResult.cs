@@ -8,6 +8,10 @@ namespace Renlerio.Common.DataAccess
 		UnableToConnectToServer = 0,
 		UnableToConnectToDatabase = 1,
 		NotAnRenlerioDatabase = 2,
-		Success = 3
+		Success = 3,
+		/// <summary> Same as <see cref="Success"/>. </summary>
+		ValidDatabase = Success,
+		/// <summary> Same as <see cref="NotAnRenlerioDatabase"/>. </summary>
+		InvalidDatabase = NotAnRenlerioDatabase
 	}
 }

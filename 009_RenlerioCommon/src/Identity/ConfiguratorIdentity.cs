@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Security.Principal;
 using Renlerio.Common.Configurator;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Identity
 {

@@ -68,7 +68,7 @@ namespace Renlerio.Common.Utility
       }
       catch (Exception e)
       {
-        Log.WriteDiagExceptionIf(SeverityLevel.Warning, e, () => "CompressionUtil.CompressToBase64 Failure");
+        Log.WriteDiagExceptionIf((int)SeverityLevel.Warning, e, () => "CompressionUtil.CompressToBase64 Failure");
         output = null;
         return CompressionResult.Failure;
       }

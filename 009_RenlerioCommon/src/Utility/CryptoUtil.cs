@@ -39,6 +39,19 @@ namespace Renlerio.Common.Utility {
             return null;
         }
 
+        /// <summary>
+        /// Decrypts text made of the Base64 IV (24 characters) followed by the Base64 AES-CBC
+        /// cipher, with the UTF-8 bytes of the key (16, 24 or 32 of them). With PaddingMode.None
+        /// the cipher is a whole number of blocks and trailing NUL fill is dropped.
+        /// </summary>
+        public static string DecryptAes(string cipherText, string key, PaddingMode padding) {
+            byte[] iv = Convert.FromBase64String(cipherText.Substring(0, 24));
+            byte[] cipher = Convert.FromBase64String(cipherText.Substring(24));
+
+            string plainText = decryptStringFromBytes(cipher, Encoding.UTF8.GetBytes(key), iv, padding);
+            return padding == PaddingMode.None ? plainText.TrimEnd('\0') : plainText;
+        }
+
         private static string getLastCryptoKey() {
             return (getCryptoKeyCode() - 1).ToString().PadLeft(16, '0');
         }
@@ -102,7 +115,7 @@ namespace Renlerio.Common.Utility {
             }
         }
 
-        private static string decryptStringFromBytes(byte[] cipherText, byte[] key, byte[] iv) {
+        private static string decryptStringFromBytes(byte[] cipherText, byte[] key, byte[] iv, PaddingMode padding = PaddingMode.PKCS7) {
             if (cipherText == null || cipherText.Length == 0) {
                 throw new ArgumentNullException("cipherText");
             }
@@ -118,7 +131,7 @@ namespace Renlerio.Common.Utility {
             using (var rijAlg = new RijndaelManaged()) {
 
                 rijAlg.Mode = CipherMode.CBC;
-                rijAlg.Padding = PaddingMode.PKCS7;
+                rijAlg.Padding = padding;
                 rijAlg.Key = key;
                 rijAlg.IV = iv;
 

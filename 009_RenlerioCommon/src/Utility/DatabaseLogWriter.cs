@@ -1,7 +1,8 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using Renlerio.Common.Web;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Utility
 {

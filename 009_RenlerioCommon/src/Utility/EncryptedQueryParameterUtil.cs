@@ -1,4 +1,3 @@
-using Renlerio.Common.Cryptography.AES;
 using Renlerio.Common.Identity;
 using System;
 using System.Linq;

@@ -61,7 +61,7 @@ namespace Renlerio.Common.Utility
 
                 // On successful creation of a missing log directory, log a warning about the missing directory.
                 // Note: it is assumed that this message is meaningful to the customer, otherwise their admin will be confused by the warning.
-                var warningMsg = LogMessage.Create(target, LogEntryType.Warning, "Created missing log directory", "Missing log directory. Directory created: " + targetDir, null, Settings.ExpSettings.Log.Verbosity);
+                var warningMsg = LogMessage.Create(target, LogEntryType.Warning, "Created missing log directory", "Missing log directory. Directory created: " + targetDir, null, Configuration.Settings.ExpSettings.Log.Verbosity);
                 writeToFileImpl(targetFilespec, LogMessage.Serialize(warningMsg), warningMsg.CreateTime);
             }
         }

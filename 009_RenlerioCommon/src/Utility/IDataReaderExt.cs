@@ -1,4 +1,3 @@
-using Renlerio.Core.Mpc.DataAccess.Extensions;
 using System;
 using System.Data;
 

@@ -9,6 +9,8 @@ using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.IO;
 using Renlerio.Common.Web;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Utility
 {
@@ -260,7 +262,7 @@ namespace Renlerio.Common.Utility
 
                 if ((LogSourceFilterType.Information & filter) == LogSourceFilterType.Information)
                 {
-                    suffixList.Add("_" + LogEntryTypeSuffix.Infomation + LogFileExtension);
+                    suffixList.Add("_" + LogEntryTypeSuffix.Information + LogFileExtension);
                 }
 
                 if ((LogSourceFilterType.Warning & filter) == LogSourceFilterType.Warning)
@@ -275,7 +277,7 @@ namespace Renlerio.Common.Utility
 
                 if ((LogSourceFilterType.Diagnostic & filter) == LogSourceFilterType.Diagnostic)
                 {
-                    suffixList.Add("_" + LogEntryTypeSuffix.Diagnostics + LogFileExtension);
+                    suffixList.Add("_" + LogEntryTypeSuffix.Diagnostic + LogFileExtension);
                 }
 
                 // A file is kept when its name ends with "_", a type suffix and the extension, so

@@ -9,6 +9,8 @@ namespace Renlerio.Common.Utility
 		/// No navigation.
 		/// </summary>
 		None = 0,
+		/// <summary> Same as <see cref="None"/>: the entry itself. </summary>
+		Exact = None,
 		/// <summary>
 		/// Next fragment.
 		/// </summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Utility {
     public static class StringFormatter {

@@ -1,6 +1,8 @@
 using System.Text;
 using System.Text.RegularExpressions;
 using Renlerio.RegexLib.Common;
+using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Utility {
 	public sealed class TwoColumnProp {

@@ -12,6 +12,9 @@ namespace Renlerio.Common.Web
         /// <summary> Not specified. </summary>
         None = 0,
 
+        /// <summary> Not known: the same as <see cref="None"/>. </summary>
+        Unknown = None,
+
         /// <summary> Internet Explorer. </summary>
         IE = 1 << 0,
 

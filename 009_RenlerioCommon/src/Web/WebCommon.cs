@@ -9,6 +9,8 @@ namespace Renlerio.Common.Web
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Web;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Xml;
 
     /// <summary>
     /// Provides utility methods for encoding, manipulating, and transmitting web resources.

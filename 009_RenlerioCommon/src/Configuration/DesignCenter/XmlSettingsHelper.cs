@@ -9,6 +9,8 @@ using System.Xml;
 using System.Xml.XPath;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Xml;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.Common.Configuration.DesignCenter
 {

@@ -9,6 +9,9 @@ namespace Renlerio.Common.Configuration.Settings
 		
 		Minimized, 
 		
-		Normal
+		Normal,
+
+		/// <summary> Same as <see cref="Hidden"/>: no panel is shown. </summary>
+		None = Hidden
 	}
 }

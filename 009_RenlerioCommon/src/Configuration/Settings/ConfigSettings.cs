@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Renlerio.Common.Utility;
 using Renlerio.Common.AbstractDataTypes;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Configuration.Settings
 {

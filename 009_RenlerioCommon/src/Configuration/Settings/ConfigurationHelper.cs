@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Web;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Configuration.Settings
 {

@@ -3,8 +3,6 @@ using System.Configuration;
 using System.Drawing.Design;
 using System.Linq;
 using System.ComponentModel;
-using Renlerio.Common.Collections;
-using Renlerio.Common.Utilities;
 
 namespace Renlerio.Common.Configuration.Settings
 {

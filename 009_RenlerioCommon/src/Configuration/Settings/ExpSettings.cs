@@ -12,6 +12,9 @@ using System.Xml.XPath;
 using Renlerio.Common.IO;
 using Renlerio.Common.Properties;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Xml;
+using Renlerio.Core.Utility.Diagnostics;
 using Timer = System.Timers.Timer;
 
 namespace Renlerio.Common.Configuration.Settings

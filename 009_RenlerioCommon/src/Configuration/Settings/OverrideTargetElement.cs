@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Configuration.Settings
 {

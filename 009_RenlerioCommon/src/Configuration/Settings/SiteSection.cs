@@ -8,6 +8,7 @@ using System.Linq;
 using Renlerio.Common;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
+using Renlerio.Core.Utility;
 
 #endregion
 

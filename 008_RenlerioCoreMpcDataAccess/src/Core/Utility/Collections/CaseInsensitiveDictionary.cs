@@ -28,5 +28,21 @@ namespace Renlerio.Core.Utility.Collections
     protected CaseInsensitiveDictionary(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
       : base(info, context)
     { }
+
+    /// <summary>
+    /// One line per entry, "key: value", each starting with a line break and the prefix; a value
+    /// that is a list of strings is written as its items joined by ", ".
+    /// </summary>
+    public string ToDebugString(string linePrefix = "")
+    {
+      var sb = new System.Text.StringBuilder();
+      sb.AppendFormat("({0} entries)", Count);
+      foreach (var entry in this)
+      {
+        var value = entry.Value is IEnumerable<string> items ? string.Join(", ", items) : entry.Value?.ToString() ?? "(null)";
+        sb.Append("\r\n").Append(linePrefix).Append(entry.Key).Append(": ").Append(value);
+      }
+      return sb.ToString();
+    }
   }
 }

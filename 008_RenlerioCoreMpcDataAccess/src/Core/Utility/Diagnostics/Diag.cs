@@ -17,6 +17,9 @@ namespace Renlerio.Core.Utility.Diagnostics
         /// Marker shared by every formatter so a null reference reads differently from an empty
         /// string, which gets EmptyStr.
         /// </summary>
+        /// <summary> The diagnostics level at which changes of the settings are logged. </summary>
+        public const int Settings = 1;
+
         const string NullStr = "(null)";
         const string EmptyStr = "(empty)";
 
@@ -69,7 +72,7 @@ namespace Renlerio.Core.Utility.Diagnostics
         /// <typeparam name="T">Type of the given object.</typeparam>
         /// <param name="obj">The object to be converted. May be NULL.</param>
         /// <returns>A string '(Double) 124.56', for example.</returns>
-        public static string ObjectInfo<T>(T obj)
+        public static string ObjectInfo<T>(this T obj)
         {
             // typeof(T) is the compile-time type, not the runtime type. A string passed as object
             // prints "(Object) ...", and a Nullable<int> prints "Nullable`1", which is why
@@ -92,7 +95,7 @@ namespace Renlerio.Core.Utility.Diagnostics
         /// specify s => "{Fee} {Fee}-{Fi} {Fo} {Fum}".</param>
         /// <returns>A string '(Person) {Fee} {Fee}-{Fi} {Fo} {Fum}' if the object was not
         /// NULL, or '(Person) (null)' if it was NULL.</returns>
-        public static string ObjectInfo<T>(T obj, Func<T, string> toString)
+        public static string ObjectInfo<T>(this T obj, Func<T, string> toString)
         {
             // toString is never invoked with null. A null object yields "(TypeName) (null)"
             // without calling it.
@@ -199,7 +202,7 @@ namespace Renlerio.Core.Utility.Diagnostics
         /// <returns>A possibly multi-line string containing diagnostic information about
         /// the specified collection of objects.</returns>
         public static string ObjectListInfo<T>(
-            ICollection<T> objects, 
+            this ICollection<T> objects, 
             string itemLinePrefix, 
             Func<T, string> itemToString)
         {
@@ -337,7 +340,7 @@ namespace Renlerio.Core.Utility.Diagnostics
         /// <param name="s">String to be described.</param>
         /// <param name="customFormat">(Optional) Function used to format a non-empty string.</param>
         /// <returns>The formatted string, or a marker indicating that the string is null or empty.</returns>
-        public static string StringInfo(string s, Func<string, string> customFormat = null)
+        public static string StringInfo(this string s, Func<string, string> customFormat = null)
         {
             // The default only wraps the value in double quotes. Quotes inside the value are not
             // escaped.

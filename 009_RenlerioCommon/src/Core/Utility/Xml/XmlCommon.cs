@@ -1,0 +1,148 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.XPath;
+
+namespace Renlerio.Core.Utility.Xml
+{
+    /// <summary>
+    /// Reading values out of XML through XPath navigators, and writing and encoding XML text.
+    /// </summary>
+    public static class XmlCommon
+    {
+        /// <summary> A navigator over an XML string (no DTD or external entity is resolved). </summary>
+        public static XPathNavigator GetNavigator(string xml)
+        {
+            using (var reader = XmlReader.Create(new StringReader(xml), new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                return new XPathDocument(reader).CreateNavigator();
+        }
+
+        public static XPathNavigator GetNavigatorFromFile(string filePath)
+        {
+            using (var reader = XmlReader.Create(filePath, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                return new XPathDocument(reader).CreateNavigator();
+        }
+
+        public static bool NodeExists(XPathNavigator nav, string xpath)
+        {
+            return nav?.SelectSingleNode(xpath) != null;
+        }
+
+        /// <summary> The text of the first node the XPath selects, or the default when there is none. </summary>
+        public static string GetNodeValue(XPathNavigator nav, string xpath, string defaultValue)
+        {
+            XPathNavigator node = nav?.SelectSingleNode(xpath);
+            return node == null ? defaultValue : node.Value;
+        }
+
+        /// <summary>
+        /// The value of the first node the XPath selects, converted to T (invariant culture; "1"
+        /// and "0" are accepted for booleans). A missing node, or text that does not convert, gives
+        /// the default.
+        /// </summary>
+        public static T GetNodeValue<T>(XPathNavigator nav, string xpath, T defaultValue)
+        {
+            XPathNavigator node = nav?.SelectSingleNode(xpath);
+            return node == null ? defaultValue : convert(node.Value, defaultValue);
+        }
+
+        /// <summary> The value of the attribute of the current node, or the default when it is missing. </summary>
+        public static string GetAttributeValue(XPathNavigator nav, string name, string defaultValue)
+        {
+            XPathNavigator attr = nav?.Clone();
+            return attr != null && attr.MoveToAttribute(name, string.Empty) ? attr.Value : defaultValue;
+        }
+
+        public static T GetAttributeValue<T>(XPathNavigator nav, string name, T defaultValue)
+        {
+            string value = GetAttributeValue(nav, name, (string)null);
+            return value == null ? defaultValue : convert(value, defaultValue);
+        }
+
+        private static T convert<T>(string text, T defaultValue)
+        {
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            text = text.Trim();
+            try
+            {
+                if (type == typeof(bool) && (text == "1" || text == "0")) return (T)(object)(text == "1");
+                if (type.IsEnum) return (T)Enum.Parse(type, text, true);
+                return (T)TypeDescriptor.GetConverter(type).ConvertFromString(null, CultureInfo.InvariantCulture, text);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is NotSupportedException || ex.InnerException is FormatException)
+            {
+                return defaultValue;
+            }
+        }
+
+        /// <summary> Writes the document, indented, in UTF-8 without a byte order mark. </summary>
+        public static void WriteXmlToFile(string filePath, XmlDocument doc)
+        {
+            WriteXmlToFile(filePath, doc, new UTF8Encoding(false));
+        }
+
+        public static void WriteXmlToFile(string filePath, XmlDocument doc, Encoding encoding)
+        {
+            using (var writer = XmlWriter.Create(filePath, new XmlWriterSettings { Indent = true, Encoding = encoding }))
+                doc.Save(writer);
+        }
+
+        /// <summary> Escapes the five XML special characters (&amp; &lt; &gt; &quot; &apos;). </summary>
+        public static string XmlEncode(string value)
+        {
+            if (string.IsNullOrEmpty(value)) return value;
+            return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&apos;");
+        }
+
+        /// <summary> Reverses <see cref="XmlEncode"/>. </summary>
+        public static string XmlDecode(string value)
+        {
+            if (string.IsNullOrEmpty(value)) return value;
+            return value.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
+        }
+    }
+
+    /// <summary> Building and inspecting XmlDocument nodes. </summary>
+    public static class XmlDocumentCommon
+    {
+        /// <summary>
+        /// The node the XPath selects under the parent; when there is none, a new child element
+        /// with the given name is appended and returned.
+        /// </summary>
+        public static XmlNode GetNode(XmlNode parent, string xpath, string name)
+        {
+            return parent.SelectSingleNode(xpath) ?? AppendSimpleNode(parent, name);
+        }
+
+        /// <summary> Appends an element with the given name (and text, when it is not null). </summary>
+        public static XmlNode AppendSimpleNode(XmlNode parent, string name, string value = null)
+        {
+            XmlDocument doc = parent as XmlDocument ?? parent.OwnerDocument;
+            XmlNode node = parent.AppendChild(doc.CreateElement(name));
+            if (value != null) node.InnerText = value;
+            return node;
+        }
+
+        public static XmlAttribute AppendAttribute(XmlNode node, string name, string value)
+        {
+            XmlAttribute attr = node.OwnerDocument.CreateAttribute(name);
+            attr.Value = value;
+            return node.Attributes.Append(attr);
+        }
+
+        public static bool NodeExists(this XmlNode node, string xpath)
+        {
+            return node.SelectSingleNode(xpath) != null;
+        }
+
+        /// <summary> The encoding named in the XML declaration, or "utf-8" when there is none. </summary>
+        public static string GetEncoding(this XmlDocument doc)
+        {
+            var decl = doc.FirstChild as XmlDeclaration;
+            return string.IsNullOrEmpty(decl?.Encoding) ? "utf-8" : decl.Encoding;
+        }
+    }
+}
