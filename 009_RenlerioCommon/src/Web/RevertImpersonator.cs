@@ -22,8 +22,8 @@ namespace Renlerio.Common.Web
             // it again afterwards.
             _userIdentity = WindowsIdentity.GetCurrent();
             // RevertToSelf returns nonzero on success. Restore only happens when the revert
-            // actually took place.
-            RevertedIdentity = RevertToSelf() != 0;
+            // actually took place. Off Windows (no advapi32) there is no impersonation to revert.
+            RevertedIdentity = Environment.OSVersion.Platform == PlatformID.Win32NT && RevertToSelf() != 0;
         }
 
         /// <summary>

@@ -591,7 +591,9 @@ namespace Renlerio.Common.Configuration.Settings
                         try
                         {
                             var map = new ExeConfigurationFileMap { ExeConfigFilename = _actualSettingsFile };
-                            var cfgObj = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None, true);
+                            // The two-argument overload: Mono's System.Configuration lacks the one
+                            // that preloads every section, and sections load on first use anyway.
+                            var cfgObj = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
                             // Cleared before ConfigData is built; if that constructor throws a
                             // non-configuration error, the reload is not tried again until the
                             // next file event.

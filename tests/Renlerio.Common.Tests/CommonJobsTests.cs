@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml.Linq;
+using Renlerio.Common;
+using Renlerio.Common.AbstractDataTypes.Middleware;
+using Renlerio.Common.Archive;
+using Renlerio.Common.Configuration.Settings;
+using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
+using Xunit;
+
+namespace Renlerio.Common.Tests
+{
+    /// <summary> Settings and logging share the process-wide ExpSettings, so they run one after the other. </summary>
+    [CollectionDefinition("settings", DisableParallelization = true)]
+    public class SettingsCollection { }
+
+    [Collection("settings")]
+    public class SettingsAndLogTests
+    {
+        internal static string WriteSettings(string dir, string verbosity = "Standard")
+        {
+            string path = Path.Combine(dir, "settings.config");
+            File.WriteAllText(path,
+                "<configuration><configSections>" +
+                "<section name='site' type='Renlerio.Common.Configuration.Settings.SiteSection, Renlerio.Common' />" +
+                "<section name='diagnostics' type='Renlerio.Common.Configuration.Settings.DiagnosticsSection, Renlerio.Common' />" +
+                "<section name='log' type='Renlerio.Common.Configuration.Settings.LogSection, Renlerio.Common' />" +
+                "</configSections><site /><diagnostics level='2' />" +
+                "<log verbosity='" + verbosity + "' maxLogEntries='25' async='false' /></configuration>");
+            return path;
+        }
+
+        static string NewDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact] // C1
+        public void SettingsFileIsReadIntoSections()
+        {
+            string dir = NewDir();
+            Assert.True(ExpSettings.Init<GlobalSettingsBase>(null, WriteSettings(dir), false));
+            Assert.Equal(25, ExpSettings.Log.MaxLogEntries);
+            Assert.False(ExpSettings.Log.Async);
+            Assert.Equal(2, ExpSettings.Diagnostics.Level);
+            Assert.True(ExpSettings.Diagnostics.IsLevelTwo() && !ExpSettings.Diagnostics.IsLevelThree());
+        }
+
+        [Fact] // C1: the embedded schema
+        public void SettingsXmlIsCheckedAgainstTheSchema()
+        {
+            Assert.True(ExpSettings.IsValidSettingsConfigXml(
+                "<renlerioSettings xmlns='midatia:settings.1.0'><settings name='a'><value name='b'>c</value></settings></renlerioSettings>", out var none));
+            Assert.Empty(none);
+            Assert.False(ExpSettings.IsValidSettingsConfigXml(
+                "<renlerioSettings xmlns='midatia:settings.1.0'><settings><other /></settings></renlerioSettings>", out var warnings));
+            Assert.NotEmpty(warnings);
+        }
+
+        [Fact] // C2
+        public void ExceptionIsLoggedToAnXmlFile()
+        {
+            string dir = NewDir();
+            ExpSettings.Init<GlobalSettingsBase>(null, WriteSettings(dir), false);
+            string logDir = Path.Combine(dir, "log");
+
+            Log.WriteExceptionToTarget(new LogTarget("Tests", logDir), new InvalidOperationException("outer", new ArgumentException("inner")), "while testing");
+
+            var file = Log.GetLogs(logDir, LogSourceFilterType.Error).Single();
+            Assert.EndsWith("_Err.xml", file.Name);
+            var msg = XDocument.Load(file.FullName).Root;
+            Assert.Equal("msg", msg.Name.LocalName);
+            Assert.Equal("while testing", (string)msg.Element("body"));
+            Assert.Equal(new[] { "outer", "inner" }, msg.Element("exceptions").Elements().Select(e => (string)e.Element("Message")));
+            Assert.Empty(Log.GetLogs(logDir, LogSourceFilterType.Warning));
+        }
+    }
+
+    public class ArchiveAndCryptoTests
+    {
+        [Fact] // C3
+        public void ArchiveKeepsFilesAndComments()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ra-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string src = Path.Combine(dir, "part.txt");
+            File.WriteAllText(src, "width=42");
+            string path = Path.Combine(dir, "set.archive");
+
+            using (var archive = ArchiveFile.Open(path))
+            {
+                var item = archive.Add(src, "docs");
+                archive.AddComment(item, "first draft", CommentAuthor.System);
+            }
+
+            using (var archive = ArchiveFile.Open(path))
+            {
+                var entry = archive.EnumEntries().Single();
+                Assert.Equal("width=42", Encoding.UTF8.GetString(archive.ExtractItem(entry).Contents));
+                archive.ExtractAll(Path.Combine(dir, "out"));
+            }
+            Assert.Equal("width=42", File.ReadAllText(Path.Combine(dir, "out", "docs", "part.txt")));
+        }
+
+        [Fact] // C4
+        public void CompressionRoundTripsAndReportsGain()
+        {
+            string text = string.Concat(Enumerable.Repeat("<option id='A1'/>", 200));
+            Assert.Equal(CompressionResult.Compressed, CompressionUtil.CompressToBase64(text, out string packed));
+            Assert.True(CompressionUtil.Decompress(Convert.FromBase64String(packed), out string unpacked));
+            Assert.Equal(text, unpacked);
+            Assert.Equal(CompressionResult.Failure, CompressionUtil.CompressToBase64("", out _));
+        }
+
+        [Fact] // C4
+        public void EncryptedPayloadIsDecrypted()
+        {
+            const string key = "0123456789abcdef";
+            byte[] plain = Encoding.UTF8.GetBytes("{\"user\":\"ann\"}");
+            Array.Resize(ref plain, 16 * ((plain.Length + 15) / 16));
+            using (var aes = Aes.Create())
+            {
+                aes.Key = Encoding.UTF8.GetBytes(key);
+                aes.Padding = PaddingMode.None;
+                aes.GenerateIV();
+                byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+                string payload = Convert.ToBase64String(aes.IV) + Convert.ToBase64String(cipher);
+                Assert.Equal("{\"user\":\"ann\"}", EncryptedQueryParameterUtil.DecryptPayload(key, payload));
+            }
+        }
+    }
+
+    public class TextAndPipelineTests
+    {
+        [Fact] // C5
+        public void TokensAreReplacedByTheCallback()
+        {
+            var ts = new TokenString("{$seriesid:url}/img/{$name}.png");
+            Assert.Equal("S%201/img/chair.png", ts.PerformReplacement((token, data) =>
+                token == "$seriesid" ? (data == "url" ? "S%201" : "S 1") : "chair"));
+        }
+
+        [Fact] // C5
+        public void TwoColumnPropParsesNamedAndPlainPairs()
+        {
+            var prop = new TwoColumnProp("{width:{10;20},depth:{5;6}}");
+            Assert.Equal(2, prop.Count());
+            Assert.Equal("20", prop["WIDTH"].Second);
+            prop.MergeInto("{depth:{;9}}");
+            Assert.Equal("{width:{10;20},depth:{5;9}}", prop.ToString());
+            Assert.Equal("a", new TwoColumnProp("a;b", "x")["x"].First);
+        }
+
+        [Fact] // C5
+        public void SmallUtilities()
+        {
+            Assert.Equal(3, 7.ToRange(0, 3));
+            Assert.Equal("[[\"alpha\",\"1.0\"]]", JavascriptWriter.GetMultiDimensionalArray(new[] { new Pair<string>("alpha", "1.0") }));
+            var nav = Renlerio.Core.Utility.Xml.XmlCommon.GetNavigator("<db><port>1433</port><on>1</on></db>");
+            Assert.Equal(1433, Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/port", 0));
+            Assert.True(Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/on", false));
+            Assert.Equal("none", Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/user", "none"));
+        }
+
+        [Fact] // C6
+        public void MiddlewareAddedLastRunsFirst()
+        {
+            var pipeline = new ExecutionPipeline<Func<string, string>>(s => s + "!");
+            pipeline.AddMiddleware(next => s => next(s.Trim()));
+            pipeline.AddMiddleware(next => s => next(s.ToUpperInvariant()));
+            Assert.Equal("HI!", pipeline.Execute("  hi "));
+        }
+    }
+}
