@@ -11,6 +11,7 @@ namespace Renlerio.Examples
         static readonly Dictionary<string, Func<string[], int>> Commands = new Dictionary<string, Func<string[], int>>
         {
             { "dataaccess", DataAccessExample.Run },
+            { "common", CommonExample.Run },
         };
 
         public static int Main(string[] args)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

@@ -12,6 +12,9 @@ using System.Xml.XPath;
 using Renlerio.Common.IO;
 using Renlerio.Common.Properties;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Xml;
+using Renlerio.Core.Utility.Diagnostics;
 using Timer = System.Timers.Timer;
 
 namespace Renlerio.Common.Configuration.Settings
@@ -588,7 +591,9 @@ namespace Renlerio.Common.Configuration.Settings
                         try
                         {
                             var map = new ExeConfigurationFileMap { ExeConfigFilename = _actualSettingsFile };
-                            var cfgObj = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None, true);
+                            // The two-argument overload: Mono's System.Configuration lacks the one
+                            // that preloads every section, and sections load on first use anyway.
+                            var cfgObj = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
                             // Cleared before ConfigData is built; if that constructor throws a
                             // non-configuration error, the reload is not tried again until the
                             // next file event.
