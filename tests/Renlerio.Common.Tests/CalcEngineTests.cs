@@ -133,6 +133,51 @@ namespace Renlerio.Common.Tests
             Assert.Contains(instrumenter.Diagnostics.Errors, e => e.Contains("Broken"));
         }
 
+        // Replaces "[@n]" tokens by number literals, as the host's parse modifier does.
+        private sealed class TokenModifier : IFormulaParseModifier, Renlerio.CalcEngine.Utilities.ITreeVisitor2<FormulaNode>
+        {
+            public bool ModifyFormulaTree(string formulaId, FormulaTree tree)
+            {
+                Renlerio.CalcEngine.Utilities.TreeUtility2.Visit(tree.Root, n => n.Children, this, null);
+                return true;
+            }
+
+            public object Visit(FormulaNode node, FormulaNode nodeParent, int depth, int childIndex, bool isLastChild, object recursiveData)
+            {
+                if (node.NodeType == FormulaNodeType.LiteralToken)
+                    nodeParent.Children[childIndex] = new FormulaNode(FormulaNodeType.Literal, node.Token.Trim('[', '@', ']'), typeof(double), false, false, (0, 0));
+                return null;
+            }
+        }
+
+        [Fact]
+        public void Rule_flag_formulas_read_their_option_values_after_the_parse_modifier_ran()
+        {
+            var functions = new Functions();
+            var formulas = new FormulaRecordLookup
+            {
+                ["F1_RF_OPT1"] = new FormulaRecord
+                {
+                    Code = "[.Price] * [@2] > [Frame.Limit]",
+                    RuleFlagIds = ("Frame", "OPT1"),
+                    BoundProperties = { new PropertyBinding { PropRef = SelectionPath.FromRuleFlagFormula("OPT1").GetPropertyReference() } },
+                },
+            };
+            var engine = new CalculationEngine(new FormulaParser());
+            engine.Initialize(new ConfigContext { ExternalFunctions = functions, FormulaParseModifier = new TokenModifier() }, () => formulas);
+            var data = new ConfigData();
+            data.InitRuleFlagFormula("OPT1");
+            data.InitializeRuleFlagProperty("OPT1", "Price");
+            var changes = new ConfigData(true, null);
+            changes.SetProperty(SelectionPath.MakeForRuleFlagPropertyValue("OPT1", "Price"), 40d);
+            changes.SetProperty(SelectionPath.MakeForRuleFlagPropertyValue("OPT1", "Limit"), 50d);
+
+            engine.ApplyChanges(data, changes);
+
+            Assert.True(data.TryGetProperty(SelectionPath.FromRuleFlagFormula("OPT1"), out var result));
+            Assert.Equal(true, result);
+        }
+
         [Theory]
         [InlineData("1 + 2 * 3 ^ 2", 19d)]
         [InlineData("-2 ^ 2", 4d)]
