@@ -40,6 +40,7 @@ namespace Renlerio.Stubs.NavServer
     public sealed class NavServer : IDisposable
     {
         const string SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
+        const string Soap12Ns = "http://www.w3.org/2003/05/soap-envelope";
         private readonly HttpListener _listener = new HttpListener();
         private readonly List<NavCompany> _companies = new List<NavCompany>();
         private Thread _loop;
@@ -119,6 +120,13 @@ namespace Renlerio.Stubs.NavServer
                 }
                 XDocument request;
                 using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) request = XDocument.Parse(reader.ReadToEnd());
+                if (request.Root.Name.NamespaceName == Soap12Ns)
+                {
+                    // A WS-Transfer Get of the metadata (what Mono's MetadataExchangeClient sends whatever its mode) gets the same WSDL.
+                    var wsdl = page != null ? NavWsdl.ForPage(page.Def, location) : NavWsdl.ForCodeunit(codeunit, location);
+                    reply(ctx, 200, "application/soap+xml; charset=utf-8", metadataResponse(request, wsdl));
+                    return;
+                }
                 var call = request.Root.Element(XName.Get("Body", SoapNs)).Elements().First();
                 var result = page != null ? NavSoap.Page(page, call) : NavSoap.Codeunit(codeunit, new NavCall(company, userOf(ctx.Request), new Dictionary<string, string>()), call);
                 reply(ctx, 200, "text/xml; charset=utf-8", envelope(result));
@@ -138,6 +146,20 @@ namespace Renlerio.Stubs.NavServer
                 return pair.Substring(0, Math.Max(0, pair.IndexOf(':')));
             }
             return DefaultUserId;
+        }
+
+        private static string metadataResponse(XDocument request, XDocument wsdl)
+        {
+            XNamespace s = Soap12Ns, a = "http://www.w3.org/2005/08/addressing", mex = "http://schemas.xmlsoap.org/ws/2004/09/mex";
+            var messageId = request.Root.Element(s + "Header")?.Element(a + "MessageID")?.Value;
+            return new XElement(s + "Envelope", new XAttribute(XNamespace.Xmlns + "s", s), new XAttribute(XNamespace.Xmlns + "a", a),
+                new XElement(s + "Header",
+                    new XElement(a + "Action", new XAttribute(s + "mustUnderstand", "1"), "http://schemas.xmlsoap.org/ws/2004/09/transfer/GetResponse"),
+                    messageId == null ? null : new XElement(a + "RelatesTo", messageId)),
+                new XElement(s + "Body", new XElement(mex + "Metadata",
+                    new XElement(mex + "MetadataSection", new XAttribute("Dialect", "http://schemas.xmlsoap.org/wsdl/"),
+                        new XAttribute("Identifier", wsdl.Root.Attribute("targetNamespace").Value), wsdl.Root))))
+                .ToString(SaveOptions.DisableFormatting);
         }
 
         private static XElement fault(string message) =>
