@@ -82,7 +82,7 @@ namespace Renlerio.MSNav.Core
                         // paging, bounds each request.
                         entitiesOfType = MSNavProxiesManager.ReadMultiple(navContext, entityType,
                                                          filters,
-                                                         null /*sorting*/, 0 /*pageSize*/,
+                                                         null /*bookmarkKey*/, 0 /*setSize*/,
                                                          credentialOverride);
                     }
                     catch (Exception ex)

@@ -9,8 +9,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.Text;
-using Common.Log;
-using Renlerio.Common.SQL;
 using Microsoft.CSharp;
 
 namespace Renlerio.MSNav.Core.Sdk.DynamicProxyGeneration

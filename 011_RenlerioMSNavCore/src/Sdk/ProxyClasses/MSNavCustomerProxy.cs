@@ -7,8 +7,6 @@ using Renlerio.MSNav.Core.Sdk.ProxyInterfaces;
 using System.CodeDom;
 using System;
 using System.Net;
-using Renlerio.Common.Logger;
-using Renlerio.MPC.Common.ServiceRequestModel;
 
 namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
 {

@@ -5,7 +5,6 @@ using Renlerio.MSNav.Core.Sdk.EntityModel;
 using Renlerio.MSNav.Core.Sdk.ProxyInterfaces;
 using System.Net;
 using Renlerio.MPC.Common.Integration.MSNav;
-using Renlerio.Common.Logger;
 using System.CodeDom;
 
 namespace Renlerio.MSNav.Core.Sdk.ProxyClasses

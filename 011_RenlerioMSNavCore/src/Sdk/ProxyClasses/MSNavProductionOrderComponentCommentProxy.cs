@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Renlerio.MPC.Common.Integration.MSNav;
-using Renlerio.MPC.Common.Integration.MSNav.Service;
 using Renlerio.MSNav.Core.Sdk.DynamicProxyGeneration;
-using Renlerio.MSNav.Core.Sdk.MSNavProxies;
 using Renlerio.MSNav.Core.Sdk.ProxyInterfaces;
 using Renlerio.MSNav.Core.Sdk.EntityModel;
 using Renlerio.MSNav.Core.Sdk.ProxyClasses;
