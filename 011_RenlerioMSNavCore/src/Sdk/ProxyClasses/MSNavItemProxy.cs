@@ -20,7 +20,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
         private const string WebServiceName = @"RenlerioItem";
 
         public MSNavItemProxy(NavContext navContext, NetworkCredential credentialOverride = null)
-            : base(navContext, credentialOverride, WebServiceName)
+            : base(navContext, credentialOverride, WebServiceName, null)
         {
         }
 
@@ -63,7 +63,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
             AddMethodWrapper(
                 e.CodeCompileUnit,
                 nameof(IItemServiceClient.GetItem),
-                nameof(IItemServiceClient.Read),
+                "Read",
                 typeof(DynamicProxyObject),
                 new CodeParameterDeclarationExpression(typeof(string), "No")
             );

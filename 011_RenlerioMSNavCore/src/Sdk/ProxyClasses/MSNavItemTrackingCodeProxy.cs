@@ -19,7 +19,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
         private const string WebServiceName = @"RenlerioItemTrackingCode";
 
         public MSNavItemTrackingCodeProxy(NavContext navContext, NetworkCredential credentialOverride = null)
-            : base(navContext, credentialOverride, WebServiceName)
+            : base(navContext, credentialOverride, WebServiceName, null)
         {
         }
 

@@ -20,7 +20,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
         private const string WebServiceName = @"RenlerioItemUnitOfMeasure";
 
         public MSNavItemUnitOfMeasureProxy(NavContext navContext, NetworkCredential credentialOverride = null)
-            : base(navContext, credentialOverride, WebServiceName)
+            : base(navContext, credentialOverride, WebServiceName, null)
         {
         }
 
