@@ -12,6 +12,7 @@ namespace Renlerio.Examples
         {
             { "dataaccess", DataAccessExample.Run },
             { "common", CommonExample.Run },
+            { "nav", NavExample.Run },
         };
 
         public static int Main(string[] args)
