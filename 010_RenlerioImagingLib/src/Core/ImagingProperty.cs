@@ -151,7 +151,7 @@ namespace Renlerio.Imaging.Lib.Core
             return property;
         }
 
-        public static ImagingProperty Register(string name, Type propertyType, Type ownerType, object defaultValue, ImagingPropertyMetadata metadata = null)
+        public static ImagingProperty Register(string name, Type propertyType, Type ownerType, object defaultValue = null, ImagingPropertyMetadata metadata = null)
         {
             return registerPrivate(name, propertyType, ownerType, defaultValue, false, false, metadata);
         }
@@ -159,7 +159,7 @@ namespace Renlerio.Imaging.Lib.Core
         /// <summary>
         /// The key wraps the property so only holders of the key can set a read-only value.
         /// </summary>
-        public static ImagingPropertyKey RegisterReadOnly(string name, Type propertyType, Type ownerType, object defaultValue, ImagingPropertyMetadata metadata = null)
+        public static ImagingPropertyKey RegisterReadOnly(string name, Type propertyType, Type ownerType, object defaultValue = null, ImagingPropertyMetadata metadata = null)
         {
             return new ImagingPropertyKey(registerPrivate(name, propertyType, ownerType, defaultValue, true, false, metadata));
         }

@@ -7,5 +7,7 @@ namespace Renlerio.Imaging.Lib.Core
     {
         Default,
         SmartCrop,
+        Normal = Default,
+        Smart = SmartCrop,
     }
 }

@@ -159,7 +159,7 @@ namespace Renlerio.Imaging.Lib.Model
 		/// </summary>
 		private void addScripts(object obj)
 		{
-			if (obj is Script script)
+			if (obj is Scripting.Script script)
 			{
 				if (!(obj is InlineScript))
 				{
@@ -192,7 +192,7 @@ namespace Renlerio.Imaging.Lib.Model
 					// Non-script imaging resources are exposed to scripts as class instances
 					// wrapping the object. Other values are defined as they are. Every resource is
 					// still scanned recursively for nested scripts.
-					if (!(itemObj is Script) && !(itemObj is ScriptLibrary))
+					if (!(itemObj is Scripting.Script) && !(itemObj is ScriptLibrary))
 					{
 						ScriptEngine.DefineVariable(item.Key, ScriptEngine.GenerateClassInstance(itemObj));
 					}

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using Renlerio.Imaging.Lib.Core;
 using Renlerio.Imaging.Lib.Core.Device;
-using Renlerio.Imaging.Lib.Core.Utility;
 using Renlerio.Imaging.Lib.Model;
 using Renlerio.Imaging.Script.Parsing;
 using Renlerio.Imaging.Script.Interpretation;
