@@ -10,6 +10,7 @@ namespace Renlerio.Examples
         // One line a library: command name -> example (each in its own file beside this one).
         static readonly Dictionary<string, Func<string[], int>> Commands = new Dictionary<string, Func<string[], int>>
         {
+            { "imaging", ImagingExample.Run },
         };
 
         public static int Main(string[] args)

@@ -20,7 +20,10 @@ namespace Renlerio.Imaging.Lib.Model
         /// rebuilds it on the next read.
         /// </summary>
         private bool _isSourceDirty = false;
-        private BitmapFrame _bitmap = null;
+        // Held as object so the class loads where PresentationCore is missing (Mono); the WPF
+        // type is needed only once the bitmap itself is used.
+        private object _bitmapValue = null;
+        private BitmapFrame _bitmap { get { return (BitmapFrame)_bitmapValue; } set { _bitmapValue = value; } }
 
         #region Public fields
 
@@ -206,7 +209,7 @@ namespace Renlerio.Imaging.Lib.Model
         private static void SourceProperty_PropertyChanged(object sender, ImagingPropertyChangedEventArgs args)
         {
             var imageSource = (ImageSource)sender;
-            imageSource._bitmap = null;
+            imageSource._bitmapValue = null;
             imageSource._isSourceDirty = true;
         }
 

@@ -101,7 +101,7 @@ namespace Renlerio.Imaging.Lib.Scripting
                 // if none is loaded, nothing is defined.
                 if (string.Equals(assemblyName, libraryName, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    var scriptableTypes = getScriptableTypes(assembly.GetTypes());
+                    var scriptableTypes = getScriptableTypes(assembly.GetLoadableTypes());
                     foreach (var classDefinition in GenerateClasses(scriptableTypes))
                     {
                         _interpreter.Globals.Define(classDefinition.Name, classDefinition);
@@ -109,7 +109,7 @@ namespace Renlerio.Imaging.Lib.Scripting
 
                     // Script.Class subclasses become single global instances named after their
                     // type; those without a public parameterless constructor are skipped.
-                    var classes = assembly.GetTypes().Where(x => typeof(Script.Class).IsAssignableFrom(x)).ToList();
+                    var classes = assembly.GetLoadableTypes().Where(x => typeof(Script.Class).IsAssignableFrom(x)).ToList();
                     foreach (var c in classes)
                     {
                         if (c.GetConstructors(BindingFlags.Public | BindingFlags.Instance)

@@ -476,10 +476,8 @@ namespace Renlerio.Imaging.Lib.Core.Device
 
         private static System.Windows.Media.Color toWpfColor(Color color)
         {
-            return color == null ? Colors_Transparent : System.Windows.Media.Color.FromArgb(color.Alpha, color.Red, color.Green, color.Blue);
+            return color == null ? System.Windows.Media.Colors.Transparent : System.Windows.Media.Color.FromArgb(color.Alpha, color.Red, color.Green, color.Blue);
         }
-
-        private static readonly System.Windows.Media.Color Colors_Transparent = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
 
         private static GradientStopCollection toStops(GradientBrush brush)
         {

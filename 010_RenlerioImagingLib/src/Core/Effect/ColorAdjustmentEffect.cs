@@ -39,8 +39,11 @@ namespace Renlerio.Imaging.Lib.Core.Effect
 			}
 			if (deviceType == typeof(WicDevice))
 			{
-				return new Runtime.ColorAdjustmentWicEffect(Brightness / byte.MaxValue, Contrast / byte.MaxValue, RedBalance / 100.0,
+				// A local function is a method of its own, so this method still compiles where WPF
+				// is missing (Mono) and the GDI branch runs there.
+				Runtime.IRuntimeEffect createWicEffect() => new Runtime.ColorAdjustmentWicEffect(Brightness / byte.MaxValue, Contrast / byte.MaxValue, RedBalance / 100.0,
 					GreenBalance / 100.0, BlueBalance / 100.0);
+				return createWicEffect();
 			}
 			return null;
 		}

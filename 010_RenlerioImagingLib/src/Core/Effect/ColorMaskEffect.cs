@@ -34,7 +34,10 @@ namespace Renlerio.Imaging.Lib.Core.Effect
 			}
 			if (deviceType == typeof(WicDevice))
 			{
-				return new Runtime.ColorMaskWicEffect(Color, Mask);
+				// A local function is a method of its own, so this method still compiles where WPF
+				// is missing (Mono) and the GDI branch runs there.
+				Runtime.IRuntimeEffect createWicEffect() => new Runtime.ColorMaskWicEffect(Color, Mask);
+				return createWicEffect();
 			}
 			return null;
 		}

@@ -36,7 +36,10 @@ namespace Renlerio.Imaging.Lib.Core.Effect
 
 			if (deviceType == typeof(WicDevice))
 			{
-				return new ImageMaskWicEffect(this.Image, this.Mask);
+				// A local function is a method of its own, so this method still compiles where WPF
+				// is missing (Mono) and the GDI branch runs there.
+				Runtime.IRuntimeEffect createWicEffect() => new ImageMaskWicEffect(this.Image, this.Mask);
+				return createWicEffect();
 			}
 			return null;
 		}

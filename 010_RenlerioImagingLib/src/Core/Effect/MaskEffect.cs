@@ -31,7 +31,10 @@ namespace Renlerio.Imaging.Lib.Core.Effect
 
 			if (deviceType == typeof(WicDevice))
 			{
-				return new MaskWicEffect(this.Mask);
+				// A local function is a method of its own, so this method still compiles where WPF
+				// is missing (Mono) and the GDI branch runs there.
+				Runtime.IRuntimeEffect createWicEffect() => new MaskWicEffect(this.Mask);
+				return createWicEffect();
 			}
 			return null;
 		}

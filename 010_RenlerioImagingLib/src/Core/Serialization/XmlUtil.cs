@@ -18,7 +18,7 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 			// to make sure that all dependency properties
 			// get initialized so the serialization scheme 
 			// can know all the imaging properties
-			foreach (Type t in typeof (XmlUtil).Assembly.GetTypes().Where(
+			foreach (Type t in typeof (XmlUtil).Assembly.GetLoadableTypes().Where(
 				x => typeof(ImagingObject).IsAssignableFrom(x)))
 			{
 				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
@@ -29,7 +29,7 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 		{
 			Type[] asmTypes
 				= Assembly.GetExecutingAssembly()
-					.GetTypes()
+					.GetLoadableTypes()
 					.Where(
 						x => x.IsPublic &&
 						     ! x.IsAbstract &&
