@@ -13,6 +13,7 @@ namespace Renlerio.Examples
             { "dataaccess", DataAccessExample.Run },
             { "common", CommonExample.Run },
             { "nav", NavExample.Run },
+            { "imaging", ImagingExample.Run },
         };
 
         public static int Main(string[] args)
