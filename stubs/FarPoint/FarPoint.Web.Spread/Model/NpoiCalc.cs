@@ -1,7 +1,8 @@
-// Part of the FarPoint.Web.Spread replacement: the calculation behind DefaultSheetDataModel. The
-// sheet's cells and custom names are mirrored into an NPOI XSSF workbook; NPOI's WorkbookEvaluator
-// computes the formulas, and custom functions (FunctionInfo) reach it as NPOI user-defined functions.
-// NPOI's formula parser also turns formula text into the CalcEngine expression classes.
+// Part of the FarPoint.Web.Spread replacement: the calculation behind DefaultSheetDataModel. NPOI's
+// formula evaluator (WorkbookEvaluator, the one its HSSF/XSSF workbooks use) computes the formulas,
+// reading cells, names and functions from the model through NPOI's evaluation-workbook interfaces;
+// custom functions (FunctionInfo) reach it as NPOI user-defined functions. NPOI's formula parser
+// also turns formula text into the CalcEngine expression classes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +17,7 @@ using NPOI.SS.Formula.PTG;
 using NPOI.SS.Formula.UDF;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
-using NPOI.XSSF.UserModel;
+using NPOI.SS;
 
 namespace FarPoint.Web.Spread.Model
 {
@@ -24,121 +25,216 @@ namespace FarPoint.Web.Spread.Model
     {
         private readonly DefaultSheetDataModel _model;
         private readonly Dictionary<string, UdfBridge> _bridges = new Dictionary<string, UdfBridge>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, Expression> _mirroredNames = new Dictionary<string, Expression>(StringComparer.OrdinalIgnoreCase);
-        private readonly HashSet<(int, int)> _dirty = new HashSet<(int, int)>();
-        private readonly HashSet<(int, int)> _unparsable = new HashSet<(int, int)>();
-        private XSSFWorkbook _book;
-        private ISheet _sheet;
-        private XSSFEvaluationWorkbook _parseBook;
-        private bool _namesDirty, _formulasDirty, _pushAll;
+        private readonly Dictionary<string, Ptg[]> _tokens = new Dictionary<string, Ptg[]>();
+        private readonly HashSet<string> _unparsable = new HashSet<string>();
+        private EvalBook _book;
 
         public NpoiCalc(DefaultSheetDataModel model)
         {
             _model = model;
         }
 
-        #region keeping the NPOI copy up to date
+        private EvalBook book => _book ?? (_book = new EvalBook(this));
 
+        #region keeping parsed formulas up to date
+
+        /// <summary>Cells are read from the model when evaluated; nothing is copied.</summary>
         public void CellChanged(int row, int column)
         {
-            if (_book != null) _dirty.Add((row, column));
         }
 
+        /// <summary>Names and functions change what formula text parses to: parsed formulas are dropped.</summary>
         public void NamesChanged()
         {
-            _namesDirty = true;
-            _formulasDirty = true;
+            _book = null;
+            _tokens.Clear();
+            _unparsable.Clear();
         }
 
         /// <summary>A formula naming a function registered only now parses from now on.</summary>
-        public void FunctionsChanged() => _formulasDirty = true;
-
-        private void ensureNames()
+        public void FunctionsChanged()
         {
-            if (_book == null)
+            _tokens.Clear();
+            _unparsable.Clear();
+        }
+
+        /// <summary>The tokens of a cell formula, or null when it does not parse (the cell shows #NAME?).</summary>
+        private Ptg[] tokens(string formula)
+        {
+            if (_tokens.TryGetValue(formula, out var t)) return t;
+            if (_unparsable.Contains(formula)) return null;
+            try
             {
-                _book = new XSSFWorkbook();
-                var name = _model.SheetName;
-                try { WorkbookUtil.ValidateSheetName(name); } catch (ArgumentException) { name = "Sheet1"; }
-                _sheet = _book.CreateSheet(name);
-                _book.AddToolPack(new ModelUdfFinder(this));
-                _parseBook = XSSFEvaluationWorkbook.Create(_book);
-                _mirroredNames.Clear();
-                _namesDirty = true;
-                _pushAll = true;
+                t = FormulaParser.Parse(formula, book, FormulaType.Cell, 0, 0);
+                _tokens[formula] = t;
+                return t;
             }
-            if (!_namesDirty) return;
-            _namesDirty = false;
-            foreach (var kv in _model.Names.ToList())
+            catch (Exception)
             {
-                if (_mirroredNames.TryGetValue(kv.Key, out var done) && ReferenceEquals(done, kv.Value)) continue;
-                _mirroredNames[kv.Key] = kv.Value;
-                try
-                {
-                    var n = _book.GetName(kv.Key);
-                    if (n == null)
-                    {
-                        n = _book.CreateName();
-                        n.NameName = kv.Key;
-                    }
-                    n.RefersToFormula = nameFormula(kv.Value);
-                }
-                catch (Exception)
-                {
-                    // A name Excel does not accept stays undefined: formulas using it show #NAME?.
-                }
+                _unparsable.Add(formula);
+                return null;
             }
         }
 
-        /// <summary>Text a workbook name refers to: references carry the sheet name.</summary>
-        private string nameFormula(Expression e)
-        {
-            var text = e.ToFormula(0, 0);
-            return e is ReferenceExpression ? "'" + _sheet.SheetName.Replace("'", "''") + "'!" + text : text;
-        }
+        #endregion
 
-        private void ensureCells()
-        {
-            ensureNames();
-            IEnumerable<(int, int)> todo;
-            if (_pushAll)
-                todo = _model.EnumCells().Select(t => (t.Row, t.Column)).ToList();
-            else if (_formulasDirty)
-                todo = _dirty.Concat(_model.EnumCells().Where(t => t.Data.Formula != null).Select(t => (t.Row, t.Column))).Distinct().ToList();
-            else
-                todo = _dirty.ToList();
-            _pushAll = _formulasDirty = false;
-            _dirty.Clear();
-            foreach (var (r, c) in todo) push(r, c);
-        }
+        #region the sheet as NPOI's evaluator and parser see it
 
-        private void push(int r, int c)
+        /// <summary>
+        /// The model as an NPOI evaluation and parsing workbook of one sheet: cells come from the
+        /// model, names from its custom names, functions from its custom functions plus NPOI's
+        /// analysis tool pack.
+        /// </summary>
+        private sealed class EvalBook : IEvaluationWorkbook, IFormulaParsingWorkbook
         {
-            var d = _model.GetData(r, c);
-            var row = _sheet.GetRow(r);
-            var cell = row?.GetCell(c);
-            if (cell != null) row.RemoveCell(cell);
-            _unparsable.Remove((r, c));
-            if (d == null || (d.Value == null && d.Formula == null)) return;
-            cell = (row ?? _sheet.CreateRow(r)).CreateCell(c);
-            if (d.Formula != null)
+            private readonly NpoiCalc _calc;
+            private readonly EvalSheet _sheet;
+            private readonly List<EvalName> _names = new List<EvalName>();
+            private readonly Dictionary<string, EvalName> _byName = new Dictionary<string, EvalName>(StringComparer.OrdinalIgnoreCase);
+            private readonly UDFFinder _udf;
+
+            public EvalBook(NpoiCalc calc)
             {
-                try
+                _calc = calc;
+                _sheet = new EvalSheet(calc);
+                _udf = new AggregatingUDFFinder(UDFFinder.GetDefault(), new ModelUdfFinder(calc));
+                foreach (var kv in calc._model.Names)
                 {
-                    cell.SetCellFormula(d.Formula);
-                    return;
-                }
-                catch (Exception)
-                {
-                    _unparsable.Add((r, c));
-                    row = _sheet.GetRow(r);
-                    row.RemoveCell(row.GetCell(c));
-                    row.CreateCell(c).SetCellErrorValue(FormulaError.NAME.Code);
-                    return;
+                    var n = new EvalName(this, kv.Key, kv.Value, _names.Count);
+                    _names.Add(n);
+                    _byName[kv.Key] = n;
                 }
             }
-            WriteValue(cell, d.Value);
+
+            public UDFFinder Udf => _udf;
+            public EvalSheet Sheet => _sheet;
+            public string NameAt(int index) => _names[index].NameText;
+            private string sheetName => _calc._model.SheetName;
+
+            public string GetSheetName(int sheetIndex) => sheetName;
+            public int GetSheetIndex(IEvaluationSheet sheet) => sheet == _sheet ? 0 : -1;
+            public int GetSheetIndex(string name) => string.Equals(name, sheetName, StringComparison.OrdinalIgnoreCase) ? 0 : -1;
+            public IEvaluationSheet GetSheet(int sheetIndex) => _sheet;
+            public ExternalSheet GetExternalSheet(int externSheetIndex) => throw new InvalidOperationException("Sheet index references belong to .xls workbooks.");
+            public ExternalSheet GetExternalSheet(string firstSheetName, string lastSheetName, int externalWorkbookNumber)
+            {
+                if (externalWorkbookNumber > 0) throw new InvalidOperationException("Other workbooks are not available.");
+                return new ExternalSheet(null, firstSheetName);
+            }
+            public int ConvertFromExternSheetIndex(int externSheetIndex) => externSheetIndex;
+            public ExternalName GetExternalName(int externSheetIndex, int externNameIndex) => throw new InvalidOperationException("Other workbooks are not available.");
+            public ExternalName GetExternalName(string nameName, string sheetName, int externalWorkbookNumber) => throw new InvalidOperationException("Other workbooks are not available.");
+            public IEvaluationName GetName(NamePtg namePtg) => _names[namePtg.Index];
+            public IEvaluationName GetName(string name, int sheetIndex) => _byName.TryGetValue(name, out var n) ? n : null;
+            public string ResolveNameXText(NameXPtg ptg) => throw new InvalidOperationException("External names belong to .xls workbooks.");
+            public Ptg[] GetFormulaTokens(IEvaluationCell cell) => _calc.tokens(((EvalCell)cell).Formula);
+            public UDFFinder GetUDFFinder() => _udf;
+            public void ClearAllCachedResultValues() => _sheet.ClearAllCachedResultValues();
+            public SpreadsheetVersion GetSpreadsheetVersion() => SpreadsheetVersion.EXCEL2007;
+
+            public IName CreateName() => throw new InvalidOperationException("Names are defined through DefaultSheetDataModel.AddCustomName.");
+            public ITable GetTable(string name) => null;
+            public Ptg GetNameXPtg(string name, SheetIdentifier sheet) => _udf.FindFunction(name) != null ? new NameXPxg(name) : null;
+            public Ptg Get3DReferencePtg(CellReference cell, SheetIdentifier sheet) => new Ref3DPxg(sheet, cell);
+            public Ptg Get3DReferencePtg(AreaReference area, SheetIdentifier sheet) => new Area3DPxg(sheet, area);
+            public int GetExternalSheetIndex(string sheetName) => GetSheetIndex(sheetName);
+            public int GetExternalSheetIndex(string workbookName, string sheetName) => throw new FormulaParseException("Other workbooks are not available.");
         }
+
+        private sealed class EvalName : IEvaluationName
+        {
+            private readonly EvalBook _book;
+            private readonly Expression _expression;
+            private readonly int _index;
+            private Ptg[] _definition;
+
+            public EvalName(EvalBook book, string name, Expression expression, int index)
+            {
+                _book = book;
+                NameText = name;
+                _expression = expression;
+                _index = index;
+            }
+
+            public string NameText { get; }
+            public bool IsFunctionName => false;
+            public bool HasFormula => true;
+            public bool IsRange => _expression is ReferenceExpression;
+            public NamePtg CreatePtg() => new NamePtg(_index);
+
+            public Ptg[] NameDefinition
+                => _definition ?? (_definition = _expression is CellExpression c
+                    ? new Ptg[] { new RefPtg(c.Row, c.Column, c.RowRelative, c.ColumnRelative) }
+                    : _expression is RangeExpression r
+                        ? new Ptg[] { new AreaPtg(r.Row, r.Row + r.RowCount - 1, r.Column, r.Column + r.ColumnCount - 1, r.RowRelative, r.RowRelative, r.ColumnRelative, r.ColumnRelative) }
+                        : FormulaParser.Parse(_expression.ToFormula(0, 0), _book, FormulaType.NamedRange, 0));
+        }
+
+        private sealed class EvalSheet : IEvaluationSheet
+        {
+            private readonly NpoiCalc _calc;
+            private readonly Dictionary<(int, int), EvalCell> _cells = new Dictionary<(int, int), EvalCell>();
+
+            public EvalSheet(NpoiCalc calc) { _calc = calc; }
+
+            public IEvaluationCell GetCell(int rowIndex, int columnIndex)
+            {
+                if (_cells.TryGetValue((rowIndex, columnIndex), out var cell)) return cell;
+                var d = _calc._model.GetData(rowIndex, columnIndex);
+                if (d == null || (d.Value == null && d.Formula == null)) return null;
+                var formula = _calc._frozen.Contains((rowIndex, columnIndex)) ? null : d.Formula;
+                return _cells[(rowIndex, columnIndex)] = new EvalCell(this, rowIndex, columnIndex, formula, formula != null && _calc.tokens(formula) == null, d.Value);
+            }
+
+            public void ClearAllCachedResultValues() => _cells.Clear();
+        }
+
+        /// <summary>One cell as the evaluator reads it; a formula that does not parse reads as #NAME?.</summary>
+        private sealed class EvalCell : IEvaluationCell
+        {
+            private readonly object _value;
+
+            public EvalCell(EvalSheet sheet, int row, int column, string formula, bool unparsable, object value)
+            {
+                Sheet = sheet;
+                RowIndex = row;
+                ColumnIndex = column;
+                Formula = unparsable ? null : formula;
+                _value = unparsable ? CalcError.Name : value;
+                var plain = typeOf(_value);
+                CellType = Formula != null ? CellType.Formula : plain;
+                CachedFormulaResultType = plain;
+            }
+
+            public string Formula { get; }
+            public IEvaluationSheet Sheet { get; }
+            public int RowIndex { get; }
+            public int ColumnIndex { get; }
+            public CellType CellType { get; }
+            public CellType CachedFormulaResultType { get; }
+            public object IdentityKey => this;
+            public bool IsPartOfArrayFormulaGroup => false;
+            public CellRangeAddress ArrayFormulaRange => null;
+
+            public double NumericCellValue => _value is DateTime dt ? dt.ToOADate() : ToEval(_value) is NumberEval n ? n.NumberValue : 0;
+            public string StringCellValue => ToEval(_value) is StringEval s ? s.StringValue : DefaultSheetDataModel.FormatValue(_value);
+            public bool BooleanCellValue => ToEval(_value) is BoolEval b && b.BooleanValue;
+            public int ErrorCellValue => ToEval(_value) is ErrorEval e ? e.ErrorCode : FormulaError.VALUE.Code;
+
+            private static CellType typeOf(object value)
+            {
+                switch (ToEval(value))
+                {
+                    case NumberEval _: return CellType.Numeric;
+                    case BoolEval _: return CellType.Boolean;
+                    case ErrorEval _: return CellType.Error;
+                    case StringEval _: return CellType.String;
+                    default: return CellType.Blank;
+                }
+            }
+        }
+
+        #endregion
 
         /// <summary>Writes a plain value to an NPOI cell: numbers, dates (as serial numbers), text, bools, errors.</summary>
         internal static void WriteValue(ICell cell, object value)
@@ -160,42 +256,85 @@ namespace FarPoint.Web.Spread.Model
             }
         }
 
-        #endregion
 
         #region recalculation
 
-        /// <summary>Evaluates every formula cell through NPOI and stores the results in the model.</summary>
+        /// <summary>Cells read as their stored value (not their formula) while circular references iterate.</summary>
+        private readonly HashSet<(int, int)> _frozen = new HashSet<(int, int)>();
+
+        /// <summary>
+        /// Evaluates every formula cell through NPOI and stores the results in the model. With
+        /// Iteration on, the cells of circular references are then computed again from each
+        /// other's last values until no value moves by 0.001 or more, at most MaximumIterations times.
+        /// </summary>
         public void Recalculate()
         {
-            ensureCells();
-            var evalBook = XSSFEvaluationWorkbook.Create(_book);
-            var evaluator = new WorkbookEvaluator(evalBook, null, new ModelUdfFinder(this));
-            var evalSheet = evalBook.GetSheet(0);
-            foreach (var (r, c, d) in _model.EnumCells().Where(t => t.Data.Formula != null).ToList())
+            var b = book;
+            _frozen.Clear();
+            var formulaCells = _model.EnumCells().Where(t => t.Data.Formula != null).Select(t => (t.Row, t.Column)).ToList();
+            var circular = pass(b, formulaCells);
+            if (circular.Count > 0 && _model.Iteration)
             {
-                object value;
-                if (_unparsable.Contains((r, c)))
-                    value = CalcError.Name;
-                else
+                _frozen.UnionWith(circular);
+                for (int i = 0; i < Math.Max(1, _model.MaximumIterations); i++)
                 {
-                    try
+                    b.ClearAllCachedResultValues();
+                    var evaluator = new WorkbookEvaluator(b, null, b.Udf);
+                    var results = circular.Select(rc => (rc, value: evaluate(() => evaluator.Evaluate(_model.GetFormula(rc.Item1, rc.Item2),
+                        new CellReference(_model.SheetName, rc.Item1, rc.Item2, false, false))))).ToList();
+                    bool moved = false;
+                    foreach (var (rc, value) in results)
                     {
-                        var result = evaluator.Evaluate(evalSheet.GetCell(r, c));
-                        value = result == ErrorEval.CIRCULAR_REF_ERROR
-                            ? (_model.Iteration ? d.Value : CalcError.Value)
-                            : CellValue(result);
+                        var old = _model.GetValue(rc.Item1, rc.Item2);
+                        moved |= !(Equals(old, value) || (old is double o && value is double v && Math.Abs(o - v) < 0.001));
+                        _model.SetComputedValue(rc.Item1, rc.Item2, value);
                     }
-                    catch (NotImplementedException)
-                    {
-                        // A function NPOI does not implement.
-                        value = CalcError.Name;
-                    }
-                    catch (Exception)
-                    {
-                        value = CalcError.Value;
-                    }
+                    if (!moved) break;
+                }
+                // Formulas that depend on the circular cells read their final values.
+                pass(b, formulaCells.Where(rc => !_frozen.Contains(rc)).ToList());
+                _frozen.Clear();
+            }
+            // The next recalculation reads the values just stored.
+            b.ClearAllCachedResultValues();
+        }
+
+        /// <summary>One evaluation of the given cells; returns those caught in a circular reference.</summary>
+        private List<(int, int)> pass(EvalBook b, List<(int, int)> cells)
+        {
+            b.ClearAllCachedResultValues();
+            var evaluator = new WorkbookEvaluator(b, null, b.Udf);
+            var circular = new List<(int, int)>();
+            foreach (var (r, c) in cells)
+            {
+                var value = evaluate(() => evaluator.Evaluate(b.Sheet.GetCell(r, c)));
+                if (value == (object)ErrorEval.CIRCULAR_REF_ERROR)
+                {
+                    circular.Add((r, c));
+                    if (_model.Iteration) continue;
+                    value = CalcError.Value;
                 }
                 _model.SetComputedValue(r, c, value);
+            }
+            return circular;
+        }
+
+        /// <summary>The cell value of one evaluation; a circular reference comes back as NPOI's marker.</summary>
+        private static object evaluate(Func<ValueEval> evaluation)
+        {
+            try
+            {
+                var result = evaluation();
+                return result == ErrorEval.CIRCULAR_REF_ERROR ? result : CellValue(result);
+            }
+            catch (NotImplementedException)
+            {
+                // A function NPOI does not implement.
+                return CalcError.Name;
+            }
+            catch (Exception)
+            {
+                return CalcError.Value;
             }
         }
 
@@ -408,8 +547,7 @@ namespace FarPoint.Web.Spread.Model
                 int c2 = CellReference.ConvertColStringToIndex(m.Groups[6].Value), r2 = int.Parse(m.Groups[8].Value, CultureInfo.InvariantCulture) - 1;
                 return new RangeExpression(Math.Min(ro, ro + r2 - r), Math.Min(co, co + c2 - c), Math.Abs(r2 - r) + 1, Math.Abs(c2 - c) + 1, rowRel, colRel);
             }
-            ensureNames();
-            var ptgs = FormulaParser.Parse(formula, _parseBook, FormulaType.Cell, 0, baseRow);
+            var ptgs = FormulaParser.Parse(formula, book, FormulaType.Cell, 0, baseRow);
             return toExpression(ptgs, baseRow, baseColumn);
         }
 
@@ -492,7 +630,7 @@ namespace FarPoint.Web.Spread.Model
                     case AreaPtgBase ar:
                         stack.Push(reference(null, ar.FirstRow, ar.FirstColumn, ar.LastRow - ar.FirstRow + 1, ar.LastColumn - ar.FirstColumn + 1, ar.IsFirstRowRelative, ar.IsFirstColRelative, baseRow, baseColumn));
                         break;
-                    case NamePtg nm: stack.Push(new NameExpression(_book.GetNameAt(nm.Index).NameName)); break;
+                    case NamePtg nm: stack.Push(new NameExpression(book.NameAt(nm.Index))); break;
                     case NameXPxg nx: stack.Push(new NameExpression(nx.NameName)); break;
                     case AbstractFunctionPtg fn:
                     {
@@ -546,7 +684,7 @@ namespace FarPoint.Web.Spread.Model
         private Expression reference(string sheetName, int row, int column, int rowCount, int columnCount, bool rowRelative, bool columnRelative, int baseRow, int baseColumn)
         {
             int r = rowRelative ? row - baseRow : row, c = columnRelative ? column - baseColumn : column;
-            bool own = sheetName == null || string.Equals(sheetName, _sheet.SheetName, StringComparison.OrdinalIgnoreCase);
+            bool own = sheetName == null || string.Equals(sheetName, _model.SheetName, StringComparison.OrdinalIgnoreCase);
             if (own)
                 return rowCount == 1 && columnCount == 1
                     ? (Expression)new CellExpression(r, c, rowRelative, columnRelative)
