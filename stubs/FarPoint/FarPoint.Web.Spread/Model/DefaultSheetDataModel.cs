@@ -199,7 +199,7 @@ namespace FarPoint.Web.Spread.Model
         {
             for (int r = row; r < row + rowCount; r++)
                 for (int c = column; c < column + columnCount; c++)
-                    if (_cells.Remove(key(r, c))) Calc.CellChanged(r, c);
+                    _cells.Remove(key(r, c));
             raise(SheetDataModelEventType.CellsUpdated, row, column, rowCount, columnCount);
             autoCalc();
         }
@@ -230,19 +230,18 @@ namespace FarPoint.Web.Spread.Model
             if (move)
                 for (int r = fromRow; r < fromRow + rowCount; r++)
                     for (int c = fromColumn; c < fromColumn + columnCount; c++)
-                        if (_cells.Remove(key(r, c))) Calc.CellChanged(r, c);
+                        _cells.Remove(key(r, c));
             for (int r = 0; r < rowCount; r++)
                 for (int c = 0; c < columnCount; c++)
                 {
                     if (block[r, c] == null)
                     {
-                        if (_cells.Remove(key(toRow + r, toColumn + c))) Calc.CellChanged(toRow + r, toColumn + c);
+                        _cells.Remove(key(toRow + r, toColumn + c));
                         continue;
                     }
                     var d = getOrAdd(toRow + r, toColumn + c);
                     d.Value = block[r, c].Value;
                     d.Formula = block[r, c].Formula;
-                    Calc.CellChanged(toRow + r, toColumn + c);
                 }
             raise(SheetDataModelEventType.CellsUpdated, toRow, toColumn, rowCount, columnCount);
             autoCalc();
@@ -250,7 +249,6 @@ namespace FarPoint.Web.Spread.Model
 
         private void cellChanged(int row, int column)
         {
-            Calc.CellChanged(row, column);
             raise(SheetDataModelEventType.CellsUpdated, row, column, 1, 1);
             autoCalc();
         }

@@ -38,11 +38,6 @@ namespace FarPoint.Web.Spread.Model
 
         #region keeping parsed formulas up to date
 
-        /// <summary>Cells are read from the model when evaluated; nothing is copied.</summary>
-        public void CellChanged(int row, int column)
-        {
-        }
-
         /// <summary>Names and functions change what formula text parses to: parsed formulas are dropped.</summary>
         public void NamesChanged()
         {
