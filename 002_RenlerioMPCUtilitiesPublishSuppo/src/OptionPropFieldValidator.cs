@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

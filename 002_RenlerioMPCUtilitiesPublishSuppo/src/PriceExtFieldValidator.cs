@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Linq;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

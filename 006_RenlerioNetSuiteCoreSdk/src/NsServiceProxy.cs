@@ -9,6 +9,7 @@ using System.Linq;
 using System.Net;
 using System.Xml.Serialization;
 using Renlerio.MPC.Common.Integration.NetSuite.Configuration;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.NetSuite.Core.Sdk
 {

@@ -1,4 +1,5 @@
 using Renlerio.Common;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support
 {

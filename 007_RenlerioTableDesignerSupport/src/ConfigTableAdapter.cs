@@ -15,6 +15,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support {
   /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace Renlerio.Common
+namespace Renlerio.Core.Utility
 {
 	/// <summary>
 	/// Pairs an enum value with the display attribute that supplies its text and order. The

@@ -1,5 +1,6 @@
 using Renlerio.Common.Network;
 using System;
+using Renlerio.Core.Network;
 
 namespace Renlerio.Common
 {

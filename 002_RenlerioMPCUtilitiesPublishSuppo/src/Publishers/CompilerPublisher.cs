@@ -17,6 +17,8 @@ using Renlerio.MPC.Common.Integration.MSCrm;
 using Renlerio.MPC.Common.Integration.MSNav;
 using Renlerio.MPC.Common.Integration.NetSuite;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
+using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers;
 

@@ -10,6 +10,7 @@ using Renlerio.Common.Utility;
 using Renlerio.MPC.Utilities.Publish.Support.Configuration;
 using Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers;
 using Renlerio.TableDesigner.Support.Providers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 {

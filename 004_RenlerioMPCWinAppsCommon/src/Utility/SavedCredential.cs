@@ -10,6 +10,7 @@ using System.Security;
 using System.Text;
 using Renlerio.Common.Diagnostics;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility.Diagnostics;
 
 namespace Renlerio.MPC.WinApps.Common.Utility
 {

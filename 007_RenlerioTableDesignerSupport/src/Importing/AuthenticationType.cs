@@ -1,5 +1,6 @@
 using System;
 using Renlerio.Common;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Importing
 {

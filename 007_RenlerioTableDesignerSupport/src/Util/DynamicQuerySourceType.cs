@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using Renlerio.Common;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Util
 {

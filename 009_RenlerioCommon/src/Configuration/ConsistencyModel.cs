@@ -1,3 +1,4 @@
+using Renlerio.Core.Utility;
 namespace Renlerio.Common.Configuration
 {
 	public enum ConsistencyModel

@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Xml.Serialization;
 
-namespace Renlerio.Common.Network
+namespace Renlerio.Core.Network
 {
     [Serializable]
     public class ProxyCredential

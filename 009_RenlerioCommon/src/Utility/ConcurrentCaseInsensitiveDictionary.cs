@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility.Collections
 {
   /// <summary>
   /// Keys match ignoring case, using invariant-culture rules.

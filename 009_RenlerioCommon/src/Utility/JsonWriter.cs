@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
     /// <summary>
     /// Builds one flat JSON object as text; the opening brace is written on construction and the

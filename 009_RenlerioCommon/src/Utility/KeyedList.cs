@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using Renlerio.Core.Utility.Collections;
 
-namespace Renlerio.Common.Utility {
+namespace Renlerio.Core.Utility.Collections {
 
     /// <summary>
     /// List that stores its items in the top level index, but items may be indexed by key. 

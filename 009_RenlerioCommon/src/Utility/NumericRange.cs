@@ -2,8 +2,9 @@ using System;
 using System.Diagnostics;
 using Newtonsoft.Json;
 using DefaultValueHandling = Newtonsoft.Json.DefaultValueHandling;
+using Renlerio.Common.Utility;
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
     /// <summary>
     /// Valid T are: byte,char,short,ushort,int,uint,long,ulong,float,double - any other type will not work with Constraint.Parse

@@ -5,6 +5,7 @@ using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSNav;
 using Renlerio.MSNav.Core.ObjectVersions;
 using Renlerio.MSNav.Core.WebService;
+using Renlerio.Core.Utility.Diagnostics;
 
 namespace Renlerio.MSNav.Core.RenlerioServiceProxies
 {

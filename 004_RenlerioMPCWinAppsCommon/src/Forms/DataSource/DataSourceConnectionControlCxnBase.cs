@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

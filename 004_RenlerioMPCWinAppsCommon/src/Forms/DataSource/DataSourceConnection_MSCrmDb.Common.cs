@@ -9,6 +9,7 @@ using Renlerio.Common;
 using Renlerio.Common.DataAccess;
 using Renlerio.MPC.WinApps.Common.Controls;
 using Renlerio.MPC.WinApps.Common.Dialogs;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

@@ -9,6 +9,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.DataAccess.Odbc;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Controls;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

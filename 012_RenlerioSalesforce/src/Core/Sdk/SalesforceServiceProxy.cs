@@ -18,6 +18,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Web;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.Salesforce.Core.Sdk {
 

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 
 using Renlerio.Common.Utility;
 using Renlerio.Salesforce.Core.Sdk.Properties;
+using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.Salesforce.Core.Sdk.TimeZone
 {
