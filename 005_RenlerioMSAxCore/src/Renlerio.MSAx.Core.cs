@@ -927,6 +927,37 @@ namespace Renlerio.MSAx.Core
             return mappedProp.PropID;
         }
 
+        /// <summary>
+        /// Reads a public property of an object of a run-time generated proxy by name: default(T)
+        /// when the object has no such property.
+        /// </summary>
+        public static T GetPropertyValue<T>(this object obj, string propertyName)
+        {
+            var property = obj?.GetType().GetProperty(propertyName, global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance);
+            if (property == null)
+                return default(T);
+
+            return (T)property.GetValue(obj, null);
+        }
+
+        /// <summary>
+        /// Sets a public property of a proxy object by name (nothing happens when it lacks one). With
+        /// setSpecified the companion "…Specified" flag XML serialization checks is set too.
+        /// </summary>
+        public static void SetPropertyValue(this object obj, string propertyName, object value, bool setSpecified = true)
+        {
+            var type = obj?.GetType();
+            var property = type?.GetProperty(propertyName, global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance);
+            if (property == null || !property.CanWrite)
+                return;
+
+            property.SetValue(obj, global::Renlerio.MPC.Utilities.DynamicServiceProxy.DynamicEntityUtil.ConvertValue(value, property.PropertyType), null);
+
+            var specified = setSpecified ? type.GetProperty(propertyName + "Specified", global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance) : null;
+            if (specified != null && specified.CanWrite && specified.PropertyType == typeof(bool))
+                specified.SetValue(obj, true, null);
+        }
+
         public static T ParseEnumValue<T>(this string value, T defaultEnumValue) where T:struct
         {
             if (!typeof(T).IsEnum)

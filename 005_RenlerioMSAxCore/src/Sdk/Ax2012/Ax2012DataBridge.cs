@@ -1975,6 +1975,62 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012
             return 0;
         }
 
+        /// <summary>
+        /// AX 2012 keeps its roles in the SecurityRole table, read through the query service: the
+        /// AOT name is the id, the label the name.
+        /// </summary>
+        public override List<AxRole> GetRoles()
+        {
+            var queryService = new Ax2012QueryProxy(this.Context.AxIdentifier, this.Context.GetAuthCredentials() as IAuthUserNamePasswordCredential);
+            DataTable roles = queryService.GetQueryDataTable("SecurityRole");
+            return roles.Rows.Cast<DataRow>().Select(row => new AxRole(row["AotName"].ToString(), row["Name"].ToString())).ToList();
+        }
+
+        public override void ApplyBomIdToBomVersionsFromResults(MSAxEntity savedBomResults, Dictionary<MSAxEntity, AxAssembly> bomVersions)
+        {
+            applyKeysToVersions(savedBomResults, bomVersions.Keys.ToList(), "BOMId");
+        }
+
+        public override void ApplyRouteIdToRouteVersionsFromResults(MSAxEntity savedRouteResults, Dictionary<MSAxEntity, AxAssembly> routeVersions)
+        {
+            applyKeysToVersions(savedRouteResults, routeVersions.Keys.ToList(), "RouteId");
+        }
+
+        /// <summary>
+        /// A create answers with one entity key a saved version, in the order they were sent. The
+        /// key's RecId goes onto the version as a long (what the activation needs); an id field the
+        /// key carries goes onto the version, its tables and their lines.
+        /// </summary>
+        private void applyKeysToVersions(MSAxEntity results, List<MSAxEntity> versions, string idField)
+        {
+            if (results == null)
+                return;
+
+            for (var i = 0; i < results.ArrayValues.Count && i < versions.Count; i++)
+            {
+                var version = versions[i];
+                foreach (DynamicEntity keyField in results.ArrayValues[i].GetDynamicValueList("KeyData") ?? new List<DynamicEntity>())
+                {
+                    var field = keyField.GetValue("Field") as string;
+                    var value = keyField.GetValue("Value") as string;
+                    if (field.AreEqual("RecId") && long.TryParse(value, out var recId))
+                    {
+                        version.SetValue("RecId", recId, true);
+                    }
+                    else if (field.AreEqual(idField) && !string.IsNullOrEmpty(value))
+                    {
+                        version.SetValue(idField, value, true);
+                        foreach (var table in version.RelatedEntities)
+                        {
+                            table.SetValue(idField, value, true);
+                            foreach (var line in table.RelatedEntities)
+                                line.SetValue(idField, value, true);
+                        }
+                    }
+                }
+            }
+        }
+
         #endregion
     }
 }
