@@ -27,15 +27,27 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
             if (source == null)
                 return;
 
+            var factory = EntityFactory(entity.GetType());
             if (GetElementType(entity.ConcreteType) != null)
             {
                 foreach (var item in ((IEnumerable)source).Cast<object>().Where(o => o != null))
-                    entity.ArrayValues.Add(new DynamicEntity(item));
+                    entity.ArrayValues.Add(factory(item));
                 return;
             }
 
             foreach (var pi in readableProperties(entity.ConcreteType))
-                entity.Properties.Add(new DynamicProperty(pi.PropertyType, pi.Name, pi.GetValue(source, null)));
+                entity.Properties.Add(new DynamicProperty(pi.PropertyType, pi.Name, pi.GetValue(source, null), factory));
+        }
+
+        /// <summary>
+        /// Builds entities of the given DynamicEntity class around native objects, through its
+        /// constructor taking the source object.
+        /// </summary>
+        public static Func<object, DynamicEntity> EntityFactory(Type entityClass)
+        {
+            if (entityClass == typeof(DynamicEntity) || entityClass.GetConstructor(new[] { typeof(object) }) == null)
+                return o => new DynamicEntity(o);
+            return o => (DynamicEntity)Activator.CreateInstance(entityClass, o);
         }
 
         public static object CreateObjectFromDynamicEntity(DynamicEntity entity, Assembly assembly, string typeName)

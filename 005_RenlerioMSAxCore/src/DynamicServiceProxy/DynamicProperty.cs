@@ -22,9 +22,20 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
         private object _value;
         private DynamicEntity _dynamicValue;
         private List<DynamicEntity> _dynamicValueList;
+        private readonly Func<object, DynamicEntity> _entityFactory;
 
         public DynamicProperty(Type type, string name, object value)
+            : this(type, name, value, null)
         {
+        }
+
+        /// <summary>
+        /// entityFactory wraps nested native objects; an entity passes one that builds its own kind
+        /// of entity, so nested entities are of the same class as their owner.
+        /// </summary>
+        public DynamicProperty(Type type, string name, object value, Func<object, DynamicEntity> entityFactory)
+        {
+            _entityFactory = entityFactory ?? (o => new DynamicEntity(o));
             Type = type ?? typeof(object);
             Name = name;
             _value = value;
@@ -78,7 +89,7 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
             get
             {
                 if (_dynamicValue == null && _value != null && IsDynamicEntity)
-                    _dynamicValue = new DynamicEntity(_value);
+                    _dynamicValue = _entityFactory(_value);
                 return _dynamicValue;
             }
             set
@@ -100,7 +111,7 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
                 if (_dynamicValueList == null && IsDynamicEntityList)
                 {
                     _dynamicValueList = _value is IEnumerable items
-                        ? items.Cast<object>().Where(o => o != null).Select(o => new DynamicEntity(o)).ToList()
+                        ? items.Cast<object>().Where(o => o != null).Select(_entityFactory).ToList()
                         : new List<DynamicEntity>();
                     _value = null;
                 }
@@ -129,20 +140,20 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
         /// </summary>
         public DynamicEntity AddDynamicValueToList(Type concreteType)
         {
-            return AddDynamicValueToList<DynamicEntity>(concreteType);
+            return addToList(concreteType, _entityFactory);
         }
 
         public T AddDynamicValueToList<T>() where T : DynamicEntity
         {
-            return AddDynamicValueToList<T>(ElementType);
+            return (T)addToList(ElementType, o => (T)Activator.CreateInstance(typeof(T), o));
         }
 
-        private T AddDynamicValueToList<T>(Type concreteType) where T : DynamicEntity
+        private DynamicEntity addToList(Type concreteType, Func<object, DynamicEntity> wrap)
         {
             if (!IsDynamicEntityList || concreteType == null)
                 throw new InvalidOperationException($"Property {Name} of type {Type} is not a list of entities.");
 
-            var entity = (T)Activator.CreateInstance(typeof(T), Activator.CreateInstance(concreteType));
+            var entity = wrap(Activator.CreateInstance(concreteType));
             DynamicValueList.Add(entity);
             State = DynamicPropertyState.Modified;
             return entity;
