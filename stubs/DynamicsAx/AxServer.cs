@@ -32,7 +32,7 @@ namespace DynamicsAx
             _metadata = csdl;
             _sets = EntitySet.FromCsdl(XDocument.Parse(csdl)).ToDictionary(s => s.Name, StringComparer.OrdinalIgnoreCase);
 
-            var port = freePort();
+            var port = FreePort();
             BaseUri = new Uri($"http://127.0.0.1:{port}/");
             _listener.Prefixes.Add(BaseUri.AbsoluteUri);
             _listener.Start();
@@ -51,7 +51,7 @@ namespace DynamicsAx
 
         public void Add(string entitySet, JObject record) => _sets[entitySet].Insert(record, ref _nextRecId);
 
-        private static int freePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
