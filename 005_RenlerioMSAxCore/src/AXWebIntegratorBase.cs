@@ -18,7 +18,6 @@ using Renlerio.Common.Sys;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts;
-using Renlerio.MPC.Utilities.DynamicServiceProxy.Utility;
 using Renlerio.MSAx.Core.Config;
 using Microsoft.SqlServer.Server;
 using Renlerio.Core.Utility.Collections;

@@ -10,7 +10,6 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;
 using Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts;
-using Renlerio.MSAx.Core.AxBridge.MSAx;
 using Renlerio.MSAx.Core.Entities;
 using Renlerio.MSAx.Core.Sdk;
 

@@ -5,8 +5,6 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts;
 using Renlerio.MSAx.Core.Config;
 using Renlerio.MSAx.Core.Sdk;
-using Renlerio.MSAx.Core.Transaction;
-using Renlerio.MSAx.Core.Utility;
 
 namespace Renlerio.MSAx.Core.Entities
 {

@@ -9,7 +9,6 @@ using System.ServiceModel.Channels;
 using Renlerio.MPC.Common.Net;
 using Renlerio.MPC.Common.Integration.MSAx;                                        
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;
-using Renlerio.MSAx.Core.Int.Ax.Scripting;
 using Renlerio.MPC.Utilities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 

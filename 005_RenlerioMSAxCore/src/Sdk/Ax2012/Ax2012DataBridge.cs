@@ -8,7 +8,6 @@ using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using Renlerio.MSAx.Core.Config;
 using Renlerio.MSAx.Core.Entities;
 using Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions;
-using Renlerio.MSAx.Core.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using Exp.FeatureDictionary;
 using Renlerio.Common.Diagnostics;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;

@@ -16,7 +16,6 @@ using Renlerio.MPC.Utilities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 
 using Ax2009 = Renlerio.MSAx.Core.Sdk.Ax2009;
-using Renlerio.MSAx.Core.Int.Ax.Scripting;
 
 namespace Renlerio.MSAx.Core.Sdk.Ax2009.ProxyDefinitions
 {

@@ -17,7 +17,6 @@ using Renlerio.MSAx.Core.Ax2009Exp_ConfigurationService;
 using Renlerio.MSAx.Core.Ax2009Exp_BomConfigService;
 
 using Microsoft.OData.Client;
-using Microsoft.OData.Client.Metadata;
 using Renlerio.MSAx.Core.Ax2009ExpQueryService;
 
 namespace Renlerio.MSAx.Core.Sdk.Ax2009.ProxyDefinitions

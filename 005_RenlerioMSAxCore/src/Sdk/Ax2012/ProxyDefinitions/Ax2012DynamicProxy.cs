@@ -2,7 +2,6 @@ using Renlerio.Common.Diagnostics;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
-using Renlerio.MPC.Utilities.DynamicServiceProxy.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

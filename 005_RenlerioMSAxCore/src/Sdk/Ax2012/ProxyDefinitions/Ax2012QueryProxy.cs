@@ -2,7 +2,6 @@ using Renlerio.Core.Network.Security;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using Renlerio.MSAx.Core.Ax2012QueryService;
-using Renlerio.MSAx.Core.Sdk.Services;
 using System;
 using System.Collections.Generic;
 using System.Data;

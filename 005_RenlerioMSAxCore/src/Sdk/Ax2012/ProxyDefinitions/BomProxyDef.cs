@@ -9,7 +9,6 @@ using Renlerio.MPC.Common.Configuration;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
-using Renlerio.MSAx.Core.Sdk.Ax;
 
 /// <summary>
 /// Describes the bills-of-materials service client: which configurator types it serves, the methods

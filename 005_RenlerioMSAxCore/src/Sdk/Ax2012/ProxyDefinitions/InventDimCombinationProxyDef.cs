@@ -8,7 +8,6 @@ using System.Reflection;
 using System.CodeDom;
 using Renlerio.MPC.Utilities.Reflection;
 using Renlerio.MPC.Common.Configuration;
-using Renlerio.MSAx.Core.Sdk.Ax;
 
 /// <summary>
 /// Client for the item dimension combination service; only create and the connection test are

@@ -9,7 +9,6 @@ using System.CodeDom;
 using Renlerio.MPC.Utilities.Reflection;
 using Renlerio.MPC.Common.Configuration;
 using System.Linq;
-using Renlerio.MSAx.Core.Sdk.Ax;
 
 /// <summary>
 /// Client for the lean schedule entry group service, supporting create, find by group and

@@ -1,4 +1,3 @@
-using Renlerio.MSAx.Core.RuntimeConfigurations;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using System;

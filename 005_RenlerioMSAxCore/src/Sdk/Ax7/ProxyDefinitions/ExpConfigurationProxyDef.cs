@@ -7,7 +7,6 @@ using Renlerio.MPC.Common.DataAccess.Entities;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.MSAxEntities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
-using Renlerio.MSAx.Core.ExpCache;
 
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {

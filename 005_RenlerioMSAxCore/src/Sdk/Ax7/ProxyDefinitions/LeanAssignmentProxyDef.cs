@@ -8,7 +8,6 @@ using System.ServiceModel;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.MSAxEntities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
-using Renlerio.MSAx.Core.ExpCache;
 
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
