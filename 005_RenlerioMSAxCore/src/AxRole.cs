@@ -1,4 +1,3 @@
-using Renlerio.Common.Collections;
 
 namespace Renlerio.MSAx.Core
 {
