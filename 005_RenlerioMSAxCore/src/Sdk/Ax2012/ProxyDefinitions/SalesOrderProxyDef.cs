@@ -1,4 +1,3 @@
-using Renlerio.Core.Platform.Diagnostics;
 using Renlerio.MPC.Common.Enums;
 using Renlerio.MPC.Common.Extensions;
 using Renlerio.MPC.Common.Integration.MSAx;
