@@ -6,9 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.CodeDom;
-using Renlerio.MPC.Utilities.Reflection;
 using Renlerio.MPC.Common.Configuration;
-using Renlerio.MSAx.Core.Sdk.Ax;
 
 /// <summary>
 /// Client for the item dimension combination service; only create and the connection test are
