@@ -3,7 +3,7 @@ namespace Renlerio.Core.Network.Security
     /// <summary>
     /// A credential that authenticates with a bearer access token (sent as "Bearer " + token).
     /// </summary>
-    public interface IAuthTokenCredential
+    public interface IAuthTokenCredential : IAuthCredential
     {
         /// <summary> The access token. </summary>
         string AccessToken { get; }
