@@ -28,7 +28,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.VerifyTargetSiteResults Renlerio.MPC.Common.Network.Services.IPublish.VerifyTargetSite(Renlerio.MPC.Common.Network.Services.VerifyTargetSiteParameters request) {
+        public Renlerio.MPC.Common.Network.Services.VerifyTargetSiteResults VerifyTargetSite(Renlerio.MPC.Common.Network.Services.VerifyTargetSiteParameters request) {
             return base.Channel.VerifyTargetSite(request);
         }
         
@@ -69,7 +69,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetPublishedInfoResults Renlerio.MPC.Common.Network.Services.IPublish.GetPublishedInfo(Renlerio.MPC.Common.Network.Services.GetPublishedInfoParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetPublishedInfoResults GetPublishedInfo(Renlerio.MPC.Common.Network.Services.GetPublishedInfoParameters request) {
             return base.Channel.GetPublishedInfo(request);
         }
         
@@ -108,7 +108,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetPublishArchiveResults Renlerio.MPC.Common.Network.Services.IPublish.GetPublishArchive(Renlerio.MPC.Common.Network.Services.GetPublishArchiveParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetPublishArchiveResults GetPublishArchive(Renlerio.MPC.Common.Network.Services.GetPublishArchiveParameters request) {
             return base.Channel.GetPublishArchive(request);
         }
         
@@ -150,7 +150,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.OperationStatus Renlerio.MPC.Common.Network.Services.IPublish.Publish(Renlerio.MPC.Common.Network.Services.PublishParameters request) {
+        public Renlerio.MPC.Common.Network.Services.OperationStatus Publish(Renlerio.MPC.Common.Network.Services.PublishParameters request) {
             return base.Channel.Publish(request);
         }
 
@@ -191,7 +191,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.PublishResult Renlerio.MPC.Common.Network.Services.IPublish.PublishSynchronous(Renlerio.MPC.Common.Network.Services.PublishParameters request) {
+        public Renlerio.MPC.Common.Network.Services.PublishResult PublishSynchronous(Renlerio.MPC.Common.Network.Services.PublishParameters request) {
             return base.Channel.PublishSynchronous(request);
         }
         
@@ -232,7 +232,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.OperationStatus Renlerio.MPC.Common.Network.Services.IPublish.Unpublish(Renlerio.MPC.Common.Network.Services.UnpublishParameters request) {
+        public Renlerio.MPC.Common.Network.Services.OperationStatus Unpublish(Renlerio.MPC.Common.Network.Services.UnpublishParameters request) {
             return base.Channel.Unpublish(request);
         }
         
@@ -272,7 +272,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.PublishResult Renlerio.MPC.Common.Network.Services.IPublish.UnpublishSynchronous(Renlerio.MPC.Common.Network.Services.UnpublishParameters request) {
+        public Renlerio.MPC.Common.Network.Services.PublishResult UnpublishSynchronous(Renlerio.MPC.Common.Network.Services.UnpublishParameters request) {
             return base.Channel.UnpublishSynchronous(request);
         }
         
@@ -312,7 +312,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetLogsResults Renlerio.MPC.Common.Network.Services.IPublish.GetLogs(Renlerio.MPC.Common.Network.Services.LogParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetLogsResults GetLogs(Renlerio.MPC.Common.Network.Services.LogParameters request) {
             return base.Channel.GetLogs(request);
         }
         
@@ -350,7 +350,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.ClearLogsResponse Renlerio.MPC.Common.Network.Services.IPublish.ClearLogs(Renlerio.MPC.Common.Network.Services.LogParameters request) {
+        public Renlerio.MPC.Common.Network.Services.ClearLogsResponse ClearLogs(Renlerio.MPC.Common.Network.Services.LogParameters request) {
             return base.Channel.ClearLogs(request);
         }
         
@@ -385,7 +385,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.OperationStatus Renlerio.MPC.Common.Network.Services.IPublish.DataMaint(Renlerio.MPC.Common.Network.Services.DataMaintParameters request) {
+        public Renlerio.MPC.Common.Network.Services.OperationStatus DataMaint(Renlerio.MPC.Common.Network.Services.DataMaintParameters request) {
             return base.Channel.DataMaint(request);
         }
         
@@ -426,7 +426,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetConfigsResults Renlerio.MPC.Common.Network.Services.IPublish.GetConfigs(Renlerio.MPC.Common.Network.Services.GetConfigsParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetConfigsResults GetConfigs(Renlerio.MPC.Common.Network.Services.GetConfigsParameters request) {
             return base.Channel.GetConfigs(request);
         }
         
@@ -462,7 +462,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.SaveConfigResponse Renlerio.MPC.Common.Network.Services.IPublish.SaveConfig(Renlerio.MPC.Common.Network.Services.SaveConfigParameters request) {
+        public Renlerio.MPC.Common.Network.Services.SaveConfigResponse SaveConfig(Renlerio.MPC.Common.Network.Services.SaveConfigParameters request) {
             return base.Channel.SaveConfig(request);
         }
         
@@ -498,7 +498,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetDirectoryEntryResults Renlerio.MPC.Common.Network.Services.IPublish.GetDirectoryEntry(Renlerio.MPC.Common.Network.Services.GetDirectoryEntryParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetDirectoryEntryResults GetDirectoryEntry(Renlerio.MPC.Common.Network.Services.GetDirectoryEntryParameters request) {
             return base.Channel.GetDirectoryEntry(request);
         }
         
@@ -536,7 +536,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetFileExistsResults Renlerio.MPC.Common.Network.Services.IPublish.FileExists(Renlerio.MPC.Common.Network.Services.GetFileExistsParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetFileExistsResults FileExists(Renlerio.MPC.Common.Network.Services.GetFileExistsParameters request) {
             return base.Channel.FileExists(request);
         }
         
@@ -575,7 +575,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.UploadFileResponse Renlerio.MPC.Common.Network.Services.IPublish.UploadFile(Renlerio.MPC.Common.Network.Services.UploadFileParameters request) {
+        public Renlerio.MPC.Common.Network.Services.UploadFileResponse UploadFile(Renlerio.MPC.Common.Network.Services.UploadFileParameters request) {
             return base.Channel.UploadFile(request);
         }
         
@@ -611,7 +611,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetAvailableFilesResults Renlerio.MPC.Common.Network.Services.IPublish.GetAvailableFiles(Renlerio.MPC.Common.Network.Services.GetAvailableFilesParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetAvailableFilesResults GetAvailableFiles(Renlerio.MPC.Common.Network.Services.GetAvailableFilesParameters request) {
             return base.Channel.GetAvailableFiles(request);
         }
         
@@ -648,7 +648,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.DownloadFilesResults Renlerio.MPC.Common.Network.Services.IPublish.DownloadFiles(Renlerio.MPC.Common.Network.Services.DownloadFilesParameters request) {
+        public Renlerio.MPC.Common.Network.Services.DownloadFilesResults DownloadFiles(Renlerio.MPC.Common.Network.Services.DownloadFilesParameters request) {
             return base.Channel.DownloadFiles(request);
         }
         
@@ -685,7 +685,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.DeleteFilesResponse Renlerio.MPC.Common.Network.Services.IPublish.DeleteFiles(Renlerio.MPC.Common.Network.Services.DeleteFilesParameters request) {
+        public Renlerio.MPC.Common.Network.Services.DeleteFilesResponse DeleteFiles(Renlerio.MPC.Common.Network.Services.DeleteFilesParameters request) {
             return base.Channel.DeleteFiles(request);
         }
         
@@ -721,7 +721,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.UploadFilesResponse Renlerio.MPC.Common.Network.Services.IPublish.UploadFiles(Renlerio.MPC.Common.Network.Services.UploadFilesParameters request) {
+        public Renlerio.MPC.Common.Network.Services.UploadFilesResponse UploadFiles(Renlerio.MPC.Common.Network.Services.UploadFilesParameters request) {
             return base.Channel.UploadFiles(request);
         }
         
@@ -757,7 +757,7 @@ namespace Renlerio.MPC.Common.Network.Services {
         }
 
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        Renlerio.MPC.Common.Network.Services.GetPublishSvcStatusResults Renlerio.MPC.Common.Network.Services.IPublish.GetPublishSvcStatus(Renlerio.MPC.Common.Network.Services.GetPublishSvcStatusParameters request) {
+        public Renlerio.MPC.Common.Network.Services.GetPublishSvcStatusResults GetPublishSvcStatus(Renlerio.MPC.Common.Network.Services.GetPublishSvcStatusParameters request) {
             return base.Channel.GetPublishSvcStatus(request);
         }
         

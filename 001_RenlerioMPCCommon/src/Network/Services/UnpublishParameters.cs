@@ -6,94 +6,94 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.ServiceModel;
 
-[MessageContract(WrapperName = "UnpublishParameters", WrapperNamespace = "http://services.renlerio.example/2011/07/publisher", IsWrapped = true)]
+[MessageContract(WrapperName = "UnpublishParameters", WrapperNamespace = "http://services.renlerio.com/2011/07/publisher", IsWrapped = true)]
 [EditorBrowsable(EditorBrowsableState.Advanced)]
 [DebuggerStepThrough]
 [GeneratedCode("System.ServiceModel", "4.0.0.0")]
 public class UnpublishParameters
 {
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string BatchSize;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool CompileOption;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string ConnectionString;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool ConnectionStringEncrypted;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool CreateArchive;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public Guid? DesignStudioDatabaseId;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool DisplayCoercedData;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string[] Exclude;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string Include;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string JwtBearerToken;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool NoCircularRefDetection;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string[] NotificationRecipients;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public Guid? OrganizationId;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool PreCompile;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool PublishEmptyColumns;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public Guid? PublishId;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public Guid PublishSetGuid;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool PurgeAll;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string[] Selective;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string SeriesList;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string ServiceAccountPassword;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string ServiceAccountUserName;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string ServiceOAuthAccessToken;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string StatusUrl;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public string TargetSiteTemplateUrl;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool UpdateServerDbRef;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool UseIntegratedCredentials;
 
-    [MessageHeader(Namespace = "http://services.renlerio.example/2011/07/publisher")]
+    [MessageHeader(Namespace = "http://services.renlerio.com/2011/07/publisher")]
     public bool Verbosity;
 
     public UnpublishParameters() { }
