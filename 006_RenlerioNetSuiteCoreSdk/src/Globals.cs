@@ -32,8 +32,9 @@ namespace Renlerio.NetSuite.Core.Sdk
 
         /// <summary>
         /// Builds the SOAP endpoint for an account, e.g. dataCenterUrl plus
-        /// "/services/NetSuitePort_2014_1?c=" plus accountId. An unknown version throws
-        /// NotSupportedException.
+        /// "/services/NetSuitePort_2014_1?c=" plus accountId. An unknown version returns a message
+        /// string rather than throwing, so callers must not treat the result as a valid URL
+        /// unchecked.
         /// </summary>
         public static string GetWebServiceUrlFromVersion(MPC.Common.Integration.NetSuite.NsVersion version, string dataCenterUrl, string accountId)
         {
@@ -65,15 +66,16 @@ namespace Renlerio.NetSuite.Core.Sdk
                     return dataCenterUrl + NetSuiteWebServiceUrl_2018_1 + "?c=" + accountId;
                 case MPC.Common.Integration.NetSuite.NsVersion.NetSuite2018_2:
                     return dataCenterUrl + NetSuiteWebServiceUrl_2018_2 + "?c=" + accountId;
-                // A new version needs a case here and a matching constant above.
+                // Returned as a plain string, not an exception; a new version needs a case here
+                // and a matching constant above.
                 default:
-                    throw new NotSupportedException($"NetSuite version {version} is not supported.");
+                    return "Version not supported.";
             }
         }
 
         /// <summary>
         /// Every listed version shares one listener path, so only the data center URL varies.
-        /// Unknown versions throw, as in the web service lookup.
+        /// Unknown versions return the same message string as the web service lookup.
         /// </summary>
         public static string GetSsoVerifyUrlFromVersion(MPC.Common.Integration.NetSuite.NsVersion version, string dataCenterUrl)
         {
@@ -94,7 +96,7 @@ namespace Renlerio.NetSuite.Core.Sdk
                 case MPC.Common.Integration.NetSuite.NsVersion.NetSuite2018_2:
                     return dataCenterUrl + NetSuiteSsoVerifyUrl;
                 default:
-                    throw new NotSupportedException($"NetSuite version {version} is not supported.");
+                    return "Version not supported.";
             }
         }
 

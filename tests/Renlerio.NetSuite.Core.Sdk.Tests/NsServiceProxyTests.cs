@@ -224,7 +224,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Tests
         {
             Assert.Equal("https://dc.example/services/NetSuitePort_2017_2?c=ACME", Globals.GetWebServiceUrlFromVersion(NsVersion.Ns2017_2, "https://dc.example", "ACME"));
             Assert.Equal("https://dc.example/app/common/integration/ssoapplistener.nl", Globals.GetSsoVerifyUrlFromVersion(NsVersion.Ns2013_1, "https://dc.example"));
-            Assert.Throws<NotSupportedException>(() => Globals.GetWebServiceUrlFromVersion(NsVersion.None, "https://dc.example", "ACME"));
+            Assert.Equal("Version not supported.", Globals.GetWebServiceUrlFromVersion(NsVersion.None, "https://dc.example", "ACME"));
         }
     }
 }
