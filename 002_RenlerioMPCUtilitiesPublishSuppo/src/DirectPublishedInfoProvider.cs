@@ -1,5 +1,6 @@
 using Renlerio.Common.DataAccess;
 using Renlerio.MPC.Common.Integration;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -1,4 +1,5 @@
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -16,6 +16,8 @@ using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Utilities.Publish.Support.Publishers;
 using Renlerio.MPC.WinApps.Common.Services;
 using Renlerio.MPC.WinApps.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

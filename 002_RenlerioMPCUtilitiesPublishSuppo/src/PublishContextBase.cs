@@ -11,6 +11,8 @@ using Renlerio.MPC.Utilities.Publish.Support.IdLists;
 using Renlerio.Common.Collections;
 using Renlerio.Common.IO;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

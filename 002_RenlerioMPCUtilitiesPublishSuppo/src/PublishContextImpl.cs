@@ -10,6 +10,8 @@ using Renlerio.Common;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
 using Renlerio.TableDesigner.Support.PriceList.Providers;
 using System.Linq;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -1,4 +1,5 @@
 using Renlerio.Common;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

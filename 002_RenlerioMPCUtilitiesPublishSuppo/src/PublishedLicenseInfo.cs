@@ -2,6 +2,7 @@ using System;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.IdLists
 {

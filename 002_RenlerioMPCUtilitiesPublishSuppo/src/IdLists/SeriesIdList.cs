@@ -2,6 +2,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using System;
 using System.Collections.Generic;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.IdLists {
     public sealed class SeriesIdList : PublisherIdListBase {

@@ -5,6 +5,7 @@ using Renlerio.Common.IO;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Utilities.Publish.Support.Configuration;
 using Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 {

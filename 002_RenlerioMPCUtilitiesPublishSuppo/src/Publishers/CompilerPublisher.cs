@@ -19,6 +19,8 @@ using Renlerio.MPC.Common.Integration.NetSuite;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers;
 

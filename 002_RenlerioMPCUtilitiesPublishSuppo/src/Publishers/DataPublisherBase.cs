@@ -22,6 +22,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers {
 
     using Renlerio.MPC.Utilities.Publish.Support.Publishers.PublishHelpers;
     using Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
     using MSAxWeb = Renlerio.MSAx.Core.Web;
     using MSCrmWeb = Renlerio.MSCrm.Core.Web;

@@ -20,6 +20,9 @@ using Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers;
 using Renlerio.MPC.Utilities.Publish.Support.Land;
 using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Model;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 {

@@ -11,6 +11,7 @@ using Renlerio.MPC.Utilities.Publish.Support.Configuration;
 using Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Utility;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 {

@@ -5,6 +5,7 @@ using Renlerio.Common;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Microsoft.Office.Interop.Access.Dao;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 {

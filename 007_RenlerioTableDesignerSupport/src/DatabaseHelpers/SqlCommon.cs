@@ -6,6 +6,7 @@ using Renlerio.Common;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 {

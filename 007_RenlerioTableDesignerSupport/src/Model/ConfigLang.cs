@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Renlerio.Common.DataAccess.Schema;
+using Renlerio.Core.Mpc.DataAccess.Schema;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.TableDesigner.Support.PriceList;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Renlerio.Common.DataAccess.Schema;
+using Renlerio.Core.Mpc.DataAccess.Schema;
 
 namespace Renlerio.TableDesigner.Support.Model
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Renlerio.Common.DataAccess.Schema;
+using Renlerio.Core.Mpc.DataAccess.Schema;
 
 namespace Renlerio.TableDesigner.Support.Model
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Renlerio.TableDesigner.Support.PriceList;
 using System.Runtime.CompilerServices;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.TableDesigner.Support.Model {
     /// <summary>

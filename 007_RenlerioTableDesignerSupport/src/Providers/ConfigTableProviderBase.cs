@@ -5,12 +5,14 @@ using System.Data.OleDb;
 using System.Linq;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.DataAccess.Schema;
+using Renlerio.Core.Mpc.DataAccess.Schema;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.Importing;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Model;
 using Renlerio.TableDesigner.Support.Util;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Providers
 {

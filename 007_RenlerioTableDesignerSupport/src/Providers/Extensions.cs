@@ -1,4 +1,4 @@
-using Renlerio.Common.DataAccess.Schema;
+using Renlerio.Core.Mpc.DataAccess.Schema;
 using Renlerio.TableDesigner.Support.Model;
 using System;
 using System.Data.OleDb;

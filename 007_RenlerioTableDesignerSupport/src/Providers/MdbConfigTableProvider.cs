@@ -10,6 +10,7 @@ using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Util;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Model;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.TableDesigner.Support.Providers
 {

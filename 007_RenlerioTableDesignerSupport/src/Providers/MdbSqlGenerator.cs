@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.Common.Utility;
-using Renlerio.Common.DataAccess.Schema;
+using Renlerio.Core.Mpc.DataAccess.Schema;
 using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.MPC.Common;
 

@@ -6,6 +6,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.PublishHelpers
 	using Renlerio.Common.DataAccess;
 	using Renlerio.Common.Utility;
 	using Renlerio.MPC.Utilities.Publish.Support.Publishers;
+using Renlerio.Core.Mpc.DataAccess;
 
 	/// <summary>
 	/// Reads records (one per line) from a text file which is presumed to be a copy of a data table

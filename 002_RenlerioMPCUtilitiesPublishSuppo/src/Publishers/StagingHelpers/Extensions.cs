@@ -6,6 +6,7 @@ using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

@@ -13,6 +13,7 @@ using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.MPC.Utilities.Publish.Support.ExtensionMethods;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

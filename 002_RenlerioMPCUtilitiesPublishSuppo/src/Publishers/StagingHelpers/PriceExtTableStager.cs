@@ -9,6 +9,7 @@ using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.PriceList;
 using Renlerio.TableDesigner.Support.PriceList.Providers;
 using Renlerio.TableDesigner.Support.Providers;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

@@ -6,6 +6,7 @@ using System.Linq.Expressions;
 using System.IO;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess;
 using MpcCommon = Renlerio.MPC.Common;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers

@@ -6,6 +6,7 @@ using Renlerio.TableDesigner.Support.Util;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.TableDesigner.Support.ModelInboundProperties.Model {
     /// <summary>

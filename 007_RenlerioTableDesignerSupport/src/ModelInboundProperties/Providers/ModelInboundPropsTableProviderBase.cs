@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Renlerio.Common;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using ConfigModelInboundPropsItem = Renlerio.TableDesigner.Support.ModelInboundProperties.Model.ConfigModelInboundPropsItem;
 
 namespace Renlerio.TableDesigner.Support.ModelInboundProperties.Providers

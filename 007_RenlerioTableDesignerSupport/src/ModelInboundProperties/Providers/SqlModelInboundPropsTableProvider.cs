@@ -8,6 +8,7 @@ using Renlerio.Common.Utility;
 using Renlerio.DesignCenter.Common.Data;
 using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Model;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.TableDesigner.Support.ModelInboundProperties.Providers
 {

@@ -12,6 +12,7 @@ using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.PriceList.Model;
 using Renlerio.TableDesigner.Support.Providers;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.TableDesigner.Support.PriceList.Providers
 {

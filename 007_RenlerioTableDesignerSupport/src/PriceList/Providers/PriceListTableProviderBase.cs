@@ -7,6 +7,7 @@ using Renlerio.Common;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.PriceList.Model;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.TableDesigner.Support.PriceList.Providers
 {
