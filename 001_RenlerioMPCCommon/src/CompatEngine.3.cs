@@ -1,5 +1,4 @@
 using Renlerio.CalcEngine;
-using Renlerio.CalcEngine.Abstractions;
 using Renlerio.Common;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Messaging;

@@ -16,7 +16,6 @@ namespace Renlerio.MPC.Common {
     using MoreLinq;
     using Newtonsoft.Json.Linq;
     using Renlerio.Common.Configuration.Settings;
-    using Renlerio.Common.Server;
     using Renlerio.Common.Utility;
     using Renlerio.MPC.Common.CalcEngine;
     using Renlerio.MPC.Common.Configurator;

@@ -3,9 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Text;
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.Interop;
-using Renlerio.Common.PerfMon;
-using Renlerio.MPC.Common.PublishSetDatabaseInterface;
 using Renlerio.MPC.Common.StateManagement;
 
 namespace Renlerio.MPC.Common.StateManagement

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Polly;
 using Renlerio.CalcEngine;
 using Renlerio.Common;
-using Renlerio.Common.CalcEngine;
 using Renlerio.Common.Configurator;
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Security;

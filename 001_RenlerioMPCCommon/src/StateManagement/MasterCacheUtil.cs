@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
-using Renlerio.Core.Mpc.DataAccess.PropertyFormatting;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -4,14 +4,11 @@ using System.Web.Caching;
 using Renlerio.CalcEngine;
 using Renlerio.CalcEngine.Context;
 using Renlerio.Common.Configuration;
-using Renlerio.Core.Mpc.DataAccess.Builders;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Diagnostics;
-using Renlerio.Core.Utility.Text;
 using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.Integration;
-using Renlerio.MPC.Common.PerfMeasure;
 using Renlerio.Common.Utility;
 using Microsoft.Extensions.DependencyInjection;
 

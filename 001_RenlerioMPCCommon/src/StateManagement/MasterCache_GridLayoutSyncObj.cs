@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Web;
 using System.Web.Caching;
 using Renlerio.Common.Configuration;
-using Renlerio.MPC.Common.Runtime.Store;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -8,7 +8,6 @@ using Renlerio.Core.Network;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Controls;
-using Renlerio.MPC.Common.Resources;
 using Renlerio.MPC.Common.Rules;
 
 namespace Renlerio.MPC.Common.StateManagement {

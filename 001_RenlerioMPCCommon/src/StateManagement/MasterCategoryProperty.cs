@@ -2,7 +2,6 @@
 
 using System.Diagnostics;
 using Renlerio.MPC.Common.Controls;
-using Renlerio.MPC.Common.Models;
 using Renlerio.RegexLib.WebConfig;
 
 #endregion Using

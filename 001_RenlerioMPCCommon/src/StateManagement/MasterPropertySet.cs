@@ -7,15 +7,10 @@ using System.Text.RegularExpressions;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.IO;
-using Renlerio.Common.IO.Compression;
-using Renlerio.Common.Math;
-using Renlerio.Common.Runtime;
-using Renlerio.Common.SecureData;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.MPC.Common.Pricing;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -1,6 +1,5 @@
 using System;
 using Renlerio.Common.Configuration;
-using Renlerio.Core.Extensions;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.CalcEngine.Extensions;
 using Renlerio.MPC.Common.CalcEngine;
@@ -11,7 +10,6 @@ using Microsoft.Extensions.Logging;
 using Serilog;
 using System.Net.Http;
 using System.Web;
-using Renlerio.Core.Rest.Client.Configuration;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -8,7 +8,6 @@ using System.Web;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
-using Renlerio.Common.Utility.System;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Renlerio.Common.Configuration.Settings.Sites;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;

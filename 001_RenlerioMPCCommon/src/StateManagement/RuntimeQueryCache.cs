@@ -9,7 +9,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using ListMaster = Renlerio.Core.Mpc.DataAccess.DTOs.ListMaster;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -5,7 +5,6 @@ using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Compiler;
-using Renlerio.MPC.Common.DataAcquisition.Caching;
 using Renlerio.MPC.Common.StateManagement;
 using System;
 using System.IO;

@@ -5,7 +5,6 @@ using System.Data.Common;
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.StateManagement;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.MPC.Common.Documents;

@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using Renlerio.Common.Integration;
 using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Common.StateManagement

@@ -10,7 +10,6 @@ using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Configurator;
 using Renlerio.Common.Identity;
 using Renlerio.Common.Security;
-using Renlerio.Common.Text;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility.Collections;
