@@ -18,6 +18,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Web;
 using System.Xml;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common
 {

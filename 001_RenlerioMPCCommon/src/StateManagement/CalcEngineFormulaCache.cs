@@ -17,6 +17,7 @@ using Renlerio.MPC.Common.Utility;
 using static Renlerio.Common.DataAccess.Data;
 using static Renlerio.Common.Utility.Log;
 using static Renlerio.Core.Utility.Diagnostics.Diag;
+using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Text;
 using Renlerio.Common.DataAccess;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

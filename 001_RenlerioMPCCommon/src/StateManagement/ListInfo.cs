@@ -8,6 +8,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.Core.Utility.Collections;
 using Newtonsoft.Json;
+using Renlerio.MPC.Common.Picker;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

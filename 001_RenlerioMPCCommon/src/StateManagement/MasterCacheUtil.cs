@@ -10,6 +10,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
+using Renlerio.MPC.Common.Configurator;
+using Renlerio.MPC.Common.Integration;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

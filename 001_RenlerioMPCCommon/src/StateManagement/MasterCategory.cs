@@ -9,6 +9,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.Rules;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement {
     [DebuggerDisplay("MasterCategory: {ClientId} ({Id}) - {Description}")]

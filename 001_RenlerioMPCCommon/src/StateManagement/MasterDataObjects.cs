@@ -1,6 +1,7 @@
 using Renlerio.MPC.Common.Rules;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Renlerio.MPC.Common.CalcEngine;
 
 namespace  Renlerio.MPC.Common.StateManagement
 {

@@ -3,6 +3,7 @@ namespace Renlerio.MPC.Common.StateManagement
     using System.ComponentModel;
     using System.Runtime.Serialization;
     using Renlerio.Core.Utility;
+using Renlerio.Common.Utility;
 
     /// <summary>
     /// Fraction format; by default it uses halves with decimal notation and no reduction.

@@ -13,6 +13,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Integration;
 using Microsoft.Data.SqlClient;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

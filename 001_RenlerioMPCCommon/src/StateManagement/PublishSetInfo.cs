@@ -6,6 +6,7 @@ using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using System.Globalization;
+using Renlerio.MPC.Common.Configurator;
 
 namespace  Renlerio.MPC.Common.StateManagement
 {

@@ -1,5 +1,6 @@
 using System;
 using Renlerio.Core.Utility;
+using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -1,4 +1,5 @@
 using Renlerio.Core.Utility.Collections;
+using Renlerio.MPC.Common.Picker;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

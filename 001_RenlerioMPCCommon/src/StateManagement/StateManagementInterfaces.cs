@@ -4,6 +4,8 @@ using System.Globalization;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.MPC.Common.Controls;
 using FarPoint.Web.Spread;
+using Renlerio.MPC.Common.CalcEngine;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

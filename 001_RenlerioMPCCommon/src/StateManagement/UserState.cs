@@ -21,6 +21,7 @@ using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.WebUpload;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.Common.StateManagement.Undo
 {
