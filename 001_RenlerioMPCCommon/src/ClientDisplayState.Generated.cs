@@ -18,7 +18,9 @@ namespace Renlerio.MPC.Common
         OptionPropertyLocked = 9,
         PropertyLocked = 10,
         AllowIncompatOption = 11,
-        HideIncompatOption = 12
+        HideIncompatOption = 12,
+        Normal = Enabled,
+        Visible = Enabled
         
     }
 }

@@ -10,5 +10,6 @@ namespace Renlerio.MPC.Common
         /// </summary>
         New= 0,
         Existing= 1,
+        Edit = Existing,
     }
 }

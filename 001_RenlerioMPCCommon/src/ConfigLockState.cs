@@ -11,5 +11,7 @@ namespace Renlerio.MPC.Common
         None = 0,
         Locked = 1,
         PendingLock = 2,
+        LockOnSave = PendingLock,
+        Unlocked = None,
     }
 }

@@ -11,5 +11,6 @@ namespace Renlerio.MPC.Common
         Update = 0,
         Add = 1,
         Remove = 2,
+        Apply = 3,
     }
 }

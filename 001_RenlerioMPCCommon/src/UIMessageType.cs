@@ -19,5 +19,6 @@ namespace Renlerio.MPC.Common
         DeferredRule,
         MissingItem,
         SetPropValue,
+        SuggestDelete,
     }
 }

@@ -88,7 +88,8 @@ namespace Renlerio.MPC.Common.Picker
     {
         FullInitialization = 0,
         InitializeWithStatePreserved = 1,
-        GetExisting = 2
+        GetExisting = 2,
+        InitializeRequired = FullInitialization
     }
 
     public enum PickerMappingBehavior

@@ -6,6 +6,7 @@ namespace Renlerio.MPC.Common.StateManagement
     public enum SnapshotType
     {
         Auto,
-        User
+        User,
+        Save
     }
 }

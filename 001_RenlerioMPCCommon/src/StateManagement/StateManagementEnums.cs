@@ -214,7 +214,10 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Standard = 0,
         Dependent = 1,
-        Runtime = 2
+        Runtime = 2,
+        External = 3,
+        Internal = 4,
+        Unknown = 5
     }
 
     public enum NamedBooleanFormat
@@ -263,7 +266,8 @@ namespace Renlerio.MPC.Common.StateManagement
         DisallowResetByRevert = 4,
         InputSync = 8,
         InputSyncDependent = 24,
-        InputSyncConditional = 32
+        InputSyncConditional = 32,
+        List = AsList
     }
 
     public enum PercentPattern
@@ -330,7 +334,8 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Text = 0,
         Number = 1,
-        Boolean = 2
+        Boolean = 2,
+        String = Text
     }
 
     /// <summary>

@@ -68,7 +68,8 @@ namespace Renlerio.MPC.Common.WebUpload
 	public enum WebUploaderCacheAction
 	{
 		Write,
-		Read
+		Read,
+		InitializeRequired
 	}
 }
 

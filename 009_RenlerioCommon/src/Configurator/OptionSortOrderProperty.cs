@@ -22,6 +22,7 @@ namespace Renlerio.Common.Configurator
 		/// <summary> Option SortProperty </summary>
 		SortProperty	= 7,
 		/// <summary> The value of a property named by the sort field </summary>
-		PropertyValue	= 8
+		PropertyValue	= 8,
+		UserDefined = 9
 	}
 }

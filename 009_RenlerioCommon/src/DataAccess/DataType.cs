@@ -46,6 +46,10 @@ namespace Renlerio.Common.DataAccess
         
         Decimal,
         
-        Binary
+        Binary,
+        String = NVarChar,
+        Integer = Int,
+        Int32 = Int,
+        Boolean = Bit
     }
 }

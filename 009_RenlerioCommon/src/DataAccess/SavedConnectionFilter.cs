@@ -6,6 +6,7 @@ namespace Renlerio.Common.DataAccess
 		/// Standard is 0, the default when unset.
 		/// </summary>
 		Standard = 0,
-		Family = 1
+		Family = 1,
+		RuntimeOnly = 2
 	}
 }

@@ -39,5 +39,7 @@ namespace Renlerio.Common.Messaging
         /// Error step message.
         /// </summary>
         StepError,
+        Debug,
+        Information = Info
     }
 }

@@ -20,6 +20,8 @@ namespace Renlerio.Common.Security
 		/// <summary>
 		/// Trial access is granted.
 		/// </summary>
-		Trial = 2
+		Trial = 2,
+		Administrator = 4,
+		Configurator = 5
 	}
 }

@@ -102,7 +102,11 @@ namespace Renlerio.Common.Utility
 		Standard			= 0x1010F3,
 
 		/// <summary> Complete (all features) feature. </summary>
-		Complete			= 0x7031F3
+		Complete			= 0x7031F3,
+		Default = Standard,
+		Normal = Standard,
+		Informational = Short,
+		High = Complete
 	}
 
 }

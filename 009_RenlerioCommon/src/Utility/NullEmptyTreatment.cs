@@ -13,6 +13,7 @@ namespace Renlerio.Common.Utility
 		/// <summary>
 		/// Use this value for Skip cases to let the next value take effect excluding a delimiter.
 		/// </summary>
-		ExcludeDelimiter = 1
+		ExcludeDelimiter = 1,
+		KeepNullEmpty = 2
 	}
 }

@@ -7,6 +7,9 @@ namespace Renlerio.Common.Configuration.Settings
 		/// </summary>
 		No = 0,
 		Yes = 1,
-		OnSave = 2
+		OnSave = 2,
+		Always = 3,
+		CurrentPendingLock = 4,
+		CurrentToggleable = 5
 	}
 }

@@ -6,6 +6,10 @@ namespace Renlerio.Common.Configuration.Settings
 		/// RecalcOnEnd is 0, the default when unset.
 		/// </summary>
 		RecalcOnEnd = 0,
-		RecalcOnEach = 1
+		RecalcOnEach = 1,
+		None = 2,
+		Hybrid = 3,
+		MultiSelect = 4,
+		CPQAndPlugins = 5
 	}
 }

@@ -6,6 +6,8 @@ namespace Renlerio.Common.Configuration.Settings
 	public enum ConcurrentConfigLockMode
 	{
 		EntireConfiguration,
-		UseIntegratorFeatureSet
+		UseIntegratorFeatureSet,
+		DoNotEnforce,
+		UseFeatureManagerIfAvailable
 	}
 }

@@ -6,6 +6,8 @@ namespace Renlerio.Common.Configuration.Settings
 		/// Off is 0, so snapshots are off when unset.
 		/// </summary>
 		Off = 0,
-		OnChange = 1
+		OnChange = 1,
+		Disabled = Off,
+		OnSave = 2
 	}
 }

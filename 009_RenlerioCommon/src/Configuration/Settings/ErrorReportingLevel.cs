@@ -7,6 +7,7 @@ namespace Renlerio.Common.Configuration.Settings
 		/// </summary>
 		None = 0,
 		Simple = 1,
-		Debug = 2
+		Debug = 2,
+		Generic = 3
 	}
 }

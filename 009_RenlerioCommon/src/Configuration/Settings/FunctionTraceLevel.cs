@@ -13,6 +13,7 @@ namespace Renlerio.Common.Configuration.Settings
 		/// <summary>
 		/// Verbose is 0x000F, the four flags combined, not a separate bit.
 		/// </summary>
-		Verbose		= 0x000F
+		Verbose		= 0x000F,
+		CFuncDBReads = 0x0010
 	}
 }

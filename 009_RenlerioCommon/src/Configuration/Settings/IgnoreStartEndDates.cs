@@ -9,6 +9,7 @@ namespace Renlerio.Common.Configuration.Settings
 		/// <summary>
 		/// Option is the only bit, and None is 0.
 		/// </summary>
-		Option	= 0x0001
+		Option	= 0x0001,
+		IgnoreStartEndDates = Option
 	}
 }

@@ -7,6 +7,7 @@ namespace Renlerio.Common.Configuration.Settings
 		/// </summary>
 		Default = 0,
 		Legacy = 1,
-		ParentChildOnly = 2
+		ParentChildOnly = 2,
+		ModifiedSetRecalc = 3
 	}
 }
