@@ -93,6 +93,10 @@ namespace Renlerio.Core.Mpc.DataAccess
         /// <summary>
         /// BigInt type.
         /// </summary>
-        BigInt
+        BigInt,
+        String = NVarChar,
+        Integer = Int,
+        Int32 = Int,
+        Boolean = Bit
     }
 }

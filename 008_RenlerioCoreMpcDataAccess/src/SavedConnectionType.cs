@@ -53,6 +53,8 @@ namespace Renlerio.Core.Mpc.DataAccess
         /// <summary>
         /// Renlerio Salesforce Web Service connection
         /// </summary>
-        Special_RenlerioSalesforceSvc = 8
+        Special_RenlerioSalesforceSvc = 8,
+        PublishDatabase = Special_WebConfigDb,
+        MSCRM = Special_MSCrmDb
     }
 }

@@ -13,5 +13,21 @@ namespace Renlerio.Common
             if (value.CompareTo(max) > 0) return max;
             return value;
         }
+
+        /// <summary>
+        /// Column i of the record as text; null for a database null.
+        /// </summary>
+        public static string DrGetString(this System.Data.IDataRecord dr, int i)
+        {
+            return dr.IsDBNull(i) ? null : Convert.ToString(dr.GetValue(i), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Column i of the record as a decimal; defaultValue for a database null.
+        /// </summary>
+        public static decimal DrGetDecimal(this System.Data.IDataRecord dr, int i, decimal defaultValue)
+        {
+            return dr.IsDBNull(i) ? defaultValue : Convert.ToDecimal(dr.GetValue(i), System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -37,6 +37,20 @@ namespace Renlerio.Common.Configuration
 
 		#region Public Properties
 
+		/// <summary>
+		/// How a model is warmed when the cache is preloaded.
+		/// </summary>
+		public enum SeriesCacheType
+		{
+			Category,
+			ConfigVsrManager
+		}
+
+		public static SeriesCacheType CacheType
+		{
+			get { return Impl.Instance.CacheType; }
+		}
+
 		public static bool IsCacheDisabled
 		{
 			get { return Impl.Instance.IsCacheDisabled; }
@@ -134,6 +148,7 @@ namespace Renlerio.Common.Configuration
 			}
 
 			public bool IsCacheDisabled { get; private set; }
+			public SeriesCacheType CacheType { get; set; }
 			public string CacheXml { get;  set; }
 
 			public int KeepAliveInterval { get; set; }
@@ -185,6 +200,8 @@ namespace Renlerio.Common.Configuration
 							string value = reader.Value;
 							if ("disableCache" == name)
 								IsCacheDisabled = bool.Parse(value);
+							else if ("cacheType" == name)
+								CacheType = (SeriesCacheType)Enum.Parse(typeof(SeriesCacheType), value, true);
 							else if ("keepAliveInterval" == name)
 								KeepAliveInterval = int.Parse(value);
 							else if ("keepAliveUrl" == name)

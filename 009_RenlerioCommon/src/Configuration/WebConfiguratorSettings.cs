@@ -97,6 +97,16 @@ namespace Renlerio.Common.Configuration
 			get { return WebConfiguratorSettingsImpl.Instance.LogMasterCacheActivity; }
 		}
 
+		public static bool PerfMeasureIsEnabled
+		{
+			get { return WebConfiguratorSettingsImpl.Instance.PerfMeasureIsEnabled; }
+		}
+
+		public static bool PerfMeasureForceGarbageCollection
+		{
+			get { return WebConfiguratorSettingsImpl.Instance.PerfMeasureForceGarbageCollection; }
+		}
+
 		public static CustomTooltipSupport CustomTooltipSupport
 		{
 			get { return WebConfiguratorSettingsImpl.Instance.CustomTooltipSupport; }
@@ -166,6 +176,12 @@ namespace Renlerio.Common.Configuration
 
 			[XmlElement("logMasterCacheActivity")]
 			public bool LogMasterCacheActivity { get; set; }
+
+			[XmlElement("perfMeasureIsEnabled")]
+			public bool PerfMeasureIsEnabled { get; set; }
+
+			[XmlElement("perfMeasureForceGarbageCollection")]
+			public bool PerfMeasureForceGarbageCollection { get; set; }
 
 			#endregion
 

@@ -46,10 +46,6 @@ namespace Renlerio.Common.DataAccess
         
         Decimal,
         
-        Binary,
-        String = NVarChar,
-        Integer = Int,
-        Int32 = Int,
-        Boolean = Bit
+        Binary
     }
 }

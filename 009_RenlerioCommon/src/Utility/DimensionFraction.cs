@@ -12,7 +12,9 @@ namespace Renlerio.Common.Utility
 		/// <summary>
 		/// A given denominator is provided and used.
 		/// </summary>
-		GivenDenominator = 1
+		GivenDenominator = 1,
+		Auto = GivenPrecision,
+		Halves = GivenDenominator
 	}
 
 	/// <summary>
@@ -26,7 +28,8 @@ namespace Renlerio.Common.Utility
 		/// </summary>
 		Improper,
 
-		Mixed
+		Mixed,
+		Decimal
 	}
 
 }

@@ -833,6 +833,14 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        /// <summary>
+        /// Named levels for WriteDiagIf; Applic is the application-wide level, logged at 1 and above.
+        /// </summary>
+        public static class DiagLevelType
+        {
+            public const int Applic = 1;
+        }
+
         private static bool logDiag(int requiredLevel)
         {
             // An entry is written when the configured level is at least the required level. For

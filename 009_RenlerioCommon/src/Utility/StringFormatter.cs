@@ -26,7 +26,10 @@ namespace Renlerio.Common.Utility {
             CropElementName,
             SmartCrop,
             SmartCropThreshold,
-            Style
+            Style,
+            NotSpecified = None,
+            CropToArea = CropArea,
+            CropToElement = CropElementName
         }
         public const string HtmlElementTag_Img  = "img";
         public const string HtmlElementTag_A    = "a";

@@ -730,6 +730,14 @@ namespace Renlerio.Common.Configuration.Settings
             }
         }
 
+        /// <summary>
+        /// Drops the session's own settings object, so the next read of User rebuilds it.
+        /// </summary>
+        public static void InvalidateUserConfiguration()
+        {
+            System.Web.HttpContext.Current?.Session?.Remove(SettingsConfigFileName);
+        }
+
         public static SiteSettings Site
         {
             get { return User.Site; }

@@ -90,6 +90,47 @@ namespace Renlerio.Core.Utility.Xml
                 doc.Save(writer);
         }
 
+        /// <summary>
+        /// The XML indented for reading. Text that does not parse is returned as it is, unless
+        /// throwOnError is set.
+        /// </summary>
+        public static string FormatXml(string xml, bool throwOnError)
+        {
+            if (string.IsNullOrEmpty(xml)) return xml;
+            var doc = new XmlDocument();
+            try
+            {
+                doc.LoadXml(xml);
+            }
+            catch (XmlException) when (!throwOnError)
+            {
+                return xml;
+            }
+            return FormatXml(doc, throwOnError);
+        }
+
+        public static string FormatXml(string xml) => FormatXml(xml, false);
+
+        public static string FormatXml(XmlDocument doc, bool throwOnError)
+        {
+            var sb = new StringBuilder();
+            using (var writer = XmlWriter.Create(sb, new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true }))
+                doc.Save(writer);
+            return sb.ToString();
+        }
+
+        /// <summary> Sets the attribute on an element node, adding it when missing. </summary>
+        public static void SetAttributeValue(XmlNode node, string name, string value)
+        {
+            var attr = node.Attributes[name];
+            if (attr == null)
+            {
+                attr = node.OwnerDocument.CreateAttribute(name);
+                node.Attributes.Append(attr);
+            }
+            attr.Value = value;
+        }
+
         /// <summary> Escapes the five XML special characters (&amp; &lt; &gt; &quot; &apos;). </summary>
         public static string XmlEncode(string value)
         {
