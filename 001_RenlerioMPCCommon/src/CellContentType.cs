@@ -8,5 +8,8 @@ namespace Renlerio.MPC.Common
         Formula = 0,
 
         Literal = 1,
+
+        /// <summary>A cell written with its value and no formula (same byte as Literal).</summary>
+        ValueOnly = Literal,
     }
 }

@@ -1,11 +1,6 @@
 using System.Collections.Generic;
-using Renlerio.MPC.Common.Core.DataAccess.PubSet;
-using Renlerio.MPC.Common.DebugInfo;
-using Renlerio.MPC.Common.Services;
 using Renlerio.MPC.Common.StateManagement;
 using System.Diagnostics.CodeAnalysis;
-using Renlerio.MPC.Common.ActionHandlers;
-using Renlerio.MPC.Common.DataObject.Definitions;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Microsoft.Extensions.DependencyInjection;
 using Renlerio.Common;

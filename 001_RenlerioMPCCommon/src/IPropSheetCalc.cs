@@ -6,7 +6,7 @@ namespace Renlerio.MPC.Common
 	using Renlerio.Core.Mpc.DataAccess;
 	using Renlerio.Core.Mpc.DataAccess.Identifiers;
 	using Renlerio.Common;
-	using PropSheet;
+	using static PropSheet;
 
 	/// <summary>
 	/// Contract for the calculation sheet: a grid addressed by row r and column c that holds

@@ -16,26 +16,20 @@ using System.Data.OleDb;
 using Renlerio.Common.AbstractDataTypes.Graphs;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Messaging;
-using Renlerio.Common.PObjTools;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Mpc.DataAccess.OleDb;
-using Renlerio.Core.Rest.Models.Client.MetaData;
 using Renlerio.Core.Utility;
-using Renlerio.Core.Utility.Constraints;
 using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.Core.Utility.Globalization;
 using Renlerio.Core.Utility.Xml;
 using Renlerio.Imaging.Lib;
 using Renlerio.MPC.Common.CalcEngine;
-using Renlerio.MPC.Common.ConfigurationExtensionMetadata;
-using Renlerio.MPC.Common.ConfigurationMetadata.FieldResolvers;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.ExtensionQueries;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.PropSheetAbstractions;
-using Renlerio.MPC.Common.RuleFormulas;
 using Renlerio.MPC.Common.Utility;
 using FarPoint.CalcEngine;
 using FarPoint.Web.Spread;
@@ -432,7 +426,7 @@ namespace Renlerio.MPC.Common
         /// <returns>True if the file has been saved (or overwritten) or False if it has failed to be saved.</returns>
         public static bool SaveToExcel(PropSheet propSheet, string fileName)
         {
-            return PropSheetUtil.SaveExcel(propSheet, fileName, saveValues: true);
+            return PropSheetUtil.SaveExcel(propSheet, fileName, emitFormulas: false);
         }
 
         /// <summary>

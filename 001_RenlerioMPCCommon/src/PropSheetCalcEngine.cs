@@ -23,7 +23,6 @@ using Newtonsoft.Json;
 using static Renlerio.Core.Utility.Diagnostics.Diag;
 using category_row_info = System.ValueTuple<string, bool>;
 using prop_ref = Renlerio.CalcEngine.PropertyReference;
-using PositionReference = Renlerio.MPC.Common.PropSheet.PositionReference;
 using NamedPropertyInfo = System.ValueTuple<string, string, string>;
 using RuleFlagPropRow = System.ValueTuple<int, int, object>;
 using RuleFlagPropRowInfo = System.ValueTuple<int, Renlerio.MPC.Common.CalcEngine.RuleFlagRowInfo>;
@@ -35,7 +34,6 @@ using rule_formula_info = System.ValueTuple<string,string,System.Collections.Gen
 using rule_flag_info = System.ValueTuple<string,((string,string,string), object)[],string>;
 using sheet_pos_info = System.ValueTuple<int,int,string,string[]>;
 using FarPoint.Web.Spread.Model;
-using Renlerio.Common.Channels.Rules;
 #pragma warning disable CS0649
 
 namespace Renlerio.MPC.Common
@@ -438,7 +436,7 @@ namespace Renlerio.MPC.Common
 				cols = 1;
 
 			int row = _dataAdapter.GetRow(propertyReference);
-			return new BasicCalcReference(row, 1, 3, cols, GetCellValue_wrapped);
+			return new BasicCalcReference(row, 3, 1, cols, GetCellValue_wrapped);
 		}
 
 		public override bool IsPropSheetError(object val) => IsPropSheetErrorImpl(val);
@@ -465,11 +463,11 @@ namespace Renlerio.MPC.Common
 		#endregion SpreadSheet API: protected override bool HasOverrideValue_wrapped ----------------
 
 		#region SpreadSheet API: protected override ColumnData updateCellAccordingToFlags_wrapped	----------------
-		protected override void updateCellAccordingToFlags_wrapped(int r, int c, Func<object> rawValueFunc, Func<object> formulaValueFunc, (bool IsResettable, bool IsNotifyEvalSide, bool IsOverridable) flags)
+		protected override void updateCellAccordingToFlags_wrapped(int r, int c, Func<object> rawValueFunc, Func<object> formulaValueFunc, (bool clearOnHide, bool notifyEval, bool overridable) flags)
 		{
 			// For a notify-eval cell, the value is stored under a separate property id derived
 			// from the row's property key. It is not stored under the cell's own property.
-			if (flags.IsNotifyEvalSide)
+			if (flags.notifyEval)
 			{
 				//===  If notifyEval is used instead of defining a property flow from C#, we actually need to make a new property for it, isolated as we are  ===#
 				//===  handling these here instead of through a normal property declaration or formula, as is done in the original spreadsheet engine  ===#
@@ -478,7 +476,7 @@ namespace Renlerio.MPC.Common
 
 				setProperty(selectionPath, rawValueFunc());
 			}
-			else if (flags.IsOverridable)
+			else if (flags.overridable)
 			{
 				throw new NotImplementedException("overridable is not yet supported in CalcEngine");
 			}

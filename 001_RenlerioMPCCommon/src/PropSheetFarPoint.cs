@@ -5,7 +5,6 @@ using System.Linq;
 using Renlerio.Common.AbstractDataTypes.Graphs;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.CalcEngine;
-using Renlerio.MPC.Common.CalcEngine.DataSources;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.PropSheetAbstractions;
 using Renlerio.MPC.Common.StateManagement;
@@ -506,15 +505,15 @@ namespace Renlerio.MPC.Common
             , int                               c
             , System.Func<object>               rawValueFunc
             , System.Func<object>               formulaValueFunc
-            , (bool IsClearedOnHide, bool IsNotifiedOnHide, bool ForceEval) flags
+            , (bool clearOnHide, bool notifyEval, bool overridable) flags
         )
         {
-            // With ForceEval, clear-on-hide rows get their IF tail rewritten, and all other rows
+            // For overridable rows, clear-on-hide rows get their IF tail rewritten, and all other rows
             // are overwritten directly. Without it, only rows that are neither cleared nor
             // notified on hide get a direct write.
-            if (flags.ForceEval)
+            if (flags.overridable)
             {
-                if (flags.IsClearedOnHide)
+                if (flags.clearOnHide)
                 {
                     SetCellFormula(r, c, RewriteFormula(GetCellFormula(r, c), formulaValueFunc, true, false));
                 }
@@ -525,13 +524,13 @@ namespace Renlerio.MPC.Common
             }
             else
             {
-                if (!(flags.IsClearedOnHide || flags.IsNotifiedOnHide))
+                if (!(flags.clearOnHide || flags.notifyEval))
                 {
                     updateCellDirectly(r, c, rawValueFunc, formulaValueFunc);
                 }
                 else
                 {
-                    SetCellFormula(r, c, RewriteFormula(GetCellFormula(r, c), formulaValueFunc, flags.IsClearedOnHide, flags.IsNotifiedOnHide));
+                    SetCellFormula(r, c, RewriteFormula(GetCellFormula(r, c), formulaValueFunc, flags.clearOnHide, flags.notifyEval));
                 }
             }
         }

@@ -11,9 +11,7 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.ExtensionQueries;
-using Renlerio.MPC.Common.NumberRange;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.Template;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Renlerio.Common.Collections;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Rules;
 

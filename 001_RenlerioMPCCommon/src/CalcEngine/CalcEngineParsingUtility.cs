@@ -1,5 +1,4 @@
 using Renlerio.CalcEngine.Formulas;
-using Renlerio.CalcEngine.Functions.Custom;
 using Renlerio.CalcEngine.Parsing;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
@@ -8,16 +7,10 @@ using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
-using Renlerio.MPC.Common.CalcEngine.Context;
-using Renlerio.MPC.Common.UdfConfiguration.ChildConfigurations;
 
 namespace Renlerio.MPC.Common.CalcEngine
 {
     using Renlerio.CalcEngine.Context;
-    using Renlerio.MPC.Common.DataAccess.Data;
-    using Renlerio.MPC.Common.DataAccess.Runtime.Session;
-    using Renlerio.MPC.Common.Runtime.Session;
-    using Renlerio.MPC.Common.SalesPortal.Line;
     using FarPoint.CalcEngine;
     using System.Text.RegularExpressions;
 

@@ -3,7 +3,6 @@ using Renlerio.CalcEngine.Formulas;
 using Renlerio.CalcEngine.Formulas.Parsing;
 using Renlerio.CalcEngine.Utilities;
 using Renlerio.Core.Utility;
-using Renlerio.MPC.Common.DataAccess.DVO;
 using Renlerio.MPC.Common.Utility;
 using System;
 using System.Collections.Generic;

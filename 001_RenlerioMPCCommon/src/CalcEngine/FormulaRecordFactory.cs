@@ -7,7 +7,6 @@ using Renlerio.CalcEngine.Context;
 using Renlerio.Common.Configuration;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Diagnostics;
-using Renlerio.MPC.Common.PerfMeasure;
 using Renlerio.MPC.Common.StateManagement;
 
 namespace Renlerio.MPC.Common.CalcEngine
@@ -43,7 +42,7 @@ namespace Renlerio.MPC.Common.CalcEngine
             // set of form: {(CatId,PropId,FormulaId)}
             // as property fields can be repeated (with different aliases), we distinct the set
             var formulaUsages = formulaCache.FormulaUsages
-                .Distinct(f => new z<string, string, string>(f.FormulaId, f.CatId, f.PropId))
+                .Distinct(f => (f.FormulaId, f.CatId, f.PropId))
                 .GroupBy(x => x.FormulaId);
 
             Spew.WriteLine(() => formulaUsagesToString(formulaUsages));

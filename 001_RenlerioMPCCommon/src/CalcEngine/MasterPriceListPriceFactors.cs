@@ -1,4 +1,3 @@
-using Renlerio.Core.Utility.Text;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 

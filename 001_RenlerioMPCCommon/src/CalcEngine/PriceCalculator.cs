@@ -1,6 +1,5 @@
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.Core.Utility.Text;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 

@@ -5,27 +5,9 @@ using Renlerio.CalcEngine;
 using Renlerio.CalcEngine.Data;
 using Renlerio.CalcEngine.Values;
 using Renlerio.Common;
-using Renlerio.Core.Extensions.Collections.Generic;
 using Renlerio.Core.Utility;
-using Renlerio.Imaging.Lib.Library.Parts;
-using Renlerio.MPC.Common.BusinessTier.Adapters.PromptHandler;
-using Renlerio.MPC.Common.BusinessTier.Adapters.RuleHandler;
-using Renlerio.MPC.Common.BusinessTier.Adapters.ValueSelectionHandler;
-using Renlerio.MPC.Common.BusinessTier.RuleEngine;
-using Renlerio.MPC.Common.CalcEngine.Handlers;
-using Renlerio.MPC.Common.CalcEngine.Monitoring;
-using Renlerio.MPC.Common.CalcEngine.State;
-using Renlerio.MPC.Common.CalcEngine.Util;
-using Renlerio.MPC.Common.Caching;
-using Renlerio.MPC.Common.Caching.ImageLib;
-using Renlerio.MPC.Common.CalcEngine.Information;
-using Renlerio.MPC.Common.Caching.Information;
-using Renlerio.MPC.Common.DataAccess.DataAccessObjects.ModelDefinition;
 using Renlerio.MPC.Common.RuntimeExtensibility.Plugin;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.Util;
-using Renlerio.Imaging.Lib.Library.Operations;
-using Renlerio.MPC.Common.CalcEngine.Drawing.SymbolHandlers;
 
 namespace Renlerio.MPC.Common.CalcEngine
 {

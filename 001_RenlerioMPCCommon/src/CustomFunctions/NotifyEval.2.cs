@@ -1,6 +1,5 @@
 using Renlerio.CalcEngine;
 using Renlerio.MPC.Common.BoolExprParser;
-using Renlerio.MPC.Common.Log;
 using Renlerio.MPC.Common.Properties;
 
 namespace Renlerio.MPC.Common.CustomFunctions

@@ -1,5 +1,4 @@
 using Renlerio.Common.DataAccess;
-using Renlerio.Core.DataAccess;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
 using System;

@@ -3,7 +3,6 @@ using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.DAL.Models;
 using System.Linq;
 using Renlerio.MPC.Common.DAL.Services;
-using Renlerio.MPC.Common.Debugging;
 using Renlerio.MPC.Common.DAL.Interfaces;
 using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.MPC.Common.Utility;
