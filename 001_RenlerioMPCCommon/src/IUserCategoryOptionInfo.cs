@@ -6,6 +6,7 @@ namespace Renlerio.MPC.Common
 	using Renlerio.Common;
 	using Renlerio.Core.Mpc.DataAccess.Identifiers;
 	using Renlerio.Core.Utility;
+	using Renlerio.MPC.Common.CalcEngine;
 	using Renlerio.MPC.Common.Rules;
 	using Renlerio.MPC.Common.StateManagement;
 	/// <summary>

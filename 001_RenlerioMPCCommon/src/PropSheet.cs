@@ -36,7 +36,6 @@ using FarPoint.Web.Spread;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using Currency = Renlerio.Common.AbstractDataTypes.Units.Currency;
 using Renlerio.RegexLib.WebConfig;
 
 namespace Renlerio.MPC.Common

@@ -166,6 +166,38 @@ namespace Renlerio.MPC.Common
 		);
 
 		// ------------------------------------------
+		// Row flags: the names the property sheet reads a row's flags cell by. They are the bits
+		// above, so sheets compiled before these names keep their meaning.
+
+		public const long RowPropertyText = Text;
+		public const long RowPropertyNum = Number;
+		public const long RowPropertyBool = Boolean;
+		public const long RowPropertyDate = DateOnly;
+		public const long RowPropertyTime = TimeOnly;
+		public const long RowPropertyTimespanDays = DateTime;
+		public const long RowPropertyMask = RowPropertyText | RowPropertyNum | RowPropertyBool | RowPropertyDate | RowPropertyTime | RowPropertyTimespanDays;
+		public const long RowPropertyCore = IsProperty;				// A property row (as opposed to a category header or a state row)
+		public const long RowCatProperty = IsCategory;				// A category header row
+		public const long RowHasCR = SrcInput;						// The client can enter a value
+		public const long RowTimeZoneIndependent = TimeZoneIndependent;
+		public const long RowIsNullable = AllowNulls;
+		public const long RowHasError = ErrorFormula;				// An error state row follows
+		public const long RowHasDynamicQuery = DynamicQuery;		// A dynamic list/query state row follows
+		public const long RowHasChildConfigurationTrigger = ChildConfigTrigger;
+		public const long RowHasNotify = NotifyEval;
+		public const long RowHasRuleFlag = AffectsRuleFlag;
+
+		/// <summary>
+		/// Flags without an older bit take the bits above InputSyncCondition (54 upwards).
+		/// </summary>
+		public const long IgnorePropertyChange = 18014398509481984;	// Changes of the value don't run the application rules (bit 54)
+		public const long TouchOnEnter = 36028797018963968;			// Compile-time mark of a row already visited (bit 55)
+		public const long RowCase3PropertyText = 72057594037927936;	// Always-tracked text property kept once, at the value column (bit 56)
+		public const long CanMakeConstant = 144115188075855872;		// A configuration may turn the value into a constant (bit 57)
+		public const long CalculatedByList = 288230376151711744;	// The value is set by its list (bit 58)
+		public const long ReadOnlyAfterQuote = 576460752303423488;	// Read-only once the configuration is quoted (bit 59)
+
+		// ------------------------------------------
 		// Machine Element Flags
 
 		public static string[] Descriptions =

@@ -234,17 +234,17 @@ namespace Renlerio.MPC.Common.CalcEngine
 		public IEnumerable<string> GetRuleFlagOptionIds() => _ruleFlagOptionIds;
 		public IEnumerable<string> GetRuleFlagOptionIds(UserCategory category) => _rowsToRuleFlagPropsLookup.GetOptionIdsForCategory(category);
 
-		public IEnumerable<(int row, int col, object value)> GetRuleFlagPropInitValues() => _ruleFlagPropInitValues;
+		public IEnumerable<(int row, int column, object initializer)> GetRuleFlagPropInitValues() => _ruleFlagPropInitValues;
 
 		public IEnumerable<(int row, RuleFlagRowInfo rowInfo)> GetRuleFlagPropertyRowInfos() => _rowsToRuleFlagPropsLookup.GetInfos();
-		public (string layout, string part, string userCat)? GetRuleFlagPropertyInfo(int row, int column)
+		public (string categoryId, string propId, string runtimeId)? GetRuleFlagPropertyInfo(int row, int column)
 		{
 			return _rowsToRuleFlagPropsLookup.GetInfo(row, column);
 		}
 
 		public IEnumerable<string> GetRuntimeCategories() => _runtimeCatIds;
 
-		public bool IsCategoryRow(int row, out (string CatID, bool aggCatTrigger) catInfo) => _rowsToCatIds.TryGetValue(row, out catInfo);
+		public bool IsCategoryRow(int row, out (string catId, bool hasFormula) catInfo) => _rowsToCatIds.TryGetValue(row, out catInfo);
 		public bool IsCategoryFormulaRow(int row) => _runtimeCatFormulaRows.Contains(row);
 
 		/// <summary>

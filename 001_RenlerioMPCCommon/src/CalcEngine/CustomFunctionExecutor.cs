@@ -149,22 +149,22 @@ namespace Renlerio.MPC.Common.CalcEngine
         }
 
         /// <summary>
-        /// Names are matched without regard to case, and Add throws on a duplicate. Registering
-        /// "Foo" after "FOO" fails, and a failure on the second Add leaves the lookup entry in
-        /// place.
+        /// Names are matched without regard to case. The executor is kept per series while each
+        /// property sheet registers its own functions, so a later registration of a name replaces
+        /// the earlier one, as SetPropSheet replaces the sheet.
         /// </summary>
         public void Register(CustomFunction customFunction)
         {
-            _customFunctionLookup.Add(customFunction.Name, customFunction);
+            _customFunctionLookup[customFunction.Name] = customFunction;
             // The adapter and context are discarded; a CustomFunction only receives the arguments.
-            _functions.Add(customFunction.Name, (_, context, args) => customFunction.Evaluate(args));
+            _functions[customFunction.Name] = (_, context, args) => customFunction.Evaluate(args);
         }
 
         public void Register(string name, Func<IConfigDataAdapter, ExternalFunctionContext, object[], object> func)
         {
             // Functions registered this way get no entry in the custom lookup, so GetArgumentType
             // returns null for them and GetCustomFunctionByName throws.
-            _functions.Add(name, func);
+            _functions[name] = func;
         }
 
         public CustomFunction GetCustomFunctionByName(string name)

@@ -7,6 +7,17 @@ namespace Renlerio.MPC.Common.CalcEngine
 {
 	internal partial class PriceCalculator : PriceCalculatorBase
 	{
+		/// <summary>
+		/// Prices come in the price list's currency; when the runtime currency differs they are
+		/// converted through the default currency, with the factors resolved on each call.
+		/// </summary>
+		public PriceCalculator(UserCategoryOptionInfo ucoi, UserState userState)
+			: base(ucoi, 0.0m, userState)
+		{
+			if (CurrencyConversionRequired)
+				ConvCurrency = v => v * CalcPriceListToDefaultConversion() * CalcDefaultToRuntimeConversion();
+		}
+
 		public override decimal Calc(decimal price, PriceFactors priceFactors = null)
 		{
 			// recall, a zero price is a valid value

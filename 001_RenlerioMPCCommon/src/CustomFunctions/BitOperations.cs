@@ -20,6 +20,9 @@ namespace Renlerio.MPC.Common.CustomFunctions
             return ~val;
         }
 
+        // NOT takes one operand; the second is not used.
+        protected override int GetOperationResult(int value1, int value2) => ~value1;
+
         /// <summary>
         /// The function name is the class name in upper case, e.g. "BITNOT".
         /// </summary>
