@@ -11,9 +11,7 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.ExtensionQueries;
-using Renlerio.MPC.Common.NumberRange;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.Template;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
 
@@ -872,7 +870,7 @@ WHERE ( op.PublishSetID = {2} AND cp.PublishSetID = {3} )
         /// </summary>
         /// <param name="onlyReInitOnLoadProps"></param>
         /// <param name="propertiesToIgnore"></param>
-        public void InitCalculatedPropertiesToDefaults(bool onlyReInitOnLoadProps, HashSet<(string CatId, string PropId)> propertiesToIgnore = null)
+        public void InitCalculatedPropertiesToDefaults(bool onlyReInitOnLoadProps, HashSet<(string catId, string propId)> propertiesToIgnore = null)
         {
             CompatEngine engine = Category.CompatEngine;
             IPropSheetCalc fps = engine.Fps;
