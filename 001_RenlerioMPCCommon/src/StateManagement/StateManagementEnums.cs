@@ -50,6 +50,7 @@ namespace Renlerio.MPC.Common.StateManagement
     public enum CategoryUsage
     {
         Empty = 0,
+        None = 0,
         LineItem = 76,
         Material = 77,
         Assembly = 65,

@@ -1,6 +1,7 @@
 using System;
+using Renlerio.Common.Utility;
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
 	/// <summary>
 	/// A 64-bit set of flags read from a cell or column value (any value convertible to a whole

@@ -1,7 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
+using Renlerio.Common.Utility;
 
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
     /// <summary>
     /// All operations take the value by ref and write the result back, so every overload also
@@ -807,7 +808,7 @@ namespace Renlerio.Common.Utility
             return (value & bits) == bits;
         }
 
-        public static bool IsSet(ref int value, int bits)
+        public static bool IsSet(ref this int value, int bits)
         {
             return (value & bits) == bits;
         }

@@ -23,6 +23,16 @@ namespace Renlerio.Common.Utility {
             return value.ToString("yyyy-MM-ddTHH:mm:ss.fff");
         }
 
+        /// <summary>
+        /// Rounds the value to the nearest multiple of the interval (ticks counted from
+        /// DateTime.MinValue; halves round up), keeping its Kind.
+        /// </summary>
+        public static DateTime Round(this DateTime value, TimeSpan interval) {
+            if (interval.Ticks <= 0) return value;
+            long ticks = (value.Ticks + interval.Ticks / 2) / interval.Ticks * interval.Ticks;
+            return new DateTime(ticks, value.Kind);
+        }
+
     }
 
 }

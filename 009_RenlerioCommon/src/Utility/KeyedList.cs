@@ -32,6 +32,19 @@ namespace Renlerio.Core.Utility.Collections {
             return true;
         }
 
+        /// <summary>
+        /// Removes the item with the given key; false when no item has it.
+        /// </summary>
+        public bool Remove(string key) {
+            if (!_dict.Remove(key)) {
+                return false;
+            }
+            int index = _keys.FindIndex(k => string.Equals(k, key, StringComparison.OrdinalIgnoreCase));
+            _keys.RemoveAt(index);
+            _values.RemoveAt(index);
+            return true;
+        }
+
         #region Getters
 
         public int Count {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Common.BoolExprParser.Visitors

@@ -195,7 +195,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel
 		{
 			// A null selection makes it a category-level static property; otherwise it is attached
 			// to the selection.
-			var property = selection == null ? AssignProperty(new StaticProperty(this) { Id = propertyId, Value = value })
+			var property = selection == null ? (PropertyBase)AssignProperty(new StaticProperty(this) { Id = propertyId, Value = value })
 				: selection.AssignProperty(new SelectionProperty(selection) { Id = propertyId, Value = value });
 			_properties.Add(propertyId);
 			return property;

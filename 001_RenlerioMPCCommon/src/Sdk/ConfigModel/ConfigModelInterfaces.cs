@@ -192,7 +192,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel
         /// <summary>
         /// Each pair couples a column with that option's value.
         /// </summary>
-        IEnumerable<(string, string)> OptionValues(string optionId);
+        IEnumerable<(string columnName, string value)> OptionValues(string optionId);
         IEnumerable<string> RawOptionValues(string optionId);
 
         /// <summary>

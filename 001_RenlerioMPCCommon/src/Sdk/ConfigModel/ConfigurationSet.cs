@@ -1,9 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using Renlerio.Common.Configurator;
-using Renlerio.Core.Rest;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.Core.Utility.NamedValues;
 using Renlerio.MPC.Common.Sdk.ConfigModel.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

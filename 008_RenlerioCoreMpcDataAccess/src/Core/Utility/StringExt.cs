@@ -67,7 +67,7 @@ namespace Renlerio.Core.Utility
         /// <remarks>
         /// <para>This method performs a linquistic, case-insensitive string comparison.</para>
         /// </remarks>
-        public static bool StartsWith(string source, string value, int startIndex)
+        public static bool StartsWith(this string source, string value, int startIndex)
         {
             if (startIndex == 0) return StartsWith(source, value);
 

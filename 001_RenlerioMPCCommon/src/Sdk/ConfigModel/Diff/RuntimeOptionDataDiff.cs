@@ -49,7 +49,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.Diff {
             return rod.HasOption(optionId);
         }
 
-        IEnumerable<(string column, string value)> IRuntimeOptionData.OptionValues(string optionId) {
+        IEnumerable<(string columnName, string value)> IRuntimeOptionData.OptionValues(string optionId) {
             return rod.OptionValues(optionId);
         }
 

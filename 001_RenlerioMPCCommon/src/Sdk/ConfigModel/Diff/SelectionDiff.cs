@@ -276,7 +276,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.Diff
                 && _selection1.PropertyCount != _selection2.PropertyCount
 
                 // if we still don't have an answer, next check the Configuration Property Diffs
-                || scope.HasFlag(IncludeScope.Property) && _properties.Any(x => x.IsChanged(scope, opt))
+                || scope.HasFlag(IncludeScope.Property) && _properties.Values.Any(x => x.IsChanged(scope, opt))
 
                 // if we still don't have an answer, next check the Child Configs
                 || ChildConfig?.Diff.IsChanged(scope, opt) == true

@@ -48,6 +48,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.IO
         DoNotIncrementRevision = 1 << 7,
         ExcludeRuntimeOnlyProps = 1 << 8,
         PreserveLockState = 1 << 9,
+        AllowTables = 1 << 10,
         /// <summary>
         /// Snapshot = GenerateRids | PreserveLockState = 4 | 512 = 516.
         /// </summary>

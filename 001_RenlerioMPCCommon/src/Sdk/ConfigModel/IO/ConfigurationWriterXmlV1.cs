@@ -144,7 +144,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.IO
                 throw new System.Exception("Model Id is unassigned.");
             if (config.PriceListId < 0)
                 throw new System.Exception("Price List Id is unassigned.");
-            if (config.LockState != LockState.NotLocked && config.IsDraft)
+            if (config.LockState != ConfigLockState.None && config.IsDraft)
                 throw new System.Exception("A configuration cannot be both locked and in a draft state.");
         }
 
@@ -211,7 +211,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.IO
                     }
                     // Locked takes precedence over draft, and validateConfiguration already
                     // rejects having both. islocked holds the numeric LockState value.
-                    if (config.LockState != LockState.NotLocked) {
+                    if (config.LockState != ConfigLockState.None) {
                         var ls = ((int)config.LockState).ToString();
                         w.WriteAttributeString("islocked", ls);
                     }

@@ -62,6 +62,13 @@ namespace Renlerio.Core.Utility.Xml
             return value == null ? defaultValue : convert(value, defaultValue);
         }
 
+        /// <summary> The attribute of the reader's current element converted to T, or the default when it is missing or does not convert. </summary>
+        public static T GetAttributeValue<T>(this XmlReader reader, string name, T defaultValue)
+        {
+            string value = reader?.GetAttribute(name);
+            return value == null ? defaultValue : convert(value, defaultValue);
+        }
+
         private static T convert<T>(string text, T defaultValue)
         {
             Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
