@@ -1,0 +1,82 @@
+using System.Linq;
+using Renlerio.MPC.Common.Sdk.ConfigModel;
+using Renlerio.MPC.Common.Sdk.ConfigModel.Diff;
+using Renlerio.MPC.Common.Sdk.ConfigModel.IO;
+using Xunit;
+
+namespace Renlerio.MPC.Common.Tests
+{
+    public class ConfigModelTests
+    {
+        const string Saved = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<mpcconfiguration seriesid=""CHAIRS"" modelid=""OFFICE"" revision=""0"">
+  <lineitem id=""42"" seriesid=""CHAIRS"" modelid=""OFFICE"" pricelistid=""1"" revision=""3"" createdon=""2024-05-01T10:00:00Z"">
+    <modeldesc>Office chair</modeldesc>
+    <unitprice>250</unitprice>
+    <category id=""COLOR"">
+      <property id=""Finish"">Matte</property>
+      <option id=""RED""><description>Red</description><unitprice>10</unitprice><quantity>1</quantity></option>
+    </category>
+    <category id=""ARMS"">
+      <option id=""FIXED""><property id=""Width"">60</property></option>
+    </category>
+    <category id=""BASE"">
+      <option id=""STAR5"" />
+    </category>
+  </lineitem>
+</mpcconfiguration>";
+
+        [Fact]
+        public void SavedConfigurationIsReadChangedWrittenAndDiffed()
+        {
+            Assert.True(ConfigurationReaderFactory.IsValid(Saved, out var warnings), warnings == null ? "" : string.Join("; ", warnings));
+            var original = ConfigurationReaderFactory.Read(Saved, validate: true);
+            Assert.Equal(42, original.Id);
+            Assert.Equal("Red", original["COLOR"][0].Description);
+            Assert.Equal("Matte", original["COLOR"].GetProperty("Finish").Value);
+            Assert.Equal("60", original["ARMS"][0]["Width"].Value);
+
+            var changed = ConfigurationReaderFactory.Read(Saved);
+            changed["ARMS"].DeleteSelection(changed["ARMS"][0]);
+            changed["ARMS"].AddSelection("ADJUSTABLE");
+            changed["COLOR"].GetProperty("Finish").Value = "Gloss";
+            changed["COLOR"][0].Option.Category.SetProperty("Fabric", "Wool", changed["COLOR"][0]);
+
+            var xml = ConfigurationWriterFactory.Write(changed, WriteConfigurationFlags.FullConfigurationDocument);
+            Assert.True(ConfigurationReaderFactory.IsValid(xml, out warnings), warnings == null ? xml : string.Join("; ", warnings));
+            var reread = ConfigurationReaderFactory.Read(xml);
+            Assert.Equal("ADJUSTABLE", reread["ARMS"][0].Option.Id);
+            Assert.Equal("Gloss", reread["COLOR"].GetProperty("Finish").Value);
+            Assert.Equal("Wool", reread["COLOR"][0]["Fabric"].Value);
+
+            Assert.False(new ConfigurationDiff(original, ConfigurationReaderFactory.Read(Saved)).IsChanged());
+            var diff = new ConfigurationDiff(original, reread);
+            Assert.True(diff.IsChanged());
+            Assert.False(diff["BASE"].IsChanged());
+            Assert.True(diff["COLOR"].IsChanged(IncludeScope.Property));
+            Assert.True(diff["ARMS"].IsChanged(IncludeScope.Full));
+        }
+
+        [Fact]
+        public void InvalidDocumentsFailValidation()
+        {
+            Assert.False(ConfigurationReaderFactory.IsValid("<lineitem id=\"x\" seriesid=\"S\" modelid=\"M\" />", out var warnings));
+            Assert.NotEmpty(warnings);
+            Assert.False(ConfigurationReaderFactory.IsValid("<mpcconfiguration><lineitem modelid=\"M\"><category /></lineitem></mpcconfiguration>", out warnings));
+            Assert.True(ConfigurationReaderFactory.IsValid("<lineitem id=\"1\" seriesid=\"S\" modelid=\"M\"><category id=\"C\"><option id=\"O\" /></category></lineitem>", out warnings));
+        }
+
+        [Fact]
+        public void ConfigurationsMergeIntoASet()
+        {
+            var set = new ConfigurationSet();
+            set.AddConfiguration(Saved);
+            var second = ConfigurationReaderFactory.Read(Saved);
+            second.Id = 43;
+            set.AddConfiguration(second);
+            var xml = set.ToXml();
+            var back = new ConfigurationSet(xml);
+            Assert.Equal(new[] { "42", "43" }, back.Configurations.Select(c => c.Id.ToString()).ToArray());
+        }
+    }
+}
