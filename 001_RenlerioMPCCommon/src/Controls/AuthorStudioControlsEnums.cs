@@ -22,7 +22,10 @@ namespace Renlerio.MPC.Common.Controls
         /// <summary>
         /// Paging controls at both ends.
         /// </summary>
-        Both
+        Both,
+        Header = Top,
+        Footer = Bottom,
+        BottomRight = Footer | 4
     }
 
     /// <summary>
@@ -37,7 +40,14 @@ namespace Renlerio.MPC.Common.Controls
         /// <summary>
         /// Pages by a fixed item count.
         /// </summary>
-        PageSize
+        PageSize,
+        NextPrevious,
+        BasicNumbers,
+        Ribbons,
+        LoadAllStatic,
+        LoadAllDynamic,
+        FoliageViewOnly,
+        AdsViewOnly
     }
 
     /// <summary>
@@ -69,7 +79,9 @@ namespace Renlerio.MPC.Common.Controls
         /// Reset
         /// </summary>
         [EnumDisplay("Reset", 4)]
-        Reset
+        Reset,
+        [EnumDisplay("JavaScript", 5)]
+        JavaScript
     }
 
     /// <summary>
@@ -105,7 +117,8 @@ namespace Renlerio.MPC.Common.Controls
         /// <summary>
         /// Shows list values on a slider.
         /// </summary>
-        Slider
+        Slider,
+        None
     }
 
     /// <summary>
@@ -120,7 +133,8 @@ namespace Renlerio.MPC.Common.Controls
         /// <summary>
         /// Slider across the range.
         /// </summary>
-        Slider
+        Slider,
+        None
     }
 
     /// <summary>
@@ -137,7 +151,11 @@ namespace Renlerio.MPC.Common.Controls
         /// Sends every change, which means more server round trips.
         /// </summary>
         [EnumDisplay("On Value Change")]
-        OnValueChange
+        OnValueChange,
+        [EnumDisplay("On Blur")]
+        OnBlur,
+        [EnumDisplay("Upon Click")]
+        UponClick
     }
 
     /// <summary>
@@ -153,6 +171,8 @@ namespace Renlerio.MPC.Common.Controls
         /// Hidden
         /// </summary>
         Hidden,
+        AlwaysVisible,
+        Current,
     }
 
     /// <summary>

@@ -4,8 +4,6 @@ using System.Data;
 using System.Linq;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
-using Renlerio.MPC.Common.Design.Filter;
-using Renlerio.MPC.Common.Db;
 using Renlerio.MPC.Common.Picker.UserFilter;
 using Renlerio.MPC.Common.Rules;
 using Renlerio.MPC.Common.StateManagement;

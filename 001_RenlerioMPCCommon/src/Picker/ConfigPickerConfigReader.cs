@@ -191,6 +191,12 @@ namespace Renlerio.MPC.Common.Picker
             return GetValue(() => "//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/settings/" + settingName, null);
         }
 
+        internal override Dictionary<string, string> GetFilterLists()
+        {
+            // The config picker has no global column section, only the entity's own columns.
+            return GetFilterListsImpl("//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity[@name='" + _pickerParams.Source + "']/columns/column", null, "name");
+        }
+
         /// <summary>
         /// Runs only when settings allow overrides. Each value is copied only if the file sets it
         /// explicitly, and page counts must also be positive.

@@ -12,7 +12,6 @@ using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.Stream;
 
 namespace Renlerio.MPC.Common.Picker
 {

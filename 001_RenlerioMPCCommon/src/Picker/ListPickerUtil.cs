@@ -1,17 +1,8 @@
 using System;
-using Renlerio.Data;
-using Renlerio.Data.SQLClient;
 using Renlerio.Common.Configuration;
-using Renlerio.MPC.Common.Messages;
-using Renlerio.MPC.Common.WebData;
 using Renlerio.MPC.Common.DataAccess;
-using Renlerio.MPC.Common.SubConfiguration;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.StateManagement.OptionChanges;
 using System.Collections.Generic;
-#if !PRODUCT_ICMMW && !PRODUCT_UAP
-using Renlerio.MPC.Common.Util.Exceptions;
-#endif
 namespace Renlerio.MPC.Common.Picker
 {
 	internal static class ListPickerUtil

@@ -18,12 +18,12 @@ namespace Renlerio.MPC.Common.Picker
 		/// <summary>
 		/// Each entry pairs a column index in the row with the filter for that column's value.
 		/// </summary>
-		private readonly List<(int, ListFilter)> _columnFilters;
+		private readonly List<(int, UserFilter.ListFilter)> _columnFilters;
 
 
 		public OptionQueryFilter(LogicalOp defaultLogicalOp, PickerColumnSet columnSet, bool exactMatch)
 		{
-			_columnFilters = new List<(int, ListFilter)>();
+			_columnFilters = new List<(int, UserFilter.ListFilter)>();
 
 			foreach (var column in columnSet.EnumColumns().Where(c => !string.IsNullOrEmpty(c.DisplaySettings.ColumnFilter)))
 			{
@@ -51,7 +51,7 @@ namespace Renlerio.MPC.Common.Picker
 		}
 
 
-		private ListFilter resolveFilter(LogicalOp defaultLogicalOperator, string filter, PickerColumn column, bool exactMatch)
+		private UserFilter.ListFilter resolveFilter(LogicalOp defaultLogicalOperator, string filter, PickerColumn column, bool exactMatch)
 		{
 			// Exact match skips pattern parsing and hands the raw text to a comparison filter.
 			if (exactMatch)
@@ -78,11 +78,11 @@ namespace Renlerio.MPC.Common.Picker
 				return constructComparisonFilter(defaultLogicalOperator, matches, column);
 			}
 
-			return new ListFilter();
+			return new UserFilter.ListFilter();
 		}
 
 
-		private static ListFilter constructComparisonFilter(LogicalOp defaultLogicalOperator, MatchCollection matches, PickerColumn column)
+		private static UserFilter.ListFilter constructComparisonFilter(LogicalOp defaultLogicalOperator, MatchCollection matches, PickerColumn column)
 		{
 			switch (column.ColumnInfo.DataType)
 			{
@@ -104,7 +104,7 @@ namespace Renlerio.MPC.Common.Picker
 		}
 
 
-		private static ListFilter constructComparisonFilter(LogicalOp defaultLogicalOperator, string columnFilter, PickerColumn column)
+		private static UserFilter.ListFilter constructComparisonFilter(LogicalOp defaultLogicalOperator, string columnFilter, PickerColumn column)
 		{
 			switch (column.ColumnInfo.DataType)
 			{
@@ -124,21 +124,21 @@ namespace Renlerio.MPC.Common.Picker
 		}
 
 
-		private static ListFilter constructNullFilter(Match match)
+		private static UserFilter.ListFilter constructNullFilter(Match match)
 		{
 			// The filter is positive (must be null) unless the negated null group matched.
 			bool isPositive = !match.Groups["NEGNULL"].Success;
 
-			return new ListNullFilter(isPositive);
+			return new UserFilter.ListNullFilter(isPositive);
 		}
 
 
-		private static ListFilter constructRangeFilter(Match match, PickerColumn column)
+		private static UserFilter.ListFilter constructRangeFilter(Match match, PickerColumn column)
 		{
 			string v1 = PickerUtil.CleanOperandWithoutWildcards(match.Groups["V1"].Value);
 			string v2 = PickerUtil.CleanOperandWithoutWildcards(match.Groups["V2"].Value);
 			
-			return new ListRangeFilter(v1, v2, column);
+			return new UserFilter.ListRangeFilter(v1, v2, column);
 		}
 	}
 }

@@ -11,7 +11,6 @@ using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.CustomFunctions;
-using Renlerio.MPC.Common.DataEnvelope;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.Query;
 using Renlerio.MPC.Common.StateManagement;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Renlerio.Common;
-using Renlerio.Common.Compression;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
 using Renlerio.Core.Mpc;

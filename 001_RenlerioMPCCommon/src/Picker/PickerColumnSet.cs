@@ -4,8 +4,6 @@ using System.Linq;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
-using Renlerio.MPC.Common.Variables;
-using Renlerio.MPC.Common.Variables.CustomFunctions;
 namespace Renlerio.MPC.Common.Picker
 {
     /// <summary>

@@ -302,6 +302,15 @@ namespace Renlerio.MPC.Common.Picker
 			return result;
 		}
 
+		/// <summary>
+		/// Whether the configuration describes the column at all; readers that know where their
+		/// column nodes are override this.
+		/// </summary>
+		protected internal virtual bool HasPropertySettings(string property)
+		{
+			return !string.IsNullOrEmpty(GetDisplayName(property)) || !string.IsNullOrEmpty(GetAttributeValue(property, "dataType"));
+		}
+
 		protected abstract string GetAttributeValue(string column, string attributeName);
 		protected abstract string GetDisplayName(string column);
 		protected abstract string GetSettingsValue(string settingName);

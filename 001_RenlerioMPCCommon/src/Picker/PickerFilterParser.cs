@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Renlerio.MPC.Common.Integration.Query;
-using Renlerio.MPC.Common.RuntimeExtensibility.Plugin;
 using Renlerio.Core.Utility;
 using Renlerio.RegexLib.WebConfig;
 

@@ -11,6 +11,15 @@ namespace Renlerio.MPC.Common.Picker
     internal static class PickerUtil
     {
         /// <summary>
+        /// What a null filter looks for: an empty value, or any non-empty value.
+        /// </summary>
+        internal enum NullType
+        {
+            Null,
+            NotNull
+        }
+
+        /// <summary>
         /// Escapes text for a DataView filter literal: a quote becomes two quotes, and [ and ] are
         /// wrapped in brackets so a LIKE pattern reads them literally. * and % are left alone.
         /// </summary>

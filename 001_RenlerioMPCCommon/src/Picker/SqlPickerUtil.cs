@@ -10,8 +10,6 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.FilterFormula;
-using Renlerio.MPC.Common.Internal;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.RegexLib.WebConfig;
 

@@ -12,7 +12,6 @@ using Renlerio.Common.Web;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
-using Renlerio.Core.Utility.Exception;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 

@@ -3,7 +3,6 @@
 using System.Diagnostics.CodeAnalysis;
 
 using Renlerio.Core.Utility;
-using Renlerio.MPC.Common.RuntimeExtensibility.Plugin;
 
 
 namespace Renlerio.MPC.Common.Web

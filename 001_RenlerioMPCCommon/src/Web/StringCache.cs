@@ -48,7 +48,11 @@ namespace Renlerio.MPC.Common.Web
                     : token;
         }
 
-        public static StringCacheEntry GetStrings(CultureInfo culture, Cache cacheSource = null)
+        /// <summary>
+        /// Generic only so that GetStrings(null) and GetStrings(null, null) pick the current user's
+        /// strings above instead of being ambiguous; any CultureInfo argument binds here.
+        /// </summary>
+        public static StringCacheEntry GetStrings<TCulture>(TCulture culture, Cache cacheSource = null) where TCulture : CultureInfo
         {
             StringCacheEntry cacheEntry = null;
             var cache = cacheSource ?? HttpRuntime.Cache;

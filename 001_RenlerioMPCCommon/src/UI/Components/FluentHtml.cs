@@ -1,5 +1,6 @@
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -77,11 +77,11 @@ namespace Renlerio.MPC.Common.UI.Components
 
         public FluentHtmlElement WithContent(Conditional<string> content)
             => content.Condition
-                ? WithPureContent(outputBuilder: FluentXmlElement.EncodedContentBuilder(content: content.Value))
+                ? WithPureContent(contentBuilder: FluentXmlElement.EncodedContentBuilder(content.Value))
                 : this;
 
         public FluentHtmlElement WithContent(string content)
-            => WithPureContent(outputBuilder: FluentXmlElement.EncodedContentBuilder(content));
+            => WithPureContent(contentBuilder: FluentXmlElement.EncodedContentBuilder(content));
 
         public FluentHtmlElement WithContent(Conditional<Func<string>> contentBuilder)
             => contentBuilder.Condition
@@ -144,7 +144,7 @@ namespace Renlerio.MPC.Common.UI.Components
         }
 
         public FluentHtmlElement WithSomeContent(IEnumerable<Conditional<FluentHtmlElement>> elements)
-            => WithAllContent(elements: elements?.Where(element => element.Condition)?.Select(element => DefaultElementBuilder(element.Value)));
+            => WithAllContent(outputBuilders: elements?.Where(element => element.Condition)?.Select(element => DefaultElementBuilder(element.Value)));
 
         public FluentHtmlElement WithAllContent(Conditional<Func<IEnumerable<FluentHtmlElement>>> elementsBuilder)
             => elementsBuilder.Condition

@@ -26,6 +26,14 @@ namespace Renlerio.MPC.Common.UI.Components
             => source.Condition
                 ? destination.MergeWith(source.Value)
                 : destination;
+        public static TAttribute MergeWith<TAttribute>(this TAttribute destination, TAttribute source) where TAttribute : FluentXmlAttributeBase
+        {
+            // The source's value builders join the destination's; a null source merges nothing.
+            if (source == null) return destination;
+            if (source == destination) throw new ArgumentException("Cannot merge an instance upon itself.");
+            foreach (var valueBuilder in source.ValueBuilders.ToList()) destination.Merge(valueBuilder);
+            return destination;
+        }
     }
 
     public sealed class FluentHtmlStyleAttribute : FluentXmlAttributeBase

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.Core.Utility;
-using Renlerio.MPC.Common.UI.Components.Enums;
 
 namespace Renlerio.MPC.Common.UI.Components
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Text;
 using Renlerio.CalcEngine;
-using Renlerio.Common.CalcEngine;
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.Core.Mpc.DataAccess.Compatibility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
