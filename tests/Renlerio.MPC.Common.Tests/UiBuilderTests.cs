@@ -1,0 +1,67 @@
+using Renlerio.Common.AbstractDataTypes;
+using Renlerio.MPC.Common.Controls;
+using Renlerio.MPC.Common.UI.Components;
+using Xunit;
+
+namespace Renlerio.MPC.Common.Tests
+{
+    public class UiBuilderTests
+    {
+        [Fact]
+        public void FluentHtmlMergesAttributesEncodesContentAndRendersModes()
+        {
+            var div = "div".AsHtmlElement()
+                .Having("class".AsAttribute("xRgn").UsingSeparator(" "))
+                .Having("class".AsAttribute("fixed"))
+                .Having("color".InStyle("red").WithProp("width", "10px"))
+                .Having("hidden".AsAttribute().If(false))
+                .WithContent("a < b & c")
+                .WithContent("br".AsHtmlElement());
+
+            Assert.Equal("<div class=\"xRgn fixed\" style=\"color:red;width:10px;\">a &lt; b &amp; c<br></br></div>", div.Write());
+            // Only XHTML self-closes an empty element; nested elements are always written as HTML.
+            Assert.Equal("<br />", "br".AsHtmlElement().Write(RenderCompatibilityMode.Xhtml));
+
+            // An element left out when it has no content renders nothing at all.
+            Assert.Equal(string.Empty, "span".AsHtmlElement().UnlessMissing(ElementCollectionSelection.Content).Write());
+            Assert.Throws<System.InvalidOperationException>(() => "br".AsHtmlElement().WithContent("x"));
+        }
+
+        [Fact]
+        public void FormatStringFillsKnownParametersAndKeepsTheOthers()
+        {
+            var text = FormatString.New("Hello {name}, you have {count} items {later}.")
+                .AddParam("name", "Ann")
+                .AddParam("count", new[] { 1, 2, 3 }, items => items.Length.ToString());
+
+            Assert.Equal("Hello Ann, you have 3 items {later}.", text.ToString());
+            Assert.Equal("Hello Ann, you have 3 items now.", new FormatString(text).SetParam("later", "now").ToString());
+        }
+
+        [Fact]
+        public void InputHelpersWriteTheirClientAttributes()
+        {
+            var reset = InputHelperValueFactory.Create(InputHelperType.Reset);
+            Assert.Collection(reset.GetHtmlAttributes(), a => { Assert.Equal("helper", a.First); Assert.Equal("reset", a.Second); });
+
+            var dialog = (InputHelperValueDialog)InputHelperValueFactory.Create(InputHelperType.CustomDialog);
+            dialog.Url = "/helpers/colour.aspx";
+            Assert.Collection(dialog.GetHtmlAttributes(),
+                a => Assert.Equal("customdialog", a.Second),
+                a => { Assert.Equal("helperUrl", a.First); Assert.Equal("/helpers/colour.aspx", a.Second); });
+            Assert.Null(InputHelperValueFactory.Create(InputHelperType.None));
+        }
+
+        [Fact]
+        public void DisplaySettingsReadFromStoredJson()
+        {
+            var cat = Renlerio.Common.Utility.Serializer.FromJsonString<CategoryDisplaySettings>("{\"Paging\":{\"Enabled\":true,\"PageSize\":0,\"Mechanism\":\"NextPrevious\"}}");
+            Assert.True(cat.UsesPaging);
+            Assert.Equal(CategoryPaging.AutoPageSize, cat.Paging.EffectivePageSize);
+            Assert.False(cat.AllowOptionReordering);
+            Assert.False(CategoryDisplaySettings.None.UsesPaging);
+            Assert.True(CategoryPaging.IsDefault(new CategoryPaging()));
+            Assert.True(CatPagingLocation.BottomRight.HasFlag(CatPagingLocation.Footer));
+        }
+    }
+}
