@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using Renlerio.Common.Utility;
+using Renlerio.Common.Channels.ConfigState;
 using Newtonsoft.Json;
 
 namespace Renlerio.Common.Messaging
@@ -22,6 +23,29 @@ namespace Renlerio.Common.Messaging
             {
                 Log.WriteException(e, "Unable to retrieve diagnostic output IMessageChannel.");
                 return EmptyMessageChannel.Instance;
+            }
+        }
+
+        private static Func<IConfigStateChannel> _configStateChannelFactory;
+
+        /// <summary>
+        /// Sets how the current request's config-state channel is made (the web host's handlers register theirs).
+        /// </summary>
+        public static void SetConfigStateChannelFactory(Func<IConfigStateChannel> factory)
+        {
+            _configStateChannelFactory = factory;
+        }
+
+        public static IConfigStateChannel GetConfigStateChannel()
+        {
+            try
+            {
+                return _configStateChannelFactory?.Invoke() ?? EmptyConfigStateChannel.Instance;
+            }
+            catch (Exception e)
+            {
+                Log.WriteException(e, "Unable to create config state IConfigStateChannel.");
+                return EmptyConfigStateChannel.Instance;
             }
         }
 

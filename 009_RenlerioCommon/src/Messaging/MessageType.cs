@@ -39,5 +39,9 @@ namespace Renlerio.Common.Messaging
         /// Error step message.
         /// </summary>
         StepError,
+        /// <summary>
+        /// Diagnostic message.
+        /// </summary>
+        Diagnostic,
     }
 }

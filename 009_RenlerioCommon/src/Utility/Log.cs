@@ -449,6 +449,14 @@ namespace Renlerio.Common.Utility
             writeText(Assembly.GetCallingAssembly(), message, null, LogEntryType.Information, verbosity);
         }
 
+        public static void WriteIf(int requiredLevel, Func<string> fnMessage, string title)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), title, LogEntryType.Information, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteToTarget(LogTarget target, string message)
         {
             writeText(target, message, null, LogEntryType.Information, ExpSettings.Log.Verbosity);
