@@ -1,0 +1,22 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Renlerio.MPC.WebComponents.Configurator.UI.About" %>
+<!DOCTYPE html>
+<html>
+<head id="pageHead" runat="server">
+  <title>About</title>
+</head>
+<body>
+  <form id="form1" runat="server">
+    <asp:Image ID="imgLogo" runat="server" />
+    <asp:Literal ID="litCompanyName" runat="server" />
+    <asp:Literal ID="litCopyright" runat="server" />
+    <asp:Literal ID="litVersion" runat="server" />
+    <asp:Literal ID="litLabelLicensedTo" runat="server" />
+    <asp:Literal ID="litLabelVersion" runat="server" />
+    <asp:Literal ID="litLicenseInfo" runat="server" />
+    <asp:Literal ID="litIPAddressLabel" runat="server" />
+    <asp:Literal ID="litIPAddress" runat="server" />
+    <table><tr id="trLic01" runat="server"><td></td></tr></table>
+    <table><tr id="trLic02" runat="server"><td></td></tr></table>
+  </form>
+</body>
+</html>

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Renlerio.MPC.WebComponents.Configurator.UI.Recalculate" %>
+<!DOCTYPE html>
+<html>
+<head id="pageHead" runat="server">
+  <title>Recalculate</title>
+</head>
+<body>
+  <form id="form1" runat="server">
+    <asp:Literal ID="recalcContent" runat="server" />
+    <asp:PlaceHolder ID="serverGenScripts" runat="server" />
+  </form>
+</body>
+</html>
