@@ -23,6 +23,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Modules
             application.AddOnAcquireRequestStateAsync(
                 eventHandlerTaskAsyncHelper.BeginEventHandler,
                 eventHandlerTaskAsyncHelper.EndEventHandler ); ;
+            // Mono resumes the pipeline after an async step without HttpContext.Current; restore it for the handler.
+            application.PostAcquireRequestState += ( sender, e ) => HttpContext.Current = ( (HttpApplication) sender ).Context;
         }
 
         protected async Task AcquireRequestStateAsync( object sender, EventArgs e )
@@ -86,6 +88,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Modules
 
                 Log.WriteDiagIf( Log.DiagFlags.EnableTlsClientMessages, $"RenlerioAuthenticationModule validating OAuth 2 request.{Environment.NewLine}SessionId: {HttpContext.Current.Session.SessionID}." );
                 await OAuth2Util.ValidateSessionAsync( application, stsUrl, isKeepAliveRequest );
+                HttpContext.Current = application.Context;
 
                 if ( !string.Equals( identity?.UserId, preAuthUserId ) )
                 {
