@@ -1,5 +1,7 @@
+using System;
 using System.Threading;
 using System.Web;
+using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.WebComponents.Configurator.Modules
 {
@@ -31,7 +33,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Modules
 
         private void onStart()
         {
-            AppStartup.Initialize();
+            try
+            {
+                AppStartup.Initialize();
+            }
+            catch ( Exception ex )
+            {
+                // Without its database the site still answers: the failure is logged, and pages that need the data context report it through the error page.
+                Log.WriteException( ex, "Renlerio CPQ application startup failed." );
+            }
         }
 
         private void onInit( HttpApplication app )

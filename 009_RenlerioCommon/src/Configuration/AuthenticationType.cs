@@ -23,6 +23,18 @@ namespace Renlerio.Common.Configuration
 		/// OpenId authentication
 		/// </summary>
 		[XmlEnum("OpenId")]
-		OpenIdConnect
+		OpenIdConnect,
+
+		/// <summary>
+		/// OAuth2 sign-in through the configurator's own STS
+		/// </summary>
+		[XmlEnum("ConfiguratorOAuth")]
+		ConfiguratorOAuth,
+
+		/// <summary>
+		/// OAuth2 sign-in through Dynamics CRM
+		/// </summary>
+		[XmlEnum("MSCRMOAuth")]
+		MSCRMOAuth
 	}
 }

@@ -1,0 +1,129 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Renlerio.MPC.WebComponents.Configurator.Tests
+{
+    /// <summary>
+    /// Starts the web configurator with 003's start-site.sh (fastcgi-mono-server4 behind nginx) on a free
+    /// port, from a copy of the site whose web.config the test may adjust, and stops it at the end.
+    /// </summary>
+    public class SiteFixture : IDisposable
+    {
+        private readonly string _copy;
+        private readonly string _runDir;
+        public readonly int Port;
+        public readonly HttpClient Client;
+
+        public SiteFixture() : this(null) { }
+
+        protected SiteFixture(Func<string, string> editWebConfig)
+        {
+            string project = Path.Combine(findRoot(), "003_RenlerioMPCWebComponentsConfigur");
+            _copy = Path.Combine(Path.GetTempPath(), "renlerio-site-" + Guid.NewGuid().ToString("N"));
+            copyDir(Path.Combine(project, "site"), Path.Combine(_copy, "site"));
+            copyDir(Path.Combine(project, "bin", "Debug", "net48"), Path.Combine(_copy, "bin", "Debug", "net48"));
+            File.Copy(Path.Combine(project, "start-site.sh"), Path.Combine(_copy, "start-site.sh"));
+            if (editWebConfig != null)
+            {
+                string webConfig = Path.Combine(_copy, "site", "web.config");
+                File.WriteAllText(webConfig, editWebConfig(File.ReadAllText(webConfig)));
+            }
+            _runDir = Path.Combine(_copy, "run");
+            Port = freePort();
+            run("start");
+            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() })
+            {
+                BaseAddress = new Uri("http://127.0.0.1:" + Port + "/"),
+                Timeout = TimeSpan.FromSeconds(120)
+            };
+        }
+
+        public HttpResponseMessage Get(string path, string userAgent = null)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
+            if (userAgent != null) request.Headers.TryAddWithoutValidation("User-Agent", userAgent);
+            return Client.SendAsync(request).Result;
+        }
+
+        public string Log => File.Exists(Path.Combine(_runDir, "fastcgi.log")) ? File.ReadAllText(Path.Combine(_runDir, "fastcgi.log")) : "";
+
+        public void Dispose()
+        {
+            Client?.Dispose();
+            run("stop");
+            Thread.Sleep(200);
+            try { Directory.Delete(_copy, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+        }
+
+        private void run(string arg)
+        {
+            var psi = new ProcessStartInfo("bash", "\"" + Path.Combine(_copy, "start-site.sh") + "\"" + (arg == "stop" ? " stop" : ""))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            psi.EnvironmentVariables["PORT"] = Port.ToString();
+            psi.EnvironmentVariables["RUN_DIR"] = _runDir;
+            using (var p = Process.Start(psi))
+            {
+                p.StandardOutput.ReadToEnd();
+                p.WaitForExit(60000);
+            }
+        }
+
+        private static int freePort()
+        {
+            for (;;)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                // start-site.sh puts the FastCGI server on the next port.
+                try
+                {
+                    var next = new TcpListener(IPAddress.Loopback, port + 1);
+                    next.Start();
+                    next.Stop();
+                    return port;
+                }
+                catch (SocketException) { }
+            }
+        }
+
+        private static string findRoot()
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+                if (Directory.Exists(Path.Combine(dir.FullName, "003_RenlerioMPCWebComponentsConfigur")))
+                    return dir.FullName;
+            throw new DirectoryNotFoundException("The repository root (with 003_RenlerioMPCWebComponentsConfigur) was not found.");
+        }
+
+        private static void copyDir(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string dir in Directory.GetDirectories(from))
+                copyDir(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+    }
+
+    /// <summary>The site with OAuth sign-in: the authentication module sends requests without a session token to the STS.</summary>
+    public sealed class OAuthSiteFixture : SiteFixture
+    {
+        public const string StsUrl = "http://127.0.0.1:9/sts/authorize";
+
+        public OAuthSiteFixture() : base(webConfig => webConfig
+            .Replace("<authenticationType>Custom</authenticationType>", "<authenticationType>ConfiguratorOAuth</authenticationType>")
+            .Replace("<stsUrl></stsUrl>", "<stsUrl>" + StsUrl + "</stsUrl>"))
+        {
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System.Net;
+using Xunit;
+
+namespace Renlerio.MPC.WebComponents.Configurator.Tests
+{
+    /// <summary>W1–W4 against the started site (no SQL Server here: startup logs that and the site answers).</summary>
+    [Collection("site")]
+    public class SiteTests : IClassFixture<SiteFixture>
+    {
+        private const string Ui = "renlerio/configurator/ui/";
+        private const string Handlers = "renlerio/configurator/handlers/";
+        private readonly SiteFixture _site;
+
+        public SiteTests(SiteFixture site) { _site = site; }
+
+        [Fact] // W1: the modules start the application and a page is served
+        public void StartsAndServesTheAboutPage()
+        {
+            var res = _site.Get(Ui + "About.aspx");
+            string body = res.Content.ReadAsStringAsync().Result;
+            Assert.True(HttpStatusCode.OK == res.StatusCode, body + _site.Log);
+            Assert.Contains("9.4.0", body);
+            Assert.Contains("Copyright (c) 2003-2022, Renlerio, LLC", body);
+        }
+
+        [Fact] // W2: the bad-request page answers 400 with its notice
+        public void BadRequestPageAnswers400()
+        {
+            var res = _site.Get(Ui + "BadRequest.aspx");
+            Assert.Equal(HttpStatusCode.BadRequest, res.StatusCode);
+            Assert.Contains("Bad Request", res.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact] // W3: JQuery.ashx serves the jQuery build for the browser
+        public void JQueryHandlerServesTheBrowsersBuild()
+        {
+            var modern = _site.Get(Handlers + "JQuery.ashx", "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0");
+            Assert.Equal(HttpStatusCode.OK, modern.StatusCode);
+            Assert.StartsWith("/*! jQuery v2.1.3", modern.Content.ReadAsStringAsync().Result);
+            var ie8 = _site.Get(Handlers + "JQuery.ashx", "Mozilla/4.0 (compatible; MSIE 8.0; Windows NT 6.1; Trident/4.0)");
+            Assert.StartsWith("/*! jQuery v1.11.1", ie8.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact] // W3: Strings.ashx answers the string table as JavaScript
+        public void StringsHandlerServesTheStringTable()
+        {
+            var res = _site.Get(Handlers + "Strings.ashx?1&langId=en-US");
+            Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+            Assert.Equal("application/javascript", res.Content.Headers.ContentType.MediaType);
+            Assert.Contains("TOOLTIP_NONE", res.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact] // W4: keep-alive is not configured (no keepAliveUrl), which the handler says
+        public void KeepAliveAnswersNotConfigured()
+        {
+            var res = _site.Get(Handlers + "KeepAlive.ashx");
+            Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+            Assert.Equal("Not currently configured on the server.", res.Content.ReadAsStringAsync().Result);
+        }
+    }
+
+    /// <summary>W5: with OAuth sign-in configured, a configurator request without a session token goes to the STS.</summary>
+    [Collection("site")]
+    public class SignInTests : IClassFixture<OAuthSiteFixture>
+    {
+        private readonly OAuthSiteFixture _site;
+
+        public SignInTests(OAuthSiteFixture site) { _site = site; }
+
+        [Fact]
+        public void RequestWithoutTokenIsRedirectedToSignIn()
+        {
+            var res = _site.Get("renlerio/configurator/ui/About.aspx?series=1");
+            Assert.Equal(HttpStatusCode.Redirect, res.StatusCode);
+            Assert.StartsWith(OAuthSiteFixture.StsUrl, res.Headers.Location.ToString());
+        }
+    }
+}
