@@ -484,6 +484,40 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
       }
 
       /// <summary>
+      /// Server (machine, runtime, application, session) and client (address, browser, languages)
+      /// details of the failed request.
+      /// </summary>
+      private void populateServerDetail()
+      {
+         try
+         {
+            _serverInfo.Add(InfoItem.Item("Machine Name", Environment.MachineName));
+            _serverInfo.Add(InfoItem.Item("Operating System", Environment.OSVersion.ToString()));
+            _serverInfo.Add(InfoItem.Item("CLR Version", Environment.Version.ToString()));
+            _serverInfo.Add(InfoItem.Item("Server Time (UTC)", DateTime.UtcNow.ToString("O")));
+            _serverInfo.Add(InfoItem.Item("Application Path", Request.ApplicationPath));
+            _serverInfo.Add(InfoItem.Item("Physical Path", Request.PhysicalApplicationPath));
+            _serverInfo.Add(InfoItem.Item("Session Id", _isSessionAvailable ? HttpContext.Current.Session.SessionID : "N/A"));
+            _serverInfo.Add(InfoItem.Item("Compatibility Engine Initialized", IsCompatibilityEngineInitialized.ToString()));
+
+            rptServerInfo.DataSource = _serverInfo;
+            rptServerInfo.DataBind();
+
+            _clientInfo.Add(InfoItem.Item("Address", Request.UserHostAddress));
+            _clientInfo.Add(InfoItem.Item("User Agent", Request.UserAgent));
+            _clientInfo.Add(InfoItem.Item("Browser", Request.Browser.Browser + " " + Request.Browser.Version));
+            _clientInfo.Add(InfoItem.Item("Languages", Request.UserLanguages == null ? "" : String.Join(", ", Request.UserLanguages)));
+            _clientInfo.Add(InfoItem.Item("HTTP Method", Request.HttpMethod));
+
+            rptClientInfo.DataSource = _clientInfo;
+            rptClientInfo.DataBind();
+         }
+         catch (Exception)
+         {
+         }
+      }
+
+      /// <summary>
       /// Uses the identity wrapped in the configurator principal when present, otherwise the IIS
       /// logon identity of the request.
       /// </summary>

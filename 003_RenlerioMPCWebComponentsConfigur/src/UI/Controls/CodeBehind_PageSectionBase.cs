@@ -13,7 +13,6 @@ using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.Web;
-using ScriptManager=Renlerio.MPC.WebComponents.Configurator.UI.ConfigScriptManagerBase;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 {
