@@ -53,6 +53,23 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
             }
         }
 
+        /// <summary>
+        /// One node of the hierarchy: the engine's series and model, its state, the option of the
+        /// parent engine that it configures, and its child configurations, recursively.
+        /// </summary>
+        private static object buildConfigurationStructure(CompatEngineGraph graph, CompatEngine parentEngine, CompatEngine engine, Selection sel)
+        {
+            return new
+            {
+                EngineId = engine?.Id,
+                SeriesName = engine?.SeriesInfo?.Name,
+                ModelName = engine?.CategoryOptionInfo?.ModelInfo?.Name,
+                State = getConfigState(engine),
+                ParentOption = getParentOption(parentEngine?.Id, sel),
+                Children = getConfigChildren(graph, engine).ToArray()
+            };
+        }
+
         private static string getConfigState(CompatEngine engine)
         {
             // ABSENT covers a missing engine and an engine without series or model info, for
