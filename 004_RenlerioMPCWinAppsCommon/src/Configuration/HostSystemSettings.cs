@@ -70,7 +70,7 @@ namespace Renlerio.MPC.WinApps.Common.Configuration
             }
             catch (System.Exception ex)
 			{
-                Utility.Log.WriteException(ex, "Error reading " + SettingsDesc + " User Settings saved defaults.");
+                Renlerio.Common.Utility.Log.WriteException(ex, "Error reading " + SettingsDesc + " User Settings saved defaults.");
 				success = false;
 				retVal = new HostSystemSettings();
 			}
@@ -100,7 +100,7 @@ namespace Renlerio.MPC.WinApps.Common.Configuration
 			catch (DirectoryNotFoundException) { throw; }
 			catch (Exception ex)
 			{
-                Utility.Log.WriteException(ex, "Error saving " + SettingsDesc + " User Settings defaults.");
+                Renlerio.Common.Utility.Log.WriteException(ex, "Error saving " + SettingsDesc + " User Settings defaults.");
                 retVal = false;
 			}
 			return retVal;
@@ -116,7 +116,7 @@ namespace Renlerio.MPC.WinApps.Common.Configuration
             }
             catch (Exception ex)
 			{
-                Utility.Log.WriteException(ex, "Error deleting saved " + SettingsDesc + " User Settings defaults.");
+                Renlerio.Common.Utility.Log.WriteException(ex, "Error deleting saved " + SettingsDesc + " User Settings defaults.");
                 retVal = false;
 			}
 			return retVal;

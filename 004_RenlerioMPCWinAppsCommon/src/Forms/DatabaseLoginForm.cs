@@ -51,7 +51,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms
         /// Values from defaultCredentials fill the fields; flags can lock the server or database
         /// entry, each together with its browse button.
         /// </summary>
-        public DatabaseLoginForm(Renlerio.Common.DataAccess.DatabaseCredentials defaultCredentials, DatabaseLoginFlags flags) : this()
+        public DatabaseLoginForm(Renlerio.Core.Mpc.DataAccess.DatabaseCredentials defaultCredentials, DatabaseLoginFlags flags) : this()
         {
             txtServer.Text   = defaultCredentials.Server;
             cboDatabase.Text = defaultCredentials.Database;
@@ -281,26 +281,26 @@ namespace Renlerio.MPC.WinApps.Common.Forms
         /// Credentials are built only when the dialog ended with OK; any other result, including
         /// Cancel or closing the window, gives DatabaseCredentials.Empty.
         /// </summary>
-        public Renlerio.Common.DataAccess.DatabaseCredentials Credentials
+        public Renlerio.Core.Mpc.DataAccess.DatabaseCredentials Credentials
         {
             get
             {
                 return (System.Windows.Forms.DialogResult.OK == this.DialogResult) ?
                     buildCredentials() : 
-                    Renlerio.Common.DataAccess.DatabaseCredentials.Empty;
+                    Renlerio.Core.Mpc.DataAccess.DatabaseCredentials.Empty;
             }
         }
-        private Renlerio.Common.DataAccess.DatabaseCredentials buildCredentials()
+        private Renlerio.Core.Mpc.DataAccess.DatabaseCredentials buildCredentials()
         {
             // Integrated sign-in is sent as the user name "SSPI" with a null password, and the
             // typed user name and password are ignored.
             return (optIntegratedSecurity.Checked) ? 
-                new Renlerio.Common.DataAccess.DatabaseCredentials(
+                new Renlerio.Core.Mpc.DataAccess.DatabaseCredentials(
                     txtServer.Text,
                     cboDatabase.Text,
                     "SSPI",
                     null, -1, -1) :
-                new Renlerio.Common.DataAccess.DatabaseCredentials(
+                new Renlerio.Core.Mpc.DataAccess.DatabaseCredentials(
                     txtServer.Text,
                     cboDatabase.Text,
                     txtUserName.Text,
@@ -435,7 +435,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms
             checkForRenlerioTable.AddParameter("@tableName", DataType.NVarChar).Value = "CT_Renlerio";
             ArrayList targetDatabases = new System.Collections.ArrayList();
 
-            Renlerio.Common.DataAccess.DatabaseCredentials credentials = buildCredentials();
+            Renlerio.Core.Mpc.DataAccess.DatabaseCredentials credentials = buildCredentials();
             // Clearing Database keeps the validity check and the first connection at server level.
             credentials.Database = null;
             if(!credentials.IsValid)
@@ -448,15 +448,15 @@ namespace Renlerio.MPC.WinApps.Common.Forms
 
             try
             {
-                Renlerio.Common.DataAccess.DatabaseCredentials tempCredentials = 
-                    new Renlerio.Common.DataAccess.DatabaseCredentials(credentials.Server, null, 
+                Renlerio.Core.Mpc.DataAccess.DatabaseCredentials tempCredentials = 
+                    new Renlerio.Core.Mpc.DataAccess.DatabaseCredentials(credentials.Server, null, 
                     credentials.UserName, credentials.Password, -1, -1);
 
                 // The reader is opened while the slot holds the server-level string; the loop then
                 // points the slot at each database in turn for the table check.
                 using(DataCommand getDatabases = new DataCommand(
                           "SELECT [name] FROM sys.databases ORDER BY [name]", System.Data.CommandType.Text))
-                using (SqlDataReader reader = Data.GetDataReader(getDatabases))
+                using (SqlDataReader reader = Renlerio.Common.DataAccess.Data.GetDataReader(getDatabases))
                 {
                     while(reader.Read())
                     {
@@ -469,7 +469,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms
                             {
                                 tempCredentials.Database = databaseName;
                                 System.Runtime.Remoting.Messaging.CallContext.SetData("dbConnectionString", tempCredentials.GetConnectionString());
-                                if(null != Data.GetValue<string>(checkForRenlerioTable, null))
+                                if(null != Renlerio.Common.DataAccess.Data.GetValue<string>(checkForRenlerioTable, null))
                                 {
                                     targetDatabases.Add(databaseName);
                                 }

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

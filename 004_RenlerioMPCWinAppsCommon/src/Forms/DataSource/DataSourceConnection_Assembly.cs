@@ -4,6 +4,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Text;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.RuntimeExtensibility;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

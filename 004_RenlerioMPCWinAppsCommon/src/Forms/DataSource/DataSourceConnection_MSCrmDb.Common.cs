@@ -10,6 +10,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.MPC.WinApps.Common.Controls;
 using Renlerio.MPC.WinApps.Common.Dialogs;
 using Renlerio.Core.Utility;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

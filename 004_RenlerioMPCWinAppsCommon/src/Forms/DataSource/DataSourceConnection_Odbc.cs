@@ -6,10 +6,11 @@ using System.Linq;
 using System.Windows.Forms;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.DataAccess.Odbc;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Controls;
 using Renlerio.Core.Utility;
+using Renlerio.Core.Mpc.DataAccess.Odbc;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

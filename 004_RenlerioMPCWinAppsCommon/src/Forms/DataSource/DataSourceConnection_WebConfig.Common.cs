@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Renlerio.Common.DataAccess;
 using Renlerio.MPC.WinApps.Common.Controls;
 using Renlerio.MPC.WinApps.Common.Dialogs;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

@@ -2,9 +2,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
 
-using Renlerio.MPC.Common.Library.Configuration.TypeInspectors;
 
-using Exlx = Renlerio.MPC.Common.Library.Configuration.Exceptions;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
 {

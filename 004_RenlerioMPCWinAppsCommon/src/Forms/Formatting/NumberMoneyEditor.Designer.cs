@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Globalization;
 
-using Renlerio.Common.Globalization;
+using Renlerio.Core.Utility.Globalization;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.WinApps.Common.Controls;
