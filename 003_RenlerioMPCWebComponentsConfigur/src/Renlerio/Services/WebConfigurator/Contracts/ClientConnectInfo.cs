@@ -93,6 +93,14 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     [DataContract(Namespace = ContractNamespace.Value)]
     public class ConfigHeader
     {
+        public ConfigHeader() { }
+
+        public ConfigHeader(string type, string id)
+        {
+            Type = type;
+            Id = id;
+        }
+
         [DataMember]
         public string Type { get; set; }
 

@@ -3,11 +3,11 @@ using System.Runtime.Serialization;
 
 namespace Renlerio.Services.WebConfigurator.Contracts
 {
-    /// <summary>Client graphs carry every state flag and description; Server graphs (MinStateGraph*) only ids and values.</summary>
+    /// <summary>Full graphs carry every state flag and description; Server graphs (MinStateGraph*) only ids and values.</summary>
     [DataContract(Namespace = ContractNamespace.Value)]
     public enum StateGraphType
     {
-        [EnumMember] Client,
+        [EnumMember] Full,
         [EnumMember] Server
     }
 
@@ -24,7 +24,13 @@ namespace Renlerio.Services.WebConfigurator.Contracts
         [EnumMember] PropDefns = 16,
         [EnumMember] Selections = 32,
         [EnumMember] Options = 64,
-        [EnumMember] All = System | ContextProperties | Rules | Categories | PropDefns | Selections | Options
+        [EnumMember] All = System | ContextProperties | Rules | Categories | PropDefns | Selections | Options,
+        /// <summary>Ids in their complex (client) form.</summary>
+        [EnumMember] ComplexId = 128,
+        /// <summary>Output indented for reading.</summary>
+        [EnumMember] Indented = 256,
+        /// <summary>Everything but the options, for reading (the diagnostics page).</summary>
+        [EnumMember] ComplexIdAndIndented = System | ContextProperties | Rules | Categories | PropDefns | Selections | ComplexId | Indented
     }
 
     [DataContract(Namespace = ContractNamespace.Value)]
@@ -82,6 +88,14 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     [DataContract(Namespace = ContractNamespace.Value)]
     public class StateGraphPagingInfo
     {
+        public StateGraphPagingInfo() { }
+
+        public StateGraphPagingInfo(int pageIndex, int pageSize)
+        {
+            PageIndex = pageIndex;
+            PageSize = pageSize;
+        }
+
         [DataMember]
         public int PageSize { get; set; } = 50;
 
