@@ -3,15 +3,9 @@ using Renlerio.Common;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Configurator;
 using Renlerio.Common.Messaging;
-using Renlerio.Common.PriceRules;
-using Renlerio.Common.PriceRules.Compiler;
-using Renlerio.Common.Serialization;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
-using Renlerio.MPC.Common.CalcEngine.ConfiguratorModel;
-using Renlerio.MPC.Common.Compat.ConfigEngineMethods.Reports;
-using Renlerio.MPC.Common.ConfiguratorModel.PropSheet.Calcs;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
 using FarPoint.Web.Spread;
@@ -24,6 +18,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Web;
 using System.Xml;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common
 {

@@ -8,8 +8,8 @@ using Renlerio.Core.Network;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Controls;
-using Renlerio.MPC.Common.Resources;
 using Renlerio.MPC.Common.Rules;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement {
     [DebuggerDisplay("MasterCategory: {ClientId} ({Id}) - {Description}")]
