@@ -503,7 +503,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
 	internal sealed class InspectVal<T>
 	{
-		public InspectVal(T val, int seqNo)
+		public InspectVal(T val, int seqNo = 0)
 		{
 			this.val = val;
 			this.seqNo = seqNo;

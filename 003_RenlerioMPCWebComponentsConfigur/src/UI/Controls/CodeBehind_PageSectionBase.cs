@@ -218,7 +218,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             col.Controls.Add(new LiteralControl(message));
         }
 
-        internal void PopulateOptionRegionFlowData(UIDefnOptionPageSectionBase secDefn, PopupSettings ps, string xmlConfiguration, LocalizableTokenStringData locData)
+        internal void PopulateOptionRegionFlowData(UIDefnOptionPageSectionBase secDefn, PopupSettings ps = null, string xmlConfiguration = null, LocalizableTokenStringData locData = null)
         {
             string ctlItemTemplate = secDefn.ItemTemplate;
             CategoryPageSection cps = secDefn as CategoryPageSection;

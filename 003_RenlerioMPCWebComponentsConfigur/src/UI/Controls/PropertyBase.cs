@@ -254,7 +254,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
         internal string GetStaticDisplayValue(
             PropertyGridValue value,
-            bool forCategoryGrid,
+            bool forCategoryGrid = false,
             PropertyRenderContext renderContext = null,
             bool forPreview = false)
         {
