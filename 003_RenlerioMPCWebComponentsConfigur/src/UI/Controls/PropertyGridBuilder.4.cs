@@ -474,6 +474,37 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                     // The container is written last, after any preview script above.
                     _jsw.RenderElement(container);
+
+                    // One tbody per group of options: a heading row when there is heading text, then
+                    // the option rows, numbered on from rowNum.
+                    IEnumerable<FluentHtmlElement> renderOptions(IEnumerable<CategoryOption> groupOptions, string groupId, bool isNoSelection, string heading)
+                    {
+                        int columnCount = allPropsToRender.Count + (optionReordering.IsEnabled ? 1 : 0) + (gridStyle.ShowLineNumbers ? 1 : 0) + (gridStyle.ShowSelectors ? 1 : 0);
+                        FluentHtmlElement body = AsHtmlElement("tbody")
+                            .Having(AsAttribute("data-groupid", groupId))
+                            .Having(AsAttribute("nosel").If(isNoSelection))
+                            .WithContent(AsHtmlElement("tr")
+                                .Having(AsAttribute("class", "xGrpHdr"))
+                                .WithContent(AsHtmlElement("td")
+                                    .Having(AsAttribute("colspan", columnCount.ToString()))
+                                    .WithContent(HttpUtility.HtmlEncode(heading ?? string.Empty)))
+                                .If(!string.IsNullOrEmpty(heading)))
+                            .WithAllContent(createOptions(groupOptions, allPropsToRender, gridStyle, props, propStyles, settings, hasUserProps,
+                                uiDefn.UserAccess.CanEdit(), groupId, optionReordering, ref rowNum));
+                        return new[] { body };
+                    }
+
+                    // A group's rows; its tbody is marked when the fixed left columns (reorder, number,
+                    // selector) show beside it.
+                    IEnumerable<FluentHtmlElement> renderGroup(IEnumerable<CategoryOption> groupOptions, string groupId, string heading, bool isNoSelection, ref bool fixedColsVisible)
+                    {
+                        var bodies = renderOptions(groupOptions, groupId, isNoSelection, heading);
+                        foreach (FluentHtmlElement body in bodies)
+                        {
+                            body.Having(AsAttribute("fixedcols").If(fixedColsVisible));
+                        }
+                        return bodies;
+                    }
                 }
 
 
@@ -512,6 +543,20 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                 .WithContent(createScrollContainer(out FluentHtmlElement scrollContainer))
                     );
                     return (contDiv, scrollContainer);
+                }
+
+                /// <summary>
+                /// The scrolling part of the grid: a div holding the grid table ("G" + grid id), into
+                /// which the column headers and option rows go.
+                /// </summary>
+                private FluentHtmlElement createScrollContainer(out FluentHtmlElement scrollContainer)
+                {
+                    scrollContainer = AsHtmlElement("table")
+                        .Having(AsAttribute("id", "G" + _gridId))
+                        .Having(AsAttribute("class", "xHGTable"));
+                    return AsHtmlElement("div")
+                        .Having(AsAttribute("class", "xHGScroll"))
+                        .WithContent(scrollContainer);
                 }
             }
 
