@@ -183,6 +183,16 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     public class GetConfigParameters : ParametersBase { }
 
     [DataContract(Namespace = ContractNamespace.Value)]
+    public class UpdateConfigParameters : ParametersBase
+    {
+        [DataMember] public string ContextProperties { get; set; }
+    }
+
+    /// <summary>Takes back the last change of the configuration in progress.</summary>
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class UndoParameters : ParametersBase { }
+
+    [DataContract(Namespace = ContractNamespace.Value)]
     public class ReplaceSeriesModelParameters : ParametersBase
     {
         [DataMember] public int LineItemId { get; set; }
@@ -204,4 +214,6 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     [DataContract(Namespace = ContractNamespace.Value)] public class ExecuteDeferredRulesConfigurationResult : ConfigurationResult { }
     [DataContract(Namespace = ContractNamespace.Value)] public class GetConfigurationResult : ConfigurationResult { }
     [DataContract(Namespace = ContractNamespace.Value)] public class ReplaceSeriesModelResult : ConfigurationResult { }
+    [DataContract(Namespace = ContractNamespace.Value)] public class UpdateConfigurationResult : ConfigurationResult { }
+    [DataContract(Namespace = ContractNamespace.Value)] public class UndoResult : ConfigurationResult { }
 }
