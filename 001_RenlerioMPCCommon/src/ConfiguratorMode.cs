@@ -11,6 +11,13 @@ namespace Renlerio.MPC.Common
         Default= 0,
         AddOnly= 1,
         ReadOnly= 2,
-        Trial= 3
+        Trial= 3,
+        Configure= 4,
+        Edit= 5,
+        Entry= 6,
+        New= 7,
+        Build= 8,
+        FullAccess= 9,
+        Unspecified= -1
     }
 }

@@ -22,6 +22,10 @@ namespace Renlerio.Common.Security
 		/// </summary>
 		Trial = 2,
 		Administrator = 4,
-		Configurator = 5
+		Configurator = 5,
+		Full = FullControl,
+		FullAccess = FullControl,
+		Edit = Trial,
+		Update = Trial
 	}
 }
