@@ -40,6 +40,25 @@ namespace Renlerio.Services.WebConfigurator.Contracts
         [EnumMember] ForceOption
     }
 
+    /// <summary>The configurations a record (header) holds.</summary>
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class ConfigurationMetadata
+    {
+        [DataMember] public ConfigHeader Header { get; set; }
+        [DataMember] public ConfigurationMetadataItem[] LineItems { get; set; }
+    }
+
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class ConfigurationMetadataItem
+    {
+        [DataMember] public int LineItemId { get; set; }
+        [DataMember] public string SeriesId { get; set; }
+        [DataMember] public string ModelId { get; set; }
+        [DataMember] public bool IsDraft { get; set; }
+        /// <summary>ISO 8601, as the configuration XML holds it.</summary>
+        [DataMember] public string ModifiedOn { get; set; }
+    }
+
     [DataContract(Namespace = ContractNamespace.Value)]
     public class ConfigurationResultMessage
     {
