@@ -329,6 +329,20 @@ namespace Renlerio.Services.WebConfigurator
             return result;
         }
 
+        /// <summary>
+        /// Runs the calculation rules of the configuration in progress again, under the context
+        /// properties it was loaded with, so changed inbound values reach it.
+        /// </summary>
+        protected UpdateConfigurationResult UpdateConfiguration(UpdateConfigParameters parameters)
+        {
+            if (unavailable(parameters, nameof(UpdateConfiguration), out UpdateConfigurationResult failure)) return failure;
+            CheckServiceSession(nameof(UpdateConfiguration));
+            CheckUserAccess(AccessLevel.Update, null);
+            var graph = GetCompatEngineGraph();
+            graph.Postback.ExecuteDeferredRules(graph.CompatEngine, RuleBehavior.CalculationRules, false);
+            return createSuccessResult<UpdateConfigurationResult>(parameters);
+        }
+
         /// <summary>Takes back the last change of the configuration in progress.</summary>
         protected UndoResult Undo(UndoParameters parameters)
         {

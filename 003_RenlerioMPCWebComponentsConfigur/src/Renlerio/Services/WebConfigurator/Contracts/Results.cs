@@ -70,7 +70,7 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     /// (the &lt;lineitem&gt; element).
     /// </summary>
     [DataContract(Namespace = ContractNamespace.Value)]
-    public class Configuration
+    public partial class Configuration
     {
         public Configuration() { }
 
@@ -202,6 +202,33 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     public class GetConfigParameters : ParametersBase { }
 
     [DataContract(Namespace = ContractNamespace.Value)]
+    public class GetMessagesParameters : ParametersBase
+    {
+        [DataMember] public bool OnlyErrorMessages { get; set; }
+        /// <summary>Only messages about these categories; all when empty.</summary>
+        [DataMember] public List<string> CategoryIds { get; set; }
+    }
+
+    /// <summary>A message of the configuration (a rule's conclusion, an error, a suggestion) and what it is about.</summary>
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class ConfigurationMessage
+    {
+        [DataMember] public string Type { get; set; }
+        [DataMember] public string Text { get; set; }
+        [DataMember] public string RuleId { get; set; }
+        [DataMember] public bool IsError { get; set; }
+        [DataMember] public ConfigurationMessageItem[] Items { get; set; }
+    }
+
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class ConfigurationMessageItem
+    {
+        [DataMember] public string Id { get; set; }
+        [DataMember] public string ClientId { get; set; }
+        [DataMember] public string Text { get; set; }
+    }
+
+    [DataContract(Namespace = ContractNamespace.Value)]
     public class UpdateConfigParameters : ParametersBase
     {
         [DataMember] public string ContextProperties { get; set; }
@@ -235,4 +262,10 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     [DataContract(Namespace = ContractNamespace.Value)] public class ReplaceSeriesModelResult : ConfigurationResult { }
     [DataContract(Namespace = ContractNamespace.Value)] public class UpdateConfigurationResult : ConfigurationResult { }
     [DataContract(Namespace = ContractNamespace.Value)] public class UndoResult : ConfigurationResult { }
+
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class GetMessagesResult : ConfigurationResult
+    {
+        [DataMember] public ConfigurationMessage[] Messages { get; set; }
+    }
 }
