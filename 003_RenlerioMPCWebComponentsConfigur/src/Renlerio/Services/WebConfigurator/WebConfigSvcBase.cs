@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
@@ -9,6 +10,7 @@ using Renlerio.Common.Security;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Integration;
+using Renlerio.MPC.Common.Integration.Query;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.WebComponents.Configurator;
@@ -341,6 +343,26 @@ namespace Renlerio.Services.WebConfigurator
             var graph = GetCompatEngineGraph();
             graph.Postback.ExecuteDeferredRules(graph.CompatEngine, RuleBehavior.CalculationRules, false);
             return createSuccessResult<UpdateConfigurationResult>(parameters);
+        }
+
+        protected ExecuteQueryResult ExecuteQuery(ExecuteQueryParameters parameters)
+        {
+            CheckConnectInfo(nameof(ExecuteQuery));
+            var integrator = (IWebIntegrator4)WebIntegratorProxyFactory.GetIntegrator();
+            integrator.Connect(ConnectionHelper.Build(parameters.Header ?? Header, ConnectInfo));
+            if (!(integrator is IWebIntegratorQuery queryIntegrator))
+                throw new FaultException("The integration target does not run queries.");
+
+            SimpleQueryResponse response = queryIntegrator.ExecuteQuery(parameters.Query);
+            DataTable data = response.Data;
+            return new ExecuteQueryResult
+            {
+                Columns = data.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray(),
+                Rows = data.Rows.Cast<DataRow>()
+                    .Select(r => r.ItemArray.Select(v => v == DBNull.Value ? null : Convert.ToString(v, CultureInfo.InvariantCulture)).ToArray())
+                    .ToArray(),
+                MoreDataExists = response.MoreDataExists
+            };
         }
 
         /// <summary>Takes back the last change of the configuration in progress.</summary>

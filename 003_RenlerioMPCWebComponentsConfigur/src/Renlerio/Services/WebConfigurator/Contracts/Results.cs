@@ -201,6 +201,22 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     [DataContract(Namespace = ContractNamespace.Value)]
     public class GetConfigParameters : ParametersBase { }
 
+    /// <summary>A query run on the integration target through the session's connection (e.g. FetchXML for CRM).</summary>
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class ExecuteQueryParameters : ParametersBase
+    {
+        [DataMember] public string Query { get; set; }
+    }
+
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class ExecuteQueryResult
+    {
+        [DataMember] public string[] Columns { get; set; }
+        /// <summary>The rows' values in column order, as invariant-culture text (null for no value).</summary>
+        [DataMember] public string[][] Rows { get; set; }
+        [DataMember] public bool MoreDataExists { get; set; }
+    }
+
     [DataContract(Namespace = ContractNamespace.Value)]
     public class GetMessagesParameters : ParametersBase
     {
