@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts;
 using Renlerio.MPC.Common.Integration.NetSuite.Service.DataContracts;
 
@@ -67,11 +66,5 @@ namespace Renlerio.Services.WebConfigurator.Contracts
         [OperationContract] IEnumerable<ExpNetSuiteResult> CreateWorkOrdersForSalesOrder(ConfigHeader header);
         [OperationContract] IEnumerable<ExpNetSuiteResult> CreateWorkOrdersForSalesOrderJob(ConfigHeader header);
         [OperationContract] IEnumerable<ExpNetSuiteResult> GetWorkOrdersJobStatus(string jobId);
-    }
-
-    /// <summary>A platform of record that builds its own integrator connection from a client's connect info.</summary>
-    public interface IWebIntegratorConnectFactory
-    {
-        IWebIntegratorConnect ConnectParametersFrom(ClientConnectInfo connectInfo, ConfigHeader configHeader);
     }
 }
