@@ -91,7 +91,9 @@ namespace Renlerio.Services.WebConfigurator
                 string reason = access.Reason;
                 if (reason != null && reason.StartsWith(":"))
                     reason = StringCache.GetStrings(null, null)[reason.Substring(1)];
-                throw new FaultException("Access denied" + (string.IsNullOrEmpty(reason) ? "." : ": " + reason));
+                string message = "Access denied" + (string.IsNullOrEmpty(reason) ? "." : ": " + reason);
+                throw new FaultException<IntegratorUserAccessFault>(
+                    new IntegratorUserAccessFault { Message = message, RequiredAccess = requiredLevel.ToString(), UserAccess = access.Level.ToString() }, message);
             }
         }
 
@@ -218,6 +220,9 @@ namespace Renlerio.Services.WebConfigurator
             return new ConfigurationMetadata
             {
                 Header = header ?? Header,
+                IsConfigured = lineItems.Length > 0,
+                IsReadOnly = !UserState.Get(true).UserAccess.CanEdit(),
+                ConfigurationXml = xml,
                 LineItems = lineItems
                     .Select(id => Renlerio.MPC.Common.Documents.Configuration.GetLineItemElement(xml, id, false))
                     .Select(e => new ConfigurationMetadataItem

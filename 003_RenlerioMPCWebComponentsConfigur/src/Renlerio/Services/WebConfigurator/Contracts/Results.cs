@@ -40,12 +40,26 @@ namespace Renlerio.Services.WebConfigurator.Contracts
         [EnumMember] ForceOption
     }
 
-    /// <summary>The configurations a record (header) holds.</summary>
+    /// <summary>The configurations a record (header) holds, and whether the user may change them.</summary>
     [DataContract(Namespace = ContractNamespace.Value)]
     public class ConfigurationMetadata
     {
         [DataMember] public ConfigHeader Header { get; set; }
+        /// <summary>The record holds at least one configuration.</summary>
+        [DataMember] public bool IsConfigured { get; set; }
+        [DataMember] public bool IsReadOnly { get; set; }
+        /// <summary>The record's configuration document.</summary>
+        [DataMember] public string ConfigurationXml { get; set; }
         [DataMember] public ConfigurationMetadataItem[] LineItems { get; set; }
+    }
+
+    /// <summary>The detail of a fault raised when the integration target does not give the user the access an operation needs.</summary>
+    [DataContract(Namespace = ContractNamespace.Value)]
+    public class IntegratorUserAccessFault
+    {
+        [DataMember] public string Message { get; set; }
+        [DataMember] public string RequiredAccess { get; set; }
+        [DataMember] public string UserAccess { get; set; }
     }
 
     [DataContract(Namespace = ContractNamespace.Value)]
