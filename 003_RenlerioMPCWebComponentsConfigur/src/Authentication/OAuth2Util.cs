@@ -1,7 +1,8 @@
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Utility;
+using Renlerio.Common.Security;
 using Renlerio.Core.Network.Security;
-using Renlerio.MPC.WebComponents.Configurator.Handlers.ClientUpdate;
+using static Renlerio.MPC.WebComponents.Configurator.Handlers.ClientUpdate;
 using Newtonsoft.Json;
 using System;
 using System.Net.Http;

@@ -9,7 +9,6 @@ using Renlerio.MPC.Common.Network.Services;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
-using Renlerio.MPC.WebComponents.Configurator.AJAX_WebServices;
 using Microsoft.AspNet.SignalR;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI
