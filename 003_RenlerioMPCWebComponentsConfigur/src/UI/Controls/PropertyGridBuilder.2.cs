@@ -17,8 +17,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
     using System.Xml;
     using System.Xml.XPath;
 
-    using PropertyContainerType = PropertyBase.PropertyContainerType;
-
     using QuoteStyle = Common.UI.Components.QuoteStyle;
 
     /// <summary>
