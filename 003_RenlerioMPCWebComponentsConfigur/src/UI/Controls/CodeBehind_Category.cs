@@ -1,7 +1,7 @@
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common;
-using Renlerio.MPC.Common.Controls.CategorySorting;
+using static Renlerio.MPC.Common.Controls.CategorySorting;
 using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Features;
 using Renlerio.MPC.Common.Integration;

@@ -1,6 +1,6 @@
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Controls;
-using Renlerio.MPC.Common.Controls.CategorySorting;
+using static Renlerio.MPC.Common.Controls.CategorySorting;
 using Renlerio.MPC.Common.UI;
 using System.Web.UI;
 
