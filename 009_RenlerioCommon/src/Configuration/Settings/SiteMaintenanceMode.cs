@@ -8,6 +8,9 @@ namespace Renlerio.Common.Configuration.Settings
 		Unknown = 0,
 		Normal = 1,
 		Publishing = 2,
-		Admin = 3
+		Admin = 3,
+		Standard = Normal,
+		Publisher = Publishing,
+		Administrator = Admin
 	}
 }
