@@ -16,5 +16,6 @@ namespace Renlerio.MPC.Common
         PropertyLocked = 3,
         Locked = PropertyLocked,
         FullyLocked = 4,
+        X = Hidden,
     }
 }

@@ -1,4 +1,3 @@
-using Renlerio.Common.Utility.Web;
 using Renlerio.Core.Utility.Xml;
 using System;
 using System.Diagnostics.CodeAnalysis;
