@@ -15,6 +15,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.ChildConfig
 		/// (Indicates the absence of any flag)
 		/// </summary>
 		Hidden = 0,
+		None = Hidden,
 		/// <summary>
 		/// Indicates that there was an error in the process of getting or creating the
 		/// child configuration.
