@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.Core.Utility.Collections;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common
 {

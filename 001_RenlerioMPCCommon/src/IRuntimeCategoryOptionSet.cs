@@ -2,6 +2,7 @@ namespace Renlerio.MPC.Common
 {
 	using System.Collections.Generic;
 	using Renlerio.MPC.Common.StateManagement;
+	using Renlerio.MPC.Common.Picker;
 	using static RuntimeCategoryOptionSet;
 	/// <summary>
 	/// Options a runtime category imports from a runtime list cache, together with tracking of

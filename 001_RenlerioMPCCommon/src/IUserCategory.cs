@@ -7,6 +7,8 @@ namespace Renlerio.MPC.Common
 	using Renlerio.Core.Utility;
 	using Renlerio.MPC.Common.StateManagement;
 	using Renlerio.MPC.Common.Controls;
+	using Renlerio.MPC.Common.Picker;
+	using Renlerio.MPC.Common.Configurator;
 
 	/// <summary>
 	/// A category as the user sees it during configuration, with its options, selections,

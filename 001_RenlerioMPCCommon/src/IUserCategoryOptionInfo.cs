@@ -9,6 +9,7 @@ namespace Renlerio.MPC.Common
 	using Renlerio.MPC.Common.CalcEngine;
 	using Renlerio.MPC.Common.Rules;
 	using Renlerio.MPC.Common.StateManagement;
+	using Renlerio.MPC.Common.Configurator;
 	/// <summary>
 	/// Session-wide data for a configuration: series and model, categories, options, selections,
 	/// rules, pricing and the sheet they share.

@@ -2,6 +2,7 @@ using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 using System.Collections.Generic;
 using System.Linq;
+using Renlerio.MPC.Common.Picker;
 
 using static Renlerio.Core.Utility.IEnumerableExt;
 using static Renlerio.Core.Utility.StringExt;

@@ -7,6 +7,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Picker;
 
 namespace Renlerio.MPC.Common
 {

@@ -6,6 +6,7 @@ using Renlerio.CalcEngine;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Extensions;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Picker;
 
 namespace Renlerio.MPC.Common
 {

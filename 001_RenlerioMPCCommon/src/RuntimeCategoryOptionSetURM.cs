@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Picker;
 
 namespace Renlerio.MPC.Common
 {

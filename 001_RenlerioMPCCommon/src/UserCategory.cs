@@ -18,6 +18,8 @@ using Renlerio.MPC.Common.Rules;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.MPC.Common.Picker;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common
 {

@@ -13,6 +13,7 @@ using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.Rules;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common {
 	public class UserCategoryOptionInfo : IDisposable, IUserCategoryOptionInfo {

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Picker;
 
 namespace Renlerio.MPC.Common.CustomFunctions
 {

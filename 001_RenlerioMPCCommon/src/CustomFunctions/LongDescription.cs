@@ -1,4 +1,3 @@
-using Fps.Engine;
 using System;
 
 namespace Renlerio.MPC.Common.CustomFunctions

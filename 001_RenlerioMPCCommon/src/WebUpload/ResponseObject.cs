@@ -112,6 +112,25 @@ namespace Renlerio.MPC.Common.WebUpload
 	}
 
 	/// <summary>
+	/// {"id":"OPT-1","vals":["12",null,"Red"]}
+	/// One uploaded option; its property values follow the order of Properties, null where the
+	/// sheet left a value out.
+	/// </summary>
+	[DataContract]
+	[DebuggerDisplay("{Id}")]
+	public class OptionResponseObject
+	{
+		public OptionResponseObject(string id, IList<string> propValues)
+		{
+			Id = id;
+			PropValues = propValues;
+		}
+
+		[DataMember(Name = "id")] public string Id { get; set; }
+		[DataMember(Name = "vals")] public IList<string> PropValues { get; set; }
+	}
+
+	/// <summary>
 	/// Holds the category, properties and options kept between upload requests.
 	/// </summary>
 	public sealed class WebUploaderCacheState

@@ -5,7 +5,6 @@ using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.DAL.Models;
 using Renlerio.MPC.Common.DAL.Services;
-using WebServiceRuntime.DataObjects;
 
 namespace Renlerio.MPC.Common.CalcEngine.FieldProperties
 {
