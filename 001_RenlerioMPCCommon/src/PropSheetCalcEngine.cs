@@ -690,9 +690,10 @@ namespace Renlerio.MPC.Common
 			{
 				if (_dataAdapter.IsCategoryRow(row, out var rowInfo))
 				{
-					if (rowInfo.IsCategoryId)
+					// The header row holds the category id; the category's formula row holds none.
+					if (!rowInfo.hasFormula)
 					{
-						value = rowInfo.Text;
+						value = rowInfo.catId;
 						Spew.WriteLine(() => $@"() [{SSeriesId}] GetCellValue({row},{column}) - ColPropId (cat id row) -> {DebugValueStr(value)}");
 					}
 					else
