@@ -17,7 +17,6 @@ namespace Renlerio.MPC.Common.CalcEngine
     using DAL.Models;
     using Microsoft.Extensions.DependencyInjection;
     using Microsoft.Extensions.Logging;
-    using PerfMeasure;
     using StateManagement;
 
 

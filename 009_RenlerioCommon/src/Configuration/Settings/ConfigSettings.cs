@@ -136,6 +136,9 @@ namespace Renlerio.Common.Configuration.Settings
 
                     public string ServiceUrl { get; set; }
 
+                    /// <summary>Seconds the tax service may take to answer a request.</summary>
+                    public int RequestTimeout { get; set; } = 300;
+
                     public string CompanyCode { get; set; }
 
                     public string OriginAddress1 { get; set; }
