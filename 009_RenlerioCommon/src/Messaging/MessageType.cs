@@ -39,6 +39,8 @@ namespace Renlerio.Common.Messaging
         /// Error step message.
         /// </summary>
         StepError,
+        Debug,
+        Information = Info,
         /// <summary>
         /// Diagnostic message.
         /// </summary>
