@@ -39,8 +39,6 @@ namespace Renlerio.Common.Messaging
         /// Error step message.
         /// </summary>
         StepError,
-        Debug,
-        Information = Info,
         /// <summary>
         /// Diagnostic message.
         /// </summary>
