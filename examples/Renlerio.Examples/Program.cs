@@ -14,6 +14,7 @@ namespace Renlerio.Examples
             { "common", CommonExample.Run },
             { "nav", NavExample.Run },
             { "imaging", ImagingExample.Run },
+            { "mpc", MpcExample.Run },
         };
 
         public static int Main(string[] args)
