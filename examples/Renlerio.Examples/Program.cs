@@ -15,6 +15,7 @@ namespace Renlerio.Examples
             { "nav", NavExample.Run },
             { "imaging", ImagingExample.Run },
             { "mpc", MpcExample.Run },
+            { "winapps", WinAppsExample.Run },
         };
 
         public static int Main(string[] args)

@@ -8,17 +8,16 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.CalcEngine.FieldProperties;
-using Renlerio.MPC.Common.CE.ExtensionFunctions;
 using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.DAL.Interfaces;
-using Renlerio.MPC.Common.DAL.Models;
 using Renlerio.MPC.Common.DAL.Services;
 using Renlerio.MPC.Common.Rules;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using Renlerio.MPC.Common.Utility;
 using static Renlerio.Common.DataAccess.Data;
 using static Renlerio.Common.Utility.Log;
 using static Renlerio.Core.Utility.Diagnostics.Diag;
+using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

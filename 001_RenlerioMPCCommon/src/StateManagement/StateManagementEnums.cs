@@ -215,7 +215,10 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Standard = 0,
         Dependent = 1,
-        Runtime = 2
+        Runtime = 2,
+        External = 3,
+        Internal = 4,
+        Unknown = 5
     }
 
     public enum NamedBooleanFormat
@@ -264,7 +267,8 @@ namespace Renlerio.MPC.Common.StateManagement
         DisallowResetByRevert = 4,
         InputSync = 8,
         InputSyncDependent = 24,
-        InputSyncConditional = 32
+        InputSyncConditional = 32,
+        List = AsList
     }
 
     public enum PercentPattern
@@ -331,7 +335,8 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Text = 0,
         Number = 1,
-        Boolean = 2
+        Boolean = 2,
+        String = Text
     }
 
     /// <summary>
