@@ -1,15 +1,12 @@
 using Renlerio.Common.AbstractDataTypes.Graphs;
 using Renlerio.Common.AbstractDataTypes.Graphs.Algorithms;
-using Renlerio.Common.Exceptions;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.MPC.Common.Base;
 using Renlerio.MPC.Common.FormulaParsing.Checking;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.ValueClasses;
 using FarPoint.Web.Spread;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 using System;

@@ -1,7 +1,6 @@
 using Renlerio.CalcEngine;
 using Renlerio.Common;
 using Renlerio.Core.Mpc.DataAccess;
-using Renlerio.Core.Mpc.DataAccess.EntityModels;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;

@@ -34,6 +34,8 @@ namespace Renlerio.MPC.Common.Rules
 
 		public bool IsParenthesisClose => RuleTokenCheck.IsCloseParen(Text);
 
+		public bool IsParenthesis => RuleTokenCheck.IsParen(Text);
+
 		public bool IsLiteral => RuleTokenCheck.IsLiteralBoolean(Text);
 
 		public bool IsIdentifier => !string.IsNullOrWhiteSpace(Text) && !IsOperator && !RuleTokenCheck.IsParen(Text) && !IsLiteral;

@@ -139,6 +139,35 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> Escapes the five XML special characters (&amp; &lt; &gt; &quot; &apos;). </summary>
+        /// <summary>
+        /// Removes the whitespace between markup tags ("&lt;b&gt; \r\n &lt;i&gt;" gives
+        /// "&lt;b&gt;&lt;i&gt;"); text inside elements keeps its spaces.
+        /// </summary>
+        public static string StripXmlWhitespace(string xml)
+        {
+            return xml == null ? null : System.Text.RegularExpressions.Regex.Replace(xml, @">\s+<", "><");
+        }
+
+        /// <summary> Whether the text is one CDATA section, surrounding whitespace aside. </summary>
+        public static bool IsCData(string value)
+        {
+            string s = value?.Trim();
+            return s != null && s.StartsWith("<![CDATA[", StringComparison.Ordinal) && s.EndsWith("]]>", StringComparison.Ordinal);
+        }
+
+        /// <summary> The attributes of the navigator's current element as name/value pairs, in document order. </summary>
+        public static System.Collections.Generic.List<StringPair> GetAttributes(XPathNavigator nav)
+        {
+            var result = new System.Collections.Generic.List<StringPair>();
+            XPathNavigator attr = nav?.Clone();
+            if (attr != null && attr.MoveToFirstAttribute())
+            {
+                do result.Add(new StringPair(attr.Name, attr.Value));
+                while (attr.MoveToNextAttribute());
+            }
+            return result;
+        }
+
         public static string XmlEncode(string value)
         {
             if (string.IsNullOrEmpty(value)) return value;
