@@ -1,6 +1,5 @@
 using Renlerio.Common.Xml;
 using Renlerio.Core.Utility;
-using Renlerio.Core.Utility.Extensions;
 using Renlerio.MPC.Common.UI.TransformHelpers;
 using System;
 using System.Collections.Generic;

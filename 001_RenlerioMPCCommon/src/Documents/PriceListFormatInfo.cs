@@ -1,9 +1,6 @@
 using System;
 using System.Diagnostics;
-using Renlerio.MPC.Common.Data;
-using Renlerio.MPC.Common.Data.Predicates;
 using Renlerio.MPC.Common.Integration;
-using Renlerio.MPC.Common.Jobs.DataAccess;
 using Renlerio.MPC.Common.StateManagement;
 using JetBrains.Annotations;
 

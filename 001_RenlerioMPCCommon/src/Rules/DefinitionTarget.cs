@@ -1,9 +1,5 @@
 using Renlerio.MPC.Common.CalcEngine;
-using Renlerio.MPC.Common.ConfigCommon;
-using Renlerio.MPC.Common.ConfigResourcesUI;
-using Renlerio.MPC.Common.Platform;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.Programming;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Renlerio.MPC.Common.ConfigResourcesUI;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.Shared;
 using Renlerio.MPC.Common.RuntimeExtensibility;
 using Renlerio.MPC.Common.CalcEngine;
-using Renlerio.MPC.Common.Systems;
-using Renlerio.MPC.Common.SelectionAttributeTypes;
 
 namespace Renlerio.MPC.Common.Rules
 {

@@ -1,5 +1,4 @@
 using Renlerio.Common.Utility;
-using Renlerio.MPC.Common.ConfigResourcesUI;
 using Renlerio.MPC.Common.StateManagement;
 using System;
 using System.Collections.Generic;
