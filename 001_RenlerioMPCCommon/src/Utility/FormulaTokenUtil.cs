@@ -1,6 +1,5 @@
 using System;
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.Database.OAAdmin;
 
 namespace Renlerio.MPC.Common.Utility
 {

@@ -21,6 +21,10 @@ namespace Renlerio.MPC.Common.Utility
         /// Used to setup a Table Object in the FormulaToken.
         /// </remarks>
         [XmlEnum("Database object: Lookup Table")]
-        LookupTableName
+        LookupTableName,
+        [XmlIgnore]
+        List = ListTableName,
+        [XmlIgnore]
+        Lookup = LookupTableName
     }
 }

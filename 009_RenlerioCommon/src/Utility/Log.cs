@@ -520,6 +520,22 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        public static void WriteWarningIf(LogToggle toggle, Func<string> fnMessage)
+        {
+            if (logDiag((int)toggle))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage, string title)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), title, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteWarningToTarget(LogTarget target, string message)
         {
             writeText(target, message, null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
