@@ -1,4 +1,3 @@
-using Avalara.AvaTax.Adapter.TaxRates;
 using Renlerio.Common;
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Configuration.Settings;
@@ -36,6 +35,8 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using System.Xml.XPath;
+using static Renlerio.MPC.Common.Documents.Configuration;
 
 namespace Renlerio.MPC.Common
 {
@@ -1103,5 +1104,18 @@ namespace Renlerio.MPC.Common
         }
 
         #endregion // State
+
+        /// <summary>
+        /// The effective configuration date stored on the top line item: the user's date when
+        /// one was set, otherwise the calculated date; null when the XML holds neither.
+        /// </summary>
+        private static DateTime? getEffectiveConfigDateFromItemXml(XPathNavigator nav)
+        {
+            string text = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrUserConfigDate, (string)null);
+            if (string.IsNullOrEmpty(text))
+                text = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrCalcConfigDate, (string)null);
+
+            return string.IsNullOrEmpty(text) ? (DateTime?)null : DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+        }
     }
 }

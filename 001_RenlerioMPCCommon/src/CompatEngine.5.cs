@@ -390,6 +390,45 @@ namespace Renlerio.MPC.Common
         }
 
         /// <summary>
+        /// Resolves a constraint that refers to a property ([Cat.Prop], or [.Prop] in the given
+        /// category) to that property's current value. A relative reference reads the selection's
+        /// column, any other the category value column. Returns true if the value changed.
+        /// </summary>
+        private bool updateConstraint(IUserCategory cat, Constraint<double> constraint, Selection sel)
+        {
+            if (constraint == null || !constraint.IsProperty) return false;
+
+            IUserCategory refCat = constraint.IsRelativeProperty ? cat : CategoryOptionInfo.GetCategoryById(constraint.CategoryId);
+            UserProperty prop = refCat?.GetProperty(constraint.PropertyId);
+            if (prop == null) return false;
+
+            int c = constraint.IsRelativeProperty && sel != null ? sel.Col : PropSheet.ColVal;
+            object value = _fps.GetPropValue(prop.Row, c);
+            double? newValue = value == null || value is string s && s.Length == 0 ? (double?)null : (double)_fps.GetPropDecimal(prop.Row, c);
+
+            double? oldValue = constraint.Value;
+            constraint.Value = newValue;
+            return oldValue != constraint.Value;
+        }
+
+        /// <summary>
+        /// Writes the price into the option's selections. Returns true if any selection was written.
+        /// </summary>
+        private bool setPrice(UserOption option, decimal price, int row)
+        {
+            return UpdateOptionPrice(price, row, option);
+        }
+
+        /// <summary>
+        /// Applies the category's dynamic min/max ranges to its selections, clamping values into the
+        /// ranges. Returns true if any range constraint changed.
+        /// </summary>
+        private bool checkMinMax(UserCategory category)
+        {
+            return ApplyDynamicRanges(category);
+        }
+
+        /// <summary>
         /// Update only min and max property values for ALL options.
         /// </summary>
         /// <remarks>

@@ -668,7 +668,7 @@ namespace Renlerio.MPC.Common {
         /// constraint for the price list and effective date. If both lookups fail, the result is
         /// null.
         /// </summary>
-        private Renlerio.Common.Configurator.ModelConstraint GetAutoSelectModelConstraint(ref CompatEngine.eb state)
+        private Renlerio.Common.Configurator.ModelConstraint GetAutoSelectModelConstraint(ref (string autoSelectSeriesId, string autoSelectModelId, EffectiveSeriesModelConstraints constraints, EffectiveConfigurationDate ecd) state)
         {
             var priceList = Renlerio.Common.PriceListModelIdentifier.GetPriceList(this.SeriesId);
             var priceListId = priceList.Id;
@@ -687,17 +687,23 @@ namespace Renlerio.MPC.Common {
         private void WriteAutoSnapshot(){
             this.UserState.Snapshots.Write(SnapshotType.Auto);
         }
-        private bool UpdateOptionPrice(decimal newPrice, int row, ref CompatEngine.ft state)
+
+        /// <summary>
+        /// After a change, records an automatic snapshot so that undo and the configuration
+        /// navigation show the new state.
+        /// </summary>
+        private void NeedsNavigationRefresh() => WriteAutoSnapshot();
+        private bool UpdateOptionPrice(decimal newPrice, int row, UserOption option)
         {
-            var updatedPrice = state.option.UpdatePrice(newPrice);
+            var updatedPrice = option.UpdatePrice(newPrice);
             var updated = false;
             // The new price is written into every selection column of the option's row, formatted
             // with the current UI culture. The method returns true only if at least one selection
             // exists.
-            if (state.option.SelCount > 0)
+            if (option.SelCount > 0)
             {
                 var text = updatedPrice.ToString(CultureInfo.CurrentUICulture);
-                foreach (var selection in state.option.EnumSelections())
+                foreach (var selection in option.EnumSelections())
                 {
                     this._fps.SetProperty(text, row, selection.Col);
                     updated = true;

@@ -32,12 +32,8 @@ using System.Linq;
 using System.Web;
 using Renlerio.Imaging.Lib;
 using Polly.CircuitBreaker;
-using Avalara.AvaTax.Adapter;
-using Avalara.AvaTax.Adapter.AddressService;
 using Renlerio.CalcEngine;
-using Avalara.AvaTax.Adapter.TaxService;
 using System.Configuration.Provider;
-using eCon.DataSource.Client;
 using Renlerio.MPC.Common.Exceptions;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 

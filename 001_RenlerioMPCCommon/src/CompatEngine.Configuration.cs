@@ -1,4 +1,3 @@
-using eCon.DataSource;
 using Renlerio.Common;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Configurator;
@@ -411,6 +410,14 @@ namespace Renlerio.MPC.Common
 			{
 				initEngine(_seriesId, new PriceListModelIdentifier(_modelId), -1, force: false);
 				CompatEngineGraph.Util.UpdateHierarchyChain(this, CompatEngineGraph.Util.CascadeDirection.All);
+			}
+
+			// The single model constraint to auto-select, from the preset series and model or the
+			// series' only model for the price list on the effective date.
+			ModelConstraint resolveModelConstraint(ref ConfigStep currentStep, ref EffectiveConfigurationDate effectiveDate)
+			{
+				var state = (autoSelectSeriesId, autoSelectModelId, constraints, ecd: effectiveDate);
+				return GetAutoSelectModelConstraint(ref state);
 			}
 		}
 

@@ -86,6 +86,12 @@ namespace Renlerio.Common.Configuration.Settings
 
             public bool EnableConfigImport { get; internal set; }
 
+            public bool EnableConfigImportInitiallyIgnoreInvalidConfigs { get; internal set; }
+
+            public int ConcurrentConfigLockTimeout { get; internal set; }
+
+            public ConcurrentConfigLockMode ConcurrentConfigLockMode { get; internal set; }
+
             public ConfigSnapshotMode SnapshotMode { get; internal set; }
 
             public ModelChangeBehavior DefaultModelChangeBehavior { get; internal set; }

@@ -192,6 +192,9 @@ namespace Renlerio.Common.Configuration.Settings {
             private const string SECTION_FUNCTIONS = "functions";
             private const string SECTION_CONFIGFORWARDING = "integrationConfigForwarding";
             private const string SETTING_ENABLECONFIGIMPORT = "enableConfigImport";
+            private const string SETTING_ENABLECONFIGIMPORTINITIALLYIGNOREINVALIDCONFIGS = "enableConfigImportInitiallyIgnoreInvalidConfigs";
+            private const string SETTING_CONCURRENTCONFIGLOCKTIMEOUT = "concurrentConfigLockTimeout";
+            private const string SETTING_CONCURRENTCONFIGLOCKMODE = "concurrentConfigLockMode";
             private const string SETTING_SNAPSHOTMODE = "snapshotMode";
             private const string SETTING_DEFAULTMODELCHANGEBEHAVIOR = "defaultModelChangeBehavior";
             private const string SETTING_READONLYLOADBEHAVIOR = "readOnlyLoadBehavior";
@@ -204,6 +207,13 @@ namespace Renlerio.Common.Configuration.Settings {
             public const bool DefaultSaveLegacyConfigurationData = false;
             public const bool DefaultAutoDraftMode = false;
             public const bool DefaultEnableConfigImport = false;
+            public const bool DefaultEnableConfigImportInitiallyIgnoreInvalidConfigs = false;
+            /// <summary>
+            /// Seconds a concurrent-configuration lock lasts without a keep-alive; 0 turns the
+            /// timeout off.
+            /// </summary>
+            public const int DefaultConcurrentConfigLockTimeout = 0;
+            public const ConcurrentConfigLockMode DefaultConcurrentConfigLockMode = ConcurrentConfigLockMode.EntireConfiguration;
             /// <summary>
             /// Depth 0 is the top-most configuration, so the default of 2 allows two levels of
             /// nesting beneath it. The range 0–999 is enforced by the validator.
@@ -266,6 +276,9 @@ namespace Renlerio.Common.Configuration.Settings {
                     MaxUndoHistorySize = GetProperty(SETTING_MAXUNDOHISTORYSIZE, factorOverrides, () => MaxUndoHistorySize),
                     NestedConfigRecalcMethodology = GetProperty(SETTING_NESTEDCONFIGRECALCMETHODOLOGY, false /*System=only*/, () => NestedConfigRecalcMethodology),
                     EnableConfigImport = GetProperty(SETTING_ENABLECONFIGIMPORT, factorOverrides, () => EnableConfigImport),
+                    EnableConfigImportInitiallyIgnoreInvalidConfigs = GetProperty(SETTING_ENABLECONFIGIMPORTINITIALLYIGNOREINVALIDCONFIGS, factorOverrides, () => EnableConfigImportInitiallyIgnoreInvalidConfigs),
+                    ConcurrentConfigLockTimeout = GetProperty(SETTING_CONCURRENTCONFIGLOCKTIMEOUT, false /*System=only*/, () => ConcurrentConfigLockTimeout),
+                    ConcurrentConfigLockMode = GetProperty(SETTING_CONCURRENTCONFIGLOCKMODE, false /*System=only*/, () => ConcurrentConfigLockMode),
                     SnapshotMode = GetProperty(SETTING_SNAPSHOTMODE, factorOverrides, () => SnapshotMode),
                     DefaultModelChangeBehavior = GetProperty(SETTING_DEFAULTMODELCHANGEBEHAVIOR, factorOverrides, () => DefaultModelChangeBehavior),
 
@@ -368,6 +381,18 @@ namespace Renlerio.Common.Configuration.Settings {
             [ConfigurationProperty(SETTING_BATCHOPTION, DefaultValue = DefaultBatchOption, IsRequired = false)]
             [SettingsEditorInfo("Import Batch Recalculations", "Specifies when to recalculate during batch operations in the Renlerio CPQ website.")]
             public BatchOption BatchOption { get { return (BatchOption)base[SETTING_BATCHOPTION]; } set { base[SETTING_BATCHOPTION] = value; } }
+
+            [ConfigurationProperty(SETTING_ENABLECONFIGIMPORTINITIALLYIGNOREINVALIDCONFIGS, DefaultValue = DefaultEnableConfigImportInitiallyIgnoreInvalidConfigs, IsRequired = false)]
+            [SettingsEditorInfo("Configuration Import: Initially Ignore Invalid Configurations", "Determines whether imported configurations that are invalid are first loaded without reporting their errors.")]
+            public bool EnableConfigImportInitiallyIgnoreInvalidConfigs { get { return (bool)base[SETTING_ENABLECONFIGIMPORTINITIALLYIGNOREINVALIDCONFIGS]; } set { base[SETTING_ENABLECONFIGIMPORTINITIALLYIGNOREINVALIDCONFIGS] = value; } }
+
+            [ConfigurationProperty(SETTING_CONCURRENTCONFIGLOCKTIMEOUT, DefaultValue = DefaultConcurrentConfigLockTimeout, IsRequired = false)]
+            [SettingsEditorInfo("Concurrent Configuration Lock Timeout", "Specifies the seconds a configuration stays locked to its user without a keep-alive.\r\nThe value 0 turns the timeout off.")]
+            public int ConcurrentConfigLockTimeout { get { return (int)base[SETTING_CONCURRENTCONFIGLOCKTIMEOUT]; } set { base[SETTING_CONCURRENTCONFIGLOCKTIMEOUT] = value; } }
+
+            [ConfigurationProperty(SETTING_CONCURRENTCONFIGLOCKMODE, DefaultValue = DefaultConcurrentConfigLockMode, IsRequired = false)]
+            [SettingsEditorInfo("Concurrent Configuration Lock Mode", "Determines whether concurrent edits lock the entire configuration or follow the integrator's feature set.")]
+            public ConcurrentConfigLockMode ConcurrentConfigLockMode { get { return this.GetValid<ConcurrentConfigLockMode>(SETTING_CONCURRENTCONFIGLOCKMODE, DefaultConcurrentConfigLockMode); } set { base[SETTING_CONCURRENTCONFIGLOCKMODE] = value; } }
 
             [ConfigurationProperty(SETTING_AUTODRAFTMODE, DefaultValue = DefaultAutoDraftMode, IsRequired = false)]
             [SettingsEditorInfo("Auto Draft Mode", "Determines whether a new configuration is automatically put into draft mode on creation.")]
