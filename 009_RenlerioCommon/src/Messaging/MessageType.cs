@@ -41,5 +41,9 @@ namespace Renlerio.Common.Messaging
         StepError,
         Debug,
         Information = Info
+        /// <summary>
+        /// Diagnostic message.
+        /// </summary>
+        Diagnostic,
     }
 }
