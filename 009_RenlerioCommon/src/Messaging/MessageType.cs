@@ -40,7 +40,7 @@ namespace Renlerio.Common.Messaging
         /// </summary>
         StepError,
         Debug,
-        Information = Info
+        Information = Info,
         /// <summary>
         /// Diagnostic message.
         /// </summary>
