@@ -29,6 +29,7 @@ using FarPoint.Web.Spread;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
 using Polly;
+using Settings = Renlerio.Common.Configuration.Settings;
 namespace Renlerio.MPC.Common
 {
     public sealed partial class CompatEngine : IDisposable, ICompatEngine {

@@ -93,7 +93,7 @@ namespace Renlerio.MPC.Common
                         // added with changed = true when C starts.
                         foreach (var cat in cat_info.EnumCategories())
                         {
-                            if (cat.JoinBehavior != CategoryJoinBehavior.No)
+                            if (cat.JoinBehavior != JoinBehavior.None)
                             {
                                 sectionChanged |= cat.HasSelections;
                             }

@@ -453,6 +453,9 @@ namespace Renlerio.MPC.Common
             get { return SeriesId; }
         }
 
+        /// <summary> The engine's series and model, as the diagnostics name it. </summary>
+        private string Name => $"{SeriesId}.{ModelId}";
+
         /// <summary>
         /// Gets the queue of pending UI actions, each paired with its target.
         /// </summary>

@@ -23,6 +23,14 @@ namespace Renlerio.Common
         }
 
         /// <summary>
+        /// Column i of the record as text; defaultValue for a database null.
+        /// </summary>
+        public static string DrGetString(this System.Data.IDataRecord dr, int i, string defaultValue)
+        {
+            return dr.IsDBNull(i) ? defaultValue : Convert.ToString(dr.GetValue(i), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// Column i of the record as a decimal; defaultValue for a database null.
         /// </summary>
         public static decimal DrGetDecimal(this System.Data.IDataRecord dr, int i, decimal defaultValue)

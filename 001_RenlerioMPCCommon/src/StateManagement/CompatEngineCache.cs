@@ -14,6 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Caching;
+using Settings = Renlerio.Common.Configuration.Settings;
 
 namespace Renlerio.MPC.Common.StateManagement
 {

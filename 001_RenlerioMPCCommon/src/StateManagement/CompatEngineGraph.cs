@@ -2599,7 +2599,7 @@ namespace Renlerio.MPC.Common.StateManagement
             internal static Boolean isPropRequired(UserProperty p, IPropSheetCalc s) =>
                p.IsRequired
                && !p.IsAlwaysHidden
-               && Nullability.RequiresValue == p.Nullability
+               && PropertyNullability.RequiresValue == p.Nullability
                && (s.HasAnyFlag(p.Row, 448L) || p.IsOverridable)
                && (p.DataType == PropertyDataType.Number || p.DataType == PropertyDataType.Text);
          }

@@ -12,6 +12,7 @@ namespace Renlerio.MPC.Common.StateManagement
         /// Zero value and the default; no special null handling applies.
         /// </summary>
         None,
-        BlankIsNull
+        BlankIsNull,
+        RequiresValue
     }
 }

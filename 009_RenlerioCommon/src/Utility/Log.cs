@@ -504,6 +504,23 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        /// <summary> The trace level stands for the diagnostics level: Error 1, Warning 2, Info 3, Verbose 4. </summary>
+        public static void WriteWarningIf(TraceLevel level, Func<string> fnMessage)
+        {
+            if (logDiag((int)level))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteWarningIf(int requiredLevel, string message, string title)
         {
             if (logDiag(requiredLevel))
@@ -684,6 +701,15 @@ namespace Renlerio.Common.Utility
         public static void WriteDiagIf(int requiredLevel, Func<string> fnMessage)
         {
             if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        /// <summary> Writes the diagnostic entry only when the condition holds. </summary>
+        public static void WriteDiagIf(bool condition, Func<string> fnMessage)
+        {
+            if (condition)
             {
                 writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
             }
