@@ -668,7 +668,7 @@ namespace Renlerio.MPC.Common {
         /// constraint for the price list and effective date. If both lookups fail, the result is
         /// null.
         /// </summary>
-        private Renlerio.Common.Configurator.ModelConstraint GetAutoSelectModelConstraint(ref (string autoSelectSeriesId, string autoSelectModelId, EffectiveSeriesModelConstraints constraints, EffectiveConfigurationDate ecd) state)
+        private Renlerio.Common.Configurator.ModelConstraint GetAutoSelectModelConstraint(ref (string autoSelectSeriesId, string autoSelectModelId, Renlerio.Common.Configurator.EffectiveSeriesModelConstraints constraints, EffectiveConfigurationDate ecd) state)
         {
             var priceList = Renlerio.Common.PriceListModelIdentifier.GetPriceList(this.SeriesId);
             var priceListId = priceList.Id;
