@@ -142,7 +142,7 @@ namespace Renlerio.MPC.Common.StateManagement
       /// </summary>
       internal PropSheetPoolProxy PropSheetPoolProxy { get; }
 
-      public Renlerio.Common.Configurator.ConfigurationSelectionScreenMode ConfigurationSelectionScreen { get; set; }
+      public ConfigurationSelectionScreenMode ConfigurationSelectionScreen { get; set; }
 
       /// <summary>
       ///   Clears the graph to remove existing CompatEngines.

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Text;
 using Renlerio.Common.DataAccess;
 using Renlerio.MPC.Common.StateManagement;
@@ -17,7 +17,7 @@ namespace Renlerio.MPC.Common.StateManagement
 		/// Settings are loaded once, in the constructor; later database changes are not seen by
 		/// this instance.
 		/// </summary>
-		internal ConfigDateSettingsCache(Renlerio.Common.PublishSetIdentifier publishSetIdentifier)
+		internal ConfigDateSettingsCache(Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier publishSetIdentifier)
 		{
 			this.PublishSetIdentifier = publishSetIdentifier;
 
@@ -41,7 +41,7 @@ namespace Renlerio.MPC.Common.StateManagement
 						publishSetId);
 
 				using (var dbCmd = new DataCommand(sql))
-				using (System.Data.SqlClient.SqlDataReader reader = Renlerio.Common.DataAccess.Data.GetDataReader(dbCmd))
+				using (SqlDataReader reader = Renlerio.Common.DataAccess.Data.GetDataReader(dbCmd))
 				{
 					if (reader.Read())
 					{
@@ -62,7 +62,7 @@ namespace Renlerio.MPC.Common.StateManagement
 			return settings ?? new ConfigDateSettings(ConfigDateBehavior.UseCurrentDate, null);
 		}
 
-		internal Renlerio.Common.PublishSetIdentifier PublishSetIdentifier { get; }
+		internal Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier PublishSetIdentifier { get; }
 		internal ConfigDateSettings Settings { get; }
 	}
 }

@@ -12,6 +12,7 @@ using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.Forwards;
 using Renlerio.MPC.Common.Sdk.ConfigModel;
+using Configuration = Renlerio.MPC.Common.Documents.Configuration;
 
 #nullable enable
 namespace Renlerio.MPC.Common.StateManagement;

@@ -279,10 +279,10 @@ internal sealed class MasterCategoryOptionInfo
                // This assumes the duplicate rows of one CatID come back next to each other. A
                // CatID that shows up again after another category would get a second list entry
                // and a second index block.
-               if (optionCounts.Count > 0 && catId.AreEqual(optionCounts[^1].catId))
+               if (optionCounts.Count > 0 && catId.AreEqual(optionCounts[optionCounts.Count - 1].catId))
                {
                   // Multiple clientIDs for a categoryID in CT_SeriesCat
-                  optionCounts[^1] = (catId, optionCounts[^1].optionCount + catTotal);
+                  optionCounts[optionCounts.Count - 1] = (catId, optionCounts[optionCounts.Count - 1].optionCount + catTotal);
                }
                else
                {

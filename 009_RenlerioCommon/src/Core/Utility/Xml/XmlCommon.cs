@@ -169,10 +169,10 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> Appends an element with the given name (and text, when it is not null). </summary>
-        public static XmlNode AppendSimpleNode(XmlNode parent, string name, string value = null)
+        public static XmlElement AppendSimpleNode(XmlNode parent, string name, string value = null)
         {
             XmlDocument doc = parent as XmlDocument ?? parent.OwnerDocument;
-            XmlNode node = parent.AppendChild(doc.CreateElement(name));
+            XmlElement node = (XmlElement)parent.AppendChild(doc.CreateElement(name));
             if (value != null) node.InnerText = value;
             return node;
         }
