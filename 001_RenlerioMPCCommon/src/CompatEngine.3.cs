@@ -714,7 +714,7 @@ namespace Renlerio.MPC.Common
             }
         }
 
-        private void checkForInputSync(bool clearSelections)
+        private void checkForInputSync(bool clearSelections = false)
         {
             foreach (var addedSel in _addedSelections)
             {

@@ -170,7 +170,7 @@ namespace Renlerio.MPC.Common
         /// Updates the compatibility state for all options for which compatibility
         /// rules exist.
         /// </summary>
-        internal void UpdateCompatibility(IList<UserOption> options, bool postpone, int recursionLevel = 0)
+        internal void UpdateCompatibility(IList<UserOption> options = null, bool postpone = false, int recursionLevel = 0)
         {
             // Nothing happens before loading completes or while a multi-option add is delaying
             // recalculation; callers must trigger an update afterwards.
@@ -658,7 +658,7 @@ namespace Renlerio.MPC.Common
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Built this way for speed.")]
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", MessageId = "System.Exception", Justification = "recovery from failures during fix goK.")]
         private void fixCompatibilityErrorsImpl(bool force, DelayRecalcContext delayRecalcContext, bool checkIsBaseModel, 
-            List<string> catIdsToFix, bool excludeCats)
+            List<string> catIdsToFix = null, bool excludeCats = true)
         {
             System.Diagnostics.Debug.Assert(LoadComplete, @"FixCompatibilityErrors called before configuration fully loaded.");
 

@@ -66,13 +66,13 @@ namespace Renlerio.MPC.Common
 			}
 		}
 
-		public void SyncConfigState(bool updateState)
+		public void SyncConfigState(bool refreshDataOnResync = true)
 		{
 			if (LineItemId == -1) return;
 			ConfigState = ConfigStateMgr.Instance.GetConfigState(this.UserState.ConfigContext, LineItemId);
 
 			// If we set this state ourselves, then take control of the lock
-			if (updateState && ConfigState.IsLocked && ConfigState.IsCurrentUser)
+			if (refreshDataOnResync && ConfigState.IsLocked && ConfigState.IsCurrentUser)
 			{
 				ConfigState = ConfigStateMgr.Instance.SetConfigState(this.UserState.ConfigContext, ConfigState.State, LineItemId);
 			}

@@ -383,18 +383,22 @@ namespace Renlerio.MPC.Common.StateManagement
       ///   <para>Results ordered by child configuration depth, least to most.</para>
       /// </remarks>
       public IEnumerable<CompatEngine> EnumCompatEngineAndDescendants(CompatEngine engine,
-         Boolean includePartialEngines = false)
+         Boolean includePartialEngines = false, Boolean includeCurrent = true, Boolean preOrder = true)
       {
          // The starting engine is returned first, even when it is null, if partial engines are
-         // requested.
+         // requested. Post-order (preOrder false) returns descendants before their parents and the
+         // starting engine last.
          if (_root == null || (engine?.Fps == null && !includePartialEngines)) yield break;
 
-         yield return engine;
+         if (includeCurrent && preOrder) yield return engine;
 
-         foreach (var compatEngine in EnumDescendantCompatEngines(engine, includePartialEngines))
+         var descendants = EnumDescendantCompatEngines(engine, includePartialEngines);
+         foreach (var compatEngine in preOrder ? descendants : descendants.Reverse())
          {
             yield return compatEngine;
          }
+
+         if (includeCurrent && !preOrder) yield return engine;
       }
 
       /// <summary>

@@ -305,11 +305,11 @@ namespace Renlerio.MPC.Common.StateManagement
             }
         }
 
-        public void SyncHostConfigState(bool updateState)
+        public void SyncHostConfigState(bool refreshDataOnResync)
         {
             HostConfigState = ConfigStateMgr.Instance.GetHostConfigState(this);
 
-            if (updateState)
+            if (refreshDataOnResync)
             {
                 // Only a lock held by the current user is written back, which refreshes it; a lock
                 // held by someone else is left untouched.
