@@ -92,6 +92,8 @@ namespace Renlerio.Common.Configuration.Settings
 
             public ConcurrentConfigLockMode ConcurrentConfigLockMode { get; internal set; }
 
+            public bool ZeroBasedConfig { get; internal set; }
+
             public ConfigSnapshotMode SnapshotMode { get; internal set; }
 
             public ModelChangeBehavior DefaultModelChangeBehavior { get; internal set; }
@@ -129,6 +131,8 @@ namespace Renlerio.Common.Configuration.Settings
             public sealed class FunctionSettings : IConfigSettingsImpl
             {
                 public AvalaraSettings Avalara { get; internal set; }
+
+                public float GlobalCacheDuration { get; internal set; }
 
                 public sealed class AvalaraSettings : IConfigSettingsImpl
                 {
@@ -703,6 +707,8 @@ namespace Renlerio.Common.Configuration.Settings
                 public bool ShowPrintButton { get; internal set; }
 
                 public bool ShowFeedbackButton { get; internal set; }
+
+                public bool ShowFixErrorsButton { get; internal set; }
 
                 public bool ShowSaveButtonOnChildConfig { get; internal set; }
 

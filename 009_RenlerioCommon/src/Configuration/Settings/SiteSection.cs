@@ -195,6 +195,7 @@ namespace Renlerio.Common.Configuration.Settings {
             private const string SETTING_ENABLECONFIGIMPORTINITIALLYIGNOREINVALIDCONFIGS = "enableConfigImportInitiallyIgnoreInvalidConfigs";
             private const string SETTING_CONCURRENTCONFIGLOCKTIMEOUT = "concurrentConfigLockTimeout";
             private const string SETTING_CONCURRENTCONFIGLOCKMODE = "concurrentConfigLockMode";
+            private const string SETTING_ZEROBASEDCONFIG = "zeroBasedConfig";
             private const string SETTING_SNAPSHOTMODE = "snapshotMode";
             private const string SETTING_DEFAULTMODELCHANGEBEHAVIOR = "defaultModelChangeBehavior";
             private const string SETTING_READONLYLOADBEHAVIOR = "readOnlyLoadBehavior";
@@ -208,6 +209,7 @@ namespace Renlerio.Common.Configuration.Settings {
             public const bool DefaultAutoDraftMode = false;
             public const bool DefaultEnableConfigImport = false;
             public const bool DefaultEnableConfigImportInitiallyIgnoreInvalidConfigs = false;
+            public const bool DefaultZeroBasedConfig = false;
             /// <summary>
             /// Seconds a concurrent-configuration lock lasts without a keep-alive; 0 turns the
             /// timeout off.
@@ -279,6 +281,7 @@ namespace Renlerio.Common.Configuration.Settings {
                     EnableConfigImportInitiallyIgnoreInvalidConfigs = GetProperty(SETTING_ENABLECONFIGIMPORTINITIALLYIGNOREINVALIDCONFIGS, factorOverrides, () => EnableConfigImportInitiallyIgnoreInvalidConfigs),
                     ConcurrentConfigLockTimeout = GetProperty(SETTING_CONCURRENTCONFIGLOCKTIMEOUT, false /*System=only*/, () => ConcurrentConfigLockTimeout),
                     ConcurrentConfigLockMode = GetProperty(SETTING_CONCURRENTCONFIGLOCKMODE, false /*System=only*/, () => ConcurrentConfigLockMode),
+                    ZeroBasedConfig = GetProperty(SETTING_ZEROBASEDCONFIG, false /*System=only*/, () => ZeroBasedConfig),
                     SnapshotMode = GetProperty(SETTING_SNAPSHOTMODE, factorOverrides, () => SnapshotMode),
                     DefaultModelChangeBehavior = GetProperty(SETTING_DEFAULTMODELCHANGEBEHAVIOR, factorOverrides, () => DefaultModelChangeBehavior),
 
@@ -389,6 +392,10 @@ namespace Renlerio.Common.Configuration.Settings {
             [ConfigurationProperty(SETTING_CONCURRENTCONFIGLOCKTIMEOUT, DefaultValue = DefaultConcurrentConfigLockTimeout, IsRequired = false)]
             [SettingsEditorInfo("Concurrent Configuration Lock Timeout", "Specifies the seconds a configuration stays locked to its user without a keep-alive.\r\nThe value 0 turns the timeout off.")]
             public int ConcurrentConfigLockTimeout { get { return (int)base[SETTING_CONCURRENTCONFIGLOCKTIMEOUT]; } set { base[SETTING_CONCURRENTCONFIGLOCKTIMEOUT] = value; } }
+
+            [ConfigurationProperty(SETTING_ZEROBASEDCONFIG, DefaultValue = DefaultZeroBasedConfig, IsRequired = false)]
+            [SettingsEditorInfo("Zero-Based Configuration Ids", "Determines whether configuration ids start at 0 instead of 1.")]
+            public bool ZeroBasedConfig { get { return (bool)base[SETTING_ZEROBASEDCONFIG]; } set { base[SETTING_ZEROBASEDCONFIG] = value; } }
 
             [ConfigurationProperty(SETTING_CONCURRENTCONFIGLOCKMODE, DefaultValue = DefaultConcurrentConfigLockMode, IsRequired = false)]
             [SettingsEditorInfo("Concurrent Configuration Lock Mode", "Determines whether concurrent edits lock the entire configuration or follow the integrator's feature set.")]
@@ -552,12 +559,20 @@ namespace Renlerio.Common.Configuration.Settings {
                 public SiteSettings.CPQSettings.FunctionSettings CreateSettings(bool factorOverrides) {
                     return new SiteSettings.CPQSettings.FunctionSettings {
                         Avalara = Avalara.CreateSettings(false),
+                        GlobalCacheDuration = GetProperty(SETTING_GLOBALCACHEDURATION, false /*System=only*/, () => GlobalCacheDuration),
                     };
                 }
 
                 #endregion Methods
 
                 #region Properties
+
+                private const string SETTING_GLOBALCACHEDURATION = "globalCacheDuration";
+
+                /// <summary> Minutes a globally cached function result is kept; 0 keeps it without expiry. </summary>
+                [ConfigurationProperty(SETTING_GLOBALCACHEDURATION, DefaultValue = 0f, IsRequired = false)]
+                [SettingsEditorInfo("Global Cache Duration", "Specifies the minutes that function results cached for all users are kept.\r\nThe value 0 keeps them without expiry.")]
+                public float GlobalCacheDuration { get { return (float)base[SETTING_GLOBALCACHEDURATION]; } set { base[SETTING_GLOBALCACHEDURATION] = value; } }
 
                 [ConfigurationProperty(SECTION_AVALARA, IsRequired = false)]
                 [SettingsEditorInfo("Avalara", "Settings that pertain to the Avalara AvaTax Service.")]
@@ -2029,6 +2044,7 @@ namespace Renlerio.Common.Configuration.Settings {
                 private const string SETTING_SHOWBOMVIEWBUTTON = "showBomViewButton";
                 private const string SETTING_SHOWPRINTBUTTON = "showPrintButton";
                 private const string SETTING_SHOWFEEDBACKBUTTON = "showFeedbackButton";
+                private const string SETTING_SHOWFIXERRORSBUTTON = "showFixErrorsButton";
                 private const string SETTING_SHOWSAVEBUTTONONCHILDCONFIG = "showSaveButtonOnChildConfig";
                 private const string SETTING_SHOWSAVEANDDUPLICATEBUTTON = "showSaveAndDuplicateButton";
                 private const string SETTING_POSTBACKSTATUSDELAY = "postbackStatusDelay";
@@ -2047,6 +2063,7 @@ namespace Renlerio.Common.Configuration.Settings {
                 public const int DefaultPostbackStatusDelay = 0;   //Zero disables
                 public const SaveButtonBehavior DefaultSaveButtonBehavior = SaveButtonBehavior.Default;
                 public const bool DefaultShowFeedbackButton = false;
+                public const bool DefaultShowFixErrorsButton = true;
 
                 #endregion Constants
 
@@ -2063,6 +2080,7 @@ namespace Renlerio.Common.Configuration.Settings {
                         PostbackStatusDelay = GetProperty(SETTING_POSTBACKSTATUSDELAY, factorOverrides, () => PostbackStatusDelay),
                         SaveButtonBehavior = GetProperty(SETTING_SAVEBUTTONBEHAVIOR, factorOverrides, () => SaveButtonBehavior),
                         ShowFeedbackButton = GetProperty(SETTING_SHOWFEEDBACKBUTTON, factorOverrides, () => ShowFeedbackButton),
+                        ShowFixErrorsButton = GetProperty(SETTING_SHOWFIXERRORSBUTTON, factorOverrides, () => ShowFixErrorsButton),
                     };
                 }
 
@@ -2093,6 +2111,10 @@ namespace Renlerio.Common.Configuration.Settings {
                 [ConfigurationProperty(SETTING_SHOWFEEDBACKBUTTON, DefaultValue = DefaultShowFeedbackButton, IsRequired = false)]
                 [SettingsEditorInfo("Show Feedback Button", "Determines whether the Feedback button is displayed on the toolbar.")]
                 public bool ShowFeedbackButton { get { return (bool)base[SETTING_SHOWFEEDBACKBUTTON]; } set { base[SETTING_SHOWFEEDBACKBUTTON] = value; } }
+
+                [ConfigurationProperty(SETTING_SHOWFIXERRORSBUTTON, DefaultValue = DefaultShowFixErrorsButton, IsRequired = false)]
+                [SettingsEditorInfo("Show Fix Errors Button", "Determines whether the Fix Errors button is displayed on the toolbar.")]
+                public bool ShowFixErrorsButton { get { return (bool)base[SETTING_SHOWFIXERRORSBUTTON]; } set { base[SETTING_SHOWFIXERRORSBUTTON] = value; } }
 
                 [ConfigurationProperty(SETTING_SHOWSAVEBUTTONONCHILDCONFIG, DefaultValue = DefaultShowSaveOnChildConfig, IsRequired = false)]
                 [SettingsEditorInfo("Show Save Button on Child Configuration", "Determines whether the Save button is displayed on the toolbar within a child configuration window.")]
