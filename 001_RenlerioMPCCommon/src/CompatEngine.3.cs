@@ -338,8 +338,8 @@ namespace Renlerio.MPC.Common
             {
                 var elementName = vr.Name;
 
-                string catId = this.readAttribute(vr, "catId", null);
-                var optId = this.readAttribute(vr, "id", string.Empty);
+                string catId = readAttribute(vr, "catId", null);
+                var optId = readAttribute(vr, "id", string.Empty);
 
                 int mcount = 1;
                 string mcount_str = readAttribute(vr, "count", "1");

@@ -848,7 +848,7 @@ namespace Renlerio.MPC.Common {
                 var fps = this._engine.Fps;
                 if (this._propRefUpdates.Count > 0)
                 {
-                    if (this._engine.EditMode == EditMode.Forward || this._engine.LoadComplete)
+                    if (this._engine.EditMode == ConfigEditMode.Forward || this._engine.LoadComplete)
                         fps.Recalculate();
 
                     this.CalcDefaults();

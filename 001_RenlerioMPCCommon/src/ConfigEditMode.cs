@@ -11,5 +11,6 @@ namespace Renlerio.MPC.Common
         New= 0,
         Existing= 1,
         Edit = Existing,
+        Forward = 2,
     }
 }

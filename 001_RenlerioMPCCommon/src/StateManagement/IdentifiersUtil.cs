@@ -718,7 +718,7 @@ namespace Renlerio.MPC.Common.StateManagement
             return Series.FromCache(publishSetId, seriesId, skipCacheTimeoutCheck, exDb);
         }
 
-        public static SeriesIdentifier GetSeriesFromCache(string seriesId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null)
+        public static SeriesIdentifier GetSeriesFromCache(this string seriesId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null)
         {
             return Series.FromCache(seriesId, skipCacheTimeoutCheck, exDb);
         }
