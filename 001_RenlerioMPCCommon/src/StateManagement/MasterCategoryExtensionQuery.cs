@@ -549,7 +549,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
             if (this.HasSqlParameters && ColumnInfo != null)
             {
-                foreach (var inputParam in ColumnInfo.SqlParamInputs.Reverse())
+                foreach (var inputParam in ColumnInfo.SqlParamInputs.AsEnumerable().Reverse())
                 {
                     sql = sql.Replace(inputParam.Id, inputParam.Id + "_" + CatId);
                 }

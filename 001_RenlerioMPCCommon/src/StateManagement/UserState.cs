@@ -556,7 +556,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
         #endregion
 
-        public void SetConfiguratorContext(WebConfiguratorContext context, FullXmlLoadResult xmlLoadResult)
+        public void SetConfiguratorContext(WebConfiguratorContext context, FullXmlLoadResult xmlLoadResult = null)
         {
             // InitSettings must be assigned first, because the mode below comes from it. Without
             // it the mode is ReadOnly.

@@ -46,6 +46,9 @@ namespace Renlerio.Common.DataAccess
             return _cm.Parameters.AddWithValue(parameterName, value);
         }
 
+        /// <summary> Runs the command through <see cref="Data.GetDataReader(DataCommand)"/>. </summary>
+        public SqlDataReader GetDataReader() => Data.GetDataReader(this);
+
         public SqlParameter AddParameter(string parameterName, DataType type)
         {
             return AddParameter(parameterName, type, 0);

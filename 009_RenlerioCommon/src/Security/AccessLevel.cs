@@ -21,7 +21,7 @@ namespace Renlerio.Common.Security
 		/// Trial access is granted.
 		/// </summary>
 		Trial = 2,
-		Administrator = 4,
-		Configurator = 5
+		Administrator = FullControl,
+		Configurator = 4
 	}
 }

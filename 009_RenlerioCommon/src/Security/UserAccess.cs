@@ -2,6 +2,13 @@ namespace Renlerio.Common.Security
 {
     public class UserAccess
     {
+        /// <summary>
+        /// Access without a stated level reads only.
+        /// </summary>
+        public UserAccess() : this(AccessLevel.ReadOnly, null)
+        {
+        }
+
         public UserAccess(AccessLevel accessLevel, string reason)
         {
             Level = accessLevel;
