@@ -15,6 +15,27 @@ namespace Renlerio.Common
         }
 
         /// <summary>
+        /// A value read as a flag: booleans as they are, numbers (and numeric text) true when not
+        /// zero, text "true"/"false" in any case; null, DBNull and other text give false.
+        /// </summary>
+        public static bool SafeConvertToBool(this object value)
+        {
+            switch (value)
+            {
+                case null: return false;
+                case bool b: return b;
+                case string s:
+                    s = s.Trim();
+                    if (bool.TryParse(s, out var parsed)) return parsed;
+                    return double.TryParse(s, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var number) && number != 0;
+                case IConvertible c when !(value is DBNull):
+                    try { return Convert.ToDouble(c, System.Globalization.CultureInfo.InvariantCulture) != 0; }
+                    catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException) { return false; }
+                default: return false;
+            }
+        }
+
+        /// <summary>
         /// Column i of the record as text; null for a database null.
         /// </summary>
         public static string DrGetString(this System.Data.IDataRecord dr, int i)

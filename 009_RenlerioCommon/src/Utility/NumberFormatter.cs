@@ -45,7 +45,7 @@ namespace Renlerio.Common.Utility
             return _predefDateTimeFormats.Select(f => f.Format);
         }
 
-        public static bool IsDateTimeFormat(string format)
+        public static bool IsDateTimeFormat(this string format)
         {
             bool isDate, isTime;
             return IsDateTimeFormat(format, out isDate, out isTime);

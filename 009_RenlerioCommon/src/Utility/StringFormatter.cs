@@ -55,7 +55,7 @@ namespace Renlerio.Common.Utility {
             HtmlElementAttrib_Contents, HtmlElementAttrib_ValueAttribute
         };
 
-        public static string FormatCompositeImage(string input, string compositionName, string queryString, string style) {
+        public static string FormatCompositeImage(this string input, string compositionName, string queryString, string style) {
             string url = string.Format("/renlerio/configurator/handlers/Imaging.ashx?{0}&t={1}", queryString, DateTime.Now.Ticks);
 
             StringBuilder sb = new StringBuilder();
@@ -70,7 +70,7 @@ namespace Renlerio.Common.Utility {
             return sb.ToString();
         }
 
-        public static string FormatHtmlElement(string input, string tagName = null, Dictionary<string, object> attributes = null, bool fromDesigner = false) {
+        public static string FormatHtmlElement(this string input, string tagName = null, Dictionary<string, object> attributes = null, bool fromDesigner = false) {
             if (string.IsNullOrEmpty(tagName)) {
                 return input;
             }
@@ -206,7 +206,7 @@ namespace Renlerio.Common.Utility {
         
         #region PHONE NUMBER FORMATTING
         private static readonly string[] _validSeparators = new string[] { "-", ".", " ", string.Empty };
-        public static string FormatPhoneNumber(string input, bool allowAlpha = false, string separator = null) {
+        public static string FormatPhoneNumber(this string input, bool allowAlpha = false, string separator = null) {
             Match m = getPhoneNumberMatch(input, allowAlpha);
             if (m == null || ! m.Success) {
                 return input;
