@@ -490,7 +490,7 @@ namespace Renlerio.MPC.Common
                 {
                     sw?.Stop();
 
-                    Log.WriteDiagIf(LogLevel.WARN, $"appendPropertyValues took {sw.ElapsedMilliseconds} ms");
+                    Log.WriteDiagIf(DiagMask.Warning, $"appendPropertyValues took {sw.ElapsedMilliseconds} ms");
                 }
             }
 

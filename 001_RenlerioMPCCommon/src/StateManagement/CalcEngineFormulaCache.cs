@@ -33,7 +33,7 @@ namespace Renlerio.MPC.Common.StateManagement
 		public CalcEngineFormulaCache(MasterCategoryOptionInfo masterCategoryOptionInfo)
 			: base(masterCategoryOptionInfo.ModelInfo.ModelIdentifier)
 		{
-			Spew.WriteLine(() => $@"CalcEngineFormulaCache..ctor - called; masterCategoryOptionInfo={ObjectInfo(masterCategoryOptionInfo)}");
+			Spew.WriteLine(() => $@"CalcEngineFormulaCache..ctor - called; masterCategoryOptionInfo={masterCategoryOptionInfo.ObjectInfo()}");
 
 			var compatEngine = Util.GetEngineDirect();
 			var rowFormulas = retrieveFormulas().ToList();

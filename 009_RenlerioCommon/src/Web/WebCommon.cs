@@ -367,9 +367,17 @@ using Renlerio.Core.Utility.Xml;
         /// <returns>A Dictionary of the query string.</returns>
         public static Dictionary<string, string> ToDictionary(this NameValueCollection queryString)
         {
+            return ToDictionary(queryString, null);
+        }
+
+        /// <summary>
+        /// As ToDictionary, with the given key comparer; null keeps the case-insensitive one.
+        /// </summary>
+        public static Dictionary<string, string> ToDictionary(this NameValueCollection queryString, IEqualityComparer<string> comparer)
+        {
             // Later keys that differ only in case overwrite earlier ones. Entries with null keys,
             // from values that have no "=", are dropped.
-            var dict = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
+            var dict = new Dictionary<string, string>(comparer ?? StringComparer.InvariantCultureIgnoreCase);
 
             foreach (string key in queryString.AllKeys)
             {
