@@ -11,6 +11,7 @@ using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.Common.Utility;
 using Microsoft.Extensions.DependencyInjection;
+using Renlerio.MPC.Common.PerfMeasure;
 
 namespace Renlerio.MPC.Common.StateManagement
 {
