@@ -10,6 +10,7 @@ using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.CalcEngine.FieldProperties;
 using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.DAL.Interfaces;
+using Renlerio.MPC.Common.DAL.Models;
 using Renlerio.MPC.Common.DAL.Services;
 using Renlerio.MPC.Common.Rules;
 using static Renlerio.MPC.Common.StateManagement.UserState;
