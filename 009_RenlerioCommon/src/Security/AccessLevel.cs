@@ -22,6 +22,10 @@ namespace Renlerio.Common.Security
 		/// </summary>
 		Trial = 2,
 		Administrator = FullControl,
-		Configurator = 4
+		Configurator = 4,
+		Full = FullControl,
+		FullAccess = FullControl,
+		Edit = Trial,
+		Update = Trial
 	}
 }
