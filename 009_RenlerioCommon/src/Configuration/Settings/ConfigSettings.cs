@@ -86,6 +86,14 @@ namespace Renlerio.Common.Configuration.Settings
 
             public bool EnableConfigImport { get; internal set; }
 
+            public bool EnableConfigImportInitiallyIgnoreInvalidConfigs { get; internal set; }
+
+            public int ConcurrentConfigLockTimeout { get; internal set; }
+
+            public ConcurrentConfigLockMode ConcurrentConfigLockMode { get; internal set; }
+
+            public bool ZeroBasedConfig { get; internal set; }
+
             public ConfigSnapshotMode SnapshotMode { get; internal set; }
 
             public ModelChangeBehavior DefaultModelChangeBehavior { get; internal set; }
@@ -123,6 +131,8 @@ namespace Renlerio.Common.Configuration.Settings
             public sealed class FunctionSettings : IConfigSettingsImpl
             {
                 public AvalaraSettings Avalara { get; internal set; }
+
+                public float GlobalCacheDuration { get; internal set; }
 
                 public sealed class AvalaraSettings : IConfigSettingsImpl
                 {
@@ -700,6 +710,8 @@ namespace Renlerio.Common.Configuration.Settings
                 public bool ShowPrintButton { get; internal set; }
 
                 public bool ShowFeedbackButton { get; internal set; }
+
+                public bool ShowFixErrorsButton { get; internal set; }
 
                 public bool ShowSaveButtonOnChildConfig { get; internal set; }
 

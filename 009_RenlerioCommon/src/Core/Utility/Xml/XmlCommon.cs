@@ -38,6 +38,9 @@ namespace Renlerio.Core.Utility.Xml
             return node == null ? defaultValue : node.Value;
         }
 
+        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
+        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
+
         /// <summary>
         /// The value of the first node the XPath selects, converted to T (invariant culture; "1"
         /// and "0" are accepted for booleans). A missing node, or text that does not convert, gives
@@ -195,10 +198,10 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> Appends an element with the given name (and text, when it is not null). </summary>
-        public static XmlNode AppendSimpleNode(XmlNode parent, string name, string value = null)
+        public static XmlElement AppendSimpleNode(XmlNode parent, string name, string value = null)
         {
             XmlDocument doc = parent as XmlDocument ?? parent.OwnerDocument;
-            XmlNode node = parent.AppendChild(doc.CreateElement(name));
+            XmlElement node = (XmlElement)parent.AppendChild(doc.CreateElement(name));
             if (value != null) node.InnerText = value;
             return node;
         }
