@@ -41,6 +41,10 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("Width", prop.Groups["PROPID"].Value);
             Assert.Equal("", new RegProperty().Match("[.Width]").Groups["CATID"].Value);
             Assert.False(new RegProperty().IsMatch("[CAT1.Width.FullValue]"));
+
+            var token = new Renlerio.RegexLib.Common.Query.RegToken_Property().Match("SELECT * FROM T WHERE W > {cpq:[CAT1.Width]}");
+            Assert.Equal("[CAT1.Width]", token.Groups["FULLPROPID"].Value);
+            Assert.Equal("{cpq:[CAT1.Width]}", token.Value);
         }
     }
 }
