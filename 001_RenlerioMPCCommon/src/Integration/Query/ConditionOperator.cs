@@ -51,5 +51,33 @@ namespace Renlerio.MPC.Common.Integration.Query
         OnOrAfter,
 
         OnOrBefore,
+
+        IsNull = Null,
+
+        IsNotNull = NotNull,
+
+        IsLike = Like,
+
+        IsNotLike = NotLike,
+
+        GreaterOrEqualThan = GreaterEqual,
+
+        LessOrEqualThan = LessEqual,
+
+        IsGreaterThan = After,
+
+        IsLessThan = Before,
+
+        IsLessThanOrEqual = OnOrBefore,
+
+        IsGreaterThanAdjustedMax = OnOrAfter,
+
+        IsBetweenAdjustedMax = On,
+
+        IsIsNotBetweenAdjustedMax = NotOn,
+
+        BetweenAdjustedMax = DateBetween,
+
+        IsNotBetweenAdjustedMax = DateNotBetween,
     }
 }
