@@ -3,10 +3,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Text;
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.Interop;
-using Renlerio.Common.PerfMon;
-using Renlerio.MPC.Common.PublishSetDatabaseInterface;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement
 {
