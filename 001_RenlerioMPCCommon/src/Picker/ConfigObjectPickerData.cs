@@ -7,7 +7,7 @@ using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.MPC.Common.Picker.UserFilter;
 using Renlerio.MPC.Common.Rules;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Common.Picker {

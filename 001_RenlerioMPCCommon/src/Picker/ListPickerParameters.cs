@@ -7,7 +7,7 @@ using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using Renlerio.MPC.Common.UI;
 using Renlerio.RegexLib.WebConfig;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 
 namespace Renlerio.MPC.Common.Picker
 {

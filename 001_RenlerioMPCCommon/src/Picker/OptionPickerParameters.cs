@@ -7,7 +7,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using Renlerio.MPC.Common.UI;
 
 
