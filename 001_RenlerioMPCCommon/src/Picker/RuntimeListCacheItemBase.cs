@@ -6,6 +6,7 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 
 using Renlerio.MPC.Common.Compiler;
+using Renlerio.MPC.Common.StateManagement;
 
 namespace Renlerio.MPC.Common.Picker
 {
