@@ -25,6 +25,12 @@ namespace Renlerio.MPC.Common.Tests
             // An element left out when it has no content renders nothing at all.
             Assert.Equal(string.Empty, "span".AsHtmlElement().UnlessMissing(ElementCollectionSelection.Content).Write());
             Assert.Throws<System.InvalidOperationException>(() => "br".AsHtmlElement().WithContent("x"));
+
+            // XML elements close themselves when empty and keep child elements as XML.
+            var xml = "line".AsXmlElement().Having("id".AsAttribute("1"))
+                .WithContent("item".AsXmlElement().Having(("qty", "2").AsAttribute()))
+                .WithAllContent(new[] { "note".AsXmlElement().WithContent("\"a\" & b") });
+            Assert.Equal("<line id=\"1\"><item qty=\"2\" /><note>&quot;a&quot; &amp; b</note></line>", xml.Write());
         }
 
         [Fact]
