@@ -1,5 +1,6 @@
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
+using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.StateManagement;
 using System;
