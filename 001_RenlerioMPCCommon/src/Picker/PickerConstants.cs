@@ -22,7 +22,9 @@ namespace Renlerio.MPC.Common.Picker
     {
         None = -1,
         SqlStatement,
-        CrmWebService
+        CrmWebService,
+        SqlQuery = SqlStatement,
+        CrmFetchQuery = CrmWebService
     }
 
     public interface IPickerStateData
