@@ -71,7 +71,7 @@ namespace Renlerio.MPC.Common.Picker {
 				var filterValues = !string.IsNullOrWhiteSpace(filter) ?
 					filter.Trim().Split(new char[] { ' ' }) : (new string[] {  });
 				var source = _state.PickerParameters.Source;
-				Func<ListFilter, string, bool> fnFilterCheck = (colFilter, textToFilter) => colFilter.Accept(textToFilter);
+				Func<UserFilter.ListFilter, string, bool> fnFilterCheck = (colFilter, textToFilter) => colFilter.Accept(textToFilter);
 
 				// Source holds type letters (C, O, S, P, R, F). A null or empty source includes
 				// every type.
@@ -191,7 +191,7 @@ namespace Renlerio.MPC.Common.Picker {
 			IUserCategoryOptionInfo ucoi,
 			string[] filterValues,
 			string constraint,
-			Func<ListFilter, string, bool> fnFilterCheck) {
+			Func<UserFilter.ListFilter, string, bool> fnFilterCheck) {
 			Func<UserCategory, bool> fnCheckConstraint;
 			// A category passes the constraint only if its client id equals the constraint text
 			// exactly.
@@ -220,7 +220,7 @@ namespace Renlerio.MPC.Common.Picker {
 			IUserCategoryOptionInfo ucoi,
 			string[] filterValues,
 			string constraint,
-			Func<ListFilter, string, bool> fnFilterCheck) {
+			Func<UserFilter.ListFilter, string, bool> fnFilterCheck) {
 			Func<Selection, bool> fnCheckConstraint;
 			// Selections are constrained through their category's client id.
 			if (string.IsNullOrEmpty(constraint)) fnCheckConstraint = s => true; else fnCheckConstraint = s => s.Category.ClientId == constraint;
@@ -254,7 +254,7 @@ namespace Renlerio.MPC.Common.Picker {
 			IUserCategoryOptionInfo ucoi,
 			string[] filterValues,
 			string constraint,
-			Func<ListFilter, string, bool> fnFilterCheck) {
+			Func<UserFilter.ListFilter, string, bool> fnFilterCheck) {
 
 			// This map is shared by every call during one enumeration. Each option's counter rises
 			// in enumeration order, so the first selection of an option is #1, the next #2, and so
@@ -348,7 +348,7 @@ namespace Renlerio.MPC.Common.Picker {
 			IUserCategoryOptionInfo ucoi,
 			string[] filterValues,
 			string constraint,
-			Func<ListFilter, string, bool> fnFilterCheck) {
+			Func<UserFilter.ListFilter, string, bool> fnFilterCheck) {
 			Func<UserCategory, bool> fnCheckConstraint;
 			if (string.IsNullOrEmpty(constraint)) fnCheckConstraint = c => true; else fnCheckConstraint = c => c.ClientId == constraint;
 			var allProperties = ucoi.EnumCategories().Where(fnCheckConstraint).SelectMany(cat => cat.EnumProperties(), (cat, prop) => new UserPropertyEx(cat.Id, prop));
@@ -372,7 +372,7 @@ namespace Renlerio.MPC.Common.Picker {
 		private IEnumerable<Renlerio.MPC.Common.Rules.UserRule> enumRules(
 			IUserCategoryOptionInfo ucoi,
 			string[] filterValues,
-			Func<ListFilter, string, bool> fnFilterCheck) {
+			Func<UserFilter.ListFilter, string, bool> fnFilterCheck) {
 
 			if (filterValues.Length == 0) {
 				// Sub-rules are left out, so only top-level rules are listed.
@@ -393,7 +393,7 @@ namespace Renlerio.MPC.Common.Picker {
 		private IEnumerable<DiagFormula> enumFormulas(
 			IUserCategoryOptionInfo ucoi,
 			string[] filterValues,
-			Func<ListFilter, string, bool> fnFilterCheck) {
+			Func<UserFilter.ListFilter, string, bool> fnFilterCheck) {
 
 			if (filterValues.Length == 0) {
 				foreach (var formula in MasterCacheUtil.GetFormulas(ucoi.ModelInfo.ModelIdentifier)) {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using Renlerio.Common;
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
 using Renlerio.Core.Mpc.DataAccess;

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Web;
 using Renlerio.Common;
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Web;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Utility;

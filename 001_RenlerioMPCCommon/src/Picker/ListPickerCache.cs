@@ -151,7 +151,7 @@ namespace Renlerio.MPC.Common.Picker
                     string displayString;
                     if (tryParse(valueObj, column, out var parsedValue))
                     {
-                        displayString = PickerCacheUtil.FormatListColumn(column, parsedValue, State);
+                        displayString = PickerCacheUtil.FormatListColumn(column, parsedValue, State, null);
                     }
                     else
                     {

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using Renlerio.Common;
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
 using Renlerio.Core.Mpc.DataAccess;

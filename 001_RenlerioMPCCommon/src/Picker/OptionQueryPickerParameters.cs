@@ -514,8 +514,7 @@ namespace Renlerio.MPC.Common.Picker
 											reader.GetEnableMapping(columnName),
 											reader.GetColumnDisplayIndex(columnName),
 											false,
-											isEditable: false,
-											reader.GetSourceAttribute(columnName))
+											sourceAttribute: reader.GetSourceAttribute(columnName))
 				{ RuntimeFilterListId = runtimeFilterListId };
 			}
 			else
@@ -525,10 +524,8 @@ namespace Renlerio.MPC.Common.Picker
 										 null, // width
 										 reader.GetTargetPropertyId(columnName),
 										 enableMapping: true,
-										 columnDisplayIndex: 0,
-										 enableMultiLineHeadings: false,
-										 isEditable: false,
-										 SourceAttribute.None);
+										 displayIndex: 0,
+										 sourceAttribute: SourceAttribute.None);
 			}
 		}
 

@@ -200,7 +200,9 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         None = 0,
         Append = 1,
-        Merge = 2
+        Merge = 2,
+        Disabled = None,
+        Standard = None
     }
 
     public enum ListInfoContentStructure

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.MPC.Common.UI

@@ -1,6 +1,7 @@
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Configurator;
+using DebugIds = Renlerio.Common.Configuration.Settings.DebugIdInclusion;
 using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.StateManagement;
 using System;

@@ -5,6 +5,7 @@ using System.Xml.XPath;
 using Renlerio.Common;
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Security;
 using Renlerio.Common.Utility;

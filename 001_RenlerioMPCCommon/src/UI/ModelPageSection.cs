@@ -5,6 +5,7 @@ using System.Linq;
 using Renlerio.Common;
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Configurator;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Security;

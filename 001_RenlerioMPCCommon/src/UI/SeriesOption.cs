@@ -1,4 +1,5 @@
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 
 namespace Renlerio.MPC.Common.UI
 {

@@ -9,7 +9,9 @@ namespace Renlerio.MPC.Common.Integration.Query
 		public enum OrderDirection
 		{
 			Ascending,
-			Descending
+			Descending,
+			ASC = Ascending,
+			DESC = Descending
 		}
 
 		public readonly string ColumnName;

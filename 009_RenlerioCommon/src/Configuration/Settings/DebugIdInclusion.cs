@@ -11,6 +11,10 @@ namespace Renlerio.Common.Configuration.Settings
 		/// <summary>
 		/// All is 0x0003, both flags together. None (0) sets neither.
 		/// </summary>
-		All			= PageSection | Option
+		All			= PageSection | Option,
+		Options		= Option,
+		Models		= PageSection,
+		PublishSets	= PageSection,
+		Category	= PageSection
 	}
 }
