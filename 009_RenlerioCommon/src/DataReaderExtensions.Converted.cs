@@ -6,6 +6,7 @@ namespace Renlerio.Common
 	public enum DataReaderEmptyString
 	{
 		Default,
-		AsNull
+		AsNull,
+		Null = AsNull
 	}
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Web;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;

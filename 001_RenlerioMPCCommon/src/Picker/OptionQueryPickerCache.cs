@@ -40,7 +40,7 @@ namespace Renlerio.MPC.Common.Picker
 			{
 				_webIntegrator = oqpParams.WebIntegrator;
 			}
-			_webIntegrator ??= WebIntegratorProxyFactory.GetIntegrator();
+			_webIntegrator ??= (WebIntegratorBase)WebIntegratorProxyFactory.GetIntegrator();
 		}
 
 		protected override void Dispose(bool disposing)
@@ -637,7 +637,7 @@ namespace Renlerio.MPC.Common.Picker
 
 			static public OptionQueryPickerBucketData LoadFromFetch(int bucketKey, int startRow, int pageSize, object pagingToken, PickerCacheState state, OptionQueryPickerParameters parameters)
 			{
-				List<Column> columns = parameters.ColumnInformation.Select(c => new Column(c.Name + (c.SourceAttribute == SourceAttribute.None ? string.Empty : "@" + c.SourceAttribute.GetEnumDisplayString()),PickerUtil.GetColumnBaseValueType(c))).ToList();
+				List<Column> columns = parameters.ColumnInformation.Select(c => new Column(c.Name + (c.SourceAttribute == SourceAttribute.None ? string.Empty : "@" + BindableEnumHelper.GetEnumDisplayString(c.SourceAttribute)),PickerUtil.GetColumnBaseValueType(c), c.IsTimeZoneIndependent)).ToList();
 				if (!columns.Any()) return null;
 
 				PickerFilterParseData filterParseData=new PickerFilterParseData();

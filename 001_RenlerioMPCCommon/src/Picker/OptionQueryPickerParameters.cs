@@ -184,8 +184,8 @@ namespace Renlerio.MPC.Common.Picker
 							return null;
 					}
 				}
-				queryInfo.TargetOptionId = TokenString.PerformReplacement(queryInfo.TargetOptionId, fnf);
-				queryInfo.RelCategoryId = TokenString.PerformReplacement(queryInfo.RelCategoryId, fnf);
+				queryInfo.TargetOptionId = new TokenString(queryInfo.TargetOptionId).PerformReplacement(fnf);
+				queryInfo.RelCategoryId = new TokenString(queryInfo.RelCategoryId).PerformReplacement(fnf);
 			}
 			else
 			{

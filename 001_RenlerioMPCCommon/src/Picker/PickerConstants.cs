@@ -140,6 +140,10 @@ namespace Renlerio.MPC.Common.Picker
         /// <summary>
         /// Selections are displayed in the reverse order of their selection
         /// </summary>
-        Reverse
+        Reverse,
+        Hide,
+        KeepOriginal = None,
+        FilterOrder = None,
+        SelectionOrderBeforeFiltering = Default
     }
 }

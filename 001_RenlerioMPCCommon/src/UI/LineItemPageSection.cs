@@ -12,6 +12,7 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility.Globalization;
 using Renlerio.Core.Utility.Xml;
+using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 
@@ -47,7 +48,7 @@ namespace Renlerio.MPC.Common.UI
         private readonly XPathNavigator _configNav;
 
         public LineItemPageSection(UIDefn uiDefn, string xmlConfiguration)
-            : base(uiDefn, name: "CONFIGS", uniqueId: SeriesIdentifier.Unspecified)
+            : base(uiDefn, "CONFIGS", SeriesIdentifier.Unspecified)
         {
             UserAccess = uiDefn.UserAccess;
             FullConfigurationXml = xmlConfiguration;

@@ -129,7 +129,7 @@ namespace Renlerio.MPC.Common.UI
         [System.Diagnostics.DebuggerDisplay("{SeqNo}, {Id}, {Description}")]
         public sealed class SectionGroup
         {
-            internal SectionGroup(SectionGroup parent, int publishSetId, string id, string description, int seqNo) : this(publishSetId, id, description, seqNo)
+            internal SectionGroup(SectionGroup parent, int publishSetId, string id, string description, int seqNo = 0) : this(publishSetId, id, description, seqNo)
             {
                 Parent = parent;
             }

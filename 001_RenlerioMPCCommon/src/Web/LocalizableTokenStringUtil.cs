@@ -36,7 +36,7 @@ namespace Renlerio.MPC.Common.Web
                     // Localizing a second time means that if the looked-up string itself starts
                     // with ':', it is resolved once more before token replacement; a lone ':'
                     // looks up the empty key.
-                    value = TokenString.PerformReplacement(localize(value, strings), callback);
+                    value = new TokenString(localize(value, strings)).PerformReplacement(callback);
                 }
             }
 
@@ -71,7 +71,7 @@ namespace Renlerio.MPC.Common.Web
                 {                    
                     // Same double localize as the non-generic path, with the state forwarded to
                     // the callback.
-                    value = TokenString.PerformReplacement(localize(value, strings), callback, state);
+                    value = new TokenString(localize(value, strings)).PerformReplacement(callback, state);
                 }
             }
 

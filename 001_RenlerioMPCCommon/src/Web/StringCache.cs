@@ -274,7 +274,7 @@ namespace Renlerio.MPC.Common.Web
             // Keys and values are written as they are, with no JSON escaping.
             var kvps = _strings.Select(kvp => "\"" + kvp.Key + "\":\"" + kvp.Value + "\"");
             string varVal = "{" + DelimitedString.Build(kvps, ",") + "}";
-            jw.WriteVariableAssignment("Strings", varVal, jsVariableDecl: false);
+            jw.WriteVariableAssignment("Strings", varVal, quoteValue: false);
 
             return jw.ToString();
         }
