@@ -97,6 +97,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         String = NVarChar,
         Integer = Int,
         Int32 = Int,
-        Boolean = Bit
+        Boolean = Bit,
+        Text = VarChar
     }
 }
