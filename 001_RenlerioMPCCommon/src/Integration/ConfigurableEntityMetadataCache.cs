@@ -1,4 +1,3 @@
-using Renlerio.Core.Mpc.DataAccess.Sytem;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Documents.Xml.Mpc654;
 using Renlerio.MPC.Common.Documents.Xml.Mpc655;

@@ -41,6 +41,12 @@ namespace Renlerio.MPC.Common.Integration
         /// Indicates that the configuration integrates with Salesforce.
         /// </summary>
         [XmlEnum("Salesforce")]
-        Salesforce
+        Salesforce,
+
+        // Upper-case spellings of the members above; XmlIgnore keeps them out of XML serialization.
+        [XmlIgnore, XmlEnum("Microsoft Dynamics CRM")]
+        MSCRM = MSCrm,
+        [XmlIgnore, XmlEnum("Microsoft Dynamics AX")]
+        MSAX = MSAx
     }
 }

@@ -1,11 +1,4 @@
-using Renlerio.Common.Configuration.Files;
-using Renlerio.Common.Configuration.Ini;
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.Common.Configuration.Xml;
-using Renlerio.Common.Network.ConfigurationAdapter;
-using Renlerio.Common.Network.Pathing;
-using Renlerio.Common.Network.Scripting;
-using Renlerio.Common.Network.Themes;
 using Renlerio.MPC.Common.Integration.Features.Storage;
 using Renlerio.MPC.Common.UI.Components;
 

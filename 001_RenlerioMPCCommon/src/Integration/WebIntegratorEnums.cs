@@ -12,7 +12,9 @@ namespace Renlerio.MPC.Common.Integration
         Add = 0,
         Remove = 1,
         Update = 2,
-        CommitConfigOnly = 3
+        CommitConfigOnly = 3,
+        FullCreate = Add,
+        UpdateConfigOnly = CommitConfigOnly
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using Renlerio.Common.Configuration;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Common;
-using Renlerio.MPC.Common.Internal;
 using Renlerio.MPC.Common.Sdk.ConfigModel;
 using Renlerio.MPC.Common.StateManagement;
 using System;

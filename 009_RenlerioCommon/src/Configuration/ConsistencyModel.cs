@@ -11,6 +11,8 @@ namespace Renlerio.Common.Configuration
 		
 		HostIndependent, 
 
-		Eventual
+		Eventual,
+
+		Strong
 	}
 }

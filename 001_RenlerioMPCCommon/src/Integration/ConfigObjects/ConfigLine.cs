@@ -3,7 +3,6 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.ConsoleApplicationHelpers;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
-using Renlerio.Core.Mpc.DataAccess.Uow;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;

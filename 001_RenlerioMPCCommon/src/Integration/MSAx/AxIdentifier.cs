@@ -152,6 +152,8 @@ namespace Renlerio.MPC.Common.Integration.MSAx
             }
         }
 
+        bool IServiceIdentifier.IsWebServiceSSLEnabled { get => IsWebServiceSslEnabled; set => IsWebServiceSslEnabled = value; }
+
         public string ConfiguratorRootUrl
         {
             get { return _configuratorUrl; }

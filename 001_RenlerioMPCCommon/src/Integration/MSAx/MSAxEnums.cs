@@ -9,7 +9,10 @@ namespace Renlerio.MPC.Common.Integration.MSAx
         [System.Xml.Serialization.XmlEnum("AX 2012")]
         Ax2012,
         [System.Xml.Serialization.XmlEnum("AX 7")]
-        Ax7
+        Ax7,
+        // Other names of the versions above; XmlIgnore keeps them out of XML serialization.
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("AX 7")] D365 = Ax7,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("None")] AxUnknown = None
     }
 
     public enum MSAxMappableObjectType

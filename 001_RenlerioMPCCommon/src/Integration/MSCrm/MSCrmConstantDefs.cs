@@ -61,7 +61,11 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
         [XmlEnum( "CRM 9.0" )]
         Crm90,
         [XmlEnum( "CRM Preview" )]
-        CrmPreview
+        CrmPreview,
+        [XmlIgnore, XmlEnum( "None" )]
+        Unknown = None,
+        [XmlIgnore, XmlEnum( "None" )]
+        Default = None
     }
 
     public enum MSCrmAuthMode

@@ -17,7 +17,13 @@ namespace Renlerio.MPC.Common.Integration.MSNav
 		Basic,
 
 		[System.Xml.Serialization.XmlEnum("Azure AD")]
-		AzureAD
+		AzureAD,
+
+		// Older names of the members above; XmlIgnore keeps them out of XML serialization.
+		[System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Azure AD")]
+		OAuth = AzureAD,
+		[System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("None")]
+		Unknown = None
 	}
 
 	/// <summary>
@@ -26,7 +32,10 @@ namespace Renlerio.MPC.Common.Integration.MSNav
 	public enum EntityTypeHierarchy
 	{
 		Parent,
-		Child
+		Child,
+		/// <summary> The detail lines of a master/detail entity (names get a "(detail)" suffix). </summary>
+		MasterDetail,
+		Detail = Child
 	}
 
 	/// <summary>

@@ -20,11 +20,11 @@ namespace Renlerio.MPC.Common.Integration.MSNav
 		public string AuthorityUri { get; set; } = DefaultAuthorityUri;
 		public string ResourceUri { get; set; } = DefaultResourceUri;
 
-		public NavOAuthParams(string clientId)
+		public NavOAuthParams(string oauthClientId)
 		{
 			// Throws for a null client id, so callers must supply one even when using the default
 			// URIs.
-			ClientId = clientId ?? throw new ArgumentNullException(nameof(clientId));
+			ClientId = oauthClientId ?? throw new ArgumentNullException(nameof(oauthClientId));
 		}
 	}
 

@@ -26,6 +26,8 @@ namespace Renlerio.MPC.Common.Integration.MSNav
         Nav2017,
         [System.Xml.Serialization.XmlEnum("NAV 2018"), EnumDisplay("NAV 2018")]
         Nav2018,
+        [System.Xml.Serialization.XmlEnum("NAV 2018 CU9"), EnumDisplay("NAV 2018 CU9")]
+        Nav2018_CU9,
         [System.Xml.Serialization.XmlEnum("Business Central v12"), EnumDisplay("Business Central v12")]
         BCv12,
         [System.Xml.Serialization.XmlEnum("Business Central v13"), EnumDisplay("Business Central v13")]
@@ -35,7 +37,10 @@ namespace Renlerio.MPC.Common.Integration.MSNav
         [System.Xml.Serialization.XmlEnum("Business Central v15"), EnumDisplay("Business Central v15")]
         BCv15,
         [System.Xml.Serialization.XmlEnum("Business Central v16"), EnumDisplay("Business Central v16")]
-        BCv16
+        BCv16,
+        // Older names of the versions above; XmlIgnore keeps them out of XML serialization.
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("NAV 2009 SP1")] Nav2009 = Nav2009Sp1,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Business Central v12")] BC1 = BCv12
     }
 
     public enum MSNavObjectType
@@ -62,6 +67,13 @@ namespace Renlerio.MPC.Common.Integration.MSNav
         Menusuite = 7,
 
         Page = 8,
+
+        /// <summary> NAV's SystemService (company list), which has its own URL outside any company. </summary>
+        SystemWebService = 9,
+
+        Unknown = None,
+
+        CODEUNIT = Codeunit,
     }
 
     public enum MSNavEntityType
@@ -121,7 +133,38 @@ namespace Renlerio.MPC.Common.Integration.MSNav
         [System.Xml.Serialization.XmlEnum("Production BOM")]
         ProductionBom,
         [System.Xml.Serialization.XmlEnum("Item Variant")]
-        ItemVariant
+        ItemVariant,
+        [System.Xml.Serialization.XmlEnum("Sales Order Lines")]
+        SalesOrderLines,
+        [System.Xml.Serialization.XmlEnum("Sales Quote Lines")]
+        SalesQuoteLines,
+        /// <summary> A production order of any status. </summary>
+        [System.Xml.Serialization.XmlEnum("Production Order")]
+        ProdOrder,
+        // The production order API entity sets.
+        [System.Xml.Serialization.XmlEnum("Production Orders")]
+        ProdOrders,
+        [System.Xml.Serialization.XmlEnum("Production Order Routings")]
+        ProdOrderRoutings,
+        [System.Xml.Serialization.XmlEnum("Production Order Allocations")]
+        ProdOrderAllocations,
+        [System.Xml.Serialization.XmlEnum("Production Order Components")]
+        ProdOrderComponents,
+        [System.Xml.Serialization.XmlEnum("Production Order Lines")]
+        ProdOrderLines,
+        // Older names of the members above; XmlIgnore keeps them out of XML serialization and the
+        // XmlEnum text keeps their string form the same.
+        [System.Xml.Serialization.XmlIgnore] None = Unknown,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Item")] ITEM = Item,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Item Tracking Code")] ITEM_TRACKING_CODE = ItemTrackingCode,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Item Unit Of Measure")] ITEM_UNIT_OF_MEASURE = ItemUnitOfMeasure,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Planned Production Order")] PLANNED_PRODUCTION_ORDER = PlannedProductionOrder,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Simulated Production Order")] ProdOrderSimulated = SimulatedProductionOrder,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Planned Production Order")] ProdOrderPlanned = PlannedProductionOrder,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Firm Planned Production Order")] ProdOrderFirmPlanned = FirmPlannedProductionOrder,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Released Production Order")] ProdOrderReleased = ReleasedProductionOrder,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Released Production Order")] ReleasedProdOrder = ReleasedProductionOrder,
+        [System.Xml.Serialization.XmlIgnore, System.Xml.Serialization.XmlEnum("Production Order Routing")] ProdOrderRouting = ProductionOrderRoutingLine
     }
     
     public enum EntityDetailLevel

@@ -20,6 +20,9 @@ namespace Renlerio.MPC.Common.Integration.MSNav
 
 		public IAuthCredential AuthCredentials { get; set; }
 
+		/// <summary> The user name and password of <see cref="AuthCredentials"/>; null for other kinds of credential. </summary>
+		public System.Net.NetworkCredential Credentials => (AuthCredentials as IAuthUserNamePasswordCredential)?.ToNetworkCredential();
+
 		public MSNavEntityType HeaderType { get; set; }
 
 		public string HeaderId { get; set; }

@@ -13,7 +13,6 @@ namespace Renlerio.MPC.Common.Integration.MSNav
     using Renlerio.Core.Utility.Diagnostics;
     #endregion
     #region NAMESPACE --> Renlerio.MPC.Common.Integration.MSNav
-    using Runtime.Constants;
     #endregion
 
     #region NAMESPACE --> LOCAL
@@ -63,6 +62,10 @@ namespace Renlerio.MPC.Common.Integration.MSNav
             public bool   IsWebServiceSSLEnabled { get { return _isWebServiceSSLEnabled; } set { _isWebServiceSSLEnabled = value; setUrl(); } }
             public bool UseNtlmOnly { get; set; }
             public NavAuthType AuthType { get; set; } = NavAuthType.Windows;
+            /// <summary> How an online (Business Central) server is signed in to; None for an on-premises server. </summary>
+            public NavOnlineAuthType OnlineAuthType => !IsOnline() ? NavOnlineAuthType.None
+                : AuthType == NavAuthType.AzureAD ? NavOnlineAuthType.AzureAD
+                : AuthType == NavAuthType.Basic ? NavOnlineAuthType.Basic : NavOnlineAuthType.Unknown;
             public string OAuth_ClientId { get { return _oauth_ClientId; } set { _oauth_ClientId = value; } }
             /// <summary>
             /// Trailing slashes are removed here, so callers can append paths with their own

@@ -1,9 +1,4 @@
-using Renlerio.Common.Configuration.Files;
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.Common.Configuration.Components;
-using NetSuiteConstants = Renlerio.Common.Configuration.NetSuite.NetSuiteConstants;
-using Renlerio.Common.Network.ConfigurationAdapter;
-using Renlerio.Common.Network.WebAddress;
 using System;
 using System.Web;
 using System.Xml.Serialization;

@@ -32,7 +32,7 @@ namespace Renlerio.MPC.Common.Integration.NetSuite
                 if (null != password) password = StringEncryptor.Decrypt(password);                
 
                 _nsId = new NetSuiteIdentifier(nsVersionStr.ToEnumValue(NsVersion.Ns2012_2),
-                                         account, userEmail, password, sandbox, beta);
+                                         account, userEmail, password, sandbox, beta, string.Empty);
                 _nsId.ConfiguratorRootUrl = cfgRootUrl;
             }
             else

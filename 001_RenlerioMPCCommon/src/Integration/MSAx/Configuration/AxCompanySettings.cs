@@ -1,6 +1,5 @@
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility.Xml;
-using Renlerio.MPC.Common.Integration.MSAx.Configuration.Abstraction;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@ using Renlerio.Common.Configuration;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Network.Security;
 using Renlerio.Core.Utility.Xml;
-using Renlerio.MPC.Common.Integration.MSAx.Configuration.Abstraction;
 
 namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
 {

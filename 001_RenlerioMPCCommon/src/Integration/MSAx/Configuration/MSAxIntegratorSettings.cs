@@ -1,4 +1,3 @@
-using Renlerio.Common.Network.ConfigurationAdapter;
 
 namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
 {
@@ -6,7 +5,10 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
     {
         Default,
         BatchTogether,
-        BatchSeparate
+        BatchSeparate,
+        None = Default,
+        BatchWithSingleChangeSet = BatchTogether,
+        BatchWithIndependentOperations = BatchSeparate
     }
 
     /// <summary>

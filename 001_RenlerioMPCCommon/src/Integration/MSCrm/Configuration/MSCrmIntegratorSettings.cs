@@ -1,8 +1,6 @@
 using System;
 using System.Web;
-using Renlerio.Common.Configuration.Settings.SiteSettings;
-using Renlerio.Common.Network.ConfigurationAdapter;
-using Renlerio.Common.Network.Security;
+using static Renlerio.Common.Configuration.Settings.SiteSettings;
 using Renlerio.Core.Network.Security;
 
 namespace Renlerio.MPC.Common.Integration.MSCrm.Configuration

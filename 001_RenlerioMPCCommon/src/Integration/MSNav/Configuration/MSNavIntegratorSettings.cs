@@ -1,4 +1,3 @@
-using Renlerio.Common.Network.ConfigurationAdapter;
 using System;
 
 namespace Renlerio.MPC.Common.Integration.MSNav.Configuration

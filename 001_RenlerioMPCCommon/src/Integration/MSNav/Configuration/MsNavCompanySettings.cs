@@ -3,7 +3,6 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc;
 using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.Core.Utility.Xml;
-using Renlerio.MPC.Common.Integration.MSNav.Action;
 using System;
 using System.Collections.Generic;
 using System.Linq;

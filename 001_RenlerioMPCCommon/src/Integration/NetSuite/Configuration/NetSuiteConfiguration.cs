@@ -36,6 +36,13 @@ namespace Renlerio.MPC.Common.Integration.NetSuite.Configuration
         UserOAuth = 1,
         [XmlEnum("Token Based Authentication")]
         TokenBasedAuth = 2,
+        [XmlEnum("Single Sign-On")]
+        SingleSignOn = 3,
+        [XmlEnum("Partner")]
+        Partner = 4,
+        /// <summary> Older name of <see cref="ServiceCredentials"/>: the passport carries the service e-mail and password. </summary>
+        [XmlIgnore, XmlEnum("Service Credentials")]
+        Email = ServiceCredentials,
     }
 
      public enum WorkorderBehavior

@@ -127,6 +127,10 @@ namespace Renlerio.MPC.Common.Integration.NetSuite.Configuration
             [XmlElement("auth_password")]
             public string Password { get; set; }
 
+            /// <summary> The partner id sent in single sign-on passports. </summary>
+            [XmlElement("partnerId")]
+            public string PartnerId { get; set; }
+
             [XmlElement("nsConsumerKey")]
             public string ConsumerKey { get; set; }
 
@@ -286,6 +290,11 @@ namespace Renlerio.MPC.Common.Integration.NetSuite.Configuration
         public static string Password
         {
             get { return NetSuiteSettingsImpl.Instance.Password; }
+        }
+
+        public static string PartnerId
+        {
+            get { return NetSuiteSettingsImpl.Instance.PartnerId; }
         }
 
         public static string ConsumerKey

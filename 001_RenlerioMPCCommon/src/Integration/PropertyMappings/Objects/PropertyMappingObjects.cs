@@ -94,7 +94,10 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
     {
         Skip,
         DefaultValue,
-        Error
+        Error,
+        [System.Xml.Serialization.XmlIgnore] None = Skip,
+        [System.Xml.Serialization.XmlIgnore] Ignore = Skip,
+        [System.Xml.Serialization.XmlIgnore] UseDefault = DefaultValue
     }
 
     /// <summary>

@@ -102,6 +102,14 @@ namespace Renlerio.MPC.Common.Integration.Salesforce.Configuration
         }
 
         /// <summary>
+        /// The configured user name and password, or null when <see cref="HasCredentials"/> is false.
+        /// </summary>
+        public static System.Net.NetworkCredential GetServiceCredentials()
+        {
+            return HasCredentials ? new System.Net.NetworkCredential(Auth_Username, Auth_Password) : null;
+        }
+
+        /// <summary>
         /// Attempts to convert VersionString (v##.#) to an integer.
         /// </summary>
         public static int GetApiVersion()

@@ -12,6 +12,9 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts
         /// </summary>
         Create,
         Update,
-        AlreadyExists
+        AlreadyExists,
+        Failed,
+        BomVersion,
+        Created = Create
     }
 }

@@ -10,6 +10,12 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts
         CreateProducts = 0x1,
         CreateBoms = 0x2,
         CreateRoutes = 0x4,
-        UpdateSalesEntity = 0x8
+        UpdateSalesEntity = 0x8,
+        SkipPricing = 0x10,
+        Simulate = 0x20,
+        BomVersionFlag = 0x40,
+        RouteVersionFlag = 0x80,
+        ConfigureRoute = 0x100,
+        ConfigureBomAndRoute = 0x200 | ConfigureRoute
     };
 }
