@@ -8,12 +8,12 @@ using System.Web;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
-using Renlerio.Common.Utility.System;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Integration;
 using Microsoft.Data.SqlClient;
+using Renlerio.MPC.Common.Configurator;
 
 namespace Renlerio.MPC.Common.StateManagement
 {
