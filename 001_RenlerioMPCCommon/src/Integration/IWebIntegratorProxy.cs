@@ -1,5 +1,4 @@
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.MPC.Common.Integration.Features.Storage;
 using Renlerio.MPC.Common.UI.Components;
 
 namespace Renlerio.MPC.Common.Integration

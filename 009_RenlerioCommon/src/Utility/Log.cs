@@ -520,6 +520,14 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteWarningToTarget(LogTarget target, string message)
         {
             writeText(target, message, null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
