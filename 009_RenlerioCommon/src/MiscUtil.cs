@@ -29,5 +29,23 @@ namespace Renlerio.Common
         {
             return dr.IsDBNull(i) ? defaultValue : Convert.ToDecimal(dr.GetValue(i), System.Globalization.CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// The scheme and authority of an absolute URL ("https://host:port"); the text unchanged when
+        /// it is not an absolute URL.
+        /// </summary>
+        public static string ExtractSchemeAndDomainFromURL(string url)
+        {
+            return Uri.TryCreate(url, UriKind.Absolute, out var uri) ? uri.GetLeftPart(UriPartial.Authority) : url;
+        }
+
+        /// <summary>
+        /// True when both absolute URLs name the same web site: same scheme, host (any case) and port.
+        /// </summary>
+        public static bool UrlsAreInSameSite(string url1, string url2)
+        {
+            return Uri.TryCreate(url1, UriKind.Absolute, out var u1) && Uri.TryCreate(url2, UriKind.Absolute, out var u2)
+                && Uri.Compare(u1, u2, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0;
+        }
     }
 }

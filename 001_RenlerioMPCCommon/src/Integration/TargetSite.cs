@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
 using Renlerio.RegexLib.Common;
+using Renlerio.Common.Utility;
+using Renlerio.Common.Reflection;
 using Renlerio.Core.Network;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Xml;

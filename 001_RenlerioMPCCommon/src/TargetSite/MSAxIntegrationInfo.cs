@@ -1,6 +1,7 @@
 using System;
 using Renlerio.Core.Network.Security;
 using Renlerio.Core.Utility;
+using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSAx;
 using JetBrains.Annotations;
 

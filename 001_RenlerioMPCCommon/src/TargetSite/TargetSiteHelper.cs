@@ -14,6 +14,7 @@ using Renlerio.MPC.Common.Integration.Salesforce;
 using Renlerio.Common.IO;
 using Renlerio.Core.Network.Security;
 using Renlerio.Core.Utility;
+using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.Core.Network;
 using Newtonsoft.Json;

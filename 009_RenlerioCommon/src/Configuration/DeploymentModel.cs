@@ -16,6 +16,9 @@ namespace Renlerio.Common.Configuration
 		[XmlEnum("Virtual Directory")]
 		VirtualDirectory,
 
-		Cloud
+		Cloud,
+
+		/// <summary> The service runs on the customer's own servers. </summary>
+		OnPremise
 	}
 }

@@ -153,7 +153,7 @@ namespace Renlerio.Common.DataAccess
         /// must dispose the reader. The command stays attached to that connection, unlike the other
         /// calls.
         /// </summary>
-        public static SqlDataReader GetDataReader(DataCommand cm)
+        public static SqlDataReader GetDataReader(this DataCommand cm)
         {
             try
             {

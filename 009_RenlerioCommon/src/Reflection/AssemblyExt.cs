@@ -12,7 +12,7 @@ namespace Renlerio.Common.Reflection
         /// </summary>
         /// <param name="asm">The assembly to extract data from.</param>
         /// <returns>The string value of the assembly file version.</returns>
-        public static string GetFileVersion(Assembly asm)
+        public static string GetFileVersion(this Assembly asm)
         {
             string results;
             try

@@ -3,7 +3,7 @@ using System;
 namespace Renlerio.Common.Utility {
     [System.Diagnostics.DebuggerStepThrough]
     public static class GuidExt {
-        public static Guid GetGuid(string guid, Guid defaultValue) {
+        public static Guid GetGuid(this string guid, Guid defaultValue = default(Guid)) {
             try {
                 return string.IsNullOrEmpty(guid) ? defaultValue : new Guid(guid);
             } catch (Exception) {
@@ -20,6 +20,11 @@ namespace Renlerio.Common.Utility {
                 result = Guid.Empty;
             }
             return success;
+        }
+
+        /// <summary> The GUID the text holds, or Guid.Empty when it holds none. </summary>
+        public static Guid ParseSafe(string s) {
+            return GetGuid(s, Guid.Empty);
         }
 
         public static bool IsEmpty(this Guid guid) {

@@ -106,7 +106,10 @@ namespace Renlerio.Common.Utility
 		Default = Standard,
 		Normal = Standard,
 		Informational = Short,
-		High = Complete
+		High = Complete,
+		Verbose = Complete,
+		Detailed = Complete,
+		Debug = Complete
 	}
 
 }

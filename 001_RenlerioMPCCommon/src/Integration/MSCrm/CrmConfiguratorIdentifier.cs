@@ -98,13 +98,13 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
 		{
 			get
 			{
-				string configUrl = this.GetUrl( CrmIdentifier.IdentifierPathUrl.Configurator );
+				string configUrl = this.GetUrl( IdentifierPathUrl.Configurator );
 
 				// For 2011 endpoints and later the configurator must have its own URL in a site
 				// other than the CRM one; past that, the URL must end with "/renlerio".
 				if( CrmIdentifier.UsesCrm2011EndPoint( this.CrmVersion ) &&
 					(this._configuratorUrl == DefaultConfiguratorUrl ||
-                     MiscUtil.UrlsAreInSameSite(configUrl, this.GetUrl(CrmIdentifier.IdentifierPathUrl.Crm))))
+                     MiscUtil.UrlsAreInSameSite(configUrl, this.GetUrl(IdentifierPathUrl.Crm))))
 				{// CRM 2011 (& later) requires a configurator in its own site (til we figure out how to not require it...)
 					return false;
 				}

@@ -172,7 +172,7 @@ namespace Renlerio.MPC.Common.Integration.MSNav
 		/// Returns the default only when the attribute is missing; an empty attribute returns an
 		/// empty string.
 		/// </summary>
-		public static string Attr(this System.Xml.Linq.XElement elem, System.Xml.Linq.XName attributeName, string defaultValue)
+		public static string Attr(this System.Xml.Linq.XElement elem, System.Xml.Linq.XName attributeName, string defaultValue = null)
 		{
 			var attr = elem.Attribute(attributeName);
 			return attr != null ? attr.Value : defaultValue;

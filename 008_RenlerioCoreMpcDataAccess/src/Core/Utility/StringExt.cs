@@ -253,7 +253,13 @@ namespace Renlerio.Core.Utility
 
         #region misc. string routines
 
-        public static string Extract(this string source, string prefix, string suffix, string defaultValue)
+        /// <summary> The GUID the text holds, or null when it holds none. </summary>
+        public static Guid? ParseNullableSafe(this string source)
+        {
+            return Guid.TryParse(source, out var value) ? value : (Guid?)null;
+        }
+
+        public static string Extract(this string source, string prefix, string suffix, string defaultValue = null)
         {
             if (source == null)
                 return defaultValue;

@@ -1,6 +1,6 @@
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.Common.Configuration.Settings.SiteSettings.CPQSettings;
+using static Renlerio.Common.Configuration.Settings.SiteSettings.CPQSettings;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Xml;
@@ -169,7 +169,7 @@ namespace Renlerio.MPC.Common.Integration.Forwards.ConfigurationPolicies
         /// Only a change from forward to hold needs confirmation; a hold from no state or from hold
         /// is silent.
         /// </summary>
-        public (bool RequiresConfirmation, string ConfirmationMessage) GetForwardStateBehavior(XmlNode configurationRoot, string nextForwardState, string prevForwardState)
+        public (bool, string) GetForwardStateBehavior(XmlNode configurationRoot, string nextForwardState, string prevForwardState)
         {
             switch (nextForwardState)
             {

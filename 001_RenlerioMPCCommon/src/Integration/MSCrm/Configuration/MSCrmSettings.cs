@@ -532,7 +532,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm.Configuration
                                         // one is logged and the fallback client id stays in
                                         // effect. The original text is kept, not the normalized
                                         // form.
-                                        if (GuidExt.TryParse(val, ref normalizedGuid))
+                                        if (GuidExt.TryParse(val, out normalizedGuid))
                                         {
                                             _auth_ClientId = val;
                                         }

@@ -31,6 +31,9 @@ namespace Renlerio.Core.Utility.Xml
             return nav?.SelectSingleNode(xpath) != null;
         }
 
+        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
+        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
+
         /// <summary> The text of the first node the XPath selects, or the default when there is none. </summary>
         public static string GetNodeValue(XPathNavigator nav, string xpath, string defaultValue)
         {
