@@ -100,7 +100,7 @@ namespace Renlerio.Common.Utility
                XmlSerializer ser = (root != null) ? new XmlSerializer(obj.GetType(), root) : new XmlSerializer(obj.GetType()); ;
                ser.Serialize(sw, obj);
                var xml = sw.ToString();
-               return xml.Substring(xml.IndexOf("?>", 0) + 4);
+               return xml.Substring(xml.IndexOf("?>", 0) + 2).TrimStart(); // past the declaration and its line break, "\r\n" or "\n"
             }
         }
 
@@ -126,7 +126,7 @@ namespace Renlerio.Common.Utility
 
                 var xml = sw.ToString();
 
-                return xml.Substring(xml.IndexOf("?>", 0) + 4);
+                return xml.Substring(xml.IndexOf("?>", 0) + 2).TrimStart(); // past the declaration and its line break, "\r\n" or "\n"
             }
         }
 

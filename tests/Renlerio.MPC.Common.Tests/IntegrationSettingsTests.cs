@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using Renlerio.MPC.Common.Integration;
+using Renlerio.MPC.Common.Integration.MSCrm;
+using Renlerio.MPC.Common.Integration.NetSuite;
+using Renlerio.MPC.Common.Integration.Salesforce;
+using Renlerio.MPC.Common.TargetSite;
+using Xunit;
+
+namespace Renlerio.MPC.Common.Tests
+{
+    public class IntegrationSettingsTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "d1-sites-" + Guid.NewGuid().ToString("N"));
+
+        public IntegrationSettingsTests() => Directory.CreateDirectory(_folder);
+
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        [Fact]
+        public void SalesforceTargetSiteRoundTripsThroughItsFile()
+        {
+            var site = new Integration.TargetSite("Sales")
+            {
+                Integration = new SalesforceIntegration { Version = "v52.0", IsSandbox = true, AppId = "app-1", AppSecret = "s3cret", ConfiguratorUrl = "https://cfg.example.com/cpq/" }
+            };
+
+            TargetSiteManager.Save(site, _folder);
+            var path = Path.Combine(_folder, site.GetFileName());
+            var loaded = TargetSiteManager.Load(path);
+
+            var sf = Assert.IsType<SalesforceIntegration>(loaded.Integration);
+            Assert.Equal("Sales", loaded.Name);
+            Assert.True(loaded.Targets(HostIntegrationType.Salesforce));
+            var id = sf.CopySalesforceIdentifier();
+            Assert.Equal("v52.0", id.VersionString);
+            Assert.Equal("https://cfg.example.com/cpq", id.ConfiguratorRootUrl);
+            // A sandbox org signs in at test.salesforce.com unless a login host is given.
+            Assert.Equal("https://test.salesforce.com/services/oauth2/token", id.GetTokenUri());
+            id.LoginUrl = "http://127.0.0.1:9/";
+            Assert.Equal("http://127.0.0.1:9/services/oauth2/authorize", id.GetAuthorizeUri());
+
+            // The lightweight reader of the same file sees the connected app.
+            var info = Assert.IsType<SalesforceIntegrationInfo>(TargetSiteHelper.LoadFromXML("Sales", File.ReadAllText(path)).Integration);
+            Assert.Equal("app-1", info.AppId);
+            Assert.True(info.IsSandbox);
+        }
+
+        [Fact]
+        public void NetSuiteVersionAliasesSerializeUnderTheVersionText()
+        {
+            var site = new Integration.TargetSite("Ns") { Integration = new NetSuiteIntegration { Version = NsVersion.v2016_1, Account = "TSTDRV1" } };
+
+            TargetSiteManager.Save(site, _folder);
+            var xml = File.ReadAllText(Path.Combine(_folder, site.GetFileName()));
+            var loaded = (NetSuiteIntegration)TargetSiteManager.LoadFromXML("Ns", xml).Integration;
+
+            Assert.Contains("<version>Ns2016.1</version>", xml);
+            Assert.Equal(NsVersion.Ns2016_1, loaded.Version);
+            Assert.Equal("TSTDRV1", loaded.CopyNetSuiteIdentifier().Account);
+        }
+
+        [Fact]
+        public void CrmUrlsCarryTheOrganizationUnlessItIsTheDefault()
+        {
+            var sales = CrmIdentifier.GetDefaultUrl(MSCrmVersion.Crm90, "http://crm.contoso.local/", IdentifierPathUrl.CrmWeb, new CrmOrganizationIdentifier("Sales"));
+            var byDefault = CrmIdentifier.GetDefaultUrl(MSCrmVersion.Crm90, "http://crm.contoso.local/", IdentifierPathUrl.CrmWeb, new CrmOrganizationIdentifier(""));
+            var unspecified = CrmIdentifier.GetDefaultUrl(MSCrmVersion.Crm90, "http://crm.contoso.local/", IdentifierPathUrl.CrmWeb, CrmOrganizationIdentifier.Unspecified);
+
+            Assert.Equal("http://crm.contoso.local/sales", sales);
+            Assert.Equal("http://crm.contoso.local", byDefault);
+            Assert.Equal(string.Empty, unspecified);
+        }
+    }
+}
