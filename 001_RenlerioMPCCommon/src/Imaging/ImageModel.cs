@@ -8,6 +8,7 @@ using Renlerio.Imaging.Lib.Model;
 using Renlerio.MPC.Common.Integration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using JsonWriter = Newtonsoft.Json.JsonWriter;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -71,6 +71,7 @@ namespace Renlerio.MPC.Common.Integration
 
     public enum WebUserPathEntry
     {
-        ThemeFolder = 0
+        ThemeFolder = 0,
+        StyleFolder = 1
     }
 }

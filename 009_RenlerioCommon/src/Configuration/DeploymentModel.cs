@@ -14,6 +14,8 @@ namespace Renlerio.Common.Configuration
 		Embedded, 
 
 		[XmlEnum("Virtual Directory")]
-		VirtualDirectory
+		VirtualDirectory,
+
+		Distributed
 	}
 }

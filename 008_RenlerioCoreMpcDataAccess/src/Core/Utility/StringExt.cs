@@ -664,6 +664,7 @@ namespace Renlerio.Core.Utility
             int start = 0;
             bool isIncludeNonMatches = options.HasFlag(StringSplitGroupOptions.IncludeNonMatches);
             bool isRemoveEmpties = options.HasFlag(StringSplitGroupOptions.RemoveEmptyEntries);
+            bool isExcludeNested = options.HasFlag(StringSplitGroupOptions.ExcludeNestedItems);
 
             for (int i = 0; i < source.Length; i++)
             {
@@ -687,7 +688,7 @@ namespace Renlerio.Core.Utility
                     int groupBegin = stack.Pop() + 1;
                     int groupEnd = i;
                     var match = source.Substring(groupBegin, groupEnd - groupBegin);
-                    if (!string.IsNullOrEmpty(match) || !isRemoveEmpties) // skip empty
+                    if ((!string.IsNullOrEmpty(match) || !isRemoveEmpties) && (!isExcludeNested || stack.Count == 0)) // skip empty and nested
                         parts.Add(new SplitGroupMatch(match, true, stack.Count));	// Capture the matched group
                     start = i + 1;  // Reset the starting point
                 }
@@ -719,7 +720,12 @@ namespace Renlerio.Core.Utility
             /// <summary>
             /// Remove strings with 0 length
             /// </summary>
-            RemoveEmptyEntries = 0x02            
+            RemoveEmptyEntries = 0x02,
+
+            /// <summary>
+            /// Return only the outermost groups, not the groups nested inside them
+            /// </summary>
+            ExcludeNestedItems = 0x04
         }
 
         /// <summary>
