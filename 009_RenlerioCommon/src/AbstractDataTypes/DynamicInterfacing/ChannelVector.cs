@@ -6,6 +6,10 @@ namespace Renlerio.Common.AbstractDataTypes.DynamicInterfacing
     public enum ChannelVector
     {
         Outbound,
-        Inbound
+        Inbound,
+
+        /// <summary> The older names of the two directions: a hard vector exports, a soft one imports. </summary>
+        Hard = Outbound,
+        Soft = Inbound
     }
 }
