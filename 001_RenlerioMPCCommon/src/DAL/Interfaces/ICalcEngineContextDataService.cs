@@ -11,7 +11,7 @@ namespace Renlerio.MPC.Common.DAL.Interfaces
         /// <summary>
         /// One entry per category that has a state formula, with a flag for a state mask.
         /// </summary>
-        IEnumerable<(string catId, bool hasStateMask)> GetCatStateFormulaCatIds(int modelPublishSetId);
+        IEnumerable<(string CatId, bool IsCatNonStateFormula)> GetCatStateFormulaCatIds(int modelPublishSetId);
 
         /// <summary>
         /// Properties that have state formulas.
@@ -31,7 +31,7 @@ namespace Renlerio.MPC.Common.DAL.Interfaces
         /// <summary>
         /// Each property is paired with the key that notifications use.
         /// </summary>
-        IEnumerable<(string propertyId, string txKey)> GetNotifyEvalProps(int publishSetId);
+        IEnumerable<(string PropId, string TypeData)> GetNotifyEvalProps(int publishSetId);
 
         /// <summary>
         /// Properties that act as triggers.
