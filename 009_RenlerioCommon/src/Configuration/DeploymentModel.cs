@@ -16,6 +16,8 @@ namespace Renlerio.Common.Configuration
 		[XmlEnum("Virtual Directory")]
 		VirtualDirectory,
 
-		Distributed
+		Distributed,
+
+		Cloud
 	}
 }
