@@ -55,6 +55,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         /// </summary>
         Special_RenlerioSalesforceSvc = 8,
         PublishDatabase = Special_WebConfigDb,
-        MSCRM = Special_MSCrmDb
+        MSCRM = Special_MSCrmDb,
+        DotNetAssembly = Special_Assembly
     }
 }

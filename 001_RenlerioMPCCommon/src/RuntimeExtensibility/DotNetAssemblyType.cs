@@ -20,6 +20,8 @@ namespace Renlerio.MPC.Common.RuntimeExtensibility
         System = 1 << 0,
         [XmlEnum("Runtime List")]
         RuntimeListQueryLib = 1 << 1,
+        [XmlEnum("Callable")]
+        Callable = 1 << 2,
         [XmlEnum("Mapping Provider")]
         MappingProvider = 1 << 3
 

@@ -681,6 +681,18 @@ namespace Renlerio.Common.Utility
             writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, verbosity);
         }
 
+        /// <summary>
+        /// Writes the message when the configured log verbosity includes every flag of
+        /// <paramref name="requiredVerbosity"/>.
+        /// </summary>
+        public static void WriteDiagIf(LogVerbosity requiredVerbosity, Func<string> fnMessage)
+        {
+            if ((ExpSettings.Log.Verbosity & requiredVerbosity) == requiredVerbosity)
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteDiagIf(int requiredLevel, Func<string> fnMessage)
         {
             if (logDiag(requiredLevel))
