@@ -21,6 +21,9 @@ namespace Renlerio.MPC.Common.Utility
         /// Used to setup a Table Object in the FormulaToken.
         /// </remarks>
         [XmlEnum("Database object: Lookup Table")]
-        LookupTableName
+        LookupTableName,
+        /// <remarks> Shorter names of the two table tokens. </remarks>
+        List = ListTableName,
+        Lookup = LookupTableName
     }
 }
