@@ -8,6 +8,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.StateManagement;
+using DynamicQueryType = Renlerio.MPC.Common.Picker.DynamicQueryType;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

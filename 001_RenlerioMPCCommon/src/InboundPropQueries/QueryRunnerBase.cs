@@ -7,6 +7,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.StateManagement;
+using DynamicQueryType = Renlerio.MPC.Common.Picker.DynamicQueryType;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.RegexLib.Common.Query;
 using Renlerio.RegexLib.WebConfig;
