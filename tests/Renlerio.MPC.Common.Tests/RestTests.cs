@@ -12,7 +12,15 @@ using Xunit;
 
 namespace Renlerio.MPC.Common.Tests
 {
+    /// <summary>
+    /// The plans log through 009's Log, whose first use loads ExpSettings; that load is not safe
+    /// against a concurrent one, so these tests run apart from the others.
+    /// </summary>
+    [CollectionDefinition(nameof(RestTests), DisableParallelization = true)]
+    public class RestTestsCollection { }
+
     /// <summary> REST plumbing (M16) against an HttpListener on 127.0.0.1. </summary>
+    [Collection(nameof(RestTests))]
     public class RestTests : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
