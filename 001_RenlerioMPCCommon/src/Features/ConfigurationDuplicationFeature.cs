@@ -10,7 +10,6 @@ using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.UI.PostbackPayloads;
 using Renlerio.MPC.Common.Web;
 using System.Linq;
-using static Renlerio.Common.Configuration.ConfigClasses;
 
 namespace Renlerio.MPC.Common.Features;
 

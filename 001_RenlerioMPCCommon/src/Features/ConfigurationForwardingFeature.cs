@@ -8,7 +8,6 @@ using Renlerio.Core.Utility.Xml;
 using Renlerio.MPC.Common.Exceptions;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.Forwards;
-using Renlerio.MPC.Common.Runtime;
 using Renlerio.MPC.Common.Sdk.ConfigModel.IO;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
