@@ -20,5 +20,7 @@ namespace Renlerio.Common.Configuration
 
 		/// <summary> The service runs on the customer's own servers. </summary>
 		OnPremise
+		Distributed,
+		Cloud
 	}
 }
