@@ -5,9 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Renlerio.MPC.Common.Data;
 using Renlerio.MPC.WinApps.Common.Drawing;
-using Renlerio.MPC.WinApps.Common.Drawing.Controls;
 
 namespace Renlerio.MPC.WinApps.Common.Forms {
 	public sealed partial class ItemSelectionForm : Form {

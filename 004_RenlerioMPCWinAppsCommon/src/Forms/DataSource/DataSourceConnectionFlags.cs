@@ -35,6 +35,8 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 
 		DbFilter_Mask = DbFilter_SqlSystem + DbFilter_SqlUser,
 
+		CxnName_DefaultEmpty = 0x080000,
+		CxnName_Required = 0x100000,
 		CxnName_Disallowed = 0x200000,
 		SpecialDb_Disallowed = 0x400000,
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.Text;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.RuntimeExtensibility;
 using Renlerio.Core.Mpc.DataAccess;
