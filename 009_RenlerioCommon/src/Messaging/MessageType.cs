@@ -39,11 +39,11 @@ namespace Renlerio.Common.Messaging
         /// Error step message.
         /// </summary>
         StepError,
-        Debug,
-        Information = Info
         /// <summary>
         /// Diagnostic message.
         /// </summary>
         Diagnostic,
+        Debug,
+        Information = Info
     }
 }
