@@ -55,6 +55,10 @@ namespace Renlerio.Core.Mpc.DataAccess
         /// </summary>
         Special_RenlerioSalesforceSvc = 8,
         PublishDatabase = Special_WebConfigDb,
-        MSCRM = Special_MSCrmDb
+        MSCRM = Special_MSCrmDb,
+        None = Unknown,
+        WebConfig = Special_WebConfigDb,
+        CrmDb = Special_MSCrmDb,
+        Assembly = Special_Assembly
     }
 }

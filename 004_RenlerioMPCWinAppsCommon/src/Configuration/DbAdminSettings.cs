@@ -10,6 +10,7 @@ using Renlerio.Common.Configuration;
 using Renlerio.Common.Utility;
 using System.IO;
 using System.Reflection;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.WinApps.Common.Configuration
 {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Renlerio.MPC.WinApps.Common.Dialogs;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Model;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.WinApps.Common.Forms
 {

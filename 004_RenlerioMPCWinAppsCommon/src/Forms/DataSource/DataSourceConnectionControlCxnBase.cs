@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {

@@ -7,6 +7,7 @@ namespace Renlerio.Windows.Wmi
     using System.Windows.Forms;
     using System.ComponentModel;
     using Renlerio.Common.Utility;
+    using Renlerio.Core.Utility;
 
     /// <summary>
     /// A <see cref="Form"/> that wraps a <see cref="TreeView"/> control for selecting 
