@@ -19,5 +19,7 @@ namespace Renlerio.MPC.WinApps.Common.Data
 		
 		[EnumDisplay("Design Center", 2)]
 		DesignCenter,
+
+		MpcConfig = CONFIG,
 	}
 }

@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Collections;
 
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.MPC.WinApps.Common.Dialogs;
 
 namespace Renlerio.MPC.WinApps.Common.Forms
@@ -456,7 +457,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms
                 // points the slot at each database in turn for the table check.
                 using(DataCommand getDatabases = new DataCommand(
                           "SELECT [name] FROM sys.databases ORDER BY [name]", System.Data.CommandType.Text))
-                using (SqlDataReader reader = Renlerio.Common.DataAccess.Data.GetDataReader(getDatabases))
+                using (Microsoft.Data.SqlClient.SqlDataReader reader = Renlerio.Common.DataAccess.Data.GetDataReader(getDatabases))
                 {
                     while(reader.Read())
                     {

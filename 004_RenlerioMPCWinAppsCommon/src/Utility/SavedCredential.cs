@@ -11,6 +11,7 @@ using System.Text;
 using Renlerio.Common.Diagnostics;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility.Diagnostics;
+using Renlerio.Core.Network;
 
 namespace Renlerio.MPC.WinApps.Common.Utility
 {

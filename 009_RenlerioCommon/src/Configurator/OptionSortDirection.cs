@@ -16,6 +16,8 @@ namespace Renlerio.Common.Configurator
 		/// <summary>
 		/// Sort descending (Z-A or 100-1)
 		/// </summary>
-		Descending = 2
+		Descending = 2,
+		Asc = Ascending,
+		Desc = Descending
 	}
 }

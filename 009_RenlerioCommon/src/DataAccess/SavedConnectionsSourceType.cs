@@ -8,6 +8,9 @@ namespace Renlerio.Common.DataAccess
 		None = 0,
 		FilePath = 1,
 		DatabaseConnectionString = 2,
-		DatabaseFamily = 3
+		DatabaseFamily = 3,
+		File = FilePath,
+		Database = DatabaseConnectionString,
+		DesignCenterDb = DatabaseFamily
 	}
 }

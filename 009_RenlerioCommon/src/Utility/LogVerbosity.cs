@@ -106,7 +106,16 @@ namespace Renlerio.Common.Utility
 		Default = Standard,
 		Normal = Standard,
 		Informational = Short,
-		High = Complete
+		High = Complete,
+		Header = HeaderOnly,
+		Simple = SimpleHeader,
+		Complex = FullHeader,
+		ExceptionLevel1 = OneLevelExceptionTrace,
+		ExceptionLevel2 = ShortExceptionTrace,
+		ExceptionLevel3 = MediumExceptionTrace,
+		ExceptionLevel4 = FullExceptionTrace,
+		RenlerioStackTrace = RenlerioOnlyCallStackTrace,
+		FullStackTrace = FullCallStackTrace
 	}
 
 }

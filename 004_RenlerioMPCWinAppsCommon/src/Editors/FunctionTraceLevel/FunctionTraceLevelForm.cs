@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 
 namespace Renlerio.MPC.WinApps.Common.Editors.FunctionTraceLevel

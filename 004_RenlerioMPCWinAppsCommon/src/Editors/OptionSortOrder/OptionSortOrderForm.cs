@@ -9,6 +9,7 @@ namespace Renlerio.MPC.WinApps.Common.Editors.OptionSortOrder {
 	using Renlerio.Common.Configuration.Settings;
 	using Renlerio.Common.Configurator;
 	using Renlerio.Common.Utility;
+	using Renlerio.Core.Utility;
 
 	public partial class OptionSortOrderForm : Form {
 		private const String ASCChoice = "ASC";

@@ -4,6 +4,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.RuntimeExtensibility;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 {
@@ -24,7 +25,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
             Title = "Microsoft .NET Assembly";
 
             if (initializeForDefault)
-                Init(new SavedConnection(Guid.NewGuid(), null, null, SavedConnectionType.Assembly), "");
+                Init(new SavedConnection(Guid.NewGuid(), null, (string)null, SavedConnectionType.Assembly), "");
         }
 
         public DataSourceConnection_Assembly(IDataSourceConnectionControlHost host, DataSourceConnectionInfo info, bool initializeForDefault)

@@ -67,7 +67,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 			// Init is only reached after the combo is bound, since PopulateControls reads its
 			// selected value.
 			if(initializeForDefault)
-				this.Init(new SavedConnection(Guid.NewGuid(), null, null, SavedConnectionType.CrmDb), "");
+				this.Init(new SavedConnection(Guid.NewGuid(), null, (string)null, SavedConnectionType.CrmDb), "");
 		}
 
 		/// <summary>

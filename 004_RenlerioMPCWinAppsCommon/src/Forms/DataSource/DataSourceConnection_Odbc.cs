@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
+using Renlerio.Common.DataAccess.Odbc;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Controls;
 using Renlerio.Core.Utility;
@@ -226,7 +227,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
             {
                 // A fresh Guid with no name or connection string gives an empty connection, so the
                 // controls start in System DSN mode.
-                Init(new SavedConnection(Guid.NewGuid(), null, null, SavedConnectionType.Odbc), "");
+                Init(new SavedConnection(Guid.NewGuid(), null, (string)null, SavedConnectionType.Odbc), "");
             }
         }
 

@@ -41,7 +41,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 
 			// The reserved ID means every default instance refers to the same saved connection.
 			if(initializeForDefault)
-				this.Init(new SavedConnection(SavedConnection.ReservedConnectionId_WebConfig, FixedConnectionName, null, SavedConnectionType.WebConfig), "");
+				this.Init(new SavedConnection(SavedConnection.ReservedConnectionId_WebConfig, FixedConnectionName, (string)null, SavedConnectionType.WebConfig), "");
 		}
 
 		/// <summary>
