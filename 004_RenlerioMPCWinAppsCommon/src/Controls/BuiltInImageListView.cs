@@ -52,7 +52,7 @@ namespace Renlerio.MPC.WinApps.Common.Controls
 
 		public Item GetSelectedItem()
 		{
-			return SelectedItems.Count == 0 ? null : (Item)SelectedItems[0];
+			return Items.Cast<Item>().FirstOrDefault(i => i.Selected);
 		}
 
 		/// <summary>
