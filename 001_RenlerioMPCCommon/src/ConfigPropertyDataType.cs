@@ -14,6 +14,8 @@ namespace Renlerio.MPC.Common
         /// <summary>
         /// -1 sets every bit, so All contains every flag, including any added later.
         /// </summary>
-        All = -1
+        All = -1,
+        String = Text,
+        Unknown = None
     }
 }
