@@ -149,7 +149,7 @@ namespace Renlerio.MPC.WinApps.Common.Services {
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public class PublishClient : System.ServiceModel.ClientBase<IPublish>, IPublish {
+    public partial class PublishClient : System.ServiceModel.ClientBase<IPublish>, IPublish {
         
         public PublishClient() {
         }
