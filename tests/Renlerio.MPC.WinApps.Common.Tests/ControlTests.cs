@@ -30,6 +30,27 @@ namespace Renlerio.MPC.WinApps.Common.Tests
         }
 
         [Fact]
+        public void CredentialControlFillsTheSavedPasswordOfTheUserTyped()
+        {
+            using (var creds = new NetworkCredentialControl())
+            {
+                int changes = 0;
+                creds.CredentialsChanged += (s, e) => changes++;
+                creds.Initialize(new[] { new System.Net.NetworkCredential("jane", "pw1", "SALES"), new System.Net.NetworkCredential("bob", "pw2") });
+                Assert.Equal("SALES\\jane", creds.UserNameText);
+                Assert.True(creds.HasCredentials);
+
+                Ui.Find<TextBox>(creds, "txtUserName").Text = "BOB";
+                System.Net.NetworkCredential c = creds.GetCredentials();
+                Assert.Equal(("BOB", "pw2"), (c.UserName, c.Password));
+
+                Ui.Find<TextBox>(creds, "txtPassword").Text = "";
+                Assert.False(creds.HasCredentials);
+                Assert.True(changes > 0);
+            }
+        }
+
+        [Fact]
         public void BuiltInImagesAreStoredByPurposeAndName()
         {
             string dir = Path.Combine(Path.GetTempPath(), "img-" + Guid.NewGuid().ToString("N"));
