@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Dialogs;
+using Renlerio.MPC.WinApps.Common.Editors.CategoryDisplaySettings;
 using Renlerio.MPC.WinApps.Common.Editors.Verbosity;
 using Xunit;
 
@@ -54,6 +55,29 @@ namespace Renlerio.MPC.WinApps.Common.Tests
                 Ui.WhenShown(f => Ui.Find<Button>(f, "btnOk").PerformClick());
                 Assert.Equal(DialogResult.OK, form.ShowDialog());
                 Assert.Equal(Log.GetLogVerbosityString(LogVerbosity.Minimal), form.Value);
+            }
+        }
+
+        [Fact]
+        public void CategoryPagingSettingsRoundTripAsJson()
+        {
+            string json;
+            using (var form = new CategoryPagingForm())
+            {
+                form.Show();
+                Assert.Null(form.Value);
+                Ui.Find<CheckBox>(form, "chkPagingEnabled").Checked = true;
+                json = form.Value;
+            }
+            Assert.NotNull(json);
+
+            using (var form = new CategoryPagingForm())
+            {
+                form.Show();
+                form.Value = json;
+                Assert.True(Ui.Find<CheckBox>(form, "chkPagingEnabled").Checked);
+                Assert.False(Ui.Find<CheckBox>(form, "chkAllowOptionReordering").Checked);
+                Assert.Equal(json, form.Value);
             }
         }
     }
