@@ -57,5 +57,9 @@ namespace Renlerio.Core.Mpc.DataAccess
         PublishDatabase = Special_WebConfigDb,
         MSCRM = Special_MSCrmDb,
         DotNetAssembly = Special_Assembly
+        None = Unknown,
+        WebConfig = Special_WebConfigDb,
+        CrmDb = Special_MSCrmDb,
+        Assembly = Special_Assembly
     }
 }

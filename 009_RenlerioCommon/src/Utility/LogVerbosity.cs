@@ -110,6 +110,15 @@ namespace Renlerio.Common.Utility
 		Verbose = Complete,
 		Detailed = Complete,
 		Debug = Complete
+		Header = HeaderOnly,
+		Simple = SimpleHeader,
+		Complex = FullHeader,
+		ExceptionLevel1 = OneLevelExceptionTrace,
+		ExceptionLevel2 = ShortExceptionTrace,
+		ExceptionLevel3 = MediumExceptionTrace,
+		ExceptionLevel4 = FullExceptionTrace,
+		RenlerioStackTrace = RenlerioOnlyCallStackTrace,
+		FullStackTrace = FullCallStackTrace
 	}
 
 }
