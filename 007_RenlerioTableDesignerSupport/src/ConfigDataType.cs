@@ -24,6 +24,8 @@ namespace Renlerio.TableDesigner.Support
 		DateTime = 'D',
 
 		[EnumDisplay("Long Text", 1)]
-		LongText = 'L'
+		LongText = 'L',
+
+		YesNo = Boolean
 	}
 }

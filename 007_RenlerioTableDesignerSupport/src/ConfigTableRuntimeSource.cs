@@ -1,6 +1,6 @@
 using System;
 
-namespace Renlerio.TableDesigner.Support
+namespace Renlerio.TableDesigner.Support.Model
 {
     /// <summary>
     /// A list source whose entries are worked out by a formula at run time, rather than loaded from

@@ -11,6 +11,7 @@ using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Util;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Model;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Providers
 {

@@ -1,4 +1,5 @@
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Util
 {

@@ -8,6 +8,8 @@ namespace Renlerio.TableDesigner.Support.Util
 		Substitution = 0,
 		SqlOrdinal = 1,
 		MethodParam = 2,
-		Token = 3
+		Token = 3,
+		SubstitutedValue = Substitution,
+		SqlParameter = SqlOrdinal
 	}
 }

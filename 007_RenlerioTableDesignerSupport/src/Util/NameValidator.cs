@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using Renlerio.Common;
 using Renlerio.TableDesigner.Support.Exceptions;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Util
 {

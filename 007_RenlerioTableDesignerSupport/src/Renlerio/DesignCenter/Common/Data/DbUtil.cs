@@ -1,8 +1,9 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
-using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.DesignCenter.Common.Data
 {
@@ -52,7 +53,7 @@ namespace Renlerio.DesignCenter.Common.Data
 		/// Accepts a boxed int or DBNull. A C# null also reaches the cast and yields null. Any
 		/// other boxed type, such as a long, throws InvalidCastException.
 		/// </summary>
-		public static int? GetNullableInt(object dbIntData)
+		public static int? GetNullableInt(this object dbIntData)
 		{
 			int? result = null;
 
@@ -65,7 +66,7 @@ namespace Renlerio.DesignCenter.Common.Data
 		/// <summary>
 		/// DBNull and null give null; a non-string value throws InvalidCastException.
 		/// </summary>
-		public static string GetNullableString(object dbStringData)
+		public static string GetNullableString(this object dbStringData)
 		{
 			string result = null;
 
@@ -78,7 +79,7 @@ namespace Renlerio.DesignCenter.Common.Data
 		/// <summary>
 		/// DBNull and null give null; any other value must be a boxed DateTime or the cast throws.
 		/// </summary>
-		public static DateTime? GetNullableDateTime(object dbStringData)
+		public static DateTime? GetNullableDateTime(this object dbStringData)
 		{
 			DateTime? result = null;
 
@@ -113,7 +114,7 @@ namespace Renlerio.DesignCenter.Common.Data
 		/// Checks the db null.
 		/// </summary>
 		/// <param name="parameter">The parameter.</param>
-		public static object CheckDbNull(object parameter)
+		public static object CheckDbNull(this object parameter)
 		{
 			if (parameter == null)
 				return DBNull.Value;
