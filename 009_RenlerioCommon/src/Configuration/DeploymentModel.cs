@@ -19,8 +19,8 @@ namespace Renlerio.Common.Configuration
 		Cloud,
 
 		/// <summary> The service runs on the customer's own servers. </summary>
-		OnPremise
-		Distributed,
-		Cloud
+		OnPremise,
+
+		Distributed
 	}
 }

@@ -540,8 +540,6 @@ namespace Renlerio.Common.Utility
         public static void WriteWarningIf(LogToggle toggle, Func<string> fnMessage)
         {
             if (logDiag((int)toggle))
-        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
-            if (logDiag(requiredLevel))
             {
                 writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
             }

@@ -41,9 +41,6 @@ namespace Renlerio.Core.Utility.Xml
             return node == null ? defaultValue : node.Value;
         }
 
-        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
-        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
-
         /// <summary>
         /// The value of the first node the XPath selects, converted to T (invariant culture; "1"
         /// and "0" are accepted for booleans). A missing node, or text that does not convert, gives
