@@ -218,7 +218,7 @@ namespace Renlerio.MPC.Common
                 try
                 {
                     var proxy = new ConfigParserEngineProxy(childEngine);
-                    ConfigurationParser parser = new ConfigurationParser(proxy, missingOptions, parseMessages);
+                    ConfigurationParser parser = new ConfigurationParser(proxy, missingOptions, parseMessages, childEngine.IsRootConfig);
 
                     var rslt = parser.Parse(childConfigXml);
                     if(rslt)
