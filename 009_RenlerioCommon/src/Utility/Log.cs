@@ -504,14 +504,6 @@ namespace Renlerio.Common.Utility
             }
         }
 
-        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
-        {
-            if (logDiag(requiredLevel))
-            {
-                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
-            }
-        }
-
         /// <summary> The trace level stands for the diagnostics level: Error 1, Warning 2, Info 3, Verbose 4. </summary>
         public static void WriteWarningIf(TraceLevel level, Func<string> fnMessage)
         {
@@ -534,6 +526,30 @@ namespace Renlerio.Common.Utility
             if (logDiag(requiredLevel))
             {
                 writeText(Assembly.GetCallingAssembly(), message, null, LogEntryType.Warning, verbosity);
+            }
+        }
+
+        public static void WriteWarningIf(LogToggle toggle, Func<string> fnMessage)
+        {
+            if (logDiag((int)toggle))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage, string title)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), title, LogEntryType.Warning, ExpSettings.Log.Verbosity);
             }
         }
 
@@ -696,6 +712,18 @@ namespace Renlerio.Common.Utility
         public static void WriteDiag(Func<string> fnMessage, LogVerbosity verbosity)
         {
             writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, verbosity);
+        }
+
+        /// <summary>
+        /// Writes the message when the configured log verbosity includes every flag of
+        /// <paramref name="requiredVerbosity"/>.
+        /// </summary>
+        public static void WriteDiagIf(LogVerbosity requiredVerbosity, Func<string> fnMessage)
+        {
+            if ((ExpSettings.Log.Verbosity & requiredVerbosity) == requiredVerbosity)
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
         }
 
         public static void WriteDiagIf(int requiredLevel, Func<string> fnMessage)
