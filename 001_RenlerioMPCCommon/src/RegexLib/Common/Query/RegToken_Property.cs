@@ -15,8 +15,6 @@ namespace Renlerio.RegexLib.Common.Query
 		public RegToken_Property()
 			: base(@"\{\s*(?:cpq:)?(?<FULLPROPID>\[\s*(?<CATID>[^\[\]\.\s]*)\s*\.\s*(?<PROPID>[^\[\]\.\s]+)\s*\])\s*\}",
 				RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase)
-			: base(@"\{\s*(?:cpq:)?\[\s*(?<FULLPROPID>(?:(?<CATID>[^\.\]\s]+)\.)?(?<PROPID>[^\.\]\s]+))\s*\]\s*\}",
-				RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture)
 		{
 		}
 	}
