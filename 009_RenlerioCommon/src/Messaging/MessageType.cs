@@ -43,5 +43,7 @@ namespace Renlerio.Common.Messaging
         /// Diagnostic message.
         /// </summary>
         Diagnostic,
+        Debug,
+        Information = Info,
     }
 }
