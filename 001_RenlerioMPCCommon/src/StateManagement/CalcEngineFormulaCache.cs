@@ -436,7 +436,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
 			var map = new List<SeriesCompiler.IndexColumnMap>();
 			using (var cmd = new Renlerio.Common.DataAccess.DataCommand($@"SELECT IndexColumnName, IndexPropID FROM dbo.CT_CatPropLookup WHERE PublishSetID = {publishSetId} AND CatID = N'{escapeSqlLiteral(catId)}' AND PropID = N'{escapeSqlLiteral(propId)}' ORDER BY SeqNo", CommandType.Text))
-			using (var rdr = GetDataReader(cmd))
+			using (var rdr = cmd.GetDataReader())
 			{
 				while (rdr.Read())
 				{
