@@ -3,6 +3,7 @@ using Renlerio.Common.Diagnostics;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
+using static Renlerio.Common.Utility.GuidExt;
 using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
 using Renlerio.MPC.Common.StateManagement;

@@ -3,7 +3,6 @@ using System.Linq;
 using Renlerio.Common.Diagnostics;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
-using Renlerio.MPC.Common.Integration.PropertyMappings.Databases;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
 using JetBrains.Annotations;
 

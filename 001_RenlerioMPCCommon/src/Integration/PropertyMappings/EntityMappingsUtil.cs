@@ -6,6 +6,7 @@ using Renlerio.Common.Diagnostics;
 using Renlerio.Common.Utility;
 using Renlerio.Core;
 using Renlerio.Core.Mpc.DataAccess;
+using Identifiers = Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
 

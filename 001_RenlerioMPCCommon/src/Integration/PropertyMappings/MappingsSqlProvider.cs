@@ -5,6 +5,7 @@ using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.OleDb;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
 using Renlerio.Core.Utility;
+using static Renlerio.Common.Utility.GuidExt;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings
 {

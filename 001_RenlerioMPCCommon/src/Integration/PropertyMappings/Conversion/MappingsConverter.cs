@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Utility;
+using static Renlerio.Common.Utility.GuidExt;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Conversion.Visitors;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;

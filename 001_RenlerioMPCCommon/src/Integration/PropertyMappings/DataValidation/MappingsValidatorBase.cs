@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Renlerio.Core.Utility;
-using Renlerio.MPC.Common.Constants;
 using Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation.Results;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Core.Utility;
-using Renlerio.Runtime.PropertyPlugins;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
 {

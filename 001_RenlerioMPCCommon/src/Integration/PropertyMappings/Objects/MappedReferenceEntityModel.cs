@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Xml.Serialization;
 using Renlerio.Core.Utility;
+using GuidExt = Renlerio.Common.Utility.GuidExt;
 using Renlerio.Common.Configuration.Settings;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Xml.Serialization;
 using Renlerio.Core.Utility;
+using static Renlerio.Common.Utility.GuidExt;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
 {

@@ -45,6 +45,8 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
 
         [Description("Concatenate")]
         CONCATENATE,
+
+        None = NONE,
     }
 
     public enum MappedDataType
