@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Core.Utility;
+using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.Common.Integration {
 	/// <summary>

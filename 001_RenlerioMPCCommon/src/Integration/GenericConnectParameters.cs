@@ -1,5 +1,6 @@
 using Renlerio.Core.Network;
 using Renlerio.Core.Network.Security;
+using static Renlerio.Common.Network.NetworkHelper;
 
 namespace Renlerio.MPC.Common.Integration;
 

@@ -2,7 +2,6 @@ using Renlerio.Common;
 using Renlerio.Common.AbstractDataTypes.Code;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Configurator;
-using Renlerio.Common.Configurator.Enum;
 using Renlerio.Common.Security;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.CustomFunctions;

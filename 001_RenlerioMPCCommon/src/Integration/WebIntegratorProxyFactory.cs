@@ -3,7 +3,6 @@ using Renlerio.Common.AbstractDataTypes.Code;
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
-using Renlerio.MPC.Common.Common;
 using Renlerio.MPC.Common.Sdk.ConfigModel;
 using Renlerio.MPC.Common.StateManagement;
 using System;

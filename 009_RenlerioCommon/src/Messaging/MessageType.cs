@@ -44,6 +44,9 @@ namespace Renlerio.Common.Messaging
         /// </summary>
         Diagnostic,
         Debug,
+        ActionPlan,
+        RowStatus,
+        ConfigurationSetState,
         Information = Info
     }
 }

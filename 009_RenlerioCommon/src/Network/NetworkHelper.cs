@@ -8,7 +8,7 @@ namespace Renlerio.Common.Network
     {
         #region Credentials 
 
-        public static NetworkCredential BuildCredentials(string userName, string password)
+        public static NetworkCredential BuildCredentials(this string userName, string password)
         {
             NetworkCredential netCredential;
             // With no user name and no password the credential is left empty; a password alone

@@ -1,14 +1,11 @@
 using Renlerio.Common;
 using Renlerio.Common.Utility;
-using Renlerio.Core.ConsoleApplicationHelpers;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;
-using Renlerio.MPC.Common.DataAccess;
 using Renlerio.MPC.Common.Documents;
-using Renlerio.MPC.Common.Serialization;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;

@@ -1,6 +1,5 @@
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;
-using Renlerio.MPC.Common.ConfigurationWriter;
 using System;
 using System.Xml.Linq;
 

@@ -7,8 +7,6 @@ using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;
 using Renlerio.MPC.Common.StateManagement;
 using System.Web;
-using Renlerio.MPC.Common.DataAccess;
-using Renlerio.MPC.Common.Serialization;
 
 namespace Renlerio.MPC.Common.Integration.ConfigObjects
 {
