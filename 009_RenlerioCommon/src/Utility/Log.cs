@@ -689,6 +689,26 @@ namespace Renlerio.Common.Utility
             writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, verbosity);
         }
 
+        /// <summary>
+        /// These variants write only when the configured log verbosity includes every feature of
+        /// the required one (for example Verbose only when logging is at its most detailed).
+        /// </summary>
+        public static void WriteDiagIf(LogVerbosity requiredVerbosity, Func<string> fnMessage, string title)
+        {
+            if ((ExpSettings.Log.Verbosity & requiredVerbosity) == requiredVerbosity)
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), title, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        public static void WriteDiagIf(LogVerbosity requiredVerbosity, string message, string title)
+        {
+            if ((ExpSettings.Log.Verbosity & requiredVerbosity) == requiredVerbosity)
+            {
+                writeText(Assembly.GetCallingAssembly(), message, title, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteDiagIf(int requiredLevel, Func<string> fnMessage)
         {
             if (logDiag(requiredLevel))
