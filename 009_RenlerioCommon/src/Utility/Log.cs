@@ -504,6 +504,14 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteWarningIf(int requiredLevel, string message, string title)
         {
             if (logDiag(requiredLevel))
@@ -517,14 +525,6 @@ namespace Renlerio.Common.Utility
             if (logDiag(requiredLevel))
             {
                 writeText(Assembly.GetCallingAssembly(), message, null, LogEntryType.Warning, verbosity);
-            }
-        }
-
-        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
-        {
-            if (logDiag(requiredLevel))
-            {
-                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
             }
         }
 

@@ -31,15 +31,15 @@ namespace Renlerio.Core.Utility.Xml
             return nav?.SelectSingleNode(xpath) != null;
         }
 
-        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
-        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
-
         /// <summary> The text of the first node the XPath selects, or the default when there is none. </summary>
         public static string GetNodeValue(XPathNavigator nav, string xpath, string defaultValue)
         {
             XPathNavigator node = nav?.SelectSingleNode(xpath);
             return node == null ? defaultValue : node.Value;
         }
+
+        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
+        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
 
         /// <summary>
         /// The value of the first node the XPath selects, converted to T (invariant culture; "1"

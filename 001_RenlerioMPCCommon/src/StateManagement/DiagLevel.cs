@@ -1,0 +1,24 @@
+namespace Renlerio.Common.Utility
+{
+    /// <summary>
+    /// Named diagnostics levels for the Log/DiagLog "If" methods. An entry is written when the
+    /// configured level (0 to 3) is at least the entry's level.
+    /// </summary>
+    public static class DiagLevel
+    {
+        public const int Min = 1;
+        public const int One = 1;
+        /// <summary> Top-level events worth noting whenever diagnostics are on. </summary>
+        public const int Surface = 1;
+        public const int Two = 2;
+        public const int Debug = 3;
+        public const int Max = 3;
+    }
+
+    /// <summary> Diagnostics levels by kind of entry. </summary>
+    public static class DiagMask
+    {
+        /// <summary> Warnings are written from the first diagnostics level on. </summary>
+        public const int Warning = 1;
+    }
+}
