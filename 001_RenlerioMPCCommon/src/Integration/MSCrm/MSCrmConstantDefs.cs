@@ -68,7 +68,8 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
     {
         OnPremise,
         Online,
-        IFD
+        IFD,
+        ActiveDirectory = OnPremise
     }
 
     public enum IdentifierPathUrl

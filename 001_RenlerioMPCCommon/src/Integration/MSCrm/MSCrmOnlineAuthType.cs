@@ -9,6 +9,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
 	{
 		None,
 
-		Federation
+		Federation,
+		Office365
 	}
 }
