@@ -80,5 +80,22 @@ namespace Renlerio.MPC.WinApps.Common.Tests
                 Assert.Equal(json, form.Value);
             }
         }
+
+        [Fact]
+        public void CrmLoginPromptReturnsTheCredentialsTyped()
+        {
+            bool loggedOnOffered = false;
+            Ui.WhenShown(f =>
+            {
+                loggedOnOffered = Ui.Find<Button>(f, "btnUseLoggedOnUserCreds").Visible;
+                Ui.Find<TextBox>(f, "txtUserName").Text = @"contoso\jane";
+                Ui.Find<TextBox>(f, "txtPassword").Text = "pw";
+                Ui.Find<Button>(f, "btnOk").PerformClick();
+            });
+            System.Net.NetworkCredential c = Renlerio.MPC.WinApps.Common.Forms.CredentialsForm.PromptMSCrm(null,
+                Renlerio.MPC.Common.Integration.MSCrm.MSCrmAuthMode.ActiveDirectory, Renlerio.MPC.Common.Integration.MSCrm.MSCrmOnlineAuthType.None, "contoso\\jane");
+            Assert.True(loggedOnOffered);
+            Assert.Equal(("CONTOSO", "jane", "pw"), (c.Domain, c.UserName, c.Password));
+        }
     }
 }
