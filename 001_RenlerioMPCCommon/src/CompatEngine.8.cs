@@ -32,12 +32,8 @@ using System.Linq;
 using System.Web;
 using Renlerio.Imaging.Lib;
 using Polly.CircuitBreaker;
-using Avalara.AvaTax.Adapter;
-using Avalara.AvaTax.Adapter.AddressService;
 using Renlerio.CalcEngine;
-using Avalara.AvaTax.Adapter.TaxService;
 using System.Configuration.Provider;
-using eCon.DataSource.Client;
 using Renlerio.MPC.Common.Exceptions;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 
@@ -97,7 +93,7 @@ namespace Renlerio.MPC.Common
                         // added with changed = true when C starts.
                         foreach (var cat in cat_info.EnumCategories())
                         {
-                            if (cat.JoinBehavior != CategoryJoinBehavior.No)
+                            if (cat.JoinBehavior != JoinBehavior.None)
                             {
                                 sectionChanged |= cat.HasSelections;
                             }
@@ -494,7 +490,7 @@ namespace Renlerio.MPC.Common
                 {
                     sw?.Stop();
 
-                    Log.WriteDiagIf(LogLevel.WARN, $"appendPropertyValues took {sw.ElapsedMilliseconds} ms");
+                    Log.WriteDiagIf(DiagMask.Warning, $"appendPropertyValues took {sw.ElapsedMilliseconds} ms");
                 }
             }
 

@@ -1,4 +1,3 @@
-using eCon.DataSource;
 using Renlerio.Common;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Configurator;
@@ -67,13 +66,13 @@ namespace Renlerio.MPC.Common
 			}
 		}
 
-		public void SyncConfigState(bool updateState)
+		public void SyncConfigState(bool refreshDataOnResync = true)
 		{
 			if (LineItemId == -1) return;
 			ConfigState = ConfigStateMgr.Instance.GetConfigState(this.UserState.ConfigContext, LineItemId);
 
 			// If we set this state ourselves, then take control of the lock
-			if (updateState && ConfigState.IsLocked && ConfigState.IsCurrentUser)
+			if (refreshDataOnResync && ConfigState.IsLocked && ConfigState.IsCurrentUser)
 			{
 				ConfigState = ConfigStateMgr.Instance.SetConfigState(this.UserState.ConfigContext, ConfigState.State, LineItemId);
 			}
@@ -411,6 +410,14 @@ namespace Renlerio.MPC.Common
 			{
 				initEngine(_seriesId, new PriceListModelIdentifier(_modelId), -1, force: false);
 				CompatEngineGraph.Util.UpdateHierarchyChain(this, CompatEngineGraph.Util.CascadeDirection.All);
+			}
+
+			// The single model constraint to auto-select, from the preset series and model or the
+			// series' only model for the price list on the effective date.
+			ModelConstraint resolveModelConstraint(ref ConfigStep currentStep, ref EffectiveConfigurationDate effectiveDate)
+			{
+				var state = (autoSelectSeriesId, autoSelectModelId, constraints, ecd: effectiveDate);
+				return GetAutoSelectModelConstraint(ref state);
 			}
 		}
 

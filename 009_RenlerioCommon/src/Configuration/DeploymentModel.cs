@@ -16,6 +16,11 @@ namespace Renlerio.Common.Configuration
 		[XmlEnum("Virtual Directory")]
 		VirtualDirectory,
 
+		Cloud,
+
+		/// <summary> The service runs on the customer's own servers. </summary>
+		OnPremise
+		Distributed,
 		Cloud
 	}
 }

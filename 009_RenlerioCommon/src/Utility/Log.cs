@@ -504,6 +504,23 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        /// <summary> The trace level stands for the diagnostics level: Error 1, Warning 2, Info 3, Verbose 4. </summary>
+        public static void WriteWarningIf(TraceLevel level, Func<string> fnMessage)
+        {
+            if (logDiag((int)level))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteWarningIf(int requiredLevel, string message, string title)
         {
             if (logDiag(requiredLevel))
@@ -517,6 +534,24 @@ namespace Renlerio.Common.Utility
             if (logDiag(requiredLevel))
             {
                 writeText(Assembly.GetCallingAssembly(), message, null, LogEntryType.Warning, verbosity);
+            }
+        }
+
+        public static void WriteWarningIf(LogToggle toggle, Func<string> fnMessage)
+        {
+            if (logDiag((int)toggle))
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage)
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Warning, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        public static void WriteWarningIf(int requiredLevel, Func<string> fnMessage, string title)
+        {
+            if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), title, LogEntryType.Warning, ExpSettings.Log.Verbosity);
             }
         }
 
@@ -681,9 +716,30 @@ namespace Renlerio.Common.Utility
             writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, verbosity);
         }
 
+        /// <summary>
+        /// Writes the message when the configured log verbosity includes every flag of
+        /// <paramref name="requiredVerbosity"/>.
+        /// </summary>
+        public static void WriteDiagIf(LogVerbosity requiredVerbosity, Func<string> fnMessage)
+        {
+            if ((ExpSettings.Log.Verbosity & requiredVerbosity) == requiredVerbosity)
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteDiagIf(int requiredLevel, Func<string> fnMessage)
         {
             if (logDiag(requiredLevel))
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        /// <summary> Writes the diagnostic entry only when the condition holds. </summary>
+        public static void WriteDiagIf(bool condition, Func<string> fnMessage)
+        {
+            if (condition)
             {
                 writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
             }

@@ -107,6 +107,9 @@ namespace Renlerio.Common.Utility
 		Normal = Standard,
 		Informational = Short,
 		High = Complete,
+		Verbose = Complete,
+		Detailed = Complete,
+		Debug = Complete
 		Header = HeaderOnly,
 		Simple = SimpleHeader,
 		Complex = FullHeader,

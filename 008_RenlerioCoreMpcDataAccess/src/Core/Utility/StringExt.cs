@@ -193,7 +193,7 @@ namespace Renlerio.Core.Utility
 
         #region encoding/decoding methods
 
-        public static string Base64Encode(string source)
+        public static string Base64Encode(this string source)
         {
             return Base64Encode(source, Encoding.UTF8);
         }
@@ -231,7 +231,7 @@ namespace Renlerio.Core.Utility
             }
         }
 
-        public static string Base64Decode(string source)
+        public static string Base64Decode(this string source)
         {
             return StringExt.Base64Decode(source, Encoding.UTF8);
         }
@@ -253,7 +253,13 @@ namespace Renlerio.Core.Utility
 
         #region misc. string routines
 
-        public static string Extract(this string source, string prefix, string suffix, string defaultValue)
+        /// <summary> The GUID the text holds, or null when it holds none. </summary>
+        public static Guid? ParseNullableSafe(this string source)
+        {
+            return Guid.TryParse(source, out var value) ? value : (Guid?)null;
+        }
+
+        public static string Extract(this string source, string prefix, string suffix, string defaultValue = null)
         {
             if (source == null)
                 return defaultValue;
@@ -664,6 +670,7 @@ namespace Renlerio.Core.Utility
             int start = 0;
             bool isIncludeNonMatches = options.HasFlag(StringSplitGroupOptions.IncludeNonMatches);
             bool isRemoveEmpties = options.HasFlag(StringSplitGroupOptions.RemoveEmptyEntries);
+            bool isExcludeNested = options.HasFlag(StringSplitGroupOptions.ExcludeNestedItems);
 
             for (int i = 0; i < source.Length; i++)
             {
@@ -687,7 +694,7 @@ namespace Renlerio.Core.Utility
                     int groupBegin = stack.Pop() + 1;
                     int groupEnd = i;
                     var match = source.Substring(groupBegin, groupEnd - groupBegin);
-                    if (!string.IsNullOrEmpty(match) || !isRemoveEmpties) // skip empty
+                    if ((!string.IsNullOrEmpty(match) || !isRemoveEmpties) && (!isExcludeNested || stack.Count == 0)) // skip empty and nested
                         parts.Add(new SplitGroupMatch(match, true, stack.Count));	// Capture the matched group
                     start = i + 1;  // Reset the starting point
                 }
@@ -719,7 +726,12 @@ namespace Renlerio.Core.Utility
             /// <summary>
             /// Remove strings with 0 length
             /// </summary>
-            RemoveEmptyEntries = 0x02            
+            RemoveEmptyEntries = 0x02,
+
+            /// <summary>
+            /// Return only the outermost groups, not the groups nested inside them
+            /// </summary>
+            ExcludeNestedItems = 0x04
         }
 
         /// <summary>

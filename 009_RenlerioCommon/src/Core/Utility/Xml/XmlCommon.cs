@@ -31,12 +31,18 @@ namespace Renlerio.Core.Utility.Xml
             return nav?.SelectSingleNode(xpath) != null;
         }
 
+        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
+        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
+
         /// <summary> The text of the first node the XPath selects, or the default when there is none. </summary>
         public static string GetNodeValue(XPathNavigator nav, string xpath, string defaultValue)
         {
             XPathNavigator node = nav?.SelectSingleNode(xpath);
             return node == null ? defaultValue : node.Value;
         }
+
+        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
+        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
 
         /// <summary>
         /// The value of the first node the XPath selects, converted to T (invariant culture; "1"
@@ -139,6 +145,35 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> Escapes the five XML special characters (&amp; &lt; &gt; &quot; &apos;). </summary>
+        /// <summary>
+        /// Removes the whitespace between markup tags ("&lt;b&gt; \r\n &lt;i&gt;" gives
+        /// "&lt;b&gt;&lt;i&gt;"); text inside elements keeps its spaces.
+        /// </summary>
+        public static string StripXmlWhitespace(string xml)
+        {
+            return xml == null ? null : System.Text.RegularExpressions.Regex.Replace(xml, @">\s+<", "><");
+        }
+
+        /// <summary> Whether the text is one CDATA section, surrounding whitespace aside. </summary>
+        public static bool IsCData(string value)
+        {
+            string s = value?.Trim();
+            return s != null && s.StartsWith("<![CDATA[", StringComparison.Ordinal) && s.EndsWith("]]>", StringComparison.Ordinal);
+        }
+
+        /// <summary> The attributes of the navigator's current element as name/value pairs, in document order. </summary>
+        public static System.Collections.Generic.List<StringPair> GetAttributes(XPathNavigator nav)
+        {
+            var result = new System.Collections.Generic.List<StringPair>();
+            XPathNavigator attr = nav?.Clone();
+            if (attr != null && attr.MoveToFirstAttribute())
+            {
+                do result.Add(new StringPair(attr.Name, attr.Value));
+                while (attr.MoveToNextAttribute());
+            }
+            return result;
+        }
+
         public static string XmlEncode(string value)
         {
             if (string.IsNullOrEmpty(value)) return value;
@@ -166,10 +201,10 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> Appends an element with the given name (and text, when it is not null). </summary>
-        public static XmlNode AppendSimpleNode(XmlNode parent, string name, string value = null)
+        public static XmlElement AppendSimpleNode(XmlNode parent, string name, string value = null)
         {
             XmlDocument doc = parent as XmlDocument ?? parent.OwnerDocument;
-            XmlNode node = parent.AppendChild(doc.CreateElement(name));
+            XmlElement node = (XmlElement)parent.AppendChild(doc.CreateElement(name));
             if (value != null) node.InnerText = value;
             return node;
         }
