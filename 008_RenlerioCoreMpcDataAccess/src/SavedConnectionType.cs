@@ -56,7 +56,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         Special_RenlerioSalesforceSvc = 8,
         PublishDatabase = Special_WebConfigDb,
         MSCRM = Special_MSCrmDb,
-        DotNetAssembly = Special_Assembly
+        DotNetAssembly = Special_Assembly,
         None = Unknown,
         WebConfig = Special_WebConfigDb,
         CrmDb = Special_MSCrmDb,
