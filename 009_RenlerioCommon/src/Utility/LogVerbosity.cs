@@ -109,7 +109,7 @@ namespace Renlerio.Common.Utility
 		High = Complete,
 		Verbose = Complete,
 		Detailed = Complete,
-		Debug = Complete
+		Debug = Complete,
 		Header = HeaderOnly,
 		Simple = SimpleHeader,
 		Complex = FullHeader,
