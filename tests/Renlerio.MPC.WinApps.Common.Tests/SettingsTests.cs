@@ -36,5 +36,21 @@ namespace Renlerio.MPC.WinApps.Common.Tests
         {
             Assert.Equal("Scripts", Path.GetFileName(DbAdminSettings.ScriptPath));
         }
+
+        [Fact]
+        public void HostSettingsKeepTheCrmConnectionAndCheckTargetNames()
+        {
+            HostSystemSettings settings = HostSystemSettings.CreateNew();
+            settings.MSCrmSettings.MruCrmUrl = "http://crm.example.com";
+            settings.MSCrmSettings.MruOrgName = "Contoso";
+            var id = settings.MSCrmSettings.CrmConfiguratorIdentifier;
+            Assert.Equal(("http://crm.example.com", "Contoso"), (id.CrmUrl, id.Organization.Name));
+
+            settings.MSCrmSettings.CrmConfiguratorIdentifier = null;
+            Assert.Null(settings.MSCrmSettings.MruCrmUrl);
+
+            Assert.True(HostSystemSettings.ValidateTargetDirectory("Out_01"));
+            Assert.False(HostSystemSettings.ValidateTargetDirectory("out-1"));
+        }
     }
 }

@@ -22,7 +22,8 @@ namespace Renlerio.MPC.WinApps.Common.Configuration
 					MruCfgUrl ?? "",
 					(MruOrgName == null)
 						? CrmOrganizationIdentifier.Unspecified
-						: new CrmOrganizationIdentifier(MruOrgName, this.MruOrgGuid));
+						: new CrmOrganizationIdentifier(MruOrgName, this.MruOrgGuid),
+					null);
 			}
 			set
 			{

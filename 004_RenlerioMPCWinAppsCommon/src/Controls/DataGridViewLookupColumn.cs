@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.WinApps.Common.Controls {
   /// <summary>
