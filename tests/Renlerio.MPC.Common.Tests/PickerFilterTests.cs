@@ -47,5 +47,14 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("{cpq:[CAT1.Width]}", token.Value);
             Assert.Equal("Width", new Renlerio.RegexLib.Common.Query.RegToken_Property().Match("= {[Width]}").Groups["PROPID"].Value);
         }
+
+        [Fact]
+        public void ConfigColumnAttributesAreListedInOrder()
+        {
+            var nav = new System.Xml.XPath.XPathDocument(new System.IO.StringReader("<columns><column name=\"Size\" width=\"80px\"/></columns>")).CreateNavigator().SelectSingleNode("//column");
+            var attributes = Renlerio.Core.Utility.Xml.XPathNavigatorExtensions.GetAttributes(nav);
+            Assert.Equal(new[] { "name=Size", "width=80px" }, attributes.Select(a => a.First + "=" + a.Second));
+            Assert.Equal("column", nav.Name);
+        }
     }
 }

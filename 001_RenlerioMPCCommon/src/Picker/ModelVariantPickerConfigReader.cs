@@ -44,7 +44,7 @@ namespace Renlerio.MPC.Common.Picker
             {
                 while (sortFields.MoveNext())
                 {
-                    string dir = sortFields.Current.GetAttributeValue("dir", "A");
+                    string dir = XmlCommon.GetAttributeValue(sortFields.Current, "dir", "A");
                     string field = sortFields.Current.Value;
                     int fieldIndex = fnResolveColumnIndex(field);
                     if (fieldIndex >= 0)

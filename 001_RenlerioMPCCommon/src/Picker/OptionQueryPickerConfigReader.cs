@@ -54,7 +54,7 @@ namespace Renlerio.MPC.Common.Picker
                 sortFields = Nav.Select("//" + _rootName + "/global/sortOrder/column");
             while (sortFields.MoveNext())
             {
-                string dir   = sortFields.Current.GetAttributeValue("dir", "A");
+                string dir   = XmlCommon.GetAttributeValue(sortFields.Current, "dir", "A");
                 string field = sortFields.Current.Value;
                 int fieldIndex = fnResolveColumnIndex(field);
                 // A sort column that does not resolve to an index is skipped, while the other
