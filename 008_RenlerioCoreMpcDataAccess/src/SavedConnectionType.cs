@@ -55,6 +55,8 @@ namespace Renlerio.Core.Mpc.DataAccess
         /// </summary>
         Special_RenlerioSalesforceSvc = 8,
         PublishDatabase = Special_WebConfigDb,
-        MSCRM = Special_MSCrmDb
+        MSCRM = Special_MSCrmDb,
+        OleDb = SqlServer_OleDb,
+        CustomFetchQuery = Special_MSCrmWebSvc
     }
 }

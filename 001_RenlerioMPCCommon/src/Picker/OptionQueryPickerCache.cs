@@ -342,7 +342,7 @@ namespace Renlerio.MPC.Common.Picker
 				// Experform connections take positional placeholders instead of named ones; the
 				// two BETWEEN bounds line up with the @rowLo and @rowHi parameters, which are
 				// added last, after any mapped input parameters.
-				sb.Append(_parameters.DataSourceConnection.ConnectionType == SavedConnectionType.Experform ? " WHERE RowIndex BETWEEN ? AND ?" : " WHERE RowIndex BETWEEN @rowLo AND @rowHi");
+				sb.Append(_parameters.DataSourceConnection.ConnectionType == SavedConnectionType.OleDb ? " WHERE RowIndex BETWEEN ? AND ?" : " WHERE RowIndex BETWEEN @rowLo AND @rowHi");
 
 				dataPagingEnabled = true;
 			}
