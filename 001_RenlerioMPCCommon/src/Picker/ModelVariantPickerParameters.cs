@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Renlerio.Common;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.CustomFunctions;

@@ -338,7 +338,8 @@ namespace Renlerio.MPC.Common.StateManagement
         Text = 0,
         Number = 1,
         Boolean = 2,
-        String = Text
+        String = Text,
+        DateTime = 3
     }
 
     /// <summary>

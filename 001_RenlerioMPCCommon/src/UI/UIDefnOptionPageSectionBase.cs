@@ -114,7 +114,7 @@ namespace Renlerio.MPC.Common.UI
             string sectionTemplate = defaultSectionTemplate;
             string itemTemplate = defaultItemTemplate;
             using (cm)
-            using (var dr = cm.GetDataReader())
+            using (var dr = Data.GetDataReader(cm))
             if (dr.Read())
             {
                 if (!dr.IsDBNull(0)) sectionTemplate = dr.GetString(0);
