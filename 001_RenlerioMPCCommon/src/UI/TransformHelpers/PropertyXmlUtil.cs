@@ -130,7 +130,7 @@ namespace Renlerio.MPC.Common.UI.TransformHelpers {
                     try {
                         // Reading the user time zone is what triggers the lazy user state load.
                         var userTimeZone = userState.TimeZone;
-                        var dateValue = DateTimeUtil.CoerceToUtcDateValue(value, 65536L, dateFormat.TimeZoneIndependent, userTimeZone);
+                        var dateValue = DateTimeUtil.CoerceToUtcDateValue(value, 65536L, dateFormat.TimeZoneIndependent, userTimeZone, false);
 
                         // Time-zone-independent dates stay as coerced. Other dates are shifted
                         // from UTC to the user's local time before formatting.
