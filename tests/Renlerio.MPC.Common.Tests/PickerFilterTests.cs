@@ -56,5 +56,14 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal(new[] { "name=Size", "width=80px" }, attributes.Select(a => a.First + "=" + a.Second));
             Assert.Equal("column", nav.Name);
         }
+
+        [Fact]
+        public void FetchQueryColumnsAreNamedAsCrmReturnsThem()
+        {
+            const string fetch = "<fetch><entity name='account'><attribute name='name'/><attribute name='revenue' alias='rev'/>"
+                + "<link-entity name='contact' alias='c'><attribute name='fullname'/></link-entity></entity></fetch>";
+            Assert.Equal(new[] { "name", "rev", "c.fullname" }, Renlerio.MPC.Common.Integration.MSCrm.FetchXmlHelper.EnumResultColumnNames(fetch, false));
+            Assert.Equal("accountid", Renlerio.MPC.Common.Integration.MSCrm.FetchXmlHelper.EnumResultColumnNames(fetch, true).First());
+        }
     }
 }
