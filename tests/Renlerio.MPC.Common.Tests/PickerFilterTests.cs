@@ -43,7 +43,7 @@ namespace Renlerio.MPC.Common.Tests
             Assert.False(new RegProperty().IsMatch("[CAT1.Width.FullValue]"));
 
             var token = new Renlerio.RegexLib.Common.Query.RegToken_Property().Match("SELECT * FROM T WHERE W > {cpq:[CAT1.Width]}");
-            Assert.Equal("[CAT1.Width]", token.Groups["FULLPROPID"].Value);
+            Assert.Equal("CAT1.Width", token.Groups["FULLPROPID"].Value);
             Assert.Equal("{cpq:[CAT1.Width]}", token.Value);
             Assert.Equal("Width", new Renlerio.RegexLib.Common.Query.RegToken_Property().Match("= {[Width]}").Groups["PROPID"].Value);
         }

@@ -3,16 +3,15 @@ using System.Text.RegularExpressions;
 namespace Renlerio.RegexLib.Common.Query
 {
 	/// <summary>
-	/// A property token inside a query text, "{[CATID.PROPID]}" or "{cpq:[CATID.PROPID]}" (the
-	/// form Table Designer's SQL formula parser lists as CPQ input). FULLPROPID is the bracketed
-	/// reference "[CATID.PROPID]" (the form inbound property values are keyed by); CATID may be
-	/// left out ("{[PROPID]}" or "{[.PROPID]}") for the query's own category.
+	/// A property token in a query: "{[CAT.PROP]}" or "{cpq:[CAT.PROP]}" (the forms Table Designer's
+	/// SQL formula parser accepts), the category optional ("{[PROP]}" is a property of the query's
+	/// own category). FULLPROPID is the reference inside the brackets, CATID and PROPID its parts.
 	/// </summary>
 	public sealed class RegToken_Property : Regex
 	{
 		public RegToken_Property()
-			: base(@"\{\s*(?:cpq:)?(?<FULLPROPID>\[\s*(?:(?<CATID>[^\[\]\.\s]*)\s*\.\s*)?(?<PROPID>[^\[\]\.\s]+)\s*\])\s*\}",
-				RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase)
+			: base(@"\{\s*(?:cpq:)?\[\s*(?<FULLPROPID>(?:(?<CATID>[^\.\]\s]+)\.)?(?<PROPID>[^\.\]\s]+))\s*\]\s*\}",
+				RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture)
 		{
 		}
 	}
