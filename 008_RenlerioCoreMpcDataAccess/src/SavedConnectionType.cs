@@ -56,6 +56,11 @@ namespace Renlerio.Core.Mpc.DataAccess
         Special_RenlerioSalesforceSvc = 8,
         PublishDatabase = Special_WebConfigDb,
         MSCRM = Special_MSCrmDb,
+        DotNetAssembly = Special_Assembly,
+        None = Unknown,
+        WebConfig = Special_WebConfigDb,
+        CrmDb = Special_MSCrmDb,
+        Assembly = Special_Assembly,
         OleDb = SqlServer_OleDb,
         CustomFetchQuery = Special_MSCrmWebSvc
     }

@@ -12,7 +12,9 @@ namespace Renlerio.MPC.Common.Integration
         Add = 0,
         Remove = 1,
         Update = 2,
-        CommitConfigOnly = 3
+        CommitConfigOnly = 3,
+        FullCreate = Add,
+        UpdateConfigOnly = CommitConfigOnly
     }
 
     /// <summary>
@@ -71,6 +73,7 @@ namespace Renlerio.MPC.Common.Integration
 
     public enum WebUserPathEntry
     {
-        ThemeFolder = 0
+        ThemeFolder = 0,
+        StyleFolder = 1
     }
 }

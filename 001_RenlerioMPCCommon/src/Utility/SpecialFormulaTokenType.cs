@@ -21,6 +21,11 @@ namespace Renlerio.MPC.Common.Utility
         /// Used to setup a Table Object in the FormulaToken.
         /// </remarks>
         [XmlEnum("Database object: Lookup Table")]
-        LookupTableName
+        LookupTableName,
+        [XmlIgnore]
+        List = ListTableName,
+        [XmlIgnore]
+        /// <remarks> Shorter names of the two table tokens. </remarks>
+        Lookup = LookupTableName
     }
 }

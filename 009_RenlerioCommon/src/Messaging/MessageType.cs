@@ -43,7 +43,5 @@ namespace Renlerio.Common.Messaging
         /// Diagnostic message.
         /// </summary>
         Diagnostic,
-        Debug,
-        Information = Info
     }
 }

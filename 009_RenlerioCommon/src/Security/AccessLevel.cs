@@ -21,8 +21,8 @@ namespace Renlerio.Common.Security
 		/// Trial access is granted.
 		/// </summary>
 		Trial = 2,
-		Administrator = 4,
-		Configurator = 5,
+		Administrator = FullControl,
+		Configurator = 4,
 		Full = FullControl,
 		FullAccess = FullControl,
 		Edit = Trial,

@@ -86,6 +86,14 @@ namespace Renlerio.Common.Configuration.Settings
 
             public bool EnableConfigImport { get; internal set; }
 
+            public bool EnableConfigImportInitiallyIgnoreInvalidConfigs { get; internal set; }
+
+            public int ConcurrentConfigLockTimeout { get; internal set; }
+
+            public ConcurrentConfigLockMode ConcurrentConfigLockMode { get; internal set; }
+
+            public bool ZeroBasedConfig { get; internal set; }
+
             public ConfigSnapshotMode SnapshotMode { get; internal set; }
 
             public ModelChangeBehavior DefaultModelChangeBehavior { get; internal set; }
@@ -124,6 +132,8 @@ namespace Renlerio.Common.Configuration.Settings
             {
                 public AvalaraSettings Avalara { get; internal set; }
 
+                public float GlobalCacheDuration { get; internal set; }
+
                 public sealed class AvalaraSettings : IConfigSettingsImpl
                 {
                     public bool EnableTaxCalculation { get; set; }
@@ -135,6 +145,9 @@ namespace Renlerio.Common.Configuration.Settings
                     public string LicenseKey { get; set; }
 
                     public string ServiceUrl { get; set; }
+
+                    /// <summary>Seconds the tax service may take to answer a request.</summary>
+                    public int RequestTimeout { get; set; } = 300;
 
                     public string CompanyCode { get; set; }
 
@@ -697,6 +710,8 @@ namespace Renlerio.Common.Configuration.Settings
                 public bool ShowPrintButton { get; internal set; }
 
                 public bool ShowFeedbackButton { get; internal set; }
+
+                public bool ShowFixErrorsButton { get; internal set; }
 
                 public bool ShowSaveButtonOnChildConfig { get; internal set; }
 
