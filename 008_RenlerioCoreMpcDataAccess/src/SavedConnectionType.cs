@@ -60,6 +60,8 @@ namespace Renlerio.Core.Mpc.DataAccess
         None = Unknown,
         WebConfig = Special_WebConfigDb,
         CrmDb = Special_MSCrmDb,
-        Assembly = Special_Assembly
+        Assembly = Special_Assembly,
+        OleDb = SqlServer_OleDb,
+        CustomFetchQuery = Special_MSCrmWebSvc
     }
 }
