@@ -193,7 +193,7 @@ namespace Renlerio.Core.Utility
 
         #region encoding/decoding methods
 
-        public static string Base64Encode(string source)
+        public static string Base64Encode(this string source)
         {
             return Base64Encode(source, Encoding.UTF8);
         }
