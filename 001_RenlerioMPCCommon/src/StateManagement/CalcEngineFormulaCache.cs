@@ -10,6 +10,7 @@ using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.CalcEngine.FieldProperties;
 using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.DAL.Interfaces;
+using Renlerio.MPC.Common.DAL.Models;
 using Renlerio.MPC.Common.DAL.Services;
 using Renlerio.MPC.Common.Rules;
 using static Renlerio.MPC.Common.StateManagement.UserState;
@@ -33,7 +34,7 @@ namespace Renlerio.MPC.Common.StateManagement
 		public CalcEngineFormulaCache(MasterCategoryOptionInfo masterCategoryOptionInfo)
 			: base(masterCategoryOptionInfo.ModelInfo.ModelIdentifier)
 		{
-			Spew.WriteLine(() => $@"CalcEngineFormulaCache..ctor - called; masterCategoryOptionInfo={ObjectInfo(masterCategoryOptionInfo)}");
+			Spew.WriteLine(() => $@"CalcEngineFormulaCache..ctor - called; masterCategoryOptionInfo={masterCategoryOptionInfo.ObjectInfo()}");
 
 			var compatEngine = Util.GetEngineDirect();
 			var rowFormulas = retrieveFormulas().ToList();
@@ -435,7 +436,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
 			var map = new List<SeriesCompiler.IndexColumnMap>();
 			using (var cmd = new Renlerio.Common.DataAccess.DataCommand($@"SELECT IndexColumnName, IndexPropID FROM dbo.CT_CatPropLookup WHERE PublishSetID = {publishSetId} AND CatID = N'{escapeSqlLiteral(catId)}' AND PropID = N'{escapeSqlLiteral(propId)}' ORDER BY SeqNo", CommandType.Text))
-			using (var rdr = GetDataReader(cmd))
+			using (var rdr = cmd.GetDataReader())
 			{
 				while (rdr.Read())
 				{

@@ -25,6 +25,7 @@ namespace Renlerio.MPC.Common.Utility
         [XmlIgnore]
         List = ListTableName,
         [XmlIgnore]
+        /// <remarks> Shorter names of the two table tokens. </remarks>
         Lookup = LookupTableName
     }
 }

@@ -44,6 +44,6 @@ namespace Renlerio.Common.Messaging
         /// </summary>
         Diagnostic,
         Debug,
-        Information = Info
+        Information = Info,
     }
 }

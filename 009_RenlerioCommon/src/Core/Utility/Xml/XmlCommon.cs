@@ -31,6 +31,9 @@ namespace Renlerio.Core.Utility.Xml
             return nav?.SelectSingleNode(xpath) != null;
         }
 
+        /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
+        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
+
         /// <summary> The text of the first node the XPath selects, or the default when there is none. </summary>
         public static string GetNodeValue(XPathNavigator nav, string xpath, string defaultValue)
         {
@@ -195,10 +198,10 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> Appends an element with the given name (and text, when it is not null). </summary>
-        public static XmlNode AppendSimpleNode(XmlNode parent, string name, string value = null)
+        public static XmlElement AppendSimpleNode(XmlNode parent, string name, string value = null)
         {
             XmlDocument doc = parent as XmlDocument ?? parent.OwnerDocument;
-            XmlNode node = parent.AppendChild(doc.CreateElement(name));
+            XmlElement node = (XmlElement)parent.AppendChild(doc.CreateElement(name));
             if (value != null) node.InnerText = value;
             return node;
         }
