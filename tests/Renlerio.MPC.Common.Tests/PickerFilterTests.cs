@@ -45,6 +45,25 @@ namespace Renlerio.MPC.Common.Tests
             var token = new Renlerio.RegexLib.Common.Query.RegToken_Property().Match("SELECT * FROM T WHERE W > {cpq:[CAT1.Width]}");
             Assert.Equal("CAT1.Width", token.Groups["FULLPROPID"].Value);
             Assert.Equal("{cpq:[CAT1.Width]}", token.Value);
+            Assert.Equal("Width", new Renlerio.RegexLib.Common.Query.RegToken_Property().Match("= {[Width]}").Groups["PROPID"].Value);
+        }
+
+        [Fact]
+        public void ConfigColumnAttributesAreListedInOrder()
+        {
+            var nav = new System.Xml.XPath.XPathDocument(new System.IO.StringReader("<columns><column name=\"Size\" width=\"80px\"/></columns>")).CreateNavigator().SelectSingleNode("//column");
+            var attributes = Renlerio.Core.Utility.Xml.XPathNavigatorExtensions.GetAttributes(nav);
+            Assert.Equal(new[] { "name=Size", "width=80px" }, attributes.Select(a => a.First + "=" + a.Second));
+            Assert.Equal("column", nav.Name);
+        }
+
+        [Fact]
+        public void FetchQueryColumnsAreNamedAsCrmReturnsThem()
+        {
+            const string fetch = "<fetch><entity name='account'><attribute name='name'/><attribute name='revenue' alias='rev'/>"
+                + "<link-entity name='contact' alias='c'><attribute name='fullname'/></link-entity></entity></fetch>";
+            Assert.Equal(new[] { "name", "rev", "c.fullname" }, Renlerio.MPC.Common.Integration.MSCrm.FetchXmlHelper.EnumResultColumnNames(fetch, false));
+            Assert.Equal("accountid", Renlerio.MPC.Common.Integration.MSCrm.FetchXmlHelper.EnumResultColumnNames(fetch, true).First());
         }
     }
 }
