@@ -14,34 +14,12 @@ namespace Renlerio.MPC.Common.Compiler
 		private static readonly Regex _regRemoveInsignificantPrefix = new Regex(@"[^\s+-].*", RegexOptions.Singleline | RegexOptions.Compiled | RegexOptions.CultureInvariant);
 
 		/// <summary>
-		/// The state formula of a series category (CT_SeriesCat.CatStateFormula) and its formula
-		/// type (N numeric, otherwise display state).
-		/// </summary>
-		private sealed class CatStateFormulaData
-		{
-			public string FormulaId { get; set; }
-			public string FormulaType { get; set; }
-		}
-
-		/// <summary>
 		/// The hide formula of a category property (CT_CatProp.HideFormula) and its formula type.
 		/// </summary>
 		private sealed class PropStateFormulaData
 		{
 			public string FormulaId { get; set; }
 			public string FormulaType { get; set; }
-		}
-
-		/// <summary>
-		/// What the compiler needs of a list or query that fills a property: its id, the property
-		/// it depends on, its behavior flags and the column mappings of its result.
-		/// </summary>
-		private sealed class InfoContext
-		{
-			public string ObjectId { get; set; }
-			public string DependsOn { get; set; }
-			public int Behavior { get; set; }
-			public IEnumerable<ListColumnMapping> ColumnMappings { get; set; }
 		}
 
 		/// <summary>
