@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Model
 {
