@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
+using Renlerio.Core.Utility;
+using Renlerio.TableDesigner.Support;
+using Renlerio.TableDesigner.Support.Model;
+using Renlerio.TableDesigner.Support.ModelInboundProperties.Providers;
+using Renlerio.TableDesigner.Support.PropertyDefaults.Providers;
+using Renlerio.TableDesigner.Support.Util;
+using Xunit;
+
+namespace Renlerio.TableDesigner.Support.Tests
+{
+    public class TableDesignerJobsTests
+    {
+        /// <summary> T-SQL parse errors of a statement whose OLE DB "?" markers are bound as @p1, @p2, … </summary>
+        private static IList<ParseError> parseErrors(string oleDbSql)
+        {
+            int n = 0;
+            string sql = Regex.Replace(oleDbSql, @"\?", m => "@p" + (++n));
+            IList<ParseError> errors;
+            new TSql150Parser(false).Parse(new StringReader(sql), out errors);
+            return errors;
+        }
+
+        // T1: the inbound-property statements are positional OLE DB SQL that T-SQL accepts.
+        [Fact]
+        public void T1_InboundPropertyStatementsAreValidTSql()
+        {
+            string update = SqlModelInboundPropsGenerator.UpdateModelInboundPropsItem();
+            Assert.Equal("UPDATE dbo.CT_ModelInboundProp SET PropID = ? /*@newPropId*/, IsEnabled = ? /*@isEnabled*/, DataType = ? /*@dataType*/, DefaultValue = ? /*@defaultValue*/, Nullability = ? /*@nullability*/ WHERE PublishSetID = ? /*@publishSetId*/ AND PropID = ? /*@oldPropId*/", update);
+            Assert.Equal(7, update.Count(c => c == '?'));
+
+            foreach (string sql in new[] {
+                SqlModelInboundPropsGenerator.GetModelInboundPropsItems(), SqlModelInboundPropsGenerator.InsertModelInboundPropsItem(), update,
+                SqlModelInboundPropsGenerator.ExistingInboundPropId(), SqlModelInboundPropsGenerator.ExistingPropId(), SqlModelInboundPropsGenerator.DeleteModelInboundPropItem() })
+                Assert.Empty(parseErrors(sql));
+        }
+
+        [Theory]
+        [InlineData(false, 4)]
+        [InlineData(true, 5)]
+        public void T1_PropertyDefaultsQueryFiltersByCategoryOnlyWhenAsked(bool useCategoryFilter, int markers)
+        {
+            string sql = SqlPropertyDefaultsGenerator.GetPropertyDefaultsItems(useCategoryFilter);
+            Assert.Equal(markers, sql.Count(c => c == '?'));
+            Assert.Equal(useCategoryFilter, sql.Contains("AND a.CatID = ? /*@categoryId*/"));
+            Assert.Empty(parseErrors(sql));
+            Assert.Empty(parseErrors(SqlPropertyDefaultsGenerator.UpdatePropertyDefaultsItem()));
+        }
+
+        // T2: the columns of a list's SQL source, placeholders and all.
+        [Fact]
+        public void T2_ExtractColumnsReadsTheSelectList()
+        {
+            var columns = SqlParser.ExtractColumns("SELECT TOP {1} p.Name, p.Price AS ListPrice, [Weight] FROM dbo.Parts p WHERE p.Family = '{0}'").ToList();
+            Assert.Equal(new[] { "Name", "ListPrice", "Weight" }, columns);
+        }
+
+        [Fact]
+        public void T2_ExtractColumnsGivesNothingForTextThatIsNotSql()
+        {
+            Assert.Empty(SqlParser.ExtractColumns("this is not sql at all"));
+        }
+
+        // T3: table and column names.
+        [Theory]
+        [InlineData("Parts_2024", NameStatus.Valid)]
+        [InlineData("Parts 2024", NameStatus.Invalid)]
+        [InlineData("", NameStatus.Empty)]
+        [InlineData("A234567890123456789012345678901", NameStatus.MaxLengthExceeded)]
+        public void T3_CheckTableName(string name, NameStatus expected)
+        {
+            Assert.Equal(expected, NameValidator.CheckTableName(name));
+        }
+
+        [Theory]
+        [InlineData("Unit price", NameStatus.Valid)]
+        [InlineData("Price.Net", NameStatus.Invalid)]
+        [InlineData("   ", NameStatus.Empty)]
+        [InlineData("_id_", NameStatus.Reserved)]
+        public void T3_CheckColumnName(string name, NameStatus expected)
+        {
+            Assert.Equal(expected, NameValidator.CheckColumnName(name));
+        }
+
+        [Fact]
+        public void T3_ValidateColumnNameThrowsForTheUser()
+        {
+            Assert.Throws<UserNotifyException>(() => NameValidator.ValidateColumnName("[x]"));
+        }
+
+        // T3: table metadata round-trips through its XML and follows a schema change.
+        [Fact]
+        public void T3_MetadataRoundTripsAndFollowsSchemaChanges()
+        {
+            const string xml = "<metadata><columnSettings>" +
+                "<column name='Color' width='80'><autocompleteList type='adHoc' constrained='true'><value>Red</value><value>Blue</value></autocompleteList></column>" +
+                "<column name='Size' isHidden='true' /><column /></columnSettings>" +
+                "<indexes><index isClustered='true'><keyColumns><column name='Color' /></keyColumns><additionalColumns><column name='Size' /></additionalColumns></index></indexes></metadata>";
+
+            var metadata = ConfigTableMetadata.FromXml(ConfigTableMetadata.FromXml(xml).ToXml());
+
+            var color = metadata.GetColumnMetadata("Color");
+            Assert.Equal(AutocompleteListType.AdHoc, color.AutocompleteListType);
+            Assert.True(color.Constrained);
+            Assert.Equal(new[] { "Red", "Blue" }, color.GetAutocompleteListValues());
+            Assert.Equal(80f, color.ColumnWidth);
+            Assert.True(metadata.GetColumnMetadata("Size").IsHiddenColumn);
+            Assert.Equal(2, metadata.EnumColumns.Count());
+            Assert.True(metadata.EnumIndexes.Single().IsClustered);
+
+            var colorDef = ConfigTableColumnDef.GetForExisting(ConfigTableType.Lookup, "Color", ConfigDataType.Text, isIndex: true);
+            var sizeDef = ConfigTableColumnDef.GetForExisting(ConfigTableType.Lookup, "Size", ConfigDataType.Number);
+            colorDef.Name = "Colour";
+            sizeDef.IsMarkedForDeletion = true;
+            metadata.ApplySchemaChange(new[] { colorDef, sizeDef });
+
+            Assert.Null(metadata.GetColumnMetadata("Color"));
+            Assert.NotNull(metadata.GetColumnMetadata("Colour"));
+            Assert.Null(metadata.GetColumnMetadata("Size"));
+            Assert.Equal(new[] { "Colour" }, metadata.EnumIndexes.Single().KeyColumns);
+        }
+
+        [Fact]
+        public void ColumnDefTracksChangesUntilSaved()
+        {
+            var col = ConfigTableColumnDef.GetForExisting(ConfigTableType.Lookup, "Width", ConfigDataType.Text);
+            Assert.False(col.HasAnyChange);
+
+            col.DataType = ConfigDataType.Number;
+            col.IsIndex = true;
+            col.Name = "Breadth";
+            Assert.True(col.IsTypeChanged && col.IsIndexChanged && col.IsRenamed);
+            Assert.Equal("Width", col.InitialName);
+            Assert.Equal(ConfigDataType.Text, col.InitialDataType);
+
+            col.SetCurrent();
+            Assert.False(col.HasAnyChange);
+            Assert.Equal("Breadth", col.InitialName);
+
+            var added = ConfigTableColumnDef.GetForNew(ConfigTableType.Lookup, "Depth", ConfigDataType.Number);
+            added.Name = "Height";
+            Assert.True(added.IsNew && added.HasAnyChange);
+            Assert.False(added.IsRenamed);
+            Assert.Throws<UserNotifyException>(() => ConfigTableColumnDef.GetForNew(ConfigTableType.List, "a.b", ConfigDataType.Text).Validate(true));
+        }
+
+        [Fact]
+        public void DependencyRulesAndTheirStoredLinks()
+        {
+            var map = new DependencyValueListMap();
+            map.AddEmptyLink("Steel");
+            map.IncludeFor("Steel", "M8");
+            map.IncludeFor("Steel", "M10");
+            map.ExcludedAllFor("Brass");
+            map.AddEmptyLink("Plastic");
+
+            Assert.True(map.IsIncludedFor("steel", "M8"));
+            Assert.False(map.IsIncludedFor("Steel", "M12"));
+            Assert.True(map.IsIncludedFor("Plastic", "M12"));
+            Assert.True(map.IsAllExcludedFor("Brass"));
+
+            var links = map.GetDepValueLinks().Select(l => l.DependsOnValue + ":" + (l.IsEmptyLink ? "" : l.ParentListValueId)).ToList();
+            Assert.Equal(new[] { "Brass:", "Steel:M10", "Steel:M8" }, links);
+
+            map.ExcludeFor("Steel", "M8");
+            map.ExcludeFor("Steel", "M10");
+            Assert.True(map.IsAllExcludedFor("Steel"));
+
+            map.Rename("Brass", "Bronze");
+            Assert.False(map.HasValue("Brass"));
+            Assert.True(map.IsAllExcludedFor("Bronze"));
+            Assert.Throws<System.InvalidOperationException>(() => map.Rename("Bronze", "steel"));
+        }
+    }
+}
