@@ -328,7 +328,8 @@ namespace Renlerio.MPC.Common.StateManagement
         [Description("Model / Sales Code")]
         ModelSalesCode = 77,
         [Description("Price-List")]
-        PriceList = 80
+        PriceList = 80,
+        Pricelist = PriceList
     }
 
     public enum PropertyDataType

@@ -39,7 +39,7 @@ namespace Renlerio.TableDesigner.Support.Providers
         private const string convert_MMDDYY_HHMMSS_Statement = "UPDATE {0}.[{1}] SET [{2}] = CONVERT(VARCHAR(10), temp.[TempDateTime], 101) + ' ' + LTRIM(SUBSTRING(RIGHT(CONVERT(VARCHAR, temp.[TempDateTime], 9),14),0,9)) + ' ' + RIGHT(CONVERT(VARCHAR, temp.[TempDateTime], 9),2) FROM {0}.[{1}] INNER JOIN #Temp temp ON temp.ID = [_ID_]  ";
         private const string dropTempTable = " DROP TABLE #Temp ";
 
-        private SqlConfigTableProvider(Common.PublishSetIdentifier pubSetId, string dbConnectionString) : base(pubSetId, dbConnectionString)
+        private SqlConfigTableProvider(Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier pubSetId, string dbConnectionString) : base(pubSetId, dbConnectionString)
         {
         }
         /// <summary>

@@ -17,7 +17,7 @@ namespace Renlerio.TableDesigner.Support.PropertyDefaults.Providers
 		/// <summary>Creates new instance.</summary>
 		/// <param name="pubSetId">Publish set id.</param>
 		/// <param name="dbConnectionString">Database connection string.</param>
-		private MdbPropertyDefaultsTableProvider(Common.PublishSetIdentifier pubSetId, string dbConnectionString)
+		private MdbPropertyDefaultsTableProvider(Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier pubSetId, string dbConnectionString)
 			: base(pubSetId, dbConnectionString)
 		{
 		}
