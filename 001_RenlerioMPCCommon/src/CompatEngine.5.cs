@@ -170,7 +170,7 @@ namespace Renlerio.MPC.Common
         /// Updates the compatibility state for all options for which compatibility
         /// rules exist.
         /// </summary>
-        internal void UpdateCompatibility(IList<UserOption> options, bool postpone, int recursionLevel = 0)
+        internal void UpdateCompatibility(IList<UserOption> options = null, bool postpone = false, int recursionLevel = 0)
         {
             // Nothing happens before loading completes or while a multi-option add is delaying
             // recalculation; callers must trigger an update afterwards.
@@ -387,6 +387,45 @@ namespace Renlerio.MPC.Common
             updated |= updateConstraint(cat, minConstraint, sel);
             updated |= updateConstraint(cat, maxConstraint, sel);
             return updated;
+        }
+
+        /// <summary>
+        /// Resolves a constraint that refers to a property ([Cat.Prop], or [.Prop] in the given
+        /// category) to that property's current value. A relative reference reads the selection's
+        /// column, any other the category value column. Returns true if the value changed.
+        /// </summary>
+        private bool updateConstraint(IUserCategory cat, Constraint<double> constraint, Selection sel)
+        {
+            if (constraint == null || !constraint.IsProperty) return false;
+
+            IUserCategory refCat = constraint.IsRelativeProperty ? cat : CategoryOptionInfo.GetCategoryById(constraint.CategoryId);
+            UserProperty prop = refCat?.GetProperty(constraint.PropertyId);
+            if (prop == null) return false;
+
+            int c = constraint.IsRelativeProperty && sel != null ? sel.Col : PropSheet.ColVal;
+            object value = _fps.GetPropValue(prop.Row, c);
+            double? newValue = value == null || value is string s && s.Length == 0 ? (double?)null : (double)_fps.GetPropDecimal(prop.Row, c);
+
+            double? oldValue = constraint.Value;
+            constraint.Value = newValue;
+            return oldValue != constraint.Value;
+        }
+
+        /// <summary>
+        /// Writes the price into the option's selections. Returns true if any selection was written.
+        /// </summary>
+        private bool setPrice(UserOption option, decimal price, int row)
+        {
+            return UpdateOptionPrice(price, row, option);
+        }
+
+        /// <summary>
+        /// Applies the category's dynamic min/max ranges to its selections, clamping values into the
+        /// ranges. Returns true if any range constraint changed.
+        /// </summary>
+        private bool checkMinMax(UserCategory category)
+        {
+            return ApplyDynamicRanges(category);
         }
 
         /// <summary>
@@ -619,7 +658,7 @@ namespace Renlerio.MPC.Common
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Built this way for speed.")]
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", MessageId = "System.Exception", Justification = "recovery from failures during fix goK.")]
         private void fixCompatibilityErrorsImpl(bool force, DelayRecalcContext delayRecalcContext, bool checkIsBaseModel, 
-            List<string> catIdsToFix, bool excludeCats)
+            List<string> catIdsToFix = null, bool excludeCats = true)
         {
             System.Diagnostics.Debug.Assert(LoadComplete, @"FixCompatibilityErrors called before configuration fully loaded.");
 

@@ -184,8 +184,8 @@ namespace Renlerio.MPC.Common.Picker
 							return null;
 					}
 				}
-				queryInfo.TargetOptionId = TokenString.PerformReplacement(queryInfo.TargetOptionId, fnf);
-				queryInfo.RelCategoryId = TokenString.PerformReplacement(queryInfo.RelCategoryId, fnf);
+				queryInfo.TargetOptionId = new TokenString(queryInfo.TargetOptionId).PerformReplacement(fnf);
+				queryInfo.RelCategoryId = new TokenString(queryInfo.RelCategoryId).PerformReplacement(fnf);
 			}
 			else
 			{
@@ -514,8 +514,7 @@ namespace Renlerio.MPC.Common.Picker
 											reader.GetEnableMapping(columnName),
 											reader.GetColumnDisplayIndex(columnName),
 											false,
-											isEditable: false,
-											reader.GetSourceAttribute(columnName))
+											sourceAttribute: reader.GetSourceAttribute(columnName))
 				{ RuntimeFilterListId = runtimeFilterListId };
 			}
 			else
@@ -525,10 +524,8 @@ namespace Renlerio.MPC.Common.Picker
 										 null, // width
 										 reader.GetTargetPropertyId(columnName),
 										 enableMapping: true,
-										 columnDisplayIndex: 0,
-										 enableMultiLineHeadings: false,
-										 isEditable: false,
-										 SourceAttribute.None);
+										 displayIndex: 0,
+										 sourceAttribute: SourceAttribute.None);
 			}
 		}
 
