@@ -10,6 +10,7 @@ namespace Renlerio.TableDesigner.Support.Util
 	using Renlerio.TableDesigner.Support.Model;
 	using Renlerio.TableDesigner.Support.Properties;
 	using System.Xml.Linq;
+using Renlerio.Core.Utility.Xml;
 
 	/// <summary>
 	/// Provides parsing of a Dynamics CRM formula

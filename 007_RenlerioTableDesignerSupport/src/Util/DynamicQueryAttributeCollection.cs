@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Util {
   public class DynamicQueryAttributeCollection {

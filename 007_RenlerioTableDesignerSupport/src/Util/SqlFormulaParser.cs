@@ -130,7 +130,7 @@ namespace Renlerio.TableDesigner.Support.Util
                     if (substGroup.Success)
                         yield return
                             new FormulaInputParamInfo(
-                                1 == group
+                                2 == group
                                     ? InputParameterType.SubstitutedValue
                                     : InputParameterType.SqlParameter, int.Parse(substGroup.Value));
                 }
@@ -229,14 +229,14 @@ namespace Renlerio.TableDesigner.Support.Util
             sb.Append(Math.Max(0, inputSubstParameters.GetMaxValue() + 1));
 
             // substituted values
-            foreach (var p in inputSubstParameters.EnumParams(addMissingEntries: true))
+            foreach (var p in inputSubstParameters.EnumParams(includeGaps: true))
             {
                 sb.Append(", ");
                 sb.Append(p.Source == null ? MissingParameterValue : p.Source.GetFormulaText());
             }
 
             // sql parameter values
-            foreach (var p in inputSqlParameters.EnumParams(addMissingEntries: true))
+            foreach (var p in inputSqlParameters.EnumParams(includeGaps: true))
             {
                 sb.Append(", ");
                 sb.Append(p.Source == null ? MissingParameterValue : p.Source.GetFormulaText());
