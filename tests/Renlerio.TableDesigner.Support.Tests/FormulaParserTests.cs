@@ -55,6 +55,21 @@ namespace Renlerio.TableDesigner.Support.Tests
         }
 
         [Fact]
+        public void T2_CrmQueryFormulaWithAttributes()
+        {
+            var parser = new CrmFormulaParser();
+            Assert.True(parser.Parse("QueryCRMIF([Ready], \"" + Cn + "\", \"FetchXml\", \"&lt;fetch /&gt;\", " +
+                "\"&lt;attribs&gt;&lt;attrib id=&quot;1&quot; name=&quot;price&quot; displayName=&quot;Price&quot; /&gt;&lt;/attribs&gt;\", 1, [Account], \"none\", \"error\")", null));
+            Assert.Equal("[Ready]", parser.Condition);
+            Assert.Equal("FetchXml", parser.QueryType);
+            Assert.Equal("<fetch />", parser.QueryText);
+            Assert.Equal("price", (string)parser.AttributeXml.Element("attrib").Attribute("name"));
+            Assert.Equal(new[] { "[Account]" }, parser.SubstParameterSourceValues);
+            Assert.Equal("none", parser.DefaultValue);
+            Assert.Equal("error", parser.ErrorValue);
+        }
+
+        [Fact]
         public void T2_InputParametersOfTheStatement()
         {
             var found = SqlFormulaParser.EnumInputParameters("SELECT * FROM T WHERE A = '{0}' AND B = @2").ToList();
