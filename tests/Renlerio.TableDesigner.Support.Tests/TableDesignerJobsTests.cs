@@ -63,6 +63,15 @@ namespace Renlerio.TableDesigner.Support.Tests
         public void T2_ExtractColumnsGivesNothingForTextThatIsNotSql()
         {
             Assert.Empty(SqlParser.ExtractColumns("this is not sql at all"));
+            Assert.NotEmpty(SqlParser.ParsingErrors);
+
+            // Each thread keeps the errors of its own last call.
+            IList<ParseError> otherThread = null;
+            var t = new System.Threading.Thread(() => { SqlParser.ExtractColumns("SELECT A FROM T"); otherThread = SqlParser.ParsingErrors; });
+            t.Start();
+            t.Join();
+            Assert.Empty(otherThread);
+            Assert.NotEmpty(SqlParser.ParsingErrors);
         }
 
         // T3: table and column names.

@@ -11,8 +11,9 @@ namespace Renlerio.TableDesigner.Support.Util
     public static class SqlParser
     {
         /// <summary>
-        /// Shared static state: concurrent ExtractColumns calls overwrite each other's errors.
+        /// The errors of the last ExtractColumns call made on the current thread.
         /// </summary>
+        [ThreadStatic]
         private static IList<ParseError> _errors;
         public static IList<ParseError> ParsingErrors => _errors;
         
