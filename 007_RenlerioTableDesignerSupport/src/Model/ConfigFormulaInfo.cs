@@ -1,5 +1,4 @@
 using Renlerio.Common.DataAccess;
-using Renlerio.Common.Functional;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.Util;
 
