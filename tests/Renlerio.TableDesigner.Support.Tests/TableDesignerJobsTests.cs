@@ -157,6 +157,25 @@ namespace Renlerio.TableDesigner.Support.Tests
             Assert.Throws<UserNotifyException>(() => ConfigTableColumnDef.GetForNew(ConfigTableType.List, "a.b", ConfigDataType.Text).Validate(true));
         }
 
+        // The Access field types a design table may hold, and the ones it may not.
+        [Theory]
+        [InlineData(Microsoft.Office.Interop.Access.Dao.DataTypeEnum.dbLong, ConfigDataType.Number)]
+        [InlineData(Microsoft.Office.Interop.Access.Dao.DataTypeEnum.dbCurrency, ConfigDataType.Number)]
+        [InlineData(Microsoft.Office.Interop.Access.Dao.DataTypeEnum.dbMemo, ConfigDataType.LongText)]
+        [InlineData(Microsoft.Office.Interop.Access.Dao.DataTypeEnum.dbText, ConfigDataType.Text)]
+        [InlineData(Microsoft.Office.Interop.Access.Dao.DataTypeEnum.dbTimeStamp, ConfigDataType.DateTime)]
+        [InlineData(Microsoft.Office.Interop.Access.Dao.DataTypeEnum.dbGUID, ConfigDataType.Reserved)]
+        public void AccessFieldTypes(Microsoft.Office.Interop.Access.Dao.DataTypeEnum daoType, ConfigDataType expected)
+        {
+            Assert.Equal(expected, Renlerio.TableDesigner.Support.DatabaseHelpers.Extensions.ToConfigDataType(daoType));
+        }
+
+        [Fact]
+        public void AccessBinaryFieldsAreRefused()
+        {
+            Assert.Throws<System.ArgumentException>(() => Renlerio.TableDesigner.Support.DatabaseHelpers.Extensions.ToConfigDataType(Microsoft.Office.Interop.Access.Dao.DataTypeEnum.dbLongBinary));
+        }
+
         [Fact]
         public void DependencyRulesAndTheirStoredLinks()
         {

@@ -131,7 +131,7 @@ namespace Renlerio.TableDesigner.Support.DatabaseHelpers
             throw new ArgumentException("Cannot convert DAO field type: " + daoFieldType.ToString(), "daoFieldType");
         }
 
-        public static void AddFromSchema(this OleDbParameterCollection parameters, string parameterName, Renlerio.Common.DataAccess.Schema.SchemaColumnInfo columnInfo)
+        public static void AddFromSchema(this OleDbParameterCollection parameters, string parameterName, Renlerio.Core.Mpc.DataAccess.Schema.SchemaColumnInfo columnInfo)
         {
             OleDbType dbType;
             int size;
