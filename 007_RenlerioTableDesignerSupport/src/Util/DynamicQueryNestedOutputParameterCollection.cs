@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Renlerio.MPC.Common.RuntimeExtensibility.Plugin.Data;
 using System.Xml.Linq;
 using Renlerio.MPC.Common.Utility;
 using System.ComponentModel;
