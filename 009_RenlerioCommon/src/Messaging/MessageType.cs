@@ -43,5 +43,10 @@ namespace Renlerio.Common.Messaging
         /// Diagnostic message.
         /// </summary>
         Diagnostic,
+        Debug,
+        ActionPlan,
+        RowStatus,
+        ConfigurationSetState,
+        Information = Info
     }
 }
