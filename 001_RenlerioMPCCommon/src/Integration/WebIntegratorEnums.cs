@@ -61,14 +61,16 @@ namespace Renlerio.MPC.Common.Integration
         SiteResourcesTransformsFolder = 22,
         SiteResourcesUserFolder = 23,
         ServicesFolder = 24,
-        SignalR = 25
+        SignalR = 25,
+        Scripts = ConfigScriptsFolder
     }
 
     public enum WebPathType
     {
         Virtual = 0,
         Physical = 1,
-        RawVirtual = 2
+        RawVirtual = 2,
+        File = Physical
     }
 
     public enum WebUserPathEntry
