@@ -19,6 +19,7 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Web;
 using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Salesforce.Core.Sdk {
 

@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using Renlerio.Common.Utility;
 using Renlerio.Salesforce.Core.Sdk.Properties;
 using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.Salesforce.Core.Sdk.TimeZone
 {
