@@ -15,7 +15,7 @@ namespace Renlerio.Core.Mpc.DataAccess.Tests
             readonly Func<Exception> _fault; int _failures; public int Calls;
             public FailingCommand(int failures, Func<Exception> fault) { _failures = failures; _fault = fault; }
             public object ExecuteScalar() { Calls++; if (_failures-- > 0) throw _fault(); return 42; }
-            public IDbConnection Connection { get; set; } = new System.Data.Odbc.OdbcConnection();
+            public IDbConnection Connection { get; set; }
             public string CommandText { get; set; }
             public int CommandTimeout { get; set; }
             public CommandType CommandType { get; set; }
