@@ -335,7 +335,7 @@ namespace Renlerio.MPC.Common
 		/// <summary>
 		/// Deletes a selection from the configuration.
 		/// </summary>
-		void DeleteFromConfig(string selectionId, Renlerio.MPC.Common.Rules.UserRule triggeringRule = null);
+		void DeleteFromConfig(string selectionId = null, Renlerio.MPC.Common.Rules.UserRule triggeringRule = null);
 
 		/// <summary>
 		/// When errorsOnly is true, only errors are added to messageSet.

@@ -21,7 +21,7 @@ namespace Renlerio.MPC.Common
 		/// <summary>
 		/// Removes the selection identified by selectionKey; the triggering rule is optional.
 		/// </summary>
-		void DeleteFromConfig(string selectionKey, UserRule triggeringRule = null);
+		void DeleteFromConfig(string selectionKey = null, UserRule triggeringRule = null);
 		void CheckXrefs(CompatEngine.DelayRecalcContext delayRecalcContext = null);
 		bool Locked { get; }
 		string GetPriceListPropValue(string propId);

@@ -2559,14 +2559,14 @@ namespace Renlerio.MPC.Common
 
                         if (!isEnglish)
                         {
-                            command.AddParameter("@LangID", DataType.Varchar, 15)
+                            command.AddParameter("@LangID", DataType.VarChar, 15)
                                 .Value = langId;
                         }
                         command.AddParameter("@PublishSetID", DataType.Int)
                             .Value = seriesId.GetEarlyPublishSetId();
-                        command.AddParameter("@ModelID", DataType.Varchar, 50)
+                        command.AddParameter("@ModelID", DataType.VarChar, 50)
                             .Value = modelId;
-                        command.AddParameter("@CatID", DataType.Varchar, 30)
+                        command.AddParameter("@CatID", DataType.VarChar, 30)
                             .Value = catId;
 
                         using (SqlDataReader dr = Data.GetDataReader(command))
@@ -2692,11 +2692,11 @@ namespace Renlerio.MPC.Common
 
                             command.AddParameter("@publishSetID", DataType.Int)
                                 .Value = seriesId.GetEarlyPublishSetId();
-                            command.AddParameter("@seriesID", DataType.Varchar, 50)
+                            command.AddParameter("@seriesID", DataType.VarChar, 50)
                                 .Value = seriesId.SeriesId;
-                            command.AddParameter("@modelID", DataType.Varchar, 50)
+                            command.AddParameter("@modelID", DataType.VarChar, 50)
                                 .Value = modelId;
-                            command.AddParameter("@catID", DataType.Varchar, 30)
+                            command.AddParameter("@catID", DataType.VarChar, 30)
                                 .Value = catId;
                             command.AddParameter("@priceListID", DataType.Int)
                                 .Value = GetSystemProperty<int>(SystemProperty.configpricelistid);
@@ -2757,11 +2757,11 @@ namespace Renlerio.MPC.Common
 
                             command.AddParameter("@publishSetID", DataType.Int)
                                 .Value = seriesId.GetEarlyPublishSetId();
-                            command.AddParameter("@seriesID", DataType.Varchar, 50)
+                            command.AddParameter("@seriesID", DataType.VarChar, 50)
                                 .Value = seriesId.SeriesId;
-                            command.AddParameter("@modelID", DataType.Varchar, 50)
+                            command.AddParameter("@modelID", DataType.VarChar, 50)
                                 .Value = modelId;
-                            command.AddParameter("@catID", DataType.Varchar, 30)
+                            command.AddParameter("@catID", DataType.VarChar, 30)
                                 .Value = catId;
                             nColumns = Data.GetValue<int>(command, 0);
                         }

@@ -1376,7 +1376,7 @@ namespace Renlerio.MPC.Common
 		/// <summary>
 		/// Removes the category instance from the configuration.
 		/// </summary>
-		public void DeleteFromConfig(string selectionId,UserRule triggeringRule = null)
+		public void DeleteFromConfig(string selectionId = null,UserRule triggeringRule = null)
 		{
 			MessageHelper.GetDiagOutputChannel().Send(() => $"Category: Remove. {Id} ({ClientId})", MessageType.Info);
 			foreach (UserOption uo in EnumOptions().Where(o => o.SelCount > 0))

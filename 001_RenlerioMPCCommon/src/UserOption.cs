@@ -469,7 +469,7 @@ namespace Renlerio.MPC.Common
         /// <remarks>If a selection key is not specified, or <see cref="Category.SelCount"/> has a value of 1,
         /// then all selections for the option are deleted. If the specified key is not found, no selections
         /// will be deleted.</remarks>
-        public void DeleteFromConfig(string selectionKey, UserRule triggeringRule = null)
+        public void DeleteFromConfig(string selectionKey = null, UserRule triggeringRule = null)
         {
             DeleteFromConfigImpl(selectionKey);
         }

@@ -43,7 +43,7 @@ namespace Renlerio.MPC.Common.Rules
         /// <summary>
         /// selectionId names which of this target's SelCount selections to remove.
         /// </summary>
-        void DeleteFromConfig(string selectionId, UserRule triggeringRule = null);
+        void DeleteFromConfig(string selectionId = null, UserRule triggeringRule = null);
         int SelCount { get; }
         bool Required { get; }
         bool Excluded { get; }

@@ -202,7 +202,8 @@ namespace Renlerio.MPC.Common.StateManagement
         Append = 1,
         Merge = 2,
         Disabled = None,
-        Standard = None
+        Standard = None,
+        Ungrouped = None
     }
 
     public enum ListInfoContentStructure

@@ -8,6 +8,7 @@ namespace Renlerio.Common.Configuration.Settings
 		Default = 0,
 		Classic = 1,
 		Modern = 2,
-		Tree = 3
+		Tree = 3,
+		Flat = 4
 	}
 }

@@ -7,9 +7,10 @@ namespace Renlerio.Common.Configuration.Settings
 	{
 		None	= 0x0000,
 		/// <summary>
-		/// Option is the only bit, and None is 0.
+		/// Option and Unit are the bits, and None is 0.
 		/// </summary>
 		Option	= 0x0001,
+		Unit	= 0x0002,
 		IgnoreStartEndDates = Option
 	}
 }

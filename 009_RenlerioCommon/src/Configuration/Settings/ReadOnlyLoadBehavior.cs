@@ -3,9 +3,10 @@ namespace Renlerio.Common.Configuration.Settings
 	public enum ReadOnlyLoadBehavior
 	{
 		/// <summary>
-		/// Default is 0, and EvaluateAll is the only alternative.
+		/// Default is 0; EvaluateAll and DoNotLoadRules are the alternatives.
 		/// </summary>
 		Default = 0,
-		EvaluateAll = 1
+		EvaluateAll = 1,
+		DoNotLoadRules = 2
 	}
 }
