@@ -479,7 +479,7 @@ namespace Renlerio.MPC.Common
 
 							var sel = target.AddToConfig(
 								delayRecalcContext: delayRecalcContext,
-								forRule: rule);
+								triggeringRule: rule);
 							
 							Spew.WriteLine(() => $"cc === [{SSeriesId}] Rule <{rule?.Id ?? "none"}> - added Selection: {sel?.Id ?? "(null)"}");
 

@@ -14,6 +14,8 @@ namespace Renlerio.MPC.Common
 		/// Sets the runtime properties to the supplied values.
 		/// </summary>
 		void UpdateRuntimeProperties(IEnumerable<KeyValuePair<string, object>> props);
+		void UpdateDisplayState();
+		void UpdateChildControlDisplayState();
 		string RecordId { get; set; }
 		string Description { get; }
 		IUserCategory Category { get; }
@@ -28,7 +30,7 @@ namespace Renlerio.MPC.Common
 		/// When propertiesToIgnore is given, its entries are pairs of category id and property id
 		/// to leave untouched.
 		/// </summary>
-		void InitCalculatedPropertiesToDefaults(bool onlyReInitOnLoadProps, HashSet<(string catId, string propId)> propertiesToIgnore = null);
+		void InitCalculatedPropertiesToDefaults(bool onlyReInitOnLoadProps = false, HashSet<(string catId, string propId)> propertiesToIgnore = null);
 		void InitInputSyncProperties(List<ISelection> justAdded);
 		IUserOption Option { get; }
 		string InternalRecordId { get; }

@@ -870,7 +870,7 @@ WHERE ( op.PublishSetID = {2} AND cp.PublishSetID = {3} )
         /// </summary>
         /// <param name="onlyReInitOnLoadProps"></param>
         /// <param name="propertiesToIgnore"></param>
-        public void InitCalculatedPropertiesToDefaults(bool onlyReInitOnLoadProps, HashSet<(string catId, string propId)> propertiesToIgnore = null)
+        public void InitCalculatedPropertiesToDefaults(bool onlyReInitOnLoadProps = false, HashSet<(string catId, string propId)> propertiesToIgnore = null)
         {
             CompatEngine engine = Category.CompatEngine;
             IPropSheetCalc fps = engine.Fps;

@@ -1608,7 +1608,7 @@ namespace Renlerio.MPC.Common
 				{
 					msg = StringCache.GetString("RUL_MSG_REQ02");
 				}
-				messageSet.Add(UIMessageType.Require,msg,null,false,null,null);
+				messageSet.Add(UIMessageType.Require,msg,(UIMessageItem)null,false,null,null);
 			}
 
 			if (IsConfigurable)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Renlerio.Common.Configuration;
+using Settings = Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Messaging;
 using Renlerio.Common.Utility;

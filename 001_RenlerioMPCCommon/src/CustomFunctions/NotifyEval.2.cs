@@ -13,6 +13,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
         /// The bool result reports whether the notification was handled.
         /// </summary>
         bool Notify(string key, NotifyEvalData value);
+        void RemoveValuesByClientId(string clientId);
     }
 
     /// <summary>
