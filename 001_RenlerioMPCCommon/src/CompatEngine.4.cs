@@ -552,7 +552,7 @@ namespace Renlerio.MPC.Common
             sel.UpdateErrorState();
             // A changed error state marks the category as touched so it is sent back to the
             // client.
-            if(sel.IsErrorStateChanged) AddTouchedItem(sel.Category);
+            if(sel.IsErrorStateChanged) AddTouchedItem((IUIElement)sel.Category);
             sel.GetConstraintErrorMessage(_messageSet);
         }
 

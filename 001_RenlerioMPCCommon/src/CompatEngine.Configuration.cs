@@ -408,7 +408,7 @@ namespace Renlerio.MPC.Common
 			// but not fully loaded.
 			if (InConfiguration && !LoadComplete)
 			{
-				initEngine(_seriesId, new PriceListModelIdentifier(_modelId), -1, force: false);
+				initEngine(_seriesId, new PriceListModelIdentifier(_modelId), -1, false);
 				CompatEngineGraph.Util.UpdateHierarchyChain(this, CompatEngineGraph.Util.CascadeDirection.All);
 			}
 

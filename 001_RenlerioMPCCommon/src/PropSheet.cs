@@ -1916,7 +1916,7 @@ namespace Renlerio.MPC.Common
                     else
                     {
                         bool tzIndependent = HasFlag(r, PropSheetFlag.RowTimeZoneIndependent);
-                        DateTime dateValue = DateTimeUtil.CoerceToUtcDateValue(val, dataType, tzIndependent, UserTimeZoneProt, isValueFromUser: isValueFromUser);
+                        DateTime dateValue = DateTimeUtil.CoerceToUtcDateValue(val, dataType, tzIndependent, UserTimeZoneProt, isValueFromClient: isValueFromUser);
                         // The formula form of a date is its OLE Automation number.
                         fnUpdate(r, c, () => dateValue, () => dateValue.ToOADate());
                     }
@@ -2156,7 +2156,7 @@ namespace Renlerio.MPC.Common
                     case PropSheetFlag.RowPropertyTimespanDays:
                     {
                         bool tzIndependent = HasFlag(r, PropSheetFlag.RowTimeZoneIndependent);
-                        ret = DateTimeUtil.CoerceToUtcDateValue(val, dataType, tzIndependent, UserTimeZoneProt);
+                        ret = DateTimeUtil.CoerceToUtcDateValue(val, dataType, tzIndependent, UserTimeZoneProt, false);
                         break;
                     }
                     case PropSheetFlag.RowPropertyNum:

@@ -1214,13 +1214,13 @@ WHERE ( op.PublishSetID = {2} AND cp.PublishSetID = {3} )
             else if (list.DepRow != 0)
             {
                 var depListVal = GetListDependencyValue(list, fps);
-                listId = ListCompilerInfo.GetListNameForHtml(list.Id);
+                listId = ListCompilerInfo.GetListNameForHtml(list.Id, null);
                 // An empty dependency value gives a null dependent list id.
                 dependentListId = string.IsNullOrEmpty(depListVal) ? null : ListCompilerInfo.GetListNameForHtml(list.Id, depListVal);
             }
             else
             {
-                listId = ListCompilerInfo.GetListNameForHtml(list.Id);
+                listId = ListCompilerInfo.GetListNameForHtml(list.Id, null);
                 // Lists without a dependency return their plain id, not the HTML-encoded name.
                 dependentListId = list.Id;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Rules;
 
@@ -52,6 +53,9 @@ namespace Renlerio.MPC.Common
 		private readonly CaseInsensitiveDictionary<RuleFormula> _byId = new CaseInsensitiveDictionary<RuleFormula>();
 
 		public int Count => _formulas.Count;
+
+		/// <summary>The formula ids, in the order the formulas were added.</summary>
+		public IEnumerable<string> Keys => _formulas.Select(f => f.Id);
 
 		public RuleFormula this[int index] => _formulas[index];
 

@@ -1665,7 +1665,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
                      recalcAndBackfillEngine(engine);
 
-                     CategoryOptionInfo coi = engine.CategoryOptionInfo;
+                     IUserCategoryOptionInfo coi = engine.CategoryOptionInfo;
                      foreach (ConfigurableSelection sel in coi.EnumConfigurableSelections())
                      {
                         if (!sel.HasChildConfig)
