@@ -46,7 +46,6 @@ namespace Microsoft.Office.Interop.Access.Dao
 
     public interface TableDefs : IEnumerable
     {
-        int Count { get; }
         TableDef this[object Item] { get; }
     }
 
@@ -59,20 +58,17 @@ namespace Microsoft.Office.Interop.Access.Dao
 
     public interface QueryDefs : IEnumerable
     {
-        int Count { get; }
         QueryDef this[object Item] { get; }
     }
 
     public interface QueryDef
     {
         string Name { get; set; }
-        string SQL { get; set; }
         Fields Fields { get; }
     }
 
     public interface Fields : IEnumerable
     {
-        int Count { get; }
         Field this[object Item] { get; }
         void Delete(string Name);
     }
@@ -88,7 +84,6 @@ namespace Microsoft.Office.Interop.Access.Dao
 
     public interface Indexes : IEnumerable
     {
-        int Count { get; }
         Index this[object Item] { get; }
     }
 
@@ -101,7 +96,6 @@ namespace Microsoft.Office.Interop.Access.Dao
     public interface Recordset
     {
         bool BOF { get; }
-        bool EOF { get; }
         Fields Fields { get; }
         void Close();
     }

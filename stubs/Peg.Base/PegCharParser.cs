@@ -79,10 +79,6 @@ namespace Peg.Base
             return root;
         }
 
-        public string Source => src_;
-        public int Position => pos_;
-        public bool HasFatalError => fatal_;
-
         public virtual string GetRuleNameFromId(int id)
         {
             switch (id)
@@ -184,15 +180,6 @@ namespace Peg.Base
             return !matched && !fatal_;
         }
 
-        public bool Peek(Matcher toMatch)
-        {
-            if (fatal_) return false;
-            var m = mark();
-            var matched = toMatch();
-            restore(m);
-            return matched && !fatal_;
-        }
-
         public bool Option(Matcher toMatch)
         {
             if (fatal_) return false;
@@ -244,12 +231,6 @@ namespace Peg.Base
             }
             fatal_ = true;
             return false;
-        }
-
-        public bool Warning(string message)
-        {
-            errOut_?.WriteLine("<{0}>WARNING - {1}", pos_, message);
-            return true;
         }
         #endregion
 
