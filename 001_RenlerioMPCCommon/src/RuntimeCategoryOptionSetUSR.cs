@@ -4,7 +4,6 @@ using System.Linq;
 using Renlerio.Core.Utility;
 using Renlerio.CalcEngine;
 using Renlerio.MPC.Common;
-using Renlerio.MPC.Common.Extensions;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Picker;
 

@@ -1,35 +1,22 @@
 using System.Collections.Generic;
 using System.Runtime.Caching;
 using Renlerio.CalcEngine;
-using Renlerio.CalcEngine.Utility;
-using Renlerio.Common.Extensions;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
-using Renlerio.Imaging.Script.Utility;
 using Renlerio.MPC.Common.BoolExprParser;
-using Renlerio.MPC.Common.Bom;
 using Renlerio.MPC.Common.CalcEngine;
-using Renlerio.MPC.Common.Core;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.DAL.Interfaces;
-using Renlerio.MPC.Common.Formula;
 using Renlerio.MPC.Common.FormulaParsing;
-using Renlerio.MPC.Common.Log;
-using Renlerio.MPC.Common.ObjectModel;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.Properties;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
-using static Renlerio.MPC.Common.Core.MpcOptions;
-using static Renlerio.MPC.Common.Utility.MiscUtility;
-using static Renlerio.MPC.Common.Utility.ContextUtility;
-using static Renlerio.MPC.Common.Utility.DesignCenterUtility;
-using Renlerio.MPC.Common.CalcEngine.Formulas;
 using Renlerio.MPC.Common.DAL.Models;
 using Renlerio.MPC.Common.FormulaParsing.AbstractSyntaxTree;
 using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.FormulaParsing.TypeChecking;
 using Microsoft.Extensions.Logging;
-using ITraceContext = Renlerio.MPC.Common.CalcEngine.Formulas.ITraceContext;
 
 namespace Renlerio.MPC.Common.ConfigurationParsing
 {

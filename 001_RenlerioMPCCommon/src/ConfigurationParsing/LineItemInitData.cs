@@ -1,3 +1,4 @@
+using Renlerio.Common;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.MPC.Common.StateManagement;
 

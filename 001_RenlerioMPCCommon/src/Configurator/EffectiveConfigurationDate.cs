@@ -1,4 +1,5 @@
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using Renlerio.MPC.Common.StateManagement;
 
 namespace Renlerio.MPC.Common.Configurator
 {

@@ -1,7 +1,6 @@
 using Renlerio.Core.Utility;
-using Renlerio.MPC.Common.Documents.Xml.Mpc654;
-using Renlerio.MPC.Common.Documents.Xml.Mpc655;
 using Renlerio.MPC.Common.Integration.ConfigurableEntities;
+using Renlerio.MPC.Common.StateManagement;
 using System.IO;
 using System.Linq;
 

@@ -5,7 +5,7 @@ using Renlerio.Common.Configuration;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.StateManagement.Sessions;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using System.Web;
 
 namespace Renlerio.MPC.WebComponents.Configurator.Diag

@@ -16,7 +16,7 @@ using Renlerio.MPC.Common.RuleEngine.Engine.Options;
 using Renlerio.MPC.Common.RuleEngine.Engine.Expressions.Evaluator;
 using Renlerio.MPC.Common.RuleEngine.Engine.SemanticTree;
 using Renlerio.MPC.Common.StateManagement.Sessions;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using Renlerio.MPC.Common.StateManagement.UserState.Model;
 using Renlerio.MPC.WebComponents.Configurator.Diag;
 using Renlerio.MPC.WebComponents.Configurator.DataDictionary;

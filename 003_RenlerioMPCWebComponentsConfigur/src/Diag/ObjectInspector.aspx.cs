@@ -8,7 +8,7 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using Renlerio.MPC.Common.StateManagement.Sessions;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
 using Renlerio.MPC.WebComponents.Configurator.DataDictionary;

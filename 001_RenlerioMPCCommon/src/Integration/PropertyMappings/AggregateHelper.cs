@@ -11,7 +11,7 @@ using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using Renlerio.MPC.Common.Utility;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings

@@ -3,7 +3,7 @@ using System.Xml.XPath;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Xml;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
-using Renlerio.MPC.Common.StateManagement.UserState;
+using static Renlerio.MPC.Common.StateManagement.UserState;
 using JetBrains.Annotations;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings

@@ -1,4 +1,5 @@
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.MPC.Common.CalcEngine;
 using Renlerio.MPC.Common.StateManagement;
 using MasterCacheUtil = Renlerio.MPC.Common.StateManagement.MasterCacheUtil;
 
