@@ -4,6 +4,7 @@ using Renlerio.Common;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

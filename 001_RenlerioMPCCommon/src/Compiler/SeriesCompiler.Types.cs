@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Common.Compiler
 {

@@ -608,7 +608,7 @@ namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 			// Each column becomes "[Name] = ?". For example, columns _ID_, A and B give "[_ID_] =
 			// ?, [A] = ?, [B] = ?" and the statement "UPDATE [t] SET [_ID_] = ?, [A] = ?, [B] = ?
 			// WHERE [_ID_] = ?", with four parameters.
-			var setStatements = Renlerio.Common.Utility.DelimitedString.Build(data.Columns.Cast<DataColumn>().Select(c => string.Format("[{0}] = ?", c.ColumnName)), ", ", Renlerio.Common.Utility.NullEmptyTreatment.Include);
+			var setStatements = Renlerio.Core.Utility.DelimitedString.Build(data.Columns.Cast<DataColumn>().Select(c => string.Format("[{0}] = ?", c.ColumnName)), ", ", Renlerio.Core.Utility.NullEmptyTreatment.Include);
 			// OLE DB binds parameters by position, not by name, so the "?" placeholders must match
 			// the order in which the parameters are added below: every column in DataTable order,
 			// then the key for the WHERE clause.

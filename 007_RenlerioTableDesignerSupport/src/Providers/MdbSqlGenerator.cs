@@ -6,6 +6,7 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Schema;
 using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.MPC.Common;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Providers
 {

@@ -10,6 +10,7 @@ using System.Data.OleDb;
 using System.Linq;
 using System.Text;
 using ConfigurationModel = Renlerio.TableDesigner.Support.Model;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Providers
 {

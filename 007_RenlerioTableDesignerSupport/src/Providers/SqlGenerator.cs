@@ -9,6 +9,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Linq;
 using System.Text;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Providers
 {

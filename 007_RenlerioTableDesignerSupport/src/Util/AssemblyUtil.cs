@@ -307,7 +307,7 @@ namespace Renlerio.TableDesigner.Support.Util
 		public static string GetDisplaySignature(this MethodInfo method)
 		{
 			var paramTypeNames = method.GetParameters().Select(p => p.ParameterType.Name);
-			return string.Format("{0}({1})", method.Name, Renlerio.Common.Utility.DelimitedString.Build(paramTypeNames));
+			return string.Format("{0}({1})", method.Name, Renlerio.Core.Utility.DelimitedString.Build(paramTypeNames));
 		}
 	}
 }

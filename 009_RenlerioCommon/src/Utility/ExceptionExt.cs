@@ -1,4 +1,5 @@
 using System;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.Common.Utility
 {

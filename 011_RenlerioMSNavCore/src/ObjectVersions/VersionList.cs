@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSNav;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MSNav.Core.ObjectVersions
 {

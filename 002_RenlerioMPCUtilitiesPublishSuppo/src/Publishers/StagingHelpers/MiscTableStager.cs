@@ -79,7 +79,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 					{
 						DestTableName = "CT_ExtDatabase",
 						SelectColumns = "[Name], Setting",
-						FromAndWhere = string.Format("CT_Settings WHERE [Name] IN ({0})", Renlerio.Common.Utility.DelimitedString.Build(_extDatabaseSettingNames.Select(s => string.Format("'{0}'", s)), ",")),
+						FromAndWhere = string.Format("CT_Settings WHERE [Name] IN ({0})", Renlerio.Core.Utility.DelimitedString.Build(_extDatabaseSettingNames.Select(s => string.Format("'{0}'", s)), ",")),
 						TableWriter_callback = stageExtDatabase_callback
 					};
 			}

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static System.Environment;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.PriceList.Providers
 {

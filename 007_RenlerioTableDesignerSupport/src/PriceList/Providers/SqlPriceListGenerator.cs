@@ -5,6 +5,7 @@ using System.Linq;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Configuration;
 using Renlerio.MPC.WinApps.Common.Data;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.PriceList.Providers
 {

@@ -120,7 +120,7 @@ namespace Renlerio.Common.DAL.Services
             if (models == null || !(models.Any()))
                 return "0 = 1";
 
-            var csw = new Renlerio.Common.Utility.DelimitedString(", ");
+            var csw = new Renlerio.Core.Utility.DelimitedString(", ");
             // Single quotes are doubled so each model id stays one SQL string literal; a null id
             // becomes ''.
             csw.AppendRange(models.Select(m => "'" + m?.Replace("'", "''") + "'"));

@@ -1,4 +1,4 @@
-namespace Renlerio.Common.Utility
+namespace Renlerio.Core.Utility
 {
 	/// <summary>
 	/// Represents null (or empty string) treatment logic for ValueDelimiterList.Add

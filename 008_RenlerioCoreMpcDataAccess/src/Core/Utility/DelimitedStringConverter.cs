@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using Renlerio.Core.Utility.Collections;
 
-namespace Renlerio.Common.Utility {
+namespace Renlerio.Core.Utility {
     [DebuggerStepThrough]
     public static class DelimitedStringConverter {
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-namespace Renlerio.Common.Utility {
+namespace Renlerio.Core.Utility {
     /// <summary>
     /// Represents a string of character delimited values
     /// </summary>

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Renlerio.Core.Utility.Collections;
 
-namespace Renlerio.Common.Utility {
+namespace Renlerio.Core.Utility {
 	[DebuggerStepThrough]
 	public sealed class UniqueDelimitedString {
 		public const string DefaultDelimiter = ",";
