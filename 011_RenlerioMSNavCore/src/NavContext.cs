@@ -1,5 +1,6 @@
 using Renlerio.Common.Diagnostics;
 using Renlerio.MPC.Common.Integration.MSNav;
+using Renlerio.Core.Utility.Diagnostics;
 
 namespace Renlerio.MSNav.Core
 {

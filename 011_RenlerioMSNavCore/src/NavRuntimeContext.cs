@@ -1,6 +1,7 @@
 using Renlerio.Common.Diagnostics;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSNav;
+using Renlerio.Core.Utility.Diagnostics;
 
 namespace Renlerio.MSNav.Core
 {

@@ -2,6 +2,7 @@ using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSNav;
 using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using System.Net;
+using Renlerio.Core.Network;
 
 namespace Renlerio.MSNav.Core
 {

@@ -4,6 +4,7 @@ using Renlerio.Common.Diagnostics;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSNav;
 using Renlerio.MSNav.Core.WebService;
+using Renlerio.Core.Utility.Diagnostics;
 
 namespace Renlerio.MSNav.Core.RenlerioServiceProxies
 {

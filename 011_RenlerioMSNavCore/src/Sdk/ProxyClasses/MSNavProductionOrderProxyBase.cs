@@ -32,7 +32,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
             // named No.
             AddMethodWrapper(e.CodeCompileUnit,
                 nameof(IProductionOrderServiceClient.GetProductionOrder),
-                nameof(Read),
+                "Read",
                 typeof(DynamicProxyObject),
                 new System.CodeDom.CodeParameterDeclarationExpression(typeof(string), "No"));
 

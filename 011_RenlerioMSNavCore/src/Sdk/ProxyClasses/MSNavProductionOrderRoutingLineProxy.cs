@@ -45,7 +45,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
 
         protected override Renlerio.MPC.Common.Integration.MSNav.MSNavObjectType ObjectType
         {
-            get { return Renlerio.MPC.Common.Integration.MSNav.MSNavObjectType.ProductionOrderRoutingLine; }
+            get { return Renlerio.MPC.Common.Integration.MSNav.MSNavObjectType.Page; }
         }
 
         public override Renlerio.MPC.Common.Integration.MSNav.MSNavEntityType EntityType

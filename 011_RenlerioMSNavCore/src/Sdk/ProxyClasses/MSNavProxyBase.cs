@@ -9,11 +9,12 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.Xml;
 using Renlerio.Common.Diagnostics;
-using Renlerio.MPC.Common.Diag;
 using Renlerio.MSNav.Core.Sdk.DynamicProxyGeneration;
 using Renlerio.MSNav.Core.Sdk.EntityModel;
 using Renlerio.MSNav.Core.Sdk.ProxyInterfaces;
+using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSNav;
+using Renlerio.Core.Utility.Diagnostics;
 
 namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
 {

@@ -1,6 +1,7 @@
 using System.CodeDom;
 using System.Collections.Generic;
 using System.Net;
+using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSNav;
 using Renlerio.MSNav.Core.Sdk.DynamicProxyGeneration;
 using Renlerio.MSNav.Core.Sdk.ProxyInterfaces;
@@ -52,7 +53,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses {
         /// and any failure surfaces as an exception.
         /// </summary>
         public void TestConnection() {
-            _navContext.DiagLog?.WriteIf(DiagLog.Level.Debug, "MSNavSystemProxy testing connection");
+            _navContext.DiagLog?.WriteIf(DiagLevel.Debug, "MSNavSystemProxy testing connection");
             ExecuteWithHeader(serviceClient => serviceClient.GetCompanyNames_Internal());
         }
     }

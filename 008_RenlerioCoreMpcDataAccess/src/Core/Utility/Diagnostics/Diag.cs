@@ -17,11 +17,21 @@ namespace Renlerio.Core.Utility.Diagnostics
         /// Marker shared by every formatter so a null reference reads differently from an empty
         /// string, which gets EmptyStr.
         /// </summary>
+        const string NullStr = "(null)";
+        const string EmptyStr = "(empty)";
+
         /// <summary> The diagnostics level at which changes of the settings are logged. </summary>
         public const int Settings = 1;
 
-        const string NullStr = "(null)";
-        const string EmptyStr = "(empty)";
+        /// <summary>
+        /// Diagnostics levels (1 to 3) by kind of entry, for the DiagLog "If" methods: errors are written
+        /// whenever diagnostics are on, HTTP traffic (URLs, credentials, messages) only at the most detailed level.
+        /// </summary>
+        public static class Level
+        {
+            public const int Error = 1;
+            public const int Http = 3;
+        }
 
         /// <summary>
         /// Returns a trace string containing diagnostic information about the specified object. 
