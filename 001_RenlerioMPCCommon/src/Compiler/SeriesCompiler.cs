@@ -162,7 +162,9 @@ namespace Renlerio.MPC.Common.Compiler
                 var filterFormulaIds = getFilterFormulaIds();
                 foreach (var cat in categories)
                 {
-                    setCategoryRange(cat.catId, cat.topRow, 0, cat.botRow,
+                    // No bottom multiple row (setCategoryRange then takes the bottom row) and no
+                    // fixed row: the compiled layout has neither.
+                    setCategoryRange(cat.CatId, cat.TopRow, 0, cat.BotRow,
                         findPropRow(cat, KnownProperty.SalesCode),
                         findPropRow(cat, KnownProperty.Description),
                         findPropRow(cat, KnownProperty.RuleFlag),
@@ -178,19 +180,19 @@ namespace Renlerio.MPC.Common.Compiler
                         findPropRow(cat, KnownProperty.RecordID),
                         findPropRow(cat, KnownProperty.SavedPrice),
                         0,
-                        cat.firstPropRow,
-                        cat.catStateFormulaRow,
-                        cat.catRuntimeFormulaRow,
+                        cat.FirstPropRow,
+                        cat.CatStateFormulaRow,
+                        cat.CatRuntimeFormulaRow,
                         findPropRow(cat, KnownProperty.HostOptionID),
                         findPropRow(cat, KnownProperty.HasErrors),
-                        cat.firstStaticRow,
+                        cat.FirstStaticRow,
                         findPropRow(cat, KnownProperty.OptionDisplayState),
-                        findPropRow(cat, KnownProperty.ChildSeriesModelList) > 0 && tryGetTriggerRow(cat.catId, out int triggerRow) ? triggerRow : 0,
+                        findPropRow(cat, KnownProperty.ChildSeriesModelList) > 0 && tryGetTriggerRow(cat.CatId, out int triggerRow) ? triggerRow : 0,
                         findPropRow(cat, KnownProperty.ChildControlDisplayState));
 
-                    clearCompiledFilterFormulas(_db.PublishSetId, cat.catId, _seriesId.SeriesId);
-                    if (filterFormulaIds.TryGetValue(cat.catId, out string filterFormulaId) && !string.IsNullOrEmpty(filterFormulaId))
-                        convertFilterFormula(cat.catId, filterFormulaId);
+                    clearCompiledFilterFormulas(_db.PublishSetId, cat.CatId, _seriesId.SeriesId);
+                    if (filterFormulaIds.TryGetValue(cat.CatId, out string filterFormulaId) && !string.IsNullOrEmpty(filterFormulaId))
+                        convertFilterFormula(cat.CatId, filterFormulaId);
                 }
 
                 if (!OnNotify(new CompilerMessageEventArgs("Compiling rule formulas and rule flags."))) return _result;
@@ -249,7 +251,7 @@ namespace Renlerio.MPC.Common.Compiler
             var ids = new List<string>();
             foreach (DataRow row in dvCompile.Cast<DataRowView>().Select(drv => drv.Row))
             {
-                if (PropSheet.SrcFormula == (string)row["Source"] && !row.IsNull("V1")) ids.Add(row["V1"].ToString());
+                if (PropSheet.SrcFormula == row["Source"] as string && !row.IsNull("V1")) ids.Add(row["V1"].ToString());
                 if (!row.IsNull("ErrorFormula")) ids.Add(row["ErrorFormula"].ToString());
                 if (!row.IsNull("HideFormula")) ids.Add(row["HideFormula"].ToString());
             }
@@ -328,13 +330,27 @@ namespace Renlerio.MPC.Common.Compiler
         }
 
         /// <summary>
+        /// The rows of one category block of the sheet.
+        /// </summary>
+        private sealed class CategoryBlock
+        {
+            public string CatId { get; set; }
+            public int TopRow { get; set; }
+            public int BotRow { get; set; }
+            public int FirstPropRow { get; set; }
+            public int FirstStaticRow { get; set; }
+            public int CatStateFormulaRow { get; set; }
+            public int CatRuntimeFormulaRow { get; set; }
+        }
+
+        /// <summary>
         /// The category blocks defineCellNamesAndFormats laid out: header row, last row, first
         /// property row, first static property row (0 when none) and the state formula and runtime
         /// formula rows that follow the header (0 when absent).
         /// </summary>
-        private List<(string catId, int topRow, int botRow, int firstPropRow, int firstStaticRow, int catStateFormulaRow, int catRuntimeFormulaRow)> getCategoryBlocks(int bottomRow)
+        private List<CategoryBlock> getCategoryBlocks(int bottomRow)
         {
-            var result = new List<(string, int, int, int, int, int, int)>();
+            var result = new List<CategoryBlock>();
             for (int top = _fps.CategoryTop + 1; top <= bottomRow; top++)
             {
                 if (!_fps.HasFlag(top, flg.CatRow)) continue;
@@ -353,14 +369,18 @@ namespace Renlerio.MPC.Common.Compiler
                     if (firstPropRow == 0) firstPropRow = r;
                     if (firstStaticRow == 0 && _fps.HasFlag(r, flg.PublishReadOnly)) firstStaticRow = r;
                 }
-                result.Add((catId, top, bot, firstPropRow, firstStaticRow, catStateFormulaRow, catRuntimeFormulaRow));
+                result.Add(new CategoryBlock
+                {
+                    CatId = catId, TopRow = top, BotRow = bot, FirstPropRow = firstPropRow, FirstStaticRow = firstStaticRow,
+                    CatStateFormulaRow = catStateFormulaRow, CatRuntimeFormulaRow = catRuntimeFormulaRow
+                });
             }
             return result;
         }
 
-        private int findPropRow((string catId, int topRow, int botRow, int firstPropRow, int firstStaticRow, int catStateFormulaRow, int catRuntimeFormulaRow) cat, string propId)
+        private int findPropRow(CategoryBlock cat, string propId)
         {
-            for (int r = cat.topRow + 1; r <= cat.botRow; r++)
+            for (int r = cat.TopRow + 1; r <= cat.BotRow; r++)
             {
                 if (_fps.HasFlag(r, flg.SetPropBehaviors) && string.Equals(_fps.GetPropId(r), propId, StringComparison.OrdinalIgnoreCase))
                     return r;
@@ -388,6 +408,9 @@ namespace Renlerio.MPC.Common.Compiler
                 string v1 = row.IsNull("V1") ? null : row["V1"].ToString();
                 string v2 = row.IsNull("V2") ? null : row["V2"].ToString();
                 int r = _fps.GetCellRow(catId, propId);
+                // The selection wrappers test the category's SalesCode cell, so a category without
+                // one keeps its formulas unwrapped.
+                bool hasSalesCode = _fps.GetCellRow(catId, KnownProperty.SalesCode) > 0;
 
                 try
                 {
@@ -410,8 +433,8 @@ namespace Renlerio.MPC.Common.Compiler
                             break;
                         case PropSheet.SrcLookup:
                             compileLookup(r, catId, propId, v1, v2, lookupColumns);
-                            if (_fps.GetFormula(r).Length > 0) _fps.SetFormula(r, wrapFormulaBasedOnSelection(r, catId, typeData));
-                            else setInitialValue(r, null);
+                            if (_fps.GetFormula(r).Length == 0) setInitialValue(r, null);
+                            else if (hasSalesCode) _fps.SetFormula(r, wrapFormulaBasedOnSelection(r, catId, typeData));
                             break;
                         case PropSheet.SrcConstant:
                         case PropSheet.SrcInput:
@@ -430,7 +453,7 @@ namespace Renlerio.MPC.Common.Compiler
                         // of its type while no option is selected.
                         if (_absFormulaRef[propCode].RefType.HasFlag(FormulaRefType.HasOwnCategoryPropRef)
                             && !string.Equals(propId, KnownProperty.SalesCode, StringComparison.OrdinalIgnoreCase)
-                            && _fps.GetCellRow(catId, KnownProperty.SalesCode) > 0)
+                            && hasSalesCode)
                             _fps.SetFormula(r, wrapFormulaBasedOnSelection(r, catId, typeData));
                     }
 
@@ -451,7 +474,8 @@ namespace Renlerio.MPC.Common.Compiler
                         _fps.AddInfo(dqRow, v1);
                         if (!string.IsNullOrEmpty(dqFormulaId) && formulas.TryGetValue(dqFormulaId, out var dqFormulaData)
                             && dqFormulaData["Formula"] is string dqFormula && dqFormula.Length > 0)
-                            compileFormula(catId, wrapDynamicQueryFormulaBasedOnSelection(dqFormulaId, dqFormula, catId, typeData), dqFormulaId, dqRow, PropSheet.ColVal);
+                            compileFormula(catId, hasSalesCode ? wrapDynamicQueryFormulaBasedOnSelection(dqFormulaId, dqFormula, catId, typeData) : dqFormula,
+                                dqFormulaId, dqRow, PropSheet.ColVal);
                         if (source == PropSheet.SrcQuery)
                             _mappingContext.Add(getQueryInfoForColumnMappings(v1, r, catId, typeData));
                     }
@@ -479,18 +503,18 @@ namespace Renlerio.MPC.Common.Compiler
         /// runtime list formula on the row after that (or after the header when there is no state
         /// formula).
         /// </summary>
-        private void compileCategoryFormulas(IEnumerable<(string catId, int topRow, int botRow, int firstPropRow, int firstStaticRow, int catStateFormulaRow, int catRuntimeFormulaRow)> categories,
+        private void compileCategoryFormulas(IEnumerable<CategoryBlock> categories,
             CaseInsensitiveDictionary<CaseInsensitiveDictionary<object>> formulas)
         {
             foreach (var cat in categories)
             {
-                if (cat.catStateFormulaRow > 0)
-                    compileStateFormula(cat.catId, _catStateFormulaMap[cat.catId].FormulaId, formulas, cat.catStateFormulaRow);
+                if (cat.CatStateFormulaRow > 0)
+                    compileStateFormula(cat.CatId, _catStateFormulaMap[cat.CatId].FormulaId, formulas, cat.CatStateFormulaRow);
 
-                if (cat.catRuntimeFormulaRow > 0 && _runtimeLists.TryGetValue(_runtimeCategories[cat.catId], out string runtimeFormulaId))
+                if (cat.CatRuntimeFormulaRow > 0 && _runtimeLists.TryGetValue(_runtimeCategories[cat.CatId], out string runtimeFormulaId))
                 {
-                    _fps.AddInfo(cat.catRuntimeFormulaRow, _runtimeCategories[cat.catId]);
-                    compileStateFormula(cat.catId, runtimeFormulaId, formulas, cat.catRuntimeFormulaRow);
+                    _fps.AddInfo(cat.CatRuntimeFormulaRow, _runtimeCategories[cat.CatId]);
+                    compileStateFormula(cat.CatId, runtimeFormulaId, formulas, cat.CatRuntimeFormulaRow);
                 }
             }
         }
@@ -551,7 +575,7 @@ namespace Renlerio.MPC.Common.Compiler
         {
             var result = new CaseInsensitiveDictionary<HashSet<string>>();
             var used = new HashSet<string>(dvCompile.Cast<DataRowView>().Select(drv => drv.Row)
-                .Where(row => PropSheet.SrcLookup == (string)row["Source"] && !row.IsNull("V1"))
+                .Where(row => PropSheet.SrcLookup == row["Source"] as string && !row.IsNull("V1"))
                 .Select(row => row["V1"].ToString()), StringComparer.OrdinalIgnoreCase);
             if (used.Count == 0) return result;
 
@@ -600,7 +624,7 @@ namespace Renlerio.MPC.Common.Compiler
         /// category's top row is its RuleFlagOffset; the rows its RuleFlag formula reads are marked
         /// as affecting the rule flag.
         /// </summary>
-        private void compileRuleFormulasAndFlags(IEnumerable<(string catId, int topRow, int botRow, int firstPropRow, int firstStaticRow, int catStateFormulaRow, int catRuntimeFormulaRow)> categories,
+        private void compileRuleFormulasAndFlags(IEnumerable<CategoryBlock> categories,
             CaseInsensitiveDictionary<CaseInsensitiveDictionary<object>> formulas, List<string> ruleFormulaIds, int ruleFlagCount, int lastRow)
         {
             int row = lastRow + 1;
@@ -626,30 +650,29 @@ namespace Renlerio.MPC.Common.Compiler
                     var optionIds = new List<string>();
                     _db.GetData("SELECT DISTINCT o.OptionID " + RuleFlagOptionSql + " ORDER BY o.OptionID",
                         dr => { while (dr.Read()) optionIds.Add(dr.GetString(0)); },
-                        _db.Param("@publishSetID", null), _db.Param("@seriesID", null), _db.Param("@catID", cat.catId));
+                        _db.Param("@publishSetID", null), _db.Param("@seriesID", null), _db.Param("@catID", cat.CatId));
 
+                    // The option ids go on the block's SalesCode row, where the rule flag loader and
+                    // the engine read them.
                     if (optionIds.Count > 0 && optionRow == 0)
-                    {
-                        if (!OnNotify(new CompilerMessageEventArgs($"Category {cat.catId} has a RuleFlag property but no SalesCode property; its rule flag is not compiled.", CompilerMessageType.Warning)))
-                            throw new OperationCanceledException();
-                    }
-                    else if (optionIds.Count > 0)
+                        throw new ApplicationException($"Category {cat.CatId} has a RuleFlag property but no SalesCode property.");
+                    if (optionIds.Count > 0)
                     {
                         if (ruleFlagFormulaRow + optionIds.Count - 1 > _fps.FormulaBottom)
-                            throw new InvalidOperationException($"The options of category {cat.catId} changed while the series was compiled.");
+                            throw new InvalidOperationException($"The options of category {cat.CatId} changed while the series was compiled.");
 
                         traceRuleFlagArgs(ruleFlagRow, true);
-                        for (int r = cat.firstPropRow; r <= cat.botRow; r++)
+                        for (int r = cat.FirstPropRow; r <= cat.BotRow; r++)
                         {
                             if (_fps.HasFlag(r, flg.SetPropBehaviors) && (_fps.HasFlag(r, flg.TouchOnEnter) || r == optionRow))
                                 _fps.AddFlag(r, PropSheetFlag.RowHasRuleFlag);
                         }
 
-                        offset = blockRow - cat.topRow;
-                        int nRows = cat.botRow - cat.topRow + 1;
+                        offset = blockRow - cat.TopRow;
+                        int nRows = cat.BotRow - cat.TopRow + 1;
                         for (int c = 0; c < optionIds.Count; c++)
                         {
-                            _fps.InitRuleFlagCol(cat.topRow, blockRow, c, nRows);
+                            _fps.InitRuleFlagCol(cat.TopRow, blockRow, c, nRows);
                             _fps.SetCellValueDirect(optionRow + offset, c, optionIds[c], true);
 
                             _fps.SetPropId(ruleFlagFormulaRow, "_RF_" + optionIds[c]);
@@ -660,15 +683,17 @@ namespace Renlerio.MPC.Common.Compiler
                         if (priceRow > 0)
                         {
                             if (_db.IsDesignCenterDb)
-                                _fps.LoadRuleFlagProps(cat.catId, _seriesId, cat.topRow, blockRow, optionRow, priceRow, _db.DcDb);
+                                _fps.LoadRuleFlagProps(cat.CatId, _seriesId, cat.TopRow, blockRow, optionRow, priceRow, _db.DcDb);
                             else
-                                _fps.LoadRuleFlagProps(cat.catId, _seriesId, cat.topRow, blockRow, optionRow, priceRow, _db.ExDb);
+                                _fps.LoadRuleFlagProps(cat.CatId, _seriesId, cat.TopRow, blockRow, optionRow, priceRow, _db.ExDb);
                         }
                         blockRow += nRows;
                     }
                 }
-                setRuleFlagOffset(cat.catId, offset);
+                setRuleFlagOffset(cat.CatId, offset);
             }
+            if (ruleFlagFormulaRow <= _fps.FormulaBottom)
+                throw new InvalidOperationException("The rule flag options of the series changed while it was compiled.");
         }
 
         /// <summary>
