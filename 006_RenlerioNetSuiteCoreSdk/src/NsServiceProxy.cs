@@ -10,6 +10,7 @@ using System.Net;
 using System.Xml.Serialization;
 using Renlerio.MPC.Common.Integration.NetSuite.Configuration;
 using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.NetSuite.Core.Sdk
 {

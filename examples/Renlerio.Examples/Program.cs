@@ -16,6 +16,7 @@ namespace Renlerio.Examples
             { "imaging", ImagingExample.Run },
             { "mpc", MpcExample.Run },
             { "winapps", WinAppsExample.Run },
+            { "netsuite", NetSuiteExample.Run },
         };
 
         public static int Main(string[] args)

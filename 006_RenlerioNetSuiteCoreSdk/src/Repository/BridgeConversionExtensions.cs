@@ -6,6 +6,7 @@ using System.Reflection;
 using Renlerio.Common.Utility;
 using Renlerio.NetSuite.Core.Sdk.Svc;
 using Renlerio.NetSuite.Core.Sdk.Svc.Proxy;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.NetSuite.Core.Sdk.Repository
 

@@ -1,4 +1,3 @@
-using Renlerio.MPC.Common.Extensions;
 using Renlerio.MPC.Common.Integration.NetSuite;
 using Renlerio.NetSuite.Core.Sdk.Svc;
 using System;

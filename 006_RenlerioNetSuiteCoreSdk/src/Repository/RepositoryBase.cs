@@ -1,5 +1,4 @@
 using System;
-using Renlerio.MPC.Common.Extensions;
 using Renlerio.MPC.Common.Integration.NetSuite;
 using Renlerio.NetSuite.Core.Sdk.Svc;
 using Renlerio.NetSuite.Core.Sdk.Svc.Proxy;

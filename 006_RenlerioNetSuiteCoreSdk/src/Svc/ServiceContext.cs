@@ -8,6 +8,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Svc
     using System.Collections.Generic;
     using System.Linq;
     using System.ServiceModel;
+using Renlerio.Core.Utility;
 
     /// <summary>
     /// Wraps a <see cref="NetSuiteService"/> and Provides services using the proxy class.
