@@ -11,13 +11,19 @@ namespace Renlerio.MPC.Common
     /// </summary>
     public class ListColumnMapping
     {
-        public ListColumnMapping(string id, FormulaTokenBase target)
+        public ListColumnMapping(string id, FormulaTokenBase target, string outputParamId = null)
         {
             Id = id;
             Target = target;
+            OutputParamId = outputParamId ?? id;
         }
 
         public string Id { get; }
+
+        /// <summary>
+        /// The result column the mapping reads: its alias, else its column name; the id when neither is known.
+        /// </summary>
+        public string OutputParamId { get; }
 
         public FormulaTokenBase Target { get; }
     }
@@ -28,8 +34,8 @@ namespace Renlerio.MPC.Common
     /// </summary>
     public sealed class ListColumnMappingForPropSheet : ListColumnMapping
     {
-        public ListColumnMappingForPropSheet(string id, FormulaTokenBase target, int row, string catId, string typeData)
-            : base(id, target)
+        public ListColumnMappingForPropSheet(string id, FormulaTokenBase target, int row, string catId, string typeData, string outputParamId = null)
+            : base(id, target, outputParamId)
         {
             Row = row;
             CatId = catId;
@@ -52,10 +58,10 @@ namespace Renlerio.MPC.Common
         public static IEnumerable<ListColumnMapping> FromStringForRuntime(string mappings)
             => QueryMappings.FromString(mappings).ColumnMappings
                 .Where(m => m.Target != null)
-                .Select(m => new ListColumnMapping(m.Id, m.Target));
+                .Select(m => new ListColumnMapping(m.Id, m.Target, string.IsNullOrEmpty(m.Alias) ? m.Name : m.Alias));
 
         public static IEnumerable<ListColumnMappingForPropSheet> FromStringForRuntimeForPropSheet(string mappings, int row, string catId, string typeData)
             => FromStringForRuntime(mappings)
-                .Select(m => new ListColumnMappingForPropSheet(m.Id, m.Target, row, catId, typeData));
+                .Select(m => new ListColumnMappingForPropSheet(m.Id, m.Target, row, catId, typeData, m.OutputParamId));
     }
 }

@@ -338,10 +338,14 @@ namespace Renlerio.MPC.Common
         /// <param name="compatEngine"></param>
         /// <param name="forceFarPoint"></param>
         /// <param name="isTemporary"></param>
+        /// <param name="forceAdv">as forceFarPoint: the sheet the calc-engine adapters are built from</param>
+        /// <param name="generateRules">also initializes the sheet's rule formulas and rule flags</param>
+        /// <param name="useCache">take the series' pooled <see cref="SheetView" />, as forceFarPoint</param>
         /// <returns>
         ///     A <see cref="PropSheet" /> instance based on a cached <see cref="SheetView" />.
         /// </returns>
-        internal static PropSheet FromCache(MasterCategoryOptionInfo masterCategoryOptionInfo, CompatEngine compatEngine, bool forceFarPoint = false, bool isTemporary = false)
+        internal static PropSheet FromCache(MasterCategoryOptionInfo masterCategoryOptionInfo, CompatEngine compatEngine, bool forceFarPoint = false, bool isTemporary = false,
+            bool forceAdv = false, bool generateRules = false, bool useCache = false)
         {
             // Order matters: CullUnused, then function registration, then initForUser, which reads
             // the layout row and flags before it writes system properties.
@@ -350,7 +354,7 @@ namespace Renlerio.MPC.Common
             PropSheet propSheet;
             // The FarPoint path wraps a pooled SheetView; otherwise a calculation engine and data
             // adapter come from MasterCache for this category option info.
-            if (PropSheetSettings.Current.UseFarPoint || forceFarPoint)
+            if (PropSheetSettings.Current.UseFarPoint || forceFarPoint || forceAdv || useCache)
             {
                 propSheet = new PropSheetFarPoint(pool.Retrieve(compatEngine.Series), compatEngine.UserState.TimeZone,
                     compatEngine, isTemporary);
@@ -372,6 +376,12 @@ namespace Renlerio.MPC.Common
             // Must run before any system property write: TryGetSystemPropertyRow scans only up to
             // CategoryTopProt, which stays 0 until initFlags reads row 0.
             propSheet.initForUser();
+
+            if (generateRules)
+            {
+                propSheet.InitializeRuleFormulas();
+                propSheet.InitializeRuleFlags();
+            }
 
             // so we know where it came from!
             propSheet.FileName = pool.GetFileName(compatEngine.Series);

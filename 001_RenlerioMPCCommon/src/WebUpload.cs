@@ -3,6 +3,7 @@ using System;
 using FarPoint.Web.Spread;
 using FarPoint.Web.Spread.Model;
 
+using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 
 using Renlerio.Common.Configuration.Settings;

@@ -126,9 +126,10 @@ namespace Renlerio.MPC.Common.CalcEngine
 		public static PropertyReference MakeRuntimeListPropRef(PropertyReference propRef) => propRef.ChangeProperty(MakeRuntimeListPropId);
 		public static string MakeRuntimeListFormulaId(string formulaId, string catId, string propId) => formulaId + "__" + catId + "__" + propId;
 		/// <summary>
-		/// Each category has one state property per kind, numeric or boolean, picked by isNumeric.
+		/// Each category has one state property per kind, numeric or boolean, picked by isNumeric;
+		/// a state formula that returnsBoolean always gets the boolean one.
 		/// </summary>
-		public static PropertyReference MakeCatStateFormulaPropRef(string catId, bool isNumeric) =>
-			new PropertyReference(catId, isNumeric ? CatStatePropId_num : CatStatePropId_bool, false);
+		public static PropertyReference MakeCatStateFormulaPropRef(string catId, bool isNumeric = true, bool returnsBoolean = false) =>
+			new PropertyReference(catId, isNumeric && !returnsBoolean ? CatStatePropId_num : CatStatePropId_bool, false);
 	}
 }

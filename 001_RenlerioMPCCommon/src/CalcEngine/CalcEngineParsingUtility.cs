@@ -13,6 +13,7 @@ namespace Renlerio.MPC.Common.CalcEngine
     using Renlerio.CalcEngine.Context;
     using FarPoint.CalcEngine;
     using System.Text.RegularExpressions;
+    using UdfConfig = Renlerio.MPC.Common.KnownProperty;
 
     internal static class FunctionLists
     {

@@ -2,6 +2,7 @@ namespace Renlerio.MPC.Common.CalcEngine
 {
     using Renlerio.CalcEngine;
     using Renlerio.CalcEngine.Context;
+    using Renlerio.Common.Utility;
     using Renlerio.Core.Utility;
     using Renlerio.Core.Utility.Diagnostics;
     using Renlerio.MPC.Common.DAL.Interfaces;

@@ -2,6 +2,7 @@ using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Utility;
 using Renlerio.CalcEngine;
+using Renlerio.MPC.Common.PerfMeasure;
 
 using System;
 using System.Collections.Generic;

@@ -283,6 +283,9 @@ namespace Renlerio.MPC.Common.CalcEngine
         public static IEnumerable<T> Replace<T>(this IEnumerable<T> source, Func<T, int, bool> condition, Func<T, int, T> replaceFn) => source
             .Select((x, i) => condition(x, i) ? replaceFn(x, i) : x);
 
+        public static IEnumerable<T> Replace<T>(this IEnumerable<T> source, Func<T, int, bool> condition1, Func<T, int, T> replaceFn1,
+            Func<T, int, bool> condition2, Func<T, int, T> replaceFn2) => source.Replace((condition1, replaceFn1), (condition2, replaceFn2));
+
         public static IEnumerable<T> Replace<T>(this IEnumerable<T> source, params (Func<T, int, bool> condition, Func<T, int, T> replaceFn)[] replacements)
         {
             return source.Select((element, index) =>

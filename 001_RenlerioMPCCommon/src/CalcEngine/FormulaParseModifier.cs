@@ -314,7 +314,7 @@ namespace Renlerio.MPC.Common.CalcEngine
                     (oldNode) => {
                         // The default TableType maps to GetDbListName and any other type maps to
                         // GetDbLookupTableName.
-                        var className = tableNameToken.TableType == default(SpecialFormulaToken_TableName.TableTypes) ? "GetDbListName" : "GetDbLookupTableName";
+                        var className = tableNameToken.TableType == default(TableType) ? "GetDbListName" : "GetDbLookupTableName";
 
                         // For a Table object, "Table" is passed as a second argument. For example,
                         // TableId "T1" gives a call with ("T1", "Table"), while other object types

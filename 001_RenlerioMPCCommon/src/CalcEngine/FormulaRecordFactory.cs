@@ -8,6 +8,7 @@ using Renlerio.Common.Configuration;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.PerfMeasure;
 
 namespace Renlerio.MPC.Common.CalcEngine
 {

@@ -15,14 +15,14 @@ namespace Renlerio.MPC.Common.CalcEngine
     {
         private readonly Dictionary<int, RuleFlagRowInfo> _infosByRow = new Dictionary<int, RuleFlagRowInfo>();
 
-        public void Add(int ruleFlagPropertyValueRow, string? catId, string? propId, string[] rowPropInfos_optId)
+        public void Add(int row, string? catId, string? propId, string[] ruleFlagOptionIds)
         {
             // Indexer assignment, so adding a row that is already present replaces its earlier
             // info instead of throwing.
-            _infosByRow[ruleFlagPropertyValueRow] = new RuleFlagRowInfo(catId, propId, rowPropInfos_optId);
+            _infosByRow[row] = new RuleFlagRowInfo(catId, propId, ruleFlagOptionIds);
         }
 
-        public IEnumerable<(int Row, RuleFlagRowInfo Info)> GetInfos() =>
+        public IEnumerable<(int row, RuleFlagRowInfo info)> GetInfos() =>
             _infosByRow.Select(kvp => (kvp.Key, kvp.Value));
 
         /// <summary>

@@ -653,7 +653,7 @@ namespace Renlerio.MPC.Common.Compiler
                 {
                     c.DependsOn = dr.IsDBNull(0) ? null : dr.GetString(0);
                     c.Behavior = dr.GetInt32(1);
-                    c.ColumnMappings = ListColumnMappings.FromStringForRuntime(dr.IsDBNull(2) ? null : dr.GetString(2));
+                    c.ColumnMappings = ListColumnMappings.FromStringForRuntime(dr.IsDBNull(2) ? null : dr.GetString(2)).ToList();
                 }
             };
 
@@ -670,7 +670,7 @@ namespace Renlerio.MPC.Common.Compiler
             VoidDataReaderCallback<InfoContext> callback = (dr, c) =>
             {
                 if (dr.Read())
-                    c.ColumnMappings = ListColumnMappings.FromStringForRuntimeForPropSheet(dr.IsDBNull(0) ? null : dr.GetString(0), row, catId, typeData);
+                    c.ColumnMappings = ListColumnMappings.FromStringForRuntimeForPropSheet(dr.IsDBNull(0) ? null : dr.GetString(0), row, catId, typeData).ToList();
             };
 
             _db.GetData("SELECT ColumnMappings FROM {SCHEMA}CT_QueryMaster WHERE PublishSetID = @publishSetID AND QueryID = @queryID", callback, result,

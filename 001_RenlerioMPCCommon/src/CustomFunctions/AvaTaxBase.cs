@@ -1,6 +1,7 @@
 using System;
 using Avalara.AvaTax.Adapter;
 using Avalara.AvaTax.Adapter.TaxService;
+using SeverityLevel = Avalara.AvaTax.Adapter.SeverityLevel;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Utility;

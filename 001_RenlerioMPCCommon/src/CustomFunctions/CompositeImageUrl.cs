@@ -26,7 +26,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
 
             if (!Enum.TryParse(deviceImageFormat, true, out DeviceImageFormat imageFormat))
             {
-                imageFormat = DeviceImageFormat.PNG;
+                imageFormat = DeviceImageFormat.Png;
             }
 
             try

@@ -8,6 +8,7 @@ using Renlerio.Core.Utility.Collections;
 
 using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.RuntimeExtensibility.Plugin;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.StateManagement;
 
 /*

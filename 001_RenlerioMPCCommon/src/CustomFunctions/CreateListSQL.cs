@@ -4,6 +4,7 @@ using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.Compiler;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.StateManagement;
 using FarPoint.CalcEngine;
 using System;

@@ -176,6 +176,8 @@ namespace Renlerio.MPC.Common.CustomFunctions
 		internal PropSheet Fps { get; set; }
 
 		internal CompatEngine Engine => Fps.Engine;
+
+		internal IUserCategoryOptionInfo CategoryOptionInfo => Fps.Engine.CategoryOptionInfo;
 		
 		PriceListModelIdentifier ICustomFunctionInternals.Model => Fps.Engine.Model;
 

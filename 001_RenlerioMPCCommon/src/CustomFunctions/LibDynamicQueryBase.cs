@@ -1,3 +1,4 @@
+using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Xml;
@@ -101,9 +102,10 @@ namespace Renlerio.MPC.Common.CustomFunctions
       /// <summary>
       /// Positional layout: row, query name, connection Guid, type, method, parameter count, and
       /// then type/value pairs. The response XML comes last, followed by the default and error
-      /// values when they are present.
+      /// values when they are present. Without dbCheck the saved connection is not looked up, so
+      /// a missing or disabled connection does not disable the query.
       /// </summary>
-      public EvaluateState (LibDynamicQueryBase fn, object[] args, bool hasDefaultAndErrorValueParams)
+      public EvaluateState (LibDynamicQueryBase fn, object[] args, bool hasDefaultAndErrorValueParams = false, bool dbCheck = true)
       {
         int row = Convert.ToInt32(args[0]);
         var queryName = (string)args[1];
@@ -112,7 +114,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
         SavedConnection c;
         // Missing or disabled connections leave every other field at its default, so callers must
         // check IsDisabled first.
-        if (!((ICustomFunctionInternals)fn).TryGetConnection(cnId, out c) || c.IsDisabled)
+        if (dbCheck && (!((ICustomFunctionInternals)fn).TryGetConnection(cnId, out c) || c.IsDisabled))
         {
           IsDisabled = true;
           QueryName = queryName;

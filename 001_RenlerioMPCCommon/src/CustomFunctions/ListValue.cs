@@ -1,6 +1,7 @@
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Diagnostics;
 using Renlerio.MPC.Common.CalcEngine;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.StateManagement;
 using System;
 

@@ -50,7 +50,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
             var state = new EvaluateState(this, args.Skip(1).ToArray(), true);
 
             // When false, the default value is cached under a separate key ending in ":DEFAULT".
-            return SafeConvertToBool(args[0])
+            return Renlerio.Common.MiscUtil.SafeConvertToBool(args[0])
                 ? EvaluateImpl(state, BuildObjectToCache, BuildObjectToCache).Item1
                 : CustomFunctionBase.SaveToCache(this, state.CacheKey + ":DEFAULT", BuildObjectToCache(state.DefaultValue));
         }

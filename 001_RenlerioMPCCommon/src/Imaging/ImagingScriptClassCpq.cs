@@ -51,7 +51,7 @@ namespace Renlerio.MPC.Common.Imaging
 
         private void initializeLineItemNav(string lineItemXml)
         {
-            var lineItemDoc = new XPathDocument(new System.IO.StringReader(lineItemXml));
+            var lineItemDoc = new XPathDocument(new global::System.IO.StringReader(lineItemXml));
             _lineItemNav = lineItemDoc.CreateNavigator();
             // Positions the navigator on the line item's root element, so attribute reads in
             // resolveFromXml apply to that element.

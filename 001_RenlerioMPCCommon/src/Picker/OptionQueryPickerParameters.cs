@@ -9,6 +9,7 @@ using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.CustomFunctions;
+using Renlerio.MPC.Common.DataAccess.Impl;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSCrm;
 using Renlerio.MPC.Common.QueryMappingInfo;

@@ -14,7 +14,7 @@ namespace Renlerio.MPC.Common.Utility
         /// null, an empty string or a failed conversion gives the default for the user's zone and
         /// mode.
         /// </summary>
-        internal static DateTime ToUtcDateTime(object objValue, TimeZoneInfo userTimeZone, bool isTimeZoneIndependent)
+        internal static DateTime ToUtcDateTime(this object objValue, TimeZoneInfo userTimeZone, bool isTimeZoneIndependent = false)
         {
             DateTime defaultValue = GetUtcDateTimeDefault(userTimeZone, isTimeZoneIndependent);
             DateTime d = defaultValue; // the default value

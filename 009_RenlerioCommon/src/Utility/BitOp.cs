@@ -850,6 +850,11 @@ namespace Renlerio.Core.Utility
             return (value & bits) == bits;
         }
 
+        public static bool IsSet(this long value, long bits)
+        {
+            return (value & bits) == bits;
+        }
+
 
         public static bool IsSet(ref uint value, BitField.Bit bits)
         {

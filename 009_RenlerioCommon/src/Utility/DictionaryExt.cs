@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using Renlerio.Core.Utility.Collections;
 
-namespace Renlerio.Common.Utility {
+namespace Renlerio.Core.Utility.Collections {
 
     /// <summary>
     /// Extension methods on a Dictionary

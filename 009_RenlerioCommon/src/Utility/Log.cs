@@ -763,6 +763,19 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        /// <summary>
+        /// Writes the entry only when the configured diagnostics level is exactly
+        /// <paramref name="equals"/>; callers name the parameter to choose this variant over the
+        /// at-least one.
+        /// </summary>
+        public static void WriteDiagIf(int equals, Func<string> fnMessage, LogVerbosity? verbosity = null)
+        {
+            if (ExpSettings.Diagnostics.Level == equals)
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, verbosity ?? ExpSettings.Log.Verbosity);
+            }
+        }
+
         public static void WriteDiagIf(int requiredLevel, Func<string> fnMessage, string title)
         {
             if (logDiag(requiredLevel))

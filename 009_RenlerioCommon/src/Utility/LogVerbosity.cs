@@ -118,7 +118,10 @@ namespace Renlerio.Common.Utility
 		ExceptionLevel3 = MediumExceptionTrace,
 		ExceptionLevel4 = FullExceptionTrace,
 		RenlerioStackTrace = RenlerioOnlyCallStackTrace,
-		FullStackTrace = FullCallStackTrace
+		FullStackTrace = FullCallStackTrace,
+		Basic = Minimal,
+		Details = FullExceptionTrace,
+		Diagnostic = FullCallStackTrace
 	}
 
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.DAL.Models;
 using Renlerio.MPC.Common.DAL.Services;

@@ -67,6 +67,54 @@ namespace Renlerio.Core.Utility
 		}
 	}
 
+	/// <summary> Adds the items in order, for collections that lack their own AddRange. </summary>
+	public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+	{
+		foreach (var item in items)
+		{
+			collection.Add(item);
+		}
+	}
+
+	/// <summary> True when every element equals the first under the comparer; an empty source counts as equal. </summary>
+	public static bool AllEqual<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer = null)
+	{
+		comparer = comparer ?? EqualityComparer<T>.Default;
+		using (var e = source.GetEnumerator())
+		{
+			if (!e.MoveNext()) return true;
+			var first = e.Current;
+			while (e.MoveNext())
+			{
+				if (!comparer.Equals(first, e.Current)) return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary> The smallest and the largest element, found in one pass; an empty source throws, as Min and Max do. </summary>
+	public static (T min, T max) Extremes<T>(this IEnumerable<T> source, IComparer<T> comparer = null)
+	{
+		comparer = comparer ?? Comparer<T>.Default;
+		using (var e = source.GetEnumerator())
+		{
+			if (!e.MoveNext()) throw new InvalidOperationException("Sequence contains no elements");
+			T min = e.Current, max = e.Current;
+			while (e.MoveNext())
+			{
+				if (comparer.Compare(e.Current, min) < 0) min = e.Current;
+				if (comparer.Compare(e.Current, max) > 0) max = e.Current;
+			}
+			return (min, max);
+		}
+	}
+
+	/// <summary> Pairs each element with its index, counted from 0. </summary>
+	public static IEnumerable<(int, T)> Indexed<T>(this IEnumerable<T> source)
+	{
+		return source.Select((item, index) => (index, item));
+	}
+
 	public static bool AllUniqueValues<T>(this IEnumerable<T> source)
 	{
 		var values = new HashSet<T>();

@@ -11,6 +11,11 @@ namespace Renlerio.Core.Utility
 		IncludeDelimiter = 0,
 
 		/// <summary>
+		/// A null value counts as an empty one and keeps its place, delimiter included.
+		/// </summary>
+		IsEmpty = IncludeDelimiter,
+
+		/// <summary>
 		/// Use this value for Skip cases to let the next value take effect excluding a delimiter.
 		/// </summary>
 		ExcludeDelimiter = 1,

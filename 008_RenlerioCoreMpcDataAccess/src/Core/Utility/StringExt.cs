@@ -158,6 +158,18 @@ namespace Renlerio.Core.Utility
 
         #region replacement methods
 
+        /// <summary> The string without any of the given characters; null stays null. </summary>
+        public static string RemoveChars(this string s, params char[] chars)
+        {
+            if (s == null) return null;
+            var sb = new StringBuilder(s.Length);
+            foreach (char c in s)
+            {
+                if (Array.IndexOf(chars, c) < 0) sb.Append(c);
+            }
+            return sb.ToString();
+        }
+
         public static string Replace(this string source, string oldValue, string newValue, StringComparison comparison = StringComparison.InvariantCultureIgnoreCase)
         {
             return source.Replace<object>(oldValue, state => newValue, null, comparison);

@@ -7,6 +7,10 @@ namespace Renlerio.Common.Configuration.Settings
 		/// </summary>
 		Default = 0,
 		Gdi = 1,
-		Wic = 2
+		Wic = 2,
+		/// <summary>
+		/// The renderer's name for Default: no device is configured, so it chooses one itself.
+		/// </summary>
+		Auto = Default
 	}
 }

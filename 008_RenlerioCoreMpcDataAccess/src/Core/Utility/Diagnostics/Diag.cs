@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Renlerio.Core.Utility;
@@ -102,6 +103,19 @@ namespace Renlerio.Core.Utility.Diagnostics
             return string.Format("({0}) {1}",
                 typeof(T).Name,
                 (obj != null) ? toString(obj) : NullStr);
+        }
+
+        /// <summary>
+        /// Returns the runtime type name of the object and its public instance properties with
+        /// their values, '(Person) { Name = Fee, Age = 3 }' for example, or '(Person) (null)'.
+        /// </summary>
+        public static string Props<T>(T obj)
+        {
+            if (obj == null) return string.Format("({0}) {1}", typeof(T).Name, NullStr);
+            var props = obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                .Select(p => p.Name + " = " + (p.GetValue(obj) ?? NullStr));
+            return string.Format("({0}) {{ {1} }}", obj.GetType().Name, string.Join(", ", props));
         }
 
         /// <summary>
