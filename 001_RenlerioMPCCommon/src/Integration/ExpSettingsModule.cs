@@ -5,7 +5,6 @@ using System.Threading;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using System.Web;
-using eCon.Base.Utility;
 
 namespace Renlerio.MPC.Common.Integration
 {

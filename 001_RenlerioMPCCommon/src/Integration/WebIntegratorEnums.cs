@@ -32,7 +32,7 @@ namespace Renlerio.MPC.Common.Integration
 
     /// <summary>
     /// Numbers are explicit, so reordering members keeps their values; a new entry takes the next
-    /// free number, 26.
+    /// free number, 27. The named members after SignalR are the names callers give the folders.
     /// </summary>
     public enum WebPathEntry
     {
@@ -62,7 +62,51 @@ namespace Renlerio.MPC.Common.Integration
         SiteResourcesUserFolder = 23,
         ServicesFolder = 24,
         SignalR = 25,
-        Scripts = ConfigScriptsFolder
+        /// <summary>
+        /// Not a folder: the common start of the picker pages' paths (Picker.aspx, PickerOut.aspx).
+        /// </summary>
+        Picker = 26,
+        Scripts = ConfigScriptsFolder,
+        Root = RenlerioFolder,
+        Empty = RenlerioFolder,
+        ConfigDir = ConfigFolder,
+        Images = ConfigImagesFolder,
+        ImagesPath = ConfigImagesFolder,
+        UIImages = ConfigImagesFolder,
+        InformationalImages = ConfigImagesFolder,
+        BinPath = ConfigScriptsFolder,
+        UserInterface = ConfigJSControlsFolder,
+        DataPath = ConfigServerFilesFolder,
+        ConfiguratorUI = ConfigUIFolder,
+        ConfiguratorErrorPages = ConfigUIFolder,
+        Error = ConfigUIFolder,
+        UserControls = ConfigUIFolder,
+        WebConfiguratorPath = ConfigUIFolder,
+        BaseConfigurator = ConfigUIFolder,
+        Configurator = ConfigHandlersFolder,
+        PublishSet = SiteImagesFolder,
+        Option = SiteImagesFolder,
+        OptionImage = SiteImagesFolder,
+        Styles = SiteStylesFolder,
+        StylesRootFolder = SiteStylesFolder,
+        Theme = SiteStylesFolder,
+        Themes = SiteStylesFolder,
+        System = SiteStylesFolder,
+        Accordion = SiteStylesFolder,
+        CustomWebControlsPath = SiteControlsFolder,
+        UserDataFolder = SiteControlsFolder,
+        WebResources = SiteResourcesFolder,
+        ConfiguratorData = SiteResourcesPagesFolder,
+        CpqScripts = SiteResourcesScriptsFolder,
+        CpqStyles = SiteResourcesStylesFolder,
+        UserStylesFolder = SiteResourcesStylesFolder,
+        Xsl = SiteResourcesTransformsFolder,
+        HostTransforms = SiteResourcesTransformsFolder,
+        VaultAssetDynamicXsl = SiteResourcesTransformsFolder,
+        ConfiguratorQuickViewFiles = SiteResourcesTransformsFolder,
+        File100 = SiteResourcesTransformsFolder,
+        Signalr = SignalR,
+        WebComponents = SignalR
     }
 
     public enum WebPathType
@@ -70,12 +114,39 @@ namespace Renlerio.MPC.Common.Integration
         Virtual = 0,
         Physical = 1,
         RawVirtual = 2,
-        File = Physical
+        /// <summary>
+        /// The virtual path prefixed with the request's scheme, host and port.
+        /// </summary>
+        Absolute = 3,
+        File = Physical,
+        Local = Physical,
+        MapPath = Physical,
+        ConfiguratorDefaultContent = Physical,
+        Bin = Virtual,
+        Relative = Virtual,
+        ClientRelative = Virtual,
+        ImagePath = Virtual,
+        ConfiguratorControl = Virtual,
+        VirtualNoSlash = Virtual,
+        /// <summary>
+        /// The path without a cookieless session id, for server-side use (Server.Transfer, route
+        /// mapping).
+        /// </summary>
+        Reference = RawVirtual,
+        Api = RawVirtual
     }
 
     public enum WebUserPathEntry
     {
         ThemeFolder = 0,
-        StyleFolder = 1
+        StyleFolder = 1,
+        Styles = StyleFolder,
+        BrandStyle = StyleFolder,
+        Unencrypted = StyleFolder,
+        Images = StyleFolder,
+        UIImages = StyleFolder,
+        ClickThruImages = StyleFolder,
+        UserContentImages = StyleFolder,
+        UserPath = StyleFolder
     }
 }

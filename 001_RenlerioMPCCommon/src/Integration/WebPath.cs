@@ -59,7 +59,8 @@ namespace Renlerio.MPC.Common.Integration
                 { "site/resources/transforms", String.Empty},
                 { "site/resources/user", String.Empty},
                 { "services", String.Empty},
-                { "signalr", String.Empty}
+                { "signalr", String.Empty},
+                { "configurator/ui/Picker", String.Empty}
             };
 
             HttpContext httpContext = HttpContext.Current;
@@ -105,6 +106,10 @@ namespace Renlerio.MPC.Common.Integration
             {
                 case WebPathType.RawVirtual: path = _rootPath + _paths[(int)entry, 0]; break;
                 case WebPathType.Physical: path = _paths[(int)entry, 1]; break;
+                case WebPathType.Absolute:
+                    // Without a request there is no host to prefix, and the virtual path is used.
+                    path = HttpContext.Current?.Request.Url.GetLeftPart(UriPartial.Authority) + buildVirtualPath(_paths[(int)entry, 0]);
+                    break;
                 case WebPathType.Virtual:
                 // ReSharper disable once RedundantEmptySwitchSection
                 default: path = buildVirtualPath(_paths[(int)entry, 0]); break;

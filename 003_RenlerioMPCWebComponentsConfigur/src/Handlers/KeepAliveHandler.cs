@@ -1,6 +1,5 @@
 using System.Web;
 using System.Web.SessionState;
-using Renlerio.MPC.Common.Utility.Cache;
 using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.WebComponents.Configurator.Handlers

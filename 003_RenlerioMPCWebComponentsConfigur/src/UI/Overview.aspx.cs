@@ -128,7 +128,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
         private void badRequest(string code = null)
         {
-            var bad_page = WebPath.GetPath(WebPathEntry.Configurator, "BadOverview.aspx", WebPathType.Absolute);
+            var bad_page = WebPath.GetPath(WebPathEntry.ConfiguratorUI, "BadOverview.aspx", WebPathType.Absolute);
             // The current query string is kept, so BadOverview receives the same ID and
             // OverviewType.
             var url = bad_page + "?" + ClientQueryString;

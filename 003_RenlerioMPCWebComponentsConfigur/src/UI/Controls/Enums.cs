@@ -151,7 +151,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// <summary>
 		/// Specifies that an 'Uncategorized' placeholder is displayed when there is one heading to display.
 		/// </summary>
-		SingShowUncategorized = 8
+		SingShowUncategorized = 8,
+		/// <summary>
+		/// Specifies that group headings are hidden; the same value as Never.
+		/// </summary>
+		Hide = Never
 	}
 
 	/// <summary>
@@ -248,7 +252,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// <summary>
 		/// Specifies that the model variant should be shown as an option.
 		/// </summary>
-		Inline
+		Inline,
+		/// <summary>
+		/// Specifies that the model variants are listed vertically by the variants link instead of
+		/// as options.
+		/// </summary>
+		Vertical
 	}
 
 	/// <summary>

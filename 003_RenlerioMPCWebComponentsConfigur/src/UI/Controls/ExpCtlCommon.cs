@@ -25,7 +25,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         MiddleRight,
         BottomLeft,
         BottomCenter,
-        BottomRight
+        BottomRight,
+        NotConfigured
     }
 
     public enum BackgroundImageRepeat
@@ -34,6 +35,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         NoRepeat,
         RepeatX,
         RepeatY,
+        NotConfigured
     }
 
     [Flags]

@@ -177,8 +177,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             // window.
             bool isPseudoSection = null != ConfigTab || IsForPopOutWindow;
             // Collapsed is left off when settings are missing, the section is ghosted, the state
-            // is None, or a categories-only section is not a pseudo section.
-            string renderExpandCollapsed = (CategoriesOnly && !isPseudoSection) || (settings == null || IsGhosted || settings.ExpandCollapseState == ExpandCollapseState.None) ? null : " collapsed";
+            // is Expanded, or a categories-only section is not a pseudo section.
+            string renderExpandCollapsed = (CategoriesOnly && !isPseudoSection) || (settings == null || IsGhosted || settings.ExpandCollapseState == CategoryExpandCollapseState.Expanded) ? null : " collapsed";
             // Join is appended to the collapse string, so a joined section still gets joinprev
             // when it is not collapsed.
             if (JoinBehavior == JoinBehavior.Join)

@@ -36,6 +36,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		private const string Group_PropId = "PROPID";
 		private const string Group_Parameters = "PARAMS";
 
+		/// <summary>
+		/// For a tooltip written into a script string, as option tooltips are.
+		/// </summary>
+		public static bool TryCache (Func<string> fnGetKey, WebControl control, out string key)
+		{
+			return TryCache (fnGetKey, control, CustomTooltipEncoding.JSStringWriter, out key);
+		}
+
 		public static bool TryCache (Func<string> fnGetKey, WebControl control, CustomTooltipEncoding encoding, out string key)
 		{
 			return TryCache (fnGetKey, control != null ? control.ToolTip : null, CustomTooltipSupport.PropertyGrid, encoding, out key);
