@@ -1,6 +1,5 @@
 using System.Web.Compilation;
 using System.CodeDom.Compiler;
-using Renlerio.Core.Utility.PropExt;
 using System.Web.UI;
 
 namespace Renlerio.MPC.WebComponents.Configurator

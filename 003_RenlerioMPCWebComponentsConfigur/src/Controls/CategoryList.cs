@@ -5,7 +5,7 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.UI.UICategoryBar;
+using static Renlerio.MPC.Common.UI.UICategoryBar;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
 using System;

@@ -1,10 +1,10 @@
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Security;
+using Renlerio.Common.IO;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
 using Renlerio.Core.Utility;
-using Renlerio.Core.Utility.IO;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;

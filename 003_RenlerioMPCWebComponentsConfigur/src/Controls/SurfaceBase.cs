@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.MPC.Common.WebService;
 using Renlerio.Common.Web;
 using Renlerio.Common.Utility;
 

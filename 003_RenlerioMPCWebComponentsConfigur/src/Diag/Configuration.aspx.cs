@@ -11,7 +11,6 @@ using Renlerio.RegexLib;
 using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
-using Renlerio.MPC.WebComponents.Configurator.DataDictionary;
 using Renlerio.Services.WebConfigurator.Contracts;
 using Renlerio.Common;
 using Renlerio.Common.Configuration.Settings;

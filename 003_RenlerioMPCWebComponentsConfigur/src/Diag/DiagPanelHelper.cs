@@ -4,7 +4,6 @@ using Renlerio.Common;
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.MPC.Common;
-using Renlerio.MPC.Common.StateManagement.Sessions;
 using static Renlerio.MPC.Common.StateManagement.UserState;
 using System.Web;
 

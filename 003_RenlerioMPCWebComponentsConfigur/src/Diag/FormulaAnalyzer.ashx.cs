@@ -13,7 +13,6 @@ using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Rules;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
-using Renlerio.MPC.Common.Utility.Web;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
 using Renlerio.RegexLib.WebConfig;
 using Renlerio.Common.Utility;

@@ -4,22 +4,10 @@ using Renlerio.Common;
 using Renlerio.Common.Configuration;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common;
-using Renlerio.MPC.Common.Data.SpecView;
-using Renlerio.MPC.Common.Data.Filters;
-using Renlerio.MPC.Common.Data.ObjModels;
 using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Integration;
-using Renlerio.MPC.Common.RuleEngine;
-using Renlerio.MPC.Common.RuleEngine.Data;
-using Renlerio.MPC.Common.RuleEngine.Logging;
-using Renlerio.MPC.Common.RuleEngine.Engine.Options;
-using Renlerio.MPC.Common.RuleEngine.Engine.Expressions.Evaluator;
-using Renlerio.MPC.Common.RuleEngine.Engine.SemanticTree;
-using Renlerio.MPC.Common.StateManagement.Sessions;
 using static Renlerio.MPC.Common.StateManagement.UserState;
-using Renlerio.MPC.Common.StateManagement.UserState.Model;
 using Renlerio.MPC.WebComponents.Configurator.Diag;
-using Renlerio.MPC.WebComponents.Configurator.DataDictionary;
 
 namespace Renlerio.MPC.WebComponents.Configurator.Diag
 {

@@ -17,7 +17,6 @@ using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.WebComponents.Configurator.Controls;
 using Renlerio.MPC.WebComponents.Configurator.UI;
 using Renlerio.MPC.WebComponents.Configurator.UI.Controls;
-using Renlerio.Core.Mpc.DataAccess.Domain;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Newtonsoft.Json;
 

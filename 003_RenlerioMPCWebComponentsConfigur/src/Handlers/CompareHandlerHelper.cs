@@ -1,12 +1,6 @@
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.Common.Exceptions;
 using Renlerio.Common.Identity;
-using Renlerio.Common.Service;
 using Renlerio.Common.Utility;
-using Renlerio.Common.Utility.Resource;
-using Renlerio.Common.Utility.Web;
-using Renlerio.Core.Utility.PropExt;
-using Renlerio.MPC.Common.Services.Model;
 using Renlerio.MPC.WebComponents.Configurator.Controls;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
 using System.Web;

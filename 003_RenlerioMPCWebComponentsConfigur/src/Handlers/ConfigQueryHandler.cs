@@ -8,7 +8,6 @@ using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.ConfigSummarization;
 using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Integration;
-using Renlerio.MPC.Common.Producing;
 using Renlerio.MPC.Common.StateManagement;
 using Newtonsoft.Json;
 

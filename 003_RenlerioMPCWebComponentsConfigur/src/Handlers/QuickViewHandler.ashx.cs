@@ -16,20 +16,14 @@ using Renlerio.Common.Xml;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common;
-using Renlerio.MPC.Common.Configuration.Optimizer.ProcessOrder;
-using Renlerio.MPC.Common.Constants;
-using Renlerio.MPC.Common.Document;
-using Renlerio.MPC.Common.Document.XGen;
 using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Exceptions;
 using Renlerio.MPC.Common.Integration;
-using Renlerio.MPC.Common.Integration.Crm;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI.TransformHelpers;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.WebComponents.Configurator.StateManagement;
-using Globals = Renlerio.MPC.Common.Globals;
 using WebUtil = Renlerio.MPC.WebComponents.Configurator.WebUtil;
 
 namespace Renlerio.MPC.WebComponents.Configurator.Handlers

@@ -1,4 +1,3 @@
-using Renlerio.MPC.Common.WebIntegration;
 using Renlerio.MPC.Common.Utility;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

@@ -1,7 +1,5 @@
-using Renlerio.Common.Logging;
 using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.Utility;
-using Renlerio.MPC.Common.WebIntegration;
 using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.WebComponents.Configurator.StateManagement

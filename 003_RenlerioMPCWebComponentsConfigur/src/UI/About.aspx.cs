@@ -12,7 +12,6 @@ using Renlerio.Core.Utility;
 
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration;
-using Renlerio.MPC.Common.Diagnostics;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.Common.Exceptions;

@@ -10,8 +10,6 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 
 using Renlerio.MPC.Common;
-using Renlerio.MPC.Common.Diagnostics;
-using Renlerio.MPC.Common.Security.Mpc;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 

@@ -1,10 +1,8 @@
 using Renlerio.Common.Configurator;
-using Renlerio.Common.Logging;
 using Renlerio.Common.Web;
 using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.Validation;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
 using System.Diagnostics.CodeAnalysis;

@@ -15,7 +15,6 @@ using Renlerio.MPC.WebComponents.Configurator.Handlers;
 
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
-using Renlerio.MPC.WebComponents.Configurator.Helpers;
 using Renlerio.MPC.Common.Exceptions;
 using Renlerio.Core.Utility;
 

@@ -12,7 +12,6 @@ using Renlerio.MPC.Common.Exceptions;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
-using Renlerio.MPC.Resources;
 using Renlerio.MPC.WebComponents.Configurator.Controls;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.Common.State;
 using Renlerio.Core.Network;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Network.Services;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Web.UI;
 using Renlerio.Core.Network;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.MPC.Common.Configuration.Runtime;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.Core.Utility;

@@ -11,15 +11,12 @@ using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Network;
-using Renlerio.Core.Utility.Win32;
 using Renlerio.MPC.Common.Exceptions;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Network.Services;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
-using Renlerio.MPC.Resources;
-using Renlerio.MPC.WebComponents.Configurator.AJAX_WebServices;
 using Renlerio.MPC.WebComponents.Configurator.Controls;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
 

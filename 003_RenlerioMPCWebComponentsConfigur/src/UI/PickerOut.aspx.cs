@@ -11,7 +11,6 @@ using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.WebComponents.Configurator.Controls;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
-using Renlerio.MPC.WebComponents.Configurator.UI.State;
 using System;
 using System.Linq;
 using System.Text;

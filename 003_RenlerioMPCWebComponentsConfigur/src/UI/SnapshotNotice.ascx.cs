@@ -4,7 +4,6 @@ using Renlerio.MPC.WebComponents.Configurator.Controls;
 using System;
 using System.Web.Caching;
 using Renlerio.Common.Security;
-using Renlerio.MPC.Common.AbstractDataTypes.Snapshot;
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.Common.Utility;
 

@@ -17,7 +17,6 @@ using Renlerio.Core.Utility;
 
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.UI.IntegrationViews.Configurator.Core;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.Common.WebUpload;
 

@@ -8,7 +8,7 @@ using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.Web;
-using PropertyGridBuilder;
+using static Renlerio.MPC.WebComponents.Configurator.UI.Controls.PropertyGridBuilder;
 using System;
 using System.Collections.Generic;
 using System.Linq;

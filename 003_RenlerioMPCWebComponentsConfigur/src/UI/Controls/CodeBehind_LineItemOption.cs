@@ -2,7 +2,6 @@ using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.Web;
-using PropertyGridBuilder;
 using System.Web.UI;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
@@ -116,7 +115,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             // set.
             if (this.lipg != null && this.lipg.Visible)
             {
-                lipg.Text = PropertyGridBuilder.PropertyGridBuilder.GetGridHtmlForLineItem(lipg, this.LineItemId, this.ConfigurationXml);
+                lipg.Text = PropertyGridBuilder.GetGridHtmlForLineItem(lipg, this.LineItemId, this.ConfigurationXml);
             }
 
             base.Render(writer);

@@ -1,7 +1,6 @@
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 {
     using Common;
-    using Common.Configuration;
     using Common.UI;
     using Common.UI.Components;
     using Renlerio.Common.AbstractDataTypes;

@@ -1,5 +1,4 @@
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.WebComponents.Configurator.UI.Server.Util;
 using System;
 using System.ComponentModel;
 using System.Drawing;

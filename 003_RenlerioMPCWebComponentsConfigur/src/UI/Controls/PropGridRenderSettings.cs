@@ -1,14 +1,9 @@
 using Renlerio.Common.Security;
-using Renlerio.Core.Mpc.Contracts;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.Common.UI;
-using Renlerio.MPC.Common.Formula;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.Common.State;
-using Renlerio.MPC.WebComponents.Configurator.UI.Paging;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Size = Renlerio.Core.Mpc.Contracts.Size;
 using Point = System.Drawing.Point;
 using Renlerio.MPC.Common;
 

@@ -1,13 +1,8 @@
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 {
     using Renlerio.Common.AbstractDataTypes;
-    using Renlerio.Common.Collections;
     using Renlerio.Common.Configuration.Settings;
-    using Renlerio.Common.DataTypeExtensions;
-    using Renlerio.Common.EnvironmentHandling;
-    using Renlerio.Core.Utility.Html;
     using Renlerio.Core.Utility.Xml;
-    using Renlerio.MPC.Common.RuleProcessing;
     using Renlerio.MPC.Common.UI.Components;
     using Renlerio.RegexLib;
     using System;

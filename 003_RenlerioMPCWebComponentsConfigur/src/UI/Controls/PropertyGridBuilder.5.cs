@@ -1,10 +1,8 @@
-using Renlerio.AdvancedPricing.UI;
 using Renlerio.Common.Configurator;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.WebComponents.Configurator.Controls;
-using Renlerio.MPC.WebComponents.Configurator.ModelService;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -15,15 +13,8 @@ using System.IO;
 using Renlerio.MPC.Common.Features;
 using Renlerio.Common.Web;
 using Renlerio.MPC.Common.Web;
-using Renlerio.MPC.Common.Diagnostics;
 using Renlerio.MPC.Common.UI.Components;
-using Renlerio.Common.ThirdParty;
-using Renlerio.MPC.Common.UI.Components.RenderedProperty;
 using System.IO.Compression;
-using Renlerio.MPC.Scripts;
-using Renlerio.MPC.Mechanical;
-using Renlerio.MPC.Common.Features.ModelRestore;
-using Renlerio.MPC.WebComponents.Configurator.StyleMultiplier;
 using System.Collections;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls

@@ -8,21 +8,16 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.Xml.XPath;
-    using ConditionalExtensions = Common.AbstractDataTypes.ConditionalExtensions;
+    using ConditionalExtensions = Renlerio.Common.AbstractDataTypes.ConditionalExtensions;
     using Common;
-    using Common.Configuration.Settings;
+    using Renlerio.Common.Configuration.Settings;
     using Common.StateManagement;
-    using Common.IntegrationModels.CPQ;
-    using Common.IntegrationModels.Services;
     using Common.UI;
     using Common.UI.Components;
     using Common.Web;
     using Core.Mpc.DataAccess.Identifiers;
-    using Metadata;
     using Core.Utility.Collections;
     using Core.Utility.Xml;
-    using WebContent;
-    using SharedMobileUI;
     public sealed partial class PropertyGridBuilder
     {
 		internal sealed partial class GridLayoutWriter : LayoutWriterBase

@@ -6,20 +6,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
     using System.Collections.Generic;
     using System.Web.UI.WebControls;
     using System.Xml.XPath;
-    using ConditionalExtensions = Common.AbstractDataTypes.ConditionalExtensions;
+    using ConditionalExtensions = Renlerio.Common.AbstractDataTypes.ConditionalExtensions;
     using Common;
-    using Common.Configuration.Settings;
+    using Renlerio.Common.Configuration.Settings;
     using Common.StateManagement;
-    using Common.IntegrationModels.CPQ;
-    using Common.IntegrationModels.Services;
     using Common.UI;
     using Common.Web;
     using Common.UI.Components;
     using Core.Mpc.DataAccess.Identifiers;
-    using Metadata;
-    using WebContent;
     using Core.Utility.Xml;
-    using SharedMobileUI;
     public sealed partial class PropertyGridBuilder
     {
 		internal sealed partial class PreviewLayoutWriter : LayoutWriterBase
@@ -53,7 +48,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				// properties in 3 columns gives 3 rows, leaving the last slots empty.
 				int rows = (int) Math.Ceiling((decimal) props.PreviewCount/cols);
 
-				bool helpID = Common.Configuration.Settings.ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.IncludeInPropertyGrid);
+				bool helpID = Renlerio.Common.Configuration.Settings.ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.IncludeInPropertyGrid);
 
 				FlowLayoutWriter.FlowPropertyStyleCollection layout = new FlowLayoutWriter.FlowPropertyStyleCollection(Grid.Layout.GetNavigator(), props, CatId);
 				OptionDisplayOrientation layoutDirection = Grid.PreviewOrientation;

@@ -8,12 +8,8 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.StateManagement;
-using Renlerio.MPC.DatabaseLib.DataAccessLayer;
-using Renlerio.Configurator.Utility;
 using Renlerio.MPC.Common.Controls;
-using Renlerio.MPC.WebComponents.Configurator.SessionManagement;
 using Renlerio.MPC.WebComponents.Configurator.UI.Controls;
-using Renlerio.MPC.Common.Container;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 {

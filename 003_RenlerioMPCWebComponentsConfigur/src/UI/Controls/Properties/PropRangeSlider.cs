@@ -6,7 +6,6 @@ using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
-using Renlerio.MPC.WebComponents.Configurator.Configuration;
 using Renlerio.Core.Utility;
 
 using System;
