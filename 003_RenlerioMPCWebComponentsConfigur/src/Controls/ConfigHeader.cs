@@ -8,7 +8,6 @@ using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 using System.Web;
 using System.Web.UI;
-using LogoPosition = Renlerio.Common.Configuration.Settings.LogoPosition;
 
 #endregion
 

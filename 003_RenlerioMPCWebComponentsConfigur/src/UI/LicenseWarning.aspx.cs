@@ -7,7 +7,6 @@ using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
 using Renlerio.Core.Utility;
-using static Renlerio.Core.Utility.Win32;
 using Renlerio.MPC.Common.Exceptions;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;

@@ -3,6 +3,17 @@ using System;
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 {
 	/// <summary>
+	/// Items of the layout designer's appearance menus, stored by name in the layout XML.
+	/// </summary>
+	public enum AppearanceMenuItem
+	{
+		/// <summary>
+		/// Specifies that no explicit value is set, so no style is written for it.
+		/// </summary>
+		Default
+	}
+
+	/// <summary>
 	/// Determines how label text should be cased.
 	/// </summary>
 	public enum CharacterCasing
