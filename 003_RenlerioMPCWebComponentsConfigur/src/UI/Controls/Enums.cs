@@ -104,6 +104,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// Renders both the Options and Properties at inside a grid which may specify column widths.
 		/// </summary>
 		Grid,
+		/// <summary>
+		/// Renders the Options in columns, flowing in the section's display orientation.
+		/// </summary>
+		Column,
 	}
 
 	/// <summary>
@@ -166,7 +170,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// <summary>
 		/// Specifies that group headings are hidden; the same value as Never.
 		/// </summary>
-		Hide = Never
+		Hide = Never,
+		/// <summary>
+		/// The same value as Never.
+		/// </summary>
+		None = Never
 	}
 
 	/// <summary>
@@ -209,7 +217,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		Left,
 		Right,
 		Above = 3,
-		Below
+		Below,
+		/// <summary>
+		/// Label and value share one cell spanning both columns.
+		/// </summary>
+		Merged
 	}
 
 	/// <summary>
@@ -334,6 +346,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// Renders all options flowing downwards, down each column.
 		/// </summary>
 		DownThenAcross,
+		/// <summary>
+		/// The preview grid's name for AcrossThenDown: consecutive properties fill a row across
+		/// the columns, so column 0 of three holds the 1st, 4th and 7th.
+		/// </summary>
+		VerticalThenHorz = AcrossThenDown,
 	}
 
 	/// <summary>

@@ -38,7 +38,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				if (objectLinks.Count > 0)
 				{
 					//span padding around each link
-					if (layoutType == DisplayLayoutType.Table)
+					if (layoutType == DisplayLayoutType.Grid)
 						objText.Append("<span style='margin-left:15px; margin-right:30px'>");
 
 					//iterate through the found links
@@ -83,7 +83,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 							}
 						}
 					}
-					if (layoutType == DisplayLayoutType.Table)
+					if (layoutType == DisplayLayoutType.Grid)
 						objText.Append("</span>");
 				}
 				return objText.ToString();

@@ -35,8 +35,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         {
             // "DT" gives date and time, "DO" gives date only, and any other control type gives
             // time only.
-            _mode = "DT" == propDefn.ControlType ? DateTimeMode.Full :
-                    "DO" == propDefn.ControlType ? DateTimeMode.Date : DateTimeMode.Time;
+            _mode = "DT" == propDefn.ControlType ? DateTimeMode.DateTime :
+                    "DO" == propDefn.ControlType ? DateTimeMode.DateOnly : DateTimeMode.TimeOnly;
         }
 
    	    internal override ControlType ControlType
