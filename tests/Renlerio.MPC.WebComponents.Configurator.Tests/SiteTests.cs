@@ -50,7 +50,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Contains("TOOLTIP_NONE", res.Content.ReadAsStringAsync().Result);
         }
 
-        [Fact(Skip = "Waits for the KeepAlive*Result contracts and 001's UserState to compile (issue 12)")] // W4: keep-alive is not configured (no keepAliveUrl), which the handler says
+        [Fact(Skip = "Waits for 001's UserState and WebConfiguratorContext, which Globals and KeepAlive use, to compile (issue 12)")] // W4: keep-alive is not configured (no keepAliveUrl), which the handler says
         public void KeepAliveAnswersNotConfigured()
         {
             var res = _site.Get(Handlers + "KeepAlive.ashx");
