@@ -3,6 +3,17 @@ using System;
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 {
 	/// <summary>
+	/// Items of the layout designer's appearance menus, stored by name in the layout XML.
+	/// </summary>
+	public enum AppearanceMenuItem
+	{
+		/// <summary>
+		/// Specifies that no explicit value is set, so no style is written for it.
+		/// </summary>
+		Default
+	}
+
+	/// <summary>
 	/// Determines how label text should be cased.
 	/// </summary>
 	public enum CharacterCasing
@@ -93,6 +104,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// Renders both the Options and Properties at inside a grid which may specify column widths.
 		/// </summary>
 		Grid,
+		/// <summary>
+		/// Renders the Options in columns, flowing in the section's display orientation.
+		/// </summary>
+		Column,
 	}
 
 	/// <summary>
@@ -151,7 +166,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// <summary>
 		/// Specifies that an 'Uncategorized' placeholder is displayed when there is one heading to display.
 		/// </summary>
-		SingShowUncategorized = 8
+		SingShowUncategorized = 8,
+		/// <summary>
+		/// Specifies that group headings are hidden; the same value as Never.
+		/// </summary>
+		Hide = Never,
+		/// <summary>
+		/// The same value as Never.
+		/// </summary>
+		None = Never
 	}
 
 	/// <summary>
@@ -194,7 +217,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		Left,
 		Right,
 		Above = 3,
-		Below
+		Below,
+		/// <summary>
+		/// Label and value share one cell spanning both columns.
+		/// </summary>
+		Merged
 	}
 
 	/// <summary>
@@ -248,7 +275,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// <summary>
 		/// Specifies that the model variant should be shown as an option.
 		/// </summary>
-		Inline
+		Inline,
+		/// <summary>
+		/// Specifies that the model variants are listed vertically by the variants link instead of
+		/// as options.
+		/// </summary>
+		Vertical
 	}
 
 	/// <summary>
@@ -314,6 +346,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// Renders all options flowing downwards, down each column.
 		/// </summary>
 		DownThenAcross,
+		/// <summary>
+		/// The preview grid's name for AcrossThenDown: consecutive properties fill a row across
+		/// the columns, so column 0 of three holds the 1st, 4th and 7th.
+		/// </summary>
+		VerticalThenHorz = AcrossThenDown,
 	}
 
 	/// <summary>

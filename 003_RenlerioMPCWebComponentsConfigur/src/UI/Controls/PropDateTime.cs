@@ -5,21 +5,11 @@ using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common;
-using Order = Renlerio.MPC.Common.StateManagement.Order;
 using System;
-using Renlerio.Configurator.Utility;
-using Renlerio.MPC.WebComponents.Configurator.SessionManagement;
-using Renlerio.MPC.WebComponents.Configurator.Services;
 using System.Linq;
 using System.Web;
 using System.Web.UI;
-using Renlerio.Common.UI.HtmlControls;
-using Renlerio.Core.Imaging;
-using Renlerio.MPC.Common.StateManagement.Validation;
-using Renlerio.MPC.Common.StateManagement.Namespaces;
 using Renlerio.Common.Web;
-using Renlerio.Core.Extensions;
-using Renlerio.MPC.DatabaseLib.DataAccessLayer;
 using System.Xml.XPath;
 using System.Collections.Generic;
 using Renlerio.Common;
@@ -45,8 +35,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         {
             // "DT" gives date and time, "DO" gives date only, and any other control type gives
             // time only.
-            _mode = "DT" == propDefn.ControlType ? DateTimeMode.Full :
-                    "DO" == propDefn.ControlType ? DateTimeMode.Date : DateTimeMode.Time;
+            _mode = "DT" == propDefn.ControlType ? DateTimeMode.DateTime :
+                    "DO" == propDefn.ControlType ? DateTimeMode.DateOnly : DateTimeMode.TimeOnly;
         }
 
    	    internal override ControlType ControlType
