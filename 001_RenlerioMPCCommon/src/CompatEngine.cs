@@ -459,7 +459,7 @@ namespace Renlerio.MPC.Common
         /// <summary>
         /// Gets the queue of pending UI actions, each paired with its target.
         /// </summary>
-        public Queue<(string, UIAction)> UiActionQueue { get; } = new Queue<(string, UIAction)>();
+        public Queue<(string uiControlId, UIAction action)> UiActionQueue { get; } = new Queue<(string, UIAction)>();
 
         public bool CanImportConfiguration {
             get

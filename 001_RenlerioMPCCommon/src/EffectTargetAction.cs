@@ -12,5 +12,8 @@ namespace Renlerio.MPC.Common
         Add = 1,
         Remove = 2,
         Apply = 3,
+        AddCatSel = 4,
+        DeleteCatSel = 5,
+        AddSel = Add,
     }
 }

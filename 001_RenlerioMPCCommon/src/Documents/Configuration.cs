@@ -871,7 +871,7 @@ namespace Renlerio.MPC.Common.Documents {
       w.WriteStartElement("property");
       w.WriteAttributeString("id", id);
       markWithHide(w, fps, r);
-      // A touch-indicator property gets isTzi instead of a legacy label. The two are never written
+      // A time-zone-independent property gets isTzi instead of a legacy label. The two are never written
       // together.
       if (fps.HasFlag(r, SpreadCell.Flags.TouchIndicator)) w.WriteAttributeString("isTzi", "1");
       else if (_saveLegacyConfigData && cat.IsPrintable) w.WriteAttributeString("label", cat.CategoryOptionInfo.GetProperty(id).Label);

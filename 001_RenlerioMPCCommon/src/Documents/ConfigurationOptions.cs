@@ -67,6 +67,11 @@ namespace Renlerio.MPC.Common.Documents
         CompletePendingLock = 512,
 
         /// <summary>
+        /// Writes the XML as a save does: pending locks are completed, so a locked line reads islocked="1".
+        /// </summary>
+        ReturnLockIdAsX1 = CompletePendingLock,
+
+        /// <summary>
         /// A configuration snapshot that can be restored later (for comparison, for example).
         /// </summary>
         Snapshot = GenerateRids | PreserveLockState | ExcludePropertyMappings, 

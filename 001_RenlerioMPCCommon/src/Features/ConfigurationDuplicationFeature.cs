@@ -10,6 +10,7 @@ using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.UI.PostbackPayloads;
 using Renlerio.MPC.Common.Web;
 using System.Linq;
+using Settings = Renlerio.Common.Configuration.Settings;
 
 namespace Renlerio.MPC.Common.Features;
 

@@ -122,9 +122,9 @@ namespace Renlerio.MPC.Common.Features
 
 								var saveContext = SaveContext.Update(
 									lineItemId: payload.ConfigLineId,
-									lineSeriesId: seriesId,
+									seriesId: seriesId,
 									allSeries: ConfigurationMgr.GetAllSeries(),
-									configurationXml: configurationXml
+									origConfigurationXml: configurationXml
 								);
 
 								// Without an integrator the save is treated as successful;

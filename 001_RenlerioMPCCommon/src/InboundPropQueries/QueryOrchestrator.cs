@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Settings = Renlerio.Common.Configuration.Settings;
 
 namespace Renlerio.MPC.Common.InboundPropQueries
 {
@@ -70,7 +71,7 @@ ORDER BY SeqNo, QueryID
 
 							// Queries with a missing or disabled connection, empty text, or a
 							// series/model constraint that excludes this model are dropped.
-							if (!conn.IsEmpty() && !conn.IsDisabled && !string.IsNullOrWhiteSpace(queryText) && smc.IsAllowed(model.SeriesId, model.ModelId, ""))
+							if (!conn.IsEmpty() && !conn.IsDisabled && !string.IsNullOrWhiteSpace(queryText) && smc.IsAllowed(model.SeriesId, model.ModelId))
 							{
 								var query = new InboundPropertyQuery(model, queryId, queryType, conn, queryText, columnInfo);
 								queries.Add(query);

@@ -11,6 +11,7 @@ using DynamicQueryType = Renlerio.MPC.Common.Picker.DynamicQueryType;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.RegexLib.Common.Query;
 using Renlerio.RegexLib.WebConfig;
+using Renlerio.MPC.Common.DataAccess.Impl;
 
 namespace Renlerio.MPC.Common.InboundPropQueries
 {

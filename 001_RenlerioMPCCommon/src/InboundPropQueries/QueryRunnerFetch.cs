@@ -9,6 +9,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using Settings = Renlerio.Common.Configuration.Settings;
 
 namespace Renlerio.MPC.Common.InboundPropQueries
 {

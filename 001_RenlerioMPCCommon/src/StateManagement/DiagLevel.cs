@@ -21,4 +21,18 @@ namespace Renlerio.Common.Utility
         /// <summary> Warnings are written from the first diagnostics level on. </summary>
         public const int Warning = 1;
     }
+
+    /// <summary> Diagnostics levels by amount of detail. </summary>
+    public static class DiagnosticVerbosity
+    {
+        public const int Normal = DiagLevel.Two;
+        public const int Maximum = DiagLevel.Max;
+    }
+
+    /// <summary> Diagnostics levels by severity. </summary>
+    public static class LogLevelEnum
+    {
+        /// <summary> Errors are written from the first diagnostics level on. </summary>
+        public const int Errors = DiagLevel.Min;
+    }
 }

@@ -670,8 +670,10 @@ namespace Renlerio.MPC.Common.StateManagement
             return Model.FromCache(seriesId, modelId, skipCacheTimeoutCheck, exDb);
         }
 
-        public static ModelIdentifier GetModelFromCache(SeriesIdentifier seriesId, string modelId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null)
+        public static ModelIdentifier GetModelFromCache(SeriesIdentifier seriesId, string modelId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null, bool noCache = false)
         {
+            // noCache reloads the model identifiers before the lookup.
+            if (noCache) Model.MarkForReset();
             // Reads seriesId.SeriesId, so a null SeriesIdentifier throws NullReferenceException
             // here, before any lookup.
             return Model.FromCache(seriesId.SeriesId, modelId, skipCacheTimeoutCheck, exDb);
@@ -718,8 +720,10 @@ namespace Renlerio.MPC.Common.StateManagement
             return Series.FromCache(publishSetId, seriesId, skipCacheTimeoutCheck, exDb);
         }
 
-        public static SeriesIdentifier GetSeriesFromCache(this string seriesId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null)
+        public static SeriesIdentifier GetSeriesFromCache(this string seriesId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null, bool noCache = false)
         {
+            // noCache reloads the series identifiers before the lookup.
+            if (noCache) Series.MarkForReset();
             return Series.FromCache(seriesId, skipCacheTimeoutCheck, exDb);
         }
 

@@ -51,6 +51,7 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Empty = 0,
         None = 0,
+        Undefined = 0,
         LineItem = 76,
         Material = 77,
         Assembly = 65,

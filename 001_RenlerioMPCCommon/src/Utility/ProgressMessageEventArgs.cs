@@ -14,7 +14,7 @@ namespace Renlerio.MPC.Common.Utility
         public string Message { get; }
         public bool IsVerbose { get; }
 
-        public ProgressMessageEventArgs(string message, bool verbose, int progress = UnknownProgress)
+        public ProgressMessageEventArgs(string message, bool verbose = false, int progress = UnknownProgress)
         {
             Message = message;
             IsVerbose = verbose;

@@ -18,6 +18,7 @@ namespace Renlerio.Common.Configurator
 		/// </summary>
 		Descending = 2,
 		Asc = Ascending,
-		Desc = Descending
+		Desc = Descending,
+		None = Nonsorted
 	}
 }

@@ -26,6 +26,10 @@ namespace Renlerio.Common.Configurator
 		UserDefined = 9,
 		OptionDescription = OptionDesc,
 		OptionDefault = OptionSelected,
-		Sequence = SeqNo
+		Sequence = SeqNo,
+		OptionNumber = OptionId,
+		OptionText = OptionDesc,
+		OptionExcluded = OptionState,
+		OptionOrder = SeqNo
 	}
 }

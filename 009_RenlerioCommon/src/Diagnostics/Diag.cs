@@ -20,6 +20,9 @@ namespace Renlerio.Common.Diagnostics
         /// </summary>
         int _diagnosticLevel;
 
+        /// <summary> The most detailed level, written only when the log is fully on. </summary>
+        public const int VERBOSE = 3;
+
         const LogVerbosity DefaultLogVerbosity = LogVerbosity.SimpleHeader;
 
         readonly Messaging.IMessageChannel _channel;

@@ -9,7 +9,7 @@ namespace Renlerio.Common.Security
         {
         }
 
-        public UserAccess(AccessLevel accessLevel, string reason)
+        public UserAccess(AccessLevel accessLevel, string reason = null)
         {
             Level = accessLevel;
             Reason = reason;

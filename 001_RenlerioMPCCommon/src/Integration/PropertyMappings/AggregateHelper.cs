@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.XPath;
 using Renlerio.Common.Diagnostics;
+using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
@@ -23,7 +24,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
         internal static Core.Utility.Collections.CaseInsensitiveDictionary<MappedOutboundProp> GetAggregateHeaderMappings(string hostHeaderType, string seriesId, AggregateType aggregateType)
         {
             string headerType = getHeaderType(hostHeaderType, out string integrationType);
-            var mappings = EntityMappingsUtil.LoadMappings(MappingDirectionFlags.Outbound, integrationType, seriesId, headerType, MappingKind.Header, diagLog: null);
+            var mappings = EntityMappingsUtil.LoadMappings(MappingDirectionFlags.Outbound, integrationType, seriesId, headerType, MappingKind.Header, log: null);
             var headerProps = collectHeaderMappings(mappings);
 
             // A mapping is included when the function for the requested aggregate type is set. The
@@ -43,7 +44,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
             if (seriesIdent != null && seriesIdent != SeriesIdentifier.Unspecified)
             {
                 string headerType = getHeaderType(hostHeaderType, out string integrationType);
-                var mappings = EntityMappingsUtil.LoadMappings(MappingDirectionFlags.Outbound, integrationType, seriesIdent.SeriesId, headerType, MappingKind.Header, diagLog: null);
+                var mappings = EntityMappingsUtil.LoadMappings(MappingDirectionFlags.Outbound, integrationType, seriesIdent.SeriesId, headerType, MappingKind.Header, log: null);
                 if (mappings?.Entity != null)
                 {
                     var docHeader = new XmlDocument();

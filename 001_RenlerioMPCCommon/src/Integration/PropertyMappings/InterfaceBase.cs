@@ -8,6 +8,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
     internal enum AggregateType
     {
         Line,
+        LineAggregate = Line,
         Configuration
     }
 

@@ -14,6 +14,7 @@ namespace Renlerio.Core.Utility
 		/// Use this value for Skip cases to let the next value take effect excluding a delimiter.
 		/// </summary>
 		ExcludeDelimiter = 1,
-		KeepNullEmpty = 2
+		KeepNullEmpty = 2,
+		TreatAsZeroWidthRecord = IncludeDelimiter
 	}
 }

@@ -48,7 +48,7 @@ namespace Renlerio.Common.AbstractDataTypes.DynamicInterfacing
             }
         }
         
-        public static (bool, TExpression) TrySelect<TExpression>(this ChannelExport export)
+        public static (bool success, TExpression content) TrySelect<TExpression>(this ChannelExport export)
         {
             var (success, deleg) = TrySelectDelegate<TExpression>(export);
 

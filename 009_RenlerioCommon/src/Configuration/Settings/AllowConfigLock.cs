@@ -10,6 +10,9 @@ namespace Renlerio.Common.Configuration.Settings
 		OnSave = 2,
 		Always = 3,
 		CurrentPendingLock = 4,
-		CurrentToggleable = 5
+		CurrentToggleable = 5,
+		Draft = 6,
+		None = No,
+		Lock = Yes
 	}
 }

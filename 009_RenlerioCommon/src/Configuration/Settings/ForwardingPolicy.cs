@@ -7,6 +7,7 @@ namespace Renlerio.Common.Configuration.Settings
 		/// </summary>
 		NoPolicy = 0,
 		ExactlyX = 1,
-		Any = 2
+		Any = 2,
+		Undefined = NoPolicy
 	}
 }

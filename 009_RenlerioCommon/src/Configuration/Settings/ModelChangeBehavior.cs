@@ -9,6 +9,8 @@ namespace Renlerio.Common.Configuration.Settings
 		Restart = 1,
 		Preserve = 2,
 		Prompt = 3,
-		Disallow = 4
+		Disallow = 4,
+		IgnoreIfPossible = 5,
+		NotSet = Default
 	}
 }

@@ -6,6 +6,10 @@ namespace Renlerio.Common.Configuration.Settings
 		/// Always is 0, the default when unset.
 		/// </summary>
 		Always = 0,
-		OnDemand = 1
+		OnDemand = 1,
+		Any = Always,
+		ExpLines = OnDemand,
+		Indicated = OnDemand,
+		WhenPolicyItemsPresent = OnDemand
 	}
 }

@@ -108,6 +108,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
     /// </summary>
     public enum PropertyDataType
     {
+        None = -1,
         Text,
         Number,
         Boolean,

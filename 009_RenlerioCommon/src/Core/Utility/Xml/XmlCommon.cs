@@ -129,8 +129,18 @@ namespace Renlerio.Core.Utility.Xml
             return sb.ToString();
         }
 
-        /// <summary> Sets the attribute on an element node, adding it when missing. </summary>
-        public static void SetAttributeValue(XmlNode node, string name, string value)
+        /// <summary> The attribute of an element node, or null when it is missing. </summary>
+        public static string GetAttributeValue(this XmlNode node, string name) => node?.Attributes?[name]?.Value;
+
+        /// <summary> The attribute of an element node converted to T, or the default when it is missing or does not convert. </summary>
+        public static T GetAttributeValue<T>(this XmlNode node, string name, T defaultValue)
+        {
+            string value = node.GetAttributeValue(name);
+            return value == null ? defaultValue : convert(value, defaultValue);
+        }
+
+        /// <summary> Sets the attribute on an element node, adding it when missing; returns the node, so calls chain. </summary>
+        public static XmlNode SetAttributeValue(this XmlNode node, string name, string value)
         {
             var attr = node.Attributes[name];
             if (attr == null)
@@ -139,6 +149,7 @@ namespace Renlerio.Core.Utility.Xml
                 node.Attributes.Append(attr);
             }
             attr.Value = value;
+            return node;
         }
 
         /// <summary> Escapes the five XML special characters (&amp; &lt; &gt; &quot; &apos;). </summary>
