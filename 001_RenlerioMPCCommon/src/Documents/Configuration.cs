@@ -155,7 +155,7 @@ namespace Renlerio.MPC.Common.Documents {
       return value;
     }
 
-    public static XPathNavigator GetLineItemNav(string configXml, int lineItemId, bool useOrdinal) {
+    public static XPathNavigator GetLineItemNav(string configXml, int lineItemId, bool useOrdinal = false) {
       // A negative id means no line, so null is returned without parsing.
       if (string.IsNullOrWhiteSpace(configXml) || lineItemId < 0) {
         return null;

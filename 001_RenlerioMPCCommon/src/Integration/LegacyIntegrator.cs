@@ -41,10 +41,11 @@ namespace Renlerio.MPC.Common.Integration
         /// Casts the wrapped integrator rather than this adapter, so workers come from the legacy
         /// object.
         /// </summary>
-        public override T GetWorkerOfType<T>(bool throwOnConversionFailure = false)
+        public override T GetWorkerOfType<T>(bool throwOnConversionFailure = false, bool defaultWhenNoWorker = true)
         {
             var result = _integrator as T;
-            if (throwOnConversionFailure && result == null)
+            // Without defaultWhenNoWorker a missing worker throws instead of giving null.
+            if ((throwOnConversionFailure || !defaultWhenNoWorker) && result == null)
                 throw new InvalidOperationException(string.Format("Failed to get worker of type {0} from instance of {1}.", typeof(T), GetType()));
 
             return result;

@@ -75,7 +75,7 @@ namespace Renlerio.MPC.Common.Integration
             LoadedSetMetadata = configurationSetMetadata;
         }
 
-        public static FullXmlLoadResult Success(WebIntegratorContext integratorContext, string configurationXml)
+        public static FullXmlLoadResult Success(WebIntegratorContext integratorContext, string configurationXml = null)
         {
             return new FullXmlLoadResult(true, integratorContext, configurationXml, null);
         }

@@ -64,10 +64,11 @@ namespace Renlerio.MPC.Common.Integration
         /// </summary>
         public HashSet<WebIntegratorFeature> Features => _features ?? (_features = new HashSet<WebIntegratorFeature>());
 
-        public virtual T GetWorkerOfType<T>(bool throwOnConversionFailure = false) where T : class
+        public virtual T GetWorkerOfType<T>(bool throwOnConversionFailure = false, bool defaultWhenNoWorker = true) where T : class
         {
             T result = this as T;
-            if (throwOnConversionFailure && result == null)
+            // Without defaultWhenNoWorker a missing worker throws instead of giving null.
+            if ((throwOnConversionFailure || !defaultWhenNoWorker) && result == null)
                 throw new InvalidOperationException(string.Format("Failed to get worker of type {0} from instance of {1}.", typeof(T), GetType()));
 
             return result;

@@ -390,7 +390,7 @@ namespace Renlerio.MPC.Common.Integration
                     return configuration;
                 }
 
-                var lineItemNav = Configuration.GetLineItemNav(configuration, saveContext.LineItemId);
+                var lineItemNav = Documents.Configuration.GetLineItemNav(configuration, saveContext.LineItemId);
                 var extData = ext.GetExtensionData(lineItemNav, saveContext, out cancel);
                 if (!cancel && extData != null)
                 {

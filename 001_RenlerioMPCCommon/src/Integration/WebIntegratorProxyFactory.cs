@@ -71,7 +71,7 @@ namespace Renlerio.MPC.Common.Integration
                     if (null != integratorType)
                     {
                         // Check for static property 'DefaultTheme'
-                        var defaultTheme = integratorType.GetProperty(nameof(WebIntegratorBase.DefaultTheme), BindingFlags.Public | BindingFlags.Static);
+                        var defaultTheme = integratorType.GetProperty("DefaultTheme", BindingFlags.Public | BindingFlags.Static);
                         if (null != defaultTheme)
                         {
                             theme = (string)defaultTheme.GetValue(null, null);
@@ -210,7 +210,7 @@ namespace Renlerio.MPC.Common.Integration
 
             // Check for static Integrator 'ExtensionType' property
             var extensionTypeField = integratorType.GetProperty(
-                nameof(WebIntegratorBase.ExtensionType),
+                "ExtensionType",
                 BindingFlags.Public | BindingFlags.Static
             );
             if (null != extensionTypeField)
@@ -499,8 +499,8 @@ namespace Renlerio.MPC.Common.Integration
                 proxy: wrapIntegrator(integrator),
                 saveContext: saveContext,
                 reloadIntegratorContext: reloadIntegratorContext,
-                configurationSet: new ConfigurationSet(fullConfigurationXml: fullConfigurationXml, fullSync: false),
-                configurationEntry: new ConfigurationSetItemXml(logicalName: null, configurationXml: configurationXml), 
+                configurationSet: new ConfigurationSet(rawConfiguration: fullConfigurationXml, autoConvert: false),
+                configurationEntry: new ConfigurationSetItemXml(owner: null, configuration: configurationXml), 
                 configurationXml: fullConfigurationXml
             );
 

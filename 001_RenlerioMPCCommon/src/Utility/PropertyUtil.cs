@@ -84,7 +84,7 @@ namespace Renlerio.MPC.Common.Utility
                 }
                 else if ((engine?.UserState ?? UserState.Get(true)).ConfigContext.TryGetContextVariable(propId, out var x))
                 {
-                    return x.value;
+                    return x.Value;
                 }
                 else
                 {
@@ -108,7 +108,7 @@ namespace Renlerio.MPC.Common.Utility
 
             if (userState.ConfigContext.TryGetContextVariable(propId, out var configVar))
             {
-                return configVar.value;
+                return configVar.Value;
             }
             else if (Enum.TryParse(propId, true, out SystemProperty configProp))
             {
@@ -136,7 +136,7 @@ namespace Renlerio.MPC.Common.Utility
                     case SystemProperty.renleriourl:
                         return Common.Integration.WebPath.GetRenlerioUrl();
                     case SystemProperty.isuserinteractive:
-                        return userState.InitSettings.InteractionMode == WebLib.ExpertConfigWeb.InteractionMode.User ? bool.TrueString : bool.FalseString;
+                        return userState.InitSettings.InteractionMode == WebConfiguratorInteractionMode.Standard ? bool.TrueString : bool.FalseString;
                 }
             }
 

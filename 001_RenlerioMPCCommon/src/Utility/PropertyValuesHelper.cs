@@ -152,7 +152,7 @@ namespace Renlerio.MPC.Common.Utility
                 }
                 else if (engine.UserState.ConfigContext.TryGetContextVariable(propId, out var x))
                 {
-                    return wrapInQuotes ? "\"" + x.value + "\"" : x.value;
+                    return wrapInQuotes ? "\"" + x.Value + "\"" : x.Value;
                 }
                 else return sortPropValue;
             }

@@ -4,6 +4,7 @@ using Renlerio.Core.Network;
 using System;
 using System.Net;
 using Renlerio.MPC.Common.TargetSite;
+using Renlerio.Common.Network;
 
 namespace Renlerio.MPC.Common.Utility
 {

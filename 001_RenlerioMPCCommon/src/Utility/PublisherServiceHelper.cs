@@ -10,6 +10,7 @@ using System.ServiceModel;
 using System.Net;
 using System.Web;
 using Renlerio.Common.Configuration.Settings;
+using Renlerio.Common.Network;
 
 namespace Renlerio.MPC.Common.Utility
 {

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using PropertyDataType = Renlerio.MPC.Common.Integration.PropertyMappings.Objects.PropertyDataType;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings
 {
@@ -120,7 +121,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
 
             using (new DiagTiming(DiagLog, getDiagMessageInfo($"Loading inbound property mappings.")))
             {
-                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadInboundPropByEntitySql(false)))
+                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadInboundPropByEntitySql(false, includePubSet: false, includeEnvFilter: true, isOleDb: false)))
                 {
                     if (_databaseCredentials != null)
                         cmd.Credentials = _databaseCredentials;
@@ -204,7 +205,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
             using (new DiagTiming(DiagLog, getDiagMessageInfo($"Loading inbound property related entity mappings.")))
             {
 
-                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadInboundRelationshipByIdSql(true)))
+                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadInboundRelationshipByIdSql(true, includePubSet: false, isAccessDb: false, isOleDb: false)))
                 {
                     if (_databaseCredentials != null)
                         cmd.Credentials = _databaseCredentials;
@@ -266,7 +267,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
             List<MappedRelationshipKeyModel> resultList = new List<MappedRelationshipKeyModel>();
             using (new DiagTiming(DiagLog, getDiagMessageInfo($"Loading relationship keys. MappedEntity: {mappedEntityID}")))
             {
-                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadInboundRelationKeyByEntitySql(false)))
+                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadInboundRelationKeyByEntitySql(false, isOleDb: false)))
                 {
                     if (_databaseCredentials != null)
                         cmd.Credentials = _databaseCredentials;
@@ -465,7 +466,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
 
             using (new DiagTiming(DiagLog, getDiagMessageInfo($"Loading reference entity mappings." + $" MappedEntity: {entityId}")))
             {
-                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadOutboundPropSql(true, seriesFilter)))
+                using (var cmd = new DataCommand(MappingsSqlProvider.GetLoadOutboundPropSql(true, seriesFilter, includeEnvFilter: true)))
                 {
                     if (_databaseCredentials != null)
                         cmd.Credentials = _databaseCredentials;
@@ -554,7 +555,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
             var resultList = new List<EntityMappingsInfo>();
             using (new DiagTiming(diagLog, $"Getting EntityMappingsInfos for IntegrationType: {integrationId} and Series: {seriesIdent}"))
             {
-                using (var cmd = new DataCommand(MappingsSqlProvider.GetEntityMappingsInfosSql()))
+                using (var cmd = new DataCommand(MappingsSqlProvider.GetEntityMappingsInfosSql(isAccessDb: false, isOleDb: false)))
                 {
                     if (databaseCredentials != null)
                         cmd.Credentials = databaseCredentials;

@@ -5,6 +5,7 @@ using Renlerio.Core.Utility.Xml;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
 using static Renlerio.MPC.Common.StateManagement.UserState;
 using JetBrains.Annotations;
+using UserState = Renlerio.MPC.Common.StateManagement.UserState;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings
 {

@@ -125,7 +125,16 @@ namespace Renlerio.Common.Configuration.DesignCenter
 		PriceBookId,
 
 		[XmlEnum("doNotShowRuntimeOnlyMessage")]
-		DoNotShowRuntimeOnlyMessage
+		DoNotShowRuntimeOnlyMessage,
+
+		[XmlEnum("renlerioLicenseKey")]
+		RenlerioLicenseKey,
+
+		[XmlEnum("renlerioLicenseSerial")]
+		RenlerioLicenseSerial,
+
+		[XmlEnum("crmOptions")]
+		CrmOptions
 	}
 
 	/// <summary>
@@ -158,6 +167,9 @@ namespace Renlerio.Common.Configuration.DesignCenter
 		RulePanel,
 
 		[XmlEnum("messagePrompts")]
-		MessagePrompts
+		MessagePrompts,
+
+		[XmlEnum("miscellaneous")]
+		Miscellaneous
 	}
 }

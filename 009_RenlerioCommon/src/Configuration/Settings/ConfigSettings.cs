@@ -744,6 +744,14 @@ namespace Renlerio.Common.Configuration.Settings
         {
             public WebConfiguratorSettings WebConfigurator { get; internal set; }
 
+            public PublisherSettings Publisher { get; internal set; }
+
+            public class PublisherSettings : IConfigSettingsImpl
+            {
+                /// <summary> Empty when the URL is built from the current request. </summary>
+                public string PublisherServiceUrl { get; internal set; }
+            }
+
             public class WebConfiguratorSettings : IConfigSettingsImpl
             {
                 public bool Enabled { get; internal set; }

@@ -2233,6 +2233,7 @@ namespace Renlerio.Common.Configuration.Settings {
             #region Constants
 
             private const string SECTION_WEBCONFIGURATOR = "webConfigurator";
+            private const string SECTION_PUBLISHER = "publisher";
 
             #endregion Constants
 
@@ -2241,6 +2242,7 @@ namespace Renlerio.Common.Configuration.Settings {
             public SiteSettings.ServicesSettings CreateSettings(bool factorOverrides) {
                 return new SiteSettings.ServicesSettings {
                     WebConfigurator = WebConfigurator.CreateSettings(factorOverrides),
+                    Publisher = Publisher.CreateSettings(factorOverrides),
                 };
             }
 
@@ -2251,6 +2253,10 @@ namespace Renlerio.Common.Configuration.Settings {
             [ConfigurationProperty(SECTION_WEBCONFIGURATOR, IsRequired = false)]
             [SettingsEditorInfo("Web Configurator", "Settings that pertain to the Web Configurator Service.")]
             public WebConfiguratorElement WebConfigurator { get { return (WebConfiguratorElement)base[SECTION_WEBCONFIGURATOR]; } set { base[SECTION_WEBCONFIGURATOR] = value; } }
+
+            [ConfigurationProperty(SECTION_PUBLISHER, IsRequired = false)]
+            [SettingsEditorInfo("Publisher", "Settings that pertain to the Publisher Service.")]
+            public PublisherElement Publisher { get { return (PublisherElement)base[SECTION_PUBLISHER]; } set { base[SECTION_PUBLISHER] = value; } }
 
             #endregion Properties
 
@@ -2306,6 +2312,26 @@ namespace Renlerio.Common.Configuration.Settings {
 
                 #endregion Properties
 
+            }
+
+            /// <summary>
+            /// Publisher service settings, copied as configured.
+            /// </summary>
+            public sealed class PublisherElement : ConfigurationElement, IConfigSettings<SiteSettings.ServicesSettings.PublisherSettings> {
+
+                private const string SETTING_PUBLISHERSERVICEURL = "publisherServiceUrl";
+
+                public const string DefaultPublisherServiceUrl = "";
+
+                public SiteSettings.ServicesSettings.PublisherSettings CreateSettings(bool factorOverrides) {
+                    return new SiteSettings.ServicesSettings.PublisherSettings {
+                        PublisherServiceUrl = PublisherServiceUrl,
+                    };
+                }
+
+                [ConfigurationProperty(SETTING_PUBLISHERSERVICEURL, DefaultValue = DefaultPublisherServiceUrl, IsRequired = false)]
+                [SettingsEditorInfo("Publisher Service URL", "The URL of the Publisher Service; when empty, it is built from the site's own address.")]
+                public string PublisherServiceUrl { get { return (string)base[SETTING_PUBLISHERSERVICEURL]; } set { base[SETTING_PUBLISHERSERVICEURL] = value; } }
             }
 
             #endregion Nested Elements

@@ -112,7 +112,7 @@ namespace Renlerio.Core.Utility.Diagnostics
         /// <typeparam name="T">Type of the specified object, which must derived from Enum.</typeparam>
         /// <param name="obj">An enum value.</param>
         /// <returns>A string containing diagnostic information about the enum value.</returns>       
-        public static string EnumInfo<T>(T obj)
+        public static string EnumInfo<T>(this T obj)
         {
             // Enums get the name plus the numeric value. Any other T falls back to the plain
             // ObjectInfo form.
@@ -132,6 +132,14 @@ namespace Renlerio.Core.Utility.Diagnostics
             {
                 return ObjectInfo(obj);
             }
+        }
+
+        /// <summary>
+        /// Returns the type name and the number written in the invariant culture, e.g. '(Int32) 1200'.
+        /// </summary>
+        public static string NumberInfo<T>(this T number) where T : struct, IFormattable
+        {
+            return string.Format("({0}) {1}", typeof(T).Name, number.ToString(null, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
