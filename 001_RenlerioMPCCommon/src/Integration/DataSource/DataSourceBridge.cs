@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using eCon.Base;
-using eCon.DataSource;
 using Renlerio.DataSource.Client;
 
 namespace Renlerio.MPC.Common.Integration.DataSource

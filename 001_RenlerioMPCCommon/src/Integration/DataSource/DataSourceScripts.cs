@@ -13,6 +13,7 @@ namespace Renlerio.MPC.Common.Integration.DataSource
     public enum ListTransformType
     {
         RuntimeList,
-        RuntimeCategory
+        RuntimeCategory,
+        JavaScript
     }
 }

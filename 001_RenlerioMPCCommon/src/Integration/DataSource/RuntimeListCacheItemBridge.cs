@@ -7,6 +7,7 @@ using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
+using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.Common.Integration.DataSource
 {

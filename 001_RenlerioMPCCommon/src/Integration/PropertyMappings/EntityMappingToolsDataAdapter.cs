@@ -12,6 +12,7 @@ using Renlerio.Core.Mpc.DataAccess.OleDb;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
 using Renlerio.MPC.Common.StateManagement;
+using PropertyDataType = Renlerio.MPC.Common.Integration.PropertyMappings.Objects.PropertyDataType;
 
 namespace Renlerio.MPC.Common.Integration.PropertyMappings
 {

@@ -1412,7 +1412,7 @@ COMMIT TRANSACTION";
                                                                   MappingKind mappingKind,
                                                                   int direction,
                                                                   string idAttr,
-                                                                  Guid? parentEntityId) 
+                                                                  Guid? parentEntityId = null) 
         {
             OleDbCommand cmd;
 
