@@ -5,6 +5,7 @@ using System.Threading;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using System.Web;
+using eCon.Base.Utility;
 
 namespace Renlerio.MPC.Common.Integration
 {
