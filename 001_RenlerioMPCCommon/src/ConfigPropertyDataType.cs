@@ -16,6 +16,10 @@ namespace Renlerio.MPC.Common
         /// </summary>
         All = -1,
         String = Text,
+        YesNo = Boolean,
+        /// <summary>No filter on the data type (the table designer's names for All).</summary>
+        Any = All,
+        NotSet = All,
         Unknown = None
     }
 }

@@ -928,9 +928,9 @@ namespace Renlerio.TableDesigner.Support {
 
     #region Languages
 
-    public List<LanguageInfo> LoadLanguages(bool enabledOnly) {
+    public List<LanguageInfo> LoadLanguages(bool enabledOnly = false, bool onlyUseActive = false) {
       return _provider.LoadLanguages()
-        .Where(l => !enabledOnly || l.IsEnabled)
+        .Where(l => !(enabledOnly || onlyUseActive) || l.IsEnabled)
         .OrderBy(l => l.LangId)
         .ToList();
     }

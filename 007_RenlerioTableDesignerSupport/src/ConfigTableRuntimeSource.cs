@@ -12,7 +12,7 @@ namespace Renlerio.TableDesigner.Support.Model
         /// Adds the FormulaIdPrefix to the name unless it is already there. For example, "Rates"
         /// becomes "RuntimeListFormula_Rates". A null or empty name becomes an empty string.
         /// </summary>
-        public ConfigTableRuntimeSource(string formulaName, string formulaText, string queryText, FormulaType formulaType)
+        public ConfigTableRuntimeSource(string formulaName, string formulaText, string queryText = null, FormulaType formulaType = FormulaType.Text)
             : base(ConfigTableSourceType.RuntimeFormula, 
                    ConfigTableSourceRefreshType.RuntimeEvaluated, 
                    string.IsNullOrEmpty(formulaName) ? string.Empty : (!formulaName.StartsWith(FormulaIdPrefix) ? (FormulaIdPrefix + formulaName) : formulaName))

@@ -47,6 +47,7 @@ namespace Microsoft.Office.Interop.Access.Dao
     public interface TableDefs : IEnumerable
     {
         TableDef this[object Item] { get; }
+        void Delete(string Name);
     }
 
     public interface TableDef

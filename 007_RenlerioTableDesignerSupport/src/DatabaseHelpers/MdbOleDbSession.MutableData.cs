@@ -521,7 +521,7 @@ namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 		public void WriteDataTableToView(ConfigTableBase tableInfo, DataTable data)
 		{
 			var tableName = tableInfo.InternalViewName;
-			var sql = MdbSqlGenerator.GetSQL_SelectViewAll(tableName, orderByColumnNames: null);
+			var sql = MdbSqlGenerator.GetSQL_SelectViewAll(tableName, unquotedOrderByColumns: null);
 			using (var cmd = this.CreateCommand(sql))
 			using (var dataAdapter = new OleDbDataAdapter(cmd))
 			{

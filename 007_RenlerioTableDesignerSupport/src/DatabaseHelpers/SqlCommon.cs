@@ -7,6 +7,7 @@ using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 {

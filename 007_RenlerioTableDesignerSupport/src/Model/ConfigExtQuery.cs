@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Model {
     /// <summary>

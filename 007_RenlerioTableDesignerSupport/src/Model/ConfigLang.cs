@@ -5,6 +5,7 @@ using Renlerio.Core.Mpc.DataAccess.Schema;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.TableDesigner.Support.PriceList;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Model
 {

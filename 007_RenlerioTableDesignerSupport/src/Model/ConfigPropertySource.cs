@@ -2,6 +2,7 @@ using System;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.MPC.Common;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.Model
 {

@@ -10,7 +10,7 @@ namespace Renlerio.TableDesigner.Support.Model
         public const string RuntimeType = "Q";
 
         public ConfigQueryFormulaSource(
-            string formulaName, string formulaText, string queryText, FormulaType formulaType)
+            string formulaName, string formulaText, string queryText = null, FormulaType formulaType = FormulaType.Text)
             : base(
             ConfigTableSourceType.QueryFormula,
             ConfigTableSourceRefreshType.RuntimeEvaluated,

@@ -41,6 +41,14 @@ namespace Renlerio.TableDesigner.Support.Model
             return new ConfigTableColumnDef(tableType, name, dataType, true, isIndex, isReadOnly, isPrimaryKey, width, false);
         }
 
+        /// <summary>A column still to be added to the given table, decorated as that table decorates its columns.</summary>
+        internal static ConfigTableColumnDef GetForNew(DesignableTableBase table, string name, ConfigDataType dataType)
+        {
+            var columnDef = GetForNew(table.TableType, name, dataType);
+            table.PostDecorateColumnDef(columnDef);
+            return columnDef;
+        }
+
         public ConfigTableType TableType { get; private set; }
 
         public string Name { get { return _name.CurrentValue; } set { _name.CurrentValue = value; } }

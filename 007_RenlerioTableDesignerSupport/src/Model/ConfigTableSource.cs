@@ -12,7 +12,7 @@ namespace Renlerio.TableDesigner.Support.Model
 
         public ConfigTableSourceType Type { get; private set; }
         public ConfigTableSourceRefreshType RefreshType { get; private set; }
-        public string Text { get; private set; }
+        public string Text { get; set; }
 
         public ConfigTableSource(ConfigTableSourceType type, ConfigTableSourceRefreshType refreshType, string text = null)
         {

@@ -4,6 +4,7 @@ using System.Linq;
 
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Utility;
 using Renlerio.TableDesigner.Support.Exceptions;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.PriceList.Model;

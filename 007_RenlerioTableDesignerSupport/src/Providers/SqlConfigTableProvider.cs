@@ -2225,7 +2225,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                         var found = (int)command.ExecuteScalar();
                         if (found != 0)
                         {
-                            throw new Common.UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
+                            throw new UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
                         }
                     }
 
@@ -2331,7 +2331,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                         var found = (int)command.ExecuteScalar();
                         if (found != 0)
                         {
-                            throw new Common.UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
+                            throw new UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
                         }
                     }
                     using (OleDbCommand command = SqlGenerator.GetCommand_RenameMaster(connection, table, newId))
@@ -2416,7 +2416,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                         var found = (int)command.ExecuteScalar();
                         if (found != 0)
                         {
-                            throw new Common.UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
+                            throw new UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
                         }
                     }
 
@@ -2496,7 +2496,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                         var found = (int)command.ExecuteScalar();
                         if (found != 0)
                         {
-                            throw new Common.UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
+                            throw new UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
                         }
                     }
                     using (OleDbCommand command = SqlGenerator.GetCommand_RenameMaster(connection, table, newRuntimeListId))
@@ -2532,7 +2532,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                         var found = (int)command.ExecuteScalar();
                         if (found != 0)
                         {
-                            throw new Common.UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
+                            throw new UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
                         }
                     }
 
@@ -2571,7 +2571,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                         var found = (int)command.ExecuteScalar();
                         if (found != 0)
                         {
-                            throw new Common.UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
+                            throw new UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
                         }
                     }
 
@@ -2607,7 +2607,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                         var found = (int)command.ExecuteScalar();
                         if (found != 0)
                         {
-                            throw new Common.UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
+                            throw new UserNotifyException("A " + table.TableType.ToString().ToLowerInvariant() + " with that name already exists.");
                         }
                     }
                     using (var command = SqlGenerator.GetCommand_RenameMaster(connection, table, newExtQueryId))
@@ -2776,7 +2776,7 @@ namespace Renlerio.TableDesigner.Support.Providers
         /// </summary>
         /// <param name="list">The list involved in the update.</param>
         /// <param name="listValueChanges">The id changes for list values in the list.</param>
-        internal override void UpdateListDependencyValues(ConfigurationModel.ConfigList list, IEnumerable<Common.Utility.Pair<string>> listValueChanges)
+        internal override void UpdateListDependencyValues(ConfigurationModel.ConfigList list, IEnumerable<Pair<string>> listValueChanges)
         {
             using (OleDbConnection connection = new OleDbConnection(this.ConnectionString))
             {

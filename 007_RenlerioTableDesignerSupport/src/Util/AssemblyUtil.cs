@@ -11,12 +11,12 @@ namespace Renlerio.TableDesigner.Support.Util
 	[DebuggerDisplay("{FullName}")]
 	public sealed class RemoteAssembly : DotNetAssemblyAppDomainWorkerBase
 	{
-		public string FullName => Assembly.FullName;
+		public string FullName => PluginAssembly.FullName;
 		public List<RemoteTypeInfo> GetTypes()
 		{
 			// Only public classes that expose at least one method passing includeMethod are
 			// listed, so types with nothing callable never reach the designer.
-			return Assembly.GetTypes().Where(includeType).Select(t => new RemoteTypeInfo(t)).ToList();
+			return PluginAssembly.GetTypes().Where(includeType).Select(t => new RemoteTypeInfo(t)).ToList();
 		}
 		public List<RemoteMethodInfo> GetMethodsForType(string fullTypeName)
 		{
@@ -124,7 +124,7 @@ namespace Renlerio.TableDesigner.Support.Util
 		{
 			// Type.GetType only finds types in mscorlib or by assembly-qualified name, so the
 			// inspected assembly is tried second.
-			return Type.GetType(fullTypeName) ?? Assembly.GetType(fullTypeName);
+			return Type.GetType(fullTypeName) ?? PluginAssembly.GetType(fullTypeName);
 		}
 		
 		/// <summary>

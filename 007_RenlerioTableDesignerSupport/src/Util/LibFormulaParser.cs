@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Renlerio.Common.Xml;
+using Renlerio.Core.Utility.Xml;
 using Renlerio.TableDesigner.Support.Model;
 
 namespace Renlerio.TableDesigner.Support.Util

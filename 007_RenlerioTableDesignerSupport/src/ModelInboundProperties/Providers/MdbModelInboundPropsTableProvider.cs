@@ -10,6 +10,7 @@ using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.ModelInboundProperties.Providers
 {

@@ -9,6 +9,7 @@ using Renlerio.DesignCenter.Common.Data;
 using Renlerio.TableDesigner.Support.DatabaseHelpers;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Model;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.ModelInboundProperties.Providers
 {

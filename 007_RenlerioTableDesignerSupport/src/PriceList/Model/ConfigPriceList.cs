@@ -10,7 +10,8 @@ namespace Renlerio.TableDesigner.Support.PriceList.Model
     public class ConfigPriceList : IEditableTable, ITreeViewTable
     {
         public int PublishSetID { get; set; }
-        public int PriceListID { get; set; }
+        /// <summary>Null until the price list has been inserted and given its id.</summary>
+        public int? PriceListID { get; set; }
         public string Name { get; set; }
         /// <summary>The id of the matching price list in the host (ERP/CRM) system.</summary>
         public string HostPriceListID { get; set; }
@@ -29,6 +30,11 @@ namespace Renlerio.TableDesigner.Support.PriceList.Model
         public string Id { get { return Name; } }
 
         public bool IsPriceList { get { return true; } }
+
+        /// <summary>The price list that prices every product (id 0, as in the configurator's PriceListInfo).</summary>
+        public bool IsAllProducts { get { return PriceListID == AllProductsPriceListId; } }
+
+        private const int AllProductsPriceListId = 0;
 
         public string TableDisplayName { get { return Name; } }
 

@@ -13,6 +13,7 @@ using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.PriceList.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.TableDesigner.Support.PriceList.Providers
 {

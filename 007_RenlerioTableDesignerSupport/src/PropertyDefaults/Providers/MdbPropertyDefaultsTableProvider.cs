@@ -110,7 +110,7 @@ namespace Renlerio.TableDesigner.Support.PropertyDefaults.Providers
 			string currentUser = Common.Identity.IdentityUtil.GetCurrentUserName();
 			// The user name is cut to its first 50 characters; an empty or null name is stored as
 			// NULL.
-			cmd.Parameters.AddWithValue("@modifiedBy", !string.IsNullOrEmpty(currentUser) ? Common.Utility.StringExt.Left(currentUser, 50) : (object)DBNull.Value);
+			cmd.Parameters.AddWithValue("@modifiedBy", !string.IsNullOrEmpty(currentUser) ? Core.Utility.StringExt.Left(currentUser, 50) : (object)DBNull.Value);
 			cmd.Parameters.AddWithValue("@modifiedOn", DbUtil.ParameterizeDateTime(DateTime.Now, false));
 			// Derived from the raw initial value, so "[x]" gives true even though the value itself
 			// is stored as given.

@@ -14,6 +14,10 @@ namespace Renlerio.Core.Utility
 		/// Use this value for Skip cases to let the next value take effect excluding a delimiter.
 		/// </summary>
 		ExcludeDelimiter = 1,
-		KeepNullEmpty = 2
+		KeepNullEmpty = 2,
+
+		/// <summary>The names other callers use: Include for IncludeDelimiter, KeepAsIs for KeepNullEmpty.</summary>
+		Include = IncludeDelimiter,
+		KeepAsIs = KeepNullEmpty
 	}
 }

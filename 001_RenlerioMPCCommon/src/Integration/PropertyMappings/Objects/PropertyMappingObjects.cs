@@ -112,7 +112,8 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
         Number,
         Boolean,
         [Description("Number (Date)")]
-        DateTime
+        DateTime,
+        String = Text
     }
 
     public interface IInboundMappings
