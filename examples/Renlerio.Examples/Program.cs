@@ -16,6 +16,7 @@ namespace Renlerio.Examples
             { "imaging", ImagingExample.Run },
             { "mpc", MpcExample.Run },
             { "winapps", WinAppsExample.Run },
+            { "tabledesigner", TableDesignerExample.Run },
         };
 
         public static int Main(string[] args)

@@ -13,6 +13,23 @@ namespace Renlerio.TableDesigner.Support.Tests
     {
         private static readonly Guid Cn = new Guid("4f8c6a2e-1b2d-4c3e-9f00-0123456789ab");
 
+        // T2: a library (plug-in method) query formula parsed into connection, method, parameters and output XML.
+        [Fact]
+        public void T2_LibQueryFormulaParses()
+        {
+            var parser = new LibFormulaParser();
+            Assert.True(parser.Parse("=QueryLibVolatile(\"" + Cn + "\", \"Acme.Pricing\", \"GetRate\", 1, \"code:System.String\", [Finish.Code], \"&lt;out name=&quot;(result)&quot; /&gt;\", 0, -1)"));
+
+            Assert.True(parser.IsVolatile);
+            Assert.Equal(Cn, parser.ConnectionId);
+            Assert.Equal("Acme.Pricing", parser.FullTypeName);
+            Assert.Equal("GetRate", parser.MethodName);
+            Assert.Equal("[Finish.Code]", parser.ParameterSourceValues.Single().Value);
+            Assert.Equal("<out name=\"(result)\" />", parser.OutputParamXml);
+            Assert.Equal("-1", parser.ErrorValue);
+            Assert.False(new LibFormulaParser().Parse("=QuerySQL(\"" + Cn + "\", \"SELECT 1\", 0, 0, 0)"));
+        }
+
         // T2: a query formula is built from its parts and parsed back into them.
         [Fact]
         public void T2_SqlQueryFormulaRoundTrips()

@@ -8,6 +8,7 @@ using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Providers;
 using Renlerio.TableDesigner.Support.PropertyDefaults.Providers;
+using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.TableDesigner.Support.Util;
 using Xunit;
 
@@ -131,6 +132,38 @@ namespace Renlerio.TableDesigner.Support.Tests
             Assert.NotNull(metadata.GetColumnMetadata("Colour"));
             Assert.Null(metadata.GetColumnMetadata("Size"));
             Assert.Equal(new[] { "Colour" }, metadata.EnumIndexes.Single().KeyColumns);
+        }
+
+        // T1: a new list's table: SeqNo, the value column (its index) and a detail column, as valid T-SQL.
+        [Fact]
+        public void T1_ListTableDdl()
+        {
+            var list = ConfigList.GetForCreation(null, "Colors", ConfigTableSource.None, ConfigDataType.Text, "Color", ListDependencyBehavior.AutoSelect, null);
+            var columns = list.GetInitialColumnDefs();
+            columns.Add(ConfigTableColumnDef.GetForNew(list, "Hex", ConfigDataType.Text));
+
+            Assert.Equal(new[] { SpecialColumnFlags.ListSeqNo, SpecialColumnFlags.ListValue, SpecialColumnFlags.ListDetail }, columns.Select(c => c.SpecialColumn).ToArray());
+            string ddl = SqlGenerator.CreateTable(list.Id, "[dbo]", "listt0007_Colors", true, false, columns);
+            Assert.Contains("[SeqNo] int NOT NULL, ", ddl);
+            Assert.Contains("[Color] nvarchar(255) NOT NULL, ", ddl);
+            Assert.Contains("([Color])", ddl);
+            Assert.Empty(parseErrors(ddl));
+            Assert.Empty(parseErrors(SqlGenerator.CreateView("[dbo]", "listt0007_Colors", "listv0007_Colors", columns)));
+        }
+
+        // T3: a list derived from a lookup reads the lookup's table (named in its stored settings); its view is its own.
+        [Fact]
+        public void T3_DerivedListNamesTheLookupItReads()
+        {
+            var derived = new DerivedList(null, "Finishes", "Finish", ConfigDataType.Text, new LookupSettings { LookupName = "Rates" },
+                ConfigTableSourceType.LookupTable, ListDependencyBehavior.AutoSelect, null, null);
+
+            Assert.Equal(ConfigTableSourceRefreshType.DerivedList, derived.Source.RefreshType);
+            Assert.Equal("Rates", derived.SourceLookupId);
+            Assert.Equal("lookt0007_Rates", ConfigTableProviderBase.BuildDerivedListInternalTableName(derived, "0007"));
+            Assert.Equal("listv0007_Finishes", ConfigTableProviderBase.BuildDerivedListInternalTableName(derived, "0007", forView: true));
+            Assert.Equal("Finishes", ConfigTableProviderBase.StripInternalNamePrefix("listv0007_Finishes"));
+            Assert.True(derived.IsReadOnly);
         }
 
         [Fact]

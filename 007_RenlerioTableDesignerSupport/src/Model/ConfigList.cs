@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using Renlerio.Core.Utility;
 using Renlerio.TableDesigner.Support.PriceList;
 
 namespace Renlerio.TableDesigner.Support.Model
@@ -77,8 +78,6 @@ namespace Renlerio.TableDesigner.Support.Model
         public ListDependencyBehavior Behavior { get; internal set; }
 
         public string ColumnMappings { get; set; }
-
-        public bool IsDependent { get { return DependsOn != null && DependsOn.SpecifierType != ConfigPropertySpecType.None; } }
 
         public virtual string TableDisplayName { get { return _listNameLeftPadding + Id; } }
 
@@ -184,6 +183,12 @@ namespace Renlerio.TableDesigner.Support.Model
             TableAdapter.SetListDependency(this, newDependsOn, newDepDetails, behavior);
             DependsOn = newDependsOn;
             Behavior = behavior;
+        }
+
+        /// <summary>Carries renamed list values (old, new) into the stored dependency details.</summary>
+        public void UpdateDependencyValues(IEnumerable<Pair<string>> listValueChanges)
+        {
+            TableAdapter.UpdateListDependencyValues(this, listValueChanges);
         }
     }
 }

@@ -48,12 +48,7 @@ namespace Renlerio.TableDesigner.Support.Model
         /// <summary>The lookup a lookup-derived list reads from; null for other sources.</summary>
         public string SourceLookupId
         {
-            get { return IsDerivedFromLookup() ? LookupSettings.Deserialize(Source.Text).LookupName : null; }
-        }
-
-        public bool IsDerivedFromLookup()
-        {
-            return Source.Type == ConfigTableSourceType.LookupTable;
+            get { return Source.Type == ConfigTableSourceType.LookupTable ? LookupSettings.Deserialize(Source.Text).LookupName : null; }
         }
 
         /// <summary>The view selects SeqNo and the value column; a derived list has no detail columns.</summary>

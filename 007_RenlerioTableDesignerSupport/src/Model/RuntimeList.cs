@@ -39,8 +39,6 @@ namespace Renlerio.TableDesigner.Support.Model
             return list;
         }
 
-        public ConfigTableRuntimeSource RuntimeSource { get { return Source as ConfigTableRuntimeSource; } }
-
         internal override List<ConfigTableColumnDef> GetInitialColumnDefs()
         {
             return new List<ConfigTableColumnDef>();
