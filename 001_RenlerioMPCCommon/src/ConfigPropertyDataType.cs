@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace Renlerio.MPC.Common
 {
@@ -16,10 +17,9 @@ namespace Renlerio.MPC.Common
         /// </summary>
         All = -1,
         String = Text,
-        YesNo = Boolean,
         /// <summary>No filter on the data type (the table designer's names for All).</summary>
-        Any = All,
-        NotSet = All,
+        [XmlEnum("All")] Any = All,
+        [XmlEnum("All")] NotSet = All,
         Unknown = None
     }
 }

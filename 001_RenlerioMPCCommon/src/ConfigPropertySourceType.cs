@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace Renlerio.MPC.Common
 {
@@ -25,21 +26,22 @@ namespace Renlerio.MPC.Common
         BuiltIn = Constant | Formula | Input | List | Lookup | Match | Range | Field | Query | System,
         Special_Mpc = 0x0400,
         Special_Context = 0x0800,
-        Context = Special_Context,
+        [XmlEnum("Special_Context")] Context = Special_Context,
 
         /// <summary>
         /// The table designer's names for a property's stored source: a list value, a formula
-        /// (scalar, or text wrapped over lines), and the empty system/context sources.
+        /// (scalar, or text wrapped over lines), and the empty system/context sources. The aliases
+        /// keep the stored text (ToStringValue) of the members they stand for.
         /// </summary>
-        List_Value = List,
-        Formula_Scalar = Formula,
+        [XmlEnum("List")] List_Value = List,
+        [XmlEnum("Formula")] Formula_Scalar = Formula,
         Formula_LineWrap = Formula | 0x1000,
-        System_EmptyValue = System,
-        Context_EmptyValue = Special_Context,
+        [XmlEnum("System")] System_EmptyValue = System,
+        [XmlEnum("Special_Context")] Context_EmptyValue = Special_Context,
 
         All = -1,
         /// <summary>No filter on the source (the table designer's names for All).</summary>
-        Any = All,
-        NotSet = All
+        [XmlEnum("All")] Any = All,
+        [XmlEnum("All")] NotSet = All
     }
 }

@@ -1044,7 +1044,7 @@ namespace Renlerio.TableDesigner.Support {
 
       bool allowN = filter.DataType.HasFlag(ConfigPropertyDataType.Number);
       bool allowT = filter.DataType.HasFlag(ConfigPropertyDataType.Text);
-      bool allowB = filter.DataType.HasFlag(ConfigPropertyDataType.YesNo);
+      bool allowB = filter.DataType.HasFlag(ConfigPropertyDataType.Boolean);
 
       // The yield order sets the sequence numbers. Inserting or moving an entry renumbers every
       // property that comes after it.

@@ -73,11 +73,11 @@ namespace Renlerio.TableDesigner.Support.Util
 		{
 			// Flagged items that are auto-mapped, used as a default, routed to a picker or set to
 			// a non-String picker type are kept, so user settings survive a rebuild.
-			foreach (var param in _items.Where(p => p.Flagged && p.DefaultFor == null && !p.IsAutoMap && !p.IsPicker && p.PickerDataType == PropertyDataType.String))
+			foreach (var param in _items.Where(p => p.Flagged && p.DefaultFor == null && !p.IsAutoMap && !p.IsPicker && p.PickerDataType == PropertyDataType.Text))
 			{
 				param.PropertyChanged -= param_PropertyChanged;
 			}
-			_items.RemoveWhere(p => p.Flagged && p.DefaultFor == null && !p.IsAutoMap && !p.IsPicker && p.PickerDataType == PropertyDataType.String);
+			_items.RemoveWhere(p => p.Flagged && p.DefaultFor == null && !p.IsAutoMap && !p.IsPicker && p.PickerDataType == PropertyDataType.Text);
 		}
 
 		/// <summary>

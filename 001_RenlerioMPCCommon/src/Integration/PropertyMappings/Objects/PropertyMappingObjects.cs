@@ -112,8 +112,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
         Number,
         Boolean,
         [Description("Number (Date)")]
-        DateTime,
-        String = Text
+        DateTime
     }
 
     public interface IInboundMappings
