@@ -588,7 +588,7 @@ namespace Renlerio.TableDesigner.Support.Providers
             {
                 // it's a list
                 ConfigurationModel.ConfigList list = table as ConfigurationModel.ConfigList;
-                ConfigurationModel.ConfigList newList = ConfigurationModel.ConfigList.GetForCreation(this.GetTableAdapter(), newName, table.Source, list.SoftValueType, list.ValueColumnName, list.Behavior, table.Notes);
+                ConfigurationModel.ConfigList newList = ConfigurationModel.ConfigList.GetForCreation(this.GetTableAdapter(), newName, table.Source, list.SoftValueType, list.ValueColumnName, list.Behavior, list.ColumnMappings, table.Notes);
                 CreateList(newList, table.GetColumnDefs());
 
                 if (copyData) { CopyData(table, newName); }
