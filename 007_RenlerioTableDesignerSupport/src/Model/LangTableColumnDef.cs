@@ -9,10 +9,7 @@ namespace Renlerio.TableDesigner.Support.Model
         private LangTableColumnDef(ConfigTableType tableType, LanguageInfo language, ConfigDataType dataType)
             : base(tableType, language.LangId, dataType, false, false, false, false, null, false)
         {
-            Language = language;
         }
-
-        public LanguageInfo Language { get; private set; }
 
         internal static LangTableColumnDef GetForExistingLanguageColumn(ConfigLang langTable, LanguageInfo language, ConfigDataType dataType)
         {
