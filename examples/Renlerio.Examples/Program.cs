@@ -17,6 +17,7 @@ namespace Renlerio.Examples
             { "mpc", MpcExample.Run },
             { "winapps", WinAppsExample.Run },
             { "netsuite", NetSuiteExample.Run },
+            { "tabledesigner", TableDesignerExample.Run },
         };
 
         public static int Main(string[] args)

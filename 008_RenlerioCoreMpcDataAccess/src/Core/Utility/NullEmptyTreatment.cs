@@ -20,6 +20,10 @@ namespace Renlerio.Core.Utility
 		/// </summary>
 		ExcludeDelimiter = 1,
 		KeepNullEmpty = 2,
-		TreatAsZeroWidthRecord = IncludeDelimiter
+		TreatAsZeroWidthRecord = IncludeDelimiter,
+
+		/// <summary>The names other callers use: Include for IncludeDelimiter, KeepAsIs for KeepNullEmpty.</summary>
+		Include = IncludeDelimiter,
+		KeepAsIs = KeepNullEmpty
 	}
 }
