@@ -8,6 +8,8 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.WinApps.Common.Utility;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

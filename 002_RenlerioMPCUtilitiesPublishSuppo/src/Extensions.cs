@@ -7,6 +7,7 @@ using Renlerio.MPC.Common.Integration.MSNav;
 using Renlerio.MPC.Common.Integration.Salesforce;
 using Renlerio.MPC.WinApps.Common.Services;
 using Renlerio.TableDesigner.Support.Model;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {
@@ -14,7 +15,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
     /// These convert service integration results into the identifier types each CRM or ERP
     /// connector expects.
     /// </summary>
-    internal static class Extensions
+    internal static partial class Extensions
     {
         internal static CrmConfiguratorIdentifier ToCrmIdentifier(this GetIntegrationInfoResults integrationInfo)
         {
@@ -90,24 +91,6 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             // A PublishResult means the operation has already finished, so the queue position is
             // 0.
             return new PublisherServiceOperationStatus { QueuePosition = 0 };
-        }
-
-        /// <summary>
-        /// Returns defaultValue for null, empty or non-numeric input, and for values outside the
-        /// Int32 range. It never throws.
-        /// </summary>
-        public static int SafeParse(this string s, Int32 defaultValue)
-        {
-            Int32 i;
-            if (!Int32.TryParse(s, out i)) return defaultValue;
-            return i;
-        }
-        
-        public static string PublisherDisplayTableType(this ConfigTableType tableType)
-        {
-            // Only Lookup gets a friendly name. Other types use their enum name, and
-            // PublishConstants builds archive prefixes from this text.
-            return tableType == ConfigTableType.Lookup ? "Lookup Table" : tableType.ToString();
         }
     }
 }

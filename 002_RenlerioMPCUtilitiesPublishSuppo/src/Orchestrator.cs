@@ -600,7 +600,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
         /// sequence-numbered name. When that folder does not exist nothing is copied and the method
         /// still returns true.
         /// </summary>
-        private bool pushArchive(string archiveFileName, string rootRenlerioPath, Renlerio.Common.PublishSetIdentifier pubSetId, PublishInclude includeOptions)
+        private bool pushArchive(string archiveFileName, string rootRenlerioPath, PublishSetIdentifier pubSetId, PublishInclude includeOptions)
         {
             bool success = true;
             string fileName = Path.GetFileName(archiveFileName);

@@ -8,11 +8,11 @@ using Renlerio.Common.Xml;
 using Renlerio.Common.DataAccess;
 using System.Data;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
-using Renlerio.Common.Collections;
 using Renlerio.Common.IO;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -200,12 +200,12 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             if (!File.Exists(manifestFilePath))
             { throw new InvalidOperationException("Unable to load the specified publish manifest: " + manifestFilePath); }
 
-            var nav = Renlerio.Common.Xml.XmlCommon.GetNavigatorFromFile(manifestFilePath);
+            var nav = Renlerio.Core.Utility.Xml.XmlCommon.GetNavigatorFromFile(manifestFilePath);
             // Missing manifest attributes fall back to defaults: an empty GUID, the name
             // "INVALID", and a null version.
-            var pubSetGuid = Renlerio.Common.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/@publishSetGuid", Guid.Empty);
-            var pubSetName = Renlerio.Common.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/@publishSetName", "INVALID");
-            var targetDbVersion = Renlerio.Common.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/@targetDbVersion", (string)null);
+            var pubSetGuid = Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/@publishSetGuid", Guid.Empty);
+            var pubSetName = Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/@publishSetName", "INVALID");
+            var targetDbVersion = Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/@targetDbVersion", (string)null);
             // Non-service targets reserve a set ID on the target database at this point.
             // Constructing this context therefore writes to the target.
             this.TargetInfo = targetSite.UsesPublisherService
@@ -215,7 +215,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             // Staging happens in place in the source folder, with no new subdirectory.
             this.RootStagingFolder = sourceData.SourcePath;
 
-            var includeSeriesSpec = Renlerio.Common.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/seriesList/@spec", (string)null);
+            var includeSeriesSpec = Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "//publishManifest/seriesList/@spec", (string)null);
             this._seriesIdList = SeriesIdList.Create(includeSeriesSpec);
             _excludePublishOptions = excludePublishOptions ?? new ExcludePublishOptions();
             _selectivePublishOptions = selectivePublishOptions ?? new SelectivePublishOptions();

@@ -3,6 +3,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support {
     /// Kind of event a publisher reports while it runs.
     /// </summary>
     public enum PublishEventType {
+        Undefined = -1,
         Detail,
         Phase,
         ItemProgress,

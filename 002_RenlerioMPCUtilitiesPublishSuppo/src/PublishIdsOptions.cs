@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -9,6 +9,9 @@ using Renlerio.Common;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Xml;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Xml;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

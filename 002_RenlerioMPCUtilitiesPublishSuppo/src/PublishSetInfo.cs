@@ -5,6 +5,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Services;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -5,6 +5,7 @@ using System.Security.Principal;
 using System.Text;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

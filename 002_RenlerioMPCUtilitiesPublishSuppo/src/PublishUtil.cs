@@ -13,6 +13,7 @@ using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.Common.Xml;
 using Renlerio.RegexLib.Common;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

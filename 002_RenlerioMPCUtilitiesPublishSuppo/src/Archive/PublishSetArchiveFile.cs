@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using Renlerio.Common.Archive;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Archive {
     /// <summary>

@@ -30,7 +30,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.IdLists
 
 		public static ListLookupIdList Create(string idList)
 		{
-			if (Renlerio.Common.Utility.StringExt.AreEqual(idList, "ALL"))
+			if (Renlerio.Core.Utility.StringExt.AreEqual(idList, "ALL"))
 			{
 				return AllIds;
 			}

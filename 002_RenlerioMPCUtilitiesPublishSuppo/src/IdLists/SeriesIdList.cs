@@ -3,6 +3,7 @@ using Renlerio.Common.Utility;
 using System;
 using System.Collections.Generic;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.IdLists {
     public sealed class SeriesIdList : PublisherIdListBase {
@@ -65,7 +66,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.IdLists {
             }
         }
 
-        internal override string CreateSqlInClause() {
+        internal string CreateSqlInClause() {
             return CreateSqlInClause("SeriesID");
         }
     }

@@ -113,15 +113,15 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                         int stepsMax = manifest.ImageCompositionFileCount;
                         foreach (string destFolder in GetTargetPublishFolders())
                         {
-                            List<Renlerio.Common.PublishSetIdentifier> pubSetIds = null;
+                            List<Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier> pubSetIds = null;
                             if (Context.TargetInfo != null)
                             {
-                                pubSetIds = new List<Renlerio.Common.PublishSetIdentifier>() { Context.TargetInfo.Ident };
+                                pubSetIds = new List<Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier>() { Context.TargetInfo.Ident };
                             }
                             else
                             {
                                 var publishedSetIds = Context.GetPublishedSetIds();
-                                if (publishedSetIds != null) pubSetIds = new List<Renlerio.Common.PublishSetIdentifier>(publishedSetIds);
+                                if (publishedSetIds != null) pubSetIds = new List<Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier>(publishedSetIds);
                             }
 
                             if (pubSetIds == null)
@@ -174,10 +174,10 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                         var dataConnectionInfo = staginContext.TargetSite.GetDataConnectionInfo();
 
                         var pubsetids = staginContext.TargetInfo != null
-                            ? new List<Renlerio.Common.PublishSetIdentifier>() { staginContext.TargetInfo.Ident }
+                            ? new List<Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier>() { staginContext.TargetInfo.Ident }
                             : PublishContextBase.GetPublishedSets(dataConnectionInfo);
 
-                        foreach (Renlerio.Common.PublishSetIdentifier pubSetIdent in pubsetids)
+                        foreach (Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier pubSetIdent in pubsetids)
                         {
                             if (!updateCacheFiles(pubSetIdent))
                             {
@@ -470,7 +470,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
             return pubManifest;
         }
 
-        private bool updateCacheFiles(Renlerio.Common.PublishSetIdentifier pubSetIdent)
+        private bool updateCacheFiles(Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier pubSetIdent)
         {
             if (!Notify("Updating cache dependencies.", "Cache dependency")) return false;
 
@@ -490,7 +490,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
             return true;
         }
 
-        private IEnumerable<string> getPubSetCacheDepFilenames(Renlerio.Common.PublishSetIdentifier pubSetIdent)
+        private IEnumerable<string> getPubSetCacheDepFilenames(Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier pubSetIdent)
         {
             var destFilename = string.Format("{0}-cache.config", pubSetIdent.PublishSetGuid);
             return GetTargetPublishFolders("config").Select(path => Path.Combine(path, destFilename));

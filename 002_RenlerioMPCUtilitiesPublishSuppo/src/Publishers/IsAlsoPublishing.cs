@@ -1,9 +1,10 @@
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers {
     /// <summary>
-    /// Two-valued flag used in place of a bool.
+    /// Flag used in place of a bool; Table asks for the tables alone to be unpublished.
     /// </summary>
     internal enum IsAlsoPublishing {
         No,
-        Yes
+        Yes,
+        Table
     }
 }

@@ -6,7 +6,6 @@ using System.IO;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.IO;
-using Renlerio.MPC.Data;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 {
@@ -384,7 +383,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                         goto Cancelled;
 
                     if( Directory.Exists( destPath ) ) {
-                        foreach( Renlerio.Common.PublishSetIdentifier id in Context.GetPublishedSetIds() )
+                        foreach( Renlerio.Core.Mpc.DataAccess.Identifiers.PublishSetIdentifier id in Context.GetPublishedSetIds() )
                             DirectoryExt.DeleteFiles( destPath, id.PublishSetGuid + TemplateFileSpec, false );
 
                         // The count is taken after the per-set deletions. Example: 3 Global files

@@ -14,6 +14,8 @@ namespace Renlerio.Common.Archive
 		/// </summary>
 		CurrentUser = 1,
 		/// <summary> Written by the system: no author is recorded, as for <see cref="Anonymous"/>. </summary>
-		System = Anonymous
+		System = Anonymous,
+		/// <summary> Written by a publish: the user running it is recorded, as for <see cref="CurrentUser"/>. </summary>
+		Publish = 2
 	}
 }

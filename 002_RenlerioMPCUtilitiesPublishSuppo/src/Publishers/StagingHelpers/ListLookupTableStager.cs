@@ -8,12 +8,11 @@ using System.Linq;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.TableDesigner.Support;
-using Renlerio.TableDesigner.Support.Helpers;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
-using Renlerio.MPC.Utilities.Publish.Support.ExtensionMethods;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
 using Renlerio.Core.Mpc.DataAccess;
+using FieldData = Renlerio.Core.Mpc.DataAccess.FieldData;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

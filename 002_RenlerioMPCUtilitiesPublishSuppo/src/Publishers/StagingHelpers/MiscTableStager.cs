@@ -7,6 +7,7 @@ using System.Linq;
 
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

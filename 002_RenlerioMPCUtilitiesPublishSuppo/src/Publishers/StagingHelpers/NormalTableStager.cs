@@ -6,6 +6,7 @@ using System.IO;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
+using FieldData = Renlerio.Core.Mpc.DataAccess.FieldData;
 using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers

@@ -10,6 +10,7 @@ using Renlerio.TableDesigner.Support.PriceList;
 using Renlerio.TableDesigner.Support.PriceList.Providers;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Mpc.DataAccess;
+using FieldData = Renlerio.Core.Mpc.DataAccess.FieldData;
 using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers

@@ -8,11 +8,11 @@ using System.Linq;
 using System.Text;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
-using Renlerio.MPC.Utilities.Publish.Support.Publishers.Selective;
 using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Mpc.DataAccess;
+using FieldData = Renlerio.Core.Mpc.DataAccess.FieldData;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

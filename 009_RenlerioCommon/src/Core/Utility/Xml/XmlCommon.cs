@@ -72,7 +72,7 @@ namespace Renlerio.Core.Utility.Xml
             return value == null ? defaultValue : convert(value, defaultValue);
         }
 
-        private static T convert<T>(string text, T defaultValue)
+        internal static T convert<T>(string text, T defaultValue)
         {
             Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
             text = text.Trim();
@@ -198,7 +198,7 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> Appends an element with the given name (and text, when it is not null). </summary>
-        public static XmlElement AppendSimpleNode(XmlNode parent, string name, string value = null)
+        public static XmlElement AppendSimpleNode(this XmlNode parent, string name, string value = null)
         {
             XmlDocument doc = parent as XmlDocument ?? parent.OwnerDocument;
             XmlElement node = (XmlElement)parent.AppendChild(doc.CreateElement(name));
@@ -206,11 +206,24 @@ namespace Renlerio.Core.Utility.Xml
             return node;
         }
 
-        public static XmlAttribute AppendAttribute(XmlNode node, string name, string value)
+        public static XmlAttribute AppendAttribute(this XmlNode node, string name, string value)
         {
             XmlAttribute attr = node.OwnerDocument.CreateAttribute(name);
             attr.Value = value;
             return node.Attributes.Append(attr);
+        }
+
+        /// <summary> The value of the node's attribute, or null when it has none of that name. </summary>
+        public static string GetAttributeValue(this XmlNode node, string name)
+        {
+            return node?.Attributes?[name]?.Value;
+        }
+
+        /// <summary> The node's attribute converted to T as GetNodeValue does; a missing attribute, or text that does not convert, gives the default. </summary>
+        public static T GetAttributeValue<T>(this XmlNode node, string name, T defaultValue)
+        {
+            string value = GetAttributeValue(node, name);
+            return value == null ? defaultValue : XmlCommon.convert(value, defaultValue);
         }
 
         public static bool NodeExists(this XmlNode node, string xpath)
