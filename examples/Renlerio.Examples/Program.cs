@@ -16,6 +16,7 @@ namespace Renlerio.Examples
             { "imaging", ImagingExample.Run },
             { "mpc", MpcExample.Run },
             { "winapps", WinAppsExample.Run },
+            { "publish", PublishExample.Run },
         };
 
         public static int Main(string[] args)
