@@ -1,5 +1,6 @@
 using Renlerio.Common.IO;
 using System.Collections.Generic;
+using System.Linq;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common;
@@ -20,14 +21,12 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             { this.TargetInfo = CreatePublishSetServiceTargetInfo(sourceData.PublishSetGuid, null, "06.00.0000");  }
             else
             {
-                // PublishSetIdentifier(Guid) is built while DataContext points at the target
-                // database. Clear then resets DataContext before anything else runs.
-                DataContext.Current = DataContext.InitFromConnectionString(targetSite.CopyDatabaseCredentials().GetConnectionString());
-                var pubSetId = new PublishSetIdentifier(sourceData.PublishSetGuid);
-                DataContext.Clear();
+                // The set is looked up by its GUID on the target database; a GUID with no row
+                // there gives set ID -1 and the name INVALID.
+                var pubSetId = GetPublishedSets(targetSite.GetDataConnectionInfo()).FirstOrDefault(p => p.PublishSetGuid == sourceData.PublishSetGuid)
+                               ?? new PublishSetIdentifier(PublishSetIdentifier.UnspecifiedId, sourceData.PublishSetGuid, PublishSetIdentifier.InvalidName);
 
                 this.TargetInfo = new PublishSetTargetInfo(pubSetId, "08.00.0038");
-                DataContext.Clear();
             }
 
             this.RootStagingFolder = dirProv.CreateSubDirectory(sourceData.PublishSetGuid.ToString());

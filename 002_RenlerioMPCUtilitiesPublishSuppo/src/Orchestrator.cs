@@ -18,6 +18,7 @@ using Renlerio.MPC.WinApps.Common.Services;
 using Renlerio.MPC.WinApps.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {

@@ -98,6 +98,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         Integer = Int,
         Int32 = Int,
         Boolean = Bit,
-        Text = VarChar
+        Text = VarChar,
+        Guid = UniqueIdentifier
     }
 }

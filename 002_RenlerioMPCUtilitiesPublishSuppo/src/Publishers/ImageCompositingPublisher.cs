@@ -145,7 +145,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                                     }
                                 }
 
-                                foreach (var fileInfo in manifest.EnumImageCompositionFiles())
+                                foreach (PublishManifestFileInfo fileInfo in manifest.EnumImageCompositionFiles())
                                 {
                                     // copy file
                                     index++;
@@ -170,7 +170,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                         }
 
                     SuccessfulReturn:
-                        var staginContext = (Context.StagedContext)Context;
+                        var staginContext = (StagedContext)Context;
                         var dataConnectionInfo = staginContext.TargetSite.GetDataConnectionInfo();
 
                         var pubsetids = staginContext.TargetInfo != null

@@ -12,6 +12,9 @@ using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.Utility;
 
 using Renlerio.TableDesigner.Support.Model;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 {
@@ -555,7 +558,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
          foreach (PublishManifestFileInfo file in pageSections)
          {
             string  tplFile = Path.Combine(tplParentFolder, file.Name);
-            string[]  images = PublishUtil.GetImagesInTemplate(tplFile);
+            List<string>  images = PublishUtil.GetImagesInTemplate(tplFile);
             foreach (string img in images)
                checkAddFileImage(files_PubSet, img);
          }
@@ -564,7 +567,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
          foreach (PublishManifestFileInfo file in globalFileList.FileList)
          {
             string tplFile = Path.Combine(tplParentFolder, file.Name);
-            string[] images = PublishUtil.GetImagesInTemplate(tplFile);
+            List<string> images = PublishUtil.GetImagesInTemplate(tplFile);
             foreach (string img in images)
                checkAddFileImage(files_Global, img);
          }

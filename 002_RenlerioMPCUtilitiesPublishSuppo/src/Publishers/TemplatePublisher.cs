@@ -6,6 +6,7 @@ using System.IO;
 using Renlerio.Common;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.IO;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 {

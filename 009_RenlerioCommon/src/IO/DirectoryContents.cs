@@ -13,6 +13,8 @@ namespace Renlerio.Common.IO
 		/// <summary>Directory contents.</summary>
 		Directories = 0x2,
 		/// <summary>All contents. </summary>
-		All = Files | Directories
+		All = Files | Directories,
+		/// <summary>The files alone, leaving subfolders; the same as <see cref="Files"/>.</summary>
+		FilesOnly = Files
 	}
 }

@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using System.IO;
 
 using Renlerio.Common.DataAccess;
+using Renlerio.Core.Mpc.DataAccess;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

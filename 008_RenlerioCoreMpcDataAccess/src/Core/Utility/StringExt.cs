@@ -281,6 +281,12 @@ namespace Renlerio.Core.Utility
             return source.Substring(prefixIndex + prefixLength, suffixIndex - (prefixIndex + prefixLength));
         }
 
+        /// <summary> string.Format with this string as the format, e.g. "to {0}".FormatWith(path). </summary>
+        public static string FormatWith(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
         public static string Left(this string source, int length)
         {
             if (source.Length > length)

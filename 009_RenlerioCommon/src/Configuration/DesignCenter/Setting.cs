@@ -125,7 +125,27 @@ namespace Renlerio.Common.Configuration.DesignCenter
 		PriceBookId,
 
 		[XmlEnum("doNotShowRuntimeOnlyMessage")]
-		DoNotShowRuntimeOnlyMessage
+		DoNotShowRuntimeOnlyMessage,
+
+		// The names the publish settings use for the General section's keys above; each carries
+		// its key's XmlEnum string, so both names read and write the same entry.
+		[XmlEnum("batchSize")]
+		General_PublishBatchSize = BatchSize,
+
+		[XmlEnum("defaultBatchSize")]
+		General_PublishBatchSizeDefault = DefaultBatchSize,
+
+		[XmlEnum("emailFrom")]
+		General_EmailFrom = EmailFrom,
+
+		[XmlEnum("emailTo")]
+		General_EmailTo = EmailTo,
+
+		[XmlEnum("smtpPort")]
+		General_EmailSmtpPort = SmtpPort,
+
+		[XmlEnum("smtpServer")]
+		General_EmailSmtpServer = SmtpServer
 	}
 
 	/// <summary>
