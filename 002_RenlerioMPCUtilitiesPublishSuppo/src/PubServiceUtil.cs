@@ -18,6 +18,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
     using Renlerio.MPC.WinApps.Common.Services;
     using Renlerio.MPC.Utilities.Publish.Support;
     using Renlerio.MPC.WinApps.Common.Utility;
+    using Renlerio.MPC.Common.Utility;
 
     public static class PubServiceUtil
     {

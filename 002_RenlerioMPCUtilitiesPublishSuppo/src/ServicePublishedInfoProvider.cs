@@ -1,5 +1,6 @@
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.WinApps.Common.Utility;
+using Renlerio.MPC.Common.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {
