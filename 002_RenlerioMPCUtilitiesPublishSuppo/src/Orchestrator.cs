@@ -18,6 +18,7 @@ using Renlerio.MPC.WinApps.Common.Services;
 using Renlerio.MPC.WinApps.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.MPC.Utilities.Publish.Support
 {
@@ -600,7 +601,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
         /// sequence-numbered name. When that folder does not exist nothing is copied and the method
         /// still returns true.
         /// </summary>
-        private bool pushArchive(string archiveFileName, string rootRenlerioPath, Renlerio.Common.PublishSetIdentifier pubSetId, PublishInclude includeOptions)
+        private bool pushArchive(string archiveFileName, string rootRenlerioPath, PublishSetIdentifier pubSetId, PublishInclude includeOptions)
         {
             bool success = true;
             string fileName = Path.GetFileName(archiveFileName);

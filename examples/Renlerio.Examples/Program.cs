@@ -18,6 +18,7 @@ namespace Renlerio.Examples
             { "winapps", WinAppsExample.Run },
             { "netsuite", NetSuiteExample.Run },
             { "tabledesigner", TableDesignerExample.Run },
+            { "publish", PublishExample.Run },
         };
 
         public static int Main(string[] args)
