@@ -14,5 +14,10 @@ namespace Renlerio.MPC.Common
         ///     Selection from modern mode.
         /// </summary>
         Popup = 1,
+
+        /// <summary>
+        ///     Selection from either mode.
+        /// </summary>
+        Either = 2,
     }
 }

@@ -767,7 +767,7 @@ namespace Renlerio.MPC.Common
         internal RecursiveRuleTracker RuleTracker => CategoryOptionInfo?.RuleTracker;
 
 
-        public IEnumerable<IUserRule> EnumRules(RuleSetRef rules = null, bool includeInvalid = false) => CategoryOptionInfo.EnumRules(rules, includeInvalid);
+        public IEnumerable<IUserRule> EnumRules(RuleSetRef rules = null, bool includeInvalid = false, bool includeFlags = false) => CategoryOptionInfo.EnumRules(rules, includeInvalid).Where(r => includeFlags || !r.IsRuleFlag);
 
 
         public IEnumerable<UserRule> EnumLastRunRules(int historyIndex) => CategoryOptionInfo.EnumLastRunRules(historyIndex);
@@ -884,7 +884,7 @@ namespace Renlerio.MPC.Common
                 return _savedConfigurationXml;
             }
 
-            internal set
+            set
             {
                 _savedConfigurationXml = value;
                 propagateConfigXml(value);

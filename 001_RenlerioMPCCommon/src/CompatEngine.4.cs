@@ -574,12 +574,13 @@ namespace Renlerio.MPC.Common
             }
         }
 
-        public void DeleteFromConfig([NotNull] Selection sel, bool suppressRecalc = false) {
+        public void DeleteFromConfig([NotNull] Selection sel, bool suppressRecalc = false, bool deleteFromOL = false) {
             bool suppressRecalcDefault = _suppressRecalc;
             try {
                 _suppressRecalc = suppressRecalc;
                 IUserOption userOption = sel.Option;
-                string clientId = sel.ClientId;
+                // At option level (deleteFromOL) no key is passed, so every selection of the option goes.
+                string clientId = deleteFromOL ? null : sel.ClientId;
                 userOption.DeleteFromConfig(clientId);
             }
             finally {

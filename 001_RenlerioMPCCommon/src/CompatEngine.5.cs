@@ -658,7 +658,7 @@ namespace Renlerio.MPC.Common
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Built this way for speed.")]
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", MessageId = "System.Exception", Justification = "recovery from failures during fix goK.")]
         private void fixCompatibilityErrorsImpl(bool force, DelayRecalcContext delayRecalcContext, bool checkIsBaseModel, 
-            List<string> catIdsToFix = null, bool excludeCats = true)
+            List<string> catIdsToFix = null, bool excludeCats = true, bool autofixOnly = false)
         {
             System.Diagnostics.Debug.Assert(LoadComplete, @"FixCompatibilityErrors called before configuration fully loaded.");
 
@@ -699,7 +699,7 @@ namespace Renlerio.MPC.Common
                 bool evalReqByRuleOnly = !IsAtRuntime && !IsNewConfiguration;
                 // Only empty, non-meta, non-runtime categories are filled; AddToConfig with null
                 // picks the option itself and may return null, in which case no message is added.
-                foreach (UserCategory cat in enumCategories(catIdsToFix, excludeCats).Where(cat => !cat.IsMetaCategory && cat.SelCount == 0 && !cat.IsRuntimeCategory && shouldAutoFixRequiredCategory(cat, evalReqByRuleOnly)))
+                foreach (UserCategory cat in enumCategories(catIdsToFix, excludeCats).Where(cat => !cat.IsMetaCategory && cat.SelCount == 0 && !cat.IsRuntimeCategory && shouldAutoFixRequiredCategory(cat, evalReqByRuleOnly, autofixOnly)))
                 {
                     var sel = cat.AddToConfig(null, delayRecalcContext);
                     if (sel != null)

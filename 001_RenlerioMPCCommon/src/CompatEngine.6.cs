@@ -42,7 +42,7 @@ namespace Renlerio.MPC.Common
 				: CategoryOptionInfo.EnumRuleCategories();
 		}
 
-		public void FixCompatibilityErrors(bool force = false, DelayRecalcContext delayRecalcContext = null, List<string> catIdsToFix = null,bool excudeCats=true)
+		public void FixCompatibilityErrors(bool force = false, DelayRecalcContext delayRecalcContext = null, List<string> catIdsToFix = null,bool excudeCats=true, bool autofixOnly = false)
 		{
 			// A recalc context is created only when batching is off. In that case FinalRecalc runs
 			// in finally even if fixing throws.
@@ -51,7 +51,7 @@ namespace Renlerio.MPC.Common
 
 			try
 			{
-				fixCompatibilityErrorsImpl(force, delayRecalcContext, true, catIdsToFix, excudeCats);
+				fixCompatibilityErrorsImpl(force, delayRecalcContext, true, catIdsToFix, excudeCats, autofixOnly);
 			}
 			finally
 			{
@@ -59,7 +59,7 @@ namespace Renlerio.MPC.Common
 			}
 		}
 
-		private bool shouldAutoFixRequiredCategory(UserCategory cat, bool byRuleOnly)
+		private bool shouldAutoFixRequiredCategory(UserCategory cat, bool byRuleOnly, bool autofixOnly = false)
 		{
 			var rval = false;
 
@@ -67,11 +67,11 @@ namespace Renlerio.MPC.Common
 			{
 				// With byRuleOnly, categories that are always required are skipped. Otherwise a
 				// required category is auto-fixed when nothing requires it or when any requiring
-				// rule allows auto-fix.
+				// rule allows auto-fix; with autofixOnly, only a requiring rule that allows auto-fix counts.
 				bool catCheck = rq.Required && (!byRuleOnly || !rq.IsAlwaysRequired),
 				     rqByIsEmpty = RuleMgr.IsEmpty(rq.RequiredBy);
 
-				if (catCheck && (rqByIsEmpty
+				if (catCheck && ((rqByIsEmpty && !autofixOnly)
 				                 || RuleMgr[rq.RequiredBy].EnumRules().Any(ShouldAutoFix)))
 				{
 					rval = true;

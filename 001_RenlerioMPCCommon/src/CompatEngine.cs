@@ -64,8 +64,13 @@ namespace Renlerio.MPC.Common
         UserOption _addingOption;
         List<UserOption> _fwChain = null;
 
-        internal bool LoadConfiguration(string lineItemXml, bool includeHierarchyRecalc = true, bool runLoadRules = true)
+        internal bool LoadConfiguration(string lineItemXml, bool includeHierarchyRecalc = true, bool runLoadRules = true, bool preserveIds = false, bool IsModelChange = false)
         {
+            // preserveIds keeps this engine's line item ids through the load instead of taking
+            // those the XML gives; IsModelChange loads the XML as the content of a model change.
+            int lineItemId = LineItemId, actualLineItemId = ActualLineItemId;
+            if (IsModelChange)
+                IsModelChangeInProgress = true;
             try
             {
                 SavedConfigurationXml = lineItemXml;
@@ -76,6 +81,12 @@ namespace Renlerio.MPC.Common
                 _editMode = ((lineItemXml != null) && !IsModelChangeInProgress) ? ConfigEditMode.Edit : ConfigEditMode.New;
 
                 var ret = ConfigurationLoader.Load(this, lineItemXml, includeHierarchyRecalc, runLoadRules);
+
+                if (preserveIds)
+                {
+                    LineItemId = lineItemId;
+                    ActualLineItemId = actualLineItemId;
+                }
 
                 // A failed load forces the configuration selection screen so the user picks a
                 // series and model again instead of working in a half-loaded engine.
@@ -578,7 +589,7 @@ namespace Renlerio.MPC.Common
             return seriesInfo.RestrictModelsByPriceList ? Renlerio.Common.PriceListModelIdentifier.IsModelAvailableForPriceList(modelVariant.SeriesId, modelVariant.ModelId, modelVariant.ModelVariantId) : true;
         }
 
-        internal bool ReloadConfiguration(string lineItemXml, bool includeHierarchyRecalc = true, bool runLoadRules = true)
+        internal bool ReloadConfiguration(string lineItemXml, bool includeHierarchyRecalc = true, bool runLoadRules = true, bool resetConfigID = false)
         {
             // A reload needs saved XML; null, empty or whitespace input throws here instead of
             // falling through to LoadConfiguration, where null would start a new configuration.
@@ -593,6 +604,10 @@ namespace Renlerio.MPC.Common
 
 
             IsAtRuntime = false;
+            // resetConfigID drops the id kept from earlier loads, so the reload takes the one the
+            // XML gives.
+            if (resetConfigID)
+                ActualLineItemId = Documents.Configuration.NoLineItemId;
             // Always loads with hierarchy recalc on and load rules off, whatever
             // includeHierarchyRecalc and runLoadRules were passed; the two parameters are not read
             // here.

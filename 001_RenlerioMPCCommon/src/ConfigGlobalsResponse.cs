@@ -27,7 +27,7 @@ namespace Renlerio.MPC.Common
             // that the default false means the button is shown.
             HideFixErrorsButton = !ExpSettings.Site.UserInterface.ToolBar.ShowFixErrorsButton;
             IsDraft = rootEngine.IsDraft;
-            IsLocked = rootEngine.LockState != LockState.NotLocked;
+            IsLocked = rootEngine.LockState != ConfigLockState.Unlocked;
             var effectOnDate = userState.EffectiveConfigurationDate;
             // The date range is sent only when the current step lets the user edit the effective
             // date. Otherwise startDate and endDate are omitted.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Renlerio.Common.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.UI;
 using Newtonsoft.Json;

@@ -99,7 +99,7 @@ namespace Renlerio.MPC.Common {
         /// for catetgory extension queries
         /// </summary>
         public  ExtensionQueryColumnInfo(
-            string name, string displayName,string defaultForProp, string dataType, string format )
+            string name, string displayName,string defaultForProp, string dataType, string format = null )
             : base( name, displayName, dataType, format ) {
             this.DefaultForProp = defaultForProp;
         }

@@ -28,10 +28,11 @@ namespace Renlerio.MPC.Common
 
         /// <summary>
         /// Two overloads remove by category or by selection; suppressRecalc has the same meaning as
-        /// in AddToConfig.
+        /// in AddToConfig. deleteFromOL deletes at option level: every selection of the
+        /// selection's option.
         /// </summary>
         void DeleteFromConfig(IUserCategory cat, bool suppressRecalc = false);
-        void DeleteFromConfig(Selection sel, bool suppressRecalc = false);
+        void DeleteFromConfig(Selection sel, bool suppressRecalc = false, bool deleteFromOL = false);
 
 
 
@@ -67,6 +68,8 @@ namespace Renlerio.MPC.Common
         CompatEngineGraph Graph { get; }
 
         bool IsCloneInProgress { get; set; }
+
+        string SavedConfigurationXml { get; set; }
 
         bool ParseComplete { get; set; }
 

@@ -93,7 +93,7 @@ namespace Renlerio.MPC.Common {
 
             // Client ids and control type are read from the sheet by row, so row must be valid in
             // fps before construction.
-            this.ClientId = fps.GetClientPopertyId( row );
+            this.ClientId = PropSheet.GetPropertyClientId( row );
             this.ControlType = fps.GetClientPropertyControlType( row );
             char controlTypeCode = fps.GetClientPropertyControlTypeCode( row );
             this._controlClientId = fps.GetClientPropertyControlId( controlTypeCode, this.ClientId );

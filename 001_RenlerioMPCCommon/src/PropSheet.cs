@@ -131,6 +131,25 @@ namespace Renlerio.MPC.Common
         public const string ValColLetter = "D";
 
         /// <summary>
+        /// Property row flags by what the page reads them for; the same bits as <see cref="PropSheetFlag"/>.
+        /// The state rows under a property follow in the compiler's order: ListPct (override),
+        /// SelectionError, ViewDisabled, HasConditionalList.
+        /// </summary>
+        internal static class PropertyFlag
+        {
+            public const long Hidden = PropSheetFlag.Hide;
+            public const long Visibility = PropSheetFlag.VisCalc;
+            public const long Previewable = PropSheetFlag.Previewable;
+            public const long PriceListSpecific = PropSheetFlag.IsPriceListProp;
+            public const long AllowBlanks = PropSheetFlag.AllowNulls;
+            public const long ListQuery = PropSheetFlag.SrcQuery;
+            public const long ListPct = PropSheetFlag.Overridable;
+            public const long SelectionError = PropSheetFlag.ErrorFormula;
+            public const long ViewDisabled = PropSheetFlag.PropStateFormula;
+            public const long HasConditionalList = PropSheetFlag.DynamicQuery;
+        }
+
+        /// <summary>
         /// Names returned by GetPropSource; each one matches exactly one source bit in the flags
         /// column.
         /// </summary>

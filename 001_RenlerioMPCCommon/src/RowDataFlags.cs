@@ -16,6 +16,59 @@ namespace Renlerio.MPC.Common
 	}
 
 	/// <summary>
+	/// The data types <see cref="PropSheet.RowDataType(int)"/> returns for date and time rows.
+	/// </summary>
+	internal static class RowDataType
+	{
+		public const long TDateOnly = PropSheetFlag.RowPropertyDate;
+		public const long TDateTime = PropSheetFlag.RowPropertyTimespanDays;
+	}
+
+	/// <summary>
+	/// The row flags as a property reads them, grouped by what they control; the same bits as
+	/// <see cref="PropSheetFlag"/>.
+	/// </summary>
+	internal static class PropSheetFlags
+	{
+		internal static class BitMask
+		{
+			public const long Hidden = PropSheetFlag.Hide;
+			public const long IsPropPreviewable = PropSheetFlag.Previewable;
+			public const long IsNonPrintable = PropSheetFlag.NoPrint;
+			public const long IsOverridable = PropSheetFlag.Overridable;
+			public const long IsPriceListSpecific = PropSheetFlag.IsPriceListProp;
+			public const long PromptOnChange = PropSheetFlag.PromptOnChange;
+			public const long HasPropDisplayStateFormula = PropSheetFlag.PropStateFormula;
+			public const long Protect = PropSheetFlag.SrcInput;				// the client enters the value
+			public const long BlankIsNull = PropSheetFlag.AllowNulls;
+
+			internal static class DisableFlags
+			{
+				public const long AlwaysRequired = PropSheetFlag.Required;
+			}
+
+			internal static class StaticTextFlags
+			{
+				public const long IsStatic = PropSheetFlag.Static;
+				public const long TextTemplate = PropSheetFlag.TextTemplate;
+			}
+
+			internal static class ValidationFlags
+			{
+				public const long IsCalculated = PropSheetFlag.Calc;
+				public const long IsConstant = PropSheetFlag.SrcConstant;
+			}
+
+			internal static class BrowseButtonFlags
+			{
+				public const long InputSync = PropSheetFlag.InputSync;
+				public const long InputSyncDependency = PropSheetFlag.InputSyncDependent;
+				public const long InputSyncWithCondition = PropSheetFlag.InputSyncCondition;
+			}
+		}
+	}
+
+	/// <summary>
 	/// The row flags as the series compiler writes them into a property sheet; the same bits as
 	/// <see cref="PropSheetFlag"/>, which the runtime reads.
 	/// </summary>

@@ -17,7 +17,7 @@ namespace Renlerio.MPC.Common
 	/// </summary>
 	public abstract class RuntimeCategoryOptionSet : IRuntimeCategoryOptionSet
     {
-        public enum ImportOptionMode { Normal, Initialization }
+        public enum ImportOptionMode { Normal, Initialization, Subset }
 
         /// <summary>
         /// Returns null for any runtime type not listed, so callers must check the result.
@@ -134,7 +134,7 @@ namespace Renlerio.MPC.Common
         /// SalesCode always comes first when the id is non-null; other overrides are emitted only
         /// for auto-mapped properties that return a value.
         /// </summary>
-        internal static IEnumerable<KeyValuePair<string, object>> GetPropertyOverrides(string optionId, RuntimeCategoryAutoMapProps autoMaps)
+        internal static IEnumerable<KeyValuePair<string, object>> GetPropertyOverrides(string optionId, RuntimeCategoryAutoMapProps autoMaps = null)
         {
             if (optionId != null)
                 yield return new KeyValuePair<string, object>("SalesCode", optionId);

@@ -14,6 +14,7 @@ using Renlerio.MPC.Common.ExtensionQueries;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
+using DataType = Renlerio.Core.Mpc.DataAccess.DataType;
 
 namespace Renlerio.MPC.Common
 {
@@ -674,7 +675,7 @@ WHERE ( op.PublishSetID = {2} AND cp.PublishSetID = {3} )
         {
             // The sheet is recalculated before copying so that the source cell is current, but
             // only in normal edit mode or after loading has finished.
-            if (engine.EditMode == CompatEngine.CompatEditMode.Normal || engine.LoadComplete) fps.Recalculate();
+            if (engine.EditMode == ConfigEditMode.Normal || engine.LoadComplete) fps.Recalculate();
 
             string valueCatId = PropSheet.GetCatFromPropCode(value);
             string valuePropId = PropSheet.GetPropFromPropCode(value);

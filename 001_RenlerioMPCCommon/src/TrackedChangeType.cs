@@ -8,5 +8,6 @@ namespace Renlerio.MPC.Common
         Add = 0,
         Remove,
         Update,
+        Property = Update, // a property value changed
     }
 }

@@ -67,16 +67,19 @@ namespace Renlerio.MPC.Common
             }
             _messages.RemoveAll(m => string.IsNullOrEmpty(m.Text) && m.Items.ToList().Count == 0);
         }
+        /// <summary>
+        /// affectedState is the state of the rule the message comes from, if any.
+        /// </summary>
         public void Add(UIMessageType type, string text, UIMessageItem item = null, bool autoFix = false,
-            bool? ruleState = null, string ruleId = null)
+            bool? affectedState = null, string ruleId = null)
         {
-            add(type, text, item.ToEnumerable(), autoFix, ruleState, ruleId);
+            add(type, text, item.ToEnumerable(), autoFix, affectedState, ruleId);
         }
 
         public void Add(UIMessageType type, string text,
-            IEnumerable<UIMessageItem> items, bool autoFix = false, bool? ruleState = null, string ruleId = null)
+            IEnumerable<UIMessageItem> items, bool autoFix = false, bool? affectedState = null, string ruleId = null)
         {
-            add(type, text, items, autoFix, ruleState, ruleId);
+            add(type, text, items, autoFix, affectedState, ruleId);
         }
 
         public void Add(UIMessageType type, IUserRule rule, UIMessageItem target, bool autoFix)

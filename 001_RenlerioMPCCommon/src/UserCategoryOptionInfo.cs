@@ -40,7 +40,7 @@ namespace Renlerio.MPC.Common {
 			_categories = new List<UserCategory>(master.CategoryCount);
 			_runtimeCategories = new List<UserCategory>();
 			_configurableCategories = new List<UserCategory>();
-			RuleMgr = new RuleSetMgr();
+			RuleMgr = new RuleSetMgr(compatEngine);
 			RulesExecutionMgr = new RulesExecutionMgr();
 			RuleTracker = new RecursiveRuleTracker();
 
@@ -366,7 +366,7 @@ namespace Renlerio.MPC.Common {
 			// A required single-select "Either" category that still has nothing selected after the
 			// standard options were added gets its first option. If that first option is standard
 			// it was already handled above, so it is not added again.
-			foreach (UserCategory cat in EnumCategories().Where(x => !x.IsRuntimeCategory && x.Required && !x.IsMultiSelect && x.SelectMode == SelectMode.Either && x.SelCount == 0)) {
+			foreach (UserCategory cat in EnumCategories().Where(x => !x.IsRuntimeCategory && x.Required && !x.IsMultiSelect && x.SelectMode == CategorySelectMode.Either && x.SelCount == 0)) {
 				UserOption firstOption = cat.EnumOptions().FirstOrDefault();
 				Spew.WriteLine(() => "cc === [" + SSeriesId + "] BuildBaseModel() - cat " + cat.Id + " - firstOption: " + Diag.ObjectInfo(firstOption, o => o.Id));
 				if (firstOption != null && !firstOption.IsStandard)

@@ -98,6 +98,8 @@ namespace Renlerio.Core.Mpc.DataAccess
         Integer = Int,
         Int32 = Int,
         Boolean = Bit,
-        Text = VarChar
+        Text = VarChar,
+        Identifier = Int,
+        ShortString = NVarChar
     }
 }

@@ -256,9 +256,10 @@ namespace Renlerio.MPC.Common.CalcEngine
 
 		/// <summary>
 		/// Rule-flag formulas are recognised by the "_RF_" prefix. The match is case-sensitive and
-		/// culture-sensitive.
+		/// culture-sensitive. Their ids name an option ("_RF_" + option id), so they are the ids
+		/// matched by options.
 		/// </summary>
-		public IEnumerable<string> GetRuleFormulas(bool includeRuleFlagFormulas = false) => _rowsToRuleFormulas.Values.Where(r => includeRuleFlagFormulas || !r.StartsWith("_RF_"));
+		public IEnumerable<string> GetRuleFormulas(bool selectNotOnlyThoseIdsMatchedByOptions = false) => _rowsToRuleFormulas.Values.Where(r => selectNotOnlyThoseIdsMatchedByOptions || !r.StartsWith("_RF_"));
 
 		/// <summary>
 		/// Groups rows by category, then maps property key to row. A duplicate property key within

@@ -151,8 +151,8 @@ namespace Renlerio.MPC.Common.CalcEngine
         /// Gets a collection of all the formulas that are expected to evaluate to boolean values. That is, all the formulas within 
         /// an IF function at any level of depth and all property match formulas and lookup formulas.
         /// </summary>
-        /// <param name="includeRuleFlagFormulas">flags if the rule flag formulas should be included.</param>
-        IEnumerable<string> GetRuleFormulas(bool includeRuleFlagFormulas = false);
+        /// <param name="selectNotOnlyThoseIdsMatchedByOptions">flags if the rule flag formulas (those whose ids are matched by options) should be included.</param>
+        IEnumerable<string> GetRuleFormulas(bool selectNotOnlyThoseIdsMatchedByOptions = false);
 
         /// <summary>
         /// Gets the unique collection of option ids for metadata parsed from "IsOptionSelected(x) and IsOptionSelected(y) and IsOptionSelected(z) x.uprice = y.uprice".

@@ -121,7 +121,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing
         /// <param name="value">The value to set.</param>
         /// <param name="row">The row of the property to set.</param>
         /// <param name="column">The column of the property to set.</param>
-        public void SetProperty(string value, int row, int column)
+        public void SetProperty(string value, int row, int column = PropSheet.ColVal)
         {
             _engine.Fps.SetProperty(value, row, column);
         }
@@ -298,11 +298,11 @@ namespace Renlerio.MPC.Common.ConfigurationParsing
         /// <param name="initData"></param>
         public void SetEffectiveConfigurationDate(string userConfigDate, LineItemInitData initData)
         {
-            StateManagement.EffectiveConfigurationDate ecd = _engine.UserState.EffectiveConfigurationDate;
+            Configurator.EffectiveConfigurationDate ecd = _engine.UserState.EffectiveConfigurationDate;
             // DateTime.MinValue is the fallback passed to EvalDate, and is turned back into null
             // below, so an unparsable or absent date leaves the model without an explicit
             // effective date.
-            DateTime? date = StateManagement.EffectiveConfigurationDate.EvalDate(userConfigDate, DateTime.MinValue, _engine.UserState);
+            DateTime? date = Configurator.EffectiveConfigurationDate.EvalDate(userConfigDate, DateTime.MinValue, _engine.UserState);
             ecd.InitForEdit(initData.Model, date == DateTime.MinValue ? default(DateTime?) : date);
         }
 

@@ -32,10 +32,10 @@ namespace Renlerio.MPC.Common.ConfigurationParsing
         void SetSelectionProperty(ISelection sel, int row, string value);
 
         /// <summary>
-        /// Writes the value as text into the given cell; values derived from it are updated only by
+        /// Writes the value as text into the given cell (by default the row's value column); values derived from it are updated only by
         /// Recalculate.
         /// </summary>
-        void SetProperty(string value, int row, int column);
+        void SetProperty(string value, int row, int column = PropSheet.ColVal);
 
         /// <summary>
         /// Returns the option with the given id.

@@ -1,3 +1,4 @@
+using Renlerio.Common.Configurator;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Utility;

@@ -80,7 +80,7 @@ namespace Renlerio.MPC.Common.Documents {
     }
 
     /// <param name="options">Options for formatting the XML</param>
-    public string GetLineItemXml(ConfigurationOptions options) {
+    public string GetLineItemXml(ConfigurationOptions options = ConfigurationOptions.None) {
       try {
         validate(_engine);
 

@@ -12,7 +12,7 @@ namespace Renlerio.MPC.Common.Integration
             IntegratorContext = integratorContext;
         }
 
-        public static SaveResult Success(int lineItemId, string configurationXml, WebIntegratorContext integratorContext = null)
+        public static SaveResult Success(int lineItemId, string configurationXml = null, WebIntegratorContext integratorContext = null)
         {
             return new SaveResult(true, lineItemId, configurationXml, integratorContext);
         }

@@ -16,6 +16,7 @@ namespace Renlerio.MPC.Common.Rules
         False = 0,
         True = 1,
         NotSelected = 2, // Option not selected
+        Available = NotSelected, // Option or category in the configuration, not selected, not excluded
         Selected = 3,    // Option selected
         Excluded = 4,    // Option excluded,
         Error = 5,

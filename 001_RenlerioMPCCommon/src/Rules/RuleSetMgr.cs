@@ -14,6 +14,11 @@ namespace Renlerio.MPC.Common.Rules
     {
         private readonly Dictionary<RuleSetRef, RuleSet> _rules = new Dictionary<RuleSetRef, RuleSet>();
 
+        internal RuleSetMgr(CompatEngine engine) { Engine = engine; }
+
+        /// <summary> The engine whose rules this manager holds. </summary>
+        internal CompatEngine Engine { get; }
+
         internal IEnumerable<RuleSetRef> Keys => _rules.Keys;
         internal RuleSet this[RuleSetRef key]
         {

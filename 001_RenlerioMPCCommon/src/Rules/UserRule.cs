@@ -14,6 +14,7 @@ using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.Common.Web;
 using Renlerio.RegexLib.Common;
 using Renlerio.RegexLib.WebConfig;
+using DataType = Renlerio.Core.Mpc.DataAccess.DataType;
 
 namespace Renlerio.MPC.Common.Rules
 {
@@ -73,6 +74,9 @@ namespace Renlerio.MPC.Common.Rules
         public bool IsDeferred { get { return this._master.RuleBehavior.HasFlag(RuleBehavior.OnSave); } }
 
         public bool IsRunningDeferredRules { get { return CompatEngine.IsRunningDeferredRules; } }
+
+        ///<summary>If true, the rule is evaluated when the configuration is validated: it is not deferred, or deferred rules are being run.</summary>
+        public bool EvalOnValidation { get { return !IsDeferred || IsRunningDeferredRules; } }
 
         // SUGGEST properties:
 

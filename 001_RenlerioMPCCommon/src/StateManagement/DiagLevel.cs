@@ -21,4 +21,18 @@ namespace Renlerio.Common.Utility
         /// <summary> Warnings are written from the first diagnostics level on. </summary>
         public const int Warning = 1;
     }
+
+    /// <summary> Diagnostics levels by how much detail the entry adds. </summary>
+    public enum VerbosityLevel
+    {
+        /// <summary> Everyday changes such as options added and removed. </summary>
+        NORMAL = DiagLevel.Two
+    }
+
+    /// <summary> Diagnostics levels by the area that writes the entry. </summary>
+    public static class DiagSwitches
+    {
+        /// <summary> Property sheet cell conversions that fail and fall back to a default. </summary>
+        public const int PropSheet = DiagLevel.Debug;
+    }
 }

@@ -55,10 +55,17 @@ namespace Renlerio.MPC.Common.StateManagement
 
         public bool FileExists => File.Exists(_rawPropSheet.FileName);
 
-        internal void DumpContents(bool resize)
+        internal void DumpContents(bool resize = false, bool dumpPropSheetContents = false)
         {
             lock (_syncObj)
             {
+                // With dumpPropSheetContents the pool's contents at the time of the dump are
+                // logged.
+                if (dumpPropSheetContents)
+                {
+                    int count = _count, pending = _pending, unclaimed = _unclaimed;
+                    log(() => $"PropSheet pool [{Series.SeriesId}] dumped: {count} sheet(s), {pending} pending, {unclaimed} unclaimed.");
+                }
                 // Pending loads already queued will still enqueue and decrement pending, so
                 // pending can go below zero after a dump.
                 _pending = 0;

@@ -7,6 +7,7 @@ namespace Renlerio.MPC.Common.StateManagement
     /// </summary>
     public enum RuleIncompatOptionBehavior
     {
+        NoValue = -1, // no behavior given: the category's own behavior applies
         [XmlEnum("Cat Default")]
         CatDefault = 0,
         Hide = 1,

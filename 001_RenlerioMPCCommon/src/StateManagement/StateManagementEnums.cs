@@ -180,11 +180,12 @@ namespace Renlerio.MPC.Common.StateManagement
     }
 
     /// <summary>
-    /// Value 1 is not defined.
+    /// Value 1 is a category that starts collapsed.
     /// </summary>
     public enum InitialPinState
     {
         Normal = 0,
+        Collapsed = 1,
         PinnedTop = 2,
         PinnedBottom = 3
     }
@@ -193,7 +194,8 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Normal = 0,
         Hidden = 1,
-        AutoShow = 2
+        AutoShow = 2,
+        Never = 3
     }
 
     public enum JoinBehavior
@@ -290,12 +292,14 @@ namespace Renlerio.MPC.Common.StateManagement
     public enum PinState
     {
         Pinned = 0,
+        Collapsed = Pinned, // pinned to the bar, shown collapsed
         Unpinned = 1
     }
 
     public enum PopOutOption
     {
         Disallow = 0,
+        Never = Disallow,
         Allow = 1,
         Always = 2
     }

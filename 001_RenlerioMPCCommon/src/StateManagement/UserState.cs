@@ -334,8 +334,12 @@ namespace Renlerio.MPC.Common.StateManagement
         /// null is returned. 
         /// </summary>
         /// <param name="allocateState"></param>
+        /// <param name="refreshTransientData">Drops the state's volatile objects (picker and uploader caches), so they are
+        /// rebuilt from current data when next used.</param>
+        /// <param name="postAccess">Stores the state back into the session after reading it, so the session takes it as
+        /// changed and saves it at the end of the request.</param>
         /// <returns></returns>
-        public static UserState Get(bool allocateState = true)
+        public static UserState Get(bool allocateState = true, bool refreshTransientData = false, bool postAccess = false)
         {
             UserState rv;
             // Outside a request or with session state disabled, this is null and nothing is
@@ -350,8 +354,15 @@ namespace Renlerio.MPC.Common.StateManagement
                     rv = new UserState();
                     session[SessionKey] = rv;
                 }
+                else if (rv != null && postAccess)
+                {
+                    session[SessionKey] = rv;
+                }
             }
             else rv = null;
+
+            if (refreshTransientData)
+                rv?.CleanupVolatileObjects();
 
             return rv;
         }

@@ -334,8 +334,8 @@ namespace Renlerio.MPC.Common.UI
 							// can pop out.
 							var tabCategories = usingCatSet
 								.Where(c => c.JoinBehavior == JoinBehavior.Standard
-								            && ((StringExt.AreEqual(c.ConfigTab.Id, uiDefn.CurrentTabId) && c.InitialPinState == PinState.Collapsed && c.InitialPopOutState != InitialPopOutState.AutoShow)
-                                            || (uiDefn.IsInitialLoad && (c.InitialPinState != PinState.Collapsed || (c.PopOut != PopOut.Never && InitialPopOutState.Never != c.InitialPopOutState)))) 
+								            && ((StringExt.AreEqual(c.ConfigTab.Id, uiDefn.CurrentTabId) && c.InitialPinState == InitialPinState.Collapsed && c.InitialPopOutState != InitialPopOutState.AutoShow)
+                                            || (uiDefn.IsInitialLoad && (c.InitialPinState != InitialPinState.Collapsed || (c.PopOut != PopOutOption.Never && InitialPopOutState.Never != c.InitialPopOutState)))) 
                                 )
 								.ToList();
 

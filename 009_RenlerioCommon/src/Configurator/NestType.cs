@@ -37,6 +37,18 @@ namespace Renlerio.Common.Configurator
 		/// <summary>
 		/// Same as <see cref="Child"/>.
 		/// </summary>
-		ChildOnly = Child
+		ChildOnly = Child,
+		/// <summary>
+		/// Same as <see cref="General"/>: a series that nests in no other.
+		/// </summary>
+		Standalone = General,
+		/// <summary>
+		/// Nests at series level.
+		/// </summary>
+		Series = 4,
+		/// <summary>
+		/// Nests at site level; series info reads it as <see cref="Series"/>.
+		/// </summary>
+		Site = 8
 	}
 }

@@ -34,7 +34,7 @@ using Renlerio.Core.Utility.Xml;
         /// </summary>
         /// <param name="value">The string to test.</param>
         /// <returns>True if the string contains markup, false if otherwise.</returns>
-        public static bool ContainsHtmlMarkup(string value)
+        public static bool ContainsHtmlMarkup(this string value)
         {
             return _regFindStartHtmlTag.IsMatch(value);
         }
@@ -45,7 +45,7 @@ using Renlerio.Core.Utility.Xml;
         /// <param name="value">The string to encode.</param>
         /// <param name="encodingType">The encoding type to apply.</param>
         /// <returns>The encoded value.</returns>
-        public static string EncodeNonMarkup(string value, EncodingType encodingType)
+        public static string EncodeNonMarkup(this string value, EncodingType encodingType = EncodingType.Html)
         {
             // Any encoding type other than Html uses XML encoding.
             MatchEvaluator enc = encodingType == EncodingType.Html

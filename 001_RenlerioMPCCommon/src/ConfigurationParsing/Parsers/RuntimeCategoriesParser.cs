@@ -6,6 +6,7 @@ using Renlerio.Common.Utility;
 using System.Xml.XPath;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common.StateManagement;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.Core.Utility.Xml;
 
 namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers

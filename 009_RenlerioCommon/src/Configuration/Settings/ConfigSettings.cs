@@ -66,6 +66,8 @@ namespace Renlerio.Common.Configuration.Settings
 
             public int RecalcMaxIterations { get; internal set; }
 
+            public int RecalcMaxDepth { get; internal set; }
+
             public BatchOption BatchOption { get; internal set; }
 
             public bool AutoDraftMode { get; internal set; }

@@ -6,6 +6,7 @@ namespace Renlerio.Common.Configuration.Settings
 		/// None is 0, the default. The values are explicit.
 		/// </summary>
 		None = 0,
+		Off = None,
 		Simple = 1,
 		Debug = 2,
 		Generic = 3

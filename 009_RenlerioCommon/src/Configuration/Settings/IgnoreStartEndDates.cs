@@ -7,10 +7,11 @@ namespace Renlerio.Common.Configuration.Settings
 	{
 		None	= 0x0000,
 		/// <summary>
-		/// Option and Unit are the bits, and None is 0.
+		/// Option, Unit and PickerData (the picker's option query) are the bits, and None is 0.
 		/// </summary>
 		Option	= 0x0001,
 		Unit	= 0x0002,
+		PickerData	= 0x0004,
 		IgnoreStartEndDates = Option
 	}
 }

@@ -14,7 +14,7 @@ namespace Renlerio.Core.Utility.Xml
     public static class XmlCommon
     {
         /// <summary> A navigator over an XML string (no DTD or external entity is resolved). </summary>
-        public static XPathNavigator GetNavigator(string xml)
+        public static XPathNavigator GetNavigator(this string xml)
         {
             using (var reader = XmlReader.Create(new StringReader(xml), new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
                 return new XPathDocument(reader).CreateNavigator();
@@ -42,18 +42,18 @@ namespace Renlerio.Core.Utility.Xml
         public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
 
         /// <summary>
-        /// The value of the first node the XPath selects, converted to T (invariant culture; "1"
-        /// and "0" are accepted for booleans). A missing node, or text that does not convert, gives
-        /// the default.
+        /// The value of the first node the XPath selects, converted to T (in the given culture,
+        /// invariant by default; "1" and "0" are accepted for booleans). A missing node, or text
+        /// that does not convert, gives the default.
         /// </summary>
-        public static T GetNodeValue<T>(XPathNavigator nav, string xpath, T defaultValue)
+        public static T GetNodeValue<T>(XPathNavigator nav, string xpath, T defaultValue, CultureInfo culture = null)
         {
             XPathNavigator node = nav?.SelectSingleNode(xpath);
-            return node == null ? defaultValue : convert(node.Value, defaultValue);
+            return node == null ? defaultValue : convert(node.Value, defaultValue, culture);
         }
 
         /// <summary> The value of the attribute of the current node, or the default when it is missing. </summary>
-        public static string GetAttributeValue(XPathNavigator nav, string name, string defaultValue)
+        public static string GetAttributeValue(this XPathNavigator nav, string name, string defaultValue)
         {
             XPathNavigator attr = nav?.Clone();
             return attr != null && attr.MoveToAttribute(name, string.Empty) ? attr.Value : defaultValue;
@@ -72,7 +72,7 @@ namespace Renlerio.Core.Utility.Xml
             return value == null ? defaultValue : convert(value, defaultValue);
         }
 
-        private static T convert<T>(string text, T defaultValue)
+        private static T convert<T>(string text, T defaultValue, CultureInfo culture = null)
         {
             Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
             text = text.Trim();
@@ -80,7 +80,7 @@ namespace Renlerio.Core.Utility.Xml
             {
                 if (type == typeof(bool) && (text == "1" || text == "0")) return (T)(object)(text == "1");
                 if (type.IsEnum) return (T)Enum.Parse(type, text, true);
-                return (T)TypeDescriptor.GetConverter(type).ConvertFromString(null, CultureInfo.InvariantCulture, text);
+                return (T)TypeDescriptor.GetConverter(type).ConvertFromString(null, culture ?? CultureInfo.InvariantCulture, text);
             }
             catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is NotSupportedException || ex.InnerException is FormatException)
             {
@@ -146,7 +146,7 @@ namespace Renlerio.Core.Utility.Xml
         /// Removes the whitespace between markup tags ("&lt;b&gt; \r\n &lt;i&gt;" gives
         /// "&lt;b&gt;&lt;i&gt;"); text inside elements keeps its spaces.
         /// </summary>
-        public static string StripXmlWhitespace(string xml)
+        public static string StripXmlWhitespace(this string xml)
         {
             return xml == null ? null : System.Text.RegularExpressions.Regex.Replace(xml, @">\s+<", "><");
         }
