@@ -62,7 +62,7 @@ namespace Renlerio.MPC.Common {
             if( this.FilterListDefn == null ) this.FilterListDefn = data.FilterListDefn;
         }
 
-        internal void AddCategoryData( string categoryId, char assignLevel, string source, string[] filterList, ClientListDefn filterListDefn ) {
+        internal void AddCategoryData( string categoryId, char assignLevel, string source, string[] filterList = null, ClientListDefn filterListDefn = null ) {
             var data = new FilterFormulaCategoryColumnData( categoryId, assignLevel, source, filterList, filterListDefn );
             this.AddCategoryData( data );
         }
