@@ -99,6 +99,8 @@ namespace Renlerio.Core.Mpc.DataAccess
         Int32 = Int,
         Boolean = Bit,
         Text = VarChar,
-        Guid = UniqueIdentifier
+        Guid = UniqueIdentifier,
+        Identifier = Int,
+        ShortString = NVarChar
     }
 }
