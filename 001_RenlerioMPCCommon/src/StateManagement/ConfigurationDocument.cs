@@ -106,7 +106,7 @@ namespace Renlerio.MPC.Common.StateManagement
 				var newNode = lineItemNode.Clone();
 				// The new id comes from the shared engine graph, not from the ids already in this
 				// document.
-				newLineItemId = UserState.Get(cloneIfSystem: true).CompatEngineGraph.NextConfigId;
+				newLineItemId = UserState.Get().CompatEngineGraph.NextConfigId;
 
 				XmlCommon.SetAttributeValue(newNode, "id", newLineItemId.ToString(CultureInfo.InvariantCulture));
 				XmlCommon.SetAttributeValue(newNode, "revision", "0");
@@ -219,7 +219,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
 		internal bool WriteLineItem(string lineItemXml, ConfigTransformDelegate policyBasedConfigTransformDelegate = null)
 		{
-			var state = UserState.Get(cloneIfSystem: true);
+			var state = UserState.Get();
 
 			// The markup is parsed inside a temporary element owned by this document, so the
 			// resulting node can be appended or swapped in without importing it.
@@ -447,7 +447,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
         private CaseInsensitiveDictionary<MappedOutboundProp> getAggregateMappings(AggregateType aggregateType)
 		{
-			var hostHeaderType = UserState.Get(cloneIfSystem: true).EffectiveHostHeaderType;
+			var hostHeaderType = UserState.Get().EffectiveHostHeaderType;
 
 
             var nodeList = _doc.SelectNodes("//mpcconfiguration/lineitem[not(@forwardstate=\"hold\")]");

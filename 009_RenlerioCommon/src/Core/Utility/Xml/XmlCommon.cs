@@ -224,19 +224,6 @@ namespace Renlerio.Core.Utility.Xml
             return node.Attributes.Append(attr);
         }
 
-        /// <summary> The value of the node's attribute, or null when it has none of that name. </summary>
-        public static string GetAttributeValue(this XmlNode node, string name)
-        {
-            return node?.Attributes?[name]?.Value;
-        }
-
-        /// <summary> The node's attribute converted to T as GetNodeValue does; a missing attribute, or text that does not convert, gives the default. </summary>
-        public static T GetAttributeValue<T>(this XmlNode node, string name, T defaultValue)
-        {
-            string value = GetAttributeValue(node, name);
-            return value == null ? defaultValue : XmlCommon.convert(value, defaultValue);
-        }
-
         public static bool NodeExists(this XmlNode node, string xpath)
         {
             return node.SelectSingleNode(xpath) != null;
