@@ -6,23 +6,14 @@ using Renlerio.MPC.Common.Integration;
 using Renlerio.MSAx.Core.Entities;
 using Renlerio.Common.Configurator;
 using Renlerio.Core.Mpc.DataAccess;
-using Renlerio.Common.Configurator.TemplateVariables;
 using Renlerio.Common.Configuration.Settings;
-using Renlerio.Common.Debugging;
-using Renlerio.Common.Dynamics;
 using Renlerio.Common.Diagnostics;
-using Renlerio.Common.Diagnostics.Exceptions;
-using Renlerio.Common.Developer;
-using Renlerio.Common.Net;
-using Renlerio.Common.Sys;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts;
 using Renlerio.MSAx.Core.Config;
 using Microsoft.SqlServer.Server;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.Core.Utility.Configuration;
-using Renlerio.Core.Utility.Parsing;
 using Renlerio.MSAx.Core.Sdk;
 
 namespace Renlerio.MSAx.Core

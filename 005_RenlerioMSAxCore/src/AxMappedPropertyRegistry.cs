@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Renlerio.Common.Collections;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Diagnostics;
-using Renlerio.Common.Sys;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common;

@@ -5,34 +5,24 @@ using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
 using Renlerio.Common.Configurator;
-using Renlerio.Common.Configurator.TemplateVariables;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Diagnostics;
-using Renlerio.Common.Diagnostics.Exceptions;
-using Renlerio.Common.Diagnostics.Traceable;
 using Renlerio.Common.Security;
-using Renlerio.Common.Sys;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Utility.Collections;
-using Renlerio.Core.Utility.Runtime;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts;
-using Renlerio.MPC.Common.Integration.MSAx.Service.DataContracts.ApiGenerator;
 using Renlerio.MPC.Common.Integration.PropertyMappings;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
-using Renlerio.MPC.Common.Integration.Service;
-using Renlerio.MPC.Common.Integration.Service.DataContracts;
-using Renlerio.MPC.Common.Integration.WebIntegratorKeyString;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using Renlerio.MSAx.Core.Config;
 using Renlerio.MSAx.Core.Entities;
 using Renlerio.MSAx.Core.Sdk;
 using Microsoft.OData.Client;
 using Microsoft.SqlServer.Server;
-using ConnectionStringHelper = Renlerio.Common.Configurator.ConnectionStringHelper;
 
 namespace Renlerio.MSAx.Core
 {

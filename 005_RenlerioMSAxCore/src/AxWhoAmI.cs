@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Renlerio.Common.Collections;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Integration.MSAx;
 

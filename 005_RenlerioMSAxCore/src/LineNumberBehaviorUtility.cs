@@ -1,7 +1,6 @@
 namespace Renlerio.MSAx.Core
 {
     using Renlerio.Core.Utility;
-    using Renlerio.MPC.Common.Logging;
     using System;
     using System.Collections.Generic;
     using System.Linq;

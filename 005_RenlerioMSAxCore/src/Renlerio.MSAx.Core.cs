@@ -404,7 +404,7 @@ namespace Renlerio.MSAx.Core
         /// </summary>
         /// <param name="value">string to hash - BomHash, RouteHash or CombinedHash - XML of the Bom, Route or both</param>
         /// <returns></returns>
-        internal static string HashValue(string value)
+        internal static string HashValue(this string value)
         {
             // MD5 over the UTF-16 bytes gives a 16-byte digest, which encodes to a 24-character
             // Base64 string; the same XML text always maps to the same key, so stored setups can
@@ -468,7 +468,7 @@ namespace Renlerio.MSAx.Core
         /// <param name="xml">xml of the item</param>
         /// <param name="itemId">itemId</param>
         /// <returns></returns>
-        internal static ExpBomConfigTableResult GetItemConfig(IDynamicServiceContext dynamicServiceContext, string hash, string xml, string itemId)
+        internal static ExpBomConfigTableResult GetItemConfig(this IDynamicServiceContext dynamicServiceContext, string hash, string xml, string itemId)
         {
             return GetExpBomRouteConfig(dynamicServiceContext,
                 hash, xml, ItemType, null, itemId);
@@ -585,7 +585,7 @@ namespace Renlerio.MSAx.Core
         /// BomXmlCleanup
         /// </summary>
         /// <param name="bomXml">The BOM XML</param>
-        public static string BomXmlCleanup(string bomXml)
+        public static string BomXmlCleanup(this string bomXml)
         {
             string transform = GetTransform("Renlerio.MSAx.Core.Documents.BomXmlCleanup.xslt", AxSettings.BomCleanupXsl);
             return ApplyTransform(bomXml, transform);
@@ -929,13 +929,13 @@ namespace Renlerio.MSAx.Core
 
         /// <summary>
         /// Reads a public property of an object of a run-time generated proxy by name: default(T)
-        /// when the object has no such property.
+        /// when the object has no such property, unless throwIfMissing is set.
         /// </summary>
-        public static T GetPropertyValue<T>(this object obj, string propertyName)
+        public static T GetPropertyValue<T>(this object obj, string propertyName, bool throwIfMissing = false)
         {
             var property = obj?.GetType().GetProperty(propertyName, global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance);
             if (property == null)
-                return default(T);
+                return throwIfMissing ? throw new MissingMemberException(obj?.GetType().FullName, propertyName) : default(T);
 
             return (T)property.GetValue(obj, null);
         }

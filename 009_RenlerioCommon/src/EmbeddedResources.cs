@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Resources;
 using Renlerio.Common.Utility;
 
-namespace Renlerio.Common
+namespace Renlerio.Core.Utility
 {
 	/// <summary>
 	/// Wraps a ResourceManager and one resource set. Instance lookups use that set, while the

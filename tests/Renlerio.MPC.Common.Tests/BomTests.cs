@@ -3,6 +3,7 @@ using System.Xml.Linq;
 using System.Xml.Xsl;
 using Renlerio.Common;
 using Renlerio.Common.Xml;
+using Renlerio.Core.Utility;
 using Xunit;
 
 namespace Renlerio.MPC.Common.Tests

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Xml;
-using Renlerio.MPC.Common.Extensions.Configuration;
 using System.Linq;
 using System.Xml.XPath;
 using Renlerio.MPC.Common.Documents;
@@ -190,7 +189,7 @@ namespace Renlerio.MSAx.Core.Config
 
                 if (!String.IsNullOrEmpty(error))
                 {
-                    Renlerio.Common.Utility.Log.WriteDiagIf(Renlerio.Common.Utility.Log.Level.Error, "Error found in BOM XML: " + error);
+                    Renlerio.Common.Utility.Log.WriteDiagIf(LogLevel.Error, "Error found in BOM XML: " + error);
                     valid = false;
                 }
             }

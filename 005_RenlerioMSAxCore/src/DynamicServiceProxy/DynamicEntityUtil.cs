@@ -50,7 +50,7 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
             return o => (DynamicEntity)Activator.CreateInstance(entityClass, o);
         }
 
-        public static object CreateObjectFromDynamicEntity(DynamicEntity entity, Assembly assembly, string typeName)
+        public static object CreateObjectFromDynamicEntity(this DynamicEntity entity, Assembly assembly, string typeName)
         {
             var type = FindType(assembly, typeName) ?? throw new ArgumentException($"Type {typeName} not found in {assembly.GetName().Name}.", nameof(typeName));
             return CreateObjectFromDynamicEntity(entity, type);

@@ -15,7 +15,10 @@ namespace Renlerio.MSAx.Core.Entities
     {
         protected Dictionary<string, CaseInsensitiveDictionary<string>> _mappedProperties = new CaseInsensitiveDictionary<CaseInsensitiveDictionary<string>>();
         public abstract ConfigElement OriginalSource { get; }
-        public CaseInsensitiveDictionary<string> GetMappingsForTypeName(IDynamicServiceContext context, MSAxConfigurableType type, string seriesId, string usageType)
+        /// <summary>
+        /// Without a usage type the general mappings (those with no use type) are read.
+        /// </summary>
+        public CaseInsensitiveDictionary<string> GetMappingsForTypeName(IDynamicServiceContext context, MSAxConfigurableType type, string seriesId, string usageType = "")
         {
             var entityType = AxProxiesManager.GetEntityType(context, type);
             string typeName = entityType?.Name;

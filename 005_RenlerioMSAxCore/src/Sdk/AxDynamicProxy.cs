@@ -273,12 +273,35 @@ namespace Renlerio.MSAx.Core.Sdk
 
         public abstract Type GetEntityType(MSAxConfigurableType type, Assembly dynamicProxyAssembly);
 
-        public abstract object GetEntityAsNativeObject(MSAxEntity entity, Assembly dynamicProxyAssembly);
+        /// <summary>
+        /// The entity's own source object filled from its properties, or a new object of the
+        /// definition's entity type when it has none.
+        /// </summary>
+        public virtual object GetEntityAsNativeObject(MSAxEntity entity, Assembly dynamicProxyAssembly)
+        {
+            if (entity.SourceObject != null)
+                return DynamicEntityUtil.PopulateObjectFromDynamicEntity(entity, entity.SourceObject);
+            return DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, GetEntityType(entity.ObjectType, dynamicProxyAssembly));
+        }
 
-        public abstract object GetEntitiesAsNativeObject(IEnumerable<MSAxEntity> entities, Assembly dynamicProxyAssembly);
+        public virtual object GetEntitiesAsNativeObject(IEnumerable<MSAxEntity> entities, Assembly dynamicProxyAssembly)
+        {
+            return entities.Select(entity => GetEntityAsNativeObject(entity, dynamicProxyAssembly)).ToList();
+        }
 
-        public abstract MSAxEntity GetFirstEntityFromResponse(object responseObject, Assembly dynamicProxyAssembly);
+        public virtual MSAxEntity GetFirstEntityFromResponse(object responseObject, Assembly dynamicProxyAssembly)
+        {
+            return GetEntitiesFromResponse(responseObject, dynamicProxyAssembly).FirstOrDefault();
+        }
 
-        public abstract IEnumerable<MSAxEntity> GetEntitiesFromResponse(object responseObject, Assembly dynamicProxyAssembly);
+        /// <summary>
+        /// A response that is a list gives one entity per element, any other response one entity;
+        /// entities take the definition's first configurable type.
+        /// </summary>
+        public virtual IEnumerable<MSAxEntity> GetEntitiesFromResponse(object responseObject, Assembly dynamicProxyAssembly)
+        {
+            var objects = responseObject is System.Collections.IEnumerable list && !(responseObject is string) ? list.Cast<object>() : new[] { responseObject };
+            return objects.Where(o => o != null).Select(o => new MSAxEntity(MSAxConfigurableTypes.First(), o)).ToList();
+        }
     }
 }

@@ -77,7 +77,7 @@ namespace Renlerio.MSAx.Core.Sdk
             return GetEntity(context, entityType, new[] { objectId });
         }
 
-        public static MSAxEntity GetEntity(IDynamicServiceContext context, MSAxConfigurableType entityType, string[] searchParams)
+        public static MSAxEntity GetEntity(IDynamicServiceContext context, MSAxConfigurableType entityType, params string[] searchParams)
         {
             var proxy = getProxy(context, entityType);
             return proxy.GetEntity(searchParams, entityType);

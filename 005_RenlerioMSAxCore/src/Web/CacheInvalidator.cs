@@ -3,6 +3,8 @@ namespace Renlerio.MSAx.Core.Web
     using System;
     using System.Net;
     using Renlerio.Core.Network;
+    using Renlerio.Common.Network;
+    using Renlerio.Core.Network.Security;
     using MPC.Common.Integration.MSAx;
 
     public static class CacheInvalidator
@@ -19,7 +21,7 @@ namespace Renlerio.MSAx.Core.Web
             Common.Utility.Log.WriteDiagIf((int)DebugLevel.Light, $"Invalidate AX Cache using URL: {cacheInvalidatorUrl}");
             try
             {
-                var status = WebHelper.InvokeWebRequest(cacheInvalidatorUrl, axIdentifier.AuthCredentials, axIdentifier.ProxyCredential);
+                var status = WebHelper.InvokeWebRequest(cacheInvalidatorUrl, (axIdentifier.AuthCredentials as IAuthUserNamePasswordCredential)?.ToNetworkCredential(), (NetworkCredential)axIdentifier.ProxyCredential);
                 // Any status other than 200 is treated as a failure, redirects and 204 included.
                 if (status != System.Net.HttpStatusCode.OK) { throw new Exception($"Unexpected response code: ({(int)status}) {status}"); }
             }

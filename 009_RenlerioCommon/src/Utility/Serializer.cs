@@ -51,7 +51,7 @@ namespace Renlerio.Common.Utility
             }
         }
 
-        public static T FromXml<T>(string xml)
+        public static T FromXml<T>(this string xml)
         {
             XmlSerializer ser = new XmlSerializer(typeof (T));
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 
-using Renlerio.MPC.Common.Net;
 using Renlerio.MPC.Common.Integration.MSAx;                                        
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;
 using Renlerio.MPC.Utilities;

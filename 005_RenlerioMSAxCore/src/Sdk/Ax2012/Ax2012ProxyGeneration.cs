@@ -1,7 +1,6 @@
 using Renlerio.Common.Diagnostics;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;
-using Renlerio.MPC.Common.Logging;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using Renlerio.MSAx.Core.Ax2012RenlerioServices;
 using Renlerio.MSAx.Core.Sdk.Ax2012;

@@ -5,13 +5,11 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Renlerio.Common.ServiceLocation;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;
-using Renlerio.MPC.Common.Integration.MSAx.DependencyResolution.Resolvers;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using Renlerio.MPC.Utilities.DynamicServiceProxy.HttpHandling;
 using Renlerio.MSAx.Core.Entities;
@@ -372,7 +370,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
         /// </summary>
         public override ExpBomConfigTableResult GetExpBomRouteConfig(string hash, string xml, string type, string configId, string itemId)
         {            
-            Renlerio.Common.Utility.Log.WriteDiagIf(Renlerio.Common.Utility.Log.Values.LogLevel.Verbose, $"Hash: {hash}, Type: {type}, ConfigId: {configId}, ItemId: {itemId}");
+            Renlerio.Common.Utility.Log.WriteDiagIf(LogLevel.Verbose, $"Hash: {hash}, Type: {type}, ConfigId: {configId}, ItemId: {itemId}");
 
             var provider = AxProxiesManager.GetEntities(_context, MSAxConfigurableType.Exp_BomConfigTable, new string[] {hash, type, configId, itemId});
             if (provider != null && provider.Any())
@@ -756,9 +754,9 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
 
             if (!string.IsNullOrEmpty(salesLine.Notes))
             {
-                Renlerio.Common.Utility.Log.WriteDiagIf(Log.Values.LogLevel.Verbose, () => "Updating DocuRef Notes Value: " + salesLine.Notes);
+                Renlerio.Common.Utility.Log.WriteDiagIf(LogLevel.Verbose, () => "Updating DocuRef Notes Value: " + salesLine.Notes);
                 newLine.PopulateNotes(_context, salesLine.Notes, _context.AxLineItemId, salesLine.NestedLineNo, salesLine.Rid, _context.AxIdentifier.Company.Name);
-                Renlerio.Common.Utility.Log.WriteDiagIf(Log.Values.LogLevel.Verbose, "Done Updating DocuRef.");
+                Renlerio.Common.Utility.Log.WriteDiagIf(LogLevel.Verbose, "Done Updating DocuRef.");
             }
             return newLine;
         }
@@ -830,9 +828,9 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
 
             if (!string.IsNullOrEmpty(salesLine.Notes))
             {
-                Renlerio.Common.Utility.Log.WriteDiagIf(Log.Values.LogLevel.Verbose, () => "Updating DocuRef Notes Value: " + salesLine.Notes);
+                Renlerio.Common.Utility.Log.WriteDiagIf(LogLevel.Verbose, () => "Updating DocuRef Notes Value: " + salesLine.Notes);
                 newLine.PopulateNotes(_context, salesLine.Notes, _context.AxLineItemId, salesLine.NestedLineNo, salesLine.Rid, _context.AxIdentifier.Company.Name);
-                Renlerio.Common.Utility.Log.WriteDiagIf(Log.Values.LogLevel.Verbose, "Done Updating DocuRef.");
+                Renlerio.Common.Utility.Log.WriteDiagIf(LogLevel.Verbose, "Done Updating DocuRef.");
             }
             return newLine;
         }

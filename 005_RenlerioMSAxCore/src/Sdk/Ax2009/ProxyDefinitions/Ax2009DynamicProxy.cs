@@ -11,7 +11,6 @@ using Renlerio.Core.Network.Security;
 using Renlerio.MSAx.Core;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MPC.Common.Integration.MSAx.Logging;
 using Renlerio.MPC.Utilities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 

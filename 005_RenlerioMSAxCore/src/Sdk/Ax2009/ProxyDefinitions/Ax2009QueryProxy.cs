@@ -6,9 +6,6 @@ using Renlerio.Common.Diagnostics;
 using Renlerio.Core.Network.Security;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MPC.Common.Integration.MSAx.Data;
-using Renlerio.MPC.Common.Integration.MSAx.Logging;
-using Renlerio.MPC.Common.Integration.MSAx.Search;
 using Renlerio.MPC.Utilities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Data;
 using Renlerio.Common.Diagnostics;
 using Renlerio.Core.Network;
+using Renlerio.Common.Network;
 
 namespace Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions
 {

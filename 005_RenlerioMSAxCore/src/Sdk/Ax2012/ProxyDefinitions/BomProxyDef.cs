@@ -5,7 +5,6 @@ using System.CodeDom;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Renlerio.MPC.Common.Configuration;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.CodeDom;
-using Renlerio.MPC.Common.Configuration;
 
 /// <summary>
 /// Client for the item dimension combination service; only create and the connection test are

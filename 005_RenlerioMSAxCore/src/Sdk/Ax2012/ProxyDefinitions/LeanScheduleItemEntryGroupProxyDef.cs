@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.CodeDom;
-using Renlerio.MPC.Common.Configuration;
 using System.Linq;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using Renlerio.MPC.Common.Enums;
-using Renlerio.MPC.Common.Extensions;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using System;

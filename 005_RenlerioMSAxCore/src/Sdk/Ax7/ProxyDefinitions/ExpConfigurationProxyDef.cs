@@ -3,9 +3,7 @@ using System.CodeDom;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Renlerio.MPC.Common.DataAccess.Entities;
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MPC.Common.Integration.MSAx.MSAxEntities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions

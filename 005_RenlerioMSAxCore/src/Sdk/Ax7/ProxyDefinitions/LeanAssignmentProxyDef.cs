@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MPC.Common.Integration.MSAx.MSAxEntities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Renlerio.Common.Utility;
-using Renlerio.MPC.Common.Integration.MSAx.MSAxEntities;
 using System.Linq;
 using System;
 using Renlerio.MPC.Common.Integration.MSAx;

@@ -1,5 +1,4 @@
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MPC.Common.Integration.MSAx.MSAxEntities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using System;
 using System.CodeDom;

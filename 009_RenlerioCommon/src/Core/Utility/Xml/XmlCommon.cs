@@ -104,7 +104,7 @@ namespace Renlerio.Core.Utility.Xml
         /// The XML indented for reading. Text that does not parse is returned as it is, unless
         /// throwOnError is set.
         /// </summary>
-        public static string FormatXml(string xml, bool throwOnError)
+        public static string FormatXml(this string xml, bool throwOnError)
         {
             if (string.IsNullOrEmpty(xml)) return xml;
             var doc = new XmlDocument();
