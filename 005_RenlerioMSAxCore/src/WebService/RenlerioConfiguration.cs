@@ -38,7 +38,7 @@ namespace Renlerio.MSAx.Core.WebService
         public event UpdateDocTypeCompletedEventHandler UpdateDocTypeCompleted;
         
         /// <remarks/>
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("urn:find", RequestNamespace="urn:find", ResponseElementName="string", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("urn:microsoft-dynamics-schemas/codeunit/RenlerioConfiguration:ReadConfig", RequestNamespace="urn:microsoft-dynamics-schemas/codeunit/RenlerioConfiguration", ResponseElementName="ReadConfig_Result", ResponseNamespace="urn:microsoft-dynamics-schemas/codeunit/RenlerioConfiguration", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public void ReadConfig(int type, string id, ref string configurationXml) {
             object[] results = this.Invoke("ReadConfig", new object[] {
                         type,
