@@ -295,13 +295,26 @@ namespace Renlerio.MSAx.Core.Sdk
         }
 
         /// <summary>
-        /// A response that is a list gives one entity per element, any other response one entity;
-        /// entities take the definition's first configurable type.
+        /// A response that is a list gives one entity per element; a document gives the elements of
+        /// its array of the definition's entity type (none when that array is empty), and any other
+        /// response one entity. Entities take the definition's first configurable type.
         /// </summary>
         public virtual IEnumerable<MSAxEntity> GetEntitiesFromResponse(object responseObject, Assembly dynamicProxyAssembly)
         {
-            var objects = responseObject is System.Collections.IEnumerable list && !(responseObject is string) ? list.Cast<object>() : new[] { responseObject };
-            return objects.Where(o => o != null).Select(o => new MSAxEntity(MSAxConfigurableTypes.First(), o)).ToList();
+            var type = MSAxConfigurableTypes.First();
+            IEnumerable<object> objects = new[] { responseObject };
+            if (responseObject is System.Collections.IEnumerable list && !(responseObject is string))
+            {
+                objects = list.Cast<object>();
+            }
+            else if (responseObject != null)
+            {
+                var entityType = GetEntityType(type, dynamicProxyAssembly);
+                var entityArray = responseObject.GetType().GetProperties().FirstOrDefault(p => p.PropertyType.IsArray && p.PropertyType.GetElementType() == entityType);
+                if (entityArray != null)
+                    objects = ((System.Collections.IEnumerable)entityArray.GetValue(responseObject, null))?.Cast<object>() ?? Enumerable.Empty<object>();
+            }
+            return objects.Where(o => o != null).Select(o => new MSAxEntity(type, o)).ToList();
         }
     }
 }
