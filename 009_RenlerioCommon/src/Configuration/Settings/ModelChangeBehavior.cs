@@ -9,6 +9,10 @@ namespace Renlerio.Common.Configuration.Settings
 		Restart = 1,
 		Preserve = 2,
 		Prompt = 3,
-		Disallow = 4
+		Disallow = 4,
+		/// <summary>
+		/// No behavior chosen (an integrator that does not override it): the same as Default.
+		/// </summary>
+		None = Default
 	}
 }
