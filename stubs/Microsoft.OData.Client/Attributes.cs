@@ -72,4 +72,10 @@ namespace Microsoft.OData.Client
         PreserveChanges,
         NoTracking
     }
+
+    public enum TrackingMode
+    {
+        None = 0,
+        AutoChangeTracking = 1
+    }
 }

@@ -59,6 +59,9 @@ namespace Microsoft.OData.Client
     {
         private readonly DataServiceContext _context;
         private readonly string _entitySetName;
+        private readonly bool _tracking = true;
+        private readonly Func<EntityChangedParams, bool> _entityChanged;
+        private readonly Func<EntityCollectionChangedParams, bool> _collectionChanged;
 
         public DataServiceCollection(DataServiceContext context)
             : this(context, typeof(T).GetCustomAttribute<EntitySetAttribute>()?.EntitySet)
@@ -77,8 +80,33 @@ namespace Microsoft.OData.Client
                 Add(item);
         }
 
+        /// <summary>
+        /// Loads existing entities: those the context does not track yet are attached to the entity
+        /// set rather than added. With TrackingMode.None nothing is tracked. A callback that returns
+        /// true has handled the change itself, and the context is not told of it.
+        /// </summary>
+        public DataServiceCollection(DataServiceContext context, IEnumerable<T> items, TrackingMode trackingMode, string entitySetName,
+            Func<EntityChangedParams, bool> entityChanged, Func<EntityCollectionChangedParams, bool> collectionChanged)
+            : this(context, entitySetName ?? typeof(T).GetCustomAttribute<EntitySetAttribute>()?.EntitySet)
+        {
+            _tracking = trackingMode == TrackingMode.AutoChangeTracking;
+            _entityChanged = entityChanged;
+            _collectionChanged = collectionChanged;
+            foreach (var item in items)
+            {
+                if (_tracking && _context.GetEntityDescriptor(item) == null)
+                    _context.AttachTo(_entitySetName, item);
+                Add(item);
+            }
+        }
+
         protected override void InsertItem(int index, T item)
         {
+            if (!_tracking || _collectionChanged?.Invoke(new EntityCollectionChangedParams(_context, item, _entitySetName)) == true)
+            {
+                base.InsertItem(index, item);
+                return;
+            }
             if (_context.GetEntityDescriptor(item) == null)
             {
                 if (_entitySetName == null)
@@ -99,7 +127,42 @@ namespace Microsoft.OData.Client
 
         private void onPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            _context.OnTrackedPropertyChanged(sender, e.PropertyName);
+            if (_entityChanged?.Invoke(new EntityChangedParams(_context, sender, e.PropertyName)) != true)
+                _context.OnTrackedPropertyChanged(sender, e.PropertyName);
         }
+    }
+
+    /// <summary>
+    /// A property of an entity in a tracking collection changed.
+    /// </summary>
+    public sealed class EntityChangedParams
+    {
+        internal EntityChangedParams(DataServiceContext context, object entity, string propertyName)
+        {
+            Context = context;
+            Entity = entity;
+            PropertyName = propertyName;
+        }
+
+        public DataServiceContext Context { get; }
+        public object Entity { get; }
+        public string PropertyName { get; }
+    }
+
+    /// <summary>
+    /// An entity is being added to a tracking collection.
+    /// </summary>
+    public sealed class EntityCollectionChangedParams
+    {
+        internal EntityCollectionChangedParams(DataServiceContext context, object targetEntity, string targetEntitySet)
+        {
+            Context = context;
+            TargetEntity = targetEntity;
+            TargetEntitySet = targetEntitySet;
+        }
+
+        public DataServiceContext Context { get; }
+        public object TargetEntity { get; }
+        public string TargetEntitySet { get; }
     }
 }

@@ -1,0 +1,60 @@
+using System.Linq;
+using System.Net;
+using DynamicsAx;
+using Newtonsoft.Json.Linq;
+using Renlerio.MPC.Common.Integration.MSAx;
+using Renlerio.MPC.Utilities.DynamicServiceProxy;
+using Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions;
+using Xunit;
+
+namespace Renlerio.MSAx.Core.Tests
+{
+    /// <summary>
+    /// A2: the AX 7 proxy generates its client from the replacement's $metadata, reads a customer
+    /// and an order, and writes a change of the order back.
+    /// </summary>
+    public class Ax7EntityTests
+    {
+        /// <summary>
+        /// The entity sets the proxy works with, each with a key and the fields this test reads.
+        /// </summary>
+        private static string csdl()
+        {
+            var sets = "ExpSalesQuotationHeaders ExpSalesQuotationLines ExpSalesOrderHeaders ExpSalesOrderLines ExpBomConfigurations ExpBomHeaders BillOfMaterialsLines ExpBomVersions ExpCompanyInfos ExpConfigurations ExpEcoResProducts ExpEcoResProductMasterConfigurations ProductMasterColors ProductMasterStyles ProductMasterSizes ExpEcoResProductMasters ExpEcoResProductVariants ExpEcoResReleasedProducts ExpEcoResReleasedProductVariants ExpRouteHeaders ExpRouteRouteOperations ExpRouteVersions ExpSystemUsers People:Person Workers:Worker ExpConfigDimensions ExpLeanAllocationKeyAssignments ExpLeanProductAssignments ExpDocuRefs ExpRouteOperationProperties:ExpRouteOperationProperties SecurityUserRoles ExpRouteResourceRequirements"
+                .Split(' ').Select(s => s.Contains(':') ? (set: s.Split(':')[0], type: s.Split(':')[1]) : (set: s, type: s.Substring(0, s.Length - 1))).ToList();
+            string extra(string type) => type.Contains("Bom") || type.StartsWith("BillOfMaterials") ? @"<Property Name=""BOMId"" Type=""Edm.String"" />"
+                : type.StartsWith("ExpRoute") ? @"<Property Name=""RouteId"" Type=""Edm.String"" />"
+                : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" />" : string.Empty;
+            var types = string.Concat(sets.Select(s => $@"<EntityType Name=""{s.type}""><Key><PropertyRef Name=""dataAreaId"" /><PropertyRef Name=""RecordId"" /></Key><Property Name=""dataAreaId"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""RecordId"" Type=""Edm.String"" Nullable=""false"" />{extra(s.type)}</EntityType>"));
+            var containers = string.Concat(sets.Select(s => $@"<EntitySet Name=""{s.set}"" EntityType=""Microsoft.Dynamics.DataEntities.{s.type}"" />"));
+            return $@"<?xml version=""1.0"" encoding=""utf-8""?>
+<edmx:Edmx Version=""4.0"" xmlns:edmx=""http://docs.oasis-open.org/odata/ns/edmx""><edmx:DataServices>
+<Schema Namespace=""Microsoft.Dynamics.DataEntities"" xmlns=""http://docs.oasis-open.org/odata/ns/edm"">
+<EntityType Name=""Customer""><Key><PropertyRef Name=""dataAreaId"" /><PropertyRef Name=""CustomerAccount"" /></Key><Property Name=""dataAreaId"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""CustomerAccount"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""OrganizationName"" Type=""Edm.String"" /></EntityType>
+{types}
+<EntityContainer Name=""Resources""><EntitySet Name=""Customers"" EntityType=""Microsoft.Dynamics.DataEntities.Customer"" />{containers}</EntityContainer>
+</Schema></edmx:DataServices></edmx:Edmx>";
+        }
+
+        [Fact]
+        public void CustomerIsReadAndOrderUpdatedThroughTheGeneratedClient()
+        {
+            using (var server = new AxServer(csdl()))
+            {
+                server.Add("Customers", new JObject { ["dataAreaId"] = "usmf", ["CustomerAccount"] = "US-001", ["OrganizationName"] = "Contoso" });
+                server.Add("ExpSalesOrderHeaders", new JObject { ["dataAreaId"] = "usmf", ["RecordId"] = "1", ["SalesOrderNumber"] = "SO-001", ["CustomerRequisitionNumber"] = "PO-1" });
+                var identifier = new AxIdentifier(MSAxVersion.Ax7, string.Empty, "127.0.0.1", server.BaseUri.Port, 8201, false, new AxCompanyIdentifier("usmf"), null);
+                var proxy = new Ax7DynamicODataProxy(identifier, new NetworkCredential("ax", "secret"), DynamicProxyBindingType.BasicHttp, null);
+
+                var customer = proxy.GetEntity(new[] { "US-001" }, MSAxConfigurableType.Customer);
+                Assert.Equal("Contoso", customer.GetValue("OrganizationName"));
+                Assert.Null(proxy.GetEntity(new[] { "US-404" }, MSAxConfigurableType.Customer));
+
+                var order = proxy.GetEntity(new[] { "SO-001" }, MSAxConfigurableType.SalesOrder);
+                order.SetValue("CustomerRequisitionNumber", "PO-2");
+                proxy.UpdateEntity(order);
+                Assert.Equal("PO-2", (string)server.Records("ExpSalesOrderHeaders").Single()["CustomerRequisitionNumber"]);
+            }
+        }
+    }
+}
