@@ -18,13 +18,15 @@ namespace Renlerio.MSAx.Core.Tests
         /// <summary>
         /// The entity sets the proxy works with, each with a key and the fields this test reads.
         /// </summary>
-        private static string csdl()
+        internal static string csdl()
         {
             var sets = "ExpSalesQuotationHeaders ExpSalesQuotationLines ExpSalesOrderHeaders ExpSalesOrderLines ExpBomConfigurations ExpBomHeaders BillOfMaterialsLines ExpBomVersions ExpCompanyInfos ExpConfigurations ExpEcoResProducts ExpEcoResProductMasterConfigurations ProductMasterColors ProductMasterStyles ProductMasterSizes ExpEcoResProductMasters ExpEcoResProductVariants ExpEcoResReleasedProducts ExpEcoResReleasedProductVariants ExpRouteHeaders ExpRouteRouteOperations ExpRouteVersions ExpSystemUsers People:Person Workers:Worker ExpConfigDimensions ExpLeanAllocationKeyAssignments ExpLeanProductAssignments ExpDocuRefs ExpRouteOperationProperties:ExpRouteOperationProperties SecurityUserRoles ExpRouteResourceRequirements"
                 .Split(' ').Select(s => s.Contains(':') ? (set: s.Split(':')[0], type: s.Split(':')[1]) : (set: s, type: s.Substring(0, s.Length - 1))).ToList();
             string extra(string type) => type.Contains("Bom") || type.StartsWith("BillOfMaterials") ? @"<Property Name=""BOMId"" Type=""Edm.String"" />"
                 : type.StartsWith("ExpRoute") ? @"<Property Name=""RouteId"" Type=""Edm.String"" />"
-                : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" />" : string.Empty;
+                : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" />"
+                : type == "ExpSystemUser" ? @"<Property Name=""Alias"" Type=""Edm.String"" /><Property Name=""UserID"" Type=""Edm.String"" />"
+                : type == "SecurityUserRole" ? @"<Property Name=""UserId"" Type=""Edm.String"" /><Property Name=""SecurityRoleName"" Type=""Edm.String"" />" : string.Empty;
             var types = string.Concat(sets.Select(s => $@"<EntityType Name=""{s.type}""><Key><PropertyRef Name=""dataAreaId"" /><PropertyRef Name=""RecordId"" /></Key><Property Name=""dataAreaId"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""RecordId"" Type=""Edm.String"" Nullable=""false"" />{extra(s.type)}</EntityType>"));
             var containers = string.Concat(sets.Select(s => $@"<EntitySet Name=""{s.set}"" EntityType=""Microsoft.Dynamics.DataEntities.{s.type}"" />"));
             return $@"<?xml version=""1.0"" encoding=""utf-8""?>

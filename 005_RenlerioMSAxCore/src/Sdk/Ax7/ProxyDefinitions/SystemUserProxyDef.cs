@@ -19,7 +19,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     return new List<MSAxConfigurableType>()
                     {
                         MSAxConfigurableType.SystemUser,
-                        MSAxConfigurableType.ExpSystemUser
+                        MSAxConfigurableType.SystemUserRole
                     };
             }
         }
