@@ -273,12 +273,48 @@ namespace Renlerio.MSAx.Core.Sdk
 
         public abstract Type GetEntityType(MSAxConfigurableType type, Assembly dynamicProxyAssembly);
 
-        public abstract object GetEntityAsNativeObject(MSAxEntity entity, Assembly dynamicProxyAssembly);
+        /// <summary>
+        /// The entity's own source object filled from its properties, or a new object of the
+        /// definition's entity type when it has none.
+        /// </summary>
+        public virtual object GetEntityAsNativeObject(MSAxEntity entity, Assembly dynamicProxyAssembly)
+        {
+            if (entity.SourceObject != null)
+                return DynamicEntityUtil.PopulateObjectFromDynamicEntity(entity, entity.SourceObject);
+            return DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, GetEntityType(entity.ObjectType, dynamicProxyAssembly));
+        }
 
-        public abstract object GetEntitiesAsNativeObject(IEnumerable<MSAxEntity> entities, Assembly dynamicProxyAssembly);
+        public virtual object GetEntitiesAsNativeObject(IEnumerable<MSAxEntity> entities, Assembly dynamicProxyAssembly)
+        {
+            return entities.Select(entity => GetEntityAsNativeObject(entity, dynamicProxyAssembly)).ToList();
+        }
 
-        public abstract MSAxEntity GetFirstEntityFromResponse(object responseObject, Assembly dynamicProxyAssembly);
+        public virtual MSAxEntity GetFirstEntityFromResponse(object responseObject, Assembly dynamicProxyAssembly)
+        {
+            return GetEntitiesFromResponse(responseObject, dynamicProxyAssembly).FirstOrDefault();
+        }
 
-        public abstract IEnumerable<MSAxEntity> GetEntitiesFromResponse(object responseObject, Assembly dynamicProxyAssembly);
+        /// <summary>
+        /// A response that is a list gives one entity per element; a document gives the elements of
+        /// its array of the definition's entity type (none when that array is empty), and any other
+        /// response one entity. Entities take the definition's first configurable type.
+        /// </summary>
+        public virtual IEnumerable<MSAxEntity> GetEntitiesFromResponse(object responseObject, Assembly dynamicProxyAssembly)
+        {
+            var type = MSAxConfigurableTypes.First();
+            IEnumerable<object> objects = new[] { responseObject };
+            if (responseObject is System.Collections.IEnumerable list && !(responseObject is string))
+            {
+                objects = list.Cast<object>();
+            }
+            else if (responseObject != null)
+            {
+                var entityType = GetEntityType(type, dynamicProxyAssembly);
+                var entityArray = responseObject.GetType().GetProperties().FirstOrDefault(p => p.PropertyType.IsArray && p.PropertyType.GetElementType() == entityType);
+                if (entityArray != null)
+                    objects = ((System.Collections.IEnumerable)entityArray.GetValue(responseObject, null))?.Cast<object>() ?? Enumerable.Empty<object>();
+            }
+            return objects.Where(o => o != null).Select(o => new MSAxEntity(type, o)).ToList();
+        }
     }
 }

@@ -11,6 +11,10 @@ namespace Renlerio.Common.Configuration.Settings
 		Prompt = 3,
 		Disallow = 4,
 		IgnoreIfPossible = 5,
-		NotSet = Default
+		NotSet = Default,
+		/// <summary>
+		/// No behavior chosen (an integrator that does not override it): the same as Default.
+		/// </summary>
+		None = Default
 	}
 }

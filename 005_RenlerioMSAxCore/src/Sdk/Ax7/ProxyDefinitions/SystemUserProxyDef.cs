@@ -1,5 +1,4 @@
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MPC.Common.Integration.MSAx.MSAxEntities;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using System;
 using System.CodeDom;
@@ -20,7 +19,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     return new List<MSAxConfigurableType>()
                     {
                         MSAxConfigurableType.SystemUser,
-                        MSAxConfigurableType.ExpSystemUser
+                        MSAxConfigurableType.SystemUserRole
                     };
             }
         }
