@@ -9,7 +9,6 @@ using System.Web;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using System.Xml.Xsl;
-using EmbeddedResources = Renlerio.Common.EmbeddedResources;
 using Log = Renlerio.Common.Utility.Log;
 
 namespace Renlerio.MPC.Common.Documents;
