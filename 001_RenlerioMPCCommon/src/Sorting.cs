@@ -504,9 +504,9 @@ namespace Renlerio.MPC.Common
         {
             switch (fieldInfo.FieldType)
             {
-                case OptionSortOrderProperty.OptionNumber:
+                case OptionSortOrderProperty.OptionId:
                     return sel.Option.Id;
-                case OptionSortOrderProperty.OptionText:
+                case OptionSortOrderProperty.OptionDesc:
                     return sel.Option.Description;
                 case OptionSortOrderProperty.OptionPrice:
                     return sel.Option.Price;
@@ -514,9 +514,9 @@ namespace Renlerio.MPC.Common
                     // Every option that has a Selection counts as selected, so this latches true
                     // without checking.
                     return true;
-                case OptionSortOrderProperty.OptionExcluded:
+                case OptionSortOrderProperty.OptionState:
                     return sel.Option.Excluded;
-                case OptionSortOrderProperty.OptionOrder:
+                case OptionSortOrderProperty.SeqNo:
                     return sel.Option.SeqNo;
                 case OptionSortOrderProperty.SubCategory:
                     return sel.Option.SubCategory.Id;
@@ -597,9 +597,9 @@ namespace Renlerio.MPC.Common
         {
             switch (fieldInfo.FieldType)
             {
-                case OptionSortOrderProperty.OptionNumber:
+                case OptionSortOrderProperty.OptionId:
                     return opt.Id;
-                case OptionSortOrderProperty.OptionText:
+                case OptionSortOrderProperty.OptionDesc:
                     return opt.Description;
                 case OptionSortOrderProperty.OptionPrice:
                     // The price is padded with leading zeros to a fixed width, 10 integer digits
@@ -610,9 +610,9 @@ namespace Renlerio.MPC.Common
                     // An option counts as selected when it has at least one selection. This is
                     // stored as "True" or "False".
                     return (opt.SelCount > 0).ToString();
-                case OptionSortOrderProperty.OptionExcluded:
+                case OptionSortOrderProperty.OptionState:
                     return opt.Excluded.ToString();
-                case OptionSortOrderProperty.OptionOrder:
+                case OptionSortOrderProperty.SeqNo:
                     return opt.SeqNo.ToString();
                 case OptionSortOrderProperty.SubCategory:
                     return opt.SubCategory.Id;
@@ -801,7 +801,7 @@ namespace Renlerio.MPC.Common
             }
             switch (fieldInfo.FieldType)
             {
-                case OptionSortOrderProperty.OptionNumber:
+                case OptionSortOrderProperty.OptionId:
                     // Option numbers compare numerically when both parse, so "9" sorts before
                     // "10". If either side is not numeric, both compare as case-insensitive text,
                     // where "10" sorts before "9".
@@ -814,15 +814,15 @@ namespace Renlerio.MPC.Common
                     {
                         return StringComparer.InvariantCultureIgnoreCase.Compare(convert<string>(x), convert<string>(y));
                     }
-                case OptionSortOrderProperty.OptionText:
+                case OptionSortOrderProperty.OptionDesc:
                 case OptionSortOrderProperty.SubCategory:
                     return StringComparer.InvariantCultureIgnoreCase.Compare(convert<string>(x), convert<string>(y));
                 case OptionSortOrderProperty.OptionPrice:
                     return Comparer<decimal>.Default.Compare(convert<decimal>(x), convert<decimal>(y));
                 case OptionSortOrderProperty.OptionSelected:
-                case OptionSortOrderProperty.OptionExcluded:
+                case OptionSortOrderProperty.OptionState:
                     return Comparer<bool>.Default.Compare(convert<bool>(x), convert<bool>(y));
-                case OptionSortOrderProperty.OptionOrder:
+                case OptionSortOrderProperty.SeqNo:
                     return Comparer<int>.Default.Compare(convert<int>(x), convert<int>(y));
                 // Values are tried in order as bool, then decimal, then text. For example, "True"
                 // and "False" compare as booleans, and "2.5" and "10" compare as decimals (2.5 <
@@ -1002,14 +1002,14 @@ namespace Renlerio.MPC.Common
         {
             switch (fieldInfo.FieldType)
             {
-                case OptionSortOrderProperty.OptionNumber:
+                case OptionSortOrderProperty.OptionId:
                     float floatA, floatB;
                     if (float.TryParse(selA.Id, out floatA) && float.TryParse(selB.Id, out floatB))
                     {
                         return Comparer<float>.Default.Compare(floatA, floatB);
                     }
                     return StringComparer.InvariantCultureIgnoreCase.Compare(selA.Id, selB.Id);
-                case OptionSortOrderProperty.OptionText:
+                case OptionSortOrderProperty.OptionDesc:
                     return StringComparer.InvariantCultureIgnoreCase.Compare(selA.Description, selB.Description);
                 case OptionSortOrderProperty.OptionPrice:
                     return Comparer<decimal>.Default.Compare(selA.GetPrice(_propSheet), selB.GetPrice(_propSheet));
@@ -1017,9 +1017,9 @@ namespace Renlerio.MPC.Common
                 // two of them.
                 case OptionSortOrderProperty.OptionSelected:
                     return 0;
-                case OptionSortOrderProperty.OptionExcluded:
+                case OptionSortOrderProperty.OptionState:
                     return Comparer<bool>.Default.Compare(selA.Option.Excluded, selB.Option.Excluded);
-                case OptionSortOrderProperty.OptionOrder:
+                case OptionSortOrderProperty.SeqNo:
                     return Comparer<int>.Default.Compare(selA.Option.SeqNo, selB.Option.SeqNo);
                 case OptionSortOrderProperty.SubCategory:
                     // Subcategories sort by their sequence number, then by ID, with case ignored.

@@ -23,13 +23,6 @@ namespace Renlerio.Common.Configurator
 		SortProperty	= 7,
 		/// <summary> The value of a property named by the sort field </summary>
 		PropertyValue	= 8,
-		UserDefined = 9,
-		OptionDescription = OptionDesc,
-		OptionDefault = OptionSelected,
-		Sequence = SeqNo,
-		OptionNumber = OptionId,
-		OptionText = OptionDesc,
-		OptionExcluded = OptionState,
-		OptionOrder = SeqNo
+		UserDefined = 9
 	}
 }

@@ -202,13 +202,13 @@ namespace Renlerio.MPC.WinApps.Common.Editors.OptionSortOrder {
 			switch (sortProperty) {
 				case OptionSortOrderProperty.OptionId:
 					return "Sort by Option ID";
-				case OptionSortOrderProperty.OptionDescription:
+				case OptionSortOrderProperty.OptionDesc:
 					return "Sort by Option Description.";
-				case OptionSortOrderProperty.OptionDefault:
+				case OptionSortOrderProperty.OptionSelected:
 					return "Sort by selected state.";
 				case OptionSortOrderProperty.OptionState:
 					return "Sort by option state, such as excluded options.";
-				case OptionSortOrderProperty.Sequence:
+				case OptionSortOrderProperty.SeqNo:
 					return "Sort by option sequence #.";
 				case OptionSortOrderProperty.SubCategory:
 					return "Sort by subcategory.";
