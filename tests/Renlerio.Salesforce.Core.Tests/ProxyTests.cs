@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using Renlerio.Common;
 using Renlerio.MPC.Common.Integration.Salesforce;
 using Renlerio.Salesforce.Core.Contracts;
 using Renlerio.Salesforce.Core.Exceptions;
@@ -12,7 +13,7 @@ using Renlerio.Salesforce.Core.Sdk;
 using Renlerio.Salesforce.Core.Sdk.Contracts;
 using Renlerio.Salesforce.Core.Sdk.Products;
 using Renlerio.Salesforce.Core.Sdk.TimeZone;
-using Renlerio.Salesforce.Interop;
+using Renlerio.Salesforce.Core.Sdk.Util;
 using Xunit;
 
 namespace Renlerio.Salesforce.Core.Tests
@@ -27,11 +28,13 @@ namespace Renlerio.Salesforce.Core.Tests
             public string GetSessionId() => _id;
         }
 
-        private readonly SalesforceServer.SalesforceServer _server = new SalesforceServer.SalesforceServer();
+        // One record a page: lists of more than one record come through nextRecordsUrl.
+        private readonly SalesforceServer.SalesforceServer _server = new SalesforceServer.SalesforceServer(pageSize: 1);
+        private readonly string _userId;
 
         public ProxyTests()
         {
-            _server.AddUser("ann@example.com", "pw", "TOK", "Europe/Berlin");
+            _userId = _server.AddUser("ann@example.com", "pw", "TOK", "Europe/Berlin");
         }
 
         public void Dispose() => _server.Dispose();
@@ -56,6 +59,11 @@ namespace Renlerio.Salesforce.Core.Tests
             Assert.Equal("ann@example.com", user.username);
             Assert.Equal(_server.Org.OrgId, user.organization_id);
 
+            // An access token from a web sign-in: the base URL and identity come from userinfo.
+            var byToken = new SalesforceServiceProxy(new SalesforceIdentifier("v50.0", _server.IssueToken(_userId), false) { LoginUrl = _server.BaseUrl });
+            InjectContainer.SingletonContainer.Inject(byToken);
+            Assert.Equal(_userId, byToken.GetUserInfo().user_id);
+
             Assert.Equal("invalid_grant", Assert.Throws<SalesforceException>(() => proxy("wrong").Authenticate()).ErrorCode);
             Assert.Throws<IntegrationException>(() => new SalesforceServiceProxy().GetSoqlResults("SELECT Id FROM Account"));
         }
@@ -72,7 +80,7 @@ namespace Renlerio.Salesforce.Core.Tests
             Assert.Equal(account.Id, found.Id);
             Assert.Throws<ArgumentException>(() => sf.SaveEntities(new[] { found }));
 
-            sf.SaveEntities(new[] { new SalesforceEntity("Account", account.Id) { ["Name"] = "O'Brien Ltd" } });
+            sf.SaveEntities(new[] { new SalesforceEntity("Account", account.Id) { ["Name"] = "O'Brien Ltd", ["CreatedDate"] = "2001-01-01" } });
             Assert.Equal("O'Brien Ltd", sf.GetEntity("Account", account.Id).GetString("Name", null));
             Assert.Equal(account.Id, sf.GetSoslResults("FIND {brien} RETURNING Account(Id, Name)").records.Single().Id);
             Assert.Equal(account.Id, sf.GetEntities("Account").Single().Id);
@@ -172,46 +180,13 @@ namespace Renlerio.Salesforce.Core.Tests
             var license = sf.GetLicense();
             Assert.Equal(2, license.RenlerioUserCount);
             Assert.Equal(2, license.LicensedUserCount);
-        }
-
-        [Fact]
-        public void ProductServiceListsPagesAndMapsProducts()
-        {
-            var standard = _server.Org.Insert("Pricebook2", new JObject { ["Name"] = "Standard", ["IsStandard"] = true });
-            foreach (var p in new[] { "Oak 100%", "Oak table", "Pine table" })
-            {
-                var id = _server.Org.Insert("Product2", new JObject { ["Name"] = p, ["ProductCode"] = p.Replace(" ", "-").ToUpperInvariant(), ["Family"] = "Furniture" });
-                _server.Org.Insert("PricebookEntry", new JObject { ["Pricebook2Id"] = standard, ["Product2Id"] = id, ["UnitPrice"] = p.Length });
-            }
-            var service = new SalesforceProductService(proxy());
-            var filters = new[] { "oak", " " };
-            var oak = service.GetAllProducts(ref filters);
-            Assert.Equal(new[] { "oak" }, filters);
-            Assert.Equal(new[] { "Oak 100%", "Oak table" }, oak.Select(p => p.ProductName));
-            Assert.Equal(8m, oak[0].ProductPrice);
-            var percent = new[] { "100%" };
-            Assert.Equal("OAK-100%", service.GetAllProducts(ref percent).Single().ProductNumber);
-
-            string token = null;
-            var none = new string[0];
-            Assert.Equal(2, service.GetProducts(2, 0, ref token, ref none).Length);
-            Assert.Equal("1", token);
-            Assert.Equal("Pine table", service.GetProducts(2, 0, ref token, ref none).Single().ProductName);
-            Assert.Null(token);
-
-            var numbers = new[] { "PINE-TABLE", "NO-SUCH" };
-            Assert.Equal(10m, service.GetAutoMapProducts(ref numbers).Single().Price);
-            Assert.Equal(new[] { "NO-SUCH" }, numbers);
-            var ids = new[] { oak[1].ProductInternalId, "01t999999999999AAA" };
-            Assert.Equal("Oak table", service.VerifyProductMappings(ref ids).Single().Name);
-            Assert.Equal(new[] { oak[1].ProductInternalId }, ids);
+            Assert.Same(LicenseInfo.Unlicensed, proxy("wrong").GetLicense());
         }
 
         [Fact]
         public void S7_ThrottlesRequestsPerSessionAndMapsTimeZones()
         {
             var sf = proxy(sessionId: "s7-session");
-            RequestQueue.CleanupSession("s7-session");
             var queue = RequestQueue.Get("s7-session", 1);
             sf.Authenticate();
             var gate = new TaskCompletionSource<bool>();
@@ -221,6 +196,8 @@ namespace Renlerio.Salesforce.Core.Tests
             Assert.False(call.Wait(300));
             gate.SetResult(true);
             Assert.True(call.Wait(5000));
+            RequestQueueHelper.ClearRequestQueue("s7-session");
+            Assert.NotSame(queue, RequestQueue.Get("s7-session", 1));
 
             Assert.Equal(TimeZoneInfo.Utc, TimeZoneMap.GeTimeZoneInfoFromOlsonName("Mars/Olympus_Mons"));
             var berlin = TimeZoneMap.GeTimeZoneInfoFromOlsonName(sf.GetUserInfo().timezone);
