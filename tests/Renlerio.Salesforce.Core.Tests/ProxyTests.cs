@@ -3,8 +3,10 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using Renlerio.Common;
+using Renlerio.MPC.Common.Integration.ConfigObjects;
 using Renlerio.MPC.Common.Integration.Salesforce;
 using Renlerio.Salesforce.Core.Contracts;
 using Renlerio.Salesforce.Core.Exceptions;
@@ -154,11 +156,13 @@ namespace Renlerio.Salesforce.Core.Tests
             var pricebook = _server.Org.Insert("Pricebook2", new JObject { ["Name"] = "S5 " + Guid.NewGuid() });
             var entry = _server.Org.Insert("PricebookEntry", new JObject { ["Pricebook2Id"] = pricebook, ["Product2Id"] = product, ["ProductCode"] = "S5-FRAME", ["UnitPrice"] = 10 });
             var lookup = new ProductLookup(sf, pricebook);
+            var category = XElement.Parse("<category id=\"C\"><option id=\"S5-FRAME\" rid=\"1\" runtimeId=\"1\" childconfigid=\"\"/><option id=\"S5-LATER\" rid=\"2\" runtimeId=\"2\" childconfigid=\"\"/></category>");
+            lookup.CacheOptions(new[] { new ConfigCategory("S5", 1, category, null) });
+            _server.Org.Delete("PricebookEntry", entry);
 
             var item = lookup.GetByOptionId("S5-FRAME");
             Assert.Equal(entry, item.PriceBookEntryId);
             Assert.Equal(product, item.Product2Id);
-            _server.Org.Delete("PricebookEntry", entry);
             Assert.Same(item, lookup.GetByOptionId("S5-FRAME"));
 
             Assert.Null(lookup.GetByOptionId("S5-LATER"));
