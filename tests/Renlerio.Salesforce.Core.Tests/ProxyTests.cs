@@ -89,6 +89,7 @@ namespace Renlerio.Salesforce.Core.Tests
 
             sf.DeleteEntities(new[] { account });
             Assert.Empty(sf.GetSoqlResults("SELECT Id FROM Account").records);
+            Assert.Equal("ENTITY_IS_DELETED", Assert.Throws<SalesforceException>(() => sf.DeleteEntities(new[] { account })).ErrorCode);
         }
 
         [Fact]
