@@ -6,21 +6,26 @@ using Microsoft.Extensions.DependencyInjection;
 using Renlerio.CalcEngine;
 using Renlerio.CalcEngine.Context;
 using Renlerio.CalcEngine.Data;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.MPC.Common.CalcEngine;
+using Renlerio.MPC.Common.Compiler;
 using Renlerio.MPC.Common.CustomFunctions;
 using Renlerio.MPC.Common.StateManagement;
 using Xunit;
 
 namespace Renlerio.MPC.Common.Tests
 {
-    /// <summary> Property sheet (M6, M7): a compiled sheet saved as the compiler saves it, loaded as the sheet pool loads it, its custom functions registered as FromCache registers them. </summary>
+    /// <summary> Property sheet (M6, M7): a compiled sheet saved as the compiler saves it, taken from the series' sheet pool as FromCache takes it, its custom functions registered as FromCache registers them. </summary>
     public class PropSheetTests : IDisposable
     {
-        private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "_S1.cfg");
+        private readonly SeriesIdentifier _series = new SeriesIdentifier(7, Guid.NewGuid(), "Bikes", "S1");
 
-        public void Dispose() => File.Delete(_file);
+        // outside a web request the site's config folder is the working folder
+        private string file => SeriesCompiler.CreateConfigFileName(_series);
 
-        // rows: 1 Qty (number, input), 2 Mask, 3 Listed (boolean), 4 Code (text)
+        public void Dispose() => File.Delete(file);
+
+        // row 0 holds the layout; each property row its id, flags, name and value or formula, as the compiler writes them
         private PropSheet compileAndLoad(params (string id, long flags, object value, string formula)[] rows)
         {
             var compiled = PropSheet.ForCompile(rows.Length + 2);
@@ -36,9 +41,9 @@ namespace Renlerio.MPC.Common.Tests
                 if (rows[i].formula != null) compiled.SetFormula(r, PropSheetUtil.ConvertFormula(rows[i].formula));
                 else compiled.SetCellValueDirect(r, PropSheet.ColVal, rows[i].value);
             }
-            Assert.True(PropSheetUtil.Save(compiled, _file));
+            Assert.True(PropSheetUtil.Save(compiled, file));
 
-            var sheet = PropSheet.FromSheetDirect(PropSheetRawFile.LoadFromFile(_file).GetSheet());
+            var sheet = PropSheet.FromSheetDirect(new PropSheetPoolProxy().Retrieve(_series));
             typeof(PropSheet).GetMethod("InitSheetFunctions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sheet, null);
             sheet.AllowCustomFunctionRecalc = true;
             return sheet;
