@@ -48,7 +48,12 @@ namespace Renlerio.MPC.Common.StateManagement
           // This re-read under the lock catches an engine cached by another thread between the
           // first check and taking the lock.
           if (!(cache.Get(seriesCacheKey) is ICalculationEngine                   calculationEngine2))
+          {
             calculationEngine = Initialize(masterCategoryOptionInfo, compatEngine, dataAdapter);
+            // Kept until the series is published again, as its PropSheet pool is.
+            cache.Insert(seriesCacheKey, calculationEngine, new CacheDependency(WebPath.GetPath(WebPathEntry.SiteConfigFolder,
+              MasterCache.GetCacheFileDependencyName(_seriesIdentifier), WebPathType.Physical)));
+          }
           else
             calculationEngine = calculationEngine2;
         }

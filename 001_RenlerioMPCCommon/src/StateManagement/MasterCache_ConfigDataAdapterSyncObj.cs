@@ -35,7 +35,11 @@ namespace Renlerio.MPC.Common.StateManagement
         lock (_syncObj)
         {
           if (!(cache.Get(seriesCacheKey) is ConfigDataAdapter configDataAdapter2))
+          {
 			  configDataAdapter = ConfigDataAdapterFactory.Create(masterCategoryOptionInfo, compatEngine);
+			  cache.Insert(seriesCacheKey, configDataAdapter, new System.Web.Caching.CacheDependency(WebPath.GetPath(WebPathEntry.SiteConfigFolder,
+				  MasterCache.GetCacheFileDependencyName(_seriesIdentifier), WebPathType.Physical)));
+          }
           else
 			  configDataAdapter = configDataAdapter2;
         }
