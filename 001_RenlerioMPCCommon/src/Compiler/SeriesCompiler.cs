@@ -155,6 +155,11 @@ namespace Renlerio.MPC.Common.Compiler
                 foreach (var (row, hideRow) in clearOnHideRows)
                     rewriteForClearOnHide(row, hideRow);
 
+                // A ChildSeriesModelList value reaches the engine through NOTIFYEVAL, which records
+                // it per selection so that a change re-evaluates the child configuration.
+                foreach (var cat in categories.Where(c => findPropRow(c, KnownProperty.ChildSeriesModelList) > 0))
+                    rewriteForNotification(findPropRow(cat, KnownProperty.ChildSeriesModelList), cat.CatId, KnownProperty.ChildSeriesModelList);
+
                 if (!OnNotify(new CompilerMessageEventArgs(
                         $"Compiled property formulas ({overridableRows.Count} overridable); setting category ranges.")))
                     return _result;
