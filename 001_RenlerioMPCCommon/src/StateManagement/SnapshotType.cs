@@ -7,6 +7,8 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Auto,
         User,
-        Save
+        Save,
+        /// <summary> The snapshot the web configurator writes after a state-changing postback: the automatic one. Stored by value only. </summary>
+        Standard = Auto
     }
 }
