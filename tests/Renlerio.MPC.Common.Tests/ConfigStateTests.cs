@@ -7,15 +7,21 @@ namespace Renlerio.MPC.Common.Tests
     /// <summary> Config state (M15): ConfigStateMgr on MemoryConfigStateStorage, reached as the session context reaches it. </summary>
     public class ConfigStateTests : IDisposable
     {
+        private readonly IDisposable _settings;
+
         public ConfigStateTests()
         {
             // a lock lasts max(60, keepAliveInterval 300 + 30) seconds
-            SiteSettingsFile.Use("<cpq concurrentConfigLockTimeout='60' />");
+            _settings = SiteSettingsFile.Use("<cpq concurrentConfigLockTimeout='60' />");
             ConfigStateMgr.SetInstance(() => new ConfigStateMgr(new MemoryConfigStateStorage()));
             ConfigStateMgr.ResetInstance();
         }
 
-        public void Dispose() => ConfigStateMgr.ResetInstance();
+        public void Dispose()
+        {
+            ConfigStateMgr.ResetInstance();
+            _settings.Dispose();
+        }
 
         static WebConfiguratorContext user(string userId, string headerId = "Q-7") => new WebConfiguratorContext
         {

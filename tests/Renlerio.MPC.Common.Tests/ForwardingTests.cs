@@ -22,7 +22,7 @@ namespace Renlerio.MPC.Common.Tests
         [Fact]
         public void AnyPolicyForwardsTheChosenLineAndHoldsTheRest()
         {
-            SiteSettingsFile.Use("<cpq><integrationConfigForwarding forwardPolicy='Any' supplementalConfigBehavior='Hold' /></cpq>");
+            using var settings = SiteSettingsFile.Use("<cpq><integrationConfigForwarding forwardPolicy='Any' supplementalConfigBehavior='Hold' /></cpq>");
             Assert.True(ConfigurationForwardingFeature.IsEnabled);
             Assert.Equal("Any", ConfigurationForwards.CurrentPolicy.GetType().Name);
 
@@ -45,21 +45,25 @@ namespace Renlerio.MPC.Common.Tests
         [Fact]
         public void PolicyRulesAndRefusals()
         {
-            SiteSettingsFile.Use("<cpq><integrationConfigForwarding forwardPolicy='Any' /></cpq>");
-            var any = ConfigurationForwards.CurrentPolicy;
-            var root = new ConfigurationDocument(Config).GetRootNode();
-            // hold from no state, or forward from any, asks nothing
-            Assert.Equal((false, null), any.GetForwardStateBehavior(root, "hold", null));
-            Assert.Equal((false, null), any.GetForwardStateBehavior(root, "forward", "hold"));
-            Assert.Throws<NotImplementedException>(() => any.GetForwardStateBehavior(root, "park", null));
-            Assert.Throws<NotImplementedException>(() => ConfigurationForwardingFeature.GetForwardStateSetter(any.GetPolicyEnforcementDelegate, "park"));
-            Assert.True(ConfigurationForwardingFeature.IsApplicableTo(root));
-            Assert.Equal("forward", ConfigurationForwardingFeature.GetInitialState());
+            using (SiteSettingsFile.Use("<cpq><integrationConfigForwarding forwardPolicy='Any' /></cpq>"))
+            {
+                var any = ConfigurationForwards.CurrentPolicy;
+                var root = new ConfigurationDocument(Config).GetRootNode();
+                // hold from no state, or forward from any, asks nothing
+                Assert.Equal((false, null), any.GetForwardStateBehavior(root, "hold", null));
+                Assert.Equal((false, null), any.GetForwardStateBehavior(root, "forward", "hold"));
+                Assert.Throws<NotImplementedException>(() => any.GetForwardStateBehavior(root, "park", null));
+                Assert.Throws<NotImplementedException>(() => ConfigurationForwardingFeature.GetForwardStateSetter(any.GetPolicyEnforcementDelegate, "park"));
+                Assert.True(ConfigurationForwardingFeature.IsApplicableTo(root));
+                Assert.Equal("forward", ConfigurationForwardingFeature.GetInitialState());
+            }
 
-            SiteSettingsFile.Use("<cpq />");
-            Assert.Null(ConfigurationForwards.CurrentPolicy);
-            Assert.Null(ConfigurationForwards.CurrentSaveTransform);
-            Assert.Throws<InvalidOperationException>(() => ConfigurationForwardingFeature.SetForwardState(2, "forward"));
+            using (SiteSettingsFile.Use("<cpq />"))
+            {
+                Assert.Null(ConfigurationForwards.CurrentPolicy);
+                Assert.Null(ConfigurationForwards.CurrentSaveTransform);
+                Assert.Throws<InvalidOperationException>(() => ConfigurationForwardingFeature.SetForwardState(2, "forward"));
+            }
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Renlerio.MPC.Common.Tests
         [Fact]
         public void QueryVariablesSizeTheCompositionAndCropToAnElement()
         {
-            SiteSettingsFile.Use("<cpq />");
+            using (SiteSettingsFile.Use("<cpq />"))
             using (var result = ImagingRenderer.Render(query("f=Json&d=Gdi&q=[n=desk,rq=[f=Png,ce=top],@size=44]"), simulate: true))
             {
                 var json = new MemoryStream();
