@@ -32,7 +32,7 @@ namespace Renlerio.MPC.Common.Integration
 
     /// <summary>
     /// Numbers are explicit, so reordering members keeps their values; a new entry takes the next
-    /// free number, 27. The named members after SignalR are the names callers give the folders.
+    /// free number, 28. The named members after CoreEntry are the names callers give the folders.
     /// </summary>
     public enum WebPathEntry
     {
@@ -66,6 +66,11 @@ namespace Renlerio.MPC.Common.Integration
         /// Not a folder: the common start of the picker pages' paths (Picker.aspx, PickerOut.aspx).
         /// </summary>
         Picker = 26,
+        /// <summary>
+        /// The installation's root, under which the core libraries look up the override files a
+        /// setting names by relative path (such as the AX BOM transforms).
+        /// </summary>
+        CoreEntry = 27,
         Scripts = ConfigScriptsFolder,
         Root = RenlerioFolder,
         Empty = RenlerioFolder,

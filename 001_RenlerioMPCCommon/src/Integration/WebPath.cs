@@ -60,7 +60,8 @@ namespace Renlerio.MPC.Common.Integration
                 { "site/resources/user", String.Empty},
                 { "services", String.Empty},
                 { "signalr", String.Empty},
-                { "configurator/ui/Picker", String.Empty}
+                { "configurator/ui/Picker", String.Empty},
+                { String.Empty, String.Empty }
             };
 
             HttpContext httpContext = HttpContext.Current;
