@@ -517,14 +517,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         case MSAxConfigurableType.ExpConfiguration:
                             proxy.CreateExpConfiguration(entityNative);
                             break;
-                        case MSAxConfigurableType.ProductContainer:
+                        case MSAxConfigurableType.Product:
                             proxy.CreateExpEcoResProduct(entityNative);
                             break;
-                        case MSAxConfigurableType.ProductMasterContainer:
+                        case MSAxConfigurableType.ProductMaster:
                             proxy.CreateExpEcoResProductMaster(entityNative);
                             break;
-                        case MSAxConfigurableType.ReleasedProductContainer:
-                        case MSAxConfigurableType.ReleasedProductMasterContainer: //create product master is release
+                        case MSAxConfigurableType.ReleasedProduct:
+                        case MSAxConfigurableType.ReleasedProductMaster: //create product master is release
                             // Released products and released product masters share this path.
                             // Tracking starts with false on the new native object, then properties
                             // are mapped and only the set ones are posted.
@@ -621,9 +621,9 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 IAx7ExtensionProxy proxy = GetProxy(entityInfo.ClientTypeName);
                 switch (entityType)
                 {
-                    case MSAxConfigurableType.ProductContainer:
+                    case MSAxConfigurableType.Product:
                         return proxy.GetExpEcoResProduct(entityId) != null;
-                    case MSAxConfigurableType.ReleasedProductContainer:
+                    case MSAxConfigurableType.ReleasedProduct:
                         return proxy.GetExpEcoResReleasedProduct(entityId) != null;
                 }
             }

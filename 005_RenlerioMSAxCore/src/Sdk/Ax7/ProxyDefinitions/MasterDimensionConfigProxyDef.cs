@@ -8,13 +8,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
     /// <summary>
     /// Adds lookup and create methods for product master configurations and maps
-    /// RetailMasterDimensionConfig to its generated class.
+    /// MasterDimensionConfig to its generated class.
     /// </summary>
     internal class MasterDimensionConfigProxyDef : AxDynamicProxyDef
     {
         public override string ClientTypeName => "ODataClient.Microsoft.Dynamics.DataEntities.Resources";
 
-        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.RetailMasterDimensionConfig };
+        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.MasterDimensionConfig };
 
         public override void AddExtensionMethods(BeforeCodeCompilationEventArgs e)
         {
@@ -44,13 +44,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         }
 
         /// <summary>
-        /// Only RetailMasterDimensionConfig is mapped, and every other type gives null.
+        /// Only MasterDimensionConfig is mapped, and every other type gives null.
         /// </summary>
         public override Type GetEntityType(MSAxConfigurableType type, Assembly DynamicProxyAssembly)
         {
             switch (type)
             {
-                case MSAxConfigurableType.RetailMasterDimensionConfig:
+                case MSAxConfigurableType.MasterDimensionConfig:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpEcoResProductMasterConfiguration");
             }
             return null;

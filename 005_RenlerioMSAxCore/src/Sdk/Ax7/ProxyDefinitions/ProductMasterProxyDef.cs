@@ -8,14 +8,14 @@ using System.Reflection;
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
     /// <summary>
-    /// Adds lookup and create methods for product masters and maps ExpEcoResProductMaster to its
+    /// Adds lookup and create methods for product masters and maps ProductMaster to its
     /// generated class.
     /// </summary>
     internal class ProductMasterProxyDef : AxDynamicProxyDef
     {
         public override string ClientTypeName => "ODataClient.Microsoft.Dynamics.DataEntities.Resources";
 
-        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.ExpEcoResProductMaster };
+        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.ProductMaster };
 
         public override void AddExtensionMethods(BeforeCodeCompilationEventArgs e)
         {
@@ -41,13 +41,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         }
 
         /// <summary>
-        /// Only ExpEcoResProductMaster is mapped, and every other type gives null.
+        /// Only ProductMaster is mapped, and every other type gives null.
         /// </summary>
         public override Type GetEntityType(MSAxConfigurableType type, Assembly DynamicProxyAssembly)
         {
             switch (type)
             {
-                case MSAxConfigurableType.ExpEcoResProductMaster:
+                case MSAxConfigurableType.ProductMaster:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpEcoResProductMaster");
             }
             return null;

@@ -5,14 +5,14 @@ using System.Collections.Generic;
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
     /// <summary>
-    /// Reuses the released product mapping and conversion. RetailReleasedProductMaster resolves to
+    /// Reuses the released product mapping and conversion. ReleasedProductMaster resolves to
     /// ExpEcoResReleasedProduct through the base class.
     /// </summary>
     internal class ReleasedProductMasterProxyDef : ReleasedProductProxyDef
     {
         public override string ClientTypeName => "ODataClient.Microsoft.Dynamics.DataEntities.Resources";
 
-        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.RetailReleasedProductMaster };
+        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.ReleasedProductMaster };
 
         /// <summary>
         /// Left empty because the base class would append a second copy of the same members to the

@@ -8,14 +8,14 @@ using System.Reflection;
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
 	/// <summary>
-	/// Adds a lookup and change-tracking setup for released products. Both ExpEcoResReleasedProduct
-	/// and RetailReleasedProductMaster map to one generated class.
+	/// Adds a lookup and change-tracking setup for released products. Both ReleasedProduct
+	/// and ReleasedProductMaster map to one generated class.
 	/// </summary>
 	internal class ReleasedProductProxyDef : AxDynamicProxyDef
 	{
         public override string ClientTypeName => "ODataClient.Microsoft.Dynamics.DataEntities.Resources";
 
-        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.ExpEcoResReleasedProduct };
+        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.ReleasedProduct };
 
         public override void AddExtensionMethods(BeforeCodeCompilationEventArgs e)
         {
@@ -57,8 +57,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         {
             switch (type)
             {
-                case MSAxConfigurableType.ExpEcoResReleasedProduct:
-                case MSAxConfigurableType.RetailReleasedProductMaster:
+                case MSAxConfigurableType.ReleasedProduct:
+                case MSAxConfigurableType.ReleasedProductMaster:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpEcoResReleasedProduct");
             }
             return null;
