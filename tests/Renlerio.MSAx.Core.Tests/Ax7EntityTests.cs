@@ -25,6 +25,7 @@ namespace Renlerio.MSAx.Core.Tests
             string extra(string type) => type.Contains("Bom") || type.StartsWith("BillOfMaterials") ? @"<Property Name=""BOMId"" Type=""Edm.String"" />"
                 : type.StartsWith("ExpRoute") ? @"<Property Name=""RouteId"" Type=""Edm.String"" />"
                 : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" />"
+                : type == "ExpSalesOrderLine" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""Exp_recordid"" Type=""Edm.String"" /><Property Name=""Exp_nestedlinenumber"" Type=""Edm.String"" />"
                 : type == "ExpEcoResProduct" ? @"<Property Name=""ProductNumber"" Type=""Edm.String"" /><Property Name=""ProductSubType"" Type=""Edm.String"" />"
                 : type == "ExpEcoResReleasedProduct" ? @"<Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""SalesUnitSymbol"" Type=""Edm.String"" />"
                 : type == "ExpSystemUser" ? @"<Property Name=""Alias"" Type=""Edm.String"" /><Property Name=""UserID"" Type=""Edm.String"" />"

@@ -28,7 +28,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 return new List<MSAxConfigurableType>()
                 {
                     MSAxConfigurableType.SalesOrder,
-                    MSAxConfigurableType.SalesOrderLines
+                    MSAxConfigurableType.SalesOrderLine
                 };
             }
         }
@@ -91,7 +91,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     // Headers and lines resolve to different entity types, so each configurable
                     // type needs its own case.
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesOrderHeader");
-                case MSAxConfigurableType.SalesOrderLines:
+                case MSAxConfigurableType.SalesOrderLine:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesOrderLine");
             }
             // Types this definition does not list fall through to null.

@@ -12,7 +12,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
     /// <summary>
     /// Serves two pairs of configurable types, Quote with QuoteLines and SalesQuotation with
-    /// SalesQuotationLines, which both map to the same quotation header and line entities.
+    /// SalesQuotationLine, which both map to the same quotation header and line entities.
     /// </summary>
     class SalesQuotationProxyDef : AxDynamicProxyDef
     {
@@ -30,7 +30,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     MSAxConfigurableType.Quote,
                     MSAxConfigurableType.QuoteLines,
                     MSAxConfigurableType.SalesQuotation,
-                    MSAxConfigurableType.SalesQuotationLines
+                    MSAxConfigurableType.SalesQuotationLine
                 };
             }
         }
@@ -98,9 +98,9 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 case MSAxConfigurableType.Quote:
                 case MSAxConfigurableType.SalesQuotation:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesQuotationHeader");
-                // QuoteLines and SalesQuotationLines likewise share the quotation line entity.
+                // QuoteLines and SalesQuotationLine likewise share the quotation line entity.
                 case MSAxConfigurableType.QuoteLines:
-                case MSAxConfigurableType.SalesQuotationLines:
+                case MSAxConfigurableType.SalesQuotationLine:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesQuotationLine");
             }
             // Configurable types outside the four listed return null.
