@@ -45,6 +45,11 @@ namespace DynamicsAx
         public Uri DataUri => new Uri(BaseUri, "data");
 
         /// <summary>
+        /// The table number of the configuration dimension table in this installation.
+        /// </summary>
+        public int ConfigDimensionTableId { get; set; } = 3263;
+
+        /// <summary>
         /// The records of a set, for looking at what the client stored.
         /// </summary>
         public IReadOnlyList<JObject> Records(string entitySet) => _sets[entitySet].Records;

@@ -13,6 +13,7 @@ namespace DynamicsAx
     internal sealed class EntitySet
     {
         private static int _number;
+        private const string NewId = "ExpEmpty";
 
         public string Name { get; private set; }
         public List<string> Keys { get; private set; }
@@ -42,14 +43,15 @@ namespace DynamicsAx
         }
 
         /// <summary>
-        /// Stores a new record. Empty string keys are numbered (ItemId-000001 style, the company
-        /// key "dat"), an empty Int64 RecId gets the next record id; a key in use is refused.
+        /// Stores a new record. Empty string keys, and those the product's entities send as
+        /// "ExpEmpty" for a new header, are numbered (ItemId-000001 style, the company key "dat"),
+        /// an empty Int64 RecId gets the next record id; a key in use is refused.
         /// </summary>
         public JObject Insert(JObject record, ref long nextRecId)
         {
             foreach (var key in Keys)
             {
-                if (!string.IsNullOrEmpty((string)record[key]))
+                if (!string.IsNullOrEmpty((string)record[key]) && (string)record[key] != NewId)
                     continue;
                 record[key] = key.Equals("dataAreaId", StringComparison.OrdinalIgnoreCase) ? "dat" : $"{key.Replace("Number", string.Empty).Replace("Id", string.Empty).ToUpperInvariant()}-{++_number:D6}";
             }

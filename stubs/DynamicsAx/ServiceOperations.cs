@@ -21,6 +21,8 @@ namespace DynamicsAx
                     return activate(server, "ExpBomVersions", "BOMId", (string)args["bomId"], args);
                 case "activaterouteversion":
                     return activate(server, "ExpRouteVersions", "RouteId", (string)args["routeId"], args);
+                case "getconfigdimensiontableid":
+                    return server.ConfigDimensionTableId;
                 case "getavailableroles":
                     return string.Join("|", server.lookup("SecurityRoles").Records.Select(r =>
                         b64((string)r["SecurityRoleName"]) + "," + b64((string)r["Description"])));
@@ -37,15 +39,17 @@ namespace DynamicsAx
         {
             var set = server.lookup(setName);
             var itemId = (string)args["itemId"];
+            // A BOM version names its item ManufacturedItemNumber where the entity has that field.
+            var itemField = set.Properties.ContainsKey("ManufacturedItemNumber") ? "ManufacturedItemNumber" : "ItemNumber";
             var dims = new[] { ("ProductConfigurationId", "configId"), ("ProductColorId", "colorId"), ("ProductSizeId", "sizeId"), ("ProductStyleId", "styleId"), ("ProductionSiteId", "siteId") };
             bool sameDims(JObject r) => dims.All(d => string.Equals((string)r[d.Item1] ?? string.Empty, (string)args[d.Item2] ?? string.Empty, StringComparison.OrdinalIgnoreCase));
 
             var version = set.Records.FirstOrDefault(r => string.Equals((string)r[idField], id, StringComparison.OrdinalIgnoreCase)
-                                                          && string.Equals((string)r["ItemNumber"], itemId, StringComparison.OrdinalIgnoreCase));
+                                                          && string.Equals((string)r[itemField], itemId, StringComparison.OrdinalIgnoreCase));
             if (version == null)
                 return $"{idField} {id} has no version for item {itemId}.";
 
-            foreach (var other in set.Records.Where(r => string.Equals((string)r["ItemNumber"], itemId, StringComparison.OrdinalIgnoreCase) && sameDims(r)))
+            foreach (var other in set.Records.Where(r => string.Equals((string)r[itemField], itemId, StringComparison.OrdinalIgnoreCase) && sameDims(r)))
                 other["IsActive"] = "No";
             version["IsActive"] = "Yes";
             return null;

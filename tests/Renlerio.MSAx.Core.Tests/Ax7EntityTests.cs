@@ -22,7 +22,13 @@ namespace Renlerio.MSAx.Core.Tests
         {
             var sets = "ExpSalesQuotationHeaders ExpSalesQuotationLines ExpSalesOrderHeaders ExpSalesOrderLines ExpBomConfigurations ExpBomHeaders BillOfMaterialsLines ExpBomVersions ExpCompanyInfos ExpConfigurations ExpEcoResProducts ExpEcoResProductMasterConfigurations ProductMasterColors ProductMasterStyles ProductMasterSizes ExpEcoResProductMasters ExpEcoResProductVariants ExpEcoResReleasedProducts ExpEcoResReleasedProductVariants ExpRouteHeaders ExpRouteRouteOperations ExpRouteVersions ExpSystemUsers People:Person Workers:Worker ExpConfigDimensions ExpLeanAllocationKeyAssignments ExpLeanProductAssignments ExpDocuRefs ExpRouteOperationProperties:ExpRouteOperationProperties SecurityUserRoles ExpRouteResourceRequirements"
                 .Split(' ').Select(s => s.Contains(':') ? (set: s.Split(':')[0], type: s.Split(':')[1]) : (set: s, type: s.Substring(0, s.Length - 1))).ToList();
-            string extra(string type) => type.Contains("Bom") || type.StartsWith("BillOfMaterials") ? @"<Property Name=""BOMId"" Type=""Edm.String"" />"
+            // Configuration dimensions and BOM and route headers are keyed by the id AX numbers.
+            string key(string type) => type == "ExpConfigDimension" ? "Name" : type == "ExpBomHeader" ? "BOMId" : type == "ExpRouteHeader" ? "RouteId" : "RecordId";
+            string extra(string type) => key(type) != "RecordId" ? string.Empty
+                : type == "ExpBomVersion" ? @"<Property Name=""BOMId"" Type=""Edm.String"" /><Property Name=""ManufacturedItemNumber"" Type=""Edm.String"" /><Property Name=""IsActive"" Type=""Edm.String"" />"
+                : type == "ExpRouteVersion" ? @"<Property Name=""RouteId"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""IsActive"" Type=""Edm.String"" />"
+                : type == "BillOfMaterialsLine" ? @"<Property Name=""BOMId"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""Quantity"" Type=""Edm.Decimal"" />"
+                : type.Contains("Bom") ? @"<Property Name=""BOMId"" Type=""Edm.String"" />"
                 : type.StartsWith("ExpRoute") ? @"<Property Name=""RouteId"" Type=""Edm.String"" />"
                 : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" />"
                 : type == "ExpSalesOrderLine" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""Exp_recordid"" Type=""Edm.String"" /><Property Name=""Exp_nestedlinenumber"" Type=""Edm.String"" />"
@@ -30,7 +36,7 @@ namespace Renlerio.MSAx.Core.Tests
                 : type == "ExpEcoResReleasedProduct" ? @"<Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""SalesUnitSymbol"" Type=""Edm.String"" />"
                 : type == "ExpSystemUser" ? @"<Property Name=""Alias"" Type=""Edm.String"" /><Property Name=""UserID"" Type=""Edm.String"" />"
                 : type == "SecurityUserRole" ? @"<Property Name=""UserId"" Type=""Edm.String"" /><Property Name=""SecurityRoleName"" Type=""Edm.String"" />" : string.Empty;
-            var types = string.Concat(sets.Select(s => $@"<EntityType Name=""{s.type}""><Key><PropertyRef Name=""dataAreaId"" /><PropertyRef Name=""RecordId"" /></Key><Property Name=""dataAreaId"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""RecordId"" Type=""Edm.String"" Nullable=""false"" />{extra(s.type)}</EntityType>"));
+            var types = string.Concat(sets.Select(s => $@"<EntityType Name=""{s.type}""><Key><PropertyRef Name=""dataAreaId"" /><PropertyRef Name=""{key(s.type)}"" /></Key><Property Name=""dataAreaId"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""{key(s.type)}"" Type=""Edm.String"" Nullable=""false"" />{extra(s.type)}</EntityType>"));
             var containers = string.Concat(sets.Select(s => $@"<EntitySet Name=""{s.set}"" EntityType=""Microsoft.Dynamics.DataEntities.{s.type}"" />"));
             return $@"<?xml version=""1.0"" encoding=""utf-8""?>
 <edmx:Edmx Version=""4.0"" xmlns:edmx=""http://docs.oasis-open.org/odata/ns/edmx""><edmx:DataServices>

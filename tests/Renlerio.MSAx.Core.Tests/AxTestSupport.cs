@@ -1,6 +1,12 @@
 using System;
 using Renlerio.Common;
+using Renlerio.Common.Utility;
 using Renlerio.Core.Network;
+using Renlerio.MPC.Common.Integration.MSAx.Configuration;
+
+// Mono's configuration system fails when two threads read sections for the first time together,
+// so the tests, which read the AX and shared settings, run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Renlerio.MSAx.Core.Tests
 {
@@ -63,4 +69,29 @@ namespace Renlerio.MSAx.Core.Tests
   </edmx:DataServices>
 </edmx:Edmx>";
     }
+
+    /// <summary>
+    /// The AX settings log while their section is parsed, and logging reads the shared and
+    /// configurator settings; Mono cannot read those from inside the AX section's handler (the AX
+    /// section then comes back empty). So when the test assembly loads, before any test, one line
+    /// is logged and then the AX settings are read.
+    /// </summary>
+    internal static class AxSettingsOrder
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void LogFirst()
+        {
+            Log.WriteDiagIf(LogVerbosity.Verbose, () => "AX job tests", "AX job tests");
+            AxSettings.GetCompanySettings(string.Empty);
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// The attribute the compiler looks for to run a method when the module loads; net48 lacks it.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }

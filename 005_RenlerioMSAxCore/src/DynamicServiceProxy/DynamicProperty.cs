@@ -55,9 +55,10 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
         public Type ElementType => DynamicEntityUtil.GetElementType(Type);
 
         /// <summary>
-        /// True when the value is (or would be) a nested entity rather than a simple value.
+        /// True when the value is (or would be) a nested entity rather than a simple value. A
+        /// property declared as object (such as a change response's Entity) is judged by its value.
         /// </summary>
-        public bool IsDynamicEntity => ElementType == null && DynamicEntityUtil.IsEntityType(Type);
+        public bool IsDynamicEntity => ElementType == null && DynamicEntityUtil.IsEntityType(Type == typeof(object) ? _value?.GetType() : Type);
 
         public bool IsDynamicEntityList => ElementType != null && DynamicEntityUtil.IsEntityType(ElementType);
 
@@ -163,11 +164,12 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
     }
 
     /// <summary>
-    /// The properties of a DynamicEntity by name. The string indexer reads and writes values.
+    /// The properties of a DynamicEntity by name, in any letter case (callers write "DataAreaId"
+    /// for the OData "dataAreaId"). The string indexer reads and writes values.
     /// </summary>
     public class DynamicPropertyCollection : KeyedCollection<string, DynamicProperty>
     {
-        public DynamicPropertyCollection() : base(StringComparer.Ordinal)
+        public DynamicPropertyCollection() : base(StringComparer.OrdinalIgnoreCase)
         {
         }
 

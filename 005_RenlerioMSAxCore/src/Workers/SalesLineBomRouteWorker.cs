@@ -204,14 +204,14 @@ namespace Renlerio.MSAx.Core.Workers
 
                 AxMappedPropertyRegistry.SetDynamicMappedProperties(routeEntity, route.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.Route, assembly.SeriesId));
 
-                CaseInsensitiveDictionary<string> propertyMap = route.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.RoutePropertiesLine, assembly.SeriesId);
+                CaseInsensitiveDictionary<string> propertyMap = route.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.RouteOperationProperties, assembly.SeriesId);
 
                 if (propertyMap != null && propertyMap.Any())
                 {
                     MSAxEntity propertiesLine = _dynamicServiceContext.AxDataBridge.AddRoutePropertiesToRoute(route, routeEntity);
                     AxMappedPropertyRegistry.SetDynamicMappedProperties(propertiesLine, propertyMap);
 
-                    CaseInsensitiveDictionary<string> additionalPropertiesMap = route.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.RouteAdditionalProperties1, assembly.SeriesId);
+                    CaseInsensitiveDictionary<string> additionalPropertiesMap = route.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.RouteOperationResourceRequirements, assembly.SeriesId);
 
                     if (additionalPropertiesMap != null && additionalPropertiesMap.Any())
                     {
@@ -405,7 +405,7 @@ namespace Renlerio.MSAx.Core.Workers
                     _dynamicServiceContext.AxDataBridge.AddInventDimToBom(inventDim, newBom);
                 }
 
-                AxMappedPropertyRegistry.SetDynamicMappedProperties(newBom, bom.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.BomLine, assembly.SeriesId));
+                AxMappedPropertyRegistry.SetDynamicMappedProperties(newBom, bom.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.Bom, assembly.SeriesId));
             }
 
             AxMappedPropertyRegistry.SetDynamicMappedProperties(assembly.BomVersion, assembly.GetMappingsForTypeName(DynamicServiceContext, MSAxConfigurableType.BomVersion, assembly.SeriesId));

@@ -1469,7 +1469,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
         /// </summary>
         public override void ActivateBomVersion(string bomId, string itemId, AxInventDim dimensions)
         {
-            string url = "https://" + _context.AxIdentifier.WebServiceServer + "/api/services/Renlerio/RenlerioServices/activateBOMVersion";
+            string url = _context.AxIdentifier.GetWebServiceUrl("api/services/Renlerio/RenlerioServices/activateBOMVersion");
             // Null dimension values become empty strings in the body through string concatenation.
             string data = "{\"itemId\":\"" + itemId + "\",\"bomId\":\"" + bomId + "\",\"configId\":\"" + dimensions.ConfigId + "\",\"colorId\":\"" + dimensions.InventColorId + "\",\"sizeId\":\"" + dimensions.InventSizeId + "\",\"styleId\":\"" + dimensions.InventStyleId + "\",\"siteId\":\"" + dimensions.InventSiteId + "\"}";
             string results = JsonHttpClient.Post(url, data, _context.UsedOAuthHeader);
@@ -1500,7 +1500,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
         /// </summary>
         public override void ActivateRouteVersion(string routeId, string itemId, AxInventDim dimensions)
         {            
-            string url = "https://" + _context.AxIdentifier.WebServiceServer + "/api/services/Renlerio/RenlerioServices/activateRouteVersion";
+            string url = _context.AxIdentifier.GetWebServiceUrl("api/services/Renlerio/RenlerioServices/activateRouteVersion");
             string data = "{\"itemId\":\"" + itemId + "\",\"routeId\":\"" + routeId + "\",\"configId\":\"" + dimensions.ConfigId + "\",\"colorId\":\"" + dimensions.InventColorId + "\",\"sizeId\":\"" + dimensions.InventSizeId + "\",\"styleId\":\"" + dimensions.InventStyleId + "\",\"siteId\":\"" + dimensions.InventSiteId + "\"}";
             string results = JsonHttpClient.Post(url, data, _context.UsedOAuthHeader);
             if (!string.IsNullOrEmpty(results))
@@ -1517,7 +1517,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
         /// </summary>
         public override List<AxRole> GetRoles()
         {
-            var url = "https://" + _context.AxIdentifier.WebServiceServer + "/api/services/Renlerio/RenlerioServices/getAvailableRoles";
+            var url = _context.AxIdentifier.GetWebServiceUrl("api/services/Renlerio/RenlerioServices/getAvailableRoles");
             var results = JsonHttpClient.Post(url, string.Empty, _context.UsedOAuthHeader).Trim(new[] { '"' });
             if (string.IsNullOrEmpty(results))
             {
@@ -1645,7 +1645,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
         {
             if (AxCache.ConfigDimensionTableId == 0)
             {
-                var url = "https://" + _context.AxIdentifier.WebServiceServer + "/api/services/Renlerio/RenlerioServices/getConfigDimensionTableId";
+                var url = _context.AxIdentifier.GetWebServiceUrl("api/services/Renlerio/RenlerioServices/getConfigDimensionTableId");
                 string data = string.Empty;
                 var results = JsonHttpClient.Post(url, data, _context.UsedOAuthHeader);
                 int configDimensionTableId;

@@ -192,7 +192,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.ProductVariant:
                         entity = proxy.GetProductVariant(searchParams[0], searchParams[1]);
                         break;
-                    case MSAxConfigurableType.ReleasedProductVariant:
+                    case MSAxConfigurableType.InventDimCombination:
                         entity = proxy.GetReleasedProductVariant(searchParams[0], searchParams[1], searchParams[2]);
                         break;
                     case MSAxConfigurableType.SystemUser:
@@ -207,7 +207,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.Worker:
                         entity = proxy.GetWorker(searchParams[0]);
                         break;
-                    case MSAxConfigurableType.ExpConfigDimension:
+                    case MSAxConfigurableType.Exp_Dim_Config:
                         entity = proxy.GetExpConfigDimension(searchParams[0]);
                         break;
                     case MSAxConfigurableType.LeanProductAssignment:
@@ -547,7 +547,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         case MSAxConfigurableType.ProductVariant:
                             proxy.CreateProductVariant(entityNative);
                             break;
-                        case MSAxConfigurableType.ReleasedProductVariant:
+                        case MSAxConfigurableType.InventDimCombination:
                             proxy.CreateReleasedProductVariant(entityNative);
                             break;
                         case MSAxConfigurableType.ExpBomConfiguration:
@@ -558,7 +558,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                             // method, so it is not limited to the properties that were set.
                             context.SaveChanges();
                             break;
-                        case MSAxConfigurableType.ExpConfigDimension:
+                        case MSAxConfigurableType.Exp_Dim_Config:
                             response = proxy.CreateExpConfigDimension(entityNative);
                             break;
                         case MSAxConfigurableType.LeanProductAssignment:
@@ -600,7 +600,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     throw new MSAxIntegratorException($"Unable to create entity for {entity.ObjectType}", ex);
                 }
 
-                // Only ExpConfigDimension sets response, so every other type that reaches this
+                // Only Exp_Dim_Config sets response, so every other type that reaches this
                 // point returns null even when the create succeeded.
                 if (response != null)
                 {

@@ -15,7 +15,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
     {
         public override string ClientTypeName => "ODataClient.Microsoft.Dynamics.DataEntities.Resources";
 
-        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType> { MSAxConfigurableType.ExpBomVersion, MSAxConfigurableType.ExpBomHeader, MSAxConfigurableType.ExpBomTable };
+        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType> { MSAxConfigurableType.BomVersion, MSAxConfigurableType.BomTable, MSAxConfigurableType.Bom };
 
         public override void AddExtensionMethods(BeforeCodeCompilationEventArgs e)
         {
@@ -101,18 +101,18 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         }
 
         /// <summary>
-        /// Returns null for any configurable type this definition does not list. ExpBomTable
+        /// Returns null for any configurable type this definition does not list. Bom
         /// resolves to the generated BillOfMaterialsLine class.
         /// </summary>
         public override Type GetEntityType(MSAxConfigurableType type, Assembly DynamicProxyAssembly)
         {
             switch (type)
             {
-                case MSAxConfigurableType.ExpBomVersion:
+                case MSAxConfigurableType.BomVersion:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpBomVersion");
-                case MSAxConfigurableType.ExpBomHeader:
+                case MSAxConfigurableType.BomTable:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpBomHeader");
-                case MSAxConfigurableType.ExpBomTable:
+                case MSAxConfigurableType.Bom:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.BillOfMaterialsLine");
                 default:
                     return null;
@@ -144,14 +144,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 // Types not handled here fall through, and the method returns null.
                 switch (entity.ObjectType)
                 {
-                    case MSAxConfigurableType.ExpBomVersion:
+                    case MSAxConfigurableType.BomVersion:
                         returnObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpBomVersion");
                         break;
-                    case MSAxConfigurableType.ExpBomHeader:
+                    case MSAxConfigurableType.BomTable:
                         returnObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpBomHeader");
                         break;
-                    case MSAxConfigurableType.ExpBomTable:
-                        returnObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpBomTable");
+                    case MSAxConfigurableType.Bom:
+                        returnObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.BillOfMaterialsLine");
                         break;
                 }
             }

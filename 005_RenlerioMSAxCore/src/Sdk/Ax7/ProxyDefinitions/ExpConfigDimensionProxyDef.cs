@@ -17,7 +17,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
       public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes {
          get {
             return new List<MSAxConfigurableType> {
-               MSAxConfigurableType.ExpConfigDimension
+               MSAxConfigurableType.Exp_Dim_Config
             };
          }
       }

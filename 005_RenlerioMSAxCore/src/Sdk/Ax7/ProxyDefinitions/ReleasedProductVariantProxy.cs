@@ -8,13 +8,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
     /// <summary>
     /// Adds lookup and create methods for released product variants and maps
-    /// RetailReleasedProductVariant to its generated class.
+    /// InventDimCombination to its generated class.
     /// </summary>
     internal class ReleasedProductVariantProxy : AxDynamicProxyDef
     {
         public override string ClientTypeName => "ODataClient.Microsoft.Dynamics.DataEntities.Resources";
 
-        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.RetailReleasedProductVariant };
+        public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes => new List<MSAxConfigurableType>() { MSAxConfigurableType.InventDimCombination };
 
         public override void AddExtensionMethods(BeforeCodeCompilationEventArgs e)
         {
@@ -42,13 +42,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         }
 
         /// <summary>
-        /// Only RetailReleasedProductVariant is mapped, and every other type gives null.
+        /// Only InventDimCombination is mapped, and every other type gives null.
         /// </summary>
         public override Type GetEntityType(MSAxConfigurableType type, Assembly DynamicProxyAssembly)
         {
             switch (type)
             {
-                case MSAxConfigurableType.RetailReleasedProductVariant:
+                case MSAxConfigurableType.InventDimCombination:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpEcoResReleasedProductVariant");
             }
             return null;

@@ -18,10 +18,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
          get {
             return new List<MSAxConfigurableType> {
                MSAxConfigurableType.RouteVersion,
-               MSAxConfigurableType.RouteHeader,
-               MSAxConfigurableType.RouteLine,
-               MSAxConfigurableType.RouteOperationProperty,
-               MSAxConfigurableType.RouteResourceRequirement
+               MSAxConfigurableType.RouteTable,
+               MSAxConfigurableType.Route,
+               MSAxConfigurableType.RouteOperationProperties,
+               MSAxConfigurableType.RouteOperationResourceRequirements
             };
          }
       }
@@ -167,13 +167,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
          switch (type) {
             case MSAxConfigurableType.RouteVersion: 
                return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteVersion");
-            case MSAxConfigurableType.RouteHeader:
+            case MSAxConfigurableType.RouteTable:
                return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteHeader");
-            case MSAxConfigurableType.RouteLine:
+            case MSAxConfigurableType.Route:
                return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteRouteOperation");
-            case MSAxConfigurableType.RouteOperationProperty:
+            case MSAxConfigurableType.RouteOperationProperties:
                return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteOperationProperties");
-            case MSAxConfigurableType.RouteResourceRequirement:
+            case MSAxConfigurableType.RouteOperationResourceRequirements:
                return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteResourceRequirement");
          }
          return null;
@@ -201,16 +201,16 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
                case MSAxConfigurableType.RouteVersion:
                   nativeObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteVersion");
                   break;
-               case MSAxConfigurableType.RouteHeader:
+               case MSAxConfigurableType.RouteTable:
                   nativeObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteHeader");
                   break;
-               case MSAxConfigurableType.RouteLine:
+               case MSAxConfigurableType.Route:
                   nativeObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteRouteOperation");
                   break;
-               case MSAxConfigurableType.RouteOperationProperty:
+               case MSAxConfigurableType.RouteOperationProperties:
                   nativeObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteOperationProperties");
                   break;
-               case MSAxConfigurableType.RouteResourceRequirement:
+               case MSAxConfigurableType.RouteOperationResourceRequirements:
                   nativeObject = DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpRouteResourceRequirement");
                   break;
             }
