@@ -19,6 +19,7 @@ namespace Renlerio.Examples
             { "netsuite", NetSuiteExample.Run },
             { "tabledesigner", TableDesignerExample.Run },
             { "publish", PublishExample.Run },
+            { "ax", AxExample.Run },
         };
 
         public static int Main(string[] args)
