@@ -219,13 +219,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.BomVersion:
                         entity = proxy.GetActiveBomVersion(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5], this._axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.BomContainer:
+                    case MSAxConfigurableType.BomTable:
                         entity = proxy.GetBomHeader(searchParams[0], this._axIdentifier.Company.Name);
                         break;
                     case MSAxConfigurableType.RouteVersion:
                         entity = proxy.GetActiveRouteVersion(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5], this._axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.RouteContainer:
+                    case MSAxConfigurableType.RouteTable:
                         entity = proxy.GetRouteHeader(searchParams[0], this._axIdentifier.Company.Name);
                         break;
                 }
@@ -267,10 +267,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 case MSAxConfigurableType.DocuRef:
                     entities = proxy.GetDocuRefsForExpOption(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5]);
                     break;
-                case MSAxConfigurableType.BomLine:
+                case MSAxConfigurableType.Bom:
                     entities = proxy.GetBomLines(searchParams[0], this._axIdentifier.Company.Name);
                     break;
-                case MSAxConfigurableType.RouteLine:
+                case MSAxConfigurableType.Route:
                     entities = proxy.GetRouteLines(searchParams[0], this._axIdentifier.Company.Name);
                     break;
                 case MSAxConfigurableType.SystemUserRole:
@@ -281,7 +281,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         ? proxy.GetSystemUserRoles(searchParams[0])
                         : proxy.GetSystemUsers();
                     break;
-                case MSAxConfigurableType.RouteOperationProperty:
+                case MSAxConfigurableType.RouteOperationProperties:
                     entities = proxy.GetRouteProperties(searchParams[0], this._axIdentifier.Company.Name);
                     break;
             }
@@ -353,7 +353,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         entityNative = entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
                         proxy.UpdateLeanAssignments();
                         break;
-                    case MSAxConfigurableType.RouteOperationProperty:
+                    case MSAxConfigurableType.RouteOperationProperties:
                         // The operation property is tracked on its source object before mapping,
                         // so the save sends only the properties that were set.
                         proxy.BeginExpRouteOperationPropertiesChangeTracking(entity.SourceObject);
