@@ -152,7 +152,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             AxDynamicProxyDef entityInfo = GetProxyByType(entityType);
             // The timing label reads searchParams[0], so every call needs at least one parameter.
             // Each case also indexes as many parameters as its lookup takes; for example
-            // LeanProductAssignment needs seven.
+            // LeanScheduleSingle needs seven.
             using (var timer = new DiagTiming(this._log, $"Ax7DynamicODataProxy::GetEntity(entityId:{searchParams[0]}, type:{entityType})"))
             {
                 IAx7ExtensionProxy proxy = GetProxy(entityInfo.ClientTypeName);
@@ -161,12 +161,12 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.Customer:
                         entity = proxy.GetCustomer(searchParams[0]);
                         break;
-                    case MSAxConfigurableType.ExpConfiguration:
+                    case MSAxConfigurableType.Exp_MSP:
                         // Lookups that take the company name are scoped to the current
                         // identifier's company, not to a value passed in by the caller.
                         entity = proxy.GetExpConfiguration(searchParams[0], searchParams[1], _axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.ExpBomConfiguration:
+                    case MSAxConfigurableType.Exp_BomConfigTable:
                         entity = proxy.GetExpBomConfig(searchParams[0], searchParams[1], searchParams[2], searchParams[3]);
                         break;
                     case MSAxConfigurableType.SalesOrder:
@@ -210,10 +210,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.Exp_Dim_Config:
                         entity = proxy.GetExpConfigDimension(searchParams[0]);
                         break;
-                    case MSAxConfigurableType.LeanProductAssignment:
+                    case MSAxConfigurableType.LeanScheduleSingle:
                         entity = proxy.GetLeanProductAssignment(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5], searchParams[6], this._axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.LeanAllocationKeyAssignment:
+                    case MSAxConfigurableType.LeanScheduleGroup:
                         entity = proxy.GetLeanAllocationKeyAssignment(searchParams[0], searchParams[1], searchParams[2], this._axIdentifier.Company.Name);
                         break;
                     case MSAxConfigurableType.BomVersion:
@@ -258,7 +258,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 case MSAxConfigurableType.ProjectQuotationLine:
                     entities = proxy.GetExpSalesQuotationLines(searchParams[0], this._axIdentifier.Company.Name);
                     break;
-                case MSAxConfigurableType.ExpBomConfiguration:
+                case MSAxConfigurableType.Exp_BomConfigTable:
                     // The item id is URI-escaped only on this list path. The single-entity lookup
                     // in GetEntity passes it through unescaped.
                     var itemIdEncoded = Uri.EscapeDataString(searchParams[0]);
@@ -314,7 +314,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 
                 switch (entity.ObjectType)
                 {
-                    case MSAxConfigurableType.ExpConfiguration:
+                    case MSAxConfigurableType.Exp_MSP:
                         entityNative = entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
                         proxy.UpdateExpConfiguration(entityNative);
                         break;
@@ -341,14 +341,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                             this.UpdateEntities(entityList);
                         }
                         break;
-                    case MSAxConfigurableType.LeanProductAssignment:
+                    case MSAxConfigurableType.LeanScheduleSingle:
                         // Lean assignments are written through UpdateLeanAssignments rather than
                         // through a direct SaveChanges on the context.
                         proxy.BeginExpLeanProductAssignmentsChangeTracking(entity.SourceObject);
                         entityNative = entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
                         proxy.UpdateLeanAssignments();
                         break;
-                    case MSAxConfigurableType.LeanAllocationKeyAssignment:
+                    case MSAxConfigurableType.LeanScheduleGroup:
                         proxy.BeginExpLeanAllocationKeyAssignmentsChangeTracking(entity.SourceObject);
                         entityNative = entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
                         proxy.UpdateLeanAssignments();
@@ -514,7 +514,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 {
                     switch (entity.ObjectType)
                     {
-                        case MSAxConfigurableType.ExpConfiguration:
+                        case MSAxConfigurableType.Exp_MSP:
                             proxy.CreateExpConfiguration(entityNative);
                             break;
                         case MSAxConfigurableType.Product:
@@ -550,7 +550,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         case MSAxConfigurableType.InventDimCombination:
                             proxy.CreateReleasedProductVariant(entityNative);
                             break;
-                        case MSAxConfigurableType.ExpBomConfiguration:
+                        case MSAxConfigurableType.Exp_BomConfigTable:
                             proxy.BeginExpBomConfigChangeTracking(entityNative, false);
                             entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
 
@@ -561,11 +561,11 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         case MSAxConfigurableType.Exp_Dim_Config:
                             response = proxy.CreateExpConfigDimension(entityNative);
                             break;
-                        case MSAxConfigurableType.LeanProductAssignment:
+                        case MSAxConfigurableType.LeanScheduleSingle:
                             proxy.MarkLeanProductAssignmentForCreate(entityNative);
                             proxy.UpdateLeanAssignments();
                             break;
-                        case MSAxConfigurableType.LeanAllocationKeyAssignment:
+                        case MSAxConfigurableType.LeanScheduleGroup:
                             proxy.MarkLeanAllocationKeyAssignmentForCreate(entityNative);
                             proxy.UpdateLeanAssignments();
                             break;

@@ -15,7 +15,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
       public override IEnumerable<MSAxConfigurableType> MSAxConfigurableTypes {
          get {
             return new List<MSAxConfigurableType> {
-               MSAxConfigurableType.ExpBomConfiguration
+               MSAxConfigurableType.Exp_BomConfigTable
             };
          }
       }

@@ -18,7 +18,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             get {
                     return new List<MSAxConfigurableType>()
                     {
-                        MSAxConfigurableType.ExpConfiguration
+                        MSAxConfigurableType.Exp_MSP
                     };
             }
         }

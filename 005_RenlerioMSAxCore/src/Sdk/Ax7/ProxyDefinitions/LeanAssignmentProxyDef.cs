@@ -21,8 +21,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             get {
                     return new List<MSAxConfigurableType>()
                     {
-                        MSAxConfigurableType.LeanAllocationKeyAssignment,
-                        MSAxConfigurableType.LeanProductAssignment,
+                        MSAxConfigurableType.LeanScheduleGroup,
+                        MSAxConfigurableType.LeanScheduleSingle,
                     };
             }
         }
@@ -81,8 +81,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             // gets null.
             switch(type)
             {
-                case MSAxConfigurableType.LeanProductAssignment: return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpLeanProductAssignment");
-                case MSAxConfigurableType.LeanAllocationKeyAssignment: return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpLeanAllocationKeyAssignment");
+                case MSAxConfigurableType.LeanScheduleSingle: return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpLeanProductAssignment");
+                case MSAxConfigurableType.LeanScheduleGroup: return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpLeanAllocationKeyAssignment");
             }
             return null;
         }
