@@ -15,14 +15,15 @@ namespace Renlerio.MSAx.Core.Tests
 {
     /// <summary>
     /// A3: a saved configuration of a desk with legs and an assembly step becomes a configuration
-    /// id, a BOM version and a route version in AX 7, created for the desk item and activated, and
-    /// the order line takes their ids. The line belongs to no series, so no property mappings are
+    /// id, a BOM version and a route version in AX 7, created for the desk item and activated; the
+    /// desk's BomRoute type records both as references of its configuration, and the order line
+    /// takes their ids. The line belongs to no series, so no property mappings are
     /// read from the configurator database (SQL Server is not here).
     /// </summary>
     public class BomRouteVersionTests
     {
         const string Config = @"<configuration><lineitem id=""0"" seriesid="""" modelid=""STD"">
-  <category id=""DESK"" usage=""L""><option id=""DESK-100"" rid=""r1"" runtimeId=""1""><description>Desk</description><quantity>1</quantity></option></category>
+  <category id=""DESK"" usage=""L""><option id=""DESK-100"" rid=""r1"" runtimeId=""1""><description>Desk</description><property id=""ERP_ConfigType"">BomRoute</property><quantity>1</quantity></option></category>
   <category id=""LEGS"" usage=""M"" assy=""DESK"" bomseq=""10""><option id=""LEG-01"" rid=""r2"" runtimeId=""2""><description>Oak leg</description><quantity>4</quantity></option></category>
   <category id=""STEPS"" usage=""O"" assy=""DESK"" bomseq=""20""><option id=""ASSEMBLE"" rid=""r3"" runtimeId=""3""><description>Assemble</description><quantity>1</quantity></option></category>
 </lineitem></configuration>";
@@ -60,6 +61,7 @@ namespace Renlerio.MSAx.Core.Tests
                 var routeVersion = server.Records("ExpRouteVersions").Single();
                 Assert.Equal(new[] { (string)server.Records("ExpRouteHeaders").Single()["RouteId"], "DESK-100", "Yes" }, new[] { (string)routeVersion["RouteId"], (string)routeVersion["ItemNumber"], (string)routeVersion["IsActive"] });
                 Assert.Single(server.Records("ExpRouteRouteOperations"));
+                Assert.Equal(new[] { (string)bomVersion["BOMId"], (string)routeVersion["RouteId"] }.OrderBy(v => v), server.Records("ExpBomConfigurations").Select(r => (string)r["RefRecId"]).OrderBy(v => v));
                 Assert.Equal(new[] { bomVersion["BOMId"], routeVersion["RouteId"], server.Records("ExpConfigDimensions").Single()["Name"] }.Select(v => (string)v), new[] { "BOMId", "RouteId", "ProductConfigurationId" }.Select(p => (string)line.GetValue(p)));
             }
         }
