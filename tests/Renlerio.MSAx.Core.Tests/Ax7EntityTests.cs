@@ -28,6 +28,7 @@ namespace Renlerio.MSAx.Core.Tests
                 : type == "ExpBomVersion" ? @"<Property Name=""BOMId"" Type=""Edm.String"" /><Property Name=""ManufacturedItemNumber"" Type=""Edm.String"" /><Property Name=""IsActive"" Type=""Edm.String"" />"
                 : type == "ExpRouteVersion" ? @"<Property Name=""RouteId"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""IsActive"" Type=""Edm.String"" />"
                 : type == "BillOfMaterialsLine" ? @"<Property Name=""BOMId"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""Quantity"" Type=""Edm.Decimal"" />"
+                : type == "ExpConfiguration" ? @"<Property Name=""ConfigId"" Type=""Edm.String"" /><Property Name=""ConfigType"" Type=""Edm.String"" /><Property Name=""ConfigXml"" Type=""Edm.String"" />"
                 : type == "ExpBomConfiguration" ? @"<Property Name=""ExpBomRouteType"" Type=""Edm.String"" /><Property Name=""ItemId"" Type=""Edm.String"" /><Property Name=""RefRecId"" Type=""Edm.String"" />"
                 : type.Contains("Bom") ? @"<Property Name=""BOMId"" Type=""Edm.String"" />"
                 : type.StartsWith("ExpRoute") ? @"<Property Name=""RouteId"" Type=""Edm.String"" />"
