@@ -2,6 +2,7 @@ using System.Linq;
 using System.Net;
 using DynamicsAx;
 using Newtonsoft.Json.Linq;
+using Renlerio.Core.Network.Security;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Utilities.DynamicServiceProxy;
 using Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions;
@@ -31,6 +32,26 @@ namespace Renlerio.MSAx.Core.Tests
 
                 Assert.Equal(new[] { "Sales clerk", "Product designer" }, roles.Select(r => r.GetValue("SecurityRoleName")));
                 Assert.Single(proxy.GetEntities(MSAxConfigurableType.SystemUserRole, new string[0]));
+            }
+        }
+
+        /// <summary>
+        /// A1: a session made from the AX identifier whose service account is the process's default
+        /// login signs in as the user instead, and reads the roles AX offers.
+        /// </summary>
+        [Fact]
+        public void SessionFromTheIdentifierUsesTheUserAndReadsTheAvailableRoles()
+        {
+            using (var server = new AxServer(Ax7EntityTests.csdl()))
+            {
+                server.Add("SecurityRoles", new JObject { ["dataAreaId"] = "usmf", ["RecordId"] = "1", ["SecurityRoleName"] = "Sales clerk", ["Description"] = "Takes orders" });
+                server.Add("SecurityRoles", new JObject { ["dataAreaId"] = "usmf", ["RecordId"] = "2", ["SecurityRoleName"] = "Buyer", ["Description"] = "Buys parts" });
+                var identifier = new AxIdentifier(MSAxVersion.Ax7, string.Empty, "127.0.0.1", server.BaseUri.Port, 8201, false, new AxCompanyIdentifier("usmf"), UserNamePasswordCredential.CreateDefault());
+
+                var context = DynamicServiceContext.GenerateFromAxIdentifier(identifier, new UserNamePasswordCredential("alice", "secret", "CONTOSO"));
+
+                Assert.Equal("alice", context.GetCredentials().UserName);
+                Assert.Equal(new[] { "Buyer", "Sales clerk" }, context.AxDataBridge.GetRoles().Select(r => r.Name));
             }
         }
     }
