@@ -20,6 +20,7 @@ namespace Renlerio.Examples
             { "tabledesigner", TableDesignerExample.Run },
             { "publish", PublishExample.Run },
             { "salesforce", SalesforceExample.Run },
+            { "ax", AxExample.Run },
         };
 
         public static int Main(string[] args)

@@ -152,7 +152,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             AxDynamicProxyDef entityInfo = GetProxyByType(entityType);
             // The timing label reads searchParams[0], so every call needs at least one parameter.
             // Each case also indexes as many parameters as its lookup takes; for example
-            // LeanProductAssignment needs seven.
+            // LeanScheduleSingle needs seven.
             using (var timer = new DiagTiming(this._log, $"Ax7DynamicODataProxy::GetEntity(entityId:{searchParams[0]}, type:{entityType})"))
             {
                 IAx7ExtensionProxy proxy = GetProxy(entityInfo.ClientTypeName);
@@ -161,12 +161,12 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.Customer:
                         entity = proxy.GetCustomer(searchParams[0]);
                         break;
-                    case MSAxConfigurableType.ExpConfiguration:
+                    case MSAxConfigurableType.Exp_MSP:
                         // Lookups that take the company name are scoped to the current
                         // identifier's company, not to a value passed in by the caller.
                         entity = proxy.GetExpConfiguration(searchParams[0], searchParams[1], _axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.ExpBomConfiguration:
+                    case MSAxConfigurableType.Exp_BomConfigTable:
                         entity = proxy.GetExpBomConfig(searchParams[0], searchParams[1], searchParams[2], searchParams[3]);
                         break;
                     case MSAxConfigurableType.SalesOrder:
@@ -192,7 +192,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.ProductVariant:
                         entity = proxy.GetProductVariant(searchParams[0], searchParams[1]);
                         break;
-                    case MSAxConfigurableType.ReleasedProductVariant:
+                    case MSAxConfigurableType.InventDimCombination:
                         entity = proxy.GetReleasedProductVariant(searchParams[0], searchParams[1], searchParams[2]);
                         break;
                     case MSAxConfigurableType.SystemUser:
@@ -207,25 +207,25 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.Worker:
                         entity = proxy.GetWorker(searchParams[0]);
                         break;
-                    case MSAxConfigurableType.ExpConfigDimension:
+                    case MSAxConfigurableType.Exp_Dim_Config:
                         entity = proxy.GetExpConfigDimension(searchParams[0]);
                         break;
-                    case MSAxConfigurableType.LeanProductAssignment:
+                    case MSAxConfigurableType.LeanScheduleSingle:
                         entity = proxy.GetLeanProductAssignment(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5], searchParams[6], this._axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.LeanAllocationKeyAssignment:
+                    case MSAxConfigurableType.LeanScheduleGroup:
                         entity = proxy.GetLeanAllocationKeyAssignment(searchParams[0], searchParams[1], searchParams[2], this._axIdentifier.Company.Name);
                         break;
                     case MSAxConfigurableType.BomVersion:
                         entity = proxy.GetActiveBomVersion(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5], this._axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.BomContainer:
+                    case MSAxConfigurableType.BomTable:
                         entity = proxy.GetBomHeader(searchParams[0], this._axIdentifier.Company.Name);
                         break;
                     case MSAxConfigurableType.RouteVersion:
                         entity = proxy.GetActiveRouteVersion(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5], this._axIdentifier.Company.Name);
                         break;
-                    case MSAxConfigurableType.RouteContainer:
+                    case MSAxConfigurableType.RouteTable:
                         entity = proxy.GetRouteHeader(searchParams[0], this._axIdentifier.Company.Name);
                         break;
                 }
@@ -258,7 +258,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 case MSAxConfigurableType.ProjectQuotationLine:
                     entities = proxy.GetExpSalesQuotationLines(searchParams[0], this._axIdentifier.Company.Name);
                     break;
-                case MSAxConfigurableType.ExpBomConfiguration:
+                case MSAxConfigurableType.Exp_BomConfigTable:
                     // The item id is URI-escaped only on this list path. The single-entity lookup
                     // in GetEntity passes it through unescaped.
                     var itemIdEncoded = Uri.EscapeDataString(searchParams[0]);
@@ -267,10 +267,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 case MSAxConfigurableType.DocuRef:
                     entities = proxy.GetDocuRefsForExpOption(searchParams[0], searchParams[1], searchParams[2], searchParams[3], searchParams[4], searchParams[5]);
                     break;
-                case MSAxConfigurableType.BomLine:
+                case MSAxConfigurableType.Bom:
                     entities = proxy.GetBomLines(searchParams[0], this._axIdentifier.Company.Name);
                     break;
-                case MSAxConfigurableType.RouteLine:
+                case MSAxConfigurableType.Route:
                     entities = proxy.GetRouteLines(searchParams[0], this._axIdentifier.Company.Name);
                     break;
                 case MSAxConfigurableType.SystemUserRole:
@@ -281,7 +281,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         ? proxy.GetSystemUserRoles(searchParams[0])
                         : proxy.GetSystemUsers();
                     break;
-                case MSAxConfigurableType.RouteOperationProperty:
+                case MSAxConfigurableType.RouteOperationProperties:
                     entities = proxy.GetRouteProperties(searchParams[0], this._axIdentifier.Company.Name);
                     break;
             }
@@ -314,7 +314,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 
                 switch (entity.ObjectType)
                 {
-                    case MSAxConfigurableType.ExpConfiguration:
+                    case MSAxConfigurableType.Exp_MSP:
                         entityNative = entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
                         proxy.UpdateExpConfiguration(entityNative);
                         break;
@@ -341,19 +341,19 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                             this.UpdateEntities(entityList);
                         }
                         break;
-                    case MSAxConfigurableType.LeanProductAssignment:
+                    case MSAxConfigurableType.LeanScheduleSingle:
                         // Lean assignments are written through UpdateLeanAssignments rather than
                         // through a direct SaveChanges on the context.
                         proxy.BeginExpLeanProductAssignmentsChangeTracking(entity.SourceObject);
                         entityNative = entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
                         proxy.UpdateLeanAssignments();
                         break;
-                    case MSAxConfigurableType.LeanAllocationKeyAssignment:
+                    case MSAxConfigurableType.LeanScheduleGroup:
                         proxy.BeginExpLeanAllocationKeyAssignmentsChangeTracking(entity.SourceObject);
                         entityNative = entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
                         proxy.UpdateLeanAssignments();
                         break;
-                    case MSAxConfigurableType.RouteOperationProperty:
+                    case MSAxConfigurableType.RouteOperationProperties:
                         // The operation property is tracked on its source object before mapping,
                         // so the save sends only the properties that were set.
                         proxy.BeginExpRouteOperationPropertiesChangeTracking(entity.SourceObject);
@@ -514,17 +514,17 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 {
                     switch (entity.ObjectType)
                     {
-                        case MSAxConfigurableType.ExpConfiguration:
+                        case MSAxConfigurableType.Exp_MSP:
                             proxy.CreateExpConfiguration(entityNative);
                             break;
-                        case MSAxConfigurableType.ProductContainer:
+                        case MSAxConfigurableType.Product:
                             proxy.CreateExpEcoResProduct(entityNative);
                             break;
-                        case MSAxConfigurableType.ProductMasterContainer:
+                        case MSAxConfigurableType.ProductMaster:
                             proxy.CreateExpEcoResProductMaster(entityNative);
                             break;
-                        case MSAxConfigurableType.ReleasedProductContainer:
-                        case MSAxConfigurableType.ReleasedProductMasterContainer: //create product master is release
+                        case MSAxConfigurableType.ReleasedProduct:
+                        case MSAxConfigurableType.ReleasedProductMaster: //create product master is release
                             // Released products and released product masters share this path.
                             // Tracking starts with false on the new native object, then properties
                             // are mapped and only the set ones are posted.
@@ -547,10 +547,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                         case MSAxConfigurableType.ProductVariant:
                             proxy.CreateProductVariant(entityNative);
                             break;
-                        case MSAxConfigurableType.ReleasedProductVariant:
+                        case MSAxConfigurableType.InventDimCombination:
                             proxy.CreateReleasedProductVariant(entityNative);
                             break;
-                        case MSAxConfigurableType.ExpBomConfiguration:
+                        case MSAxConfigurableType.Exp_BomConfigTable:
                             proxy.BeginExpBomConfigChangeTracking(entityNative, false);
                             entityInfo.GetEntityAsNativeObject(entity, this.DynamicProxyAssembly);
 
@@ -558,14 +558,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                             // method, so it is not limited to the properties that were set.
                             context.SaveChanges();
                             break;
-                        case MSAxConfigurableType.ExpConfigDimension:
+                        case MSAxConfigurableType.Exp_Dim_Config:
                             response = proxy.CreateExpConfigDimension(entityNative);
                             break;
-                        case MSAxConfigurableType.LeanProductAssignment:
+                        case MSAxConfigurableType.LeanScheduleSingle:
                             proxy.MarkLeanProductAssignmentForCreate(entityNative);
                             proxy.UpdateLeanAssignments();
                             break;
-                        case MSAxConfigurableType.LeanAllocationKeyAssignment:
+                        case MSAxConfigurableType.LeanScheduleGroup:
                             proxy.MarkLeanAllocationKeyAssignmentForCreate(entityNative);
                             proxy.UpdateLeanAssignments();
                             break;
@@ -600,7 +600,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     throw new MSAxIntegratorException($"Unable to create entity for {entity.ObjectType}", ex);
                 }
 
-                // Only ExpConfigDimension sets response, so every other type that reaches this
+                // Only Exp_Dim_Config sets response, so every other type that reaches this
                 // point returns null even when the create succeeded.
                 if (response != null)
                 {
@@ -621,9 +621,9 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 IAx7ExtensionProxy proxy = GetProxy(entityInfo.ClientTypeName);
                 switch (entityType)
                 {
-                    case MSAxConfigurableType.ProductContainer:
+                    case MSAxConfigurableType.Product:
                         return proxy.GetExpEcoResProduct(entityId) != null;
-                    case MSAxConfigurableType.ReleasedProductContainer:
+                    case MSAxConfigurableType.ReleasedProduct:
                         return proxy.GetExpEcoResReleasedProduct(entityId) != null;
                 }
             }
