@@ -17,8 +17,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support
     using Renlerio.MPC.Common.Picker;
     using Renlerio.MPC.WinApps.Common.Services;
     using Renlerio.MPC.Utilities.Publish.Support;
-    using Renlerio.MPC.WinApps.Common.Utility;
     using Renlerio.MPC.Common.Utility;
+    using Renlerio.Core.Utility;
 
     public static class PubServiceUtil
     {
@@ -290,7 +290,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
 
             // The auth type here must agree with PubServiceUsesBasicAuth, which later selects the
             // binding in createServiceClient.
-            return new PublisherServiceCredentials(targetSite.PublisherServiceUrl, targetSite.PubServiceUsesBasicAuth ? PublisherServiceAuthType.Basic : PublisherServiceAuthType.Integrated, serviceCreds, hostSystemCreds, targetSite.ProxyCredential);
+            return new PublisherServiceCredentials(targetSite.PublisherServiceUrl, targetSite.PubServiceUsesBasicAuth ? PublisherServiceAuthType.Basic : PublisherServiceAuthType.Anonymous, serviceCreds, hostSystemCreds, targetSite.ProxyCredential);
         }
 
         public static string BuildServiceUrl(string baseUrl, string protocol)
@@ -626,28 +626,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             // name and password, otherwise WSHttpContextBinding with no client credential.
             if (!pubService.PubServiceUsesBasicAuth)
             {
-                // security mode is possibly configed to 'TransportCredentialOnly' on the service
-                WSHttpContextBinding wsBinding = new WSHttpContextBinding();
-                // MTOM is used on both bindings so stream and byte content is sent as binary parts
-                // instead of base64 text; the service must be configured with the same encoding.
-                wsBinding.MessageEncoding = WSMessageEncoding.Mtom;
-                // One-hour send and receive timeouts allow large uploads and synchronous publish
-                // calls to finish; shorter values would abort long-running operations
-                // mid-transfer.
-                wsBinding.ReceiveTimeout = new TimeSpan(1, 0, 0);   //  timeout in (tested now working) hours
-                wsBinding.SendTimeout = new TimeSpan(1, 0, 0);      //  timeout in (tested now working) hours
-                // Size and quota limits are raised to Int32.MaxValue because publish archives,
-                // downloaded files and log archives come back as single large messages; the
-                // default limits would reject them.
-                wsBinding.MaxReceivedMessageSize = System.Int32.MaxValue;
-                wsBinding.Security.Mode = (url.StartsWith("https", StringComparison.InvariantCultureIgnoreCase) ? SecurityMode.Transport : SecurityMode.None);
-                wsBinding.Security.Transport.ClientCredentialType = System.ServiceModel.HttpClientCredentialType.None;
-                wsBinding.Security.Message.ClientCredentialType = MessageCredentialType.None;
-                wsBinding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;
-                wsBinding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
-                wsBinding.UseDefaultWebProxy = true;
-
-                binding = wsBinding;
+                binding = createContextBinding(url);
             }
             else
             {
@@ -684,6 +663,36 @@ namespace Renlerio.MPC.Utilities.Publish.Support
                 client.ClientCredentials.UserName.Password = pubService.PubServicePassword;
             }
             return client;
+        }
+
+        /// <summary>
+        /// The binding for a service without basic auth; kept in a method of its own so that a runtime
+        /// lacking WSHttpContextBinding (Mono) can still build the basic-auth binding.
+        /// </summary>
+        private static Binding createContextBinding(string url)
+        {
+            // security mode is possibly configed to 'TransportCredentialOnly' on the service
+            WSHttpContextBinding wsBinding = new WSHttpContextBinding();
+            // MTOM is used on both bindings so stream and byte content is sent as binary parts
+            // instead of base64 text; the service must be configured with the same encoding.
+            wsBinding.MessageEncoding = WSMessageEncoding.Mtom;
+            // One-hour send and receive timeouts allow large uploads and synchronous publish
+            // calls to finish; shorter values would abort long-running operations
+            // mid-transfer.
+            wsBinding.ReceiveTimeout = new TimeSpan(1, 0, 0);   //  timeout in (tested now working) hours
+            wsBinding.SendTimeout = new TimeSpan(1, 0, 0);      //  timeout in (tested now working) hours
+            // Size and quota limits are raised to Int32.MaxValue because publish archives,
+            // downloaded files and log archives come back as single large messages; the
+            // default limits would reject them.
+            wsBinding.MaxReceivedMessageSize = System.Int32.MaxValue;
+            wsBinding.Security.Mode = (url.StartsWith("https", StringComparison.InvariantCultureIgnoreCase) ? SecurityMode.Transport : SecurityMode.None);
+            wsBinding.Security.Transport.ClientCredentialType = System.ServiceModel.HttpClientCredentialType.None;
+            wsBinding.Security.Message.ClientCredentialType = MessageCredentialType.None;
+            wsBinding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;
+            wsBinding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
+            wsBinding.UseDefaultWebProxy = true;
+
+            return wsBinding;
         }
 
         private static string getLogFileName(string rootPath)

@@ -1,12 +1,13 @@
 // Stands for Renlerio's Publisher service: the WCF service that a configurator site runs at
 // /renlerio.services/publisher/publish.svc (contract IPublish, namespace
 // http://services.renlerio.com/2011/07/publisher). This replacement hosts the contract as 001 declares
-// it on a loopback BasicHttpBinding endpoint; its state (configs, site files, publish archives,
+// it on a loopback BasicHttpBinding endpoint (and an MTOM one, see MtomEncoding.cs); its state (configs, site files, publish archives,
 // published publish sets, the operation queue and the log) is kept for real under a root folder.
 using System;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using Renlerio.MPC.Common.Network.Services;
 
 namespace Renlerio.Stubs.PublisherServer
@@ -22,12 +23,18 @@ namespace Renlerio.Stubs.PublisherServer
         /// <summary> The service's address, http://127.0.0.1:port/renlerio.services/publisher/publish.svc. </summary>
         public Uri Address { get; }
 
+        /// <summary> The same service for MTOM clients, http://127.0.0.1:port/mtom/renlerio.services/publisher/publish.svc. </summary>
+        public Uri MtomAddress { get; }
+
         private PublisherServer(PublisherService service, Uri address)
         {
             Service = service;
             Address = address;
+            MtomAddress = new Uri(address, "/mtom" + ServicePath);
             _host = new ServiceHost(service, address);
             _host.AddServiceEndpoint(typeof(IPublish), CreateBinding(), "");
+            _host.AddServiceEndpoint(typeof(IPublish), new CustomBinding(new MtomEncodingBindingElement(),
+                new HttpTransportBindingElement { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue }), MtomAddress);
             _host.Open();
         }
 

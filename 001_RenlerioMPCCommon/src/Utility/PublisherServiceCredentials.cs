@@ -98,7 +98,7 @@ namespace Renlerio.MPC.Common.Utility
         /// Only this overload sets the auth type and service credentials; each of the others leaves
         /// them anonymous and null.
         /// </summary>
-        public PublisherServiceCredentials(string pubServiceUrl, PublisherServiceAuthType pubServiceAuthType, NetworkCredential pubServiceCredentials, NetworkCredential hostSystemCredentials, ProxyCredential proxyCredentials, string authResourceUrl, Guid? authClientId, string authAccessToken)
+        public PublisherServiceCredentials(string pubServiceUrl, PublisherServiceAuthType pubServiceAuthType, NetworkCredential pubServiceCredentials, NetworkCredential hostSystemCredentials, ProxyCredential proxyCredentials, string authResourceUrl = null, Guid? authClientId = null, string authAccessToken = null)
         {
             _pubServiceUrl = pubServiceUrl;
 

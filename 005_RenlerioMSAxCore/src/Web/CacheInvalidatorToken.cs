@@ -15,7 +15,11 @@ namespace Renlerio.MSAx.Core.Web
         MappedProperties,
         ItemCache,
         ProxyCache,
-        All
+        All,
+        /// <summary> The configurator's own (CPQ) caches, reset after a data publish. </summary>
+        Cpq,
+        /// <summary> Every AX cache, reset after a full publish. </summary>
+        AllMSAx
     }
 
 }

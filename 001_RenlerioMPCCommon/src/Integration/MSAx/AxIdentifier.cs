@@ -219,6 +219,18 @@ namespace Renlerio.MPC.Common.Integration.MSAx
 
         static readonly Regex UrlRegex = new Regex(@"^(?'PROTOCOL'https?)://(?'SERVER'[^:/]+):(?'PORT'\d+)/(?'INSTANCE'.+$)",
             RegexOptions.Singleline | RegexOptions.ExplicitCapture);
+        /// <summary>
+        /// Versions that need OAuth sign in interactively as the given client (through the given authority
+        /// when there is one); the others use the default credential.
+        /// </summary>
+        public static AxIdentifier FromURL(MSAxVersion axVersion, string axUrl, int netTcpEndpointPort, string companyName, string oauthClientId, string oauthUri)
+        {
+            var authCredentials = !IsOAuthRequired(axVersion) ? (IAuthCredential)UserNamePasswordCredential.CreateDefault()
+                : string.IsNullOrWhiteSpace(oauthUri) ? new AzurePublicClientInteractiveCredential(oauthClientId)
+                : new AzurePublicClientInteractiveCredential(oauthClientId, new Uri(oauthUri));
+            return FromURL(axVersion, axUrl, netTcpEndpointPort, companyName, authCredentials);
+        }
+
         public static AxIdentifier FromURL(MSAxVersion axVersion, string axUrl, int netTcpEndpointPort, string companyName, IAuthCredential authCredentials)
         {
             var match = UrlRegex.Match(axUrl);

@@ -189,6 +189,10 @@ namespace Renlerio.MPC.Common.Integration.MSAx
             set => _axId.AuthCredentials = value;
         }
 
+        /// <summary> The user name and password the site authenticates to AX with; none for other credentials. </summary>
+        [XmlIgnore]
+        public System.Net.NetworkCredential ServiceCredential => (AuthCredentials as IAuthUserNamePasswordCredential)?.ToNetworkCredential();
+
         #endregion
 
         /// <summary>

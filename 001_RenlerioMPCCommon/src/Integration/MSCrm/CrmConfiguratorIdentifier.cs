@@ -40,7 +40,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
         {}
 
 		public CrmConfiguratorIdentifier( MSCrmVersion crmVersion, string crmRootUrl, string configuratorUrl, 
-			CrmOrganizationIdentifier organization, IAuthCredential authCredentials )
+			CrmOrganizationIdentifier organization, IAuthCredential authCredentials = null )
 			: this( crmVersion, crmRootUrl, DefaultConfiguratorUrl, configuratorUrl, organization, authCredentials )
 		{}
 

@@ -223,6 +223,10 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
 			set { getId().AuthCredentials = value; }
 		}
 
+		/// <summary> The user name and password the site authenticates to CRM with; none for other credentials. </summary>
+		[XmlIgnore]
+		public System.Net.NetworkCredential ServiceCredential => ( AuthCredentials as IAuthUserNamePasswordCredential )?.ToNetworkCredential();
+
 		[XmlElement( "organizationName" )]
 		public string OrganizationName
 		{

@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Renlerio.MPC.Common.Integration.MSAx;
+using Renlerio.MPC.Common.Network.Services;
+using Renlerio.MPC.Common.Utility;
+using Renlerio.Stubs.PublisherServer;
+using Xunit;
+
+namespace Renlerio.MPC.Utilities.Publish.Support.Tests
+{
+    public class PubServiceTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "pubsvc002-" + Guid.NewGuid().ToString("N"));
+        private readonly PublisherServer _server;
+
+        public PubServiceTests() => _server = PublisherServer.Start(_root);
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            Directory.Delete(_root, true);
+        }
+
+        // P4: the host system a site is set up for is read through PubServiceUtil's own (basic-auth) client.
+        [Fact]
+        public void P4_TheSiteIdentifierComesFromThePublisherService()
+        {
+            _server.Service.IntegrationInfo = new GetIntegrationInfoResults
+            {
+                IntegrationType = "Microsoft Dynamics AX", MSAxVersion = "Ax2012", MSAxUrl = "http://ax.example:8101/DynamicsAx/Services",
+                MSAxNetTcpPort = 8201, ConfiguratorUrl = "http://cpq.example/renlerio"
+            };
+            var creds = new PublisherServiceCredentials(_server.MtomAddress.ToString(), PublisherServiceAuthType.Basic, new System.Net.NetworkCredential("publisher", "secret"), null, null);
+
+            var axId = Assert.IsType<AxIdentifier>(PubServiceUtil.RetrieveIdentifier(creds));
+            Assert.Equal((MSAxVersion.Ax2012, "ax.example", 8101, 8201, "http://cpq.example/renlerio"),
+                (axId.AxVersion, axId.WebServiceServer, axId.WebServicePort, axId.NetTcpEndpointPort, axId.ConfiguratorRootUrl));
+        }
+
+        // P4: two unlicensed sides match; licensed sides match only on the same key.
+        [Fact]
+        public void P4_LicenseComparisonMatchesOnTheKey()
+        {
+            var published = new DispLicenseInfo("ABCD-EFGH-IJKL-MNOP", "Acme", 5, default);
+            Assert.True(DispLicenseInfo.Compare(published, new DispLicenseInfo("ABCD-EFGH-IJKL-MNOP", "Other", 9, default)).IsMatch);
+            Assert.False(DispLicenseInfo.Compare(published, new DispLicenseInfo("abcd-efgh-ijkl-mnop", "Acme", 5, default)).IsMatch);
+            Assert.True(DispLicenseInfo.Compare(new DispLicenseInfo(null, null, 0, default), new DispLicenseInfo(null, "Acme", 5, default)).IsMatch);
+        }
+    }
+}
