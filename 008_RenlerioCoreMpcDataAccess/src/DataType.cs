@@ -94,6 +94,16 @@ namespace Renlerio.Core.Mpc.DataAccess
         /// BigInt type.
         /// </summary>
         BigInt,
+
+        /// <summary>
+        /// Image type (binary data of any length).
+        /// </summary>
+        Image,
+
+        /// <summary>
+        /// VarBinary type.
+        /// </summary>
+        VarBinary,
         String = NVarChar,
         Integer = Int,
         Int32 = Int,

@@ -201,6 +201,8 @@ namespace Renlerio.Core.Mpc.DataAccess
                             retval = true;
                             break;
                         case DataType.Binary:
+                        case DataType.VarBinary:
+                        case DataType.Image:
                             // Binary columns always become NULL, whatever value is supplied.
                             result = "NULL";
                             retval = true;

@@ -1567,7 +1567,7 @@ WHERE [me].[Direction] = 1 AND [me].[MappingKind] = {0}";
         private SavedConnectionType getDbConnectionType(string connectionString)
         {
             using (var query = MpcQuery.Create(connectionString))
-                return query.IsAccessDb ? SavedConnectionType.Access : SavedConnectionType.Sql;
+                return query.IsAccessDb ? SavedConnectionType.Access : SavedConnectionType.SqlServer_OleDb;
         }
 
         public static string GetSkipMessage(string skipReason)

@@ -205,9 +205,9 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 			{
 				PublishEventType returnValue = PublishEventType.Detail;
 
-				// Information and Debug are sent as Detail, whatever PublishEventType members they
+				// Info and Verbose are sent as Detail, whatever PublishEventType members they
 				// might otherwise match by name.
-				if( compilerMessageType == CompilerMessageType.Information || compilerMessageType == CompilerMessageType.Debug )
+				if( compilerMessageType == CompilerMessageType.Info || compilerMessageType == CompilerMessageType.Verbose )
 					return returnValue;
 
 				// Maps by enum member name: a compiler message type whose name matches a

@@ -172,6 +172,10 @@ namespace Renlerio.Common.DataAccess
                     return SqlDbType.Decimal;
                 case DataType.Binary:
                     return SqlDbType.VarBinary;
+                case DataType.VarBinary:
+                    return SqlDbType.VarBinary;
+                case DataType.Image:
+                    return SqlDbType.Image;
                 default:
                     // Unmapped DataType values silently become Int rather than throwing.
                     return SqlDbType.Int; // Bad DataType

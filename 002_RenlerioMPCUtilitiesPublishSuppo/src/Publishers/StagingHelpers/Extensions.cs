@@ -7,6 +7,7 @@ using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {
@@ -74,13 +75,13 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
         {
             switch (type.Name)
             {
-                case "Boolean": return DataType.Bool;
+                case "Boolean": return DataType.Bit;
                 case "Int16": return DataType.SmallInt;
                 case "Int32": return DataType.Integer;
-                case "String": return DataType.Nvarchar;
+                case "String": return DataType.NVarChar;
                 case "DateTime": return DataType.DateTime;
-                case "Guid": return DataType.UniqueId;
-                case "Single": return DataType.Single;
+                case "Guid": return DataType.UniqueIdentifier;
+                case "Single": return DataType.Real;
                 case "Double": return DataType.Float;
                 case "Decimal": return DataType.Decimal;
                 case "Byte": return DataType.TinyInt;
