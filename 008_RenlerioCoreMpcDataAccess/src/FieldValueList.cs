@@ -17,7 +17,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         public DataType DataType;
         public string DefaultValue;
 
-        public FieldData(string name, DataType dataType, string defaultValue)
+        public FieldData(string name, DataType dataType, string defaultValue = null)
         {
             this.Name = name;
             this.DataType = dataType;

@@ -24,6 +24,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers {
     using Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers;
 using Renlerio.Core.Mpc.DataAccess;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Xml;
 
     using MSAxWeb = Renlerio.MSAx.Core.Web;
     using MSCrmWeb = Renlerio.MSCrm.Core.Web;
@@ -89,14 +91,14 @@ using Renlerio.Core.Mpc.DataAccess.Identifiers;
                 manifest: manifest,
                 destDir: destDir,
                 targetFilePrefix: TargetFilePrefix,
-                databaseSchemaName: DatabaseSchemaName,
+                databaseSchema: DatabaseSchemaName,
                 tableGroup: TableGroup,
                 tablePublisherType: TablePublisherType,
                 fieldMap: GetFieldMap(),
-                allTargetFields: GetAllTargetFields(TableGroup),
+                targetFieldList: GetAllTargetFields(TableGroup),
                 tableFieldValidators: GetTableFieldValidators(),
                 tableRecordValidators: GetTableRecordValidators(),
-                extraWhereExpressions: GetExtraWhereExpressions(),
+                extraWhereExprs: GetExtraWhereExpressions(),
                 seriesIdAllTables: GetSeriesIdAllTables(),
                 seriesIdNullOrAllTables: GetSeriesIdNullOrAllTables(),
                 seriesIdIndependentTables: GetSeriesIdIndependentTables(),
@@ -104,8 +106,8 @@ using Renlerio.Core.Mpc.DataAccess.Identifiers;
                 tableFieldsToTruncate: GetTableFieldsToTruncate(),
                 notifyOfCoercedData: NotifyOfCoercedData,
                 publishEmptyColumns: PublishEmptyColumns,
-                notifyStaging: Notify,               // note NotifyStaging not allowed to cancel staging
-                notifyOfItemProgress: NotifyOfItemProgress,
+                notify: Notify,               // note NotifyStaging not allowed to cancel staging
+                notifyProgress: NotifyOfItemProgress,
                 formattingCulture: FormattingCulture,
                 tableRowCountOverrideFuncs: GetTableRowCountOverrideFuncs()
             ));
@@ -363,15 +365,15 @@ using Renlerio.Core.Mpc.DataAccess.Identifiers;
             bool isListLocalization = tableFile.IsListLocalization();
             bool isPriceExtTable = tableFile.IsPriceExtTable();
             using (var insert = new BatchDataInserter(
-                sourceFilename: sourcePath,
-                isListLookup: isListLookup,
+                filepath: sourcePath,
+                isListLookupTable: isListLookup,
                 isListLocalization: isListLocalization,
                 isPriceExtTable: isPriceExtTable,
-                dataConnectionInfo: db,
-                publishSetID: PublishSetId,
-                rowsPerStatement: rowsPerStatement,
-                notifyPublishing: NotifyOfItemProgress,
-                notify: Notify)) {
+                db: db,
+                pubSetId: PublishSetId,
+                batchSize: rowsPerStatement,
+                progressNotifier: NotifyOfItemProgress,
+                warningNotifier: Notify)) {
                 if (insert.IsValidToInsert) {
                     if (!insert.InsertDataBatches(tableFile.RowCount)) {
                         return false;
@@ -716,6 +718,6 @@ using Renlerio.Core.Mpc.DataAccess.Identifiers;
         }
 
         protected delegate string GetField(IDataReader dr, int index);
-        internal delegate bool ItemProgressNotifier(string message, string itemName, int itemProgressCounter, int itemProgressMax);
+        internal delegate bool ItemProgressNotifier(string message, string itemName, int itemProgressCounter = -1, int itemProgressMax = -1);
     }
 }

@@ -124,7 +124,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 
 					// The SourceType value is written into the SQL as an integer literal, and the
 					// timeout of 3600 seconds is one hour.
-					using (var queryCmd = new OleDbCommand(string.Format("SELECT ListID, Source FROM CT_ListMaster WHERE SourceType = {0}", (int)SourceType.Lookup)))
+					using (var queryCmd = new OleDbCommand(string.Format("SELECT ListID, Source FROM CT_ListMaster WHERE SourceType = {0}", (int)ConfigTableSourceType.LookupTable)))
 					{
 						queryCmd.CommandTimeout = 3600;
 						var dataSet = pubContext.QueryEngine.GetDataSet(queryCmd);

@@ -419,7 +419,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 
       foreach(PublishSelectiveType selectiveType in selectivePublishOptions.GetPublishTypes())
       {
-        string[] tables = SelectiveTableStager.GetTables(selectiveType);
+        IList<string> tables = SelectiveTableStager.GetTables(selectiveType);
         foreach(string tableName in tables)
         {
           string whereClause = SelectiveTableStager.GetWhereClause(tableName, selectiveType, selectivePublishOptions, true);
@@ -488,13 +488,13 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 
       // Views are queued before tables, so each view is dropped before any table.
       List<Pair<string>> childTableViewNames = new List<Pair<string>>();
-      IList<string> viewNames = ReadStrings(db, string.Format(viewNameQuery, publishSetId));
+      IEnumerable<string> viewNames = ReadStrings(db, string.Format(viewNameQuery, publishSetId));
       foreach(string viewName in viewNames)
       {
         childTableViewNames.Add(new Pair<string>("VIEW", viewName));
       }
 
-      IList<string> tableNames = ReadStrings(db, string.Format(tableNameQuery, publishSetId));
+      IEnumerable<string> tableNames = ReadStrings(db, string.Format(tableNameQuery, publishSetId));
       foreach(string tableName in tableNames)
       {
         childTableViewNames.Add(new Pair<string>("TABLE", tableName));

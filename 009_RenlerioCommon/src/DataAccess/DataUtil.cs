@@ -797,7 +797,7 @@ namespace Renlerio.Common.DataAccess
         /// </summary>
         /// <param name="credentials">The database credentials.</param>
         /// <returns>True if the current database is a design center database; false otherwise.</returns>
-        public static bool IsDesignCenterDatabase(DatabaseCredentials credentials)
+        public static bool IsDesignCenterDatabase(this DatabaseCredentials credentials)
         {
             var cnStr = credentials.GetConnectionString();
             // The connection string is built once and captured for the factory.

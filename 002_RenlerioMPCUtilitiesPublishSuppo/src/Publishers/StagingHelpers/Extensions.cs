@@ -29,15 +29,15 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
         /// </summary>
         public static bool IsDerivedFromLookup(this ConfigTableBase table)
         {
-            return table.TableType == ConfigTableType.Derivation
-                    && table.Source.RefreshType == ConfigTableSourceRefreshType.Static
-                    && table.Source.Type == ConfigTableSourceType.Lookup;
+            return table is DerivedList
+                    && table.Source.RefreshType != ConfigTableSourceRefreshType.RuntimeEvaluated
+                    && table.Source.Type == ConfigTableSourceType.LookupTable;
         }
 
         public static bool IsRuntimeList(this ConfigTableBase table)
         {
-            return table.TableType == ConfigTableType.Derivation
-                    && table.Source.RefreshType == ConfigTableSourceRefreshType.Runtime;
+            return table is DerivedList
+                    && table.Source.RefreshType == ConfigTableSourceRefreshType.RuntimeEvaluated;
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 			var selectiveOptions = StagingParams.PubContext.SelectivePublishOptions;
 
             if (!excludeOptions.HasPublishIds() && StagingParams.PubContext.ListIdList.IsAll && StagingParams.PubContext.LookupIdList.IsAll)
-				return lists.Concat(lookups);
+				return lists.Concat<ConfigTableBase>(lookups);
 
             var excludeAllLists = excludeOptions.IsAllPublishIds(PublishSelectiveType.Lists);
             var excludeAllLookupTables = excludeOptions.IsAllPublishIds(PublishSelectiveType.LookupTables);
@@ -68,7 +68,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
             // id is excluded, or if its id is selected, since a selective id overrides an
             // exclusion.
             return lists.Where(list => listIdsToStage.Contains(list.Id) && ((!excludeAllLists && !excludeOptions.ContainsId(PublishSelectiveType.Lists, list.Id)) || selectiveOptions.ContainsId(PublishSelectiveType.Lists, list.Id)))
-				.Concat(lookups.Where(lookup => lookupIdsToStage.Contains(lookup.Id) && ((!excludeAllLookupTables && !excludeOptions.ContainsId(PublishSelectiveType.LookupTables, lookup.Id)) || selectiveOptions.ContainsId(PublishSelectiveType.LookupTables, lookup.Id))));
+				.Concat<ConfigTableBase>(lookups.Where(lookup => lookupIdsToStage.Contains(lookup.Id) && ((!excludeAllLookupTables && !excludeOptions.ContainsId(PublishSelectiveType.LookupTables, lookup.Id)) || selectiveOptions.ContainsId(PublishSelectiveType.LookupTables, lookup.Id))));
 		}
 
     	public void PreloadAllTableDefs()
@@ -358,7 +358,6 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 				{
 					switch (destDataType)
 					{
-						case DataType.Double:
 						case DataType.Float:
 							try
 							{

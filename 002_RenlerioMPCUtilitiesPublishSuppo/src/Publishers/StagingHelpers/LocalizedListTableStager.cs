@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -28,7 +29,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
         public LocalizedListTableStager(TableStageParams lookupStageParams)
             : base(lookupStageParams)
         {
-            var listLookupTable = ConfigTableAdapter.SelectConfigTableProvider(ConfigTableType.Derivation, lookupStageParams.PubContext.SourceConnectionString);
+            var listLookupTable = ConfigTableAdapter.SelectConfigTableProvider(0, lookupStageParams.PubContext.SourceConnectionString);
             this._tdSource = listLookupTable.GetTableAdapter();
         }
 

@@ -8,6 +8,8 @@ using System.Linq;
 using Renlerio.Common.DataAccess;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
+using FieldData = Renlerio.Core.Mpc.DataAccess.FieldData;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 {

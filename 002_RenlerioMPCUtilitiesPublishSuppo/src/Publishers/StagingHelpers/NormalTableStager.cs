@@ -266,7 +266,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                 _fieldNames = new FieldNameList();
                 if (_addPubSetId)
                 {
-                    _fieldData.Add(new FieldData(_pubSetIdFieldName, DataType.INTEGER, (-1).ToString()));
+                    _fieldData.Add(new FieldData(_pubSetIdFieldName, DataType.Integer, (-1).ToString()));
                     _fieldNames.Add(_pubSetIdFieldName);
                 }
                 _dstToSrcFieldMap = new SimpleLookup();
@@ -483,14 +483,14 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                     {
                         switch (list.GetDataType(fieldIndex))
                         {
-                            case DataType.FLOAT:
-                            case DataType.REAL:
+                            case DataType.Float:
+                            case DataType.Real:
                                 colVal = _dr.GetFloat(i).ToString(_params.FormattingCulture.NumberFormat);
                                 break;
-                            case DataType.NUMERIC:
+                            case DataType.Decimal:
                                 colVal = _dr.GetDecimal(i).ToString(_params.FormattingCulture.NumberFormat);
                                 break;
-                            case DataType.DATE:
+                            case DataType.DateTime:
                                 colVal = _dr.GetDateTime(i).ToString(_params.FormattingCulture.DateTimeFormat);
                                 break;
                             default:

@@ -12,6 +12,7 @@ using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Mpc.DataAccess;
+using Renlerio.Core.Utility;
 using FieldData = Renlerio.Core.Mpc.DataAccess.FieldData;
 
 namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
@@ -533,7 +534,6 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                         switch (rowValues.GetDataType(i2))
                         {
                             case DataType.Float:
-                            case DataType.Double:
                                 // GetFloat is used for Double fields too; the provider decides
                                 // whether that read succeeds for a double column.
                                 val = _dr.GetFloat(i1).ToString(_params.FormattingCulture.NumberFormat);
@@ -545,10 +545,10 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                                 val = _dr.GetDateTime(i1).ToString(_params.FormattingCulture.DateTimeFormat);
                                 break;
                             case DataType.String:
-                            case DataType.Byte:
-                            case DataType.Int16:
+                            case DataType.TinyInt:
+                            case DataType.SmallInt:
                             case DataType.Int32:
-                            case DataType.Int64:
+                            case DataType.BigInt:
                             case DataType.Boolean:
                             default:
                                 val = _dr.GetValue(i1).ToString();
