@@ -37,6 +37,17 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Tests
                 (axId.AxVersion, axId.WebServiceServer, axId.WebServicePort, axId.NetTcpEndpointPort, axId.ConfiguratorRootUrl));
         }
 
+        // P4: user string tables may be uploaded, the server's base string tables may not; each file type has its folder.
+        [Fact]
+        public void P4_FileRulesKeepServerStringsOut()
+        {
+            Assert.True(PubServiceUtil.IsValidForUpload("strings.fr.config"));
+            Assert.False(PubServiceUtil.IsValidForUpload("strings.base.fr.config"));
+            Assert.False(PubServiceUtil.IsValidForUpload("setup.exe"));
+            Assert.Equal(Path.Combine("configurator", "serverfiles", "strings.base.fr.config"), PubServiceUtil.GetTargetFileFolder("strings.base.fr.config"));
+            Assert.Equal(Path.Combine("site", "resources", "styles", "a.css"), PubServiceUtil.GetTargetFileFolder(Path.Combine("x", "a.css")));
+        }
+
         // P4: two unlicensed sides match; licensed sides match only on the same key.
         [Fact]
         public void P4_LicenseComparisonMatchesOnTheKey()
