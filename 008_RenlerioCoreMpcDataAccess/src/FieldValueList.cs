@@ -17,7 +17,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         public DataType DataType;
         public string DefaultValue;
 
-        public FieldData(string name, DataType dataType, string defaultValue)
+        public FieldData(string name, DataType dataType, string defaultValue = null)
         {
             this.Name = name;
             this.DataType = dataType;
@@ -201,6 +201,8 @@ namespace Renlerio.Core.Mpc.DataAccess
                             retval = true;
                             break;
                         case DataType.Binary:
+                        case DataType.VarBinary:
+                        case DataType.Image:
                             // Binary columns always become NULL, whatever value is supplied.
                             result = "NULL";
                             retval = true;
