@@ -31,6 +31,15 @@ namespace Renlerio.MPC.Common
 
         [System.Xml.Serialization.XmlEnum("Prompt")]
         ChangeBehavior_Prompt = 1 << 14,
+        /// <summary>
+        /// How a date change refreshes the configuration (bits 15 to 18): keep it on every change,
+        /// let the user choose the restart behaviour, keep data not yet verified against the new
+        /// date, or refresh it for the date.
+        /// </summary>
+        PreserveConfigOnAllChanges = 1 << 15,
+        RestartDate = 1 << 16,
+        RetainUnverifiedData = 1 << 17,
+        RefreshDate = 1 << 18,
 
         /// <summary>
         /// Mask is 0x7800 (2048 + 4096 + 8192 + 16384); XmlIgnore keeps it out of XML, since it is

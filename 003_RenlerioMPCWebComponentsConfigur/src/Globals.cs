@@ -92,7 +92,7 @@ namespace Renlerio.MPC.WebComponents.Configurator
         /// </summary>
         public static bool IsDatabaseCompatible(out string currVersion)
         {
-            currVersion = DataUtil.GetDatabaseVersion(false);
+            currVersion = DataUtil.GetDatabaseVersion();
 
             // NOTE: Do not consume CLR version revision in the comparison.
             return (currVersion == Globals.RequiredDbVersion);
@@ -129,7 +129,7 @@ namespace Renlerio.MPC.WebComponents.Configurator
 
             switch (siteSettings.OperatingMode)
             {
-                case SiteOperatingMode.Offline:
+                case SiteOperatingMode.Off:
                     // The site/sessionproxy is offline; do not initialize.
                     return false;
                 default:
@@ -159,7 +159,7 @@ namespace Renlerio.MPC.WebComponents.Configurator
                     // a read-only request from the caller.
                     initSettings.Mode = ConfiguratorMode.ReadOnly;
                     break;
-                case SiteOperatingMode.FullAccess:
+                case SiteOperatingMode.On:
                     if (initSettings.Mode != ConfiguratorMode.ReadOnly)
                         initSettings.Mode = ConfiguratorMode.FullAccess;
                     break;
@@ -217,7 +217,7 @@ namespace Renlerio.MPC.WebComponents.Configurator
 
                 emitConfiguratorContext(context);
 
-                var screenMode = ConfigurationSelectionScreenMode.None;
+                var screenMode = ConfigurationSelectionScreenMode.Default;
                 if (userState.Snapshots.Any())
                 {
                     screenMode = ConfigurationSelectionScreenMode.AddArtifact;
@@ -246,7 +246,7 @@ namespace Renlerio.MPC.WebComponents.Configurator
 
                     // Indicate success if we have a valid step.
                     var step = userState.GetCurrentStep();
-                    success = step != ConfigStep.None;
+                    success = step != ConfigStep.Invalid;
                 }
                 
                 // Catch/recover from an invalid configurator xml scenario
@@ -258,7 +258,7 @@ namespace Renlerio.MPC.WebComponents.Configurator
                     
                     // Indicate success if we have a valid step.
                     var step = userState.GetCurrentStep();
-                    success = step != ConfigStep.None;
+                    success = step != ConfigStep.Invalid;
                 }
             }
             finally

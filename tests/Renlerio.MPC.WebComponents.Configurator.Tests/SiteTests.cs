@@ -13,7 +13,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 
         public SiteTests(SiteFixture site) { _site = site; }
 
-        [Fact(Skip = "Waits for 001's UserState, StringCache and GlobalState to compile (issue 12)")] // W1: the modules start the application and a page is served
+        [Fact] // W1: the modules start the application and a page is served
         public void StartsAndServesTheAboutPage()
         {
             var res = _site.Get(Ui + "About.aspx");
@@ -41,7 +41,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.StartsWith("/*! jQuery v1.11.1", ie8.Content.ReadAsStringAsync().Result);
         }
 
-        [Fact(Skip = "Waits for 001's UserState, StringCache and GlobalState to compile (issue 12)")] // W3: Strings.ashx answers the string table as JavaScript
+        [Fact] // W3: Strings.ashx answers the string table as JavaScript
         public void StringsHandlerServesTheStringTable()
         {
             var res = _site.Get(Handlers + "Strings.ashx?1&langId=en-US");
@@ -50,7 +50,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Contains("TOOLTIP_NONE", res.Content.ReadAsStringAsync().Result);
         }
 
-        [Fact(Skip = "Waits for 001's UserState and WebConfiguratorContext, which Globals and KeepAlive use, to compile (issue 12)")] // W4: keep-alive is not configured (no keepAliveUrl), which the handler says
+        [Fact] // W4: keep-alive is not configured (no keepAliveUrl), which the handler says
         public void KeepAliveAnswersNotConfigured()
         {
             var res = _site.Get(Handlers + "KeepAlive.ashx");
@@ -67,7 +67,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 
         public SignInTests(OAuthSiteFixture site) { _site = site; }
 
-        [Fact(Skip = "Waits for 003's ClientUpdate and 001's UserState to compile (issue 12)")]
+        [Fact]
         public void RequestWithoutTokenIsRedirectedToSignIn()
         {
             var res = _site.Get("renlerio/configurator/ui/About.aspx?series=1");

@@ -86,7 +86,9 @@ namespace Renlerio.MPC.Common.StateManagement
     public enum ConfigRestartBehavior
     {
         StartOver = 0,
-        PreserveChanges = 1
+        PreserveChanges = 1,
+        RefreshState = 2,
+        RefreshStateWithUserModelSelection = 3
     }
 
     /// <summary>
@@ -116,7 +118,10 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Default = 0,
         Force = 1,
-        NavToHome = 2
+        NavToHome = 2,
+        AddArtifact = 3,
+        Reopen = 4,
+        NewConfiguration = 5
     }
 
     public enum DiagCacheKey

@@ -338,9 +338,14 @@ namespace Renlerio.MPC.Common.StateManagement
         /// rebuilt from current data when next used.</param>
         /// <param name="postAccess">Stores the state back into the session after reading it, so the session takes it as
         /// changed and saves it at the end of the request.</param>
+        /// <param name="createSession">Creates the state in the session when it has none, whatever allocateState says.</param>
+        /// <param name="requireUserState">When false, a missing state is not created: null is returned instead.</param>
+        /// <param name="requireValid">Throws when there is no state to return (no session, or none created).</param>
         /// <returns></returns>
-        public static UserState Get(bool allocateState = true, bool refreshTransientData = false, bool postAccess = false)
+        public static UserState Get(bool allocateState = true, bool refreshTransientData = false, bool postAccess = false,
+            bool createSession = false, bool requireUserState = true, bool requireValid = false)
         {
+            allocateState = (allocateState && requireUserState) || createSession;
             UserState rv;
             // Outside a request or with session state disabled, this is null and nothing is
             // allocated.
@@ -360,6 +365,9 @@ namespace Renlerio.MPC.Common.StateManagement
                 }
             }
             else rv = null;
+
+            if (rv == null && requireValid)
+                throw new InvalidOperationException("There is no user state for the current session.");
 
             if (refreshTransientData)
                 rv?.CleanupVolatileObjects();

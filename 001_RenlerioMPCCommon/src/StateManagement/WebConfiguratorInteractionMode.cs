@@ -7,5 +7,6 @@ namespace Renlerio.MPC.Common.StateManagement
         /// </summary>
         Standard, // service begins creation of next session
         WebService, // next session is created by api call
+        Redirection, // the host redirects to the configurator, which retrieves the configuration itself
     }
 }

@@ -182,7 +182,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Authentication
 
         private static AuthenticationProvider getProvider( HttpSessionState session )
         {
-            AuthenticationProvider provider = AuthenticationProvider.None;
+            AuthenticationProvider provider = AuthenticationProvider.Unknown;
             if ( session["provider"] != null )
             {
                 provider = (AuthenticationProvider) Enum.Parse( typeof( AuthenticationProvider ), session["provider"] as string );

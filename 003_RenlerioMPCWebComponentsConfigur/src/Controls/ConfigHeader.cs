@@ -6,6 +6,7 @@ using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
+using Renlerio.MPC.WebComponents.Configurator.UI;
 using System.Web;
 using System.Web.UI;
 

@@ -59,7 +59,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 context.Response.ContentType = "text/html";
                 context.Response.Cache.SetCacheability(System.Web.HttpCacheability.NoCache);
 
-                if (systemSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+                if (systemSettings.Site.OperatingMode == SiteOperatingMode.Off)
                 { throw new ConfiguratorOfflineException(); }
 
                 var match = _requestValidator.Match(context.Request.Url.Query); // Check the requested parameter format

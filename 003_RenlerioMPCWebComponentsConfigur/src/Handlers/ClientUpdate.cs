@@ -21,6 +21,8 @@ using Renlerio.MPC.Common.Documents;
 using Renlerio.MPC.Common.Features;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Sdk.ConfigModel;
+using Renlerio.MPC.Common.Configurator;
+using Configuration = Renlerio.MPC.Common.Documents.Configuration;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.StateManagement.Undo;
 using Renlerio.MPC.Common.UI;
@@ -125,10 +127,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 // lookups and config switches are not treated as configuration postbacks. Adding a
                 // new read-only type here keeps the id sequence unchanged for it.
                 if (pb.Type != ClientPostBackType.KeepAlive
-                    && pb.Type != ClientPostBackType.Cancel
-                    && pb.Type != ClientPostBackType.CancelClose
+                    && pb.Type != ClientPostBackType.ActionCancel
+                    && pb.Type != ClientPostBackType.ActionCancelClose
                     && pb.Type != ClientPostBackType.GetServerValue
-                    && pb.Type != ClientPostBackType.ConfigSwitch)
+                    && pb.Type != ClientPostBackType.ActionSwitchConfig)
                 {
                     graph.Postback.IncrementPostbackId();
                 }
@@ -138,7 +140,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     case ClientPostBackType.KeepAlive:
                         handleKeepAlive(response, userState.ConfigContext, compatEngine);
                         break;
-                    case ClientPostBackType.Changes:
+                    case ClientPostBackType.ConfigChange:
                     case ClientPostBackType.SelectSeries:
                     case ClientPostBackType.SelectModel:
                     case ClientPostBackType.UploadOptions:
@@ -147,74 +149,74 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     case ClientPostBackType.GetServerValue:
                         handleGetServerValue(response, pb, compatEngine);
                         break;
-                    case ClientPostBackType.Save:
-                    case ClientPostBackType.SaveClose:
-                    case ClientPostBackType.SaveHome:
-                    case ClientPostBackType.SaveDup:
+                    case ClientPostBackType.ActionSave:
+                    case ClientPostBackType.ActionSaveAndClose:
+                    case ClientPostBackType.ActionSaveAndHome:
+                    case ClientPostBackType.ActionSaveAndDuplicate:
                         handleSave(response, pb.Type, userState, graph, pb);
                         break;
-                    case ClientPostBackType.Cancel:
-                    case ClientPostBackType.CancelClose:
+                    case ClientPostBackType.ActionCancel:
+                    case ClientPostBackType.ActionCancelClose:
                         handleCancel(response, pb.Type, userState);
                         break;
-                    case ClientPostBackType.ConfigSwitch:
+                    case ClientPostBackType.ActionSwitchConfig:
                         graph?.ApplyCompatEngine(pb.Value);
                         break;
-                    case ClientPostBackType.DeleteConfig:
+                    case ClientPostBackType.ActionDeleteConfig:
                         handleDeleteConfig(response, userState, graph, compatEngine, pb.Value);
                         break;
-                    case ClientPostBackType.Reset:
+                    case ClientPostBackType.ActionReset:
                         handleReset(response, userState, graph, compatEngine);
                         break;
-                    case ClientPostBackType.Fix:
+                    case ClientPostBackType.ActionFix:
                         if (ExpSettings.Site.UserInterface.ToolBar.ShowFixErrorsButton) handleFix(response, userState, graph, compatEngine, pb.Value);
                         break;
-                    case ClientPostBackType.Add:
+                    case ClientPostBackType.ActionAddLineItem:
                         handleAddLineItem(response, userState, graph);
                         break;
-                    case ClientPostBackType.SelectLineItem:
+                    case ClientPostBackType.ActionSelectLineItem:
                         handleSelectLineItem(response, userState, graph, pb.Value);
                         break;
-                    case ClientPostBackType.DeleteLineItem:
+                    case ClientPostBackType.ActionDeleteLineItem:
                         handleDeleteLineItem(response, userState, graph, pb.Value);
                         break;
-                    case ClientPostBackType.EditDupLineItem:
+                    case ClientPostBackType.ActionEditDuplicateLineItem:
                         handleEditDuplicateLineItem(response, userState, graph, pb.Value); break;
-                    case ClientPostBackType.Back:
+                    case ClientPostBackType.ActionBack:
                         handleBack(response, userState, graph, compatEngine);
                         break;
-                    case ClientPostBackType.BackModel:
+                    case ClientPostBackType.ActionBackToModel:
                         handleBackModel(response, userState, graph, compatEngine);
                         break;
-                    case ClientPostBackType.BackLineItem:
+                    case ClientPostBackType.ActionBackToLineItem:
                         handleBackToLineItem(response, graph);
                         break;
-                    case ClientPostBackType.ValidateConfig:
+                    case ClientPostBackType.ActionValidateConfig:
                         handleValidateConfig(response, userState, pb.Value);
                         break;
-                    case ClientPostBackType.ToggleDraftMode:
+                    case ClientPostBackType.ActionToggleDraftMode:
                         handleToggleDraftMode(response, userState, graph, compatEngine);
                         break;
-                    case ClientPostBackType.Undo:
+                    case ClientPostBackType.ActionUndo:
                         handleUndo(response, pb, userState, graph, compatEngine);
                         break;
                     case ClientPostBackType.GoToCatPage:
                         handleGoToCatPage(response, graph, compatEngine, requestXml); break;
                     case ClientPostBackType.SortCat:
                         handleSortCat(response, graph, compatEngine, requestXml); break;
-                    case ClientPostBackType.ConfigImport:
+                    case ClientPostBackType.ActionConfigImport:
                         handleConfigImport(response, userState, graph, pb.Value);
                         break;
-                    case ClientPostBackType.LoadSnapshot:
+                    case ClientPostBackType.ActionLoadSnapshot:
                         handleLoadSnapshot(response, userState, pb.Value);
                         break;
-                    case ClientPostBackType.DiscardSnapshot:
+                    case ClientPostBackType.ActionDiscardSnapshot:
                         handleDiscardSnapshot(response, userState, compatEngine, pb.Value);
                         break;
-                    case ClientPostBackType.ChangeDate:
+                    case ClientPostBackType.ActionChangeDate:
                         handleChangeDate(response, userState, compatEngine, pb.Value);
                         break;
-                    case ClientPostBackType.FeatureMessage:
+                    case ClientPostBackType.ActionUIFeature:
                         handleFeatureMessaging(response, graph, compatEngine, userState, pb.Value, pb.Content);
                         break;
                 }
@@ -410,30 +412,30 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
                 // SaveClose passes false to skip XML validation; every other save type passes null
                 // to keep the default.
-                bool? validateXml = postBackType == ClientPostBackType.SaveClose ? (bool?)false : null;
+                bool? validateXml = postBackType == ClientPostBackType.ActionSaveAndClose ? (bool?)false : null;
                 var saveResult = ConfigurationMgr.Save(null, pb.AllEngineIds, userState, validateXml);
                 if (saveResult.IsSuccessful)
                 {
 
                     /* Check to see whether we should notify the user that the config was saved or if they will just close. */
-                    var lockState = rootEngine.LockState != ConfigLockState.None || ExpSettings.Site.CPQ.AllowConfigLock == AllowConfigLock.All && !rootEngine.IsDraft;
+                    var lockState = rootEngine.LockState != ConfigLockState.None || ExpSettings.Site.CPQ.AllowConfigLock == AllowConfigLock.Always && !rootEngine.IsDraft;
 
-                    if (postBackType == ClientPostBackType.SaveHome || (postBackType == ClientPostBackType.Save && lockState))
+                    if (postBackType == ClientPostBackType.ActionSaveAndHome || (postBackType == ClientPostBackType.ActionSave && lockState))
                     {
                         updateInternalConfigurationAfterIntegrationSave(saveResult, userState, rootEngine);
 
                         // The root engine is made current again and reinitialised at line item
                         // level so the home view reflects the saved state.
                         graph.ApplyCompatEngine(rootEngine.Id);
-                        graph.ReInitCompatEngine(ReinitializeAction.LineItem);
+                        graph.ReInitCompatEngine(ReinitializeAction.GoToLineItemSelection);
 
                         writeResponse(res, new ActionClientUpdateResponse("SAVEHOME", userState));
                     }
-                    else if (postBackType == ClientPostBackType.SaveDup)
+                    else if (postBackType == ClientPostBackType.ActionSaveAndDuplicate)
                     {
                         writeResponse(res, new ActionClientUpdateResponse("SAVEDUP", userState));
                     }
-                    else if (postBackType == ClientPostBackType.Save)
+                    else if (postBackType == ClientPostBackType.ActionSave)
                     {
                         // SAVEUPD is sent when the integrator returned a different line item than
                         // the one on record; the session then continues on the returned version
@@ -469,7 +471,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
                     // The session state is cleared only after the response has been written, since
                     // the response is built from the current user state.
-                    if (postBackType == ClientPostBackType.SaveClose && !ExpSettings.Site.CPQ.RetainConfigStateOnClose)
+                    if (postBackType == ClientPostBackType.ActionSaveAndClose && !ExpSettings.Site.CPQ.RetainConfigStateOnClose)
                     {
                         userState.ResetState();
                     }
@@ -563,7 +565,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             // client.
             userState?.ResetState();
 
-            if (postBackType == ClientPostBackType.Cancel)
+            if (postBackType == ClientPostBackType.ActionCancel)
             {
                 writeResponse(res, new ActionClientUpdateResponse("CANCEL", userState));
             }
@@ -583,7 +585,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             var response = graph.Postback.DeleteChildConfiguration(eng, selectionId);
             // A standard snapshot is written after every state-changing postback so the
             // in-progress work can be restored later.
-            state.Snapshots.Write(SnapshotType.Standard);
+            state.Snapshots.Write(SnapshotType.Auto);
             writeResponse(res, response);
         }
 
@@ -600,7 +602,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 }
             }
 
-            var configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.Model);
+            var configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.GoToConfigure);
             var cuResponse = new ActionClientUpdateResponse(childConfig ? "CHILDLAYOUT" : "LAYOUT", userState);
             // A child configuration gets the layout returned inline; a root reset drops the "new
             // configuration" snapshot (id -1) instead.
@@ -613,7 +615,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
         {
             var result = graph.Postback.FixCompatibilityErrors(eng, true, selectionId);
             writeResponse(res, result);
-            state.Snapshots.Write(SnapshotType.Standard);
+            state.Snapshots.Write(SnapshotType.Auto);
         }
 
         private static void handleAddLineItem(HttpResponse res, UserState userState, CompatEngineGraph graph)
@@ -705,7 +707,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                         {
                             graph.XmlConfiguration = xml;
                             graph.IsConfigurationInProgress = false;
-                            graph.ReInitCompatEngine(ReinitializeAction.None);
+                            graph.ReInitCompatEngine(ReinitializeAction.KeepSameLineItemActive);
 
                             userState.Snapshots.DeleteAll(lineItemId);
                             // Returning to the home layout when the root engine no longer has a
@@ -795,7 +797,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
                 if (lineItemId > -1)
                 {
-                    var newLineItem = Configuration.ExtractLineItemXml(graph.XmlConfiguration, lineItemId);
+                    var newLineItem = Configuration.ExtractLineItemXml(graph.XmlConfiguration, lineItemId, false);
 
                     var lineItemDoc = new XmlDocument();
                     lineItemDoc.LoadXml(newLineItem);
@@ -884,20 +886,20 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                             return;
                         }
 
-                        configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.ClearModel);
+                        configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.GoToModel);
                     }
                     else if (graph.Constraints.GetSeriesCount() > 1)
                     {
-                        configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.ClearSeriesAndModel);
+                        configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.GoToSeries);
                     }
                     else
                     {
-                        configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.LineItem);
+                        configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.GoToLineItemSelection);
                     }
                 }
                 else
                 {
-                    configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.LineItem);
+                    configResponse = graph.Postback.ResetConfiguration(eng, ReinitializeAction.GoToLineItemSelection);
                 }
 
                 var clientUpdateResponse = new ActionClientUpdateResponse("LAYOUT", userState);
@@ -947,7 +949,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
         private static void handleBackToLineItem(HttpResponse res, CompatEngineGraph graph)
         {
-            graph.ReInitCompatEngine(ReinitializeAction.LineItem);
+            graph.ReInitCompatEngine(ReinitializeAction.GoToLineItemSelection);
             writeResponse(res, new ActionClientUpdateResponse("LAYOUTHOME", graph.UserState));
         }
 
@@ -977,10 +979,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             }
             else
             {
-                response = graph.Postback.ExecuteDeferredRules(compatEngine, RuleBehavior.SilentInstance, validateForSave);
+                response = graph.Postback.ExecuteDeferredRules(compatEngine, RuleBehavior.OnSave, validateForSave);
                 if (!validateForSave)
                 {
-                    state.Snapshots.Write(SnapshotType.Standard);
+                    state.Snapshots.Write(SnapshotType.Auto);
                 }
             }
 
@@ -997,14 +999,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             }
 
             var response = graph.Postback.ToggleDraftMode(eng);
-            userState.Snapshots.Write(SnapshotType.Standard);
+            userState.Snapshots.Write(SnapshotType.Auto);
             writeResponse(res, response);
         }
 
         private static void handleUndo(HttpResponse res, PostBackXmlObj pb, UserState state, CompatEngineGraph graph, CompatEngine eng)
         {
             var result = graph.Postback.Undo(eng, pb.AllEngineIds);
-            state.Snapshots.Write(SnapshotType.Standard);
+            state.Snapshots.Write(SnapshotType.Auto);
             writeResponse(res, result);
         }
 
@@ -1079,7 +1081,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                         {
                             var prop = StringExt.ToEnumValue<OptionSortOrderProperty>(
                                 propId.Substring(1),
-                                OptionSortOrderProperty.OptionCaption,
+                                OptionSortOrderProperty.OptionDesc,
                                 false);
                             category.ActiveSortOrder = CategorySortOrder.UserDefined(category, prop, dirEnum);
 
@@ -1113,7 +1115,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             // multiple configurations are off, and a configuration already exists.
             if (ExpSettings.Site.CPQ.MultipleConfigurations ||
                 graph.ConfigurationCount == 0 ||
-                token?.ImportType != ImportType.MultipleQuantity)
+                token?.ImportType != ImportType.Root)
             {
                 if (token == null || string.IsNullOrEmpty(token.Key) || string.IsNullOrEmpty(token.ImportPath))
                 {
@@ -1122,7 +1124,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     return;
                 }
 
-                if (token.ImportType != ImportType.MultipleQuantity)
+                if (token.ImportType != ImportType.Root)
                 {
                     var childConfigResponse = importChildConfiguration(userState, configSelectionToken, graph, token);
                     writeResponse(res, childConfigResponse);
@@ -1149,7 +1151,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 return new MessageClientUpdateResponse(StringCache.GetStrings(userState)["ERROR_FAIL_IMPORTCONFIG"], userState, true, true);
             }
 
-            if (configToken.ImportType == ImportType.Option && string.IsNullOrEmpty(configToken.ImportOptionId))
+            if (configToken.ImportType == ImportType.Child && string.IsNullOrEmpty(configToken.ImportOptionId))
             {
                 Log.WriteDiagIf(1, "Failed to import a child configuration due to an invalid config selection token. Missing importOptionId: " + configSelectionToken);
                 return new MessageClientUpdateResponse(StringCache.GetStrings(userState)["ERROR_FAIL_IMPORTCONFIG"], userState, true, true);
@@ -1159,7 +1161,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
             // The depth limit only applies to option imports, which add a new child level beneath
             // the engine.
-            if (configToken.ImportType == ImportType.Option && graph.CalcCompatEngineDepth(eng) >= ExpSettings.Site.CPQ.MaxConfigDepth)
+            if (configToken.ImportType == ImportType.Child && graph.CalcCompatEngineDepth(eng) >= ExpSettings.Site.CPQ.MaxConfigDepth)
             {
                 var msg = StringCache.GetStrings(userState)["ERROR_IMPORT_TOO_DEEP"] + " " + ExpSettings.Site.CPQ.MaxConfigDepth;
                 return new MessageClientUpdateResponse(msg, userState, true, true);
@@ -1168,7 +1170,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             ConfigurableSelection sel;
             // A line item import replaces the engine's own configuration, so the target is its
             // parent selection; an option import targets the named selection.
-            if (configToken.ImportType == ImportType.LineItem)
+            if (configToken.ImportType == ImportType.ChildInProgress)
             {
                 sel = graph.GetParentSelection(eng);
             }
@@ -1199,7 +1201,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 return new MessageClientUpdateResponse(postbackErrorResponse.Description, userState, true, true);
             }
 
-            if (configToken.ImportType == ImportType.LineItem)
+            if (configToken.ImportType == ImportType.ChildInProgress)
             {
                 return new ActionClientUpdateResponse("LAYOUT", userState, null, result);
             }
@@ -1268,7 +1270,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             }
             else
             {
-                writeResponse(res, new ActionClientUpdateResponse((step == ConfigStep.LineItem) ? "LAYOUTHOME" : "LAYOUT", userState));
+                writeResponse(res, new ActionClientUpdateResponse((step == ConfigStep.SelectLineItem) ? "LAYOUTHOME" : "LAYOUT", userState));
             }
         }
 
@@ -1328,16 +1330,16 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
             switch (step)
             {
-                case ConfigStep.None:
-                case ConfigStep.LineItem:
+                case ConfigStep.Invalid:
+                case ConfigStep.SelectLineItem:
                     Log.WriteError($"Attempt to set effective configuration date failed; invalid config step: {step}.");
                     writeResponse(res, new MessageClientUpdateResponse(StringCache.GetStrings(userState)["ERROR_CANNOT_CHANGE_DATE"], userState, true));
                     return;
 
                 // At series or model step the date is stored and the root is reset back to that
                 // step, so choices are rebuilt for the new date.
-                case ConfigStep.Series:
-                case ConfigStep.Model:
+                case ConfigStep.SelectSeries:
+                case ConfigStep.SelectModel:
                     if (!isClear)
                     {
                         DateTime date;
@@ -1357,15 +1359,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     }
 
                     var graph = userState.CompatEngineGraph;
-                    var reinitAction = step == ConfigStep.Model
-                        ? ReinitializeAction.ClearModel
-                        : ReinitializeAction.ClearSeriesAndModel;
+                    var reinitAction = step == ConfigStep.SelectModel
+                        ? ReinitializeAction.GoToModel
+                        : ReinitializeAction.GoToSeries;
 
                     var configResponse = graph.Postback.ResetConfiguration(graph.GetRootCompatEngine(), reinitAction);
                     writeResponse(res, configResponse);
                     break;
 
-                case ConfigStep.Configuration:
+                case ConfigStep.Configure:
                     {
                         var root = userState.CompatEngineGraph.GetRootCompatEngine();
 
@@ -1411,7 +1413,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                                 var undoCtx = UndoContext.Current;
                                 if (undoCtx != null)
                                 {
-                                    var xml = new Configuration(root).GetLineItemXml(ConfigurationOptions.Defer);
+                                    var xml = new Configuration(root).GetLineItemXml(ConfigurationOptions.PreserveNewState);
                                     undoCtx.Add(() => new EffectiveDateChange(xml, newDate));
                                 }
                             }
@@ -1441,7 +1443,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
             var msg = strs["ERROR_FAIL_SAVE"];
             var settings = ExpSettings.Diagnostics.Web;
-            if (settings.ErrorReportingLevel != ErrorReportingLevel.DoNotExposeDetails && er != null)
+            if (settings.ErrorReportingLevel != ErrorReportingLevel.Generic && er != null)
             {
                 var sb = new StringBuilder();
                 sb.Append("<div class=xExceptionDetails>");
@@ -1452,7 +1454,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 var iter = 0;
                 // FriendlyMessages shows only the outer exception message; higher levels list
                 // every inner exception. The last paragraph is marked with "last".
-                var max = settings.ErrorReportingLevel == ErrorReportingLevel.FriendlyMessages ? 1 : int.MaxValue;
+                var max = settings.ErrorReportingLevel == ErrorReportingLevel.Simple ? 1 : int.MaxValue;
                 Exception ier = er;
                 do
                 {
@@ -1533,7 +1535,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             {
                 // The config step is read when the response is built, so it reflects state after
                 // the handler has run.
-                var step = UserState?.GetCurrentStep() ?? ConfigStep.None;
+                var step = UserState?.GetCurrentStep() ?? ConfigStep.Invalid;
                 Result = new ClientUpdateResponseResult(action, step.ToString(), false, redirectUri: redirectUri);
                 ConfigResponse = configResponse;
             }
@@ -1660,7 +1662,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                                 case "changes":
                                 case "options":
                                 case "updateConfig":
-                                    retVal = ClientPostBackType.Changes;
+                                    retVal = ClientPostBackType.ConfigChange;
                                     break;
                                 case "selectSeries":
                                     retVal = ClientPostBackType.SelectSeries;
@@ -1681,76 +1683,76 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                                             retVal = ClientPostBackType.KeepAlive;
                                             break;
                                         case "SAVE":
-                                            retVal = ClientPostBackType.Save;
+                                            retVal = ClientPostBackType.ActionSave;
                                             break;
                                         case "CANCEL":
-                                            retVal = ClientPostBackType.Cancel;
+                                            retVal = ClientPostBackType.ActionCancel;
                                             break;
                                         case "CANCELCLOSE":
-                                            retVal = ClientPostBackType.CancelClose;
+                                            retVal = ClientPostBackType.ActionCancelClose;
                                             break;
                                         case "SWITCHCONFIG":
-                                            retVal = ClientPostBackType.ConfigSwitch;
+                                            retVal = ClientPostBackType.ActionSwitchConfig;
                                             break;
                                         case "DELETECONFIG":
-                                            retVal = ClientPostBackType.DeleteConfig;
+                                            retVal = ClientPostBackType.ActionDeleteConfig;
                                             break;
                                         case "RESET":
-                                            retVal = ClientPostBackType.Reset;
+                                            retVal = ClientPostBackType.ActionReset;
                                             break;
                                         case "FIX":
-                                            retVal = ClientPostBackType.Fix;
+                                            retVal = ClientPostBackType.ActionFix;
                                             break;
                                         case "ADD":
-                                            retVal = ClientPostBackType.Add;
+                                            retVal = ClientPostBackType.ActionAddLineItem;
                                             break;
                                         case "SELLINEITEM":
-                                            retVal = ClientPostBackType.SelectLineItem;
+                                            retVal = ClientPostBackType.ActionSelectLineItem;
                                             break;
                                         case "DELLINEITEM":
-                                            retVal = ClientPostBackType.DeleteLineItem;
+                                            retVal = ClientPostBackType.ActionDeleteLineItem;
                                             break;
                                         case "EDITDUPLINEITEM":
-                                            retVal = ClientPostBackType.EditDupLineItem;
+                                            retVal = ClientPostBackType.ActionEditDuplicateLineItem;
                                             break;
                                         case "SAVECLOSE":
-                                            retVal = ClientPostBackType.SaveClose;
+                                            retVal = ClientPostBackType.ActionSaveAndClose;
                                             break;
                                         case "BACK":
-                                            retVal = ClientPostBackType.Back;
+                                            retVal = ClientPostBackType.ActionBack;
                                             break;
                                         case "BACKMODEL":
-                                            retVal = ClientPostBackType.BackModel;
+                                            retVal = ClientPostBackType.ActionBackToModel;
                                             break;
                                         case "BACKLINEITEM":
-                                            retVal = ClientPostBackType.BackLineItem;
+                                            retVal = ClientPostBackType.ActionBackToLineItem;
                                             break;
                                         case "VALIDATECONFIG":
-                                            retVal = ClientPostBackType.ValidateConfig;
+                                            retVal = ClientPostBackType.ActionValidateConfig;
                                             break;
                                         case "TOGGLEDRAFTMODE":
-                                            retVal = ClientPostBackType.ToggleDraftMode;
+                                            retVal = ClientPostBackType.ActionToggleDraftMode;
                                             break;
                                         case "UNDO":
-                                            retVal = ClientPostBackType.Undo;
+                                            retVal = ClientPostBackType.ActionUndo;
                                             break;
                                         case "CONFIGIMPORT":
-                                            retVal = ClientPostBackType.ConfigImport;
+                                            retVal = ClientPostBackType.ActionConfigImport;
                                             break;
                                         case "SAVEHOME":
-                                            retVal = ClientPostBackType.SaveHome;
+                                            retVal = ClientPostBackType.ActionSaveAndHome;
                                             break;
                                         case "SAVEDUP":
-                                            retVal = ClientPostBackType.SaveDup;
+                                            retVal = ClientPostBackType.ActionSaveAndDuplicate;
                                             break;
                                         case "LOADSNAPSHOT":
-                                            retVal = ClientPostBackType.LoadSnapshot;
+                                            retVal = ClientPostBackType.ActionLoadSnapshot;
                                             break;
                                         case "DISCARDSNAPSHOT":
-                                            retVal = ClientPostBackType.DiscardSnapshot;
+                                            retVal = ClientPostBackType.ActionDiscardSnapshot;
                                             break;
                                         case "CHANGEDATE":
-                                            retVal = ClientPostBackType.ChangeDate;
+                                            retVal = ClientPostBackType.ActionChangeDate;
                                             break;
                                         default:
                                             retVal = ClientPostBackType.None;
@@ -1773,7 +1775,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                                     break;
 
                                 case "feature":
-                                    retVal = ClientPostBackType.FeatureMessage;
+                                    retVal = ClientPostBackType.ActionUIFeature;
                                     break;
 
                                 default:

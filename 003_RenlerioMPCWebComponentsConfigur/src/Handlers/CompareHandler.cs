@@ -49,7 +49,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
             try
             {
-                if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+                if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
                     throw new ConfiguratorOfflineException("Compare");
                 // When a custom compare page is configured, its setting value is returned as the
                 // data and no table is built.

@@ -37,7 +37,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 				httpResponse.ContentType = "text/html";
 				httpResponse.Cache.SetCacheability(HttpCacheability.NoCache);
 
-				if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Inactive)
+				if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
 				{
 					throw new ConfiguratorOfflineException();
 				}

@@ -156,7 +156,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 if (Renlerio.Common.Configuration.Settings.ExpSettings.IsSiteUnderMaintenance)
                 {
                     var keepAliveDeferred = "Server-side keep-alive deferred.  Site is under maintenance.";
-                    Log.WriteDiagIf(LogVerbosity.Med, () => keepAliveDeferred);
+                    Log.WriteDiagIf(LogVerbosity.Medium, () => keepAliveDeferred);
                     return;
                 }
 

@@ -93,7 +93,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 				res.Buffer = true;
 				res.Cache.SetCacheability(HttpCacheability.NoCache);
 
-				if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+				if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
 					throw new ConfiguratorOfflineException("Picker Handler"); // Tell this to return the offline message
 
 				if ( "GET" == req.HttpMethod)

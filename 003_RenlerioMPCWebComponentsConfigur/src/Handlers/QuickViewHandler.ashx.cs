@@ -82,7 +82,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
          {
             response.Expires = -1;
             // Check if this site is offline
-            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
             {
                throw new ConfiguratorOfflineException("QuickView Handler");
             }

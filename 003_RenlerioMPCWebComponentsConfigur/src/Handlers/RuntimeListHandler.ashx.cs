@@ -34,7 +34,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 				response.Buffer = true;
 				response.Cache.SetCacheability(HttpCacheability.NoCache);
 
-				if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+				if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
 				{
 					throw new ConfiguratorOfflineException("Runtime List Handler");
 				}

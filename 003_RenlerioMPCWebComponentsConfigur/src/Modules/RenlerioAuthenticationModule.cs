@@ -144,12 +144,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.Modules
                 return true;
             }
 
-            UserOverride userOverride = UserOverride.None;
+            UserOverride userOverride = UserOverride.Never;
             if ( MSCrmSettings.SectionExists )
             {
                 userOverride = MSCrmSettings.Auth_UserOverride;
             }
-            if ( userOverride == UserOverride.None )
+            if ( userOverride == UserOverride.Never )
             {
                 return false;
             }

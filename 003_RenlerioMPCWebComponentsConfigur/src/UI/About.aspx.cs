@@ -32,7 +32,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 		protected override void Render(HtmlTextWriter writer)
 		{
 			
-			if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+			if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
 			{
 				throw new ConfiguratorOfflineException();
 			}

@@ -42,7 +42,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         /// </summary>
         protected override void Render(HtmlTextWriter writer)
         {
-            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
             {
                 throw new ConfiguratorOfflineException("Configuration Importer");
             }

@@ -11,7 +11,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         {
             // This page refuses to render when the site runs offline, and throws instead of
             // showing the selector.
-            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
                 throw new ConfiguratorOfflineException("Configured Line Selector");
 
             // Expires = -1 marks the response as already expired, so the browser fetches it again

@@ -580,30 +580,28 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                   {
                      switch (sec.TypeId)
                      {
-                        case SecurableTypeId.Minimum:
-                        case SecurableTypeId.Everyone:
-                        case SecurableTypeId.Unknown:
-                        case SecurableTypeId.MachineName:
-                        case SecurableTypeId.RenlerioLicensee:
+                        case SecurableTypeId.None:
+                        case SecurableTypeId.DefaultUser:
+                        case SecurableTypeId.CustomUser:
+                        case SecurableTypeId.CustomGroup:
                            strVal.Append(sec.ObjectId);
                            break;
 
-                        case SecurableTypeId.IdentifiedUser:
-                        case SecurableTypeId.IdentifiedClient:
+                        case SecurableTypeId.WindowsUser:
+                        case SecurableTypeId.WindowsGroup:
                            strVal.Append(fnStrSidLookup(sec.ObjectId));
                            break;
 
-                        case SecurableTypeId.Generic:
-                        case SecurableTypeId.WindowsUser:
-                        case SecurableTypeId.WindowsGroup:
-                        case SecurableTypeId.UserProfile:
-                        case SecurableTypeId.MachinePool:
-                        case SecurableTypeId.DataService:
-                        case SecurableTypeId.IisApplicationPool:
-                        case SecurableTypeId.AnonymousUser:
-                        case SecurableTypeId.LoginEntity:
-                        case SecurableTypeId.LoginProfile:
-                        case SecurableTypeId.Reserved:
+                        case SecurableTypeId.MSCrmBusinessUnit:
+                        case SecurableTypeId.MSCrmRole:
+                        case SecurableTypeId.MSCrmTeam:
+                        case SecurableTypeId.MSCrmUser:
+                        case SecurableTypeId.MSCrmContact:
+                        case SecurableTypeId.MSCrmAccount:
+                        case SecurableTypeId.MSCrmTerritory:
+                        case SecurableTypeId.MSCrmSite:
+                        case SecurableTypeId.MSCrmOrganization:
+                        case SecurableTypeId.MSCrmRootRole:
                            // These object ids are parsed as GUIDs and shown in braces, followed by
                            // the object name when there is one.
                            strVal.Append(

@@ -45,7 +45,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
       protected override void Render(HtmlTextWriter writer)
       {
-         if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+         if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
             throw new ConfiguratorOfflineException();
 
          imgLogo.ImageUrl = WebPath.GetPath(WebPathEntry.Images, "logo_about.svg");

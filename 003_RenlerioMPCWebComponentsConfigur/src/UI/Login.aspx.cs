@@ -32,7 +32,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         {
             // This check sits in Render, so an offline site throws when the page is drawn, not
             // when it loads.
-            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
             {
                 throw new ConfiguratorOfflineException();
             }

@@ -84,7 +84,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
       {
          var status = PublisherServiceHelper.GetPublishStatus(client);
          var queuedState = status.Status;
-         if (queuedState != PublishQueueStatus.NoPublishesInQueue)
+         if (queuedState != PublishQueueStatus.Inactive)
          {
             // The first entry is read without a length check, so a non-empty queue status is
             // expected to come with at least one set name.
@@ -133,7 +133,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
             // instead of showing nothing.
             SvcProcessing = true;
          }
-         else if ((queuedState == PublishQueueStatus.NoPublishesInQueue) && SvcProcessing == true)
+         else if ((queuedState == PublishQueueStatus.Inactive) && SvcProcessing == true)
          {
             // Shows only once a queue has been seen; the flag is not cleared here, only in the
             // Standard and Administrator modes.

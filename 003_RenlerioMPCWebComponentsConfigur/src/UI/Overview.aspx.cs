@@ -22,7 +22,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
         protected override void Render(System.Web.UI.HtmlTextWriter writer)
         {
-            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
                 throw new ConfiguratorOfflineException("Overview");
 
             Response.Expires = -1; // force no-cache on this page

@@ -31,7 +31,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
       protected PlaceHolder content;
       protected override void Render(HtmlTextWriter writer)
       {
-         if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+         if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
             throw new ConfiguratorOfflineException("Picker");
 
          // A negative expiry marks the response as already expired, so browsers refetch the picker

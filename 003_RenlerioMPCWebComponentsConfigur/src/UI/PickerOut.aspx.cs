@@ -65,7 +65,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
 		protected override void Render(HtmlTextWriter writer)
 		{
-			if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+			if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
 			{
 				// The offline check runs at render time, after OnLoad has already filled the
 				// literals.

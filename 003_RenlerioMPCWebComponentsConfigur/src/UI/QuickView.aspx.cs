@@ -20,7 +20,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         {
             // Checked on every render, so a page that is already loaded also fails once the site
             // is switched to StopAccess.
-            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.StopAccess)
+            if (ExpSettings.Site.OperatingMode == SiteOperatingMode.Off)
             {
                 throw new ConfiguratorOfflineException(nameof(QuickView));
             }

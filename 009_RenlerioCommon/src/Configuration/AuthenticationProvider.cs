@@ -60,6 +60,18 @@ namespace Renlerio.Common.Configuration
 		/// Open ID Connect provider
 		/// </summary>
 		[XmlEnum("OpenIdConnect")]
-		OpenIdConnect
+		OpenIdConnect,
+
+		/// <summary>
+		/// Generic OAuth provider
+		/// </summary>
+		[XmlEnum("OAuth")]
+		OAuth,
+
+		/// <summary>
+		/// Microsoft Entra ID provider
+		/// </summary>
+		[XmlEnum("EntraID")]
+		EntraID
 	}
 }

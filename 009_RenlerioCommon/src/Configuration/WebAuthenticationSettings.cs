@@ -71,6 +71,14 @@ namespace Renlerio.Common.Configuration
 			get { return WebAuthenticationSettingsImpl.Instance.TokenRefreshInterval; }
 		}
 
+		/// <summary>
+		/// When true, the STS returns the user to the URL first requested rather than to the sign-in page.
+		/// </summary>
+		public static bool UseOriginalUrlForRedirect
+		{
+			get { return WebAuthenticationSettingsImpl.Instance.UseOriginalUrlForRedirect; }
+		}
+
 		#endregion
 
 		#region Nested type: WebAuthenticationSettingsImpl
@@ -91,6 +99,9 @@ namespace Renlerio.Common.Configuration
 
 			[XmlElement("tokenRefreshInterval")]
 			public int TokenRefreshInterval { get; set; }
+
+			[XmlElement("useOriginalUrlForRedirect")]
+			public bool UseOriginalUrlForRedirect { get; set; }
 
 			#endregion
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Security.Principal;
+using System.Web;
 using Renlerio.Common.Configurator;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
@@ -25,6 +26,12 @@ namespace Renlerio.Common.Identity
         #endregion
 
         public IIdentity InnerIdentity => _identity;
+
+        /// <summary>
+        /// The id of the user signed in through OAuth in the current session (null when none is), so it
+        /// follows the session when a sign-in replaces that user.
+        /// </summary>
+        public string UserId => HttpContext.Current?.Session?["oauthuserid"] as string;
 
         internal IEnumerable<TypedSecurableId> EnumIdentitySecurables(bool resolveSids = false)
         {

@@ -50,6 +50,7 @@ namespace Renlerio.Common.Security
     {
         public string Token { get; set; }
         public string UserId { get; set; }
+        public string UserName { get; set; }
         /// <summary>
         /// Null means no expiry was given.
         /// </summary>

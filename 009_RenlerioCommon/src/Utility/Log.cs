@@ -42,6 +42,18 @@ namespace Renlerio.Common.Utility
             Unhandled = 1
         }
 
+        /// <summary>
+        /// Diagnostics levels from which optional kinds of diagnostics are written (the required level
+        /// of WriteDiagIf).
+        /// </summary>
+        public static class DiagFlags
+        {
+            /// <summary>Sign-in and token exchange messages of the web client's authentication.</summary>
+            public const int EnableTlsClientMessages = 2;
+            /// <summary>Extended messages with the full content of what is exchanged (tokens and replies).</summary>
+            public const int RenlerioExtendedMessages = 3;
+        }
+
         #region Constructors
 
         private static readonly bool _isRunningInWebContext;
@@ -735,6 +747,14 @@ namespace Renlerio.Common.Utility
             if ((ExpSettings.Log.Verbosity & requiredVerbosity) == requiredVerbosity)
             {
                 writeText(Assembly.GetCallingAssembly(), fnMessage(), title, LogEntryType.Diagnostic, ExpSettings.Log.Verbosity);
+            }
+        }
+
+        public static void WriteDiagIf(LogVerbosity requiredVerbosity, Func<string> fnMessage, LogVerbosity verbosity)
+        {
+            if ((ExpSettings.Log.Verbosity & requiredVerbosity) == requiredVerbosity)
+            {
+                writeText(Assembly.GetCallingAssembly(), fnMessage(), null, LogEntryType.Diagnostic, verbosity);
             }
         }
 

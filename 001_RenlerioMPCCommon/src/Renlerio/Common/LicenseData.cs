@@ -21,6 +21,9 @@ namespace Renlerio.Common
 		/// <summary>The organisation the product is registered to.</summary>
 		public string RegisteredOrganizationName { get; set; }
 
+		/// <summary>The edition the product is licensed as.</summary>
+		public ProductSku ProductSku { get; set; }
+
 		/// <summary>True when the product is registered under the placeholder name of an unlicensed product.</summary>
 		public bool IsUnlicensedOrgName => string.Equals(RegisteredOrganizationName, LicenseInfo.UnregisteredProduct, StringComparison.OrdinalIgnoreCase);
 
@@ -29,6 +32,9 @@ namespace Renlerio.Common
 
 		/// <summary>How many users the host system has registered for Renlerio.</summary>
 		public int HostSystemRegisteredUserCount => Math.Max(_info.RenlerioUserCount, 0);
+
+		/// <summary>True for an unlimited licence, which is exempt from the user count: the host system's count need not match it.</summary>
+		public bool RegisteredUserCountMayNotMatch => _info.LicensedUserCount == 0;
 
 		/// <summary>False when there is no licence, or when the host system has more users than the licence allows.</summary>
 		public bool IsLicensed => _info.LicensedUserCount >= 0 && HostSystemRegisteredUserCount <= MaxRegisteredUserCount;

@@ -1,3 +1,4 @@
+using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.StateManagement;
 using System;
 using System.ComponentModel;

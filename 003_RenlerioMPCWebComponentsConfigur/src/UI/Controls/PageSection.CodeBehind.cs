@@ -2,6 +2,7 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Identifiers;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common;
+using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.Common.UI;

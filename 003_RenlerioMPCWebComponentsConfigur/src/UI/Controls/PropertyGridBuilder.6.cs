@@ -21,7 +21,6 @@ using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.Web;
 using Renlerio.MPC.Common.Features;
 using Renlerio.MPC.Common.UI.Components;
-using Renlerio.MPC.Common.Extensions;
 using Renlerio.MPC.WebComponents.Configurator.UI;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls

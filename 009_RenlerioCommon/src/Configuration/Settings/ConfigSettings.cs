@@ -40,6 +40,8 @@ namespace Renlerio.Common.Configuration.Settings
         {
             public bool MultipleConfigurations { get; internal set; }
 
+            public bool RetainConfigStateOnClose { get; internal set; }
+
             public bool ForceModelSelection { get; internal set; }
 
             public bool IncludeEmptySeries { get; internal set; }
@@ -374,6 +376,8 @@ namespace Renlerio.Common.Configuration.Settings
             public bool ShowPageTitle { get; internal set; }
 
             public bool AutoFocus { get; internal set; }
+
+            public bool UserTimeZoneDeviceOverride { get; internal set; }
 
             public bool AutoDisplayLists { get; internal set; }
 
@@ -752,6 +756,9 @@ namespace Renlerio.Common.Configuration.Settings
             {
                 /// <summary> Empty when the URL is built from the current request. </summary>
                 public string PublisherServiceUrl { get; internal set; }
+
+                /// <summary> True when the site asks the Publisher Service for the publish queue. </summary>
+                public bool PublisherServiceReference { get; internal set; }
             }
 
             public class WebConfiguratorSettings : IConfigSettingsImpl

@@ -11,6 +11,8 @@ namespace Renlerio.Common.Configuration.Settings
 		Prompt = 3,
 		Disallow = 4,
 		IgnoreIfPossible = 5,
+		SeriesModelList = 6,
+		SeriesModelListDefaultOnly = 7,
 		NotSet = Default,
 		/// <summary>
 		/// No behavior chosen (an integrator that does not override it): the same as Default.

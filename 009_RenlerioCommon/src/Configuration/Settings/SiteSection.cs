@@ -168,6 +168,7 @@ namespace Renlerio.Common.Configuration.Settings {
             public const string SECTION_AVALARA = "avalara";
 
             private const string SETTING_MULTICONFIG = "multipleConfigurations";
+            private const string SETTING_RETAINCONFIGSTATEONCLOSE = "retainConfigStateOnClose";
 
             private const string SETTING_FORCEMODELSELECTION = "forceModelSelection";
             private const string SETTING_INCLUDEEMPTYSERIES = "includeEmptySeries";
@@ -201,6 +202,7 @@ namespace Renlerio.Common.Configuration.Settings {
             private const string SETTING_READONLYLOADBEHAVIOR = "readOnlyLoadBehavior";
 
             public const bool DefaultMultipleConfigurations = true;
+            public const bool DefaultRetainConfigStateOnClose = false;
 
             public const bool DefaultForceModelSelection = false;
             public const bool DefaultIncludeEmptySeries = true;
@@ -261,6 +263,7 @@ namespace Renlerio.Common.Configuration.Settings {
             public SiteSettings.CPQSettings CreateSettings(bool factorOverrides) {
                 return new SiteSettings.CPQSettings {
                     MultipleConfigurations = GetProperty(SETTING_MULTICONFIG, factorOverrides, () => MultipleConfigurations),
+                    RetainConfigStateOnClose = GetProperty(SETTING_RETAINCONFIGSTATEONCLOSE, factorOverrides, () => RetainConfigStateOnClose),
                     ForceModelSelection = GetProperty(SETTING_FORCEMODELSELECTION, factorOverrides, () => ForceModelSelection),
                     IncludeEmptySeries = GetProperty(SETTING_INCLUDEEMPTYSERIES, factorOverrides, () => IncludeEmptySeries),
                     UseCustomModelSelector = GetProperty(SETTING_USECUSTOMMODELSELECTOR, factorOverrides, () => UseCustomModelSelector),
@@ -305,6 +308,10 @@ namespace Renlerio.Common.Configuration.Settings {
             [ConfigurationProperty(SETTING_MULTICONFIG, DefaultValue = DefaultMultipleConfigurations, IsRequired = false)]
             [SettingsEditorInfo("Multiple Configurations", "Determines whether multiple configurations are allowed to be saved as part of a single configuration document.")]
             public bool MultipleConfigurations { get { return (bool)base[SETTING_MULTICONFIG]; } set { base[SETTING_MULTICONFIG] = value; } }
+
+            [ConfigurationProperty(SETTING_RETAINCONFIGSTATEONCLOSE, DefaultValue = DefaultRetainConfigStateOnClose, IsRequired = false)]
+            [SettingsEditorInfo("Retain Configuration State on Close", "Determines whether the user's configuration state is kept in the session when the configurator is saved and closed.")]
+            public bool RetainConfigStateOnClose { get { return (bool)base[SETTING_RETAINCONFIGSTATEONCLOSE]; } set { base[SETTING_RETAINCONFIGSTATEONCLOSE] = value; } }
 
             [ConfigurationProperty(SETTING_FORCEMODELSELECTION, DefaultValue = DefaultForceModelSelection, IsRequired = false)]
             [SettingsEditorInfo("Force Model Selection", "Determines whether the user is required to make a selection of a model in the event only one model exists for a given series.")]
@@ -858,6 +865,7 @@ namespace Renlerio.Common.Configuration.Settings {
             private const string SETTING_RECALCULATEXSLT = "recalculateXslt";
             private const string SETTING_SHOWPAGETITLE = "showPageTitle";
             private const string SETTING_AUTOFOCUS = "autoFocus";
+            private const string SETTING_USERTIMEZONEDEVICEOVERRIDE = "userTimeZoneDeviceOverride";
             private const string SETTING_AUTODISPLAYLISTS = "autoDisplayLists";
             private const string SETTING_AUTOSORTPOPUPOPTIONS = "autoSortPopupOptions";
             private const string SETTING_EMPTYPOPUPCATEGORYDISPLAYMODE = "emptyPopupCategoryDisplayMode";
@@ -877,6 +885,7 @@ namespace Renlerio.Common.Configuration.Settings {
             public const bool DefaultAllowMobileClientTheme = true;
             public const bool DefaultShowPageTitle = false;
             public const bool DefaultAutoFocus = true;
+            public const bool DefaultUserTimeZoneDeviceOverride = false;
             public const bool DefaultAutoDisplayList = true;
             public const bool DefaultAutoSortPopupOptions = true;
             public const EmptyPopupCategoryDisplayMode DefaultEmptyPopupCategoryDisplayMode = EmptyPopupCategoryDisplayMode.Hide;
@@ -920,6 +929,7 @@ namespace Renlerio.Common.Configuration.Settings {
                     RecalculateXslt = GetProperty(SETTING_RECALCULATEXSLT, factorOverrides, () => RecalculateXslt),
                     ShowPageTitle = GetProperty(SETTING_SHOWPAGETITLE, factorOverrides, () => ShowPageTitle),
                     AutoFocus = GetProperty(SETTING_AUTOFOCUS, factorOverrides, () => AutoFocus),
+                    UserTimeZoneDeviceOverride = GetProperty(SETTING_USERTIMEZONEDEVICEOVERRIDE, factorOverrides, () => UserTimeZoneDeviceOverride),
                     AutoDisplayLists = GetProperty(SETTING_AUTODISPLAYLISTS, factorOverrides, () => AutoDisplayLists),
                     AutoSortPopupOptions = GetProperty(SETTING_AUTOSORTPOPUPOPTIONS, factorOverrides, () => AutoSortPopupOptions),
                     EmptyPopupCategoryDisplayMode = GetProperty(SETTING_EMPTYPOPUPCATEGORYDISPLAYMODE, factorOverrides, () => EmptyPopupCategoryDisplayMode),
@@ -970,6 +980,10 @@ namespace Renlerio.Common.Configuration.Settings {
             [ConfigurationProperty(SETTING_AUTOFOCUS, DefaultValue = DefaultAutoFocus, IsRequired = false)]
             [SettingsEditorInfo("Auto-Focus", "Determines whether to automatically set focus to the first control in Renlerio CPQ (i.e. an option selector, property, etc.).")]
             public bool AutoFocus { get { return this.GetValid<bool>(SETTING_AUTOFOCUS, DefaultAutoFocus); } set { base[SETTING_AUTOFOCUS] = value; } }
+
+            [ConfigurationProperty(SETTING_USERTIMEZONEDEVICEOVERRIDE, DefaultValue = DefaultUserTimeZoneDeviceOverride, IsRequired = false)]
+            [SettingsEditorInfo("User Time Zone from Device", "Determines whether the time zone of the user's device overrides the time zone the host gives for the user.")]
+            public bool UserTimeZoneDeviceOverride { get { return this.GetValid<bool>(SETTING_USERTIMEZONEDEVICEOVERRIDE, DefaultUserTimeZoneDeviceOverride); } set { base[SETTING_USERTIMEZONEDEVICEOVERRIDE] = value; } }
 
             [ConfigurationProperty(SETTING_AUTODISPLAYLISTS, DefaultValue = DefaultAutoDisplayList, IsRequired = false)]
             [SettingsEditorInfo("Auto-Display Lists", "Determines whether lists are automatically displayed when a user clicks anywhere on a ComboBox/List control rather than the dropdown button.")]
@@ -2321,17 +2335,25 @@ namespace Renlerio.Common.Configuration.Settings {
 
                 private const string SETTING_PUBLISHERSERVICEURL = "publisherServiceUrl";
 
+                private const string SETTING_PUBLISHERSERVICEREFERENCE = "publisherServiceReference";
+
                 public const string DefaultPublisherServiceUrl = "";
+                public const bool DefaultPublisherServiceReference = true;
 
                 public SiteSettings.ServicesSettings.PublisherSettings CreateSettings(bool factorOverrides) {
                     return new SiteSettings.ServicesSettings.PublisherSettings {
                         PublisherServiceUrl = PublisherServiceUrl,
+                        PublisherServiceReference = PublisherServiceReference,
                     };
                 }
 
                 [ConfigurationProperty(SETTING_PUBLISHERSERVICEURL, DefaultValue = DefaultPublisherServiceUrl, IsRequired = false)]
                 [SettingsEditorInfo("Publisher Service URL", "The URL of the Publisher Service; when empty, it is built from the site's own address.")]
                 public string PublisherServiceUrl { get { return (string)base[SETTING_PUBLISHERSERVICEURL]; } set { base[SETTING_PUBLISHERSERVICEURL] = value; } }
+
+                [ConfigurationProperty(SETTING_PUBLISHERSERVICEREFERENCE, DefaultValue = DefaultPublisherServiceReference, IsRequired = false)]
+                [SettingsEditorInfo("Publisher Service Reference", "Determines whether the site asks the Publisher Service for the publish queue while a publish holds it in maintenance.")]
+                public bool PublisherServiceReference { get { return (bool)base[SETTING_PUBLISHERSERVICEREFERENCE]; } set { base[SETTING_PUBLISHERSERVICEREFERENCE] = value; } }
             }
 
             #endregion Nested Elements

@@ -302,7 +302,7 @@ namespace Renlerio.Services.WebConfigurator
             var parameters = new Ex.NetSuite.NetSuiteConnectParameters
             {
                 AuthCredentials = Core.Network.NetworkHelper.BuildAuthCredentials(connectInfo.AuthUserName, connectInfo.AuthPassword),
-                EntityType = string.IsNullOrWhiteSpace(configHeader.Type) ? Ex.NetSuite.NsConfigurableType.None : (Ex.NetSuite.NsConfigurableType)Enum.Parse(typeof(Ex.NetSuite.NsConfigurableType), configHeader.Type, true),
+                EntityType = string.IsNullOrWhiteSpace(configHeader.Type) ? Ex.NetSuite.NsConfigurableType.Unknown : (Ex.NetSuite.NsConfigurableType)Enum.Parse(typeof(Ex.NetSuite.NsConfigurableType), configHeader.Type, true),
                 EntityId = String.IsNullOrWhiteSpace(configHeader.Id) ? null : configHeader.Id
             };
 

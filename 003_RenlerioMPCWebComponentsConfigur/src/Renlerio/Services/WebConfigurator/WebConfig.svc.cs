@@ -45,7 +45,7 @@ namespace Renlerio.Services.WebConfigurator
 
             // Each failing check throws during construction, so no session instance is created
             // while the site is unavailable.
-            if (config.Site.OperatingMode == SiteOperatingMode.Offline)
+            if (config.Site.OperatingMode == SiteOperatingMode.Off)
             {
                 string message = getString("ERROR_OFFLINE");
                 Log.WriteError(message, "Web Configurator Service Unavailable");

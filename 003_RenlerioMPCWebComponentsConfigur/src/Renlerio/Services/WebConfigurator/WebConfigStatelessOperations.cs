@@ -33,7 +33,7 @@ namespace Renlerio.Services.WebConfigurator
         internal WebConfigStatelessOperations(bool validateServiceEnabled)
         {
             var settings = ExpCommonCfg.ExpSettings.User;
-            if (settings.Site.OperatingMode == ExpCommonCfg.SiteOperatingMode.Offline)
+            if (settings.Site.OperatingMode == ExpCommonCfg.SiteOperatingMode.Off)
             {
                 string message = this.getString("ERROR_OFFLINE");
                 ExpCommon.Utility.Log.WriteError(message, "Web Configurator Service Unavailable");
