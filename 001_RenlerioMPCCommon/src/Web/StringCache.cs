@@ -127,16 +127,16 @@ namespace Renlerio.MPC.Common.Web
             // Order matters: files later in the list overwrite keys from earlier ones, so site
             // resources win over the base files, and the full culture name wins over the language.
             // For en-GB the order is base, base.en, base.en-GB, then the site's en and en-GB
-            // files.
-            yield return WebPath.GetPath(WebPathEntry.ConfigServerFilesFolder, "Strings.base.config");
-            yield return WebPath.GetPath(WebPathEntry.ConfigServerFilesFolder, "Strings.base." + culture.TwoLetterISOLanguageName + ".config");
+            // files. The paths are physical: the files are tested, read and watched on disk.
+            yield return WebPath.GetPath(WebPathEntry.ConfigServerFilesFolder, "Strings.base.config", WebPathType.Physical);
+            yield return WebPath.GetPath(WebPathEntry.ConfigServerFilesFolder, "Strings.base." + culture.TwoLetterISOLanguageName + ".config", WebPathType.Physical);
             // Neutral cultures such as "fr" have no region-specific name, so the language file is
             // the last one tried for them.
             if (!culture.IsNeutralCulture)
-                yield return WebPath.GetPath(WebPathEntry.ConfigServerFilesFolder, "Strings.base." + culture.Name + ".config");
-            yield return WebPath.GetPath(WebPathEntry.SiteResourcesFolder, "Strings." + culture.TwoLetterISOLanguageName + ".config");
+                yield return WebPath.GetPath(WebPathEntry.ConfigServerFilesFolder, "Strings.base." + culture.Name + ".config", WebPathType.Physical);
+            yield return WebPath.GetPath(WebPathEntry.SiteResourcesFolder, "Strings." + culture.TwoLetterISOLanguageName + ".config", WebPathType.Physical);
             if (!culture.IsNeutralCulture)
-                yield return WebPath.GetPath(WebPathEntry.SiteResourcesFolder, "Strings." + culture.Name + ".config");
+                yield return WebPath.GetPath(WebPathEntry.SiteResourcesFolder, "Strings." + culture.Name + ".config", WebPathType.Physical);
         }        
 
         static string getCacheKey(string desiredCulture)
