@@ -25,7 +25,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 			{
 				requestTimer = Stopwatch.StartNew();
 
-				DiagOutputChannel.Send(3, () => $"Begin Request: {DateTime.UtcNow:O}", MessageType.BenchMark);
+				DiagOutputChannel.Send(3, () => $"Begin Request: {DateTime.UtcNow:O}", MessageType.Timing);
 			}
 
 			var httpRequest = context.Request;
@@ -77,7 +77,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 				{
 					requestTimer.Stop();
 
-					DiagOutputChannel.Send(3, () => $"End Request: {DateTime.UtcNow:O}\r\nElapsed Time: {requestTimer.ElapsedMilliseconds} ms", MessageType.BenchMark);
+					DiagOutputChannel.Send(3, () => $"End Request: {DateTime.UtcNow:O}\r\nElapsed Time: {requestTimer.ElapsedMilliseconds} ms", MessageType.Timing);
 				}
 			}
 		}

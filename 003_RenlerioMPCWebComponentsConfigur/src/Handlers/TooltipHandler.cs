@@ -94,7 +94,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     InnerHtml = StringCache.GetStrings(usrState, null)["TOOLTIP_ERROR"]
                 };
 
-                Log.WriteDiagIf(LogVerbosity.Warning, () =>
+                Log.WriteDiagIf(LogVerbosity.Minimal, () =>
                 {
                     return "Unable to retrieve specified tooltip.\r\nOptionID: " + optionID + "\r\nError: " +
                           ex.Message;
@@ -175,7 +175,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     InnerHtml = StringCache.GetStrings(usrState, null)["TOOLTIP_ERROR"]
                 };
 
-                Log.WriteDiagIf(LogVerbosity.Warning, () =>
+                Log.WriteDiagIf(LogVerbosity.Minimal, () =>
                 {
                     return "Unable to retrieve specified tooltip.\r\nKey: " + key + "\r\nCid: " + cid + "\r\nError: " +
                           ex.Message;

@@ -223,7 +223,7 @@ using Renlerio.Core.Utility.Xml;
         /// <param name="name"> The name of the query string parameter. </param>
         /// <param name="defaultValue"> The default value to return if the parameter does not exist. </param>
         /// <returns> The value of the query string parameter. </returns>
-        public static string GetQueryStringValue(string name, string defaultValue)
+        public static string GetQueryStringValue(string name, string defaultValue = null)
         {
             try
             {
@@ -242,7 +242,7 @@ using Renlerio.Core.Utility.Xml;
         /// <param name="name"> The name of the query string parameter. </param>
         /// <param name="defaultValue"> The default value to return if the parameter does not exist. </param>
         /// <returns> The value of the query string parameter. </returns>
-        public static string GetQueryStringValue(NameValueCollection queryString, string name, string defaultValue)
+        public static string GetQueryStringValue(this NameValueCollection queryString, string name, string defaultValue)
         {
             string val = queryString.Get(name);
 

@@ -170,7 +170,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             // The tooltip is placed inside a single-quoted JavaScript argument within a
             // double-quoted attribute.
             if (TooltipHelper.TryCache(() => "tf" + TooltipKeyToken + OptionControl.PageSection.ClientId,
-                this, Renlerio.Common.Configuration.CustomTooltipEncoding.JSStringWriter, out encodedTooltip))
+                this, Renlerio.Common.Configuration.CustomTooltipEncoding.Base64, out encodedTooltip))
                 sb.AppendFormat(" onmousemove=\"tip.show(event, '{0}');\" onmouseout=\"tip.hide();\"", encodedTooltip);
 
             if (style != null)
@@ -479,7 +479,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                 string encodedTooltip;
                 if (TooltipHelper.TryCache(() => "tf" + TooltipKeyToken + OptionControl.PageSection.ClientId,
-                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.JSStringWriter, out encodedTooltip))
+                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.Base64, out encodedTooltip))
                     sb.AppendFormat(" onmousemove='tip.show(event, \"{0}\")' onmouseout='tip.hide()'", encodedTooltip);
 
                 if(HasStyle())
@@ -662,7 +662,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                 string encodedTooltip;
                 if (TooltipHelper.TryCache(() => "tf" + TooltipKeyToken + OptionControl.PageSection.ClientId,
-                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.JSStringWriter, out encodedTooltip))
+                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.Base64, out encodedTooltip))
                     sb.AppendFormat(" onmousemove='tip.show(event, \"{0}\")' onmouseout='tip.hide()'", encodedTooltip);
 
                 if (hasStyle())

@@ -41,12 +41,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		/// </summary>
 		public static bool TryCache (Func<string> fnGetKey, WebControl control, out string key)
 		{
-			return TryCache (fnGetKey, control, CustomTooltipEncoding.JSStringWriter, out key);
+			return TryCache (fnGetKey, control, CustomTooltipEncoding.Base64, out key);
 		}
 
 		public static bool TryCache (Func<string> fnGetKey, WebControl control, CustomTooltipEncoding encoding, out string key)
 		{
-			return TryCache (fnGetKey, control != null ? control.ToolTip : null, CustomTooltipSupport.PropertyGrid, encoding, out key);
+			return TryCache (fnGetKey, control != null ? control.ToolTip : null, CustomTooltipSupport.UI, encoding, out key);
 		}
 
 		/// <summary>
@@ -66,14 +66,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			string text;
 			switch (encoding)
 			{
-				// Any unrecognised encoding is treated as Base64, so only PlainText skips
+				// Any unrecognised encoding is treated as Base64, so only None skips
 				// decoding.
 				default:
 				case CustomTooltipEncoding.Base64:
 					text = StringExt.Base64Decode (toolTipText);
 					break;
 
-				case CustomTooltipEncoding.PlainText:
+				case CustomTooltipEncoding.None:
 					text = toolTipText;
 					break;
 			}
