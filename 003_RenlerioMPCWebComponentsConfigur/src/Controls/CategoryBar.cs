@@ -23,14 +23,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
                 var surface = Parent as SurfaceBase;
                 switch (ExpSettings.Site.UserInterface.CategoryBar.DisplayMode)
                 {
-                    case CategoryBarDisplayMode.Enabled:
-                    // Any unlisted display mode renders the same as Enabled.
+                    case CategoryBarDisplayMode.Default:
+                    // Any unlisted display mode renders the same as Default.
                     default:
                         // The element is emitted empty, with an id derived from the parent
                         // surface's ClientID.
                         output.Write(@"<div id={0}_categoryBar{1}{2}></div>", surface?.ClientID, GetCssString(), UIStyleUtil.CategoryBarBrandingCssStyle);
                         break;
-                    case CategoryBarDisplayMode.Disabled:
+                    case CategoryBarDisplayMode.Hidden:
                         break;
                 }
             }

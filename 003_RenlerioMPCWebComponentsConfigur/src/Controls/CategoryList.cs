@@ -175,15 +175,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
             {
                 switch (ExpSettings.Site.UserInterface.CategoryBar.InitialState)
                 {
-                    case CategoryBarState.AllClosed:
+                    case CategoryBarState.Collapsed:
                         initialCategoryBarGroupState = "closed";
                         break;
 
-                    case CategoryBarState.FirstOpenOthersClosed:
+                    case CategoryBarState.CollapsedWithFirstExpanded:
                         initialCategoryBarGroupState = isFirst ? "open" : "closed";
                         break;
 
-                    case CategoryBarState.AllOpen:
+                    case CategoryBarState.Expanded:
                     default:
                         initialCategoryBarGroupState = "open";
                         break;

@@ -46,7 +46,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
                 // Log source follows the shared log target; any value other than File reads from
                 // the database.
-                var result = currentLogTarget == LogTargetType.File
+                var result = currentLogTarget == LogTargetType.FileSystem
                     ? tryZipLogsFromFile(out count, ms, ref errorMessage)
                     : tryZipLogsFromDatabase(out count, ms, ref errorMessage);
 

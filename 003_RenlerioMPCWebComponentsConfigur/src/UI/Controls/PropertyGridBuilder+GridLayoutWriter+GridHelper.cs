@@ -148,7 +148,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                     switch (propId)
                     {
-                        case "$OptionID": sortId = "$" + OptionSortOrderProperty.OptionID.ToString(); break;
+                        case "$OptionID": sortId = "$" + OptionSortOrderProperty.OptionId.ToString(); break;
                         case "$OptionDesc": sortId = "$" + OptionSortOrderProperty.OptionDesc.ToString(); break;
                         case "$OptionPrice": sortId = "$" + OptionSortOrderProperty.OptionPrice.ToString(); break;
                         case "$OptionLongDesc": sortId = null; break;

@@ -147,7 +147,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                         // and falls back to the sort id otherwise.
                                         if(section.TryGetSortInfo(prop?.PropId??sortId, false, out var info))
                                         {
-                                            if(info!=null&&info.SortDirection!=OptionSortDirection.NoSort)
+                                            if(info!=null&&info.SortDirection!=OptionSortDirection.Nonsorted)
                                             {
                                                 sortHeaderApplied=true;
                                                 sortHeader.Having("sortdir".AsAttribute(Convert.ToString((int)info.SortDirection)));

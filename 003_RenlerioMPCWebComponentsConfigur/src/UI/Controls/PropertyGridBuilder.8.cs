@@ -18,7 +18,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 					// see if we need to overwrite width for labels merged into caption ...
 					string lblOverwrite = (CellType.Merged != cellType) && _pb is PropLabel ?
-						(_style.HasControlStyle(ControlType.Label) ? _style.GetControlStyle (ControlType.Label) : string.Empty) : string.Empty;
+						(_style.HasControlStyle(ControlType.Label) ? _style.GetControlStyle (ControlType.Label, KnownControlProperty.None) : string.Empty) : string.Empty;
 
 					cellStyle = style + lblOverwrite;
 				}

@@ -1,4 +1,5 @@
 using System;
+using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Web;
 

@@ -113,7 +113,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         /// </summary>
         protected virtual IEnumerable<FluentXmlAttribute> RenderAttributes()
         {
-            foreach(var key in Attributes.Keys)
+            foreach(string key in Attributes.Keys)
                 yield return key.AsAttribute().WithValue(Attributes[key]);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Common.Configuration;
+using Renlerio.Common.Configuration.Settings;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 using Renlerio.MPC.Common;
@@ -94,7 +95,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.ChildConfig
 			styles.MoreActionStyle = styles.getStyle(ChildControlStyles.ActionId_More);
 
 			// If the enterprise config does not enable the import of lpq files, then we do not show the import action.
-			if (!Settings.ExpSettings.Site.CPQ.EnableConfigImport) styles.ImportActionStyle.IsVisible = false;
+			if (!ExpSettings.Site.CPQ.EnableConfigImport) styles.ImportActionStyle.IsVisible = false;
 
 			// Runs after the import override; fills only null texts, so an empty label from XML
 			// stays empty.
