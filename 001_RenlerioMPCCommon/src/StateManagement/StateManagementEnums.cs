@@ -120,8 +120,7 @@ namespace Renlerio.MPC.Common.StateManagement
         Force = 1,
         NavToHome = 2,
         AddArtifact = 3,
-        Reopen = 4,
-        NewConfiguration = 5
+        Reopen = 4
     }
 
     public enum DiagCacheKey

@@ -133,7 +133,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                         }
                         else
                         {
-                            graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.NewConfiguration;
+                            graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.Default;
                         }
 
                         buildConfiguratorClientUI(context, userState, compatEngine, showTimezone);
@@ -411,7 +411,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             {
                 catBarWriter.Dispose();
                 scriptWriter.Dispose();
-                graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.NewConfiguration;
+                graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.Default;
             }
         }
 
