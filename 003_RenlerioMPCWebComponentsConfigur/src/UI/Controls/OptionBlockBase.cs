@@ -741,7 +741,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 // Rendering only while Visible; the owner must be a CodeBehind_OptionBase or the
                 // cast throws.
                 var optionId = ((CodeBehind_OptionBase)OptionControl).OptionId;
-                Text = ObjectLinkHelper.BuildObjectLink(optionId, Configuration.DisplayLayoutType.Flow);
+                Text = ObjectLinkHelper.BuildObjectLink(optionId, DisplayLayoutType.Flow);
                 base.Render(writer);
             }
         }
