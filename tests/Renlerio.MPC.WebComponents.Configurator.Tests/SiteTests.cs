@@ -57,6 +57,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Equal(HttpStatusCode.OK, res.StatusCode);
             Assert.Equal("Not currently configured on the server.", res.Content.ReadAsStringAsync().Result);
         }
+
+        [Fact] // W4: "?stop" stops the keep-alive timer, which was never started
+        public void KeepAliveStopAnswersNotRunning()
+        {
+            var res = _site.Get(Handlers + "KeepAlive.ashx?stop");
+            Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+            Assert.Equal("Success:  not running.", res.Content.ReadAsStringAsync().Result);
+        }
     }
 
     /// <summary>W5: with OAuth sign-in configured, a configurator request without a session token goes to the STS.</summary>
