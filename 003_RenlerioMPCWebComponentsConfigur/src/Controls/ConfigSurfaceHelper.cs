@@ -98,7 +98,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
         foreach (var resource in ExpSettings.Site.CPQ.Stylesheets)
         {
           // Support fully-qualified URLs
-          if (resource.UrlType == UrlType.FullyQualified)
+          if (resource.UrlType == UrlType.Absolute)
           {
             yield return resource.Url;
           }
@@ -194,7 +194,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
       foreach (var resource in ExpSettings.Site.CPQ.Scripts)
       {
         // Support fully-qualified URLs
-        if (resource.UrlType == UrlType.FullyQualified)
+        if (resource.UrlType == UrlType.Absolute)
         {
           yield return resource.Url;
         }
@@ -282,7 +282,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
       foreach (var resource in ExpSettings.Site.CPQ.Stylesheets)
       {
         // Support fully-qualified URLs
-        if (resource.UrlType == UrlType.FullyQualified)
+        if (resource.UrlType == UrlType.Absolute)
         {
           sb.AppendFormat("JSUI.Util.addCss('{0}');", resource.Url);
         }

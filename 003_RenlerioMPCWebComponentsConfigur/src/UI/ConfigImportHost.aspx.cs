@@ -57,7 +57,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 // allowed. A missing importType throws here on ToLowerInvariant unless the first
                 // condition already short-circuits.
                 if (!ExpSettings.Site.CPQ.EnableConfigImport ||
-                    (!proxy.SupportsFeature(WebIntegratorFeature.ChildConfigSyncSourceProvider) && importType.ToLowerInvariant() != "child"))
+                    (!proxy.SupportsFeature(WebIntegratorFeature.ConfigImport) && importType.ToLowerInvariant() != "child"))
                 {
                     // The transfer passes false so the error page does not receive this page's
                     // form and query collections.
@@ -91,7 +91,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 if (thisConfigurationTabData != null)
                     tabDataList.Add(thisConfigurationTabData);
 
-                if (proxy.SupportsFeature(WebIntegratorFeature.ChildConfigSyncSourceProvider))
+                if (proxy.SupportsFeature(WebIntegratorFeature.ConfigImport))
                 {
                     var integrationTabData = getIntegrationTabData(proxy, importType, importEngineId, importOptionId);
                     if (integrationTabData != null)

@@ -49,6 +49,22 @@ namespace Renlerio.Common.IO
             return !Directory.Exists(path) || !Directory.EnumerateFileSystemEntries(path).Any();
         }
 
+        /// <summary>
+        /// The files of the folder matching the pattern; none when the folder does not exist or cannot
+        /// be read.
+        /// </summary>
+        public static string[] SafeGetFiles(string path, string searchPattern)
+        {
+            try
+            {
+                return Directory.Exists(path) ? Directory.GetFiles(path, searchPattern) : new string[0];
+            }
+            catch (System.Exception ex) when (ex is IOException || ex is System.UnauthorizedAccessException || ex is System.ArgumentException)
+            {
+                return new string[0];
+            }
+        }
+
         /// <summary> A read-only file is made writable first, so it can be deleted. </summary>
         private static void deleteFile(string file)
         {
