@@ -11,6 +11,10 @@ namespace Renlerio.MPC.Common
         None = 0,
         Locked = 1,
         PendingLock = 2,
+        /// <summary>
+        /// The configurator window is held on the current configuration: no step back from it.
+        /// </summary>
+        WindowLocked = 3,
         LockOnSave = PendingLock,
         Unlocked = None,
     }

@@ -192,7 +192,11 @@ namespace Renlerio.MPC.Common.StateManagement
         Normal = 0,
         Collapsed = 1,
         PinnedTop = 2,
-        PinnedBottom = 3
+        PinnedBottom = 3,
+        /// <summary> Pinned in the category bar, closed at first (listed before the others). </summary>
+        PinClosed = 4,
+        /// <summary> Pinned in the category bar, open at first. </summary>
+        PinOpen = 5
     }
 
     public enum InitialPopOutState

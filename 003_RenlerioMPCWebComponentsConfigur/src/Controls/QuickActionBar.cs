@@ -31,9 +31,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 
         public static string BuildHtml(Renlerio.MPC.Common.UI.UIDefn uiDefn)
         {
-            // The bar is built only for the Actions step, and every other step returns null.
+            // The bar is built only for the Configure step, and every other step returns null.
             // uiDefn is dereferenced here before the null-conditional on the next line.
-            if (uiDefn.Step != Renlerio.MPC.Common.StateManagement.ConfigStep.Actions) return null;
+            if (uiDefn.Step != Renlerio.MPC.Common.StateManagement.ConfigStep.Configure) return null;
 
             return uiDefn?.Engine.BuildQuickActionBarHTML();
         }

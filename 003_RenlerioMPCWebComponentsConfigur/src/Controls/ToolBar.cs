@@ -13,6 +13,7 @@ using Renlerio.Common.Utility;
 using Renlerio.Common.Web;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common;
+using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.Features;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
@@ -166,7 +167,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 					}
 				}
 
-				if(ConfigStep.NewConfig == step)
+				if(ConfigStep.SelectLineItem == step)
 				{
 					if(userAccess.CanEdit())
 					{
@@ -207,7 +208,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 
 					if(AccessLevel.None != userAccess.Level)
 					{
-						if(ConfigStep.EditConfig == step)
+						if(ConfigStep.Configure == step)
 						{
 							if(isRootConfig && !graph.IsAddOnlyMode)
 							{
@@ -227,8 +228,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 							}
 						}
 						else if(((ConfigStep.SelectSeries == step || ConfigStep.SelectModel == step) && (hasMultipleConfigs || indicateChangesMade))
-							|| (!hasMultipleConfigEnabled && ConfigStep.EditConfig != step && null != engine.SeriesId && 0 < seriesCount)
-							|| (hasMultipleConfigEnabled && ((null != engine.SeriesId && 1 < seriesCount) || (ConfigStep.NewConfig != step && hasMultipleConfigs) || (ConfigStep.NewConfig != step && hasMultipleConfigs && -1 == engine.LineItemId))))
+							|| (!hasMultipleConfigEnabled && ConfigStep.Configure != step && null != engine.SeriesId && 0 < seriesCount)
+							|| (hasMultipleConfigEnabled && ((null != engine.SeriesId && 1 < seriesCount) || (ConfigStep.SelectLineItem != step && hasMultipleConfigs) || (ConfigStep.SelectLineItem != step && hasMultipleConfigs && -1 == engine.LineItemId))))
 						{
 							if(!graph.IsAddOnlyMode)
 							{
@@ -267,7 +268,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 								if(isRootConfig)
 								{
 									// Default and any unknown behaviour fall to the lock-aware
-									// save. Under LockOnSave it uses id 29 with the extra true
+									// save. Under OnSave it uses id 29 with the extra true
 									// argument instead of id 1.
 									switch(settings.ToolBar.SaveButtonBehavior)
 									{
@@ -284,7 +285,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 										case Settings.SaveButtonBehavior.Default:
 										default:
 											{
-												if(Settings.AllowConfigLock.LockOnSave == Settings.ExpSettings.Site.CPQ.AllowConfigLock)
+												if(Settings.AllowConfigLock.OnSave == Settings.ExpSettings.Site.CPQ.AllowConfigLock)
 												{
 													writer.Write("<a id=b29 onclick='return expTbClick(event, 29, true);' title='{1}'><img src='{0}/btnSave.png' /><span id='xMainToolbarSaveHidden' style='display: none'>{2}</span></a>", webRootPath, strings["TT_OP_SV"], strings["BT_OP_SV"]);
 												}
@@ -305,7 +306,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 								}
 								else if(Settings.ExpSettings.Site.UserInterface.ToolBar.ShowSaveButtonOnChildConfig)
 								{
-									if(Settings.AllowConfigLock.LockOnSave == Settings.ExpSettings.Site.CPQ.AllowConfigLock)
+									if(Settings.AllowConfigLock.OnSave == Settings.ExpSettings.Site.CPQ.AllowConfigLock)
 									{
 										writer.Write("<a id=b29 onclick='return expTbClick(event, 29, true);' title='{1}'><img src='{0}/btnSave.png' /><span id='xMainToolbarSaveHidden' style='display: none'>{2}</span></a>", webRootPath, strings["TT_OP_SFC"], strings["BT_OP_SFC"]);
 									}
@@ -430,7 +431,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 							{
 								qs.Append(string.Format("defaultDate='{0:yyyy-MM-dd}'", effectiveDate.CalcDate));
 
-								if(ConfigStep.EditConfig == step)
+								if(ConfigStep.Configure == step)
 								{
 									(DateTime, DateTime) startEndDates = MasterCacheUtil.GetModelStartEndDates(engine.Model, effectiveDate.EffectiveConfigDate, userState);
 									DateTime startDate = startEndDates.Item1;
@@ -457,7 +458,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 						// foreign lock.
 						if(isRootConfig && null != engine.SeriesId && null != engine.ModelId && !engine.IsModelChangeInProgress && !isInRefreshMode && userAccess.CanSave() && userAccess.CanEdit() && hasIntegration && !isConfigLocked)
 						{
-							string draftToolTip = ExpSettings.Site.CPQ.AllowConfigLock == Settings.AllowConfigLock.LockOnEntryAndImport ? strings["TT_OP_DL"] : strings["TT_OP_DF"];
+							string draftToolTip = ExpSettings.Site.CPQ.AllowConfigLock == Settings.AllowConfigLock.Always ? strings["TT_OP_DL"] : strings["TT_OP_DF"];
 							writer.Write("<a id=b19 onclick='return expTbClick(event, 19, true);' title='" + draftToolTip + "'><img src='" + webRootPath + "/btnDraft.png' /></a>");
 							if(ConfigurationForwardingFeature.IsEnabled)
 							{

@@ -721,6 +721,8 @@ namespace Renlerio.Common.Configuration.Settings
 
                 public bool ShowSaveButtonOnChildConfig { get; internal set; }
 
+                public bool ShowSaveButtonWithoutIntegration { get; internal set; }
+
                 public bool ShowSaveAndDuplicateButton { get; internal set; }
 
                 /// <summary>

@@ -13,6 +13,7 @@ namespace Renlerio.Common.Configuration.Settings
 		IgnoreIfPossible = 5,
 		SeriesModelList = 6,
 		SeriesModelListDefaultOnly = 7,
+		RepresentativeNoChoice = 8,
 		NotSet = Default,
 		/// <summary>
 		/// No behavior chosen (an integrator that does not override it): the same as Default.

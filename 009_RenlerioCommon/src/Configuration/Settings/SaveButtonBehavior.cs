@@ -7,6 +7,10 @@ namespace Renlerio.Common.Configuration.Settings
 		/// </summary>
 		Default = 0,
 		Home = 1,
-		Close = 2
+		Close = 2,
+		/// <summary> A save button that saves and stays, whatever the lock setting. </summary>
+		Save = 3,
+		/// <summary> No save button. </summary>
+		None = 4
 	}
 }

@@ -2060,6 +2060,7 @@ namespace Renlerio.Common.Configuration.Settings {
                 private const string SETTING_SHOWFEEDBACKBUTTON = "showFeedbackButton";
                 private const string SETTING_SHOWFIXERRORSBUTTON = "showFixErrorsButton";
                 private const string SETTING_SHOWSAVEBUTTONONCHILDCONFIG = "showSaveButtonOnChildConfig";
+                private const string SETTING_SHOWSAVEBUTTONWITHOUTINTEGRATION = "showSaveButtonWithoutIntegration";
                 private const string SETTING_SHOWSAVEANDDUPLICATEBUTTON = "showSaveAndDuplicateButton";
                 private const string SETTING_POSTBACKSTATUSDELAY = "postbackStatusDelay";
                 private const string SETTING_SAVEBUTTONBEHAVIOR = "saveButtonBehavior";
@@ -2069,6 +2070,7 @@ namespace Renlerio.Common.Configuration.Settings {
                 public const bool DefaultShowBomViewButton = false;
                 public const bool DefaultShowPrintButton = false;
                 public const bool DefaultShowSaveOnChildConfig = false;
+                public const bool DefaultShowSaveButtonWithoutIntegration = false;
                 public const bool DefaultShowSaveAndDuplicateButton = false;
                 /// <summary>
                 /// 0 turns the postback status notification off. Positive values are a delay in
@@ -2090,6 +2092,7 @@ namespace Renlerio.Common.Configuration.Settings {
                         ShowBomViewButton = GetProperty(SETTING_SHOWBOMVIEWBUTTON, factorOverrides, () => ShowBomViewButton),
                         ShowPrintButton = GetProperty(SETTING_SHOWPRINTBUTTON, factorOverrides, () => ShowPrintButton),
                         ShowSaveButtonOnChildConfig = GetProperty(SETTING_SHOWSAVEBUTTONONCHILDCONFIG, factorOverrides, () => ShowSaveButtonOnChildConfig),
+                        ShowSaveButtonWithoutIntegration = GetProperty(SETTING_SHOWSAVEBUTTONWITHOUTINTEGRATION, factorOverrides, () => ShowSaveButtonWithoutIntegration),
                         ShowSaveAndDuplicateButton = GetProperty(SETTING_SHOWSAVEANDDUPLICATEBUTTON, factorOverrides, () => ShowSaveAndDuplicateButton),
                         PostbackStatusDelay = GetProperty(SETTING_POSTBACKSTATUSDELAY, factorOverrides, () => PostbackStatusDelay),
                         SaveButtonBehavior = GetProperty(SETTING_SAVEBUTTONBEHAVIOR, factorOverrides, () => SaveButtonBehavior),
@@ -2133,6 +2136,10 @@ namespace Renlerio.Common.Configuration.Settings {
                 [ConfigurationProperty(SETTING_SHOWSAVEBUTTONONCHILDCONFIG, DefaultValue = DefaultShowSaveOnChildConfig, IsRequired = false)]
                 [SettingsEditorInfo("Show Save Button on Child Configuration", "Determines whether the Save button is displayed on the toolbar within a child configuration window.")]
                 public bool ShowSaveButtonOnChildConfig { get { return (bool)base[SETTING_SHOWSAVEBUTTONONCHILDCONFIG]; } set { base[SETTING_SHOWSAVEBUTTONONCHILDCONFIG] = value; } }
+
+                [ConfigurationProperty(SETTING_SHOWSAVEBUTTONWITHOUTINTEGRATION, DefaultValue = DefaultShowSaveButtonWithoutIntegration, IsRequired = false)]
+                [SettingsEditorInfo("Show Save Button without Integration", "Determines whether the save buttons are displayed on the toolbar when no integration is configured.")]
+                public bool ShowSaveButtonWithoutIntegration { get { return (bool)base[SETTING_SHOWSAVEBUTTONWITHOUTINTEGRATION]; } set { base[SETTING_SHOWSAVEBUTTONWITHOUTINTEGRATION] = value; } }
 
                 [ConfigurationProperty(SETTING_SHOWSAVEANDDUPLICATEBUTTON, DefaultValue = DefaultShowSaveAndDuplicateButton, IsRequired = false)]
                 [SettingsEditorInfo("Show Save and Duplicate Button", "Determines whether the Save and Duplicate button is displayed on the toolbar.")]
