@@ -63,9 +63,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                     writer.Write(" checked");
             }
 
-            // Only OnNull nullability lets the box show a third, null state; a null value or null
+            // Only BlankIsNull nullability lets the box show a third, null state; a null value or null
             // grid value marks it null.
-            if (PropDefn.Nullability == PropertyNullability.OnNull)
+            if (PropDefn.Nullability == PropertyNullability.BlankIsNull)
             {
                 writer.Write(" nullable");
                 if (value?.Value == null)

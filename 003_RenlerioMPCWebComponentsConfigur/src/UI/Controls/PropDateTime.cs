@@ -75,8 +75,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             string culture = dtFmt.Culture ?? PropDefn.UIDefn.FormattingCulture?.Name;
             writer.WriteSingleQuotedValuePair(" calFormatDirect", dtFmt.GetActualFormatString(culture));
 
-            // Only Optional properties may be left blank on the client.
-            if (PropDefn.Nullability == PropertyNullability.Optional)
+            // Only BlankIsNull properties may be left blank on the client.
+            if (PropDefn.Nullability == PropertyNullability.BlankIsNull)
             {
                 writer.WriteSingleQuotedValuePair(" calAllowBlank", "true");
             }

@@ -99,9 +99,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 writer.WriteSingleQuotedValuePair(" autoFixRange", "1");
             }
 
-            // MustBeNull writes no nullability attribute. Every other state is sent as its integer
+            // None writes no nullability attribute. Every other state is sent as its integer
             // enum value.
-            if( PropDefn.Nullability != PropertyNullability.MustBeNull ) {
+            if( PropDefn.Nullability != PropertyNullability.None ) {
                 writer.Write(" nullability="+((int)PropDefn.Nullability).ToString());
             }
 

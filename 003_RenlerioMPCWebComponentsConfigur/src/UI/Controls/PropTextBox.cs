@@ -156,7 +156,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             if (ClientBrowser.IsIE(browser) || ClientBrowser.IsEdge(browser))
                 writer.Write(" onclick='this.focus();'");
 
-            if (PropDefn.Nullability != PropertyNullability.Never)
+            if (PropDefn.Nullability != PropertyNullability.None)
                 writer.Write(" nullability={0}", (int)PropDefn.Nullability);
 
             if (PromptOnChange)
@@ -344,7 +344,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             if (value != null && value.IsReadOnly)
                 writer.Write(" readonly");
 
-            if (PropDefn.Nullability != PropertyNullability.Never)
+            if (PropDefn.Nullability != PropertyNullability.None)
                 writer.Write(" nullability={0}", (int)PropDefn.Nullability);
 
             if (PromptOnChange)

@@ -180,7 +180,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
 
 			// User blanks need allowBlank true plus either a list that allows blanks or a nullable
 			// property; && binds tighter than ||, so allowBlank must be true in both branches.
-			if (((UIListPropDefn)PropDefn).AllowBlanks && allowBlank == true || allowBlank == true && PropDefn.Nullability == PropertyNullability.NullableProperty)
+			if (((UIListPropDefn)PropDefn).AllowBlanks && allowBlank == true || allowBlank == true && PropDefn.Nullability == PropertyNullability.BlankIsNull)
 				writer.WriteSingleQuotedValuePair(" cboAllowUserBlank", "true");
 
 			// Compared as the exact string "False"; any other casing leaves the value shown.

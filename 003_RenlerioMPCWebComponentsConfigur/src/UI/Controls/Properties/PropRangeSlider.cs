@@ -132,7 +132,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
         writer.WriteSingleQuotedValuePair(" sliderDisplayColumn", "2");
       bool propertyAllowBlanks = listPropDefn.AllowBlanks;
       bool flag = this.parseBoolProp(comboBoxDropDown, "allowBlank");
-      bool inWebConfiguratorNow = propertyAllowBlanks && flag || flag && this.PropDefn.Nullability == PropertyNullability.Confirmable;
+      bool inWebConfiguratorNow = propertyAllowBlanks && flag || flag && this.PropDefn.Nullability == PropertyNullability.BlankIsNull;
       if (inWebConfiguratorNow)
         writer.WriteSingleQuotedValuePair(" sliderAllowBlank", "true");
       if (value == null)
