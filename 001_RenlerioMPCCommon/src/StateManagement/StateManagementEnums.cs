@@ -86,7 +86,9 @@ namespace Renlerio.MPC.Common.StateManagement
     public enum ConfigRestartBehavior
     {
         StartOver = 0,
-        PreserveChanges = 1
+        PreserveChanges = 1,
+        RefreshState = 2,
+        RefreshStateWithUserModelSelection = 3
     }
 
     /// <summary>
@@ -116,7 +118,9 @@ namespace Renlerio.MPC.Common.StateManagement
     {
         Default = 0,
         Force = 1,
-        NavToHome = 2
+        NavToHome = 2,
+        AddArtifact = 3,
+        Reopen = 4
     }
 
     public enum DiagCacheKey
@@ -188,7 +192,11 @@ namespace Renlerio.MPC.Common.StateManagement
         Normal = 0,
         Collapsed = 1,
         PinnedTop = 2,
-        PinnedBottom = 3
+        PinnedBottom = 3,
+        /// <summary> Pinned in the category bar, closed at first (listed before the others). </summary>
+        PinClosed = 4,
+        /// <summary> Pinned in the category bar, open at first. </summary>
+        PinOpen = 5
     }
 
     public enum InitialPopOutState

@@ -59,7 +59,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 context.Response.ContentType = "text/html";
                 context.Response.Cache.SetCacheability(System.Web.HttpCacheability.NoCache);
 
-                if (systemSettings.Site.OperatingMode == SiteOperatingMode.Offline)
+                if (systemSettings.Site.OperatingMode == SiteOperatingMode.Off)
                 { throw new ConfiguratorOfflineException(); }
 
                 var match = _requestValidator.Match(context.Request.Url.Query); // Check the requested parameter format
@@ -133,7 +133,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                         }
                         else
                         {
-                            graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.NewConfiguration;
+                            graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.Default;
                         }
 
                         buildConfiguratorClientUI(context, userState, compatEngine, showTimezone);
@@ -411,7 +411,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             {
                 catBarWriter.Dispose();
                 scriptWriter.Dispose();
-                graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.NewConfiguration;
+                graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.Default;
             }
         }
 

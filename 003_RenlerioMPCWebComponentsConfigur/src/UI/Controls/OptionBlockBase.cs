@@ -1,3 +1,4 @@
+using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.StateManagement;
 using System;
 using System.ComponentModel;
@@ -169,7 +170,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             // The tooltip is placed inside a single-quoted JavaScript argument within a
             // double-quoted attribute.
             if (TooltipHelper.TryCache(() => "tf" + TooltipKeyToken + OptionControl.PageSection.ClientId,
-                this, Renlerio.Common.Configuration.CustomTooltipEncoding.JSStringWriter, out encodedTooltip))
+                this, Renlerio.Common.Configuration.CustomTooltipEncoding.Base64, out encodedTooltip))
                 sb.AppendFormat(" onmousemove=\"tip.show(event, '{0}');\" onmouseout=\"tip.hide();\"", encodedTooltip);
 
             if (style != null)
@@ -478,7 +479,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                 string encodedTooltip;
                 if (TooltipHelper.TryCache(() => "tf" + TooltipKeyToken + OptionControl.PageSection.ClientId,
-                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.JSStringWriter, out encodedTooltip))
+                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.Base64, out encodedTooltip))
                     sb.AppendFormat(" onmousemove='tip.show(event, \"{0}\")' onmouseout='tip.hide()'", encodedTooltip);
 
                 if(HasStyle())
@@ -661,7 +662,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                 string encodedTooltip;
                 if (TooltipHelper.TryCache(() => "tf" + TooltipKeyToken + OptionControl.PageSection.ClientId,
-                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.JSStringWriter, out encodedTooltip))
+                    this, Renlerio.Common.Configuration.CustomTooltipEncoding.Base64, out encodedTooltip))
                     sb.AppendFormat(" onmousemove='tip.show(event, \"{0}\")' onmouseout='tip.hide()'", encodedTooltip);
 
                 if (hasStyle())
@@ -740,7 +741,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 // Rendering only while Visible; the owner must be a CodeBehind_OptionBase or the
                 // cast throws.
                 var optionId = ((CodeBehind_OptionBase)OptionControl).OptionId;
-                Text = ObjectLinkHelper.BuildObjectLink(optionId, Configuration.DisplayLayoutType.Flow);
+                Text = ObjectLinkHelper.BuildObjectLink(optionId, DisplayLayoutType.Flow);
                 base.Render(writer);
             }
         }
