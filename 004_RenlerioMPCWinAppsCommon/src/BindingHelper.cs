@@ -14,7 +14,7 @@ namespace Renlerio.MPC.WinApps.Common
 		/// Fills the combo box with the values of T (only those in values, when given); SelectedValue is then
 		/// the enum value. includeAll also lists the values that BindableEnumHelper leaves out by default.
 		/// </summary>
-		public static void BindEnum<T>(ComboBox comboBox, bool includeAll, IList<T> values = null) where T : struct
+		public static void BindEnum<T>(ComboBox comboBox, bool includeAll = false, IList<T> values = null) where T : struct
 		{
 			comboBox.DataSource = null;
 			comboBox.DisplayMember = nameof(BindableEnumValue<T>.Text);

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Renlerio.MPC.WinApps.Common.Tests
 {
     /// <summary>

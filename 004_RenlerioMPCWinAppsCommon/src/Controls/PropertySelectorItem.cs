@@ -1,4 +1,5 @@
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
 
@@ -81,17 +82,17 @@ namespace Renlerio.MPC.WinApps.Common.Controls
 
         private ConfigPropertySourceType getPropertySourceType(string sourceText)
         {
-            // A null, empty or blank source maps to Default without error.
+            // A null, empty or blank source maps to None without error.
             if (string.IsNullOrWhiteSpace(sourceText))
             {
-                return ConfigPropertySourceType.Default;
+                return ConfigPropertySourceType.None;
             }
 
-            var sourceType = sourceText.ToEnumValue(ConfigPropertySourceType.Default, true);
+            var sourceType = sourceText.ToEnumValue(ConfigPropertySourceType.None, true);
 
-            // Default doubles as the parse fallback, so spelling out the Default name here throws
+            // None doubles as the parse fallback, so spelling out the None name here throws
             // just like unparsable text.
-            if (sourceType == ConfigPropertySourceType.Default)
+            if (sourceType == ConfigPropertySourceType.None)
             {
                 throw new System.ArgumentException($"Cannot convert Design Center source type string " +
                     $"to ConfigPropertySourceType: {sourceText}");

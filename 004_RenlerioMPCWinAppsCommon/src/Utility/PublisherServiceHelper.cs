@@ -1,5 +1,6 @@
 using Renlerio.Common.Network;
 using Renlerio.Common.Utility;
+using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Services;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
     /// </summary>
     internal sealed class CurrencySymbol
     {
-        internal CurrencySymbol( string displayName, string symbol, System.Globalization.CultureInfo culture )
+        internal CurrencySymbol( string displayName, string symbol, System.Globalization.CultureInfo culture = null )
         {
             this.DisplayName = displayName;
             this.Symbol = symbol;

@@ -1,6 +1,7 @@
 namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
 {
     using Renlerio.Common.Utility;
+    using Renlerio.Core.Utility;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -59,7 +60,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
                 return new MPC.Common.StateManagement.NumberFractionPropertyFormat()
                 {
                     Culture = GetSelectedCultureName(),
-                    Notation = (optMixed.Checked ? ImproperFractionNotation.Mixed : ImproperFractionNotation.Fraction).ToStringValue(),
+                    Notation = (optMixed.Checked ? ImproperFractionNotation.Mixed : ImproperFractionNotation.Improper).ToStringValue(),
                     Mode = fr.Mode.ToStringValue(),
                     Arg = fr.Arg,
                     Reduce = chkReduce.Checked
@@ -82,7 +83,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
                 FractionRepresentation fr = (FractionRepresentation)lstFormat.SelectedValue;
                 // Only the one- and two-digit modes have a design-center pattern. The three-digit
                 // and all denominator modes return null, so callers must handle a null format.
-                if (fr.Mode == FractionFormatMode.SpecificDigits)
+                if (fr.Mode == FractionFormatMode.GivenPrecision)
                 {
                     if (1 == fr.Arg)
                     {
@@ -110,9 +111,9 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
                 return;
             }
 
-            // An unrecognised or missing notation falls back to Fraction, which selects Improper.
+            // An unrecognised or missing notation falls back to Improper, which selects optImproper.
             // Mixed is chosen only when the stored value explicitly parses to something else.
-            if (property.Notation.ToEnumValue<ImproperFractionNotation>(ImproperFractionNotation.Fraction, false) == ImproperFractionNotation.Fraction)
+            if (property.Notation.ToEnumValue<ImproperFractionNotation>(ImproperFractionNotation.Improper, false) == ImproperFractionNotation.Improper)
             {
                 // Checking one radio button clears the other, and each change raises
                 // onChangeFractionNotation.
@@ -123,9 +124,9 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
                 optMixed.Checked = true;
             }
 
-            // An unknown mode is read as SpecificDigits. A mode/arg pair not in the list gives -1,
+            // An unknown mode is read as GivenPrecision. A mode/arg pair not in the list gives -1,
             // which is clamped to the first entry, one digit.
-            int selectedIndex = findFormat(property.Mode.ToEnumValue<FractionFormatMode>(FractionFormatMode.SpecificDigits, false), property.Arg);
+            int selectedIndex = findFormat(property.Mode.ToEnumValue<FractionFormatMode>(FractionFormatMode.GivenPrecision, false), property.Arg);
             if (selectedIndex < 0)
             {
                 selectedIndex = 0;
@@ -164,9 +165,9 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
         /// <returns></returns>
         protected override object ApplyFormat(double value)
         {
-            // Any state other than Mixed counts as Fraction, matching how FormatMetadata encodes
+            // Any state other than Mixed counts as Improper, matching how FormatMetadata encodes
             // the notation.
-            ImproperFractionNotation notation = optMixed.Checked ? ImproperFractionNotation.Mixed : ImproperFractionNotation.Fraction;
+            ImproperFractionNotation notation = optMixed.Checked ? ImproperFractionNotation.Mixed : ImproperFractionNotation.Improper;
             FractionRepresentation fr = (FractionRepresentation)lstFormat.SelectedValue;
             return NumberFormatter.FormatFraction(value, fr.Mode, fr.Arg, notation, chkReduce.Checked);
         }
@@ -214,20 +215,20 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
         private IEnumerable<FractionRepresentation> getFractionFormats()
         {
             // The order here fixes the list indexes used by SetFormats and findFormat. For
-            // SpecificDigits, Arg is the maximum number of denominator digits. For DecimalPlaces,
+            // GivenPrecision, Arg is the maximum number of denominator digits. For GivenDenominator,
             // Arg is the fixed denominator, for example 16 for sixteenths.
-            yield return new FractionRepresentation("Up to one digit (1/4)", FractionFormatMode.SpecificDigits, 1);
-            yield return new FractionRepresentation("Up to two digits (21/25)", FractionFormatMode.SpecificDigits, 2);
-            yield return new FractionRepresentation("Up to three digits (312/943)", FractionFormatMode.SpecificDigits, 3);
-            yield return new FractionRepresentation("As halves (1/2)", FractionFormatMode.DecimalPlaces, 2);
-            yield return new FractionRepresentation("As quarters (2/4)", FractionFormatMode.DecimalPlaces, 4);
-            yield return new FractionRepresentation("As eights (4/8)", FractionFormatMode.DecimalPlaces, 8);
-            yield return new FractionRepresentation("As sixteenths (8/16)", FractionFormatMode.DecimalPlaces, 16);
-            yield return new FractionRepresentation("As thirty-seconds (16/32)", FractionFormatMode.DecimalPlaces, 32);
-            yield return new FractionRepresentation("As sixty-fourths (32/64)", FractionFormatMode.DecimalPlaces, 64);
-            yield return new FractionRepresentation("As tenths (3/10)", FractionFormatMode.DecimalPlaces, 10);
-            yield return new FractionRepresentation("As hundredths (30/100)", FractionFormatMode.DecimalPlaces, 100);
-            yield return new FractionRepresentation("As thousandths (300/1000)", FractionFormatMode.DecimalPlaces, 1000);
+            yield return new FractionRepresentation("Up to one digit (1/4)", FractionFormatMode.GivenPrecision, 1);
+            yield return new FractionRepresentation("Up to two digits (21/25)", FractionFormatMode.GivenPrecision, 2);
+            yield return new FractionRepresentation("Up to three digits (312/943)", FractionFormatMode.GivenPrecision, 3);
+            yield return new FractionRepresentation("As halves (1/2)", FractionFormatMode.GivenDenominator, 2);
+            yield return new FractionRepresentation("As quarters (2/4)", FractionFormatMode.GivenDenominator, 4);
+            yield return new FractionRepresentation("As eights (4/8)", FractionFormatMode.GivenDenominator, 8);
+            yield return new FractionRepresentation("As sixteenths (8/16)", FractionFormatMode.GivenDenominator, 16);
+            yield return new FractionRepresentation("As thirty-seconds (16/32)", FractionFormatMode.GivenDenominator, 32);
+            yield return new FractionRepresentation("As sixty-fourths (32/64)", FractionFormatMode.GivenDenominator, 64);
+            yield return new FractionRepresentation("As tenths (3/10)", FractionFormatMode.GivenDenominator, 10);
+            yield return new FractionRepresentation("As hundredths (30/100)", FractionFormatMode.GivenDenominator, 100);
+            yield return new FractionRepresentation("As thousandths (300/1000)", FractionFormatMode.GivenDenominator, 1000);
         }
 
         #endregion

@@ -6,6 +6,7 @@ using System.Globalization;
 
 using Renlerio.Core.Utility.Globalization;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.WinApps.Common.Controls;
 

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
 
 namespace Renlerio.MPC.WinApps.Common.Forms.Formatting

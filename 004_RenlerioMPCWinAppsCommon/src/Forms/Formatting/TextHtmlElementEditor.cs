@@ -5,6 +5,7 @@ using System.Linq;
 using System.Web.UI.WebControls;
 using System.Windows.Forms;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.WinApps.Common.Dialogs;
 

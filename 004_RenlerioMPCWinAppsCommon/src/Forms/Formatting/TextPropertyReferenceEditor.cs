@@ -35,9 +35,9 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
         {
             get
             {
-                // Renders as "{<PropRef>: name}", with the literal NULL when no property is
+                // Renders as "{PropertyReference: name}", with the literal NULL when no property is
                 // selected.
-                return "{" + NamedTextFormat.PropRef + ": " +
+                return "{" + NamedTextFormat.PropertyReference + ": " +
                     (propRef.SelectedProperty ?? "NULL") + "}";
             }
         }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.WinApps.Common.Dialogs;
 
