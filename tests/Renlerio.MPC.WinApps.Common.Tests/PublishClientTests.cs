@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using Renlerio.MPC.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Services;
 using Renlerio.Stubs.PublisherServer;
 using Xunit;
@@ -40,6 +41,18 @@ namespace Renlerio.MPC.WinApps.Common.Tests
 
                 c.DeleteFiles(null, null, false, new[] { "images/a.png" });
                 Assert.Empty(c.GetAvailableFiles(null, null, false, true) ?? new AvailableFile[0]);
+            }
+        }
+
+        [Fact]
+        public void HelperClientReachesThePublisherAtItsServicePath()
+        {
+            // (The helper's other calls encrypt the host account with StringEncryptor, whose key is a placeholder here.)
+            var creds = new PublisherServiceCredentials($"http://127.0.0.1:{_server.Address.Port}{Utility.PublisherServiceHelper.PublisherServicePath}", null, null);
+            using (PublishClient c = Utility.PublisherServiceHelper.CreateServiceClient(creds))
+            {
+                c.SaveConfig(new ConfigInfo { Name = "web.config", Contents = "<configuration />" }, null, null, false);
+                Assert.Equal("web.config", Assert.Single(c.GetConfigs(null, null, false)).Name);
             }
         }
     }

@@ -113,7 +113,36 @@ namespace Renlerio.MPC.WinApps.Common.Utility
                                         SecurityMode.Transport :
                                         SecurityMode.None;
 
-            // create service binding
+            // create service binding; a runtime without WSHttpContextBinding (Mono's WCF) reaches the
+            // service's BasicHttpBinding endpoint instead
+            Binding svcBnd = ContextBindingSupported ? CreateContextBinding(securityMode) : CreateBasicBinding(securityMode);
+
+            // configure service endpoint
+            EndpointAddress endpoint = new EndpointAddress(fullServiceUrl);
+
+            // create service client
+            PublishClient svcClnt = new PublishClient(svcBnd, endpoint);
+
+            // check for proxy credentials
+            if (svcCreds.HasProxyCredentials)
+            {
+                // This replaces the process-wide default proxy, so every later WebRequest in the
+                // application uses these credentials, not just this client. It runs after the
+                // client is built but before any call opens the channel.
+                WebRequest.DefaultWebProxy = NetworkHelper.GetProxyServer(NetworkHelper.BuildCredentials(svcCreds.ProxyAccountUserName, svcCreds.ProxyAccountPassword));
+            }
+
+            return svcClnt;
+        }
+
+        private static readonly bool ContextBindingSupported = Type.GetType("System.ServiceModel.WSHttpContextBinding, " + typeof(BasicHttpBinding).Assembly.FullName) != null;
+
+        /// <summary>
+        /// Apart from CreateServiceClient, so that a runtime lacking WSHttpContextBinding never
+        /// compiles a method that names it.
+        /// </summary>
+        private static Binding CreateContextBinding(SecurityMode securityMode)
+        {
             WSHttpContextBinding svcBnd = new WSHttpContextBinding(securityMode, false)
             {
                 MessageEncoding = WSMessageEncoding.Mtom,
@@ -132,22 +161,22 @@ namespace Renlerio.MPC.WinApps.Common.Utility
             // enable web proxy
             svcBnd.UseDefaultWebProxy = true;
 
-            // configure service endpoint
-            EndpointAddress endpoint = new EndpointAddress(fullServiceUrl);
+            return svcBnd;
+        }
 
-            // create service client
-            PublishClient svcClnt = new PublishClient(svcBnd, endpoint);
-
-            // check for proxy credentials
-            if (svcCreds.HasProxyCredentials)
+        /// <summary>
+        /// The same limits over SOAP 1.1, text-encoded (Mono's WCF has no working MTOM).
+        /// </summary>
+        private static Binding CreateBasicBinding(SecurityMode securityMode)
+        {
+            BasicHttpBinding svcBnd = new BasicHttpBinding(securityMode == SecurityMode.Transport ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None)
             {
-                // This replaces the process-wide default proxy, so every later WebRequest in the
-                // application uses these credentials, not just this client. It runs after the
-                // client is built but before any call opens the channel.
-                WebRequest.DefaultWebProxy = NetworkHelper.GetProxyServer(NetworkHelper.BuildCredentials(svcCreds.ProxyAccountUserName, svcCreds.ProxyAccountPassword));
-            }
-
-            return svcClnt;
+                MaxReceivedMessageSize = int.MaxValue
+            };
+            svcBnd.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            svcBnd.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            svcBnd.UseDefaultWebProxy = true;
+            return svcBnd;
         }
 
         public static DirectoryEntry RetrieveDirectoryEntry(PublisherServiceCredentials svcCreds, Dictionary<string, string> filters, string rootDirectory)
