@@ -152,7 +152,8 @@ namespace Renlerio.MPC.WinApps.Common.Controls
     {
       get
       {
-        return _labelText;
+        // Never null, as Control.Text promises (Mono's X11 window creation throws on null text).
+        return _labelText ?? string.Empty;
       }
       set
       {
