@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace Renlerio.Core.Utility.Globalization
 {
@@ -26,5 +28,15 @@ namespace Renlerio.Core.Utility.Globalization
             }
             return false;
         }
+
+        /// <summary>
+        /// The specific cultures (country/region cultures, each with its own number and currency format).
+        /// </summary>
+        public static IEnumerable<CultureInfo> Cultures => CultureInfo.GetCultures(CultureTypes.SpecificCultures);
+
+        /// <summary>
+        /// The country/region of each specific culture.
+        /// </summary>
+        public static IEnumerable<RegionInfo> Regions => Cultures.Select(c => new RegionInfo(c.Name));
     }
 }
