@@ -20,6 +20,11 @@ namespace Renlerio.MPC.WinApps.Common.Data
 		[EnumDisplay("Design Center", 2)]
 		DesignCenter,
 
+		/// <summary>
+		/// A SQL Server script as such, not one of the databases above: batches separated by GO lines.
+		/// </summary>
+		Sql,
+
 		MpcConfig = CONFIG,
 	}
 }

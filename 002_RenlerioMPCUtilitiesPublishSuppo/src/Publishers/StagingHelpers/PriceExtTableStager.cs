@@ -52,7 +52,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
         public PriceExtTableStager(PriceExtTableStageParams stageParams)
             : base(stageParams)
         {
-            var priceListTable = PriceListTableAdapter.SelectPriceListTableProvider(PriceListTableType.Loose, stageParams.PubContext.SourceConnectionString);
+            var priceListTable = PriceListTableAdapter.SelectPriceListTableProvider(0, stageParams.PubContext.SourceConnectionString);
             this._tdSource = priceListTable.GetTableAdapter();
         }
 
@@ -60,7 +60,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 
         public bool StagePriceExtTable()
         {
-            var srcTableName = PriceListTableProviderBase.GetPriceListPropTableName(PriceListTableType.Loose);
+            var srcTableName = PriceListTableProviderBase.GetPriceListPropTableName(0);
             var tableFileName_manifestFriendly = String.Format("{0}_{1}.table", StagingParams.TargetFilePrefix, DestTableName_manifest);
             var tableFilePath = System.IO.Path.Combine(StagingParams.DestDir, tableFileName_manifestFriendly);
 
@@ -179,8 +179,8 @@ FROM   CT_PriceListMaster m
        )
        ON m.PriceListID = x.PriceListID;",
                     this._sourceTableName,
-                    DelimitedString.Build(_sourceKeyColumnNames.Select(c => "x.[" + c + "]"), ", ", NullEmptyTreatment.None),
-                    DelimitedString.Build(_sourceColumnNames.Select(c => "x.[" + c + "]"), ", ", NullEmptyTreatment.None));
+                    DelimitedString.Build(_sourceKeyColumnNames.Select(c => "x.[" + c + "]"), ", ", NullEmptyTreatment.KeepAsIs),
+                    DelimitedString.Build(_sourceColumnNames.Select(c => "x.[" + c + "]"), ", ", NullEmptyTreatment.KeepAsIs));
                 using (var cmd = new System.Data.OleDb.OleDbCommand(sql))
                 {
                     cmd.CommandTimeout = 3600;
@@ -366,7 +366,7 @@ FROM   CT_PriceListMaster m
                 {
                     switch (destDataType)
                     {
-                        case DataType.Single:
+                        case DataType.Real:
                         case DataType.Float:
                             // A Single column can throw on GetDouble with some readers, so
                             // GetFloat is tried next.
