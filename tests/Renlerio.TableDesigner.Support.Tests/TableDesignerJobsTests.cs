@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 using Renlerio.Core.Utility;
+using Renlerio.MPC.WinApps.Common.Configuration;
 using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Model;
 using Renlerio.TableDesigner.Support.ModelInboundProperties.Providers;
@@ -235,6 +236,38 @@ namespace Renlerio.TableDesigner.Support.Tests
             Assert.False(map.HasValue("Brass"));
             Assert.True(map.IsAllExcludedFor("Bronze"));
             Assert.Throws<System.InvalidOperationException>(() => map.Rename("Bronze", "steel"));
+        }
+
+        // T1: the price-list function is built from the fragment of CreateProcedures.sql that its
+        // PRINT caption opens; the fragment is one GO batch without the PRINT, so CREATE FUNCTION runs alone.
+        [Fact]
+        public void T1_PriceListFunctionComesFromItsCaptionedScriptFragment()
+        {
+            Directory.CreateDirectory(DbAdminSettings.ScriptPath);
+            File.WriteAllText(Path.Combine(DbAdminSettings.ScriptPath, "CreateProcedures.sql"),
+@"PRINT 'Creating function CF_PriceListItemsByCat...'
+CREATE FUNCTION dbo.CF_PriceListItemsByCat(@catID nvarchar(50)) RETURNS TABLE AS RETURN (SELECT @catID AS CatID)
+GO
+PRINT 'Creating function CF_PriceListItems...'
+CREATE FUNCTION dbo.CF_PriceListItems(@publishSetID int, @priceListID int)
+RETURNS TABLE AS RETURN (
+   SELECT p.OptionID, p.Price
+   -- ***PRICE_LIST_PROP_COLS***
+   FROM dbo.CT_Price p
+   -- ***PRICE_LIST_PROP_JOIN***
+   WHERE p.PublishSetID = @publishSetID AND p.PriceListID = @priceListID
+)
+GO
+");
+            string sql = PriceList.Providers.SqlPriceListGenerator.CreatePriceListFunc("0007", new[] { "Color" });
+
+            IList<ParseError> errors;
+            var script = (TSqlScript)new TSql150Parser(false).Parse(new StringReader(sql), out errors);
+            Assert.Empty(errors);
+            var create = (CreateFunctionStatement)script.Batches.Single().Statements.Single();
+            Assert.Equal("price0007_PriceListItems", create.Name.BaseIdentifier.Value);
+            Assert.Contains(", x.[Color]", sql);
+            Assert.Contains("LEFT OUTER JOIN dbo.price0007_PriceExt x", sql);
         }
     }
 }
