@@ -129,8 +129,8 @@ namespace Renlerio.MPC.Common
 		/// Column defaults to 3, the same default the display-state calls use.
 		/// </summary>
 		object GetPropData(PropData propData, int r, int c = 3);
-		bool IsHidden(int r, int c);
-		bool IsReadOnly(int r, int c);
+		bool IsHidden(int r, int c = 3);
+		bool IsReadOnly(int r, int c = 3);
 		bool HasOverrideValue(int r, int c);
 		bool SetProperty(string val, int r, int c);
 		bool SetPropertyFromUser(UserProperty prop, string val, ISelection sel = null);

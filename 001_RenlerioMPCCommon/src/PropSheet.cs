@@ -1698,12 +1698,12 @@ namespace Renlerio.MPC.Common
             throw new ArgumentException("Unknown PropData designation: " + propData.ToString());
         }
 
-        public bool IsHidden(int r, int c)
+        public bool IsHidden(int r, int c=ColVal)
         {
             return (bool)GetPropData(PropData.IsHidden, r, c);
         }
 
-        public bool IsReadOnly(int r, int c)
+        public bool IsReadOnly(int r, int c=ColVal)
         {
             return (bool)GetPropData(PropData.IsReadOnly, r, c);
         }

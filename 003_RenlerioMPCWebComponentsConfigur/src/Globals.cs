@@ -160,6 +160,7 @@ namespace Renlerio.MPC.WebComponents.Configurator
                     initSettings.Mode = ConfiguratorMode.ReadOnly;
                     break;
                 case SiteOperatingMode.On:
+                case SiteOperatingMode.Production:
                     if (initSettings.Mode != ConfiguratorMode.ReadOnly)
                         initSettings.Mode = ConfiguratorMode.FullAccess;
                     break;

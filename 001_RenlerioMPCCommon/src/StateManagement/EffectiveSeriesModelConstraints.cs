@@ -132,7 +132,7 @@ namespace Renlerio.Common.Configurator
 
         public bool TryGetModelConstraint(string seriesId, string modelId, out ModelConstraint constraint)
         {
-            constraint = IsModelAllowed(seriesId, modelId) ? new ModelConstraint(modelId) : null;
+            constraint = IsModelAllowed(seriesId, modelId) ? (_constraints.GetModelConstraint(seriesId, modelId) ?? new ModelConstraint(modelId)) : null;
             return constraint != null;
         }
 

@@ -95,7 +95,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
             {
                 // The constraints are built lazily from SeriesModelList on first read, so later
                 // changes to the list are not picked up.
-                if (_constraints == null) _constraints = new SeriesModelConstraints(SeriesModelConstraintType.SeriesAndModel, SeriesModelList);
+                if (_constraints == null) _constraints = new SeriesModelConstraints(SeriesModelConstraintType.Mixed, SeriesModelList);
                 return _constraints;
             }
         }

@@ -130,7 +130,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
                 {
                     // The list is a whitelist seeded from SeriesModelList; the requested series is
                     // added on top of it.
-                    _constraints = new SeriesModelConstraints(SeriesModelConstraintType.Whitelist, SeriesModelList);
+                    _constraints = new SeriesModelConstraints(SeriesModelConstraintType.Allow, SeriesModelList);
 
                     // go ahead and add the series
                     if (!string.IsNullOrEmpty(SeriesId))

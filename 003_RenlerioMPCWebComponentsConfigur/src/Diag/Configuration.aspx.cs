@@ -192,7 +192,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
         private static Object getConfigurationXml()
         {
             // This uses GetEngineDirect, not the GetEngine call used in the availability check.
-            var compatEngine = Common.StateManagement.UserState.UserState.Util.GetEngineDirect();
+            var compatEngine = Common.StateManagement.UserState.Util.GetEngineDirect();
             var xml = getLineItemXml(compatEngine);
 
             var cfgXsl = ExpSettings.Diagnostics.Web.Panels.Configuration.CfgXslt;
@@ -218,7 +218,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
         private static Object getBomXml()
         {
-            var compatEngine = Common.StateManagement.UserState.UserState.Util.GetEngineDirect();
+            var compatEngine = Common.StateManagement.UserState.Util.GetEngineDirect();
             // The BOM is built from the same visible line-item XML that the configuration dump
             // uses, so the two views cover the same items.
             var ali = getLineItemXml(compatEngine);
@@ -246,7 +246,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
         private static Object getConfigurationGraph()
         {
-            var compatEngine = Common.StateManagement.UserState.UserState.Util.GetEngineDirect();
+            var compatEngine = Common.StateManagement.UserState.Util.GetEngineDirect();
 
             // The using block disposes the service wrapper once the state graph has been returned.
             using (IWebConfig webConfigWrapper = new WebConfig())

@@ -22,8 +22,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
         internal static void ValidatePanelAvailability(HttpResponse response, DiagnosticsSettings.WebSettings.PanelSettingsBase panel, Boolean requiresActiveConfiguratorSession = true)
         {
             // All three conditions must hold: the site is not in production, the panels' initial
-            // state is not Off, and this particular panel is enabled.
-            var available = (ExpSettings.Site.OperatingMode != SiteOperatingMode.Production && ExpSettings.Diagnostics.Web.Panels.InitialState != PanelState.Off && panel.Enabled);
+            // state is not Hidden, and this particular panel is enabled.
+            var available = (ExpSettings.Site.OperatingMode != SiteOperatingMode.Production && ExpSettings.Diagnostics.Web.Panels.InitialState != PanelState.Hidden && panel.Enabled);
             if (!available)
             {
                 response.ContentType = "text/plain";
@@ -33,7 +33,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 response.End();
             }
 
-            var engine = Common.StateManagement.UserState.UserState.Util.GetEngine();
+            var engine = Common.StateManagement.UserState.Util.GetEngine();
             // A missing engine is treated the same as an engine whose load is not complete.
             var loadState = engine?.LoadComplete ?? false;
             // When requiresActiveConfiguratorSession is false, the session check is skipped

@@ -187,7 +187,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag {
 					return FormulaTokenState.Error;
 				// Checked in a fixed priority: Error, then Hidden, then ReadOnly. A row that is
 				// both hidden and in error reports Error.
-				if ((bool)ucoi.PropSheet.GetPropData(PropData.Error, prop.Row))
+				if ((bool)ucoi.PropSheet.GetPropData(PropData.IsError, prop.Row))
 					return FormulaTokenState.Error;
 				if (ucoi.PropSheet.IsHidden(prop.Row))
 					return FormulaTokenState.Hidden;

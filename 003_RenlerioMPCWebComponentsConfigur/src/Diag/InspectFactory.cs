@@ -134,7 +134,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             clientId = new InspectVal<string>(sel.ClientId, 10),
             desc = new InspectVal<string>(sel.Description, 20),
             seqNo = new InspectVal<int>(opt.SeqNo, 60),
-            recordId = cat.BomInfo.Usage == CategoryUsage.Bom ? new InspectVal<string>(sel.RecordId, 70) : null,
+            recordId = cat.BomInfo.Usage == CategoryUsage.LineItem ? new InspectVal<string>(sel.RecordId, 70) : null,
             selCount = new InspectVal<int>(sel.Option.SelCount, 170),
             instanceId = new InspectVal<int>(sel.InstanceId, 180),
             isConfigurable = new InspectVal<bool>(cat.IsConfigurable, 220)
@@ -423,7 +423,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             attr.dataType = new InspectVal<string>(prop.DataType.ToString(), 110);
             attr.source = new InspectVal<string>(fps.GetPropSource(prop.Row), 120);
             attr.isRequired = new InspectVal<bool>(prop.IsRequired, 270);
-            attr.isHidden = new InspectVal<bool>(fps.HasFlag(prop.Row, PropertyFlags.Hidden), 280);
+            attr.isHidden = new InspectVal<bool>(fps.HasFlag(prop.Row, PropSheetFlag.Hide), 280);
             attr.isEditable = new InspectVal<bool>(prop.IsEditable, 290);
             attr.isOverridable = new InspectVal<bool>(prop.IsOverridable, 300);
             attr.isNullable = new InspectVal<bool>(prop.Nullability != PropertyNullability.None, 310);

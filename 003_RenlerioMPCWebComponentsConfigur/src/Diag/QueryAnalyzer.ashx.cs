@@ -392,9 +392,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
 				if (catId.IsEqualTo("MPC"))
 				{
-					var sysProp = propId.ToLowerInvariant().ToEnumValue(SystemProperty.Unused, false);
+					var isSysProp = Enum.TryParse(propId.ToLowerInvariant(), out SystemProperty sysProp);
 					// "totalprice" is accepted even when it does not parse to a system property.
-					if (sysProp != SystemProperty.Unused || propId.IsEqualTo("totalprice"))
+					if (isSysProp || propId.IsEqualTo("totalprice"))
 					{
 						string val = coi.PropSheet.GetSystemProperty(sysProp);
 						return new
@@ -489,11 +489,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 				if (prop == null)
 					return FormulaTokenState.Error;
 
-				if ((bool)coi.PropSheet.GetPropData(PropData.HasError, prop.Row, CategoryRelations.Options))
+				if ((bool)coi.PropSheet.GetPropData(PropData.IsError, prop.Row))
 					return FormulaTokenState.Error;
-				if (coi.PropSheet.IsHidden(prop.Row, CategoryRelations.Options))
+				if (coi.PropSheet.IsHidden(prop.Row))
 					return FormulaTokenState.Hidden;
-				if (coi.PropSheet.IsReadOnly(prop.Row, CategoryRelations.Options))
+				if (coi.PropSheet.IsReadOnly(prop.Row))
 					return FormulaTokenState.ReadOnly;
 
 				return FormulaTokenState.Normal;

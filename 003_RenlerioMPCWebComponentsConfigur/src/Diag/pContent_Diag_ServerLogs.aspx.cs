@@ -64,7 +64,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 int numEntries;
                 IEnumerable<object> results;
 
-                if (Renlerio.Common.Configuration.SharedSettings.LogTarget == LogTargetType.File)
+                if (Renlerio.Common.Configuration.SharedSettings.LogTarget == LogTargetType.FileSystem)
                 {
                     // In file mode every allowed file is read and counted, and only then is a page
                     // sliced out in memory.
@@ -111,7 +111,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             {
                 object result;
 
-                if (Renlerio.Common.Configuration.SharedSettings.LogTarget == LogTargetType.File)
+                if (Renlerio.Common.Configuration.SharedSettings.LogTarget == LogTargetType.FileSystem)
                 {
                     // In file mode, Next and Previous are resolved to a file name first, and the
                     // detail is then looked up by that exact name.
@@ -290,7 +290,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 return errorMessage("Permission to clear logs has been denied.");
             }
 
-            bool clearSucceeded = (Renlerio.Common.Configuration.SharedSettings.LogTarget == LogTargetType.File) ? tryClearLogsFromFile() : tryClearLogsFromDatabase();
+            bool clearSucceeded = (Renlerio.Common.Configuration.SharedSettings.LogTarget == LogTargetType.FileSystem) ? tryClearLogsFromFile() : tryClearLogsFromDatabase();
             if (clearSucceeded)
             {
                 // A successful clear returns no error flag, and the client is told that no new
@@ -353,7 +353,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                     encounteredCurrent = (entry.FileName == currentId);
                 }
             }
-            else if (navType == LogNavigationType.Previous)
+            else if (navType == LogNavigationType.Prev)
             {
                 logEntries = ServerLogsHelper.GetAllAllowedEntriesFromFile();
                 ServerLogsHelper.LogEntry lastLog = null;

@@ -31,6 +31,10 @@ namespace Renlerio.Common.Configurator
         private readonly CaseInsensitiveDictionary<HashSet<string>> _dictAllow = new CaseInsensitiveDictionary<HashSet<string>>();
         private readonly CaseInsensitiveDictionary<HashSet<string>> _dictDeny = new CaseInsensitiveDictionary<HashSet<string>>();
         /// <summary>
+        /// Model-variant restrictions of allowed models, keyed "seriesId:modelId".
+        /// </summary>
+        private readonly CaseInsensitiveDictionary<ModelConstraint> _dictModelVariants = new CaseInsensitiveDictionary<ModelConstraint>();
+        /// <summary>
         /// Entries are separated by ';'. An optional '[' marks a denial. The series id and the
         /// ':'-prefixed models, split by commas or whitespace, may contain only letters, digits,
         /// '_' or '-'.
@@ -73,6 +77,7 @@ namespace Renlerio.Common.Configurator
         {
             _dictAllow.Clear();
             _dictDeny.Clear();
+            _dictModelVariants.Clear();
         }
 
         /// <summary>
@@ -112,6 +117,32 @@ namespace Renlerio.Common.Configurator
             // The pair is re-parsed by the regex. Any character outside letters, digits, '_' and
             // '-' cuts the id short or is dropped.
             Allow(strAllow); // string.IsNullOrEmpty(seriesId) has already been checked
+        }
+        #endregion
+
+        #region Allow(string seriesId, string modelId, string modelVariantId, bool excludeBaseModel) //
+        /// <summary>
+        /// Allows the model and narrows it to the variant; excludeBaseModel leaves the base model out.
+        /// </summary>
+        public void Allow(string seriesId, string modelId, string modelVariantId, bool excludeBaseModel)
+        {
+            Allow(seriesId, modelId);
+            if (_fullyConstrained || string.IsNullOrEmpty(seriesId) || string.IsNullOrEmpty(modelId) || string.IsNullOrEmpty(modelVariantId)) return;
+            var key = seriesId + ":" + modelId;
+            _dictModelVariants.TryGetValue(key, out var prior);
+            var variants = prior == null ? new[] { modelVariantId } : prior.ModelVariants.Concat(new[] { modelVariantId });
+            _dictModelVariants[key] = new ModelConstraint(modelId, variants, !excludeBaseModel && (prior?.IncludeBaseModel ?? true));
+        }
+        #endregion
+
+        #region GetModelConstraint(string seriesId, string modelId) //
+        /// <summary>
+        /// The model's variant restriction, or null when its variants are not restricted.
+        /// </summary>
+        public ModelConstraint GetModelConstraint(string seriesId, string modelId)
+        {
+            if (string.IsNullOrEmpty(seriesId) || string.IsNullOrEmpty(modelId)) return null;
+            return _dictModelVariants.TryGetValue(seriesId + ":" + modelId, out var constraint) ? constraint : null;
         }
         #endregion
 
@@ -447,6 +478,16 @@ namespace Renlerio.Common.Configurator
 
             // Denials are merged even into a fully constrained result.
             fnUnionDeny(ret, smc1, smc2);
+
+            // Variant restrictions of either side are kept; where both restrict a model, only the
+            // variants both allow remain.
+            foreach (var key in smc1._dictModelVariants.Keys.Union(smc2._dictModelVariants.Keys))
+            {
+                smc1._dictModelVariants.TryGetValue(key, out var mc1);
+                smc2._dictModelVariants.TryGetValue(key, out var mc2);
+                ret._dictModelVariants[key] = (mc1 == null || mc2 == null) ? (mc1 ?? mc2)
+                    : new ModelConstraint(mc1.ModelId, mc1.ModelVariants.Intersect(mc2.ModelVariants, System.StringComparer.InvariantCultureIgnoreCase), mc1.IncludeBaseModel && mc2.IncludeBaseModel);
+            }
 
             return ret;
         }

@@ -8,6 +8,10 @@ namespace Renlerio.Common.Configuration.Settings
 		On = 0,
 		ReadOnly = 1,
 		Trial = 2,
-		Off = 3
+		Off = 3,
+		/// <summary>
+		/// A live production site: it runs as On does, and the diagnostics panels are closed on it.
+		/// </summary>
+		Production = 4
 	}
 }
