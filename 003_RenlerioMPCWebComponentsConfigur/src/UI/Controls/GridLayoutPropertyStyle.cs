@@ -1232,7 +1232,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			// On WebKit, Opera and other browsers the column width is also put on the header cell,
 			// so a width alone then requires a header style.
 			return hasHeaderStyle()
-				|| ((BrowserType.ApplewebkitOrOpera == browser || BrowserType.OtherBrowser == browser) && (_width != null || _minWidth != null));
+				|| ((browser & BrowserType.IE) == 0 && (_width != null || _minWidth != null));
 		}
 
 		// MPC-9390 DT #: 7642
@@ -1458,8 +1458,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		{
 			// On these browsers the option width goes onto the option header instead of the
 			// column. GetOptionWidthForCol and GetOptionHeaderStyle mirror this split.
-			if (BrowserType.ApplewebkitOrOpera == browser
-				|| BrowserType.OtherBrowser == browser)
+			if ((browser & BrowserType.IE) == 0)
 			{
 				return false;
 			}
@@ -1469,7 +1468,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		// MPC-9209 DT #: 7638
 		public bool HasOptionHeaderStyle(BrowserType browser)
 		{
-			return ((BrowserType.ApplewebkitOrOpera == browser || BrowserType.OtherBrowser == browser) && (_optionWidth != null || _optionMinWidth != null))
+			return ((browser & BrowserType.IE) == 0 && (_optionWidth != null || _optionMinWidth != null))
 				|| _headerAllowWrap == "False";
 		}
 
@@ -1698,8 +1697,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		// MPC-9250 DT #: 7651
 		public string GetOptionWidthForCol(BrowserType browser)
 		{
-			if (BrowserType.ApplewebkitOrOpera == browser
-				|| BrowserType.OtherBrowser == browser)
+			if ((browser & BrowserType.IE) == 0)
 			{
 				return null;
 			}
@@ -1719,8 +1717,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		public string GetOptionHeaderStyle(BrowserType browser)
 		{
 			System.Text.StringBuilder result = new System.Text.StringBuilder();
-			if (BrowserType.ApplewebkitOrOpera == browser
-				|| BrowserType.OtherBrowser == browser)
+			if ((browser & BrowserType.IE) == 0)
 			{
 				if (_optionMinWidth != null)
 				{
@@ -2322,8 +2319,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetColumnHeaderStyle(BrowserType browser)
 		{
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute result = this.getHeaderStyle();
-			if (BrowserType.ApplewebkitOrOpera == browser
-				|| BrowserType.OtherBrowser == browser)
+			if ((browser & BrowserType.IE) == 0)
 			{
 				if (_width != null
 					|| _minWidth != null)
