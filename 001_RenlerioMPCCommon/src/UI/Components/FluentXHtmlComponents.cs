@@ -43,6 +43,8 @@ namespace Renlerio.MPC.Common.UI.Components
 
         public FluentHtmlStyleAttribute() : base("style") => WriteWhenEmpty = false;
 
+        public FluentHtmlStyleAttribute(string propertyName, string value) : this() => WithProp(propertyName, value);
+
         /// <summary>
         /// Appends to and returns the left operand itself; it does not create a new attribute.
         /// </summary>

@@ -15,6 +15,8 @@ namespace Renlerio.MPC.Common.UI.Components {
 
         public FluentXmlAttribute(string attributeName) : base(attributeName) {}
 
+        public FluentXmlAttribute(string attributeName, string value) : this(attributeName) => WithValue(value);
+
         internal override void Merge(Func<string> valueBuilder) {
             // Merged builders are added like any other value. Null builders are dropped.
             WithValue(valueBuilder);

@@ -475,13 +475,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                     IEnumerable<FluentHtmlElement> renderOptions(IEnumerable<CategoryOption> groupOptions, string groupId, bool isNoSelection, string heading)
                     {
                         int columnCount = allPropsToRender.Count + (optionReordering.IsEnabled ? 1 : 0) + (gridStyle.ShowLineNumbers ? 1 : 0) + (gridStyle.ShowSelectors ? 1 : 0);
-                        FluentHtmlElement body = AsHtmlElement("tbody")
-                            .Having(AsAttribute("data-groupid", groupId))
-                            .Having(AsAttribute("nosel").If(isNoSelection))
-                            .WithContent(AsHtmlElement("tr")
-                                .Having(AsAttribute("class", "xGrpHdr"))
-                                .WithContent(AsHtmlElement("td")
-                                    .Having(AsAttribute("colspan", columnCount.ToString()))
+                        FluentHtmlElement body = "tbody".AsHtmlElement()
+                            .Having("data-groupid".AsAttribute(groupId))
+                            .Having("nosel".AsAttribute().If(isNoSelection))
+                            .WithContent("tr".AsHtmlElement()
+                                .Having("class".AsAttribute("xGrpHdr"))
+                                .WithContent("td".AsHtmlElement()
+                                    .Having("colspan".AsAttribute(columnCount.ToString()))
                                     .WithContent(HttpUtility.HtmlEncode(heading ?? string.Empty)))
                                 .If(!string.IsNullOrEmpty(heading)))
                             .WithAllContent(createOptions(groupOptions, allPropsToRender, gridStyle, props, propStyles, settings, hasUserProps,
@@ -496,7 +496,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                         var bodies = renderOptions(groupOptions, groupId, isNoSelection, heading);
                         foreach (FluentHtmlElement body in bodies)
                         {
-                            body.Having(AsAttribute("fixedcols").If(fixedColsVisible));
+                            body.Having("fixedcols".AsAttribute().If(fixedColsVisible));
                         }
                         return bodies;
                     }
@@ -515,26 +515,26 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                     bool hasHeader = gridStyle.AllowGridHeader &&
                         (gridStyle.ForceShowGridHeader || gridStyle.HasHeaderText || gridStyle.HasTableHeaderStyle(browser));
 
-                    FluentHtmlElement contDiv = AsHtmlElement("div")
-                        .Having(AsAttribute("class", "xHGOuter"))
-                        .Having(AsAttribute("fixed-col-header").If(fixedColHeader))
-                        .Having(InStyle("padding", $"{gridMargin.Top}px {gridMargin.Right}px {gridMargin.Bottom}px {gridMargin.Left}px;")
+                    FluentHtmlElement contDiv = "div".AsHtmlElement()
+                        .Having("class".AsAttribute("xHGOuter"))
+                        .Having("fixed-col-header".AsAttribute().If(fixedColHeader))
+                        .Having("padding".InStyle($"{gridMargin.Top}px {gridMargin.Right}px {gridMargin.Bottom}px {gridMargin.Left}px;")
                             .If(gridMargin.All != 0))
                         .WithContent(
-                            AsHtmlElement("div")
-                                .Having(AsAttribute("class", "xTableHdr"))
+                            "div".AsHtmlElement()
+                                .Having("class".AsAttribute("xTableHdr"))
                                 .Having(Conditional.From(gridStyle.GetTableHeaderStyle).If(gridStyle.HasTableHeaderStyle(browser)))
                                 .WithContent(
-                                    AsHtmlElement("span")
+                                    "span".AsHtmlElement()
                                         .WithContent(gridStyle.HasHeaderText ?
                                             gridStyle.GetHeaderText(_locData) :
                                             _locData.Callback("$catdesc", null))
                                 )
                             .If(hasHeader))
                         .WithContent(
-                            AsHtmlElement("div")
-                                .Having(AsAttribute("class", "xHGLeft"))
-                                .Having(InStyle("height", sectionHeight.ToString()).If(Unit.Empty != sectionHeight))
+                            "div".AsHtmlElement()
+                                .Having("class".AsAttribute("xHGLeft"))
+                                .Having("height".InStyle(sectionHeight.ToString()).If(Unit.Empty != sectionHeight))
                                 .WithContent(createScrollContainer(out FluentHtmlElement scrollContainer))
                     );
                     return (contDiv, scrollContainer);
@@ -546,11 +546,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 /// </summary>
                 private FluentHtmlElement createScrollContainer(out FluentHtmlElement scrollContainer)
                 {
-                    scrollContainer = AsHtmlElement("table")
-                        .Having(AsAttribute("id", "G" + _gridId))
-                        .Having(AsAttribute("class", "xHGTable"));
-                    return AsHtmlElement("div")
-                        .Having(AsAttribute("class", "xHGScroll"))
+                    scrollContainer = "table".AsHtmlElement()
+                        .Having("id".AsAttribute("G" + _gridId))
+                        .Having("class".AsAttribute("xHGTable"));
+                    return "div".AsHtmlElement()
+                        .Having("class".AsAttribute("xHGScroll"))
                         .WithContent(scrollContainer);
                 }
             }

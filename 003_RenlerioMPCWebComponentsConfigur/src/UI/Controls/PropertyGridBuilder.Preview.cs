@@ -6,7 +6,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
     using System.Collections.Generic;
     using System.Web.UI.WebControls;
     using System.Xml.XPath;
-    using ConditionalExtensions = Renlerio.Common.AbstractDataTypes.ConditionalExtensions;
+    using static Renlerio.Common.AbstractDataTypes.ConditionalExtensions;
     using Common;
     using Renlerio.Common.Configuration.Settings;
     using Common.StateManagement;
@@ -58,10 +58,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				for (int c = 0; c < cols; c++)
 				{
 					var td = "td".AsHtmlElement()
-						.Having("vertical-align".InStyle("top").UsingQuoteStyle(QuoteStyle.Apostrophe))
+						.Having("vertical-align".InStyle("top").UsingQuoteStyle(QuoteStyle.SingleQuote))
 						.Having("padding-left".InStyle("5px").If(c > 0))
 						.Having("padding-right".InStyle("5px").If(c < cols - 1));
-					var table = "table".AsHtmlElement().Having("class".AsAttribute("xP").UsingQuoteStyle(QuoteStyle.Apostrophe));
+					var table = "table".AsHtmlElement().Having("class".AsAttribute("xP").UsingQuoteStyle(QuoteStyle.SingleQuote));
 					// Column-first order restarts each column at its own index; row-first order
 					// carries index on from the previous column.
 					if (layoutDirection == OptionDisplayOrientation.VerticalThenHorz)
@@ -89,10 +89,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 							if (mergeRow || labelPos == LabelPositionLocation.Right)
 							{
 								var row = "tr".AsHtmlElement()
-									.Having("id".AsAttribute(p.ClientId + ":$:").UsingQuoteStyle(QuoteStyle.Apostrophe))
-								    .Having("propid".AsAttribute(p.PropId).UsingQuoteStyle(QuoteStyle.Apostrophe).If(helpID && !string.IsNullOrEmpty(p.PropId)))
-								    .Having("m".AsAttribute(this._labelMergedCode).UsingQuoteStyle(QuoteStyle.Apostrophe).If(mergeRow))
-									.Having("m".AsAttribute(this._labelPositionRightCode).UsingQuoteStyle(QuoteStyle.Apostrophe).If(!mergeRow && labelPos == LabelPositionLocation.Right))
+									.Having("id".AsAttribute(p.ClientId + ":$:").UsingQuoteStyle(QuoteStyle.SingleQuote))
+								    .Having("propid".AsAttribute(p.PropId).UsingQuoteStyle(QuoteStyle.SingleQuote).If(helpID && !string.IsNullOrEmpty(p.PropId)))
+								    .Having("m".AsAttribute(this._labelMergedCode).UsingQuoteStyle(QuoteStyle.SingleQuote).If(mergeRow))
+									.Having("m".AsAttribute(this._labelPositionRightCode).UsingQuoteStyle(QuoteStyle.SingleQuote).If(!mergeRow && labelPos == LabelPositionLocation.Right))
 									.WithAllContent(buildCaptionValueElements(p, Grid.PreviewLabelDelimiter, propStyle));
 								table.WithContent(row);
 							}
@@ -104,10 +104,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 								{
 									FluentHtmlElement captionRow = "tr".AsHtmlElement().WithContent(buildCaptionElement(p, Grid.PreviewLabelDelimiter, propStyle));
 									FluentHtmlElement valueRow = "tr".AsHtmlElement()
-										.Having("id".AsAttribute(p.ClientId + ":$:").UsingQuoteStyle(QuoteStyle.Apostrophe))
-										.Having("propid".AsAttribute(p.PropId).UsingQuoteStyle(QuoteStyle.Apostrophe).If(helpID && !string.IsNullOrEmpty(p.PropId)))
-										.Having("m".AsAttribute(this._labelPositionBelowCode).UsingQuoteStyle(QuoteStyle.Apostrophe).If(labelPos == LabelPositionLocation.Below))
-										.Having("m".AsAttribute(this._labelPositionAboveCode).UsingQuoteStyle(QuoteStyle.Apostrophe).If(labelPos == LabelPositionLocation.Above))
+										.Having("id".AsAttribute(p.ClientId + ":$:").UsingQuoteStyle(QuoteStyle.SingleQuote))
+										.Having("propid".AsAttribute(p.PropId).UsingQuoteStyle(QuoteStyle.SingleQuote).If(helpID && !string.IsNullOrEmpty(p.PropId)))
+										.Having("m".AsAttribute(this._labelPositionBelowCode).UsingQuoteStyle(QuoteStyle.SingleQuote).If(labelPos == LabelPositionLocation.Below))
+										.Having("m".AsAttribute(this._labelPositionAboveCode).UsingQuoteStyle(QuoteStyle.SingleQuote).If(labelPos == LabelPositionLocation.Above))
 										.WithContent(buildValueElement(p, propStyle));
 
 									if (labelPos == LabelPositionLocation.Above)
@@ -125,10 +125,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 								else
 								{
 									var row = "tr".AsHtmlElement()
-										.Having("id".AsAttribute(p.ClientId + ":$:").UsingQuoteStyle(QuoteStyle.Apostrophe))
-										.Having("propid".AsAttribute(p.PropId).UsingQuoteStyle(QuoteStyle.Apostrophe).If(helpID && !string.IsNullOrEmpty(p.PropId)))
-										.Having("m".AsAttribute(this._labelMergedCode).UsingQuoteStyle(QuoteStyle.Apostrophe).If(mergeRow))
-										.Having("m".AsAttribute(this._labelPositionRightCode).UsingQuoteStyle(QuoteStyle.Apostrophe).If(!mergeRow && labelPos == LabelPositionLocation.Right))
+										.Having("id".AsAttribute(p.ClientId + ":$:").UsingQuoteStyle(QuoteStyle.SingleQuote))
+										.Having("propid".AsAttribute(p.PropId).UsingQuoteStyle(QuoteStyle.SingleQuote).If(helpID && !string.IsNullOrEmpty(p.PropId)))
+										.Having("m".AsAttribute(this._labelMergedCode).UsingQuoteStyle(QuoteStyle.SingleQuote).If(mergeRow))
+										.Having("m".AsAttribute(this._labelPositionRightCode).UsingQuoteStyle(QuoteStyle.SingleQuote).If(!mergeRow && labelPos == LabelPositionLocation.Right))
 										.WithAllContent(buildCaptionValueElements(p, Grid.PreviewLabelDelimiter, propStyle));
 									table.WithContent(row);
 								}
@@ -198,15 +198,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				var val = prop.GetStaticDisplayValue(this.GetPropertyValue(prop.ClientId));
 
 				var td = "td".AsHtmlElement()
-					.Having("ct".AsAttribute(this._cellId[2]).UsingQuoteStyle(QuoteStyle.Apostrophe))
+					.Having("ct".AsAttribute(this._cellId[2]).UsingQuoteStyle(QuoteStyle.SingleQuote))
 					.Having("req".AsAttribute().If(prop.IsRequired))
-					.Having("colspan".AsAttribute("2").UsingQuoteStyle(QuoteStyle.Apostrophe));
+					.Having("colspan".AsAttribute("2").UsingQuoteStyle(QuoteStyle.SingleQuote));
 				if (labelPos == LabelPositionLocation.Left)
 				{
 					td.WithPureContent(cap);
 
 					var span = "span".AsHtmlElement()
-						.Having("style".AsAttribute(hStyle).UsingQuoteStyle(QuoteStyle.Apostrophe).If(!string.IsNullOrEmpty(hStyle)))
+						.Having("style".AsAttribute(hStyle).UsingQuoteStyle(QuoteStyle.SingleQuote).If(!string.IsNullOrEmpty(hStyle)))
 						.WithPureContent(val);
 					td.WithContent(span);
 				}
@@ -229,7 +229,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				bool includeLabel = propStyle?.IncludeLabel ?? true;
 				string cap = includeLabel ? this.getCaption(prop, labelDelimiter, propStyle) : string.Empty;
 				return "td".AsHtmlElement()
-					.Having("ct".AsAttribute(this._cellId[(int) CellType.Caption]).UsingQuoteStyle(QuoteStyle.Apostrophe))
+					.Having("ct".AsAttribute(this._cellId[(int) CellType.Caption]).UsingQuoteStyle(QuoteStyle.SingleQuote))
 					.Having("req".AsAttribute().If(prop.IsRequired))
 					.Having("b".AsAttribute().If(labelBold))
 					.WithContent(cap);
@@ -239,8 +239,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			{
 				string hStyle = this.getValueCellStyle(prop, propStyle);
 				return "td".AsHtmlElement()
-					.Having("ct".AsAttribute(this._cellId[(int) CellType.Property]).UsingQuoteStyle(QuoteStyle.Apostrophe))
-					.Having("style".AsAttribute(hStyle).UsingQuoteStyle(QuoteStyle.Apostrophe).If(!string.IsNullOrEmpty(hStyle)))
+					.Having("ct".AsAttribute(this._cellId[(int) CellType.Property]).UsingQuoteStyle(QuoteStyle.SingleQuote))
+					.Having("style".AsAttribute(hStyle).UsingQuoteStyle(QuoteStyle.SingleQuote).If(!string.IsNullOrEmpty(hStyle)))
 					.WithPureContent(prop.GetStaticDisplayValue(this.GetPropertyValue(prop.ClientId)));
 			}
 

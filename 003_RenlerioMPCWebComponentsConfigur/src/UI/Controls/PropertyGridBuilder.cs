@@ -525,7 +525,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 : Color.Empty;
             var previewStyle = new FluentHtmlStyleAttribute();
             previewStyle
-                .UsingQuoteStyle(QuoteStyle.Single)
+                .UsingQuoteStyle(QuoteStyle.SingleQuote)
                 .MergeWith(FluentExtensions.InStyle("color", ColorTranslator.ToHtml(previewForeColor)).If(Color.Empty != previewForeColor))
                 .MergeWith(FluentExtensions.InStyle("background-color", ColorTranslator.ToHtml(previewBackColor)).If(Color.Empty != previewBackColor))
                 .MergeWith(FluentExtensions.InStyle("border-bottom", "solid 1px " + ColorTranslator.ToHtml(grid.PreviewBorderColor)).If(forPreviewTitle && Color.Empty != grid.PreviewBorderColor && GridBorderStyle.Default == grid.PreviewGridBorderStyle))
@@ -584,9 +584,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                     // inner xPG table of properties. The visibility flag affects only the outer
                     // table's style.
                     grid = FluentExtensions.AsHtmlElement("table")
-                            .Having(FluentExtensions.AsAttribute("id", "G:$:").UsingQuoteStyle(QuoteStyle.Single))
+                            .Having(FluentExtensions.AsAttribute("id", "G:$:").UsingQuoteStyle(QuoteStyle.SingleQuote))
                             .Having(FluentExtensions.AsAttribute("isPreview"))
-                            .Having(FluentExtensions.AsAttribute("class", "xPGOuter").UsingQuoteStyle(QuoteStyle.Single))
+                            .Having(FluentExtensions.AsAttribute("class", "xPGOuter").UsingQuoteStyle(QuoteStyle.SingleQuote))
                             .Having(getCustomPreviewPropGridStyleFluent(Grid, false, _visible))
                             .WithContent(
                                 FluentExtensions.AsHtmlElement("tr").WithContent(
@@ -598,15 +598,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                 FluentExtensions.AsHtmlElement("tr").WithContent(
                                     FluentExtensions.AsHtmlElement("td").WithContent(
                                         FluentExtensions.AsHtmlElement("table")
-                                            .Having(FluentExtensions.AsAttribute("class", "xPG").UsingQuoteStyle(QuoteStyle.Single))
+                                            .Having(FluentExtensions.AsAttribute("class", "xPG").UsingQuoteStyle(QuoteStyle.SingleQuote))
                                             .WithAllContent(previewProps))));
                 }
                 else
                 {
                     grid = FluentExtensions.AsHtmlElement("table")
-                            .Having(FluentExtensions.AsAttribute("id", "G:$:").UsingQuoteStyle(QuoteStyle.Single))
+                            .Having(FluentExtensions.AsAttribute("id", "G:$:").UsingQuoteStyle(QuoteStyle.SingleQuote))
                             .Having(FluentExtensions.AsAttribute("isPreview"))
-                            .Having(FluentExtensions.AsAttribute("class", "xPG").UsingQuoteStyle(QuoteStyle.Single))
+                            .Having(FluentExtensions.AsAttribute("class", "xPG").UsingQuoteStyle(QuoteStyle.SingleQuote))
                             .Having(getCustomPreviewPropGridStyleFluent(Grid, false, _visible))
                             .WithAllContent(previewProps);
                 }

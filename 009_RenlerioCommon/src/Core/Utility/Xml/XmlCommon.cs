@@ -32,14 +32,14 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> The text of the first node the XPath selects, or the default when there is none. </summary>
-        public static string GetNodeValue(XPathNavigator nav, string xpath, string defaultValue)
+        public static string GetNodeValue(this XPathNavigator nav, string xpath, string defaultValue)
         {
             XPathNavigator node = nav?.SelectSingleNode(xpath);
             return node == null ? defaultValue : node.Value;
         }
 
         /// <summary> The text of the first node the XPath selects, or null when there is none. </summary>
-        public static string GetNodeValue(XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
+        public static string GetNodeValue(this XPathNavigator nav, string xpath) => GetNodeValue(nav, xpath, null);
 
         /// <summary>
         /// The value of the first node the XPath selects, converted to T (in the given culture,
@@ -53,7 +53,7 @@ namespace Renlerio.Core.Utility.Xml
         }
 
         /// <summary> The value of the attribute of the current node, or the default when it is missing. </summary>
-        public static string GetAttributeValue(this XPathNavigator nav, string name, string defaultValue)
+        public static string GetAttributeValue(this XPathNavigator nav, string name, string defaultValue = null)
         {
             XPathNavigator attr = nav?.Clone();
             return attr != null && attr.MoveToAttribute(name, string.Empty) ? attr.Value : defaultValue;
