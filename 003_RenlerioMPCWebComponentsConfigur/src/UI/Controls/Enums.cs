@@ -120,6 +120,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 	}
 
 	/// <summary>
+	/// Font weights a layout may give a label or tab; the names, lower-cased, are written as CSS.
+	/// </summary>
+	public enum FontDisplayStyle
+	{
+		Normal,
+		Bold
+	}
+
+	/// <summary>
 	/// Determines where the border should be located inside a grid and how it should be configured.
 	/// </summary>
 	public enum GridBorderStyle

@@ -1,5 +1,6 @@
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Common;
+using Renlerio.MPC.Common.Configurator;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
 using Renlerio.Core.Utility;
@@ -34,7 +35,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				var opt = engine.CategoryOptionInfo.GetOptionById(optionId);
 				var cat = opt.Category;
 				var objectLinks = cat.EnumObjectLinks().
-					Where(x => ( x.Style != ObjectLinkStyle.NoLink && x.MapType == ObjectLink.ObjectLinkMapType.Off ) || ( x.MapType == ObjectLink.ObjectLinkMapType.OptionId && x.ObjectId.AreEqual(optionId) ) ).ToList();
+					Where(x => ( x.Style != ObjectLinkStyle.Omit && x.MapType == ObjectLink.ObjectLinkMapType.CategoryOptionDefault ) || ( x.MapType == ObjectLink.ObjectLinkMapType.Option && x.ObjectId.AreEqual(optionId) ) ).ToList();
 				if (objectLinks.Count > 0)
 				{
 					//span padding around each link
@@ -44,11 +45,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 					//iterate through the found links
 					foreach (var objectLink in objectLinks)
 					{
-						if (!(objectLink.MapType == ObjectLink.ObjectLinkMapType.Off && objectLinks.Any(x => x.MapType == ObjectLink.ObjectLinkMapType.OptionId && x.LinkId.AreEqual(objectLink.LinkId))))
+						if (!(objectLink.MapType == ObjectLink.ObjectLinkMapType.CategoryOptionDefault && objectLinks.Any(x => x.MapType == ObjectLink.ObjectLinkMapType.Option && x.LinkId.AreEqual(objectLink.LinkId))))
 						{
 							string onClickFuncText = null;
 							string disabledClassText = null;
-							if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.DisableMouseClicks))
+							if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.Disabled))
 							{
 								disabledClassText = " disabled";
 							}
@@ -60,7 +61,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 							{
 								if (!string.IsNullOrEmpty(objectLink.ImageUrl))
 								{
-									if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.IconOnlyTextAfter) || objectLink.StyleOptions.HasFlag(ObjectLinkStyle.IconOnlyNoText))
+									if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.Auto) || objectLink.StyleOptions.HasFlag(ObjectLinkStyle.ImageOnly))
 									{
 										string iconSource = ControlHelper.GetImageUrl(objectLink.ImageUrl, engine.PublishSetGuid.ToString() + "_", null);
 
@@ -69,13 +70,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 								}
 								if (!string.IsNullOrEmpty(objectLink.Text))
 								{
-									if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.IconOnlyTextAfter) || objectLink.StyleOptions.HasFlag(ObjectLinkStyle.TextOnlyNoIcon))
+									if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.Auto) || objectLink.StyleOptions.HasFlag(ObjectLinkStyle.TextOnly))
 									{
 										objText.Append("<span class='xObjectLinkText" + disabledClassText + "' title='" + System.Web.HttpUtility.HtmlEncode(objectLink.ToolTip) + "' " + onClickFuncText + ">" + System.Web.HttpUtility.HtmlEncode(objectLink.Text) + "</span>");
 									}
 
 								}
-								if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.NoButton))
+								if (objectLink.StyleOptions.HasFlag(ObjectLinkStyle.Placeholder))
 								{
 									objText.Append("<span class='xObjectLinkIcon" + disabledClassText + "'></span>");
 								}

@@ -566,7 +566,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 						if (nav.Name == "f")
 						{
-							string pid = GetAttributeValue(nav, "pid", null);
+							string pid = nav.GetAttributeValue("pid", null);
 							// A field whose pid is missing or cannot be consumed falls back to the
 							// next unconsumed property. A stale pid in the layout therefore still
 							// takes a slot instead of leaving a gap.
@@ -636,7 +636,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				{
 					string defaultFlowLayout = "<f/>".Repeat(props.Count);
 					string variableFlowLayout = "<flowLayout><r><c>" + defaultFlowLayout + "</c></r></flowLayout>";
-					navFlowLayout = GetNavigator(variableFlowLayout);
+					navFlowLayout = variableFlowLayout.GetNavigator();
 				}
 
 				StringBuilder flowXml = new StringBuilder();
@@ -706,7 +706,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 					flowXml.Append(m.Value);
 				}
 
-				return GetNavigator(flowXml.ToString());
+				return flowXml.ToString().GetNavigator();
 			}
 			#endregion //Flow Break Xml Rewrites
 

@@ -35,9 +35,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             IDictionary items = HttpContext.Current.Items;
             PropertyGridTemplateCache cache = items[cacheKey] as PropertyGridTemplateCache;
             
-            // A cache is created only on the Options step. On other steps this returns null unless
+            // A cache is created only on the Configure step. On other steps this returns null unless
             // one was already stored for this request.
-            if( cache == null &&  ConfigStep.Options == userState.GetCurrentStep(engine) )
+            if( cache == null &&  ConfigStep.Configure == userState.GetCurrentStep(engine) )
             {
                 cache = new PropertyGridTemplateCache();
                 items[cacheKey] = cache;
