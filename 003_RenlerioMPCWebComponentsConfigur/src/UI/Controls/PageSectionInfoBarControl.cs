@@ -129,7 +129,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 						.Having("data-message-group".AsAttribute(messageGroup.Key))
 						.Having("data-message-state".AsAttribute()
 							.WithValue(() => lastMessageState).UnlessNoValues())
-						.UnlessMissing(ElementCollectionSelection.UnlessNoContent);
+						.UnlessMissing(ElementCollectionSelection.Content);
 
 					foreach ((_, var state, var emitContent) in messageGroup)
 					{
@@ -149,7 +149,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			writer.RenderElement("div".AsHtmlElement()
 				.Having("class".AsAttribute("xIB-group"))
 				.WithAllContent(messageGroups)
-				.UnlessMissing(ElementCollectionSelection.UnlessNoContent)
+				.UnlessMissing(ElementCollectionSelection.Content)
 			);
 
 		}
@@ -248,7 +248,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 				// configuration forwarding
 
-				if (!string.IsNullOrEmpty(settings.ConfigurationForwardState) || ExpSettings.Site.CPQ.ConfigurationForwarding.Policy != ForwardingPolicy.Disabled)
+				if (!string.IsNullOrEmpty(settings.ConfigurationForwardState) || ExpSettings.Site.CPQ.ConfigurationForwarding.Policy != ForwardingPolicy.NoPolicy)
 				{
 					yield return ("forwarding", settings.ConfigurationForwardState,
 						ConfigurationForwardingFeature.GenerateLineItemScreenIndicator(settings.ConfigurationForwardState, int.Parse(option.Id)));
