@@ -132,7 +132,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             /// </summary>
             private IEnumerable<FluentHtmlElement> buildPreviewPropsGrid_template(PropGridPropertySet props)
             {
-                bool shouldEmitPropertyId = ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.PreviewPropertyGrid);
+                bool shouldEmitPropertyId = ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.Property);
 
                 var gridLayoutNav = Grid.Layout.GetNavigator();
                 // The style collection is given its own navigator, so its reading does not move

@@ -239,7 +239,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls {
                 private void renderProperties(List<CategoryOption> optionsToRender, List<string> propsToRender, PropGridPropertySet props, GridPropertyStyleCollection propStyles, GridLayoutPropertyStyle gridStyle, PropGridRenderSettings settings) {
                     var strCache = StringCache.GetStrings(null, null);
                     bool isEditable = settings.CatSection.UIDefn.UserAccess.CanEdit();
-                    bool debugIds = Renlerio.Common.Configuration.Settings.ExpSettings.Site.CPQ.DebugIds.HasFlag(Renlerio.Common.Configuration.Settings.DebugIdInclusion.PropertyIds);
+                    bool debugIds = Renlerio.Common.Configuration.Settings.ExpSettings.Site.CPQ.DebugIds.HasFlag(Renlerio.Common.Configuration.Settings.DebugIdInclusion.Property);
                     for (int y = 0; y < propsToRender.Count; y++) {
                         var pd = propsToRender[y]; props.TryPeek(pd, out var prop); var propStyle = propStyles[_catId, pd]; string cap;
                         // A property whose caption cannot be resolved gets no row at all.

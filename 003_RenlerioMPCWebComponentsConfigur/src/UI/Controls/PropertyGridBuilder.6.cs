@@ -47,7 +47,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                     var hg = new List<FluentHtmlElement>();
                     // When this debug flag is set, every cell gets a propid attribute. Without it,
                     // propid appears only where the column style asks for it.
-                    var isPropIdExist = ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.PropGrid);
+                    var isPropIdExist = ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.Property);
                     foreach (var option in options)
                     {
                         // Only selected real options are registered with the template cache, and

@@ -872,7 +872,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 					// The property id is written when the style asks for it or when the site debug
 					// setting includes flow table properties. It prefers the value's id and
 					// otherwise uses the property's id.
-					if ((propStyle != null && propStyle.EmitPropertyId) || ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.FlowTableProperties))
+					if ((propStyle != null && propStyle.EmitPropertyId) || ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.Property))
 						this._jsw.Write(" propid='" + (value?.PropertyId ?? prop?.PropId) + "'");
 				}
 

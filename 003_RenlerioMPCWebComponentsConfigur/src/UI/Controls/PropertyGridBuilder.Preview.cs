@@ -48,7 +48,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				// properties in 3 columns gives 3 rows, leaving the last slots empty.
 				int rows = (int) Math.Ceiling((decimal) props.PreviewCount/cols);
 
-				bool helpID = Renlerio.Common.Configuration.Settings.ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.IncludeInPropertyGrid);
+				bool helpID = Renlerio.Common.Configuration.Settings.ExpSettings.Site.CPQ.DebugIds.HasFlag(DebugIdInclusion.Property);
 
 				FlowLayoutWriter.FlowPropertyStyleCollection layout = new FlowLayoutWriter.FlowPropertyStyleCollection(Grid.Layout.GetNavigator(), props, CatId);
 				OptionDisplayOrientation layoutDirection = Grid.PreviewOrientation;

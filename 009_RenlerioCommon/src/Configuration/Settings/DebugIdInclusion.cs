@@ -9,9 +9,13 @@ namespace Renlerio.Common.Configuration.Settings
 		PageSection	= 0x0001,
 		Option		= 0x0002,
 		/// <summary>
-		/// All is 0x0003, both flags together. None (0) sets neither.
+		/// Property ids in the property grids (grid, flow table and preview).
 		/// </summary>
-		All			= PageSection | Option,
+		Property	= 0x0004,
+		/// <summary>
+		/// All is 0x0007, every flag together. None (0) sets none.
+		/// </summary>
+		All			= PageSection | Option | Property,
 		Options		= Option,
 		Models		= PageSection,
 		PublishSets	= PageSection,
