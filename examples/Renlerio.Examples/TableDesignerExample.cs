@@ -1,14 +1,17 @@
 using System;
 using System.IO;
 using System.Linq;
-using Renlerio.TableDesigner.Support.Util;
+using Renlerio.Core.Utility;
+using Renlerio.TableDesigner.Support;
+using Renlerio.TableDesigner.Support.Model;
+using Renlerio.TableDesigner.Support.Providers;
 
 namespace Renlerio.Examples
 {
     /// <summary>
-    /// tabledesigner FILE: reads a list's SQL source from the file and prints the columns the list
-    /// would get (007's SqlParser through ScriptDom) with each name's status as a design-table
-    /// column name (NameValidator).
+    /// tabledesigner FILE: reads a list from the file (first line its id, then one column a line as
+    /// Name:DataType, the value column first and the detail columns after it) and prints the DDL of
+    /// its table and view as 007's SqlGenerator builds them for a new list (publish set 7).
     /// </summary>
     public static class TableDesignerExample
     {
@@ -19,14 +22,24 @@ namespace Renlerio.Examples
                 Console.Error.WriteLine("usage: tabledesigner FILE");
                 return 2;
             }
-            var columns = SqlParser.ExtractColumns(File.ReadAllText(args[0])).ToList();
-            if (columns.Count == 0)
+            var lines = File.ReadAllLines(args[0]).Where(l => l.Trim().Length > 0).ToArray();
+            var columnSpecs = lines.Skip(1).Select(l => l.Split(':'))
+                .Select(p => new { Name = p[0].Trim(), DataType = (ConfigDataType)Enum.Parse(typeof(ConfigDataType), p[1].Trim(), true) }).ToList();
+            var list = ConfigList.GetForCreation(null, lines[0].Trim(), ConfigTableSource.None, columnSpecs[0].DataType, columnSpecs[0].Name, ListDependencyBehavior.AutoSelect, null);
+            var columns = list.GetInitialColumnDefs();
+            columns.AddRange(columnSpecs.Skip(1).Select(c => ConfigTableColumnDef.GetForNew(list, c.Name, c.DataType)));
+            try
             {
-                Console.Error.WriteLine("not a SELECT statement: " + string.Join("; ", SqlParser.ParsingErrors.Select(e => e.Message)));
+                columns.ForEach(c => c.Validate(true));
+            }
+            catch (UserNotifyException ex)
+            {
+                Console.Error.WriteLine(ex.Message);
                 return 1;
             }
-            foreach (var column in columns)
-                Console.WriteLine("{0,-20} {1}", column, NameValidator.CheckColumnName(column));
+            string tableName = ConfigTableProviderBase.BuildInternalTableName(list, "0007");
+            Console.WriteLine(SqlGenerator.CreateTable(list.Id, "[dbo]", tableName, true, false, columns));
+            Console.WriteLine(SqlGenerator.CreateView("[dbo]", tableName, ConfigTableProviderBase.BuildInternalTableName(list, "0007", forView: true), columns));
             return 0;
         }
     }
