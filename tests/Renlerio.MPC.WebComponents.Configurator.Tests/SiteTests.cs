@@ -50,6 +50,17 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Contains("TOOLTIP_NONE", res.Content.ReadAsStringAsync().Result);
         }
 
+        [Fact] // W3: Messages.ashx without a configuration session logs that and answers an empty message set
+        public void MessagesHandlerAnswersNoMessagesWithoutAnEngine()
+        {
+            var res = _site.Get(Handlers + "Messages.ashx");
+            Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+            Assert.Equal("application/json", res.Content.Headers.ContentType.MediaType);
+            string body = res.Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"totalMessageCount\":0", body);
+            Assert.Contains("\"groups\":[]", body);
+        }
+
         [Fact] // W4: keep-alive is not configured (no keepAliveUrl), which the handler says
         public void KeepAliveAnswersNotConfigured()
         {

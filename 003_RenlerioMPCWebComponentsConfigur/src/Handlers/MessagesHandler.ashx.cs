@@ -182,40 +182,43 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
         bool IHttpHandler.IsReusable => false;
 
         /// <summary>
-        /// Maps a setting type to the message types it covers; Error covers both Error and Fatal.
+        /// Maps a setting type to the message types it covers; Error covers both Error and the
+        /// deferred (finalization) rule messages, Suggest covers every suggestion type.
         /// Unlisted setting types yield nothing.
         /// </summary>
         private static IEnumerable<UIMessageType> convertMessageType(MessageSettingType settingType)
         {
             switch (settingType)
             {
-                case MessageSettingType.Info:
-                    yield return UIMessageType.Info;
+                case MessageSettingType.General:
+                    yield return UIMessageType.General;
                     break;
-                case MessageSettingType.Promote:
-                    yield return UIMessageType.ListSetToSingle;
+                case MessageSettingType.PropValueAssign:
+                    yield return UIMessageType.SetPropValue;
                     break;
-                case MessageSettingType.ValueSet:
-                    yield return UIMessageType.ValueUpdated;
+                case MessageSettingType.Add:
+                    yield return UIMessageType.Add;
                     break;
-                case MessageSettingType.ListValueAdded:
-                    yield return UIMessageType.ListValueAdded;
+                case MessageSettingType.Delete:
+                    yield return UIMessageType.Delete;
                     break;
-                case MessageSettingType.ListValueRemoved:
-                    yield return UIMessageType.ListValueRemoved;
+                case MessageSettingType.Exclude:
+                    yield return UIMessageType.Exclude;
                     break;
-                case MessageSettingType.Warning:
-                    yield return UIMessageType.Warning;
+                case MessageSettingType.Require:
+                    yield return UIMessageType.Require;
+                    break;
+                case MessageSettingType.Suggest:
+                    yield return UIMessageType.SuggestAdd;
+                    yield return UIMessageType.SuggestRemove;
+                    yield return UIMessageType.SuggestDelete;
                     break;
                 case MessageSettingType.Error:
                     yield return UIMessageType.Error;
-                    yield return UIMessageType.Fatal;
+                    yield return UIMessageType.DeferredRule;
                     break;
-                case MessageSettingType.ExecutionMessage:
-                    yield return UIMessageType.ExecutionMessage;
-                    break;
-                case MessageSettingType.ExecutionLog:
-                    yield return UIMessageType.ExecutionLog;
+                case MessageSettingType.DeadLock:
+                    yield return UIMessageType.Deadlock;
                     break;
 
             }
@@ -229,32 +232,32 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
         {
             switch (type)
             {
-                case UIMessageType.Info:
-                    return MessageSettingType.Info;
-                case UIMessageType.ListSetToMultiple:
-                    return MessageSettingType.Promote;
-                case UIMessageType.ListSetToSingle:
-                    return MessageSettingType.Promote;
-                case UIMessageType.ValueUpdated:
-                    return MessageSettingType.ValueSet;
-                case UIMessageType.ListValueAdded:
-                    return MessageSettingType.ListValueAdded;
-                case UIMessageType.ListValueRemoved:
-                    return MessageSettingType.ListValueRemoved;
-                case UIMessageType.Warning:
-                    return MessageSettingType.Warning;
+                case UIMessageType.General:
+                    return MessageSettingType.General;
+                case UIMessageType.SetPropValue:
+                    return MessageSettingType.PropValueAssign;
+                case UIMessageType.Add:
+                    return MessageSettingType.Add;
+                case UIMessageType.Delete:
+                    return MessageSettingType.Delete;
+                case UIMessageType.Exclude:
+                    return MessageSettingType.Exclude;
+                case UIMessageType.Require:
+                    return MessageSettingType.Require;
+                case UIMessageType.SuggestAdd:
+                case UIMessageType.SuggestRemove:
+                case UIMessageType.SuggestDelete:
+                    return MessageSettingType.Suggest;
                 case UIMessageType.Error:
-                case UIMessageType.Fatal:
+                case UIMessageType.DeferredRule:
                     return MessageSettingType.Error;
-                case UIMessageType.ExecutionLog:
-                    return MessageSettingType.ExecutionLog;
-                case UIMessageType.ExecutionMessage:
+                case UIMessageType.Deadlock:
+                    return MessageSettingType.DeadLock;
+                case UIMessageType.ParseError:
                     return null;
-                case UIMessageType.Showcase:
+                case UIMessageType.AddConflict:
                     return null;
-                case UIMessageType.Uncategorized:
-                    return null;
-                case UIMessageType.Unknown:
+                case UIMessageType.MissingItem:
                     return null;
                 default:
                     throw new InvalidEnumArgumentException(nameof(type), (int) type, typeof(UIMessageType));
@@ -298,8 +301,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 // throw, which the outer catch logs.
                 var messageOrderMap = messageSettings?.Order?.Cast<int>().ToDictionary(x => (UIMessageType) x) ?? new Dictionary<UIMessageType, Int32>();
 
-                // Ensure Fatal message type is first; typically there's only one.
-                messageOrderMap[UIMessageType.Fatal] = 1;
+                // Ensure the deferred (finalization) message type is first; typically there's only one.
+                messageOrderMap[UIMessageType.DeferredRule] = 1;
 
                 // Fill orders for those missing in dialog settings
                 foreach (MessageSettingType messageSettingType in Enum.GetValues(typeof(MessageSettingType)))
@@ -333,7 +336,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 if (!includeAll)
                 {
                     // Keeps only types whose setting is not flagged as priority. Types with no
-                    // setting type are always dropped here, including ExecutionMessage.
+                    // setting type are always dropped here, including ParseError.
                     messages = messages.Where(x =>
                     {
                         // See if this is potentially filterable
@@ -392,13 +395,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     result.Groups.Add(group);
                 }
 
-                // With mixed groups, a non-empty Fatal group is always flagged priority.
+                // With mixed groups, a non-empty deferred-rule group is always flagged priority.
                 if (mixedPriority)
                 {
                     result.HasMixedPriorityGroups = true;
 
                     // Force finalization group to be last
-                    var finalizationGroup = result.Groups.FirstOrDefault(g => g.Type == UIMessageType.Fatal);
+                    var finalizationGroup = result.Groups.FirstOrDefault(g => g.Type == UIMessageType.DeferredRule);
 
                     if (finalizationGroup?.Messages.Count > 0)
                     {

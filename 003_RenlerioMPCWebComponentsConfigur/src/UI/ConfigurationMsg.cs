@@ -11,10 +11,12 @@ using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
 using Renlerio.MPC.Common.UI;
 using Renlerio.MPC.Common.Web;
+using Renlerio.MPC.WebComponents.Configurator.Controls;
 using Renlerio.MPC.WebComponents.Configurator.Handlers;
 
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
+using Renlerio.Common.Web;
 using Renlerio.MPC.Common.Exceptions;
 using Renlerio.Core.Utility;
 
@@ -166,7 +168,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
             {
                 // nothing to show, so render the "no messages" notice instead
                 renderCntAll = MessageHelper.RenderMessages(pnlAllMsgs,
-                    new[] { new UIMessage(UIMessageType.Information, StringCache.GetString("ACTION_MESSAGES_NOMESSAGES", state), null, false, null, null) });
+                    new[] { new UIMessage(UIMessageType.General, StringCache.GetString("ACTION_MESSAGES_NOMESSAGES", state), (UIMessageItem)null, false, null, null) });
             }
 
             // Determine whether to show the error filter:
@@ -209,7 +211,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 catIds.Add(cId);
                 // check for the presence of "merged" category messages to filter against an explicit ID
                 var userCat = fnGetCategory(cId);
-                if (userCat != null && userCat.JoinBehavior != JoinBehavior.Disallow &&
+                if (userCat != null && userCat.JoinBehavior != JoinBehavior.Disabled &&
                     userCat.JoinedMergeCats.Count > 0)
                 {
                     foreach (var mergeCat in userCat.JoinedMergeCats)
@@ -222,7 +224,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
             return
                 DelimitedString.Build(
                     catIds.Distinct(),
-                    ",", NullEmptyTreatment.ConcatenateEach);
+                    ",", NullEmptyTreatment.IncludeDelimiter);
         }
 
         private bool checkHasErrors(CompatEngine eng, string catId, string selId)

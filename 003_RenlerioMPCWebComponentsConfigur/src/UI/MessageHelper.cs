@@ -27,8 +27,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         public const string AllCategories = "0";
 
         /// <summary>
-        /// Maps one configured setting to the message types it covers. OptionPickList covers both
-        /// suggestion types, always Suggest before Suggest2. A setting not listed here yields
+        /// Maps one configured setting to the message types it covers. Suggest covers both
+        /// suggestion types, always SuggestAdd before SuggestRemove. A setting not listed here yields
         /// nothing, so it adds no priority or order entry.
         /// </summary>
         private static IEnumerable<UIMessageType> convertMessageType(MessageSettingType messageSettingType)
@@ -38,30 +38,30 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 case MessageSettingType.Error:
                     yield return UIMessageType.Error;
                     break;
-                case MessageSettingType.AddedOption:
+                case MessageSettingType.Add:
                     yield return UIMessageType.Add;
                     break;
-                case MessageSettingType.DeletedOption:
+                case MessageSettingType.Delete:
                     yield return UIMessageType.Delete;
                     break;
-                case MessageSettingType.ExcludedOption:
+                case MessageSettingType.Exclude:
                     yield return UIMessageType.Exclude;
                     break;
-                case MessageSettingType.SelectionRequired:
+                case MessageSettingType.Require:
                     yield return UIMessageType.Require;
                     break;
-                case MessageSettingType.Default:
-                    yield return UIMessageType.Warning;
+                case MessageSettingType.General:
+                    yield return UIMessageType.General;
                     break;
-                case MessageSettingType.OptionPickList:
-                    yield return UIMessageType.Suggest;
-                    yield return UIMessageType.Suggest2;
+                case MessageSettingType.Suggest:
+                    yield return UIMessageType.SuggestAdd;
+                    yield return UIMessageType.SuggestRemove;
                     break;
-                case MessageSettingType.SetProperty:
-                    yield return UIMessageType.SetProp;
+                case MessageSettingType.PropValueAssign:
+                    yield return UIMessageType.SetPropValue;
                     break;
-                case MessageSettingType.SelectionsDependent:
-                    yield return UIMessageType.DepLock;
+                case MessageSettingType.DeadLock:
+                    yield return UIMessageType.Deadlock;
                     break;
             }
         }
@@ -71,20 +71,18 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         /// </summary>
         internal static IEnumerable<UIMessageType> EnumMessageTypes()
         {
-            yield return UIMessageType.Param;
+            yield return UIMessageType.ParseError;
             yield return UIMessageType.Add;
-            yield return UIMessageType.Qty;
             yield return UIMessageType.Delete;
             yield return UIMessageType.Exclude;
             yield return UIMessageType.Require;
             yield return UIMessageType.Error;
-            yield return UIMessageType.DepLock;
-            yield return UIMessageType.Warning;
-            yield return UIMessageType.Suggest;
-            yield return UIMessageType.Suggest2;
-            yield return UIMessageType.OrderInformationLink;
-            yield return UIMessageType.OrderInformationText;
-            yield return UIMessageType.SetProp;
+            yield return UIMessageType.Deadlock;
+            yield return UIMessageType.General;
+            yield return UIMessageType.SuggestAdd;
+            yield return UIMessageType.SuggestRemove;
+            yield return UIMessageType.DeferredRule;
+            yield return UIMessageType.SetPropValue;
         }
 
         /// <summary>
@@ -109,8 +107,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         }
 
         /// <summary>
-        /// Builds the rank used to sort message groups. Param is always 1 and configured types
-        /// follow from 2. For example, Order = [Error, AddedOption] gives Param 1, Error 2, Add 3,
+        /// Builds the rank used to sort message groups. ParseError is always 1 and configured types
+        /// follow from 2. For example, Order = [Error, Add] gives ParseError 1, Error 2, Add 3,
         /// and everything else from 4. A type listed twice keeps its later number, which leaves a
         /// gap. A rank of -1 marks a type to hide.
         /// </summary>
@@ -119,7 +117,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
             var ret = new Dictionary<UIMessageType, int>();
 
             // default
-            ret.Add(UIMessageType.Param, 1);
+            ret.Add(UIMessageType.ParseError, 1);
             int num = 2;
 
             // setting defined orders
@@ -130,7 +128,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 {
                     foreach (UIMessageType ut in convertMessageType(op))
                     {
-                        // Overwrites rather than adds, so a repeated or Param-mapped setting moves
+                        // Overwrites rather than adds, so a repeated or ParseError-mapped setting moves
                         // that type to its last configured position.
                         ret[ut] = num++;
                     }
@@ -154,21 +152,21 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
             {
                 // Suggestions are held back here so that, unless configured, they rank after every
                 // other type.
-                if (!ret.ContainsKey(ut) && ut != UIMessageType.Suggest && ut != UIMessageType.Suggest2)
+                if (!ret.ContainsKey(ut) && ut != UIMessageType.SuggestAdd && ut != UIMessageType.SuggestRemove)
                 {
                     ret[ut] = num++;
                 }
             }
 
             // ensure suggestions are last
-            if (!ret.ContainsKey(UIMessageType.Suggest))
+            if (!ret.ContainsKey(UIMessageType.SuggestAdd))
             {
-                ret[UIMessageType.Suggest] = num++;
+                ret[UIMessageType.SuggestAdd] = num++;
             }
 
-            if (!ret.ContainsKey(UIMessageType.Suggest2))
+            if (!ret.ContainsKey(UIMessageType.SuggestRemove))
             {
-                ret[UIMessageType.Suggest2] = num++;
+                ret[UIMessageType.SuggestRemove] = num++;
             }
 
             // only messages of given types are to be returned
@@ -295,12 +293,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
             // This looks at all messages passed in, including types filtered out above, so the
             // page flag can be set even when no link message is shown.
             bool isSaveInterruption = messages.Any((m) => 
-                m.Type == UIMessageType.OrderInformationLink
+                m.Type == UIMessageType.DeferredRule
             );
             if (isSaveInterruption)
             {
-                // Emits a page script that sets isSaveInterruption to true whenever an
-                // OrderInformationLink message is present.
+                // Emits a page script that sets isSaveInterruption to true whenever a
+                // DeferredRule message is present.
                 panel.Controls.Add(new LiteralControl(@"<script type=""text/javascript"">isSaveInterruption = true;</script>"));
             }
             return num;
@@ -313,14 +311,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         }
 
         /// <summary>
-        /// Header text for a type's group. Warning and OrderInformationText share a header, and so
-        /// do both suggestion types.
+        /// Header text for a type's group. Both suggestion types share a header.
         /// </summary>
         private static string getMessageTitle(UIMessageType type)
         {
             switch (type)
             {
-                case UIMessageType.Param:
+                case UIMessageType.ParseError:
                     return getString("RUL_HDR_PAR"); // Configuration Message
                 case UIMessageType.Add:
                     return getString("RUL_HDR_ADD"); // Included Options
@@ -332,17 +329,16 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                     return getString("RUL_HDR_REQ"); // Missing Selections
                 case UIMessageType.Error:
                     return getString("RUL_HDR_ERR"); // Invalid Selections
-                case UIMessageType.Warning:
-                case UIMessageType.OrderInformationText:
+                case UIMessageType.General:
                     return getString("RUL_HDR_INF"); // Important Information
-                case UIMessageType.DepLock:
+                case UIMessageType.Deadlock:
                     return getString("RUL_HDR_DLK"); // Depended Selections
-                case UIMessageType.Suggest:
-                case UIMessageType.Suggest2:
+                case UIMessageType.SuggestAdd:
+                case UIMessageType.SuggestRemove:
                     return getString("RUL_HDR_SUG"); // Suggestions
-                case UIMessageType.OrderInformationLink:
+                case UIMessageType.DeferredRule:
                     return getString("RUL_HDR_DEF"); // Default
-                case UIMessageType.SetProp:
+                case UIMessageType.SetPropValue:
                     return getString("RUL_HDR_SET");
                 default:
                     return getString("RUL_HDR_UNK"); // Unknown Message Type
@@ -366,15 +362,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                     return getString("RUL_TXT_REQ");
                 case UIMessageType.Error:
                     return getString("RUL_TXT_ERR");
-                case UIMessageType.Warning:
-                case UIMessageType.OrderInformationText:
+                case UIMessageType.General:
                     return getString("RUL_TXT_INF");
-                case UIMessageType.DepLock:
+                case UIMessageType.Deadlock:
                     return getString("RUL_TXT_DLK");
-                case UIMessageType.Suggest:
-                case UIMessageType.Suggest2:
+                case UIMessageType.SuggestAdd:
+                case UIMessageType.SuggestRemove:
                     return getString("RUL_TXT_SUG");
-                case UIMessageType.OrderInformationLink:
+                case UIMessageType.DeferredRule:
                     return getString("RUL_TXT_DEF");
                 default:
                     return getString("RUL_TXT_UNK");
@@ -417,9 +412,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 // have both set.
                 bool hasOveridingText = message.Text.Length != 0;
                 bool hasItems = message.Items.Any();
-                bool isSuggestion = UIMessageType.Suggest == message.Type
-                    || UIMessageType.Suggest2 == message.Type;
-                bool isSetProp = UIMessageType.SetProp == message.Type;
+                bool isSuggestion = UIMessageType.SuggestAdd == message.Type
+                    || UIMessageType.SuggestRemove == message.Type;
+                bool isSetProp = UIMessageType.SetPropValue == message.Type;
 
                 // Ignore empty messages
                 if (!hasOveridingText && !hasItems)
@@ -507,7 +502,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 // Items with the same text become one line that lists all their target ids.
                 var itemGroups = message.Items
                     .GroupBy((item) => item.Text.ToString())
-                    .Select((g) => new bi<string, IEnumerable<string>>(g.Key, g.Select((x) => x.Target.Id)));
+                    .Select((g) => new { Text = g.Key, IDs = g.Select((x) => x.Target.Id) });
 
                 foreach (var itemGroup in itemGroups)
                 {
@@ -553,12 +548,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                     {
                         string name = this.getDisplayText(item);
                         IRuleTarget target = suggestItem.RuleTarget;
-                        // The checkbox id encodes the action and the target. '+' marks Suggest and
-                        // '-' marks Suggest2; 'O' marks an option and 'C' anything else, followed
-                        // by the client id. For example, a Suggest for an option with client id 12
+                        // The checkbox id encodes the action and the target. '+' marks SuggestAdd and
+                        // '-' marks SuggestRemove; 'O' marks an option and 'C' anything else, followed
+                        // by the client id. For example, a SuggestAdd for an option with client id 12
                         // gives "+O12".
                         string cid = (target is UserOption ? 'O' : 'C') + target.ClientId;
-                        string rtgt = (UIMessageType.Suggest == message.Type ? "+" : "-") + cid;
+                        string rtgt = (UIMessageType.SuggestAdd == message.Type ? "+" : "-") + cid;
                         buffer.AppendFormat(
                             "<li class={0}{1}>",
                             message.TypeAbbr,
@@ -576,10 +571,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                                     rtgt,
                                     name);
                             // For category targets, the localized format string places the label
-                            // at {0}. It uses the add wording for Suggest and the remove wording
+                            // at {0}. It uses the add wording for SuggestAdd and the remove wording
                             // otherwise.
                             buffer.AppendFormat(strings[
-                                    UIMessageType.Suggest == message.Type ?
+                                    UIMessageType.SuggestAdd == message.Type ?
                                         "RUL_CAT_SUG" :
                                         "RUL_CAT_REM"
                                     ],
@@ -637,9 +632,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 buffer.AppendFormat("<span class='xMsgSetHeader'>{0}</span>", setPropItemHeaderText(message, strings));
                 buffer.Append("<ul class=sublist>");
 
-                // Only property-node targets get a checkbox. Other items of a SetProp message are
+                // Only property-node targets get a checkbox. Other items of a SetPropValue message are
                 // not listed.
-                foreach (UIMessageItem item in message.Items.Where(x => x.Target.Type == ConfigObjectType.PropertyNode))
+                foreach (UIMessageItem item in message.Items.Where(x => x.Target.Type == ConfigObjectType.Property))
                 {
                     string name = getDisplayText(item);
                     buffer.AppendFormat("<li class={0}>", message.TypeAbbr);
@@ -661,12 +656,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
             /// <summary>
             /// Picks the header key by item count: 00 for none, 01 for one and 02 for more, with
-            /// the REC keys for Suggest and the UNREC keys otherwise.
+            /// the REC keys for SuggestAdd and the UNREC keys otherwise.
             /// </summary>
             private string getSuggestionItemHeaderText(UIMessage msg, StringCacheEntry strings)
             {
                 int cnt = msg.Items.Count();
-                string suffix = UIMessageType.Suggest == msg.Type
+                string suffix = UIMessageType.SuggestAdd == msg.Type
                     ? (0 == cnt ? "RUL_MSG_REC00" : (1 == cnt ? "RUL_MSG_REC01" : "RUL_MSG_REC02"))
                     : (0 == cnt ? "RUL_MSG_UNREC00" : (1 == cnt ? "RUL_MSG_UNREC01" : "RUL_MSG_UNREC02"));
 
@@ -723,7 +718,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                             from id in ids.Distinct()
                             select id == null ? null : "<span class='xMsgId'>" + ItemTemplateBase.HtmlEncode(id) + "</span>",
                         ", ",
-                        NullEmptyTreatment.CompleteNothing);
+                        NullEmptyTreatment.ExcludeDelimiter);
                 }                        
 
                 // Ids are always encoded. The text is encoded unless the caller passes text it has

@@ -242,7 +242,7 @@ using Renlerio.Core.Utility.Xml;
         /// <param name="name"> The name of the query string parameter. </param>
         /// <param name="defaultValue"> The default value to return if the parameter does not exist. </param>
         /// <returns> The value of the query string parameter. </returns>
-        public static string GetQueryStringValue(this NameValueCollection queryString, string name, string defaultValue)
+        public static string GetQueryStringValue(this NameValueCollection queryString, string name, string defaultValue = null)
         {
             string val = queryString.Get(name);
 
@@ -266,7 +266,7 @@ using Renlerio.Core.Utility.Xml;
         /// <param name="maxValue">The maximum value allowed.</param>
         /// <returns>The value of the query string parameter.</returns>
         public static int GetQueryStringValueInt(
-            NameValueCollection queryString, string name, int defaultValue, int minValue, int maxValue)
+            this NameValueCollection queryString, string name, int defaultValue, int minValue, int maxValue)
         {
             string value = GetQueryStringValue(queryString, name, string.Empty);
             int result;
@@ -348,7 +348,7 @@ using Renlerio.Core.Utility.Xml;
         /// <param name="key"> The Key to find. </param>
         /// <param name="defaultValue"> The default value to return if the Key is not found. </param>
         /// <returns> The value for the requested key. </returns>
-        public static string GetRequestValue(string key, string defaultValue)
+        public static string GetRequestValue(string key, string defaultValue = null)
         {
             try
             {

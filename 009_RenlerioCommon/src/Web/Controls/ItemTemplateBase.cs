@@ -16,7 +16,7 @@ namespace Renlerio.Common.Web.Controls
         /// </summary>
         /// <param name="value">Content which needs encoding.</param>
         /// <returns>HTML encoded content.</returns>
-        protected static string HtmlEncode(string value)
+        public static string HtmlEncode(string value)
         {
             string result = HttpContext.Current.Server.HtmlEncode(value);
             // The whole value is encoded first, and then the tags that RegSafeHtmlTag matches are
