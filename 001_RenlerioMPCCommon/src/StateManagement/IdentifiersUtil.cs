@@ -665,9 +665,20 @@ namespace Renlerio.MPC.Common.StateManagement
 
         #endregion
 
-        public static ModelIdentifier GetModelFromCache(string seriesId, string modelId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null)
+        /// <summary>
+        /// With ignoreException a failed lookup (no database, bad id) gives ModelIdentifier.Unspecified
+        /// instead of throwing; connectInfo is the database to read when exDb is not given.
+        /// </summary>
+        public static ModelIdentifier GetModelFromCache(string seriesId, string modelId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null, bool ignoreException = false, DataConnectionInfo connectInfo = null)
         {
-            return Model.FromCache(seriesId, modelId, skipCacheTimeoutCheck, exDb);
+            try
+            {
+                return Model.FromCache(seriesId, modelId, skipCacheTimeoutCheck, exDb ?? connectInfo);
+            }
+            catch (Exception) when (ignoreException)
+            {
+                return ModelIdentifier.Unspecified;
+            }
         }
 
         public static ModelIdentifier GetModelFromCache(SeriesIdentifier seriesId, string modelId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null, bool noCache = false)
@@ -720,11 +731,22 @@ namespace Renlerio.MPC.Common.StateManagement
             return Series.FromCache(publishSetId, seriesId, skipCacheTimeoutCheck, exDb);
         }
 
-        public static SeriesIdentifier GetSeriesFromCache(this string seriesId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null, bool noCache = false)
+        /// <summary>
+        /// With ignoreException a failed lookup (no database, bad id) gives SeriesIdentifier.Unspecified
+        /// instead of throwing; connectInfo is the database to read when exDb is not given.
+        /// </summary>
+        public static SeriesIdentifier GetSeriesFromCache(this string seriesId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null, bool noCache = false, bool ignoreException = false, DataConnectionInfo connectInfo = null)
         {
             // noCache reloads the series identifiers before the lookup.
             if (noCache) Series.MarkForReset();
-            return Series.FromCache(seriesId, skipCacheTimeoutCheck, exDb);
+            try
+            {
+                return Series.FromCache(seriesId, skipCacheTimeoutCheck, exDb ?? connectInfo);
+            }
+            catch (Exception) when (ignoreException)
+            {
+                return SeriesIdentifier.Unspecified;
+            }
         }
 
         public static SeriesIdentifier GetSeriesFromCache(PublishSetIdentifier pubSet, string seriesId, bool skipCacheTimeoutCheck = false, DataConnectionInfo exDb = null)

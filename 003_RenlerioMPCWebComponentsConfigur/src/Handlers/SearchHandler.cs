@@ -225,7 +225,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
             /// must call this before reading CatDescription.
             /// </summary>
             private IUserCategory initPrimaryCat(IUserCategory cat) {
-                if (cat.JoinBehavior == JoinBehavior.Member && cat.JoinedToCat != null) {
+                if (cat.JoinBehavior == JoinBehavior.Merge && cat.JoinedToCat != null) {
                     this.CatDescription = $"{cat.JoinedToCat.Description} [{cat.Description}]";
                     return cat.JoinedToCat;
                 } else {
@@ -633,11 +633,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                     return;
                 }
 
-                // With a display-state formula, only selections whose VisibleSpecial flag is false
+                // With a display-state formula, only selections whose IsHidden flag is false
                 // for this property are searched. Without one, or when hidden items are allowed,
                 // all selections are used.
                 if (prop.HasPropDisplayStateFormula) {
-                    selections = cat.EnumSelections().Where(x => !(bool)fps.GetPropData(PropData.VisibleSpecial, prop.Row, x.Col));
+                    selections = cat.EnumSelections().Where(x => !(bool)fps.GetPropData(PropData.IsHidden, prop.Row, x.Col));
                 }
             }
 

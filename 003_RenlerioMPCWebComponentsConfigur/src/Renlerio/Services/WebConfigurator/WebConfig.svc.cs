@@ -294,9 +294,9 @@ namespace Renlerio.Services.WebConfigurator
                 // Loads the user state for this ASP.NET session; the result is compared against a
                 // configuration step below.
                 var state = UserState.Get(true);
-                // The flag is true only when the current step is ConfigurationCompleted; any other
+                // The flag is true only when the current step is Configure; any other
                 // step makes the check below throw.
-                bool isConfigurationInProgress = ConfigStep.ConfigurationCompleted == state.GetCurrentStep(null);
+                bool isConfigurationInProgress = ConfigStep.Configure == state.GetCurrentStep(null);
                 
                 if (!isConfigurationInProgress)
                 {
@@ -325,12 +325,12 @@ namespace Renlerio.Services.WebConfigurator
             if (ExpSettings.IsSiteUnderMaintenance)
                 return CreateFailureResult<ExecuteDeferredRulesConfigurationResult>(ConfigurationFailureCode.MaintenanceMode, null);
 
-            Renlerio.MPC.Common.StateManagement.RuleBehavior ruleBehavior = RuleBehavior.None;
+            Renlerio.MPC.Common.StateManagement.RuleBehavior ruleBehavior = RuleBehavior.Default;
             // Only the CalculationRules flag is mapped; other flags in RuleType leave ruleBehavior
-            // at None for their part.
+            // at Default for their part.
             if(parameters.RuleType.HasFlag(ConfigDeferredRuleType.CalculationRules))
             {
-                ruleBehavior |= RuleBehavior.CalculationRules;
+                ruleBehavior |= RuleBehavior.OnSave;
             }
             
             var ceGraph = GetCompatEngineGraph();

@@ -346,7 +346,7 @@ namespace Renlerio.Services.WebConfigurator
             CheckServiceSession(nameof(UpdateConfiguration));
             CheckUserAccess(AccessLevel.Update, null);
             var graph = GetCompatEngineGraph();
-            graph.Postback.ExecuteDeferredRules(graph.CompatEngine, RuleBehavior.CalculationRules, false);
+            graph.Postback.ExecuteDeferredRules(graph.CompatEngine, RuleBehavior.OnSave, false);
             return createSuccessResult<UpdateConfigurationResult>(parameters);
         }
 
