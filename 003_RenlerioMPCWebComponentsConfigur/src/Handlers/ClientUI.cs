@@ -126,7 +126,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                                 graph.UndoHistory.Clear();
 
                                 // reinit the compat engine to be sure we're not in edit-saved mode
-                                graph.ReInitCompatEngine(ReinitializeAction.Configure);
+                                graph.ReInitCompatEngine(ReinitializeAction.GoToConfigure);
                             }
 
                             graph.ConfigurationSelectionScreen = ConfigurationSelectionScreenMode.Reopen;
@@ -285,9 +285,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             var graph = userState.CompatEngineGraph;
             var step = userState.GetCurrentStep(compatEngine);
 
-            // On a UI change outside Configure or Review the graph state is reset, so the step is
+            // On a UI change outside Configure the graph state is reset, so the step is
             // read again afterwards.
-            if (isUiChange && step != ConfigStep.Configure && step != ConfigStep.Review)
+            if (isUiChange && step != ConfigStep.Configure)
             {
                 graph.ResetGraphState();
             }
@@ -355,7 +355,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     var modelChangeBehavior = userState.ConfigContext?.ModelChangeBehavior ?? ModelChangeBehavior.None;
                     // With at most one model there is nothing to switch to, so prompting is turned
                     // off.
-                    if (modelChangeBehavior == ModelChangeBehavior.Prompt || modelChangeBehavior == ModelChangeBehavior.Automatic)
+                    if (modelChangeBehavior == ModelChangeBehavior.Prompt)
                     {
                         var modelCount = graph.Constraints.GetModelCount(graph.CompatEngine.SeriesId);
                         if (modelCount <= 1)
@@ -371,7 +371,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                     // Only the change bits of the behavior are kept; with no settings the result
                     // is null and PromptOnChange is written.
                     var changeBehavior = effectiveDate.Settings?.Behavior & ConfigDateBehavior.ChangeBehaviorMask;
-                    scriptWriter.Writer.Write(string.Format("EXP_ECDCHANGEBEHAVIOR=\"{0}\";", changeBehavior ?? ConfigDateBehavior.PromptOnChange));
+                    scriptWriter.Writer.Write(string.Format("EXP_ECDCHANGEBEHAVIOR=\"{0}\";", changeBehavior ?? ConfigDateBehavior.ChangeBehavior_Prompt));
                 }
 
                 respData.BodyContent = buildDocumentHtml(uiDefn);

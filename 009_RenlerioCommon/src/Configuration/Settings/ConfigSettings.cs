@@ -736,6 +736,8 @@ namespace Renlerio.Common.Configuration.Settings
             public class StatusBarSettings : IConfigSettingsImpl
             {
                 public bool ShowVersion { get; internal set; }
+
+                public bool ShowCurrentTimeZone { get; internal set; }
             }
         }
 

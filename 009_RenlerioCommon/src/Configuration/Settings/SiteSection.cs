@@ -2158,15 +2158,17 @@ namespace Renlerio.Common.Configuration.Settings {
             }
 
             /// <summary>
-            /// Status bar settings. Only the version flag is defined here.
+            /// Status bar settings: the version flag and whether the user's current time zone is shown.
             /// </summary>
             public class StatusBarElement : OverridableElementBase, IConfigSettings<SiteSettings.UserInterfaceSettings.StatusBarSettings> {
 
                 #region Constants
 
                 private const string SETTING_SHOWVERSION = "showVersion";
+                private const string SETTING_SHOWCURRENTTIMEZONE = "showCurrentTimeZone";
 
                 public const bool DefaultShowVersion = true;
+                public const bool DefaultShowCurrentTimeZone = false;
 
                 #endregion Constants
 
@@ -2175,6 +2177,7 @@ namespace Renlerio.Common.Configuration.Settings {
                 public SiteSettings.UserInterfaceSettings.StatusBarSettings CreateSettings(bool factorOverrides) {
                     return new SiteSettings.UserInterfaceSettings.StatusBarSettings {
                         ShowVersion = GetProperty(SETTING_SHOWVERSION, factorOverrides, () => ShowVersion),
+                        ShowCurrentTimeZone = GetProperty(SETTING_SHOWCURRENTTIMEZONE, factorOverrides, () => ShowCurrentTimeZone),
                     };
                 }
 
@@ -2185,6 +2188,10 @@ namespace Renlerio.Common.Configuration.Settings {
                 [ConfigurationProperty(SETTING_SHOWVERSION, DefaultValue = DefaultShowVersion, IsRequired = false)]
                 [SettingsEditorInfo("Show Version", "Determines whether the product build version is displayed in the status bar.")]
                 public bool ShowVersion { get { return (bool)base[SETTING_SHOWVERSION]; } set { base[SETTING_SHOWVERSION] = value; } }
+
+                [ConfigurationProperty(SETTING_SHOWCURRENTTIMEZONE, DefaultValue = DefaultShowCurrentTimeZone, IsRequired = false)]
+                [SettingsEditorInfo("Show Current Time Zone", "Determines whether the user's current time zone is displayed in the status bar.")]
+                public bool ShowCurrentTimeZone { get { return (bool)base[SETTING_SHOWCURRENTTIMEZONE]; } set { base[SETTING_SHOWCURRENTTIMEZONE] = value; } }
 
                 #endregion Properties
 
