@@ -146,8 +146,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
 
 				// The settings script is sent both on a full init and whenever the cached state
-				// has a usage other than Normal.
-				if (requestAction == PickerCacheInitAction.InitAll || (pickerCache.State != null && pickerCache.State.Usage != PickerUsage.Normal))
+				// has a usage other than Picker.
+				if (requestAction == PickerCacheInitAction.FullInitialization || (pickerCache.State != null && pickerCache.State.Usage != PickerUsage.Picker))
 				{
 					// If the window is just open to get setting to display searh box info, we sen very lightweight HTML to get those settings
 					sendPickerDialogWithNoData(res, qs, basePickerType, pickerCache);
@@ -177,7 +177,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 				Log.WriteException(exc, "Unable to display Picker window.");
 
 				// In case of an error, we need to send some HTML back that shows an error to the user AND DISABLES the OK button
-				string disableScript = (basePickerType == Type_ConfigPicker ? string.Format("pickerType = '{0}';", PickerType.Config) : "");
+				string disableScript = (basePickerType == Type_ConfigPicker ? string.Format("pickerType = '{0}';", PickerType.ConfigPicker) : "");
 				// The error HTML also disables the dialog's OK button on the client. A config
 				// picker also gets its picker type set so the client script can recognise it.
 				res.Write(getErrorText(basePickerType) + @"<script type=""text/javascript"">disabled=true;" + disableScript +"</script>");
@@ -240,9 +240,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
 				// ---- Status Bar -----
 				res.StatusBar = getStatusBar(cache, pageIndex);
-				// Only a fresh data load reports a single result, so a dialog reopen (InitRemote)
+				// Only a fresh data load reports a single result, so a dialog reopen (InitializeWithStatePreserved)
 				// does not trigger auto-select again.
-				res.SingleResult = (cache.TotalRecordCount == 1) && (requestAction != PickerCacheInitAction.InitRemote);
+				res.SingleResult = (cache.TotalRecordCount == 1) && (requestAction != PickerCacheInitAction.InitializeWithStatePreserved);
 				res.ShowActiveFilter = state.ShowActiveFilter;
 
 				// ---
@@ -265,7 +265,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 				// ---
 				res.UseLongDescriptionToolTip = state.UseLongDescriptionTooltip;
 
-				if (state.PickerType == PickerType.Variant && state.IncludeCurrentSelection)
+				if (state.PickerType == PickerType.ModelVariant && state.IncludeCurrentSelection)
 				{
 					// Biz array of attribute idents that make up the current selection using replaceable parameters that the calling picker script can use to identify the current picker row like [0], [1], [2], ..etc.
 					res.CurrentSelection = getCurrentSelection(state, res.Columns);
@@ -369,7 +369,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 			// --- 
 
 			// ** Only preform fitler/sort update every time we request page 0 (This MEANS form is reopened) **
-			if (PickerCacheInitAction.InitRemote == requestAction)
+			if (PickerCacheInitAction.InitializeWithStatePreserved == requestAction)
 			{
 				// *** Update filter
 				string[] filter;
@@ -495,7 +495,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 		{
 			return new PickerConfigSettings
 			{
-				Usage = PickerUsage.Normal,
+				Usage = PickerUsage.Picker,
 				PageSize = getRowsPerPage(queryString),
 				ShowActiveFilter = getShowActiveFilter(queryString),
 				PrefetchPageCount = getPrefetchPageCount(queryString, basePickerType),
@@ -921,10 +921,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
 			// If we don't know anything about the cache, we need to gather all data
 			if (WebCommon.GetQueryStringValueBool(queryString, QS_IsInitialLoad, false))
-				return PickerCacheInitAction.InitAll;
+				return PickerCacheInitAction.FullInitialization;
 			// If we only know the cache EXISTS, we can just get the first page of data
 			else
-				return (fnIsExplicitPageRequest() || fnIsPropValueRequest()) ? PickerCacheInitAction.DataOnly : PickerCacheInitAction.InitRemote;
+				return (fnIsExplicitPageRequest() || fnIsPropValueRequest()) ? PickerCacheInitAction.GetExisting : PickerCacheInitAction.InitializeWithStatePreserved;
 		} // ---
 
 		private static string qs(NameValueCollection qs, string key)

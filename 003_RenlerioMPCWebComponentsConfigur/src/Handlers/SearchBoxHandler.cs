@@ -90,11 +90,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 									// A "filter" with an empty value asks for no cache refresh.
 									// The picker is then re-initialised, but UpdateState is
 									// skipped, so no filter or sort from this request is applied.
-									pickerInitAction = string.IsNullOrEmpty(val) ? PickerCacheInitAction.None : PickerCacheInitAction.Always;
+									pickerInitAction = string.IsNullOrEmpty(val) ? PickerCacheInitAction.GetExisting : PickerCacheInitAction.FullInitialization;
 								}
 								else
 								{
-									pickerInitAction = PickerCacheInitAction.Always;
+									pickerInitAction = PickerCacheInitAction.FullInitialization;
 								}
 
 								var cats = new List<UserCategory>();
@@ -117,7 +117,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 									}
 									else
 									{
-										scopes = DelimitedString.Build(cats.Where(cat => !cat.IsRuntimeCategory).Select(cat => cat.ClientId), ",", NullEmptyTreatment.Empty);
+										scopes = DelimitedString.Build(cats.Where(cat => !cat.IsRuntimeCategory).Select(cat => cat.ClientId), ",", NullEmptyTreatment.IsEmpty);
 										enumerator = state.GetPickerCache(pickerInitAction, x => new OptionPickerCache(x));
 									}
 									// If no usable scope is left, the handler ends with an empty
@@ -152,15 +152,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 								// on the same search-box scope reuses the cached state and just
 								// pages through it.
 								if ((-1 == pageIndex) || (null == enumerator.State) || ("filter" == action)
-								    || (enumerator.State.Usage != PickerUsage.SearchBox)
+								    || (enumerator.State.Usage != PickerUsage.CategorySearch)
 								    || (scopes != enumerator.State.PickerParameters.Source)
-								    || (pickerInitAction == PickerCacheInitAction.None)
+								    || (pickerInitAction == PickerCacheInitAction.GetExisting)
 									)
 								{
 									var pickerConfig = new PickerConfigSettings
 									{
 										AllowSettingsOverride = false,
-										Usage = PickerUsage.SearchBox,
+										Usage = PickerUsage.CategorySearch,
 										PageSize = getRowsPerPage(queryString),
 										PrefetchPageCount = 2,
 										IncompatibleOptionBehavior = getIncompatibleOptionBehavior(queryString),
@@ -181,7 +181,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 									}
 								}
 
-								if (pickerInitAction != PickerCacheInitAction.None)
+								if (pickerInitAction != PickerCacheInitAction.GetExisting)
 								{
 									var columnCount = enumerator.Columns.Count;
 									string[] activeFilter;
@@ -605,12 +605,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 		}
 		private static IncompatibleOptionPickerBehavior getIncompatibleOptionBehavior(System.Collections.Specialized.NameValueCollection queryString)
 		{
-			// A missing or unparseable "eo" value falls back to DoNothing.
-			var value = queryString.GetQueryStringValue(QS_ExcludedOptionsBehavior, IncompatibleOptionPickerBehavior.DoNothing.ToString());
+			// A missing or unparseable "eo" value falls back to Default.
+			var value = queryString.GetQueryStringValue(QS_ExcludedOptionsBehavior, IncompatibleOptionPickerBehavior.Default.ToString());
 			IncompatibleOptionPickerBehavior result;
 			if (!Enum.TryParse(value, out result))
 			{
-				result = IncompatibleOptionPickerBehavior.DoNothing;
+				result = IncompatibleOptionPickerBehavior.Default;
 			}
 			
 			return result;
