@@ -1,6 +1,7 @@
 using System;
 using Renlerio.Core.Network;
 using Renlerio.Core.Network.Security;
+using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSCrm;
