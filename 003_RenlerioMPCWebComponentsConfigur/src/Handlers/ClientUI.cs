@@ -41,10 +41,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             // Stays null unless diagnostics are Detailed, so the finally block only logs timing
             // when it was started.
             Stopwatch requestTimer = null;
-            if (systemSettings.Diagnostics.Level == DiagnosticInfoLevel.Detailed)
+            if (systemSettings.Diagnostics.Level == DiagLevel.Debug)
             {
                 requestTimer = Stopwatch.StartNew();
-                DiagOutputChannel.Send(DiagnosticInfoLevel.Detailed, () => "Begin Request: " + DateTime.UtcNow.ToString("O"));
+                DiagOutputChannel.Send(DiagLevel.Debug, () => "Begin Request: " + DateTime.UtcNow.ToString("O"));
             }
 
             try
@@ -236,7 +236,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 if (requestTimer != null)
                 {
                     requestTimer.Stop();
-                    DiagOutputChannel.Send(DiagnosticInfoLevel.Detailed, () =>
+                    DiagOutputChannel.Send(DiagLevel.Debug, () =>
                                                                          "End Request: " + DateTime.UtcNow.ToString("O") +
                                                                          "\r\n" +
                                                                          "Elapsed Time: " +

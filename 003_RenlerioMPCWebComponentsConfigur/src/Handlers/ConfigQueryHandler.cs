@@ -81,7 +81,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
           // Expected failures such as a missing key, engine, selection or configuration are logged
           // at diagnostic level and answered with 204 and no body.
           response.StatusCode = 204;
-          Log.WriteDiagExceptionIf(ExpDiagLevels.Error, ax);
+          Log.WriteDiagExceptionIf(LogLevelEnum.Errors, ax);
         }
         catch (Exception ex)
         {
