@@ -120,7 +120,7 @@ namespace Renlerio.MPC.Common.WebUpload
 	[DebuggerDisplay("{Id}")]
 	public class OptionResponseObject
 	{
-		public OptionResponseObject(string id, IList<string> propValues)
+		public OptionResponseObject(string id, IList<string> propValues = null)
 		{
 			Id = id;
 			PropValues = propValues;

@@ -203,7 +203,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
 			var userState = UserState.Get(createSession: true);
 
-			var cache = userState.GetWebUploaderCache(WebUploaderCacheAction.CreateNew,
+			var cache = userState.GetWebUploaderCache(WebUploaderCacheAction.InitializeRequired,
 				() => new WebUploaderCache()
 			);
 
@@ -248,7 +248,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
 			if (uploadDef == null)
 			{
-				addMessage(UploaderMessageSeverity.Error, UploaderMessageType.General,
+				addMessage(UploaderMessageSeverity.Error, UploaderMessageType.Generic,
 					string.Format(
 						StringCache.GetString("WUP_ERR_NODEF"),
 						_catId));
@@ -322,12 +322,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
 				validator.Error_OptionIdRequiredButMissing += (sender, args) =>
 				{
-					addMessage(UploaderMessageSeverity.Error, UploaderMessageType.General, StringCache.GetString("WUP_ERR_NOIDMAP"));
+					addMessage(UploaderMessageSeverity.Error, UploaderMessageType.Generic, StringCache.GetString("WUP_ERR_NOIDMAP"));
 				};
 
 				validator.Warning_ColumnNotMappedToProperty += (sender, args) =>
 				{
-					addMessage(UploaderMessageSeverity.Warning, UploaderMessageType.General,
+					addMessage(UploaderMessageSeverity.Warning, UploaderMessageType.Generic,
 						string.Format(
 							StringCache.GetString("WUP_WRN_COLNOTMAPPED"),
 							args.SourceColumnName));
@@ -336,7 +336,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 				validator.Warning_DisallowedPropSourceType += (sender, args) =>
 				{
 					var propRespObj = addColumnMessage(
-						UploaderMessageSeverity.Warning, UploaderMessageType.Configuration,
+						UploaderMessageSeverity.Warning, UploaderMessageType.BadTargetProp,
 						string.Format(
 							StringCache.GetString("WUP_WRN_BADSRCTYPE"),
 							args.TargetPropId, args.SourceColumnDef.SourceColumn, args.SourceColumnType),
@@ -353,7 +353,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
 				validator.Warning_PropertyNotFoundInCategory += (sender, args) =>
 				{
-					addMessage(UploaderMessageSeverity.Warning, UploaderMessageType.Configuration,
+					addMessage(UploaderMessageSeverity.Warning, UploaderMessageType.BadTargetProp,
 						string.Format(
 							StringCache.GetString("WUP_WRN_PROPNOTFOUND"),
 							args.TargetPropId, args.SourceColumnName, _catId));
@@ -380,7 +380,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
 				if (bytesRead != fileSize)
 				{
-					addMessage(UploaderMessageSeverity.Warning, UploaderMessageType.FileXfer,
+					addMessage(UploaderMessageSeverity.Warning, UploaderMessageType.Generic,
 						string.Format(
 							StringCache.GetString("WUP_WRN_BADFILESIZE"),
 							fileSize, bytesRead));
@@ -391,7 +391,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 			}
 			catch (Exception exp)
 			{
-				addMessage(UploaderMessageSeverity.Error, UploaderMessageType.Spreadsheet,
+				addMessage(UploaderMessageSeverity.Error, UploaderMessageType.BadSpreadsheet,
 					string.Format(
 						StringCache.GetString("WUP_ERR_CANNOTIMPORT"),
 						exp.Message));
@@ -442,7 +442,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 			}
 			catch (Exception exp)
 			{
-				addMessage(UploaderMessageSeverity.Error, UploaderMessageType.Processing, exp.Message);
+				addMessage(UploaderMessageSeverity.Error, UploaderMessageType.Generic, exp.Message);
 				Log.WriteException(exp, "Unable to process uploaded spreadsheet.");
 			}
 
@@ -474,7 +474,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 					if (fnResolveOption(optionId) == false)
 					{
 						addCellMessage(
-							UploaderMessageSeverity.Warning, UploaderMessageType.Processing,
+							UploaderMessageSeverity.Warning, UploaderMessageType.Generic,
 							string.Format(
 								StringCache.GetString("WUP_WRN_BADOPTSPEC"),
 								optionId),
@@ -488,7 +488,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 					// Default to first option if we are not importing options...
 					optionId = defaultOptionId;
 					addCellMessage(
-						UploaderMessageSeverity.Information, UploaderMessageType.ImportOption,
+						UploaderMessageSeverity.Information, UploaderMessageType.DefaultOptionUsed,
 						StringCache.GetString("WUP_MSG_DEFOPT"),
 						src: null, r: row, c: 0
 					);
