@@ -81,9 +81,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
             var cfg = new CompareConfig();
             // Cart mode compares the engine's initial configuration against the current one. It
-            // applies only while a configuration is in progress at the review-price step.
+            // applies only while a configuration is in progress at the configure step.
             bool isCartMode = userState.CompatEngineGraph.IsConfigurationInProgress
-                && ConfigStep.ReviewPrice == userState.GetCurrentStep();
+                && ConfigStep.Configure == userState.GetCurrentStep();
             if (isCartMode)
             {
                 var currentCompatEngine = userState.CompatEngineGraph.CompatEngine;
@@ -97,7 +97,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 initCfgXml.MoveToRoot();
                 cfg.Process(initCfgXml.OuterXml, currCfgPriceFormat);
 
-                var currCfgXml = XmlCommon.GetNavigator(new Renlerio.MPC.Common.Documents.Configuration(currentCompatEngine).GetLineItemXml(Documents.ConfigurationOptions.DoNotUsePipelineOptions));
+                var currCfgXml = XmlCommon.GetNavigator(new Renlerio.MPC.Common.Documents.Configuration(currentCompatEngine).GetLineItemXml(Documents.ConfigurationOptions.None));
                 currCfgXml.MoveToRoot();
                 cfg.Process(currCfgXml.OuterXml, currCfgPriceFormat);
             }

@@ -313,8 +313,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
          }
 
          Configuration config = new Configuration(engine);
-         string configXml = config.GetXml(ConfigurationOptions.IncludeMSAccessLogic |
-                                          ConfigurationOptions.DoNotRestrictToVisibleCategories);
+         // The export writes every category with content, visible or not; it has no Access-specific part.
+         string configXml = config.GetXml(ConfigurationOptions.None);
 
          return configXml;
       }
