@@ -585,8 +585,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 			{
 				if (stateInfo.UserCategoryOptionInfo != null)
 				{
-					var sysProp = token.PropId.ToLowerInvariant().ToEnumValue<SystemProperty>(SystemProperty.Unspecified, false);
-					return stateInfo.UserCategoryOptionInfo.CompatEngine.Fps.GetSystemProperty(sysProp);
+					// A name that is no system property resolves to nothing.
+					return Enum.TryParse(token.PropId.ToLowerInvariant(), false, out SystemProperty sysProp)
+						? stateInfo.UserCategoryOptionInfo.CompatEngine.Fps.GetSystemProperty(sysProp) : null;
 				}
 				else
 					return null; // Prefilter not resolved
@@ -737,7 +738,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
 							if (refCat != null)
 							{
-								pdpv.Value = ((CalcValue)ps.GetPropValue(refCat.GetPropertyRowIndex(refPropId), PropSheetField.CalcValue)).ToString();
+								pdpv.Value = ps.GetPropData(PropData.CalculatedValue, refCat.GetPropertyRowIndex(refPropId)).ToString();
 								pdpv.IsCalcDefault = false;
 							}
 							else
