@@ -20,12 +20,5 @@ namespace Renlerio.MPC.Common
         MissingItem,
         SetPropValue,
         SuggestDelete,
-        /// <summary>
-        /// A suggest rule's recommendation to add or remove, and a message rule's message, are
-        /// sent as the suggestion and general messages.
-        /// </summary>
-        RecommendAdd = SuggestAdd,
-        RecommendRemove = SuggestRemove,
-        System = General,
     }
 }

@@ -572,7 +572,7 @@ namespace Renlerio.MPC.Common.Rules
             {
                 case RuleType.Message:
                     if (State && ShouldDisplayMessage())
-                        CompatEngine.MessageSet.Add(UIMessageType.System, GetRuleMessage(), ruleId: Id);
+                        CompatEngine.MessageSet.Add(UIMessageType.General, GetRuleMessage(), ruleId: Id);
                     break;
 
                 case RuleType.Set:
@@ -702,7 +702,7 @@ namespace Renlerio.MPC.Common.Rules
 
                     if (shouldDisplayRecommendation)
                     {
-                        var messageType = showRecommendedAdd ? UIMessageType.RecommendAdd : UIMessageType.RecommendRemove;
+                        var messageType = showRecommendedAdd ? UIMessageType.SuggestAdd : UIMessageType.SuggestRemove;
                         IRuleTarget[] recTargets = Type == RuleType.SuggestLink
                             ? GetSuggestedLinkRuleTargets(showRecommendedAdd)
                             : GetSuggestedRuleTargets();
