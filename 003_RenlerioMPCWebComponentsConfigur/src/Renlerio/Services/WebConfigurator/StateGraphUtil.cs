@@ -378,9 +378,9 @@ public static class StateGraphUtil
                     SeqNo = prop.SeqNo,
                     Source = fps.GetPropSource(prop.Row),
                     IsRequired = prop.IsRequired,
-                    IsHidden = fps.HasFlag(prop.Row, (long)Renlerio.MPC.Common.PropSheetFlags.Hidden),
+                    IsHidden = fps.HasFlag(prop.Row, Renlerio.MPC.Common.PropSheetFlag.Hide),
                     IsEditable = prop.IsEditable,
-                    IsNullable = prop.Nullability != Renlerio.MPC.Common.Nullability.Disabled,
+                    IsNullable = prop.Nullability == Renlerio.MPC.Common.StateManagement.PropertyNullability.BlankIsNull,
                     IsStatic = prop.IsStatic
 
                 };
@@ -402,7 +402,7 @@ public static class StateGraphUtil
                 {
                     Id = sel.Id,
                     ClientId = "O" + sel.ClientId,
-                    RecordId = cat.BomInfo.Usage == Renlerio.MPC.Common.StateManagement.CategoryUsage.BOM ? sel.RecordId : null,
+                    RecordId = cat.BomInfo.Usage == Renlerio.MPC.Common.StateManagement.CategoryUsage.LineItem ? sel.RecordId : null,
                     Desc = sel.Description,
                     SeqNo = sel.Option.SeqNo,
                     Props = getSelectionProperties(sel, fps, parameters).ToArray()
@@ -421,7 +421,7 @@ public static class StateGraphUtil
                 {
                     Id = sel.Id,
                     ClientId = "O" + sel.ClientId,
-                    RecordId = cat.BomInfo.Usage == Renlerio.MPC.Common.StateManagement.CategoryUsage.BOM ? sel.RecordId : null,
+                    RecordId = cat.BomInfo.Usage == Renlerio.MPC.Common.StateManagement.CategoryUsage.LineItem ? sel.RecordId : null,
                     Desc = sel.Description,
                     SeqNo = sel.Option.SeqNo,
                     LongDesc = sel.LongDescription,
@@ -501,7 +501,7 @@ public static class StateGraphUtil
 
                 // Min and Max stay unset unless the row has the Range flag and that side is
                 // constrained. An unconstrained bound is never sent as a default value.
-                if (fps.HasFlag(prop.Row, (long)Renlerio.MPC.Common.PropSheetFlags.Range))
+                if (fps.HasFlag(prop.Row, Renlerio.MPC.Common.PropSheetFlag.SrcRange))
                 {
                     Renlerio.Core.Utility.NumericRange<double> range = cat.GetRange(prop, null);
 
@@ -546,11 +546,11 @@ public static class StateGraphUtil
                     FormattedValue = fps.GetPropValueFormatted(prop.Row, COL),
                     IsHidden = fps.IsHidden(prop.Row, COL),
                     IsReadOnly = fps.IsReadOnly(prop.Row, COL),
-                    IsOverridable = fps.HasFlag(prop.Row, (long)Renlerio.MPC.Common.PropSheetFlags.Overridable),
+                    IsOverridable = fps.HasFlag(prop.Row, Renlerio.MPC.Common.PropSheetFlag.Overridable),
                     IsErrorValue = isError
                 };
 
-                if (fps.HasFlag(prop.Row, (long)Renlerio.MPC.Common.PropSheetFlags.Range))
+                if (fps.HasFlag(prop.Row, Renlerio.MPC.Common.PropSheetFlag.SrcRange))
                 {
                     Renlerio.Core.Utility.NumericRange<double> range = cat.GetRange(prop, null);
 
@@ -595,7 +595,7 @@ public static class StateGraphUtil
                     FormattedValue = fps.GetPropValueFormatted(prop.Row, col)
                 };
 
-                if (fps.HasFlag(prop.Row, (long)Renlerio.MPC.Common.PropSheetFlags.Range))
+                if (fps.HasFlag(prop.Row, Renlerio.MPC.Common.PropSheetFlag.SrcRange))
                 {
                     // Passing the selection lets the range depend on this selection; static
                     // properties pass null.
@@ -639,11 +639,11 @@ public static class StateGraphUtil
                     FormattedValue = fps.GetPropValueFormatted(prop.Row, col),
                     IsHidden = fps.IsHidden(prop.Row, col),
                     IsReadOnly = fps.IsReadOnly(prop.Row, col),
-                    IsOverridable = fps.HasFlag(prop.Row, (long)Renlerio.MPC.Common.PropSheetFlags.Overridable),
+                    IsOverridable = fps.HasFlag(prop.Row, Renlerio.MPC.Common.PropSheetFlag.Overridable),
                     IsErrorValue = isError
                 };
 
-                if (fps.HasFlag(prop.Row, (long)Renlerio.MPC.Common.PropSheetFlags.Range))
+                if (fps.HasFlag(prop.Row, Renlerio.MPC.Common.PropSheetFlag.SrcRange))
                 {
                     Renlerio.Core.Utility.NumericRange<double> range = sel.Category.GetRange(prop, sel);
 
@@ -943,7 +943,7 @@ public static class StateGraphUtil
 
     static string getRecordId(Renlerio.MPC.Common.UserCategory cat, IEnumerable<Renlerio.MPC.Common.Picker.PickerColumn> columns)
     {
-        if (cat.BomInfo.Usage == Renlerio.MPC.Common.StateManagement.CategoryUsage.BOM)
+        if (cat.BomInfo.Usage == Renlerio.MPC.Common.StateManagement.CategoryUsage.LineItem)
         {
             // Within BOM usage, a RecordIdCol of 0, MATERIAL or RULE gives an empty string, while
             // other usages give null. Any other value indexes the columns directly, and ElementAt
