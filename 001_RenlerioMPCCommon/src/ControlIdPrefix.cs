@@ -22,5 +22,10 @@ namespace Renlerio.MPC.Common
         Model = 'M',
         Category = 'C',
         Property = 'P',
+
+        /// <summary>   Combo-box option selectors (long description, values, step); they show no property grid. </summary>
+        idcboOptLong = 'D',
+        idcboValues = 'V',
+        idcboStep = 'T',
     }
 }

@@ -241,7 +241,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 this.PopupJavascript = sec.AllowAddOptionLink || pss.ShowActionMenu ? ps.GetJavascript(sec.ClientId, clientIds, secDefn.IsRuntimeCategory, LocalizationData) : null;
                 Pin = sec.Pin;
                 InitialPinState = sec.InitialPinState;
-                CurrentPinState = InitialPinState == InitialPinState.Locked ? PinState.Locked : PinState.Unlocked;
+                CurrentPinState = InitialPinState == InitialPinState.Collapsed ? PinState.Pinned : PinState.Unpinned;
                 DisplayOrientation = pss.OptionDisplayOrientation;
                 ConfigTab = sec.ConfigTab;
 
@@ -251,8 +251,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 this._modelName = secDefn.UIDefn.ModelMetadata.Description;
 
                 this._hasWebUploadDefinition = sec.HasWebUploadDefinition;
-                // Search-box selection applies only to single-select, choose-one sections.
-                this._allowSearchBoxSelection = sec.IsMultiSelect == false && SelectMode == CategorySelectMode.ChooseOnlyOne;
+                // Search-box selection applies only to single-select popup sections.
+                this._allowSearchBoxSelection = sec.IsMultiSelect == false && SelectMode == CategorySelectMode.Popup;
 
                 this._reorderingFeatureBond = new OptionReorderingFeatureBond(sec.Category, sec.UserAccess);
                 
@@ -265,7 +265,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 IsInErrorState = sec.Error;
                 IsSuppressed = sec.Hidden
                     || (!IsForPopOutWindow && sec.IsSuppressedInMainWinByPopOut)
-                    || (sec.JoinBehavior == JoinBehavior.Sticky);
+                    || (sec.JoinBehavior == JoinBehavior.Merge);
                 IsHeaderSuppressed = sec.HideHeading
                     || (!IsForPopOutWindow && sec.IsSuppressedInMainWinByPopOut);
                 IsHidden = !IsInErrorState && !IsSuppressed &&
@@ -277,10 +277,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                 else
                 {
-                    // A choose-one section without options starts ghosted; a search box then
+                    // A popup section without options starts ghosted; a search box then
                     // replaces the empty prompt.
-                    IsGhosted = sec.HasOptions == false && SelectMode == CategorySelectMode.ChooseOnlyOne;
-                    if (SelectMode == CategorySelectMode.ChooseOnlyOne && !secDefn.IsMultiSelect)
+                    IsGhosted = sec.HasOptions == false && SelectMode == CategorySelectMode.Popup;
+                    if (SelectMode == CategorySelectMode.Popup && !secDefn.IsMultiSelect)
                     {
                         if (this.UseSearchBoxSelection) { IsGhosted = false; }
                         if (IsGhosted) { CreateGhostedOptionRegion(ps.EmptyPopupPromptText, ps.EmptyPopupHeight); }

@@ -124,10 +124,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             }
             if (null != os && os.Visible && Option.SelectorVisible)
             {
-                // A single-select section in Select mode with search box selection replaces the
+                // A single-select section in Popup mode with search box selection replaces the
                 // radio with a search box. Users who cannot edit see only an emphasized
                 // description instead.
-                if (!IsMultiSelect && CategorySelectMode.Select == sec.SelectMode && UseSearchBox)
+                if (!IsMultiSelect && CategorySelectMode.Popup == sec.SelectMode && UseSearchBox)
                 {
                     if (!this._userAccess.CanEdit())
                     {

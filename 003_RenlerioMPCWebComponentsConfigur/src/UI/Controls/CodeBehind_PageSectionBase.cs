@@ -246,9 +246,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             this.optionRegion.ColumnWidth = pss.ColumnWidth;
             optionRegion.OptionDisplayOrientation = pss.OptionDisplayOrientation;
 
-            // Checkboxes are used for multi-select, for any non-Single select mode, and for
+            // Checkboxes are used for multi-select, for any non-Classic select mode, and for
             // sections that have joined merge categories.
-            bool useCheckboxes = secDefn.IsMultiSelect || CategorySelectMode.Single != secDefn.SelectMode || (cps?.JoinedMergeCats.Count > 0);
+            bool useCheckboxes = secDefn.IsMultiSelect || CategorySelectMode.Classic != secDefn.SelectMode || (cps?.JoinedMergeCats.Count > 0);
             string ctlGroupName = secDefn.Id;
 
             // Search-box mode ignores grouping. With no options, a single "_NOSEL" placeholder
@@ -436,7 +436,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
             // The popup option is only shown for single-select sections, and only when the popup
             // settings ask for it at this position.
-            if (CategorySelectMode.Single == SelectMode && null != ps && ps.ShowOptionAtPosition(WebPopupOptionPosition.Beginning))
+            if (CategorySelectMode.Classic == SelectMode && null != ps && ps.ShowOptionAtPosition(WebPopupOptionPosition.Beginning))
             {
                 currCol = 0;
                 cols[currCol].Controls.Add(new PopupOption(ps, SectionId, locData));
@@ -519,7 +519,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 // Stays null if LoadControl throws, so the type checks after the catch block skip
                 // the fallback control.
                 CodeBehind_OptionRootBase controlRoot = null;   // For proper error reporting - we loaded it so we're responsible for capturing errors
-                // None-options use the "_None" template and get the OtherControlType prefix
+                // None-options use the "_None" template and get the NoneOption prefix
                 // instead of OptionControlPrefix.
                 string thisTemplateName = opt.IsNoneOption
                     ? thisUnspecTemplateName
@@ -531,7 +531,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
                     controlRoot.SetOptionData(opt,
                         UserAccess,
-                        opt.IsNoneOption ? ControlIdPrefix.OtherControlType : OptionControlPrefix,
+                        opt.IsNoneOption ? ControlIdPrefix.NoneOption : OptionControlPrefix,
                         isMultiSelect,
                         optionGroupName,
                         locData,
@@ -563,7 +563,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             }
 
             // Add pull-down
-            if (CategorySelectMode.Single == SelectMode && null != ps && ps.ShowOptionAtPosition(WebPopupOptionPosition.End))
+            if (CategorySelectMode.Classic == SelectMode && null != ps && ps.ShowOptionAtPosition(WebPopupOptionPosition.End))
             {
                 // The trailing popup option takes the next column slot, as an option would.
                 if (++currCol == optionRegion.ColumnCount)

@@ -38,7 +38,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             }
             if (tbs == null) { tbs = new ToolbarSettings(); }
 
-            SelectMode = CategorySelectMode.SelectOnClick;
+            SelectMode = CategorySelectMode.Classic;
             // True only for series and model sections whose user access allows editing; every
             // other section type is never publish-required.
             PublishRequired = isSectionEditable(secDefn);
@@ -49,7 +49,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             // Defaults to joining separately; only a category section overrides the join behavior
             // and display state.
             _ssb = new StartSectionBlock() { PageSectionSettings = pss, CategoriesOnly = categoriesOnly, LayoutType = LayoutType,
-                TokenReplacementCallback = ChildControlTokenReplacement, RegionId = debugId, JoinBehavior = JoinBehavior.JoinSeparately };
+                TokenReplacementCallback = ChildControlTokenReplacement, RegionId = debugId, JoinBehavior = JoinBehavior.None };
             if (CategoryUIDefn != null)
             {
                 _ssb.JoinBehavior = CategoryUIDefn.JoinBehavior;
@@ -58,13 +58,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 // defaults to.
                 switch (CategoryUIDefn.DisplayState)
                 {
-                    case ClientDisplayState.DisabledLocked:
+                    case ClientDisplayState.CategoryLocked:
                         _ssb.LockedState = SectionLockedState.Full;
                         break;
-                    case ClientDisplayState.DisabledUnlocked:
+                    case ClientDisplayState.CategoryOptionLocked:
                         _ssb.LockedState = SectionLockedState.Options;
                         break;
-                    case ClientDisplayState.HiddenDefault:
+                    case ClientDisplayState.CategoryPropertyLocked:
                         _ssb.LockedState = SectionLockedState.Properties;
                         break;
                 }

@@ -141,7 +141,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 			// action area
 
-			bool emitActionArea = emitCreateNewButton || emitSearchBox || emitHelpButton || emitOverflowMenu || emitInlineAction || cat.PopOut == PopOutOption.PopOutAndMerge;
+			bool emitActionArea = emitCreateNewButton || emitSearchBox || emitHelpButton || emitOverflowMenu || emitInlineAction || cat.PopOut == PopOutOption.Allow;
 
 			// render action button area if required
 
@@ -168,7 +168,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				}
 
 				//pinning buttons logic
-				if (cat.Pin == PinOption.PinSelectedAndUnselected && !cat.IsForPopOutWindow)
+				if (cat.Pin == PinOption.Allow && !cat.IsForPopOutWindow)
 				{
 					if (cat.CurrentPinState == PinState.Unpinned)
 					{
@@ -182,7 +182,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 				// popout/dock button
 
-				if (cat.PopOut == PopOutOption.PopOutAndMerge && cat.Pin != PinOption.Pinned)
+				if (cat.PopOut == PopOutOption.Allow && cat.Pin != PinOption.Always)
 				{
 					if (cat.IsForPopOutWindow)
 					{

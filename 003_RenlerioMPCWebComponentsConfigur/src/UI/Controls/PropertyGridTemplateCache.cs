@@ -296,11 +296,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         {
             // Each option is written as ['cat','opt',state]. The state is the Locked value or
             // undefined, and a joined category adds the client id of the category it joins.
-            _selectedOptions.Add(option.Category.JoinBehavior != JoinBehavior.JoinedToCategory
+            _selectedOptions.Add(option.Category.JoinBehavior != JoinBehavior.Merge
                                      ? "['" + option.CategoryClientId + "','" + option.ClientId + "'," +
-                                       (option.LockedProps ? ((int) SelectionState.Locked).ToString() : "undefined") + "]"
+                                       (option.LockedProps ? ((int) ClientDisplayState.Locked).ToString() : "undefined") + "]"
                                      : "['" + option.CategoryClientId + "','" + option.ClientId + "'," +
-                                       (option.LockedProps ? ((int) SelectionState.Locked).ToString() : "undefined") + ",'" +
+                                       (option.LockedProps ? ((int) ClientDisplayState.Locked).ToString() : "undefined") + ",'" +
                                        option.Category.JoinedToCat.ClientId + "']");
         }
 

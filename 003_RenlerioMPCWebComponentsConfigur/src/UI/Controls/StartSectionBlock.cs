@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
+using Renlerio.MPC.Common;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.StateManagement;
 
@@ -75,7 +76,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
             // PopOut and Pin values are appended by enum name; the current state is written only
             // when it has a value.
-            if (PopOut != PopOutOption.NotConfigured)
+            if (PopOut != PopOutOption.Disallow)
             {
                 renderAttributes.Append(" popOut=");
                 renderAttributes.Append(PopOut);
@@ -88,7 +89,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 }
             }
 
-            if (Pin != PinOption.NotConfigured)
+            if (Pin != PinOption.Disallow)
             {
                 renderAttributes.Append(" pin=");
                 renderAttributes.Append(Pin);
@@ -163,7 +164,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 if (IsGhosted)
                 {
                     Renlerio.Common.Configuration.Settings.SiteSettings.UserInterfaceSettings uiSettings = ExpSettings.Site.UserInterface;
-                    if (uiSettings.EmptyPopupCategoryDisplayMode == EmptyPopupCategoryDisplayMode.GreyOut
+                    if (uiSettings.EmptyPopupCategoryDisplayMode == EmptyPopupCategoryDisplayMode.Ghost
                         || IsForPopOutWindow)
                         styles.Append("filter:alpha(opacity=100);opacity:1;");
                     else if (EmptyPopupCategoryDisplayMode.Hide == uiSettings.EmptyPopupCategoryDisplayMode)
@@ -181,7 +182,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             string renderExpandCollapsed = (CategoriesOnly && !isPseudoSection) || (settings == null || IsGhosted || settings.ExpandCollapseState == CategoryExpandCollapseState.Expanded) ? null : " collapsed";
             // Join is appended to the collapse string, so a joined section still gets joinprev
             // when it is not collapsed.
-            if (JoinBehavior == JoinBehavior.Join)
+            if (JoinBehavior == JoinBehavior.Append)
                 renderExpandCollapsed = $"{renderExpandCollapsed} joinprev={(int)JoinBehavior}";
             string renderRegion = string.IsNullOrEmpty(RegionId) ? string.Empty : "rgnid=" + RegionId;
             // The style attribute is written only when some style was built, which keeps an empty
