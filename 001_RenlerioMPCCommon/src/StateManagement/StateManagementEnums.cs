@@ -301,14 +301,12 @@ namespace Renlerio.MPC.Common.StateManagement
     public enum PinState
     {
         Pinned = 0,
-        Collapsed = Pinned, // pinned to the bar, shown collapsed
         Unpinned = 1
     }
 
     public enum PopOutOption
     {
         Disallow = 0,
-        Never = Disallow,
         Allow = 1,
         Always = 2
     }

@@ -335,7 +335,7 @@ namespace Renlerio.MPC.Common.UI
 							var tabCategories = usingCatSet
 								.Where(c => c.JoinBehavior == JoinBehavior.Standard
 								            && ((StringExt.AreEqual(c.ConfigTab.Id, uiDefn.CurrentTabId) && c.InitialPinState == InitialPinState.Collapsed && c.InitialPopOutState != InitialPopOutState.AutoShow)
-                                            || (uiDefn.IsInitialLoad && (c.InitialPinState != InitialPinState.Collapsed || (c.PopOut != PopOutOption.Never && InitialPopOutState.Never != c.InitialPopOutState)))) 
+                                            || (uiDefn.IsInitialLoad && (c.InitialPinState != InitialPinState.Collapsed || (c.PopOut != PopOutOption.Disallow && InitialPopOutState.Never != c.InitialPopOutState)))) 
                                 )
 								.ToList();
 
@@ -385,7 +385,7 @@ namespace Renlerio.MPC.Common.UI
 						{
 							// A category whose client id is in the pinned list starts collapsed;
 							// with no list every category starts unpinned.
-							initialPinState = pinnedCatIds.Any(x => StringExt.AreEqual(x, cat.ClientId)) ? PinState.Collapsed : PinState.Unpinned;
+							initialPinState = pinnedCatIds.Any(x => StringExt.AreEqual(x, cat.ClientId)) ? PinState.Pinned : PinState.Unpinned;
 						}
 
 						// Merge categories get no section of their own here.
