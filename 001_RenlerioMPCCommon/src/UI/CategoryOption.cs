@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Renlerio.Common.Configuration;
 using Settings = Renlerio.Common.Configuration.Settings;
+using Renlerio.Core.Utility;
 using Renlerio.Core.Utility.Collections;
 
 namespace Renlerio.MPC.Common.UI
@@ -90,6 +91,14 @@ namespace Renlerio.MPC.Common.UI
         public IEnumerable<OptionProp> EnumProps()
         {
             return _props;
+        }
+
+        /// <summary>
+        /// The option's property of the given id (ignoring case), or null when the option has none.
+        /// </summary>
+        public OptionProp ResolvePropertyValue(string propertyId)
+        {
+            return _props.Find(p => p.PropertyId.IsEqualTo(propertyId));
         }
 
         public override string ClientJS()

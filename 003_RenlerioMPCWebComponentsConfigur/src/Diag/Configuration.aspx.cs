@@ -180,9 +180,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
         private static String getLineItemXml(Common.CompatEngine compatEngine)
         {
             var config = new Common.Documents.Configuration(compatEngine);
-            // Only line items marked visible by ConfigurationOptions.Visible are included. Both
-            // the configuration dump and the BOM dump start from this XML.
-            return config.GetLineItemXml(Common.Documents.ConfigurationOptions.Visible);
+            // Every line item is written; hidden properties carry hide='1'. Both the configuration
+            // dump and the BOM dump start from this XML.
+            return config.GetLineItemXml(Common.Documents.ConfigurationOptions.None);
         }
 
         #endregion getLineItemXml()

@@ -32,6 +32,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 		private string _showSelectors;
 
+		private string _showPreviews;
+
 		private string _isBanded;
 
 		private string _customCssClass;
@@ -650,6 +652,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 								break;
 							}
 
+						case "ShowPreviews":
+							{
+								gridLayoutPropertyStyle._showPreviews = item.Second;
+								break;
+							}
+
 						case "IsBanded":
 							{
 								gridLayoutPropertyStyle._isBanded = item.Second;
@@ -861,6 +869,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				_showPropertyHeaders = Merge(generic._showPropertyHeaders, specific._showPropertyHeaders),
 				_showProperties = Merge(generic._showProperties, specific._showProperties),
 				_showSelectors = Merge(generic._showSelectors, specific._showSelectors),
+				_showPreviews = Merge(generic._showPreviews, specific._showPreviews),
 				_isBanded = Merge(generic._isBanded, specific._isBanded),
 				_customCssClass = Merge(generic._customCssClass, specific._customCssClass),
 				_optionsAcross = Merge(generic._optionsAcross, specific._optionsAcross),
@@ -1040,6 +1049,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 				case "ShowSelectors":
 					return _showSelectors;
+
+				case "ShowPreviews":
+					return _showPreviews;
 
 				case "IsBanded":
 					return _isBanded;
@@ -2000,6 +2012,18 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			get
 			{
 				return _showSelectors != "False";
+			}
+		}
+
+		#endregion properties
+
+		#region ShowPreviews
+
+		public bool ShowPreviews
+		{
+			get
+			{
+				return _showPreviews == "True";
 			}
 		}
 

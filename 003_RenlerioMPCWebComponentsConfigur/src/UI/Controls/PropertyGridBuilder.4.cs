@@ -66,11 +66,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                             126 :
                             (ushort)catSection.OptionIdPrefix)).ToString() + option.ClientId;
 
-                        // Multi-select sections, the Multiple select mode and sections with joined
+                        // Multi-select sections, the Popup select mode and sections with joined
                         // merge categories all render checkboxes; any one of them is enough to
                         // drop the radio grouping.
                         bool asCheckbox = catSection.IsMultiSelect ||
-                            CategorySelectMode.Multiple == catSection.SelectMode ||
+                            CategorySelectMode.Popup == catSection.SelectMode ||
                             catSection.JoinedMergeCats.Count > 0;
                         // Radio buttons share the section id as their name so the browser keeps
                         // one selection per section; checkboxes get no name.
@@ -447,8 +447,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                             // "$PreviewDetails" wins over "$PreviewText"; options with neither get
                             // null.
                             string[] previewTexts = opts
-                                .Select(o => o.ResolvePropertyValue("$PreviewDetails")?.Data?.ToString()
-                                    ?? o.ResolvePropertyValue("$PreviewText")?.Data?.ToString())
+                                .Select(o => o.ResolvePropertyValue("$PreviewDetails")?.Value?.ToString()
+                                    ?? o.ResolvePropertyValue("$PreviewText")?.Value?.ToString())
                                 .ToArray();
 
                             // Preview calls are written only if at least one option has text, and
@@ -457,9 +457,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                             {
                                 for (int i = 0; i < opts.Length; i++)
                                 {
-                                    var optId = opts[i].OptionId;
+                                    var optId = opts[i].Id;
                                     // The id must match the selector id from renderSelector; with
-                                    // a null OptionId the prefix becomes '\0'. The text is
+                                    // a null Id the prefix becomes '\0'. The text is
                                     // JavaScript-encoded since it sits in a quoted literal.
                                     _jsw.Write(@"rvw('{0}{1}','{2}');", optId != null ? (char)(ushort)settings.CatSection.OptionIdPrefix : '\0', opts[i].ClientId, HttpUtility.JavaScriptStringEncode(previewTexts[i] ?? ""));
                                 }

@@ -43,7 +43,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                     // A section that allows several selections, or that has merged categories
                     // joined to it, renders checkboxes. Otherwise it renders radio buttons grouped
                     // by the section id, so choosing one option clears the others in the browser.
-                    var checkVisibleScalarCheckbox = secDefn.IsMultiSelect || CategorySelectMode.Multiple == secDefn.SelectMode || secDefn.JoinedMergeCats.Count > 0;
+                    var checkVisibleScalarCheckbox = secDefn.IsMultiSelect || CategorySelectMode.Popup == secDefn.SelectMode || secDefn.JoinedMergeCats.Count > 0;
                     var hg = new List<FluentHtmlElement>();
                     // When this debug flag is set, every cell gets a propid attribute. Without it,
                     // propid appears only where the column style asks for it.
@@ -118,7 +118,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                         // The row tooltip is cached per category, so every row of the same
                         // category reuses one encoded tooltip string.
                         String tooltipText;
-                        if (TooltipHelper.TryCache(() => "tgho" + option.Category.ClientId, gridStyle.Tooltip, CustomTooltipSupport.ExcludingLocationAndProductName, CustomTooltipEncoding.HtmlAndJavascriptEncoding, out tooltipText))
+                        if (TooltipHelper.TryCache(() => "tgho" + option.Category.ClientId, gridStyle.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out tooltipText))
                         {
                             hg.Last().Having(FluentExtensions.AsAttribute("onmousemove", "tip.show(event, \"" + tooltipText + "\");"))
                                 .Having(FluentExtensions.AsAttribute("onmouseout", "tip.hide();"));
@@ -193,7 +193,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                         String tt2;
                                         // The cache key includes tt. Columns that leave tt unset
                                         // share one key per section.
-                                        if (TooltipHelper.TryCache(() => "tgh" + tt + settings.CatSection.ClientId, style.Tooltip, CustomTooltipSupport.ExcludingLocationAndProductName, CustomTooltipEncoding.HtmlAndJavascriptEncoding, out tt2))
+                                        if (TooltipHelper.TryCache(() => "tgh" + tt + settings.CatSection.ClientId, style.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out tt2))
                                         {
                                             cell.Having(FluentExtensions.AsAttribute("onmousemove", "tip.show(event, \"" + tt2 + "\");"))
                                                 .Having(FluentExtensions.AsAttribute("onmouseout", "tip.hide();"));
@@ -262,7 +262,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                                                 .If(isPropIdExist || style.EmitPropertyId))
                                                             .Having(FluentExtensions.AsAttribute("data-propertyclientid", prop.ClientId))
                                                             .Having(FluentExtensions.AsAttribute("data-propertyid", propId))
-                                                            .Having(FluentExtensions.AsAttribute("class", prop.ControlType == Renlerio.MPC.Common.ControlType.Label ? "xStatic" : "xCtl") + (ptr.IsFixed ? " fixed" : String.Empty))
+                                                            .Having(FluentExtensions.AsAttribute("class", prop.ControlType == ControlType.Label ? "xStatic" : "xCtl") + (ptr.IsFixed ? " fixed" : String.Empty))
                                                             .Having(Conditional.From<FluentHtmlStyleAttribute>(() => style.GetCellStyle(prop.ControlType, false)).If(style.HasCellStyle(prop.ControlType)))
                                                             .Having(FluentExtensions.AsAttribute("tabindex", "0"))
                                                             .Having(FluentExtensions.AsAttribute("onfocusin", "expEnterCell(this);"))
@@ -278,7 +278,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                                             .Having(FluentExtensions.AsAttribute("pv").WithValue(() => HttpUtility.HtmlEncode(prop.GetStaticDisplayValue(pgv, true, pgv.RenderContext, true)))
                                                                 .If(pgv != null && pgv.IsPreviewable && pgv.Value != null)));
                                             String tt3;
-                                            if (TooltipHelper.TryCache(() => "tgh" + settings.CatSection.ClientId + prop.ClientId, style.Tooltip, CustomTooltipSupport.ExcludingLocationAndProductName, CustomTooltipEncoding.HtmlAndJavascriptEncoding, out tt3))
+                                            if (TooltipHelper.TryCache(() => "tgh" + settings.CatSection.ClientId + prop.ClientId, style.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out tt3))
                                             {
                                                 cell.Having(FluentExtensions.AsAttribute("onmousemove", "tip.show(event, \"" + tt3 + "\");"))
                                                     .Having(FluentExtensions.AsAttribute("onmouseout", "tip.hide();"));

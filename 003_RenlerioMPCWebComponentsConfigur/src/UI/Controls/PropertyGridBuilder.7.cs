@@ -889,7 +889,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 				// The tooltip key combines the category client id and the row id, so rows with the
 				// same id in different categories keep separate tips.
-				if (TooltipHelper.TryCache(() => "tf" + this._catClientId + cid, this._style.Tooltip, CustomTooltipSupport.ToolTipAndStatus, CustomTooltipEncoding.Html, out string tipNid))
+				if (TooltipHelper.TryCache(() => "tf" + this._catClientId + cid, this._style.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out string tipNid))
 				{
 					this._jsw.Write(" onmousemove='tip.show(event, ");
 					this._jsw.WriteQuotedText(tipNid);
@@ -943,8 +943,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				if (wrapInCell)
 					this.beginCell(CellType.Property, merged: false, value: value);
 
-				this._pb.RenderControl(this._jsw, null, this._style, null, !wrapInCell, value, spacernext: false,
-					 pgType: Common.Configurator.PropGridType.Flow, renderContext: value?.RenderContext);
+				this._pb.RenderControl(this._jsw, null, this._style, null, !wrapInCell, value,
+					 gridLayout: PropGridType.Flow, renderContext: value?.RenderContext);
 
 				if (wrapInCell)
 					this.endCell();

@@ -242,7 +242,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                         // to re-format value from DB - if it's not already formatted
                         //      it's a boolean - being stored as "Yes"/"No"/etc.
                         bool chkIsAlreadyFormatted = masterProp.DataType == PropertyDataType.Boolean && masterProp.HasFormat
-                            && masterProp.InternalFormat.Category == NamedBooleanFormat.YesNo.ToString();
+                            && masterProp.InternalFormat.Category == NamedBooleanFormat.Custom.ToString();
                         // A Boolean property whose format category is the named Yes/No format is
                         // stored already formatted, so it skips ApplyFormat and also keeps isHtml
                         // false, which means it gets HTML-encoded below.
