@@ -214,7 +214,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls {
                         }
                         // The tooltip is cached under one key per grid, so every option header
                         // shares it.
-                        if (TooltipHelper.TryCache(() => "tgvo" + _gridId, gridStyle.Tooltip, CustomTooltipSupport.None, CustomTooltipEncoding.Base64, out var tooltip)) {
+                        if (TooltipHelper.TryCache(() => "tgvo" + _gridId, gridStyle.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out var tooltip)) {
                             _jsw.Write($" onmousemove='tip.show(event, \"{tooltip}\");' onmouseout='tip.hide();'");
                         }
                         if (!gridStyle.ShowSelectors) { _jsw.Write(" noSel"); }
@@ -280,7 +280,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls {
                                     if (option.Disabled) { _jsw.Write(" excl"); if (option.HideIncompat) { _jsw.Write($" hideincompat"); } }
                                     // The tooltip is cached per grid and per field letter, not per
                                     // option.
-                                    if (TooltipHelper.TryCache(() => "tgv" + tooltipKeyToken + _gridId, propStyle.Tooltip, CustomTooltipSupport.None, CustomTooltipEncoding.Base64, out var propTooltip)) {
+                                    if (TooltipHelper.TryCache(() => "tgv" + tooltipKeyToken + _gridId, propStyle.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out var propTooltip)) {
                                         _jsw.Write($" onmousemove='tip.show(event, \"{propTooltip}\");' onmouseout='tip.hide();'");
                                     }
                                     _jsw.Write(">");
@@ -327,7 +327,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls {
                                     }
                                     // The tooltip key includes the property client ID, so each
                                     // property row caches its own tooltip.
-                                    if (TooltipHelper.TryCache(() => "tgv" + _gridId + prop.ClientId, propStyle.Tooltip, CustomTooltipSupport.None, CustomTooltipEncoding.Base64, out var popTooltip)) {
+                                    if (TooltipHelper.TryCache(() => "tgv" + _gridId + prop.ClientId, propStyle.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out var popTooltip)) {
                                         _jsw.Write($" onmousemove='tip.show(event, \"{popTooltip}\");' onmouseout='tip.hide();'");
                                     }
                                     _jsw.Write(">");
