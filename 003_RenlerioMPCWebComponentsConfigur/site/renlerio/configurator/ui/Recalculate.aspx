@@ -6,7 +6,12 @@
 </head>
 <body>
   <form id="form1" runat="server">
-    <asp:Literal ID="recalcContent" runat="server" />
+    <renlerio:CustomSurface ID="exp" runat="server">
+      <ToolBar runat="server" />
+      <Content runat="server">
+        <asp:Literal ID="recalcContent" runat="server" />
+      </Content>
+    </renlerio:CustomSurface>
     <asp:PlaceHolder ID="serverGenScripts" runat="server" />
   </form>
 </body>

@@ -301,7 +301,9 @@ namespace Renlerio.Services.WebConfigurator
         {
             var parameters = new Ex.NetSuite.NetSuiteConnectParameters
             {
-                AuthCredentials = Core.Network.NetworkHelper.BuildAuthCredentials(connectInfo.AuthUserName, connectInfo.AuthPassword),
+                AuthCredentials = String.IsNullOrEmpty(connectInfo.OAuthToken)
+                    ? Core.Network.NetworkHelper.BuildAuthCredentials(connectInfo.AuthUserName, connectInfo.AuthPassword)
+                    : new Core.Network.Security.AuthTokenCredential(connectInfo.OAuthToken),
                 EntityType = string.IsNullOrWhiteSpace(configHeader.Type) ? Ex.NetSuite.NsConfigurableType.Unknown : (Ex.NetSuite.NsConfigurableType)Enum.Parse(typeof(Ex.NetSuite.NsConfigurableType), configHeader.Type, true),
                 EntityId = String.IsNullOrWhiteSpace(configHeader.Id) ? null : configHeader.Id
             };

@@ -68,6 +68,9 @@ namespace Renlerio.Services.WebConfigurator.Contracts
     [DataContract(Namespace = ContractNamespace.Value)]
     public class NetSuiteClientConnectInfo : ClientConnectInfo
     {
+        /// <summary>When given, used instead of the user name and password.</summary>
+        [DataMember]
+        public string OAuthToken { get; set; }
     }
 
     [DataContract(Namespace = ContractNamespace.Value)]
