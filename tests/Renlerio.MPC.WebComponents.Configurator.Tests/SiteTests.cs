@@ -76,6 +76,16 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Equal(HttpStatusCode.OK, res.StatusCode);
             Assert.Equal("Success:  not running.", res.Content.ReadAsStringAsync().Result);
         }
+
+        [Fact] // W7: Recalculate.ashx answers a line id that is no number with an Exception-status JSON object
+        public void RecalculateRejectsANonNumericLineId()
+        {
+            var res = _site.Get(Handlers + "Recalculate.ashx?lineItemId=abc");
+            Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+            Assert.Equal("application/json", res.Content.Headers.ContentType.MediaType);
+            Assert.Equal("{\"ExceptionMsg\":\"The line item id 'abc' is not valid.\",\"LineId\":0,\"MissingOptions\":null,\"Status\":\"Exception\"}",
+                res.Content.ReadAsStringAsync().Result);
+        }
     }
 
     /// <summary>W5: with OAuth sign-in configured, a configurator request without a session token goes to the STS.</summary>
