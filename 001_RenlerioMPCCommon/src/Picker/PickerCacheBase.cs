@@ -66,7 +66,7 @@ namespace Renlerio.MPC.Common.Picker
             }
         }
 
-        public abstract bool Init(string source, PickerConfigSettings settings, IDictionary<String, String> args);
+        public abstract bool Init(string source, PickerConfigSettings settings, IDictionary<String, String> args = null);
         public abstract void UpdateState(String[] activeFilters, String quickFilter, PickerSort[] newSort, bool exactMatch, bool forceRequery);
         public abstract int MaxKnownPageIndex { get; }
         public abstract PickerClientRow[] GetRowsForClient(int pageIndex);

@@ -27,7 +27,9 @@ namespace Renlerio.MPC.Common.Rules
         /// </summary>
         Normal = 7,      // Category has Q state
         Hidden = 8,      // Category has H state
-        ReadOnly = 9     // Category has < state
+        ReadOnly = 9,    // Category has < state
+        Evaluating = 10, // Operator or parenthesis, no state of its own
+        Modified = 11    // Property changed since the last update
     }
 
     /// <summary>

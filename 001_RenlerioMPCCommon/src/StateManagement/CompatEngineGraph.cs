@@ -688,6 +688,17 @@ namespace Renlerio.MPC.Common.StateManagement
       }
 
       /// <summary>
+      ///   Creates a child configuration for the specified selection. Unless <paramref name="retainSelections"/>
+      ///   is set, the hierarchy is recalculated toward the parents at once, which may change their selections;
+      ///   with it set, the parents keep their selections until their next recalculation.
+      /// </summary>
+      public Boolean TryAutoCreateChildConfig(ConfigurableSelection csel, out ChildConfigAutoCreateResult result,
+         Boolean retainSelections = false)
+      {
+         return TryAutoCreateChildConfig(csel, null, !retainSelections, out result);
+      }
+
+      /// <summary>
       ///   Creates and initializes a child configuration for the specified selection based on its
       ///   configuration attributes.
       /// </summary>

@@ -111,8 +111,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             public BPBoolParser.IParseToken ToParseToken()
             {
                 // A premise token counts as true for the parser only when its state is Selected or
-                // Included.
-                return new RulePremiseParseToken(id, state == RuleTokenState.Selected || state == RuleTokenState.Included) 
+                // True.
+                return new RulePremiseParseToken(id, state == RuleTokenState.Selected || state == RuleTokenState.True) 
                 { 
                     IsInvalid = isInvalid 
                 };
@@ -437,14 +437,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 case RuleType.Exclude:
                     label = strings[@"DIAG_RULES_CONCL_EXCL"];
                     break;
-                case RuleType.Suggest:
-                case RuleType.Suggest2:
+                case RuleType.SuggestAdd:
+                case RuleType.SuggestLink:
                     label = strings[@"DIAG_RULES_CONCL_SUG"];
                     break;
                 case RuleType.SuggestRemove:
                     label = strings[@"DIAG_RULES_CONCL_SUGREM"];
                     break;
-                case RuleType.Default:
+                case RuleType.Definition:
                     label = $"{rule.Id} {strings[@"DIAG_RULES_CONCL_DEF"]}";
                     break;
                 case RuleType.Error:
@@ -482,11 +482,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
             var matches = getRegRulePremiseMatches(ruleText);
 
-            // Default-rule conclusions are always handled as a single target token, even when the
+            // Definition-rule conclusions are always handled as a single target token, even when the
             // text would tokenize, so that they resolve to the rule itself.
-            if (matches.Count <= 0 || (rule.Type == RuleType.Default && rule.Conclusion == ruleText))
+            if (matches.Count <= 0 || (rule.Type == RuleType.Definition && rule.Conclusion == ruleText))
             {
-                if (rule.Type == RuleType.Default)
+                if (rule.Type == RuleType.Definition)
                 {
                     var target = rule.GetRuleTarget(ruleText);
                     var tokenState = UserRule.GetRuleTokenStateForTarget(target);
@@ -494,7 +494,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                         ? new RuleToken(ruleText, currentIndentLvl)
                         {
                             description = ruleText,
-                            state = RuleTokenState.NotAvailable,
+                            state = RuleTokenState.NotInConfig,
                             isInvalid = true
                         }
                         : new RuleToken(ruleText, currentIndentLvl)
@@ -502,7 +502,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                             description = target.Description ?? ruleText,
                             state = tokenState,
                             clientId = target.ClientId,
-                            isInvalid = tokenState == RuleTokenState.NotAvailable
+                            isInvalid = tokenState == RuleTokenState.NotInConfig
                         };
 
                     setDefRuleParts(sectionType, rule, engine, ruleText, ruleText, currentIndentLvl, ref rulePart);
@@ -569,7 +569,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                             ? new RuleToken(token, currentIndentLvl)
                             {
                                 description = tokenId,
-                                state = RuleTokenState.NotAvailable,
+                                state = RuleTokenState.NotInConfig,
                                 isInvalid = true
                             }
                             : new RuleToken(token, currentIndentLvl)
@@ -577,7 +577,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                                 description = target.Description ?? tokenId,
                                 state = tokenState,
                                 clientId = target.ClientId,
-                                isInvalid = tokenState == RuleTokenState.NotAvailable
+                                isInvalid = tokenState == RuleTokenState.NotInConfig
                             };
 
                         // add "NOT" when applicable
@@ -610,7 +610,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                                     getFormulaText(engine.Model, formula.Id);
                                 rulePart.type = "Formula";
                                 rulePart.state = tkSt;
-                                rulePart.isInvalid = tkSt == RuleTokenState.NotAvailable;
+                                rulePart.isInvalid = tkSt == RuleTokenState.NotInConfig;
                                 rulePart.tokens = getFormulaTokens(formula, rulePart.formulaText, engine, currentIndentLvl);
                                 break;
 
@@ -627,7 +627,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
                             default:
                                 rulePart.type = "Literal";
-                                rulePart.state = RuleTokenState.NotAvailable;
+                                rulePart.state = RuleTokenState.NotInConfig;
                                 break;
                         }
                     }
@@ -704,7 +704,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 // token id without its prefix.
                 rulePartRule = rule.EnumRuleComponents().OfType<UserRule>().FirstOrDefault(r => r.Conclusion.IsEqualTo(tokenId));
             }
-            else if (rule.Type == RuleType.Default && rule.Conclusion.IsEqualTo(token))
+            else if (rule.Type == RuleType.Definition && rule.Conclusion.IsEqualTo(token))
             {
                 rulePartRule = rule;
             }
@@ -727,7 +727,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 rulePart.id = rulePartRule.Id;
                 rulePart.ruleText = rulePartRule.Premise;
                 rulePart.state = tokenState;
-                rulePart.isInvalid = tokenState == RuleTokenState.NotAvailable;
+                rulePart.isInvalid = tokenState == RuleTokenState.NotInConfig;
                 rulePart.indentLvl = currentIndentLvl;
                 // Sub-tokens are built from the definition's own premise, one level deeper. A rule
                 // that refers to itself gets no sub-tokens, which stops recursion on it. A cycle
@@ -771,11 +771,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 // categories.
                 if (catId.IsEqualTo("MPC"))
                 {
-                    var sysProp = propId.ToLowerInvariant().ToEnumValue(SystemProperty.INVALID);
+                    var isSysProp = Enum.TryParse(propId.ToLowerInvariant(), out SystemProperty sysProp);
 
                     // totalprice is accepted even if it fails to map to the enum, in which case
-                    // GetSystemProperty receives INVALID.
-                    if (sysProp != SystemProperty.INVALID || propId.IsEqualTo(@"totalprice"))
+                    // GetSystemProperty receives totalprice, the enum's zero value.
+                    if (isSysProp || propId.IsEqualTo(@"totalprice"))
                     {
                         var propVal = coi.PropSheet.GetSystemProperty(sysProp);
 
@@ -784,7 +784,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                             description = propertyDisplay,
                             type = TokenType.Property,
                             propValue = propVal,
-                            state = RuleTokenState.Visible,
+                            state = RuleTokenState.Normal,
                             formulaText = formulaText
                         });
                     }
@@ -798,7 +798,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                                 description = propertyDisplay,
                                 type = TokenType.Property,
                                 propValue = data.value,
-                                state = RuleTokenState.Visible
+                                state = RuleTokenState.Normal
                             });
                         }
                     }
@@ -850,22 +850,22 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
         private static RuleTokenState getOptionState(UserOption opt)
         {
-            // SelCount is tested for 0 and then for greater than 0, so the Hidden and Visible
+            // SelCount is tested for 0 and then for greater than 0, so the Hidden and Normal
             // branches are reached only for a negative SelCount.
             return opt.Excluded ? RuleTokenState.Excluded :
-                opt.SelCount == 0 ? RuleTokenState.Unselected :
+                opt.SelCount == 0 ? RuleTokenState.NotSelected :
                 opt.SelCount > 0 ? RuleTokenState.Selected :
-                opt.Category.HideOptions ? RuleTokenState.Hidden : RuleTokenState.Visible;
+                opt.Category.HideOptions ? RuleTokenState.Hidden : RuleTokenState.Normal;
         }
 
         private static RuleTokenState getPropertyState(IUserCategoryOptionInfo coi, UserProperty prop)
         {
             // Checks run in priority order: pending change, then hidden, then read-only.
-            return prop is null ? RuleTokenState.NotAvailable :
-                coi.PropSheet.GetPropData(PropData.SourceChangePending, prop.Row) ? RuleTokenState.Modified :
+            return prop is null ? RuleTokenState.NotInConfig :
+                coi.PropSheet.GetModifiedRowsForCategory(coi.GetCategoryById(prop.CatId)).Contains((prop.Row, PropSheet.ColVal)) ? RuleTokenState.Modified :
                 coi.PropSheet.IsHidden(prop.Row) ? RuleTokenState.Hidden :
                 coi.PropSheet.IsReadOnly(prop.Row) ? RuleTokenState.ReadOnly :
-                RuleTokenState.Visible;
+                RuleTokenState.Normal;
         }
 
         #endregion
@@ -1075,11 +1075,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
         private static string getAutoFixDisplay(AutoFixBehavior afb)
         {
-            // Example: Select and Generate flags together produce "LE".
+            // Example: Live and Edit flags together produce "LE".
             return
-                (afb.HasFlag(AutoFixBehavior.Select) ? @"L" : string.Empty) +
-                (afb.HasFlag(AutoFixBehavior.Exclude) ? @"C" : string.Empty) +
-                (afb.HasFlag(AutoFixBehavior.Generate) ? @"E" : string.Empty);
+                (afb.HasFlag(AutoFixBehavior.Live) ? @"L" : string.Empty) +
+                (afb.HasFlag(AutoFixBehavior.Create) ? @"C" : string.Empty) +
+                (afb.HasFlag(AutoFixBehavior.Edit) ? @"E" : string.Empty);
         }
 
         private static object getPropertyInspectResult(CompatEngine engine, string tokenId, string tokenType)

@@ -164,7 +164,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 										PageSize = getRowsPerPage(queryString),
 										PrefetchPageCount = 2,
 										IncompatibleOptionBehavior = getIncompatibleOptionBehavior(queryString),
-										ActiveFilterMatchBehavior = MatchBehavior.StartsWith,
+										ActiveFilterMatchBehavior = MatchBehavior.Or,
 										SearchConstraint = constraint
 									};
 									pickerConfig.SetExplicitColumns(columns);
@@ -731,7 +731,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 				response.Expires = -1;
 
 				var noCacheValue = context.Request.QueryString["clearCache"];
-				// Images are cleared only when clearCache is exactly "1". The response body is
+				// The upload cache is cleared only when clearCache is exactly "1". The response body is
 				// always empty.
 				if ("1" == noCacheValue)
 				{
@@ -739,7 +739,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 					// If no user state is returned, there is nothing to clear.
 					if (null != state)
 					{
-						state.CleanupVolatileObjects(UserState.VolatileStateObject.Images);
+						state.CleanupVolatileObjects(UserState.VolatileStateObject.WebUploaderCache);
 				}
 				}
 

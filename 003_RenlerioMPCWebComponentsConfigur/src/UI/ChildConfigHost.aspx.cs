@@ -90,20 +90,20 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 				// start our own child config
 				var configBehavior = childSelection.ChildConfigBehavior;
 				// determine if automatic create can be chosen in THEORY
-				if (configBehavior.HasFlag(ChildConfigBehavior.AutomaticCreateAllowed) &&
+				if (configBehavior.HasFlag(ChildConfigBehavior.AutoCreateOnSelect) &&
 					// always check if manual starts are disabled or not allowed
-					!(configBehavior.HasFlag(ChildConfigBehavior.ManualStartAllowed)) &&
+					!(configBehavior.HasFlag(ChildConfigBehavior.AllowUserCreate)) &&
 					// lastly ensure that our restraints match the requirements
-					graph.CalcChildConfigConstraints(childSelection).IsOneSeriesOneModel())
+					graph.CalcChildConfigConstraints(childSelection).TryGetOnlySeriesModel(out _, out _))
 				{
 					// do an automatic create
 					if (!graph.TryAutoCreateChildConfig(childSelection, retainSelections: true, result: out var result))
 					{
-						// Only the other-parents failure reuses code 002, the depth code; every
-						// other auto-create failure maps to 001.
+						// Only the depth failure maps to code 002; every other auto-create
+						// failure maps to 001.
 						switch (result)
 						{
-							case ChildConfigAutoCreateResult.CannotChildConfigOtherParents:
+							case ChildConfigAutoCreateResult.ExcessiveDepth:
 							{
 								badRequest("002");
 								break;
@@ -119,7 +119,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 						return;
 					}
 				}
-				else if (!childSelection.ChildConfigBehavior.HasFlag(ChildConfigBehavior.ManualStartAllowed))
+				else if (!childSelection.ChildConfigBehavior.HasFlag(ChildConfigBehavior.AllowUserCreate))
 				{
 					// can't do manual, but looking at what's enabled, we can't do automatic
 					//   because the child config options are too wide
