@@ -68,6 +68,22 @@ namespace Renlerio.MPC.Common
 			}
 		}
 
+		/// <summary>
+		/// The best match, as importing runtime options takes it: the category's runtime list when
+		/// the engine has it cached, else the columns the category's option set holds. Null for a
+		/// category that is not a runtime category.
+		/// </summary>
+		public static RuntimeCategoryAutoMapProps GetRuntimeCategoryAutoMapProps(IUserCategoryOptionInfo info, UserCategory cat)
+		{
+			if (!cat.IsRuntimeCategory)
+				return null;
+
+			RuntimeListCacheItemBase src = info.CompatEngine.Fps.GetCachedDynamicQueryResult<RuntimeListCacheItem>(cat.RuntimeOptions.CacheKey, cat);
+			return (src != null && RuntimeListCacheItem.Missing != src)
+				? new RuntimeCategoryAutoMapProps(src, cat.RuntimeMappings)
+				: new RuntimeCategoryAutoMapProps(cat.RuntimeOptions.CacheItem?.CopyColumns() ?? new RuntimeListColumnDefn[0], cat.RuntimeMappings);
+		}
+
 		public int IndexDescription { get; }
 
 		public int IndexLongDescription { get; }

@@ -793,6 +793,95 @@ namespace Renlerio.MPC.Common
 			// four base-36 digits.
 			return MathUtil.ToBase36(_master.FirstOptionIndex,4);
 		}
+
+		/// <summary>
+		/// True when the category has more options than were loaded (options loaded in part), so
+		/// its options are sent a page at a time.
+		/// </summary>
+		public bool SelectionCountIsOverLimit => _master.LoadedOptionCount < _master.TotalOptionCount;
+
+		/// <summary>
+		/// The category's row total: the values of its runtime list for a runtime category,
+		/// otherwise all of its options, loaded or not.
+		/// </summary>
+		public int GetRowCount() => IsRuntimeCategory ? (GetRuntimeOptionCacheItem()?.Count ?? 0) : _master.TotalOptionCount;
+
+		/// <summary>
+		/// Picker rows for the values of the runtime list the category takes its options from, in
+		/// list order, with the list's columns (column 0 is the sales code); none for a category
+		/// that is not a runtime category. The auto-mapped long description is the row's tooltip.
+		/// </summary>
+		public IEnumerable<PickerClientRow> EnumListPickerCaches(RuntimeCategoryAutoMapProps autoMaps)
+		{
+			RuntimeListCacheItemBase cacheItem = IsRuntimeCategory ? GetRuntimeOptionCacheItem() : null;
+			if (cacheItem == null)
+				yield break;
+
+			RuntimeListColumnDefn[] columns = cacheItem.CopyColumns() ?? new RuntimeListColumnDefn[0];
+			UserOption option = GetOptionByClientId(GetRuntimeOptionClientId());
+			foreach (string value in cacheItem.EnumValues())
+			{
+				string[] values = cacheItem.CopyValues(value);
+				PickerClientRow row = newPickerRow(option, value, columns.Select((c, i) => new PickerRowColumn
+				{
+					InternalName = c.ActualName,
+					OriginalDisplayName = c.DisplayName,
+					DisplayValue = i < values.Length ? values[i] : null,
+					OriginalValue = i < values.Length ? values[i] : null,
+					Hidden = c.IsHidden,
+					IsKeyColumn = i == 0,
+					IsImageColumn = c.IsVisual
+				}));
+				row.Tooltip = autoMaps?.GetLongDescription(value);
+				yield return row;
+			}
+		}
+
+		/// <summary>
+		/// Picker rows for the category's options: description, sales code (the key) and image.
+		/// A runtime category's option takes its description from the auto-mapped list column when
+		/// there is one.
+		/// </summary>
+		public IEnumerable<PickerClientRow> EnumOptionPickerCaches(RuntimeCategoryAutoMapProps autoMaps)
+		{
+			foreach (UserOption option in EnumOptions())
+			{
+				string desc = autoMaps?.GetDescription(option.Id) ?? option.Description;
+				yield return newPickerRow(option, option.Id, new[]
+				{
+					new PickerRowColumn { InternalName = KnownProperty.Description, OriginalDisplayName = KnownProperty.Description, DisplayValue = desc, OriginalValue = desc },
+					new PickerRowColumn { InternalName = KnownProperty.SalesCode, OriginalDisplayName = KnownProperty.SalesCode, DisplayValue = option.Id, OriginalValue = option.Id, IsKeyColumn = true },
+					new PickerRowColumn { InternalName = nameof(UserOption.ImageUrl), OriginalDisplayName = nameof(UserOption.ImageUrl), DisplayValue = option.ImageUrl, OriginalValue = option.ImageUrl, IsImageColumn = true }
+				});
+			}
+		}
+
+		private PickerClientRow newPickerRow(UserOption option, string optionId, IEnumerable<PickerRowColumn> columns)
+		{
+			var row = new PickerClientRow { Id = option?.ClientId, UniqueId = option?.ClientId, OptionId = optionId, Columns = columns.ToList() };
+			row.Data = row.Columns.Select(c => c.DisplayValue).ToArray();
+			// A row whose option is not loaded keeps the defaults, as in the option picker.
+			if (option != null)
+			{
+				// A runtime option's selections carry the list value they were made from as their id.
+				ISelection[] sels = option.EnumSelections(s => s.Id == optionId).ToArray();
+				row.IsRequired = option.Required;
+				row.IsExcluded = option.UIExcluded;
+				row.IsExcludedAllowed = option.UIExcluded && option.AllowIncompatOption;
+				row.SelectedCount = sels.Length;
+				row.IsStandard = option.IsStandard;
+				row.Error = option.Error;
+				// As the page section shows an option: hidden when its selection is hidden or when
+				// it is incompatible and incompatible options are hidden, then disabled, then locked.
+				bool disabled = option.Excluded || Excluded;
+				row.DisplayState = sels.Any(s => s.DisplayState == ClientDisplayState.Hidden) || (disabled && HideIncompatOption)
+					? ClientDisplayState.Hidden
+					: disabled ? ClientDisplayState.Disabled
+					: option.Locked ? ClientDisplayState.Locked
+					: ClientDisplayState.Enabled;
+			}
+			return row;
+		}
 		
 		/// <summary>
 		/// Enumerates the category's available options.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.Serialization;
 using Renlerio.Core.Utility;
@@ -91,6 +92,28 @@ namespace Renlerio.MPC.Common.Picker {
         [DataMember(EmitDefaultValue = false)] public bool IsExcludedDisabled;
         [DataMember(EmitDefaultValue = false)] public bool IsExcludedAllowed;
         [DataMember(EmitDefaultValue = false)] public int SelectedCount;
+
+        // No DataMember: these stay server-side, for readers of the row such as the web config
+        // service's state graph. OptionId is the option's id where Id holds its client id.
+        public string OptionId;
+        public ClientDisplayState DisplayState;
+        public bool IsStandard;
+        public bool Error;
+        public List<PickerRowColumn> Columns;
+    }
+
+    /// <summary>
+    /// One cell of a server-side picker row, with the column it belongs to.
+    /// </summary>
+    [DebuggerDisplay("{InternalName}: {OriginalValue}")]
+    public sealed class PickerRowColumn {
+        public string InternalName;
+        public string OriginalDisplayName;
+        public string DisplayValue;
+        public string OriginalValue;
+        public bool Hidden;
+        public bool IsKeyColumn;
+        public bool IsImageColumn;
     }
 
     [DataContract]

@@ -706,9 +706,9 @@ public static class StateGraphUtil
         // emit placeholders.
         Renlerio.MPC.Common.Picker.PickerClientRow[] pickerClientRows =
             parameters.IncludeListPickerData
-            ? cat.EnumListPickerCaches(runtimeAutoMapPropsBestMatch, engine.CategoryOptionInfo.Runtime.GetPickerState()).Select(x => new Renlerio.MPC.Common.Picker.ListPickerCache(x)).ToArray<Renlerio.MPC.Common.Picker.PickerClientRow>()
+            ? cat.EnumListPickerCaches(runtimeAutoMapPropsBestMatch).ToArray()
             : parameters.IncludeOptionPickerData
-            ? cat.EnumOptionPickerCaches(runtimeAutoMapPropsBestMatch, engine.CategoryOptionInfo.Runtime.GetPickerState()).Select(x => new Renlerio.MPC.Common.Picker.OptionPickerCache(x)).ToArray<Renlerio.MPC.Common.Picker.PickerClientRow>()
+            ? cat.EnumOptionPickerCaches(runtimeAutoMapPropsBestMatch).ToArray()
             : Array.Empty<Renlerio.MPC.Common.Picker.PickerClientRow>();
 
         // Over the selection limit, rows are emitted a page at a time, and placeholder rows stand
@@ -743,7 +743,7 @@ public static class StateGraphUtil
 
                 // Hidden rows are dropped before any paging counter moves, so they neither use up
                 // a page slot nor advance index.
-                if (parameters.HideUnselectableOptions && pickerClientRow.DisplayState == Renlerio.MPC.Common.StateManagement.DisplayState.Hidden)
+                if (parameters.HideUnselectableOptions && pickerClientRow.DisplayState == Renlerio.MPC.Common.ClientDisplayState.Hidden)
                 {
                     continue;
                 }
@@ -784,12 +784,12 @@ public static class StateGraphUtil
                     RowKey = i,                  
                     IsPlaceholder = false,
                     Id = pickerClientRow.OptionId,
-                    OptRecordId = getRecordId(cat, pickerClientRow.Columns),
+                    OptRecordId = getRecordId(cat, pickerClientRow),
                     Desc = pickerClientRow.Columns.Where(x => !x.Hidden && !x.IsImageColumn).FirstOrDefault()?.DisplayValue,
                     DisplayState = pickerClientRow.DisplayState.ToString(),
                     IsStandard = pickerClientRow.IsStandard,
-                    IsExcluded = pickerClientRow.Excluded,
-                    IsRequired = pickerClientRow.Required,
+                    IsExcluded = pickerClientRow.IsExcluded,
+                    IsRequired = pickerClientRow.IsRequired,
                     IsError = pickerClientRow.Error,
                     ImageData = (imageColIdx >= 0 ? pickerClientRow.Columns[imageColIdx].DisplayValue : null),
                     Columns = pickerClientRow.Columns.Select(_ => new StateGraphOptionColumn()
@@ -800,8 +800,7 @@ public static class StateGraphUtil
                         OriginalValue = _.OriginalValue,
                         Hidden = _.Hidden,
                         IsKeyColumn = _.IsKeyColumn,
-                        IsImageColumn = _.IsImageColumn,
-                        IsDimensionColumn = _.IsDimensionColumn
+                        IsImageColumn = _.IsImageColumn
                     }).ToArray()
                 };
 
@@ -872,7 +871,7 @@ public static class StateGraphUtil
             {
                 Renlerio.MPC.Common.Picker.PickerClientRow pickerClientRow = pickerClientRows[i];
 
-                if (parameters.HideUnselectableOptions && pickerClientRow.DisplayState == Renlerio.MPC.Common.StateManagement.DisplayState.Hidden)
+                if (parameters.HideUnselectableOptions && pickerClientRow.DisplayState == Renlerio.MPC.Common.ClientDisplayState.Hidden)
                 {
                     continue;
                 }
@@ -882,12 +881,12 @@ public static class StateGraphUtil
                     RowKey = i,
                     IsPlaceholder = false,
                     Id = pickerClientRow.OptionId,
-                    OptRecordId = getRecordId(cat, pickerClientRow.Columns),
+                    OptRecordId = getRecordId(cat, pickerClientRow),
                     Desc = pickerClientRow.Columns.Where(x => !x.Hidden && !x.IsImageColumn).FirstOrDefault()?.DisplayValue,
                     DisplayState = pickerClientRow.DisplayState.ToString(),
                     IsStandard = pickerClientRow.IsStandard,
-                    IsExcluded = pickerClientRow.Excluded,
-                    IsRequired = pickerClientRow.Required,
+                    IsExcluded = pickerClientRow.IsExcluded,
+                    IsRequired = pickerClientRow.IsRequired,
                     IsError = pickerClientRow.Error,
                     ImageData = (imageColIdx >= 0 ? pickerClientRow.Columns[imageColIdx].DisplayValue : null),
                     Columns = pickerClientRow.Columns.Select(_ => new StateGraphOptionColumn()
@@ -898,8 +897,7 @@ public static class StateGraphUtil
                         OriginalValue = _.OriginalValue,
                         Hidden = _.Hidden,
                         IsKeyColumn = _.IsKeyColumn,
-                        IsImageColumn = _.IsImageColumn,
-                        IsDimensionColumn = _.IsDimensionColumn
+                        IsImageColumn = _.IsImageColumn
                     }).ToArray()
                 };
 
@@ -941,20 +939,13 @@ public static class StateGraphUtil
         return info.PageIndex >= 0;
     }
 
-    static string getRecordId(Renlerio.MPC.Common.UserCategory cat, IEnumerable<Renlerio.MPC.Common.Picker.PickerColumn> columns)
+    static string getRecordId(Renlerio.MPC.Common.UserCategory cat, Renlerio.MPC.Common.Picker.PickerClientRow row)
     {
         if (cat.BomInfo.Usage == Renlerio.MPC.Common.StateManagement.CategoryUsage.LineItem)
         {
-            // Within BOM usage, a RecordIdCol of 0, MATERIAL or RULE gives an empty string, while
-            // other usages give null. Any other value indexes the columns directly, and ElementAt
-            // throws ArgumentOutOfRangeException if it is past the last column.
-            return cat.BomInfo.RecordIdCol switch
-            {
-                0 => string.Empty,
-                Renlerio.MPC.Common.BomInfo.MATERIAL => string.Empty,
-                Renlerio.MPC.Common.BomInfo.RULE => string.Empty,
-                int col => columns.ElementAt(col).ToString()
-            };
+            // Within BOM usage, the record id is that of the selection made from the row; a row
+            // without one gives an empty string, while other usages give null.
+            return cat.GetOptionByClientId(row.Id ?? string.Empty)?.EnumSelections(s => s.Id == row.OptionId).FirstOrDefault()?.RecordId ?? string.Empty;
         }
         else
         {
