@@ -19,14 +19,7 @@ namespace Renlerio.MPC.Common
         PropertyLocked = 10,
         AllowIncompatOption = 11,
         HideIncompatOption = 12,
-        Checked = 13,
-        Normal = Enabled,
-        Visible = Enabled,
-        SelectableUnlocked = Enabled,
-        SelectableLocked = Locked,
-        UnselectableShowIncomplete = Disabled,
-        UnselectableAllowedIncomplete = AllowIncompatOption,
-        UnselectableHide = HideIncompatOption
+        Checked = 13
         
     }
 }

@@ -459,7 +459,7 @@ namespace Renlerio.MPC.Common
                             // non-hidden property was seen.
                             if (recalcSelection)
                             {
-                                var dispEff = new EffectTarget(EffectTargetType.OptionGrid, sel.ClientId, null) { State = isOptionGridVisible ? ClientDisplayState.Visible : ClientDisplayState.Hidden };
+                                var dispEff = new EffectTarget(EffectTargetType.OptionGrid, sel.ClientId, null) { State = isOptionGridVisible ? ClientDisplayState.Enabled : ClientDisplayState.Hidden };
 
                                 if (cat.HasOptionDisplayState)
                                 {
@@ -583,7 +583,7 @@ namespace Renlerio.MPC.Common
                     // line use the advanced r, so they test that trailing row, not the main row.
                     bool isError = hasErrorFlag && sel.GetPropBoolean(fps, ++r);
                     bool hasErrorChange = hasErrorFlag && selectionModifiedProps.Any(x => x.row == r);
-                    ClientDisplayState displayState = hasLock ? sel.GetPropertyDisplayState(fps, ++r) : ClientDisplayState.Visible;
+                    ClientDisplayState displayState = hasLock ? sel.GetPropertyDisplayState(fps, ++r) : ClientDisplayState.Enabled;
                     bool hasDisplayStateChange = hasLock && selectionModifiedProps.Any(x => x.row == r);
                     bool propHidden = displayState == ClientDisplayState.Hidden;
                     string entityQueryId = hasEntityQuery ? sel.GetPropText(fps, ++r) : null;

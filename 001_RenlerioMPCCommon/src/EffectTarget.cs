@@ -259,8 +259,8 @@ namespace Renlerio.MPC.Common
         private static ClientDisplayState getClientDisplayStateImpl(bool disabled, bool locked, Func<bool> fnAllowIncompat, Func<bool> fnShowIncompat)
         {
             return disabled ?
-                (fnAllowIncompat() ? ClientDisplayState.UnselectableAllowedIncomplete : fnShowIncompat() ? ClientDisplayState.UnselectableShowIncomplete : ClientDisplayState.UnselectableHide) :
-                (locked ? ClientDisplayState.SelectableLocked : ClientDisplayState.SelectableUnlocked);
+                (fnAllowIncompat() ? ClientDisplayState.AllowIncompatOption : fnShowIncompat() ? ClientDisplayState.Disabled : ClientDisplayState.HideIncompatOption) :
+                (locked ? ClientDisplayState.Locked : ClientDisplayState.Enabled);
         }
 
         [JsonProperty("c", DefaultValueHandling = DefaultValueHandling.Ignore)]

@@ -2300,7 +2300,7 @@ namespace Renlerio.MPC.Common.StateManagement
                   {
                      var cat = info.cat;
 
-                     var selections = cat.EnumSelections().Where(s => s.DisplayState == ClientDisplayState.Normal || s.DisplayState == ClientDisplayState.OptionLocked);
+                     var selections = cat.EnumSelections().Where(s => s.DisplayState == ClientDisplayState.Enabled || s.DisplayState == ClientDisplayState.OptionLocked);
 
                      //-----------------------------------------------------------
                      // iterate over each of the available options...
@@ -2608,7 +2608,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
             // Find CategoryOption Controls which are enabled but have hidden, required properties.
             internal static Boolean isConfigured(UserCategory c) => c.HasSelections && !c.HideOptions
-               && (ClientDisplayState.Normal == c.DisplayState
+               && (ClientDisplayState.Enabled == c.DisplayState
                    || ClientDisplayState.CategoryOptionLocked == c.DisplayState);
 
             internal static Boolean isPropRequired(UserProperty p, IPropSheetCalc s) =>

@@ -68,7 +68,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
             // The display state is written as its integer value, so the client reads a number
             // rather than the enum name, and the Normal state adds nothing.
-            if (DisplayState != ClientDisplayState.Normal)
+            if (DisplayState != ClientDisplayState.Enabled)
             {
                 renderAttributes.Append(" s=");
                 renderAttributes.Append((int)DisplayState);
