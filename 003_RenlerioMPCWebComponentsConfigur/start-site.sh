@@ -12,7 +12,7 @@ if [ "${1:-}" = "stop" ]; then
   [ -f "$run/fastcgi.pid" ] && kill "$(cat "$run/fastcgi.pid")" 2>/dev/null || true
   exit 0
 fi
-mkdir -p "$run" "$site/bin"
+mkdir -p "$run" "$site/bin" "$site/renlerio/site/scripts" # published list scripts go there
 cp -u "$here"/bin/Debug/net48/*.dll "$site/bin/"
 cat > "$run/nginx.conf" <<NGINX
 worker_processes 1;
@@ -35,7 +35,12 @@ http {
   }
 }
 NGINX
-MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$site" --socket=tcp:127.0.0.1:$fport \
+# The host runs from a copy whose config keeps a finalizer's exception from ending the process:
+# Microsoft.Data.SqlClient's native SNI (Windows only) fails in a finalizer after any SQL attempt.
+host=/usr/lib/mono/4.5/fastcgi-mono-server4.exe
+cp "$host" "$run/"
+sed 's#</configuration>#<runtime><legacyUnhandledExceptionPolicy enabled="1"/></runtime></configuration>#' "$host.config" > "$run/fastcgi-mono-server4.exe.config"
+MONO_IOMAP=all nohup mono "$run/fastcgi-mono-server4.exe" --applications=/:"$site" --socket=tcp:127.0.0.1:$fport \
   --logfile="$run/fastcgi.log" --loglevels=Standard > "$run/fastcgi.out" 2>&1 &
 echo $! > "$run/fastcgi.pid"
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$fport) 2>/dev/null && break; sleep 0.2; done

@@ -31,6 +31,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Contains("Bad Request", res.Content.ReadAsStringAsync().Result);
         }
 
+        [Fact] // W2: the maintenance page is served outside maintenance (its strings wait for the session)
+        public void MaintenancePageIsServed()
+        {
+            var res = _site.Get(Ui + "Maintenance.aspx");
+            string body = res.Content.ReadAsStringAsync().Result;
+            Assert.True(HttpStatusCode.OK == res.StatusCode, body + _site.Log);
+            Assert.Contains("Maintenance", body);
+        }
+
         [Fact] // W3: JQuery.ashx serves the jQuery build for the browser
         public void JQueryHandlerServesTheBrowsersBuild()
         {
@@ -85,6 +94,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Equal("application/json", res.Content.Headers.ContentType.MediaType);
             Assert.Equal("{\"ExceptionMsg\":\"The line item id 'abc' is not valid.\",\"LineId\":0,\"MissingOptions\":null,\"Status\":\"Exception\"}",
                 res.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact] // W7: an overview without its type and id goes to the bad-overview page (a rooted path Server.Transfer takes)
+        public void OverviewWithoutParametersShowsBadOverview()
+        {
+            var res = _site.Get(Ui + "Overview.aspx");
+            string body = res.Content.ReadAsStringAsync().Result;
+            Assert.True(HttpStatusCode.OK == res.StatusCode, body + _site.Log);
+            Assert.Contains("Invalid Overview", body);
         }
     }
 

@@ -107,10 +107,9 @@ namespace Renlerio.MPC.Common.Integration
             {
                 case WebPathType.RawVirtual: path = _rootPath + _paths[(int)entry, 0]; break;
                 case WebPathType.Physical: path = _paths[(int)entry, 1]; break;
+                // Absolute is the rooted virtual path (callers add the host themselves, and
+                // Server.Transfer and MapPath take it as it is).
                 case WebPathType.Absolute:
-                    // Without a request there is no host to prefix, and the virtual path is used.
-                    path = HttpContext.Current?.Request.Url.GetLeftPart(UriPartial.Authority) + buildVirtualPath(_paths[(int)entry, 0]);
-                    break;
                 case WebPathType.Virtual:
                 // ReSharper disable once RedundantEmptySwitchSection
                 default: path = buildVirtualPath(_paths[(int)entry, 0]); break;

@@ -21,9 +21,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
       /// <summary>
       /// Loaded once per application domain, so these strings stay in the culture active at first
-      /// use, not the current request's.
+      /// use, not the current request's. Loaded at first use (not when the page object is made,
+      /// before the request has its session), as the runtime may run a type's initializers early.
       /// </summary>
-      protected static StringCacheEntry strings = StringCache.GetStrings();
+      protected static StringCacheEntry strings => _strings ?? (_strings = StringCache.GetStrings());
+      private static StringCacheEntry _strings;
 
       /// <summary>
       /// Static, so the flag is shared across all requests and users; it remembers that a publish
