@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.Linq;
-using System.ServiceModel;
 using System.Web;
 using Renlerio.Common.Security;
 using Renlerio.Common.Web;
@@ -54,16 +52,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.RecalculateLogic
         public ConfigurationMetadata GetMetadata()
         {
             var userState = beginSession(-1);
-            checkUserAccess(userState, AccessLevel.ReadOnly);
-
-            string xml = userState.CompatEngineGraph.XmlConfiguration;
-            return new ConfigurationMetadata
-            {
-                Header = _parameters.Header,
-                IsConfigured = !string.IsNullOrEmpty(xml) && Renlerio.MPC.Common.Documents.Configuration.ExtractLineItemIds(xml).Length > 0,
-                IsReadOnly = !userState.UserAccess.CanEdit(),
-                ConfigurationXml = xml
-            };
+            WebConfigSvcBase.CheckAccess(AccessLevel.ReadOnly, userState.UserAccess);
+            return WebConfigSvcBase.DescribeConfigurations(_parameters.Header, userState.CompatEngineGraph.XmlConfiguration);
         }
 
         /// <summary>
@@ -75,7 +65,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.RecalculateLogic
         public RecalculateResponse RecalculateConfig(int lineItemId, bool fixCompatErrs, bool ignoreMissingOpts)
         {
             var userState = beginSession(lineItemId);
-            checkUserAccess(userState, AccessLevel.Update);
+            WebConfigSvcBase.CheckAccess(AccessLevel.Update, userState.UserAccess);
 
             // The session starts on the record's root configuration when the record has no such
             // line item, and that must not be saved in its place.
@@ -147,34 +137,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.RecalculateLogic
         /// </summary>
         private UserState beginSession(int lineItemId)
         {
-            var settings = new WebConfiguratorInitSettings
-            {
-                InteractionMode = WebConfiguratorInteractionMode.WebService,
-                ConnectParameters = ConnectionHelper.Build(_parameters.Header, _parameters.ConnectInfo),
-                Mode = ConfiguratorMode.Configure,
-                LineItemId = lineItemId,
-                UILanguageCulture = CultureInfo.CurrentUICulture,
-                FormattingCulture = CultureInfo.CurrentCulture
-            };
             // False only while the site is off or under maintenance.
-            if (!Globals.InitializeCompatibilityEngine(settings))
+            if (!WebConfigSvcBase.StartSession(_parameters.Header, _parameters.ConnectInfo, lineItemId, null))
             {
                 throw new Exception(_strings["ERROR_NOT_AVAILABLE"]);
             }
 
             return UserState.Get(true);
-        }
-
-        private static void checkUserAccess(UserState userState, AccessLevel requiredLevel)
-        {
-            var access = userState.UserAccess;
-            if (!access.CheckMinimumAccessLevel(requiredLevel))
-            {
-                string reason = StringCache.ResolveString(access.Reason, userState);
-                string message = "Access denied" + (string.IsNullOrEmpty(reason) ? "." : ": " + reason);
-                throw new FaultException<IntegratorUserAccessFault>(
-                    new IntegratorUserAccessFault { Message = message, RequiredAccess = requiredLevel.ToString(), UserAccess = access.Level.ToString() }, message);
-            }
         }
 
         private static RecalculateResponse createResponse(int lineItemId, RecalculateStatus status, string message)

@@ -85,7 +85,12 @@ namespace Renlerio.Services.WebConfigurator
         /// </summary>
         protected void CheckUserAccess(AccessLevel requiredLevel, UserAccess access)
         {
-            access = access ?? GetCompatEngine().UserAccess;
+            CheckAccess(requiredLevel, access ?? GetCompatEngine().UserAccess);
+        }
+
+        /// <summary>Throws the access fault when the given access does not reach requiredLevel.</summary>
+        internal static void CheckAccess(AccessLevel requiredLevel, UserAccess access)
+        {
             if (!access.CheckMinimumAccessLevel(requiredLevel))
             {
                 string reason = access.Reason;
@@ -183,19 +188,28 @@ namespace Renlerio.Services.WebConfigurator
         /// <summary>Starts an engine session for the header's record through the session's connection.</summary>
         private void beginSession(ConfigHeader header, int lineItemId, string contextProperties)
         {
+            if (!StartSession(header ?? Header, ConnectInfo, lineItemId, contextProperties))
+                throw new FaultException("The configurator could not start a session: the site is offline or under maintenance.");
+            InSession = true;
+        }
+
+        /// <summary>
+        /// Starts an engine session on the header's record (and line item) through the given connection;
+        /// false while the site is offline or under maintenance.
+        /// </summary>
+        internal static bool StartSession(ConfigHeader header, ClientConnectInfo connectInfo, int lineItemId, string contextProperties)
+        {
             var settings = new WebConfiguratorInitSettings
             {
                 InteractionMode = WebConfiguratorInteractionMode.WebService,
-                ConnectParameters = ConnectionHelper.Build(header ?? Header, ConnectInfo),
+                ConnectParameters = ConnectionHelper.Build(header, connectInfo),
                 Mode = ConfiguratorMode.Configure,
                 ContextProperties = contextProperties,
                 LineItemId = lineItemId,
                 UILanguageCulture = CultureInfo.CurrentUICulture,
                 FormattingCulture = CultureInfo.CurrentCulture
             };
-            if (!Globals.InitializeCompatibilityEngine(settings))
-                throw new FaultException("The configurator could not start a session: the site is offline or under maintenance.");
-            InSession = true;
+            return Globals.InitializeCompatibilityEngine(settings);
         }
 
         private bool unavailable<T>(ParametersBase parameters, string operation, out T failure) where T : ConfigurationResult, new()
@@ -214,12 +228,16 @@ namespace Renlerio.Services.WebConfigurator
             if (ExpSettings.IsSiteUnderMaintenance)
                 throw new FaultException(StringCache.GetStrings(null, null)["ERROR_MAINTENANCE"]);
             beginSession(header, -1, null);
+            return DescribeConfigurations(header ?? Header, GetCompatEngineGraph().XmlConfiguration);
+        }
 
-            string xml = GetCompatEngineGraph().XmlConfiguration;
+        /// <summary>The configurations in the record's configuration xml, as GetMetadata answers them.</summary>
+        internal static ConfigurationMetadata DescribeConfigurations(ConfigHeader header, string xml)
+        {
             var lineItems = string.IsNullOrEmpty(xml) ? new int[0] : Renlerio.MPC.Common.Documents.Configuration.ExtractLineItemIds(xml);
             return new ConfigurationMetadata
             {
-                Header = header ?? Header,
+                Header = header,
                 IsConfigured = lineItems.Length > 0,
                 IsReadOnly = !UserState.Get(true).UserAccess.CanEdit(),
                 ConfigurationXml = xml,
