@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Renlerio.MPC.WinApps.Common.Tests
 {
     /// <summary>

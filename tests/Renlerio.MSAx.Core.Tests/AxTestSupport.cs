@@ -4,10 +4,6 @@ using Renlerio.Common.Utility;
 using Renlerio.Core.Network;
 using Renlerio.MPC.Common.Integration.MSAx.Configuration;
 
-// Mono's configuration system fails when two threads read sections for the first time together,
-// so the tests, which read the AX and shared settings, run one after another.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Renlerio.MSAx.Core.Tests
 {
     /// <summary>
