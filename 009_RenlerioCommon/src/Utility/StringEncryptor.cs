@@ -6,8 +6,8 @@ namespace Renlerio.Common.Utility
 {
     public static class StringEncryptor
     {
-        static readonly byte[] Key = Convert.FromBase64String("BASE64_AES_KEY_PLACEHOLDER");
-        static readonly byte[] IV = Convert.FromBase64String("BASE64_AES_IV_PLACEHOLDER");
+        static byte[] Key => Convert.FromBase64String("BASE64_AES_KEY_PLACEHOLDER");
+        static byte[] IV => Convert.FromBase64String("BASE64_AES_IV_PLACEHOLDER");
           
         public static bool TryEncrypt(this string s, out string result)
         {
