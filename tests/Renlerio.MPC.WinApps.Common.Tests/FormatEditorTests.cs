@@ -34,5 +34,36 @@ namespace Renlerio.MPC.WinApps.Common.Tests
                     ((ImproperFractionNotation)Enum.Parse(typeof(ImproperFractionNotation), edited.Notation), (FractionFormatMode)Enum.Parse(typeof(FractionFormatMode), edited.Mode), edited.Arg, edited.Reduce));
             }
         }
+
+        [Fact]
+        public void SavedNumberFormatsReadBackFromTheirEditors()
+        {
+            var money = (NumberMoneyPropertyFormat)Reopen(new NumberMoneyEditor(), new NumberMoneyPropertyFormat
+            {
+                MinDecimalPlaces = 1, MaxDecimalPlaces = 3, Precision = 3, Symbol = "\u00a3", SymbolCulture = "en-GB", PaddingSpace = true,
+                NegativeInParentheses = false, Rounding = MidpointRounding.AwayFromZero, FormatString = "\u00a3 #,##0.0##;-\u00a3 #,##0.0##"
+            });
+            Assert.Equal((1, 3, false), (money.MinDecimalPlaces, money.MaxDecimalPlaces, money.NegativeInParentheses));
+
+            Reopen(new NumberNumberEditor(), new NumberNumberPropertyFormat { MinDecimalPlaces = 0, MaxDecimalPlaces = 4, Precision = 4, ThousandsSeparator = true, Rounding = MidpointRounding.AwayFromZero, FormatString = "#,##0.####" });
+            Reopen(new NumberPercentageEditor(), new NumberPercentagePropertyFormat { MinDecimalPlaces = 1, MaxDecimalPlaces = 3, Precision = 3, PaddingSpace = true, Rounding = MidpointRounding.AwayFromZero, FormatString = "0.0## %" });
+            Reopen(new NumberCustomEditor(), new NumberCustomPropertyFormat { Rounding = MidpointRounding.AwayFromZero, FormatString = "0.00E+00" });
+        }
+
+        /// <summary>Opens the saved format in its editor on a shown form and checks that the editor gives the same format back.</summary>
+        private static PropertyFormatBase Reopen(FormatEditorBase editor, PropertyFormatBase saved)
+        {
+            using (var form = new Form())
+            using (editor)
+            {
+                form.Controls.Add(editor);
+                form.Show();
+
+                editor.SetFormats(saved.FormatString, saved);
+                PropertyFormatBase read = editor.FormatMetadata;
+                Assert.Equal(saved.GetReducedJson(), read.GetReducedJson());
+                return read;
+            }
+        }
     }
 }

@@ -52,6 +52,19 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
             get { return formatString; }
         }
 
+        public override void SetFormats(string designCenterFormat, PropertyFormatBase formatMetadata)
+        {
+            // Settings of any other format type are ignored and the panel keeps its current value.
+            if (!(formatMetadata is NumberCustomPropertyFormat m))
+            {
+                return;
+            }
+
+            // The text box selects the matching named format, or none, as if the pattern were typed.
+            txtCustom.Text = m.FormatString ?? m.DefaultFormatString;
+            cboRounding.SelectedValue = (ExpMidpointRounding)m.Rounding;
+        }
+
         public override bool IsValid
         {
             get { return !string.IsNullOrEmpty(txtCustom.Text.Trim()); }

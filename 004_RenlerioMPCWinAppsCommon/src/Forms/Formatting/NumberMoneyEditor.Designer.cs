@@ -86,6 +86,28 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
       }
     }
 
+    public override void SetFormats(string designCenterFormat, PropertyFormatBase formatMetadata)
+    {
+      // Settings of any other format type are ignored and the panel keeps its current value.
+      if (!(formatMetadata is NumberMoneyPropertyFormat m))
+        return;
+
+      // The spinners are set together, so min and max do not push each other while one is set.
+      _synchingValues = true;
+      udMinDecimalPlaces.Value = m.MinDecimalPlaces;
+      udMaxDecimalPlaces.Value = m.MaxDecimalPlaces;
+      udPrecision.Value = m.Precision;
+      _synchingValues = false;
+
+      chkPaddingSpace.Checked = m.PaddingSpace;
+      chkNegativeInParentheses.Checked = m.NegativeInParentheses;
+      cboRounding.SelectedValue = (ExpMidpointRounding) m.Rounding;
+
+      // A symbol the list does not hold (null, the culture's own) falls back to the first entry.
+      cboSymbol.SelectedIndex = Math.Max(0, findSymbol(m.Symbol, m.SymbolCulture));
+      OnFormatPropertyChanged();
+    }
+
     public override bool IsValid => true;
 
     protected override object ApplyFormat(double value)

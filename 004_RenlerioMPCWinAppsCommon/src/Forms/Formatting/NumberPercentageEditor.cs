@@ -63,6 +63,26 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
 			}
 		}
 
+		public override void SetFormats(string designCenterFormat, PropertyFormatBase formatMetadata)
+		{
+			// Settings of any other format type are ignored and the panel keeps its current value.
+			if (!(formatMetadata is NumberPercentagePropertyFormat m))
+			{
+				return;
+			}
+
+			// The spinners are set together, so min and max do not push each other while one is set.
+			_synchingValues = true;
+			udMinDecimalPlaces.Value = m.MinDecimalPlaces;
+			udMaxDecimalPlaces.Value = m.MaxDecimalPlaces;
+			udPrecision.Value = m.Precision;
+			_synchingValues = false;
+
+			chkPaddingSpace.Checked = m.PaddingSpace;
+			cboRounding.SelectedValue = (ExpMidpointRounding) m.Rounding;
+			OnFormatPropertyChanged();
+		}
+
 		public override bool IsValid => true;
 
 		#endregion
