@@ -1,4 +1,9 @@
+using System;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Dialogs;
 using Renlerio.MPC.WinApps.Common.Editors.CategoryDisplaySettings;
@@ -56,6 +61,51 @@ namespace Renlerio.MPC.WinApps.Common.Tests
                 Assert.Equal(DialogResult.OK, form.ShowDialog());
                 Assert.Equal(Log.GetLogVerbosityString(LogVerbosity.Minimal), form.Value);
             }
+        }
+
+        [Fact]
+        public void SettingsEditorsNamedBySettingsEditTheirValuesThroughTheirForms()
+        {
+            object verbosity = EditSetting(typeof(LogSection), "Verbosity", LogVerbosity.Minimal, f =>
+            {
+                Assert.Equal("Minimal", Ui.Find<ComboBox>(f, "cboNamedGroup").Text);
+                Ui.Find<ComboBox>(f, "cboExceptionTrace").SelectedIndex = 4;
+                Ui.Find<Button>(f, "btnOk").PerformClick();
+            });
+            Assert.Equal(LogVerbosity.Minimal | LogVerbosity.FullExceptionTrace, verbosity);
+
+            object traceLevel = EditSetting(typeof(DiagnosticsSection.WebElement), "FunctionTraceLevel", FunctionTraceLevel.Errors | FunctionTraceLevel.Timing, f =>
+            {
+                Assert.True(Ui.Find<CheckBox>(f, "chkTiming").Checked);
+                Ui.Find<CheckBox>(f, "chkArgs").Checked = true;
+                Ui.Find<Button>(f, "btnOK").PerformClick();
+            });
+            Assert.Equal(FunctionTraceLevel.Errors | FunctionTraceLevel.Args | FunctionTraceLevel.Timing, traceLevel);
+
+            object sortOrder = EditSetting(typeof(SiteSection.CPQElement), "DefaultOptionSortOrder", "SeqNo DESC", f =>
+            {
+                Ui.Find<ListBox>(f, "lstAvailable").SelectedItem = "OptionId";
+                Ui.Find<Button>(f, "btnAdd").PerformClick();
+                Ui.Find<Button>(f, "btnOK").PerformClick();
+            });
+            Assert.Equal("SeqNo DESC, OptionId ASC", sortOrder);
+        }
+
+        /// <summary>Edits the value as a property grid does: the setting's EditorAttribute names the editor, which shows its form modally.</summary>
+        private static object EditSetting(Type section, string setting, object value, Action<Form> onForm)
+        {
+            var editor = (UITypeEditor)TypeDescriptor.GetProperties(section)[setting].GetEditor(typeof(UITypeEditor));
+            Assert.Equal(UITypeEditorEditStyle.Modal, editor.GetEditStyle(null));
+            Ui.WhenShown(onForm);
+            return editor.EditValue(null, new EditorService(), value);
+        }
+
+        private sealed class EditorService : IServiceProvider, IWindowsFormsEditorService
+        {
+            public object GetService(Type serviceType) => serviceType == typeof(IWindowsFormsEditorService) ? this : null;
+            public DialogResult ShowDialog(Form dialog) => dialog.ShowDialog();
+            public void DropDownControl(Control control) => throw new NotSupportedException();
+            public void CloseDropDown() => throw new NotSupportedException();
         }
 
         [Fact]
