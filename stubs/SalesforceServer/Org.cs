@@ -176,7 +176,7 @@ namespace SalesforceServer
             org.Define("PermissionSet", "0PS", "Name:string", "Label:string");
             org.Define("PermissionSetAssignment", "0Pa", "AssigneeId:reference", "PermissionSetId:reference");
             org.Define("Account", "001", "Name:string");
-            org.Define("Product2", "01t", "Name:string", "ProductCode:string", "Description:textarea", "Family:picklist", "IsActive:boolean");
+            org.Define("Product2", "01t", "Name:string", "ProductCode:string", "Description:textarea", "IsActive:boolean");
             org.Define("Pricebook2", "01s", "Name:string", "IsActive:boolean", "IsStandard:boolean");
             org.Define("PricebookEntry", "01u", "Pricebook2Id:reference", "Product2Id:reference", "ProductCode:string", "UnitPrice:currency", "IsActive:boolean");
             org.Define("Opportunity", "006", "Name:string", "AccountId:reference", "StageName:picklist", "CloseDate:date", "Pricebook2Id:reference");

@@ -1,6 +1,5 @@
 // Stands for Salesforce's query engines: a SOQL subset (SELECT fields | count() FROM object
-// [WHERE a = v AND b != v AND c LIKE '%v%' AND d IN ('v', …) …] [ORDER BY f [ASC|DESC]]
-// [LIMIT n] [OFFSET n]) and a SOSL subset
+// [WHERE a = v AND b != v …] [ORDER BY f [ASC|DESC]] [LIMIT n]) and a SOSL subset
 // (FIND {text} [IN ALL FIELDS] [RETURNING Object(fields), …]), run over the Org's records.
 using System;
 using System.Collections.Generic;
@@ -21,10 +20,9 @@ namespace SalesforceServer
         public string OrderBy;
         public bool Descending;
         public int? Limit;
-        public int Offset;
 
         private static readonly Regex Shape = new Regex(
-            @"^\s*SELECT\s+(?<fields>.+?)\s+FROM\s+(?<from>\w+)(?:\s+WHERE\s+(?<where>.+?))?(?:\s+ORDER\s+BY\s+(?<order>\w+)(?:\s+(?<dir>ASC|DESC))?)?(?:\s+LIMIT\s+(?<limit>\d+))?(?:\s+OFFSET\s+(?<offset>\d+))?\s*$",
+            @"^\s*SELECT\s+(?<fields>.+?)\s+FROM\s+(?<from>\w+)(?:\s+WHERE\s+(?<where>.+?))?(?:\s+ORDER\s+BY\s+(?<order>\w+)(?:\s+(?<dir>ASC|DESC))?)?(?:\s+LIMIT\s+(?<limit>\d+))?\s*$",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         public static SoqlQuery Parse(string soql)
@@ -42,7 +40,6 @@ namespace SalesforceServer
                 q.Descending = string.Equals(m.Groups["dir"].Value, "DESC", StringComparison.OrdinalIgnoreCase);
             }
             if (m.Groups["limit"].Success) q.Limit = int.Parse(m.Groups["limit"].Value, CultureInfo.InvariantCulture);
-            if (m.Groups["offset"].Success) q.Offset = int.Parse(m.Groups["offset"].Value, CultureInfo.InvariantCulture);
             return q;
         }
 
@@ -53,40 +50,35 @@ namespace SalesforceServer
             var i = 0;
             while (true)
             {
-                var cond = new Regex(@"\G\s*(?<f>\w+)\s*(?<op>!=|=|\s(?:LIKE|IN)\s)\s*", RegexOptions.IgnoreCase).Match(where, i);
+                var cond = new Regex(@"\G\s*(?<f>\w+)\s*(?<op>!=|=)\s*", RegexOptions.IgnoreCase).Match(where, i);
                 if (!cond.Success) throw new ApiError(400, "MALFORMED_QUERY", "unexpected token in WHERE: " + where.Substring(i));
                 i = cond.Index + cond.Length;
-                var op = cond.Groups["op"].Value.Trim().ToUpperInvariant();
-                if (op == "IN")
+                JToken literal;
+                if (i < where.Length && where[i] == '\'')
                 {
-                    var list = new JArray();
-                    if (i >= where.Length || where[i] != '(') throw new ApiError(400, "MALFORMED_QUERY", "expected ( after IN");
-                    do { i++; while (i < where.Length && where[i] == ' ') i++; list.Add(readString(where, ref i)); while (i < where.Length && where[i] == ' ') i++; }
-                    while (i < where.Length && where[i] == ',');
-                    if (i >= where.Length || where[i++] != ')') throw new ApiError(400, "MALFORMED_QUERY", "expected ) after IN list");
-                    result.Add(Tuple.Create(cond.Groups["f"].Value, op, (JToken)list));
+                    var sb = new StringBuilder();
+                    for (i++; ; i++)
+                    {
+                        if (i >= where.Length) throw new ApiError(400, "MALFORMED_QUERY", "unterminated string in WHERE");
+                        if (where[i] == '\\' && i + 1 < where.Length) sb.Append(where[++i]);
+                        else if (where[i] == '\'') { i++; break; }
+                        else sb.Append(where[i]);
+                    }
+                    literal = new JValue(sb.ToString());
                 }
                 else
                 {
-                    JToken literal;
-                    if (i < where.Length && where[i] == '\'')
-                    {
-                        literal = readString(where, ref i);
-                    }
-                    else
-                    {
-                        var word = new Regex(@"\G[\w.\-]+").Match(where, i);
-                        if (!word.Success) throw new ApiError(400, "MALFORMED_QUERY", "unexpected token in WHERE: " + where.Substring(i));
-                        i += word.Length;
-                        bool b;
-                        double d;
-                        if (bool.TryParse(word.Value, out b)) literal = new JValue(b);
-                        else if (word.Value.Equals("null", StringComparison.OrdinalIgnoreCase)) literal = JValue.CreateNull();
-                        else if (double.TryParse(word.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) literal = new JValue(d);
-                        else throw new ApiError(400, "MALFORMED_QUERY", "unexpected token: " + word.Value);
-                    }
-                    result.Add(Tuple.Create(cond.Groups["f"].Value, op, literal));
+                    var word = new Regex(@"\G[\w.\-]+").Match(where, i);
+                    if (!word.Success) throw new ApiError(400, "MALFORMED_QUERY", "unexpected token in WHERE: " + where.Substring(i));
+                    i += word.Length;
+                    bool b;
+                    double d;
+                    if (bool.TryParse(word.Value, out b)) literal = new JValue(b);
+                    else if (word.Value.Equals("null", StringComparison.OrdinalIgnoreCase)) literal = JValue.CreateNull();
+                    else if (double.TryParse(word.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) literal = new JValue(d);
+                    else throw new ApiError(400, "MALFORMED_QUERY", "unexpected token: " + word.Value);
                 }
+                result.Add(Tuple.Create(cond.Groups["f"].Value, cond.Groups["op"].Value, literal));
                 var and = new Regex(@"\G\s+AND\s+", RegexOptions.IgnoreCase).Match(where, i);
                 if (!and.Success)
                 {
@@ -95,22 +87,6 @@ namespace SalesforceServer
                 }
                 i += and.Length;
             }
-        }
-
-        private static JValue readString(string where, ref int i)
-        {
-            if (i >= where.Length || where[i] != '\'') throw new ApiError(400, "MALFORMED_QUERY", "expected a string literal in WHERE");
-            var sb = new StringBuilder();
-            for (i++; ; i++)
-            {
-                if (i >= where.Length) throw new ApiError(400, "MALFORMED_QUERY", "unterminated string in WHERE");
-                // \% and \_ stay escaped for LIKE; other escapes give the character itself.
-                if (where[i] == '\\' && i + 1 < where.Length && (where[i + 1] == '%' || where[i + 1] == '_')) sb.Append(where[i]).Append(where[++i]);
-                else if (where[i] == '\\' && i + 1 < where.Length) sb.Append(where[++i]);
-                else if (where[i] == '\'') { i++; break; }
-                else sb.Append(where[i]);
-            }
-            return new JValue(sb.ToString());
         }
 
         /// <summary>The matching records, each holding the selected fields only.</summary>
@@ -127,17 +103,12 @@ namespace SalesforceServer
                 var key = type.Field(OrderBy).Name;
                 rows = Descending ? rows.OrderByDescending(r => r[key]?.ToString(), StringComparer.Ordinal) : rows.OrderBy(r => r[key]?.ToString(), StringComparer.Ordinal);
             }
-            rows = rows.Skip(Offset);
             if (Limit.HasValue) rows = rows.Take(Limit.Value);
             return rows.Select(r => Project(type, r, Fields)).ToList();
         }
 
         public static bool Matches(JToken value, string op, JToken literal)
         {
-            if (op == "IN") return ((JArray)literal).Any(v => Matches(value, "=", v));
-            if (op == "LIKE")
-                return value != null && value.Type != JTokenType.Null
-                    && Regex.IsMatch(value.ToString(), "^" + Regex.Replace((string)literal, @"\\[%_]|[%_]|[^%_\\]+|\\", t => t.Value == "%" ? ".*" : t.Value == "_" ? "." : Regex.Escape(t.Value.Length == 2 && t.Value[0] == '\\' ? t.Value.Substring(1) : t.Value)) + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             bool equal;
             if (value == null || value.Type == JTokenType.Null) equal = literal.Type == JTokenType.Null;
             else if (literal.Type == JTokenType.Float || literal.Type == JTokenType.Integer) equal = (value.Type == JTokenType.Float || value.Type == JTokenType.Integer) && (double)value == (double)literal;
