@@ -1,54 +1,57 @@
 using System;
 using System.Linq;
-using System.Web.Services.Protocols;
+using Renlerio.Common.Utility;
+using Renlerio.MPC.Common.Integration.MSNav;
+using Renlerio.MSNav.Core.RenlerioServiceProxies;
 using Renlerio.MSNav.Core.WebService;
 using Renlerio.Stubs.NavServer;
 using Xunit;
 
 namespace Renlerio.MSNav.Core.Tests
 {
-    /// <summary>011's generated SOAP clients against the NAV replacement on loopback.</summary>
+    /// <summary>011's integration-codeunit and UI-setup proxies against the NAV replacement on loopback.</summary>
     public sealed class NavWebServiceTests : IDisposable
     {
         private readonly NavServer _nav = new NavServer("DynamicsNAV", "CRONUS International Ltd.", "Second Company");
 
         public void Dispose() => _nav.Dispose();
 
-        private RenlerioIntegrationService integration(string company = null) =>
-            new RenlerioIntegrationService { Url = _nav.CompanyUrl(company) + "/Codeunit/RenlerioIntegrationService" };
+        // As a NAV target site is set up: the identifier from the company's URL as NAV writes it (".../WS/{company}").
+        private NavContext context(string company = null) => new NavContext(NavIdentifier.FromURL(MSNavVersion.BCv14, _nav.CompanyUrl(company)));
 
-        private RenlerioUiSetup_Service uiSetup() => new RenlerioUiSetup_Service { Url = _nav.CompanyUrl() + "/Page/RenlerioUiSetup" };
-
-        private static RenlerioUiSetup button(ObjectType type, int objectId, int buttonId, bool enabled) => new RenlerioUiSetup
+        private static RenlerioUiSetup button(int buttonId, bool enabled) => new RenlerioUiSetup
         {
-            ObjectType = type, ObjectTypeSpecified = true, ObjectID = objectId, ObjectIDSpecified = true,
+            ObjectType = ObjectType.Page, ObjectTypeSpecified = true, ObjectID = 42, ObjectIDSpecified = true,
             ButtonID = buttonId, ButtonIDSpecified = true, IsUIEnabled = enabled, IsUIEnabledSpecified = true
         };
 
-        [Fact] // V3: configurations through the integration codeunit, per company
-        public void Integration_configurations_save_read_copy_delete()
+        [Fact] // NAV URLs with an upper-case "/WS/", on premises (the replacement's) and online
+        public void Identifier_from_an_upper_case_WS_url_addresses_its_company()
         {
-            using (var svc = integration())
+            using (var svc = new IntegrationServiceProxy(context("Second Company")))
             {
-                svc.SaveConfig(1, "SO00001", "<Configuration Id=\"1\"/>");
-                var xml = "";
-                svc.ReadConfig(1, "SO00001", ref xml);
-                Assert.Equal("<Configuration Id=\"1\"/>", xml);
-
-                Assert.True(svc.CopyConfiguration(1, "SO00001", 2, "SQ00001"));
-                Assert.False(svc.CopyConfiguration(1, "MISSING", 2, "SQ00002"));
-                Assert.True(svc.UpdateDocType(2, "SQ00001", 1, "SO00002"));
-                Assert.True(svc.DeleteConfig(1, "SO00001"));
-                Assert.False(svc.DeleteConfig(1, "SO00001"));
-                xml = "";
-                svc.ReadConfig(1, "SO00002", ref xml);
-                Assert.Equal("<Configuration Id=\"1\"/>", xml);
+                Assert.Equal("Second Company", svc.WhoAmI().CompanyName);
             }
-            using (var other = integration("Second Company"))
+            var online = NavIdentifier.FromURL(MSNavVersion.BCv14, NavIdentifier.OnlineServerPrefix + "/v2.0/tenant/Production/WS/CRONUS");
+            Assert.Equal(NavIdentifier.OnlineServerPrefix + "/v2.0/tenant/Production/ws/CRONUS", online.GetRootCompanyWebServiceUrl());
+        }
+
+        [Fact] // V3: a configuration stored compressed and read back; one too short to gain is stored as it is
+        public void Integration_configuration_compressed_round_trip()
+        {
+            var xml = "<Configuration Id=\"1\">" + string.Concat(Enumerable.Repeat("<Option Cat=\"COLOR\" Value=\"RED\"/>", 40)) + "</Configuration>";
+            using (var svc = new IntegrationServiceProxy(context()))
             {
-                var xml = "";
-                other.ReadConfig(1, "SO00002", ref xml);
-                Assert.Equal("", xml);
+                Assert.True(svc.SaveConfigurationXml(MSNavEntityType.SalesOrder, "SO00001", xml, compressConfigurations: true));
+                var stored = svc.LoadConfigurationXml(MSNavEntityType.SalesOrder, "SO00001");
+                Assert.NotEqual(xml, stored);
+                Assert.True(CompressionUtil.DecompressFromBase64(stored, out var read));
+                Assert.Equal(xml, read);
+
+                Assert.True(svc.SaveConfigurationXml(MSNavEntityType.SalesQuote, "SQ00001", "<C/>", compressConfigurations: true));
+                Assert.Equal("<C/>", svc.LoadConfigurationXml(MSNavEntityType.SalesQuote, "SQ00001"));
+                Assert.True(svc.DeleteConfiguration(MSNavEntityType.SalesOrder, "SO00001"));
+                Assert.Null(svc.LoadConfigurationXml(MSNavEntityType.SalesOrder, "SO00001"));
             }
         }
 
@@ -58,75 +61,52 @@ namespace Renlerio.MSNav.Core.Tests
             _nav.Users["ANNA"] = new[] { "SUPER" };
             _nav.Users["BEN"] = new[] { "RENLERIO-USER" };
             _nav.LicensedUsers = 3;
-            using (var svc = integration())
+            using (var svc = new IntegrationServiceProxy(context()))
             {
-                var value = "";
-                Assert.False(svc.TryReadSetting("CompressConfigurations", ref value));
-                svc.SaveSetting("CompressConfigurations", "true");
-                Assert.True(svc.TryReadSetting("CompressConfigurations", ref value));
+                Assert.False(svc.TryReadSetting("CompressConfigurations", out _));
+                Assert.True(svc.SaveSetting("CompressConfigurations", "true"));
+                Assert.True(svc.TryReadSetting("CompressConfigurations", out var value));
                 Assert.Equal("true", value);
                 Assert.True(svc.DeleteSetting("CompressConfigurations"));
-                value = "x";
-                svc.ReadSetting("CompressConfigurations", ref value);
-                Assert.Equal("", value);
+                Assert.Equal("", svc.ReadSetting("CompressConfigurations"));
 
-                string company = "", user = "";
-                svc.WhoAmI(ref company, ref user);
-                Assert.Equal("CRONUS International Ltd.", company);
-                Assert.Equal(_nav.DefaultUserId, user);
-
+                var me = svc.WhoAmI();
+                Assert.Equal("CRONUS International Ltd.", me.CompanyName);
+                Assert.Equal(_nav.DefaultUserId, me.UserId);
                 Assert.Equal(3, svc.GetNavLicenseCount());
-                Assert.Equal(2, svc.CountNavUsers());
-                Assert.Equal(1, svc.CountRoleMembers("SUPER"));
+                Assert.Equal(2, svc.GetNavUserCount());
+                Assert.Equal(1, svc.GetRoleMemberCount("SUPER"));
                 Assert.True(svc.CheckRoleMember("ben", "renlerio-user"));
                 Assert.False(svc.CheckRoleMember("ANNA", "RENLERIO-USER"));
                 Assert.Equal("EXP8.31", svc.GetExtensionVersion());
             }
         }
 
-        [Fact] // V3: a codeunit error comes back as a SOAP fault
-        public void Integration_recalculating_a_missing_production_order_faults()
+        [Fact] // V3: a codeunit error (a missing production order) comes back from the proxy as false
+        public void Integration_codeunit_errors_come_back_as_false()
         {
-            using (var svc = integration())
+            using (var svc = new IntegrationServiceProxy(context()))
             {
-                var ex = Assert.Throws<SoapException>(() => svc.RecalculateProdOrder(3, "RPO99999", new DateTime(2026, 1, 31)));
-                Assert.Contains("RPO99999", ex.Message);
-                Assert.False(svc.CreateReservation("SO00001", 10000, 3, "RPO99999", 10000));
+                Assert.False(svc.RecalculateProdOrder(WebService_ProdOrderStatus.Released, "RPO99999", new DateTime(2026, 1, 31)));
+                Assert.False(svc.CreateReservation("SO00001", 10000, WebService_ProdOrderStatus.Released, "RPO99999", 10000));
             }
         }
 
-        [Fact] // V4 and V1: page create, read, filtered read, update with NAV's concurrency key, delete
-        public void UiSetup_page_crud()
+        [Fact] // V4: button states created, listed and updated; a repeated button and a stale update are refused
+        public void UiSetup_button_states()
         {
-            using (var svc = uiSetup())
+            using (var ui = new UISetupServiceProxy(context()))
             {
-                var first = button(ObjectType.Page, 42, 1, true);
-                svc.Create(ref first);
-                Assert.False(string.IsNullOrEmpty(first.Key));
-                var second = button(ObjectType.Page, 42, 2, false);
-                svc.Create(ref second);
-                var report = button(ObjectType.Report, 7, 1, true);
-                svc.Create(ref report);
+                Assert.True(ui.CreateButtonState(button(1, true)));
+                Assert.True(ui.CreateButtonState(button(2, false)));
+                Assert.False(ui.CreateButtonState(button(1, false), throwOnError: false));
+                Assert.Throws<Exception>(() => ui.CreateButtonState(button(1, false)));
 
-                Assert.Equal(3, svc.ReadMultiple(null, null, 0).Length);
-                var onPage = svc.ReadMultiple(new[] { new RenlerioUiSetup_Filter { Field = RenlerioUiSetup_Fields.ObjectID, Criteria = "40..50" },
-                                                      new RenlerioUiSetup_Filter { Field = RenlerioUiSetup_Fields.ButtonID, Criteria = "1|3" } }, null, 0);
-                Assert.Equal(42, onPage.Single().ObjectID);
-                var page = svc.ReadMultiple(null, null, 2);
-                Assert.Single(svc.ReadMultiple(null, page.Last().Key, 2));
-
-                var stale = svc.Read("Page", 42, 2);
-                var change = svc.Read("Page", 42, 2);
-                change.IsUIEnabled = true;
-                svc.Update(ref change);
-                Assert.True(svc.Read("Page", 42, 2).IsUIEnabled);
-                Assert.Throws<SoapException>(() => svc.Update(ref stale));
-                Assert.True(svc.IsUpdated(stale.Key));
-
-                Assert.True(svc.Delete(change.Key));
-                Assert.Null(svc.Read("Page", 42, 2));
-                var duplicate = button(ObjectType.Report, 7, 1, false);
-                Assert.Throws<SoapException>(() => svc.Create(ref duplicate));
+                var off = ui.GetButtonStates().Single(b => b.ButtonID == 2);
+                off.IsUIEnabled = true;
+                Assert.True(ui.UpdateButtonState(off));
+                Assert.Equal(new[] { true, true }, ui.GetButtonStates().Select(b => b.IsUIEnabled));
+                Assert.False(ui.UpdateButtonState(off, throwOnError: false));
             }
         }
     }

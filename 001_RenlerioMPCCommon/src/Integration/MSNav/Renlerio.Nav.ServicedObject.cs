@@ -143,7 +143,7 @@ namespace Renlerio.MPC.Common.Integration.MSNav
                 // company. For example, "/v2.0/tenant/Production/ws/CRONUS" after the prefix gives
                 // suffix "/v2.0/tenant", instance "Production" and company "CRONUS". Unlike the
                 // on-premises pattern, the company here must be non-empty when "/ws/" is present.
-                var rexOnline = new System.Text.RegularExpressions.Regex(@"^(?'SERVERSUFFIX'.*?)/(?'INSTANCE'[^/]+)(/ws/(?'COMPANY'.+))?$", System.Text.RegularExpressions.RegexOptions.ExplicitCapture | System.Text.RegularExpressions.RegexOptions.Singleline);
+                var rexOnline = new System.Text.RegularExpressions.Regex(@"^(?'SERVERSUFFIX'.*?)/(?'INSTANCE'[^/]+)((?i)/ws/(?'COMPANY'.+))?$", System.Text.RegularExpressions.RegexOptions.ExplicitCapture | System.Text.RegularExpressions.RegexOptions.Singleline);
                 var mOnline = rexOnline.Match(cleanUrl);
                 var retVal = mOnline.Success;
                 if (retVal) {
@@ -165,7 +165,7 @@ namespace Renlerio.MPC.Common.Integration.MSNav
 
             private static bool extractUrlComponents_onprem(string navUrl, out string protocolStr, out string server, out string portStr, out string instance, out string company) {
                 var rexOnprem = new System.Text.RegularExpressions.Regex(
-                    @"^(?'PROTOCOL'https?)://(?'SERVER'[^:/]+):(?'PORT'\d+)/(?'INSTANCE'[^/]+)(/ws/(?'COMPANY'.*))?$",
+                    @"^(?'PROTOCOL'https?)://(?'SERVER'[^:/]+):(?'PORT'\d+)/(?'INSTANCE'[^/]+)((?i)/ws/(?'COMPANY'.*))?$",
                     System.Text.RegularExpressions.RegexOptions.ExplicitCapture | System.Text.RegularExpressions.RegexOptions.Singleline
                 );
                 var m = rexOnprem.Match(navUrl);
