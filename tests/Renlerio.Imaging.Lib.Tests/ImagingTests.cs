@@ -89,6 +89,27 @@ namespace Renlerio.Imaging.Lib.Tests
         }
 
         [Fact]
+        public void I3_CropToElementAtTwoPixelsPerUnitHasItsPixels()
+        {
+            var composition = Composition.Deserialize("<Composition PixelsPerUnit=\"2\"><Canvas Width=\"100\" Height=\"200\" Background=\"#FF5C3A21\">" +
+                "<Canvas Name=\"badge\" Canvas.Left=\"6\" Canvas.Top=\"134\" Width=\"40\" Height=\"40\" Background=\"Green\" /></Canvas></Composition>");
+            using (var device = new GdiDevice())
+            using (var stream = new MemoryStream())
+            {
+                composition.Render(device);
+                // As 001's ImagingRenderer crops to an element: its measured area, in units.
+                var result = device.Save(stream, DeviceImageFormat.Png, new DeviceSaveOptions { CropArea = composition.MeasureVisual("badge") });
+                Assert.Equal(new[] { 12, 268, 80, 80 }, new[] { result.X, result.Y, result.Width, result.Height });
+                stream.Position = 0;
+                using (var bitmap = new Bitmap(stream))
+                {
+                    Assert.Equal(Color(0, 128, 0), bitmap.GetPixel(0, 0));
+                    Assert.Equal(Color(0, 128, 0), bitmap.GetPixel(79, 79));
+                }
+            }
+        }
+
+        [Fact]
         public void I4_InlineScriptsReadScriptsHostObjectsAndUserVariables()
         {
             var composition = Composition.Deserialize(Xml);

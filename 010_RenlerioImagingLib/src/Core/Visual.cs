@@ -124,6 +124,7 @@ namespace Renlerio.Imaging.Lib.Core
                 device.BeginLayer(new LayerInfo
                 {
                     Opacity = Opacity,
+                    PixelsPerUnit = GetPixelsPerUnit(),
                     Transform = this.Transform,
                     Effect = this.Effects.LastOrDefault()?.CreateRuntimeEffect(device.GetType())
                 });
