@@ -110,6 +110,23 @@ namespace Renlerio.Imaging.Lib.Tests
         }
 
         [Fact]
+        public void I1_CaseBrushSurvivesSaveAndLoadAndRenders()
+        {
+            var composition = Composition.Deserialize("<Composition><Canvas Width=\"20\" Height=\"20\"><Canvas.Background><Case>" +
+                "<CaseItem IsDefault=\"True\"><SolidBrush Color=\"#FF5C3A21\" /></CaseItem></Case></Canvas.Background></Canvas></Composition>");
+            var again = Composition.Deserialize(composition.Serialize());
+            using (var device = new GdiDevice())
+            using (var stream = new MemoryStream())
+            {
+                again.Render(device);
+                device.Save(stream, DeviceImageFormat.Png);
+                stream.Position = 0;
+                using (var bitmap = new Bitmap(stream))
+                    Assert.Equal(Color(92, 58, 33), bitmap.GetPixel(10, 10));
+            }
+        }
+
+        [Fact]
         public void I4_InlineScriptsReadScriptsHostObjectsAndUserVariables()
         {
             var composition = Composition.Deserialize(Xml);

@@ -834,7 +834,10 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 						        contentPropertyAttr == null ||
 						        !String.Equals(contentPropertyAttr.Name, prop.Name))
 						{
-							string strValue = valueToString(propVal, prop.PropertyType, propVal.GetType());
+							// An imaging object in an object-typed property is written as an element, so it reads back as that
+							// object (an inline script's text reads back as the script)
+							string strValue = prop.PropertyType == typeof(object) && propVal is ImagingObject && !(propVal is Scripting.InlineScript) ? null
+								: valueToString(propVal, prop.PropertyType, propVal.GetType());
 
 							if (strValue != null)
 							{
