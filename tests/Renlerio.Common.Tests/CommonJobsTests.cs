@@ -118,6 +118,15 @@ namespace Renlerio.Common.Tests
             Assert.Equal(CompressionResult.Failure, CompressionUtil.CompressToBase64("", out _));
         }
 
+        [Fact] // C4: the key is withheld; a plain value stays as it is and empty values need no key
+        public void PlainValueComesBackFromTryDecrypt()
+        {
+            Assert.False("secret".TryDecrypt(out string plain));
+            Assert.Equal("secret", plain);
+            Assert.Null(StringEncryptor.Encrypt(null));
+            Assert.Equal("", StringEncryptor.Encrypt(""));
+        }
+
         [Fact] // C4
         public void EncryptedPayloadIsDecrypted()
         {
