@@ -52,6 +52,25 @@ namespace Renlerio.Common.Tests
             Assert.True(ExpSettings.Diagnostics.IsLevelTwo() && !ExpSettings.Diagnostics.IsLevelThree());
         }
 
+        [Fact] // C1: a first load (in a new app domain) gives the defaults for an out-of-range value, as a reload does
+        public void FirstLoadWithAnOutOfRangeValueKeepsTheDefault()
+        {
+            string path = WriteSettings(NewDir());
+            File.WriteAllText(path, File.ReadAllText(path).Replace("level='2'", "level='9'"));
+            // A new domain has no settings loaded yet. It is not unloaded: that would abort the log's background write.
+            var domain = AppDomain.CreateDomain("first-load", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.SetData("path", path);
+            domain.DoCallBack(FirstLoad);
+            Assert.Equal("True 0 25", domain.GetData("result"));
+        }
+
+        static void FirstLoad()
+        {
+            var domain = AppDomain.CurrentDomain;
+            bool loaded = ExpSettings.Init<GlobalSettingsBase>(null, (string)domain.GetData("path"), false);
+            domain.SetData("result", loaded + " " + ExpSettings.Diagnostics.Level + " " + ExpSettings.Log.MaxLogEntries);
+        }
+
         [Fact] // C1: the embedded schema
         public void SettingsXmlIsCheckedAgainstTheSchema()
         {

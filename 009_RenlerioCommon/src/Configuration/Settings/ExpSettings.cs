@@ -746,9 +746,13 @@ namespace Renlerio.Common.Configuration.Settings
         {
             get { return User.Diagnostics; }
         }
+        /// <summary>
+        /// While the first load builds its settings, the log section's defaults: a section error
+        /// is logged with them, as a reload logs it with the previous settings.
+        /// </summary>
         public static LogSettings Log
         {
-            get { return User.Log; }
+            get { return Initialized || _refreshSettings ? User.Log : new LogSection().CreateSettings(false); }
         }
 
         #endregion
