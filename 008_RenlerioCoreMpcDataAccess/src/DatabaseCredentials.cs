@@ -29,7 +29,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         { }
         public DatabaseCredentials(string server, string database, string userName, string password, int minPoolSize = -1, int maxPoolSize = -1)
         {
-            _serverCredentials = new ServerCredentials(server, database, userName, password, minPoolSize, maxPoolSize);
+            _serverCredentials = new ServerCredentials(server, userName, password, minPoolSize, maxPoolSize);
             Database = database;
         }
         public DatabaseCredentials(ServerCredentials serverCredentials)

@@ -25,6 +25,15 @@ namespace Renlerio.Core.Mpc.DataAccess.Tests
             Assert.Equal("Data Source=db1; Integrated Security=SSPI; Pooling=false;", sspi.GetConnectionString(ConnectionPoolOption.NotPooled));
         }
 
+        [Fact] // the server is tested without the database, so a missing database is not reported as an unreachable server
+        public void ServerCredentialsLeaveTheDatabaseOut()
+        {
+            var creds = new DatabaseCredentials("db1", "MissingDb", "sa", "secret");
+            Assert.Equal("Data Source=db1; User ID=sa; Password=secret;", creds.GetServerConnectionString());
+            Assert.Null(creds.GetServerCredentials().Database);
+            Assert.Contains("Initial Catalog=MissingDb;", creds.GetConnectionString());
+        }
+
         [Theory]
         [InlineData("Driver={SQL Server};Server=x", SavedConnectionType.Odbc)]
         [InlineData("Provider=SQLOLEDB;Data Source=x", SavedConnectionType.SqlServer_OleDb)]
