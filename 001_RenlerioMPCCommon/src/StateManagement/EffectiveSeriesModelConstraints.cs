@@ -2,20 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Common.DataAccess;
+using Renlerio.Common.DAL.Interfaces;
+using Renlerio.Common.DAL.Services;
 using Renlerio.MPC.Common.StateManagement;
 
 namespace Renlerio.Common.Configurator
 {
     /// <summary>
     /// The series and models a configuration may use: the published series and models, narrowed
-    /// by the session's series/model constraints and by the securables' authorization.
+    /// by the series the system permits (visible, of the context's nest type and host type), by the
+    /// session's series/model constraints and by the securables' authorization.
     /// </summary>
     public sealed class EffectiveSeriesModelConstraints
     {
         private const string BaseModelVariantId = "(Base Model)";
 
+        private static readonly IEffectiveSeriesModelConstraintsDataService _dataService = new EffectiveSeriesModelConstraintsDataService();
+
         private readonly SeriesModelConstraints _constraints;
         private readonly SeriesModelAuth _auth;
+        private HashSet<string> _systemPermittedSeries;
         private List<string> _allowedSeries;
         private readonly Dictionary<string, List<string>> _allowedModels = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
 
@@ -33,9 +39,13 @@ namespace Renlerio.Common.Configurator
         /// <summary> True when the constraints apply to a child configuration. </summary>
         public bool IsChildContext { get; }
 
+        /// <summary> Series that are not hidden and fit the context's nest type and the host type (DealerId). </summary>
+        private HashSet<string> systemPermittedSeries => _systemPermittedSeries ?? (_systemPermittedSeries =
+            new HashSet<string>(_dataService.GetSystemPermittedSeries(DealerId, IsChildContext), StringComparer.OrdinalIgnoreCase));
+
         public bool IsSeriesAllowed(string seriesId)
         {
-            return !string.IsNullOrEmpty(seriesId) && _constraints.IsAllowed(seriesId) && (_auth == null || _auth.IsSeriesAllowed(seriesId));
+            return !string.IsNullOrEmpty(seriesId) && systemPermittedSeries.Contains(seriesId) && _constraints.IsAllowed(seriesId) && (_auth == null || _auth.IsSeriesAllowed(seriesId));
         }
 
         public bool IsModelAllowed(string seriesId, string modelId)
@@ -100,34 +110,23 @@ namespace Renlerio.Common.Configurator
                     "LEFT OUTER JOIN dbo.CT_PriceListModel plm ON plm.PublishSetID = m.PublishSetID AND plm.PriceListID = @priceListID AND " +
                         "plm.SeriesID = m.SeriesID AND plm.ModelID = m.ModelID AND plm.ModelVariantID = @baseModel " +
                     "WHERE m.SeriesID = @seriesID AND m.Hide = 0 " +
-                        "AND (m.StartDate IS NULL OR @configDate >= m.StartDate) AND (m.EndDate IS NULL OR @configDate < m.EndDate) " +
+                        "AND (m.StartDate IS NULL OR @configDate >= m.StartDate) AND (m.EndDate IS NULL OR @configDate <= m.EndDate) " +
                         "AND ISNULL(plm.IsDefaultModelForPriceList, 1) = 1",
                     parameters, dr => dr.GetString(0))
                 .Where(m => IsModelAllowed(seriesId, m))
                 .ToList();
         }
 
+        /// <summary> Allowed models and their variants that the price list offers on the date. </summary>
         public int GetModelCountByPriceList(string seriesId, int priceListId, DateTime date)
         {
-            return IsSeriesAllowed(seriesId) ? getModelsByPriceList(seriesId, priceListId, date).Count : 0;
+            return IsSeriesAllowed(seriesId) ? _dataService.GetModelCountByPriceList(seriesId, priceListId, date, new HashSet<string>(allowedModels(seriesId))) : 0;
         }
 
         /// <summary> Variants of the model that are shown on the date. </summary>
         public int GetModelVariantCount(int publishSetId, string seriesId, string modelId, DateTime date)
         {
-            if (!IsModelAllowed(seriesId, modelId)) return 0;
-
-            var parameters = new ParameterList();
-            parameters.Add("@publishSetID", publishSetId);
-            parameters.Add("@seriesID", seriesId);
-            parameters.Add("@modelID", modelId);
-            parameters.Add("@configDate", date);
-
-            return Data.GetDataRows(
-                "SELECT mv.ModelVariantID FROM dbo.CT_ModelVariant mv " +
-                "WHERE mv.PublishSetID = @publishSetID AND mv.SeriesID = @seriesID AND mv.ModelID = @modelID AND mv.Hide = 0 " +
-                    "AND (mv.StartDate IS NULL OR @configDate >= mv.StartDate) AND (mv.EndDate IS NULL OR @configDate < mv.EndDate)",
-                parameters, dr => dr.GetString(0)).Count();
+            return IsModelAllowed(seriesId, modelId) ? _dataService.GetModelVariantCount(publishSetId, seriesId, modelId, date) : 0;
         }
 
         public bool TryGetModelConstraint(string seriesId, string modelId, out ModelConstraint constraint)
@@ -170,14 +169,14 @@ namespace Renlerio.Common.Configurator
         }
 
         /// <summary>
-        /// "column IN (...)" over the allowed series, "1 = 0" when none is allowed, or null when
-        /// nothing narrows the series.
+        /// "[column] IN (...)" over the allowed series (over every series the system permits when
+        /// nothing else narrows them), or "1 = 0" when none is allowed. The series page qualifies
+        /// the bracketed column with its table alias.
         /// </summary>
         public string GetSeriesWhereClause(string columnName)
         {
-            if (_constraints.IsUnconstrained && (_auth == null || !_auth.IsRestricted)) return null;
-            var list = sqlList(allowedSeries);
-            return list == null ? "1 = 0" : $"{columnName} IN ({list})";
+            var list = sqlList(_constraints.IsUnconstrained && (_auth == null || !_auth.IsRestricted) ? systemPermittedSeries : allowedSeries);
+            return list == null ? "1 = 0" : $"[{columnName}] IN ({list})";
         }
 
         /// <summary>

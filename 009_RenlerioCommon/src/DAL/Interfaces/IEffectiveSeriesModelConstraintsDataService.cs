@@ -13,7 +13,7 @@ namespace Renlerio.Common.DAL.Interfaces
         /// <summary>
         /// Counts depend on configDate, so the same series can differ between dates.
         /// </summary>
-        int GetModelCountByPriceList(string seriesId, int priceListId, DateTime configDate);
+        int GetModelCountByPriceList(string seriesId, int priceListId, DateTime configDate, HashSet<string> models);
 
         int GetModelVariantCount(int pubSetId, string seriesId, string modelId, DateTime configDate);
     }

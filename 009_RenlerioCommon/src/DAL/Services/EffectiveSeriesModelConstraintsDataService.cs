@@ -63,11 +63,11 @@ namespace Renlerio.Common.DAL.Services
             
         }
 
-        public int GetModelCountByPriceList(string seriesId, int priceListId, DateTime configDate)
+        public int GetModelCountByPriceList(string seriesId, int priceListId, DateTime configDate, HashSet<string> models)
         {
-            // With no model set passed, this clause is "0 = 1", so both halves of the union match
-            // nothing and the count is 0.
-            string modelClause = GetModelWhereClause(seriesId, "m", "ModelID");
+            // The models the configuration may use; with none, this clause is "0 = 1", so both
+            // halves of the union match nothing and the count is 0.
+            string modelClause = GetModelWhereClause(seriesId, "m", "ModelID", models);
             // A base model with no price list row counts as a default (ISNULL 1), but a variant
             // with no row does not (ISNULL 0); a model with two default variants adds two to the
             // count.
