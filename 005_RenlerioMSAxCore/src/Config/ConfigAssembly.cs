@@ -27,8 +27,8 @@ namespace Renlerio.MSAx.Core.Config
         public ConfigAssembly(string rid, int configLineNo, XElement assemblyElem)
         {
             // An explicit rid wins over the element's own rid attribute; nested assemblies pass
-            // null, so they always use their attribute.
-            Rid = rid ?? assemblyElem?.GetAttrValue("rid");
+            // null, so they always use their attribute, which only line-item options carry.
+            Rid = rid ?? assemblyElem?.GetAttrValue("rid", null);
             ConfigLineNo = configLineNo;
             AssemblyElem = assemblyElem;
 

@@ -60,7 +60,9 @@ namespace Renlerio.MSAx.Core.Config
             {
                 OptionXml = optionElem.ToString(SaveOptions.DisableFormatting);
                 OptionId = optionElem.GetAttrValue("id");
-                RuntimeId = optionElem.GetAttrValue("runtimeId");
+                // 001's writers leave runtimeId out when it equals the option id; UsedOptionId then
+                // falls back to OptionId.
+                RuntimeId = optionElem.GetAttrValue("runtimeId", null);
                 var descElem = optionElem.Element("description");
                 OptionDesc = descElem != null ? descElem.Value : string.Empty;
                 var quantityElem = optionElem.Element("quantity");
