@@ -1,17 +1,18 @@
 using System.Linq;
-using System.Net;
 using DynamicsAx;
 using Newtonsoft.Json.Linq;
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MPC.Utilities.DynamicServiceProxy;
-using Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions;
+using Renlerio.MSAx.Core.Entities;
+using Renlerio.MSAx.Core.Sdk;
+using Renlerio.MSAx.Core.Sdk.Ax7;
 using Xunit;
 
 namespace Renlerio.MSAx.Core.Tests
 {
     /// <summary>
-    /// A2: the AX 7 proxy generates its client from the replacement's $metadata, reads a customer
-    /// and an order, and writes a change of the order back.
+    /// A2: through AxProxiesManager, the AX 7 data bridge's proxy generates its client from the
+    /// replacement's $metadata (which the bridge then reports cached), reads a customer and an
+    /// order, and writes a change of the order back.
     /// </summary>
     public class Ax7EntityTests
     {
@@ -22,9 +23,9 @@ namespace Renlerio.MSAx.Core.Tests
         {
             var sets = "ExpSalesQuotationHeaders ExpSalesQuotationLines ExpSalesOrderHeaders ExpSalesOrderLines ExpBomConfigurations ExpBomHeaders BillOfMaterialsLines ExpBomVersions ExpCompanyInfos ExpConfigurations ExpEcoResProducts ExpEcoResProductMasterConfigurations ProductMasterColors ProductMasterStyles ProductMasterSizes ExpEcoResProductMasters ExpEcoResProductVariants ExpEcoResReleasedProducts ExpEcoResReleasedProductVariants ExpRouteHeaders ExpRouteRouteOperations ExpRouteVersions ExpSystemUsers People:Person Workers:Worker ExpConfigDimensions ExpLeanAllocationKeyAssignments ExpLeanProductAssignments ExpDocuRefs ExpRouteOperationProperties:ExpRouteOperationProperties SecurityUserRoles ExpRouteResourceRequirements SecurityRoles"
                 .Split(' ').Select(s => s.Contains(':') ? (set: s.Split(':')[0], type: s.Split(':')[1]) : (set: s, type: s.Substring(0, s.Length - 1))).ToList();
-            // Configuration dimensions and BOM and route headers are keyed by the id AX numbers.
-            string key(string type) => type == "ExpConfigDimension" ? "Name" : type == "ExpBomHeader" ? "BOMId" : type == "ExpRouteHeader" ? "RouteId" : "RecordId";
-            string extra(string type) => key(type) != "RecordId" ? string.Empty
+            // Configuration dimensions, BOM and route headers and order lines are keyed by the id AX numbers.
+            string key(string type) => type == "ExpConfigDimension" ? "Name" : type == "ExpBomHeader" ? "BOMId" : type == "ExpRouteHeader" ? "RouteId" : type == "ExpSalesOrderLine" ? "InventoryLotId" : "RecordId";
+            string extra(string type) => key(type) != "RecordId" && type != "ExpSalesOrderLine" ? string.Empty
                 : type == "ExpBomVersion" ? @"<Property Name=""BOMId"" Type=""Edm.String"" /><Property Name=""ManufacturedItemNumber"" Type=""Edm.String"" /><Property Name=""IsActive"" Type=""Edm.String"" />"
                 : type == "ExpRouteVersion" ? @"<Property Name=""RouteId"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""IsActive"" Type=""Edm.String"" />"
                 : type == "BillOfMaterialsLine" ? @"<Property Name=""BOMId"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""Quantity"" Type=""Edm.Decimal"" />"
@@ -32,8 +33,8 @@ namespace Renlerio.MSAx.Core.Tests
                 : type == "ExpBomConfiguration" ? @"<Property Name=""ExpBomRouteType"" Type=""Edm.String"" /><Property Name=""ItemId"" Type=""Edm.String"" /><Property Name=""RefRecId"" Type=""Edm.String"" />"
                 : type.Contains("Bom") ? @"<Property Name=""BOMId"" Type=""Edm.String"" />"
                 : type.StartsWith("ExpRoute") ? @"<Property Name=""RouteId"" Type=""Edm.String"" />"
-                : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" />"
-                : type == "ExpSalesOrderLine" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""Exp_recordid"" Type=""Edm.String"" /><Property Name=""Exp_nestedlinenumber"" Type=""Edm.String"" />"
+                : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" /><Property Name=""OrderingCustomerAccountNumber"" Type=""Edm.String"" /><Property Name=""InvoiceCustomerAccountNumber"" Type=""Edm.String"" />"
+                : type == "ExpSalesOrderLine" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""Exp_recordid"" Type=""Edm.String"" /><Property Name=""Exp_nestedlinenumber"" Type=""Edm.String"" /><Property Name=""Exp_linenumber"" Type=""Edm.Int32"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""OrderedSalesQuantity"" Type=""Edm.Decimal"" /><Property Name=""SalesPrice"" Type=""Edm.Decimal"" /><Property Name=""SalesUnitSymbol"" Type=""Edm.String"" /><Property Name=""LineDeliveryType"" Type=""Edm.String"" />"
                 : type == "ExpEcoResProduct" ? @"<Property Name=""ProductNumber"" Type=""Edm.String"" /><Property Name=""ProductSubType"" Type=""Edm.String"" />"
                 : type == "ExpEcoResReleasedProduct" ? @"<Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""SalesUnitSymbol"" Type=""Edm.String"" />"
                 : type == "ExpSystemUser" ? @"<Property Name=""Alias"" Type=""Edm.String"" /><Property Name=""UserID"" Type=""Edm.String"" />"
@@ -51,24 +52,33 @@ namespace Renlerio.MSAx.Core.Tests
         }
 
         [Fact]
-        public void CustomerIsReadAndOrderUpdatedThroughTheGeneratedClient()
+        public void CustomerIsReadAndOrderUpdatedThroughTheProxiesManager()
         {
             using (var server = new AxServer(csdl()))
             {
                 server.Add("Customers", new JObject { ["dataAreaId"] = "usmf", ["CustomerAccount"] = "US-001", ["OrganizationName"] = "Contoso" });
                 server.Add("ExpSalesOrderHeaders", new JObject { ["dataAreaId"] = "usmf", ["RecordId"] = "1", ["SalesOrderNumber"] = "SO-001", ["CustomerRequisitionNumber"] = "PO-1" });
-                var identifier = new AxIdentifier(MSAxVersion.Ax7, string.Empty, "127.0.0.1", server.BaseUri.Port, 8201, false, new AxCompanyIdentifier("usmf"), null);
-                var proxy = new Ax7DynamicODataProxy(identifier, new NetworkCredential("ax", "secret"), DynamicProxyBindingType.BasicHttp, null);
+                var context = ax7Context(server);
 
-                var customer = proxy.GetEntity(new[] { "US-001" }, MSAxConfigurableType.Customer);
+                var customer = AxProxiesManager.GetEntity(context, MSAxConfigurableType.Customer, "US-001");
                 Assert.Equal("Contoso", customer.GetValue("OrganizationName"));
-                Assert.Null(proxy.GetEntity(new[] { "US-404" }, MSAxConfigurableType.Customer));
+                Assert.Null(AxProxiesManager.GetEntity(context, MSAxConfigurableType.Customer, "US-404"));
 
-                var order = proxy.GetEntity(new[] { "SO-001" }, MSAxConfigurableType.SalesOrder);
+                var order = AxProxiesManager.GetEntity(context, MSAxConfigurableType.SalesOrder, "SO-001");
                 order.SetValue("CustomerRequisitionNumber", "PO-2");
-                proxy.UpdateEntity(order);
+                AxProxiesManager.UpdateEntity(context, order);
                 Assert.Equal("PO-2", (string)server.Records("ExpSalesOrderHeaders").Single()["CustomerRequisitionNumber"]);
+                Assert.True(AxProxiesManager.IsProxyCached(context, MSAxConfigurableType.SalesOrder));
             }
+        }
+
+        /// <summary>
+        /// The session an AX 7 integrator opens on the replacement's usmf company.
+        /// </summary>
+        internal static DynamicServiceContext ax7Context(AxServer server)
+        {
+            var identifier = new AxIdentifier(MSAxVersion.Ax7, string.Empty, "127.0.0.1", server.BaseUri.Port, 8201, false, new AxCompanyIdentifier("usmf"), null);
+            return new DynamicServiceContext(new AxWebIntegratorExtensionBase(), BomRouteVersionTests.executionContext(), identifier, new Ax7DataBridge((AxEntityIdentifier)null));
         }
     }
 }

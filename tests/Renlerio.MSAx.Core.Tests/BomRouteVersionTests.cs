@@ -1,32 +1,31 @@
 using System.Linq;
-using System.Net;
+using System.Xml.Linq;
 using DynamicsAx;
 using Newtonsoft.Json.Linq;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
-using Renlerio.MSAx.Core.Entities;
-using Renlerio.MPC.Utilities.DynamicServiceProxy;
-using Renlerio.MSAx.Core.Sdk.Ax7;
-using Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions;
+using Renlerio.MPC.Common.Sdk.ConfigModel.IO;
+using Renlerio.MSAx.Core.Sdk;
 using Renlerio.MSAx.Core.Workers;
 using Xunit;
 
 namespace Renlerio.MSAx.Core.Tests
 {
     /// <summary>
-    /// A3: a saved configuration of a desk with legs and an assembly step becomes a configuration
-    /// id, a BOM version and a route version in AX 7, created for the desk item and activated; the
-    /// desk's BomRoute type records both as references of its configuration, and the order line
-    /// takes their ids. The line belongs to no series, so no property mappings are
-    /// read from the configurator database (SQL Server is not here).
+    /// A3: a saved configuration of a desk with a frame of legs and an assembly step, as 001's
+    /// writer stores it (runtimeId only where it differs from the option id, rid only on the
+    /// line-item option), becomes configuration ids and activated BOM versions for the desk and
+    /// its frame and a route version for the desk in AX 7; the desk's BomRoute type records its
+    /// BOM and route as references of its configuration, and the order line takes their ids.
     /// </summary>
     public class BomRouteVersionTests
     {
-        const string Config = @"<configuration><lineitem id=""0"" seriesid="""" modelid=""STD"">
-  <category id=""DESK"" usage=""L""><option id=""DESK-100"" rid=""r1"" runtimeId=""1""><description>Desk</description><property id=""ERP_ConfigType"">BomRoute</property><quantity>1</quantity></option></category>
-  <category id=""LEGS"" usage=""M"" assy=""DESK"" bomseq=""10""><option id=""LEG-01"" rid=""r2"" runtimeId=""2""><description>Oak leg</description><quantity>4</quantity></option></category>
-  <category id=""STEPS"" usage=""O"" assy=""DESK"" bomseq=""20""><option id=""ASSEMBLE"" rid=""r3"" runtimeId=""3""><description>Assemble</description><quantity>1</quantity></option></category>
-</lineitem></configuration>";
+        const string Saved = @"<mpcconfiguration seriesid=""DESKS"" modelid=""STD""><lineitem id=""0"" seriesid=""DESKS"" modelid=""STD"">
+  <category id=""DESK"" usage=""L""><option id=""DESK-100"" rid=""r1""><description>Desk</description><property id=""ERP_ConfigType"">BomRoute</property><quantity>1</quantity></option></category>
+  <category id=""FRAME"" usage=""A"" assy=""DESK"" bomseq=""5""><option id=""FRAME-01""><description>Frame</description><quantity>1</quantity></option></category>
+  <category id=""LEGS"" usage=""M"" assy=""FRAME"" bomseq=""10""><option id=""LEG-01""><description>Oak leg</description><quantity>4</quantity></option></category>
+  <category id=""STEPS"" usage=""O"" assy=""DESK"" bomseq=""20""><option id=""ASSEMBLE""><description>Assemble</description><quantity>1</quantity></option></category>
+</lineitem></mpcconfiguration>";
 
         /// <summary>
         /// The context the integrator factory gives the AX integrator inside a web request, with the
@@ -44,25 +43,28 @@ namespace Renlerio.MSAx.Core.Tests
         {
             using (var server = new AxServer(Ax7EntityTests.csdl()))
             {
-                var identifier = new AxIdentifier(MSAxVersion.Ax7, string.Empty, "127.0.0.1", server.BaseUri.Port, 8201, false, new AxCompanyIdentifier("usmf"), null);
-                var context = new DynamicServiceContext(new AxWebIntegratorExtensionBase(), executionContext(), identifier, new Ax7DataBridge((AxEntityIdentifier)null));
-                server.Add("ExpSalesOrderLines", new JObject { ["dataAreaId"] = "usmf", ["RecordId"] = "1", ["SalesOrderNumber"] = "SO-1", ["Exp_recordid"] = "r1", ["Exp_nestedlinenumber"] = "001" });
-                context.ExistingLines = new Ax7DynamicODataProxy(identifier, new NetworkCredential(), DynamicProxyBindingType.BasicHttp, null).GetEntities(MSAxConfigurableType.SalesOrderLine, new[] { "SO-1" }).ToList();
+                var context = Ax7EntityTests.ax7Context(server);
+                server.Add("ExpSalesOrderLines", new JObject { ["dataAreaId"] = "usmf", ["InventoryLotId"] = "LOT-1", ["SalesOrderNumber"] = "SO-1", ["Exp_recordid"] = "r1", ["Exp_nestedlinenumber"] = "001" });
+                context.ExistingLines = AxProxiesManager.GetEntities(context, MSAxConfigurableType.SalesOrderLine, new[] { "SO-1" }).ToList();
+                // 001's writer requires a series; the line is then taken out of it, as the mappings
+                // of a series are read from SQL Server.
+                var config = XDocument.Parse(ConfigurationWriterFactory.Write(ConfigurationReaderFactory.Read(Saved), WriteConfigurationFlags.FullConfigurationDocument | WriteConfigurationFlags.GenerateRids));
+                config.Descendants("lineitem").Attributes("seriesid").Single().Value = string.Empty;
                 var worker = new SalesLineBomRouteWorker(context);
 
-                worker.PrepareAssembliesFromConfigXml(Config);
+                worker.PrepareAssembliesFromConfigXml(config.ToString());
                 worker.Create(false);
 
                 var line = context.ExistingLines.Single();
-                var bomVersion = server.Records("ExpBomVersions").Single();
-                Assert.Equal(new[] { (string)server.Records("ExpBomHeaders").Single()["BOMId"], "DESK-100", "Yes" }, new[] { (string)bomVersion["BOMId"], (string)bomVersion["ManufacturedItemNumber"], (string)bomVersion["IsActive"] });
-                var bomLine = server.Records("BillOfMaterialsLines").Single();
-                Assert.Equal(new object[] { (string)bomVersion["BOMId"], "LEG-01", 4m }, new object[] { (string)bomLine["BOMId"], (string)bomLine["ItemNumber"], (decimal)bomLine["Quantity"] });
+                var bomItems = server.Records("ExpBomVersions").ToDictionary(v => (string)v["BOMId"], v => (string)v["ManufacturedItemNumber"]);
+                Assert.Equal(new[] { "DESK-100 FRAME-01 1", "FRAME-01 LEG-01 4" }, server.Records("BillOfMaterialsLines").Select(l => $"{bomItems[(string)l["BOMId"]]} {l["ItemNumber"]} {(int)l["Quantity"]}"));
+                Assert.All(server.Records("ExpBomVersions"), v => Assert.Equal("Yes", (string)v["IsActive"]));
+                var bomVersion = server.Records("ExpBomVersions").Single(v => (string)v["ManufacturedItemNumber"] == "DESK-100");
                 var routeVersion = server.Records("ExpRouteVersions").Single();
                 Assert.Equal(new[] { (string)server.Records("ExpRouteHeaders").Single()["RouteId"], "DESK-100", "Yes" }, new[] { (string)routeVersion["RouteId"], (string)routeVersion["ItemNumber"], (string)routeVersion["IsActive"] });
                 Assert.Single(server.Records("ExpRouteRouteOperations"));
                 Assert.Equal(new[] { (string)bomVersion["BOMId"], (string)routeVersion["RouteId"] }.OrderBy(v => v), server.Records("ExpBomConfigurations").Select(r => (string)r["RefRecId"]).OrderBy(v => v));
-                Assert.Equal(new[] { bomVersion["BOMId"], routeVersion["RouteId"], server.Records("ExpConfigDimensions").Single()["Name"] }.Select(v => (string)v), new[] { "BOMId", "RouteId", "ProductConfigurationId" }.Select(p => (string)line.GetValue(p)));
+                Assert.Equal(new[] { bomVersion["BOMId"], routeVersion["RouteId"], server.Records("ExpConfigDimensions").First()["Name"] }.Select(v => (string)v), new[] { "BOMId", "RouteId", "ProductConfigurationId" }.Select(p => (string)line.GetValue(p)));
             }
         }
     }

@@ -80,10 +80,11 @@ namespace Renlerio.MSAx.Core.Workers
         public string getCustomerId(MSAxConfigurableType parentType, string parentId, MSAxEntity cachedEntity)
         {
             // AX 2012 always uses CustAccount. Later versions read the ordering account for orders
-            // and the invoice account for every other parent type.
+            // (Order, or SalesOrder as AX 7 names the header) and the invoice account for every
+            // other parent type.
             var customerFieldName = _dynamicServiceContext.AxIdentifier.AxVersion == MSAxVersion.Ax2012 
                 ? Ax2012CustomerFieldName 
-                : parentType == MSAxConfigurableType.Order 
+                : parentType == MSAxConfigurableType.Order || parentType == MSAxConfigurableType.SalesOrder
                     ? Ax7OrderCustomerFieldName
                     : Ax7QuoteCustomerFieldName;
             try

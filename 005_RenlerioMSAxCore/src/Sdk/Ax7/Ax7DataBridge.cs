@@ -121,6 +121,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
                 case MSAxConfigurableType.Exp_OpenRouteOperation:
                 case MSAxConfigurableType.RouteOperationProperties:
                 case MSAxConfigurableType.RouteOperationResourceRequirements:
+                case MSAxConfigurableType.SalesOrderLine:
+                case MSAxConfigurableType.OrderLine:
+                case MSAxConfigurableType.SalesQuotation:
+                case MSAxConfigurableType.SalesQuotationLine:
+                case MSAxConfigurableType.QuotationLine:
+                case MSAxConfigurableType.SystemUser:
+                case MSAxConfigurableType.SystemUserRole:
+                case MSAxConfigurableType.DocuRef:
                     if (proxyInfo != null)
                     {
                         return new Ax7DynamicODataProxy(_context.AxIdentifier, _context.GetCredentials(), proxyInfo.AssemblyBytes, proxyInfo.AssemblyEndpointAddress, DynamicProxyBindingType.BasicHttp);
@@ -233,9 +241,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
                 case MSAxConfigurableType.Exp_OpenRouteOperation:
                 case MSAxConfigurableType.RouteOperationProperties:
                 case MSAxConfigurableType.RouteOperationResourceRequirements:
-                    // All supported types share the one cache entry (RenlerioServices,
-                    // DynamicAx7Proxy), so they are cached or not together.
-                    return DynamicProxyBase<IAx7ExtensionProxy>.IsProxyCached(_context.AxIdentifier, "RenlerioServices", "DynamicAx7Proxy");
+                    // All supported types share the one cache entry (data, DynamicAx7Proxy), the
+                    // service and proxy identifier Ax7DynamicODataProxy is generated under, so they
+                    // are cached or not together.
+                    return DynamicProxyBase<IAx7ExtensionProxy>.IsProxyCached(_context.AxIdentifier, "data", "DynamicAx7Proxy");
                 case MSAxConfigurableType.Ax7_QueryService:
                     // No proxy is generated for the query service, so it always counts as cached.
                     return true;

@@ -334,6 +334,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.SalesQuotationLine:
                     case MSAxConfigurableType.SalesOrderLine:
                     case MSAxConfigurableType.ProjectQuotationLine:
+                    case MSAxConfigurableType.QuotationLine:
+                    case MSAxConfigurableType.OrderLine:
                         {
                             // A single line is sent through the batch path so that its notes are
                             // synchronised the same way as lines in a batch.
@@ -388,6 +390,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     case MSAxConfigurableType.SalesQuotationLine:
                     case MSAxConfigurableType.SalesOrderLine:
                     case MSAxConfigurableType.ProjectQuotationLine:
+                    case MSAxConfigurableType.QuotationLine:
+                    case MSAxConfigurableType.OrderLine:
                         var lineProcessor = new LineEntitiesProcessor(objectType, proxy, entityInfo, this.DynamicProxyAssembly);
                         lineProcessor.Process(entityList);
 
@@ -450,9 +454,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 
         private void deleteNotesOnEntities(IEnumerable<MSAxEntity> entities, MSAxConfigurableType entityType)
         {
-            // Every line type except SalesOrderLine, including ProjectQuotationLine, searches for
-            // notes under "SalesLine"'s quotation counterpart "SalesQuotationLine".
-            var linetype = entityType == MSAxConfigurableType.SalesOrderLine ? "SalesLine" : "SalesQuotationLine";
+            // Every line type except the order lines (SalesOrderLine, OrderLine), including
+            // ProjectQuotationLine, searches for notes under "SalesLine"'s quotation counterpart
+            // "SalesQuotationLine".
+            var linetype = entityType == MSAxConfigurableType.SalesOrderLine || entityType == MSAxConfigurableType.OrderLine ? "SalesLine" : "SalesQuotationLine";
 
             var notesSearchList = new List<MSAxEntity>();
             foreach (var entity in entities)

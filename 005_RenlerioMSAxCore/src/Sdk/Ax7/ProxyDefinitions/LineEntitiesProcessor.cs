@@ -106,15 +106,19 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 
         private void trackLines(List<object> lines, bool isExisting)
         {
-            // Only sales lines, quotation lines and the sales/purchase line type are tracked; any
+            // Only order lines, quotation lines and the sales/purchase line type are tracked; any
             // other type tracks nothing, and its lines are not attached before the save.
             switch(_entityType)
             {
                 case MSAxConfigurableType.SalesLine:
+                case MSAxConfigurableType.SalesOrderLine:
+                case MSAxConfigurableType.OrderLine:
                     _proxy.BeginExpSalesOrderLineChangeTracking(lines, isExisting);
                     break;
 
                 case MSAxConfigurableType.QuotationLine:
+                case MSAxConfigurableType.SalesQuotationLine:
+                case MSAxConfigurableType.ProjectQuotationLine:
                 case MSAxConfigurableType.MySalesPurchaseLine:
                     _proxy.BeginExpSalesQuotationLineChangeTracking(lines.ToList(), isExisting);
                     break;

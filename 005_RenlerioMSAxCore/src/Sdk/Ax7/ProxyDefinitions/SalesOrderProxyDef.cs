@@ -28,7 +28,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 return new List<MSAxConfigurableType>()
                 {
                     MSAxConfigurableType.SalesOrder,
-                    MSAxConfigurableType.SalesOrderLine
+                    MSAxConfigurableType.SalesOrderLine,
+                    MSAxConfigurableType.OrderLine
                 };
             }
         }
@@ -92,6 +93,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     // type needs its own case.
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesOrderHeader");
                 case MSAxConfigurableType.SalesOrderLine:
+                // OrderLine is the line type the sales line worker builds for an order.
+                case MSAxConfigurableType.OrderLine:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesOrderLine");
             }
             // Types this definition does not list fall through to null.

@@ -30,7 +30,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     MSAxConfigurableType.Quote,
                     MSAxConfigurableType.QuoteLines,
                     MSAxConfigurableType.SalesQuotation,
-                    MSAxConfigurableType.SalesQuotationLine
+                    MSAxConfigurableType.SalesQuotationLine,
+                    MSAxConfigurableType.QuotationLine
                 };
             }
         }
@@ -98,12 +99,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                 case MSAxConfigurableType.Quote:
                 case MSAxConfigurableType.SalesQuotation:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesQuotationHeader");
-                // QuoteLines and SalesQuotationLine likewise share the quotation line entity.
+                // QuoteLines, SalesQuotationLine and QuotationLine (the line type the sales line
+                // worker builds) likewise share the quotation line entity.
                 case MSAxConfigurableType.QuoteLines:
                 case MSAxConfigurableType.SalesQuotationLine:
+                case MSAxConfigurableType.QuotationLine:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesQuotationLine");
             }
-            // Configurable types outside the four listed return null.
+            // Configurable types outside the five listed return null.
             return null; //unknown type
         }
 
