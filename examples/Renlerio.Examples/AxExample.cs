@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Xml.Linq;
 using DynamicsAx;
 using Newtonsoft.Json;
@@ -10,10 +9,9 @@ using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MSAx.Core;
 using Renlerio.MSAx.Core.Entities;
+using Renlerio.MSAx.Core.Sdk;
 using Renlerio.MSAx.Core.Sdk.Ax7;
-using Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions;
 using Renlerio.MSAx.Core.Workers;
-using Renlerio.MPC.Utilities.DynamicServiceProxy;
 
 namespace Renlerio.Examples
 {
@@ -43,7 +41,7 @@ namespace Renlerio.Examples
                 var context = new DynamicServiceContext(new AxWebIntegratorExtensionBase(), execution, identifier, new Ax7DataBridge((AxEntityIdentifier)null));
                 var recordId = (string)XDocument.Parse(xml).Descendants("option").First().Attribute("rid");
                 server.Add("ExpSalesOrderLines", new JObject { ["dataAreaId"] = "usmf", ["RecordId"] = "1", ["SalesOrderNumber"] = orderNo, ["Exp_recordid"] = recordId, ["Exp_nestedlinenumber"] = "001" });
-                context.ExistingLines = new Ax7DynamicODataProxy(identifier, new NetworkCredential(), DynamicProxyBindingType.BasicHttp, null).GetEntities(MSAxConfigurableType.SalesOrderLine, new[] { orderNo }).ToList();
+                context.ExistingLines = AxProxiesManager.GetEntities(context, MSAxConfigurableType.SalesOrderLine, new[] { orderNo }).ToList();
                 var worker = new SalesLineBomRouteWorker(context);
                 worker.PrepareAssembliesFromConfigXml(xml);
                 worker.Create(false);
