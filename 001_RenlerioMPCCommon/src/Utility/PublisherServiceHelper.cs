@@ -7,6 +7,7 @@ using Renlerio.Core.Utility;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Network.Services;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Net;
 using System.Web;
 using Renlerio.Common.Configuration.Settings;
@@ -101,6 +102,29 @@ namespace Renlerio.MPC.Common.Utility
       // Transport security is chosen only for URLs starting with "https"; any other scheme is sent
       // with no security.
       SecurityMode mode = pubSvcUrl.StartsWith("https", System.StringComparison.InvariantCultureIgnoreCase) ? SecurityMode.Transport : SecurityMode.None;
+      // A runtime without WSHttpContextBinding (Mono's WCF) reaches the service's BasicHttpBinding
+      // endpoint instead.
+      Binding binding = ContextBindingSupported ? CreateContextBinding(mode) : CreateBasicBinding(mode);
+
+      EndpointAddress ep_addr = new EndpointAddress(pubSvcUrl);
+      PublishClient pubClient = new PublishClient(binding, ep_addr);
+
+      // This replaces the process-wide default proxy, affecting every later WebRequest in the
+      // application, not just this client.
+      if (svcCreds.HasProxyCredentials)
+        WebRequest.DefaultWebProxy = NetworkHelper.GetProxyServer(NetworkHelper.BuildCredentials(svcCreds.ProxyAccountUserName, svcCreds.ProxyAccountPassword));
+
+      return pubClient;
+    }
+
+    private static readonly bool ContextBindingSupported = Type.GetType("System.ServiceModel.WSHttpContextBinding, " + typeof(BasicHttpBinding).Assembly.FullName) != null;
+
+    /// <summary>
+    /// Apart from CreateServiceClient, so that a runtime lacking WSHttpContextBinding never compiles
+    /// a method that names it.
+    /// </summary>
+    private static Binding CreateContextBinding(SecurityMode mode)
+    {
       // Size and reader quotas are raised to Int32.MaxValue so large config files and uploads are
       // not rejected by default WCF limits.
       WSHttpContextBinding binding = new WSHttpContextBinding(mode, false)
@@ -112,16 +136,22 @@ namespace Renlerio.MPC.Common.Utility
       binding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;
       binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
       binding.UseDefaultWebProxy = true;
+      return binding;
+    }
 
-      EndpointAddress ep_addr = new EndpointAddress(pubSvcUrl);
-      PublishClient pubClient = new PublishClient(binding, ep_addr);
-
-      // This replaces the process-wide default proxy, affecting every later WebRequest in the
-      // application, not just this client.
-      if (svcCreds.HasProxyCredentials)
-        WebRequest.DefaultWebProxy = NetworkHelper.GetProxyServer(NetworkHelper.BuildCredentials(svcCreds.ProxyAccountUserName, svcCreds.ProxyAccountPassword));
-
-      return pubClient;
+    /// <summary>
+    /// The same limits over SOAP 1.1, text-encoded.
+    /// </summary>
+    private static Binding CreateBasicBinding(SecurityMode mode)
+    {
+      BasicHttpBinding binding = new BasicHttpBinding(mode == SecurityMode.Transport ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None)
+      {
+        MaxReceivedMessageSize = Int32.MaxValue
+      };
+      binding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
+      binding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;
+      binding.UseDefaultWebProxy = true;
+      return binding;
     }
 
     public static DirectoryEntry RetrieveDirectoryEntry(PublisherServiceCredentials svcCreds, Dictionary<string, string> filters, string rootDirectory)
