@@ -147,7 +147,9 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             // do not collide.
             var tempDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
             System.IO.Directory.CreateDirectory(tempDir);
-            using (var inFile = Renlerio.Common.Archive.ArchiveFile.Open(fullArchiveFilePath))
+            var archiveCopy = System.IO.Path.Combine(tempDir, System.IO.Path.GetFileName(fullArchiveFilePath));
+            System.IO.File.Copy(fullArchiveFilePath, archiveCopy);
+            using (var inFile = Renlerio.Common.Archive.ArchiveFile.Open(archiveCopy))
             { inFile.ExtractAll(tempDir); }
             return tempDir;
         }
