@@ -1,6 +1,7 @@
 // Stands for the Publisher service's implementation of IPublish (see PublisherServer.cs). Site files,
 // configuration files, publish archives and logs are files under the root folder; the published publish
 // sets and the publish/unpublish/maintenance queue are kept in memory and worked off by a worker thread.
+// A publish reads the publish set it carries from the archive's manifest (002's PublishSetArchiveFile).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,8 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using Renlerio.MPC.Common.Network.Services;
+using Renlerio.MPC.Utilities.Publish.Support;
+using Renlerio.MPC.Utilities.Publish.Support.Archive;
 
 namespace Renlerio.Stubs.PublisherServer
 {
@@ -110,6 +113,8 @@ namespace Renlerio.Stubs.PublisherServer
                 case "Publish":
                     if (op.Archive == null || op.Archive.Length == 0)
                         throw new InvalidDataException("The publish archive is empty.");
+                    var manifest = readManifest(op.Archive);
+                    op.PublishSetGuid = manifest.TargetInfo.Ident.PublishSetGuid;
                     File.WriteAllBytes(archivePath(op.PublishSetGuid), op.Archive);
                     lock (_lock)
                     {
@@ -119,16 +124,18 @@ namespace Renlerio.Stubs.PublisherServer
                         _published.Add(new PublishedData
                         {
                             PublishSetId = op.PublishSetGuid,
-                            Name = "Publish set " + op.PublishSetGuid.ToString("N").Substring(0, 8),
+                            Name = manifest.TargetInfo.Ident.PublishSetName,
                             DatePublished = DateTime.UtcNow,
-                            PublishedBy = Environment.UserName,
-                            PublishedFrom = Environment.MachineName,
-                            SourceDbName = DatabaseName,
+                            PublishedBy = manifest.SourceIdentifier.UserName,
+                            PublishedFrom = manifest.SourceIdentifier.MachineName,
+                            SourceDbName = manifest.SourceIdentifier.DbConnectionString,
                             PublishRequired = false
                         });
+                        if (!string.IsNullOrEmpty(manifest.TargetInfo.TargetDbVersion))
+                            DatabaseVersion = manifest.TargetInfo.TargetDbVersion;
                     }
-                    log($"Published {op.PublishSetGuid} ({op.Archive.Length} bytes).");
-                    return new PublishResult { PublishStatus = PublishStatus.Success, Message = $"Publish set {op.PublishSetGuid} published." };
+                    log($"Published {op.PublishSetGuid} {manifest.TargetInfo.Ident.PublishSetName} ({op.Archive.Length} bytes).");
+                    return new PublishResult { PublishStatus = PublishStatus.Success, Message = $"Publish set {manifest.TargetInfo.Ident.PublishSetName} ({op.PublishSetGuid}) published." };
                 case "Unpublish":
                     int removed;
                     lock (_lock)
@@ -158,6 +165,32 @@ namespace Renlerio.Stubs.PublisherServer
         }
 
         private string archivePath(Guid publishSetGuid) => Path.Combine(ArchiveDirectory, publishSetGuid.ToString("D") + ".publish");
+
+        /// <summary> The manifest of a publish archive; a file that is no publish archive is refused (ArgumentException). </summary>
+        private PublishManifest readManifest(byte[] archive)
+        {
+            var received = Path.Combine(ArchiveDirectory, Guid.NewGuid().ToString("N") + ".received");
+            File.WriteAllBytes(received, archive);
+            try
+            {
+                return PublishSetArchiveFile.ExtractPublishManifest(received);
+            }
+            finally
+            {
+                File.Delete(received);
+            }
+        }
+
+        /// <summary>
+        /// The publish set of an unpublish or maintenance request: 001's contract sends it as PublishSetGuid, 004's
+        /// (which 002's PubServiceUtil uses) as the PublishSetId header.
+        /// </summary>
+        private static Guid publishSetOf(Guid publishSetGuid)
+        {
+            var headers = OperationContext.Current?.IncomingMessageHeaders;
+            int index = publishSetGuid != Guid.Empty || headers == null ? -1 : headers.FindHeader("PublishSetId", "http://services.renlerio.com/2011/07/publisher");
+            return index >= 0 ? headers.GetHeader<Guid>(index) : publishSetGuid;
+        }
 
         private static byte[] readAll(Stream stream)
         {
@@ -258,16 +291,16 @@ namespace Renlerio.Stubs.PublisherServer
         }
 
         public OperationStatus Publish(PublishParameters request) =>
-            enqueue(new Operation { Kind = "Publish", PublishSetGuid = request.PublishId ?? Guid.NewGuid(), Archive = readAll(request.PublishArchive), PurgeAll = request.PurgeAll });
+            enqueue(new Operation { Kind = "Publish", Archive = readAll(request.PublishArchive), PurgeAll = request.PurgeAll });
 
         public PublishResult PublishSynchronous(PublishParameters request) =>
-            runNow(new Operation { Kind = "Publish", PublishSetGuid = request.PublishId ?? Guid.NewGuid(), Archive = readAll(request.PublishArchive), PurgeAll = request.PurgeAll });
+            runNow(new Operation { Kind = "Publish", Archive = readAll(request.PublishArchive), PurgeAll = request.PurgeAll });
 
         public OperationStatus Unpublish(UnpublishParameters request) =>
-            enqueue(new Operation { Kind = "Unpublish", PublishSetGuid = request.PublishSetGuid, PurgeAll = request.PurgeAll });
+            enqueue(new Operation { Kind = "Unpublish", PublishSetGuid = publishSetOf(request.PublishSetGuid), PurgeAll = request.PurgeAll });
 
         public PublishResult UnpublishSynchronous(UnpublishParameters request) =>
-            runNow(new Operation { Kind = "Unpublish", PublishSetGuid = request.PublishSetGuid, PurgeAll = request.PurgeAll });
+            runNow(new Operation { Kind = "Unpublish", PublishSetGuid = publishSetOf(request.PublishSetGuid), PurgeAll = request.PurgeAll });
 
         public GetLogsResults GetLogs(LogParameters request)
         {
@@ -295,7 +328,7 @@ namespace Renlerio.Stubs.PublisherServer
         }
 
         public OperationStatus DataMaint(DataMaintParameters request) =>
-            enqueue(new Operation { Kind = "DataMaint" + (request.Compile ? " compile" : "") + (request.Optimize ? " optimize" : ""), PublishSetGuid = request.PublishSetGuid });
+            enqueue(new Operation { Kind = "DataMaint" + (request.Compile ? " compile" : "") + (request.Optimize ? " optimize" : ""), PublishSetGuid = publishSetOf(request.PublishSetGuid) });
 
         public GetConfigsResults GetConfigs(GetConfigsParameters request) =>
             new GetConfigsResults(Directory.GetFiles(ConfigDirectory).OrderBy(f => f, StringComparer.OrdinalIgnoreCase)

@@ -42,16 +42,16 @@ namespace Renlerio.MPC.Common.Tests
                 Assert.Equal(new byte[] { 1, 2, 3 }, Assert.Single(c.DownloadFiles(new DownloadFilesParameters { Files = new[] { "images/a.png" } }).FileInfos).Contents);
                 Assert.Equal(3, c.FileExists(new GetFileExistsParameters { File = "images/a.png" }).FileSize);
 
-                var publishSet = Guid.NewGuid();
-                var result = c.PublishSynchronous(new PublishParameters { PublishId = publishSet, PublishArchive = new MemoryStream(new byte[] { 42 }) });
-                Assert.Equal(PublishStatus.Success, result.PublishStatus);
-                Assert.Equal(publishSet, Assert.Single(c.GetPublishedInfo(new GetPublishedInfoParameters()).PublishedData).PublishSetId);
+                // A file that is no publish archive is refused.
+                var result = c.PublishSynchronous(new PublishParameters { PublishArchive = new MemoryStream(new byte[] { 42 }) });
+                Assert.Equal(PublishStatus.Error, result.PublishStatus);
+                Assert.Empty(c.GetPublishedInfo(new GetPublishedInfoParameters()).PublishedData);
 
                 var logs = c.GetLogs(new LogParameters());
                 Assert.Equal(1, logs.LogFileCount);
                 using (var zip = new ZipArchive(logs.Logs))
                 using (var reader = new StreamReader(zip.Entries.Single().Open()))
-                    Assert.Contains("Published " + publishSet, reader.ReadToEnd());
+                    Assert.Contains("Publish manifest not found", reader.ReadToEnd());
             }
         }
 

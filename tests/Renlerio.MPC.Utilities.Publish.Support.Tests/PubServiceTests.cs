@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using Renlerio.Common.Archive;
+using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Network.Services;
 using Renlerio.MPC.Common.Utility;
+using Renlerio.MPC.Utilities.Publish.Support.Archive;
 using Renlerio.Stubs.PublisherServer;
 using Xunit;
 
@@ -35,6 +39,39 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Tests
             var axId = Assert.IsType<AxIdentifier>(PubServiceUtil.RetrieveIdentifier(creds));
             Assert.Equal((MSAxVersion.Ax2012, "ax.example", 8101, 8201, "http://cpq.example/renlerio"),
                 (axId.AxVersion, axId.WebServiceServer, axId.WebServicePort, axId.NetTcpEndpointPort, axId.ConfiguratorRootUrl));
+        }
+
+        // P5: an existing .publish archive goes to the Publisher service through Orchestrator's offline publish
+        // and is listed there under its own publish set; an offline unpublish of that set takes it off again.
+        [Fact]
+        public void P5_OfflinePublishUploadsTheArchiveAndUnpublishRemovesIt()
+        {
+            var guid = new Guid("6f1c2d3e-0000-4000-8000-00000000abcd");
+            var staging = Path.Combine(_root, "staging");
+            Directory.CreateDirectory(staging);
+            File.WriteAllText(Path.Combine(staging, PublishManifest.FileName),
+                $"<publishManifest publishSetName=\"Bikes\" publishSetGuid=\"{guid}\" targetDbVersion=\"08.00.0038\" sourceDbPath=\"Bikes.mdb\" sourceUser=\"ann\" sourceMachine=\"PC1\">" +
+                "<seriesList spec=\"S1\" isAll=\"False\"/><tables selectedForPublish=\"True\"/></publishManifest>");
+            var archive = Path.Combine(_root, "Bikes.publish");
+            PublishSetArchiveFile.CreateFromManifest(archive, staging, ArchiveCompression.GZip);
+            var site = new TargetSite("site")
+            {
+                UsesPublisherService = true, PublisherServiceUrl = _server.MtomAddress.ToString(),
+                PubServiceUsesBasicAuth = true, PubServiceBasicAuthUserName = "publisher", PubServiceBasicAuthPassword = "secret"
+            };
+            var options = PublishOptions.CreateOfflinePublishOptions(archive);
+            options.UseSynchronousService = true;
+
+            Assert.Equal(OrchestratorResult.Completed, new Orchestrator().Publish(site, options));
+            PubServiceUtil.RetrievePublishedInfo(PubServiceUtil.CredsFromTargetSite(site), out var sets, out _, out var dbVersion, out _);
+            Assert.Equal((guid, "Bikes", "Bikes.mdb"), sets.Select(s => (s.Identifier, s.Name, s.SourceDb)).Single());
+            Assert.Equal("08.00.0038", dbVersion);
+
+            var unpublish = PublishOptions.CreateOfflineUnpublishOptions(guid);
+            unpublish.UseSynchronousService = true;
+            Assert.Equal(OrchestratorResult.Completed, new Orchestrator().Unpublish(site, unpublish));
+            PubServiceUtil.RetrievePublishedInfo(PubServiceUtil.CredsFromTargetSite(site), out sets, out _, out _, out _);
+            Assert.Empty(sets);
         }
 
         // P4: user string tables may be uploaded, the server's base string tables may not; each file type has its folder.
