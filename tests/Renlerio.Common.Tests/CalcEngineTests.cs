@@ -186,11 +186,25 @@ namespace Renlerio.Common.Tests
         [InlineData("MID(\"configurator\", 4, 3) & LEN(\"ab\"\"c\")", "fig4")]
         [InlineData("ROUND(2.675, 2) + ROUNDUP(1.01, 0) + MOD(-3, 2)", 5.68d)]
         [InlineData("\"10\" + 5 < 20", true)]
+        [InlineData("TEXT(1234.5, \"#,##0.00\") & \"|\" & TEXT(45292.75, \"yyyy-mm-dd hh:mm\") & \"|\" & TEXT(\"x\", \"0\") & \"|\" & FIXED(1234.567, 1) & \"|\" & FIXED(-1234.5, 0, TRUE)", "1,234.50|2024-01-01 18:00|x|1,234.6|-1235")]
+        [InlineData("VLOOKUP(10, [Sizes.Width], 3, FALSE) & MATCH(25, [Sizes.Width]) & INDEX([Sizes.Code], 4) & LOOKUP(35, [Sizes.Width], [Sizes.Code]) & MATCH(\"C*\", [Sizes.Code], 0)", "302dc3")]
+        [InlineData("COUNTIF([Sizes.Width], \">15\") + SUMIF([Sizes.Code], \"<>b\", [Sizes.Width])", 83d)]
+        [InlineData("YEAR(45292) & \"-\" & MONTH(45292) & \"-\" & DAY(45292) & \" \" & HOUR(0.76046296296) & \":\" & MINUTE(0.76046296296) & \":\" & SECOND(0.76046296296) & \" \" & WEEKDAY(45292) & WEEKDAY(45292, 2) & WEEKDAY(45292, 3)", "2024-1-1 18:15:4 210")]
+        [InlineData("PROPER(\"2-way STREET\") & REPLACE(\"abcdef\", 2, 3, \"X\") & CHAR(65) & CODE(\"a\")", "2-Way StreetaXefA97")]
+        [InlineData("EXP(0) + LN(EXP(2)) + LOG(1000) + LOG(8, 2) + LOG10(0.01) + SIGN(-3) + PI()", 9.1415926536d)]
+        [InlineData("PRODUCT([Sizes.Width]) / 10000 + SUMSQ(1, 2) + VARP([Sizes.Width]) + VAR(1, 2, 3, 4) + STDEVP(2, 4, 4, 4, 5, 5, 7, 9) + STDEV(1, 3)", 159.08088022904d)]
+        [InlineData("ISNA(MATCH(5, [Sizes.Width])) & ISNA(VLOOKUP(99, [Sizes.Width], 2, FALSE)) & ISERROR(LN(0)) & ISERROR(INDEX([Sizes.Code], 5)) & ISERROR(LOG(2, 1))", "TRUETRUETRUETRUETRUE")]
         public void Operators_and_built_in_functions_follow_spreadsheet_rules(string code, object expected)
         {
             var engine = createEngine(new Functions(), new FormulaRecordLookup { ["F"] = formula(code, ("C", "F")) });
             var data = new ConfigData();
             data.MarkForRecalculate(new SelectionPath("C", 1, "F"));
+            // a range: a property's values over the selections of its category
+            for (int s = 1; s <= 4; s++)
+            {
+                data.SetProperty(new SelectionPath("Sizes", s, "Width"), 10d * s);
+                data.SetProperty(new SelectionPath("Sizes", s, "Code"), ((char)('a' + s - 1)).ToString());
+            }
 
             engine.ApplyChanges(data, new ConfigData(true, null));
 

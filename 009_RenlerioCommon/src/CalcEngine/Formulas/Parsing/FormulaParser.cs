@@ -137,7 +137,7 @@ namespace Renlerio.CalcEngine.Formulas.Parsing
             var close = expect(s, LexTokenKind.CloseParen, "')'");
             bool isBuiltIn = BuiltInFunctions.IsBuiltIn(name.Text);
             bool isAggregate = isBuiltIn && BuiltInFunctions.IsAggregate(name.Text);
-            foreach (var arg in args) arg.IsAggregateArgument = isAggregate;
+            for (int i = 0; i < args.Count; i++) args[i].IsAggregateArgument = isBuiltIn && BuiltInFunctions.IsAggregateArgument(name.Text, i);
             return new FormulaNode(isBuiltIn ? FormulaNodeType.InternalFunctionCall : FormulaNodeType.ExternalFunctionCall,
                 name.Text.ToUpperInvariant(), null, isAggregate, false, (name.Start, close.Start + 1 - name.Start), args.ToArray());
         }
