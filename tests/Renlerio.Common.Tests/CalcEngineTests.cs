@@ -22,7 +22,7 @@ namespace Renlerio.Common.Tests
 
             public IEnumerable<string> RegisteredFunctions => Registered.Keys;
             public bool IsRegistered(string functionName) => Registered.ContainsKey(functionName);
-            public Type GetArgumentType(string functionName, int argumentIndex) => null;
+            public Type GetArgumentType(string functionName, int argumentIndex) => functionName == "REFOF" ? typeof(IPropertyReference) : null;
             public bool IsAggregateFunction(string functionName) => functionName == "JOINALL";
             public bool IsAggregateArgument(string functionName, int argumentIndex) => functionName == "JOINALL" && argumentIndex == 0;
 
@@ -211,6 +211,21 @@ namespace Renlerio.Common.Tests
             var actual = value(data, "C", 1, "F");
             if (expected is double d) Assert.Equal(d, (double)actual, 10);
             else Assert.Equal(expected, actual);
+        }
+
+        [Fact]
+        public void Arguments_the_host_takes_by_reference_get_the_reference_and_other_values_as_evaluated()
+        {
+            var functions = new Functions();
+            functions.Registered["REFOF"] = (ctx, args) => string.Join("|", args.Select(a => a is PropertyReference r ? "ref " + r : a?.ToString()));
+            var engine = createEngine(functions, new FormulaRecordLookup { ["F"] = formula("REFOF([.Width], [Other.Depth], 2 * 3, \"x\")", ("C", "F")) });
+            var data = new ConfigData();
+            data.MarkForRecalculate(new SelectionPath("C", 1, "F"));
+
+            engine.ApplyChanges(data, new ConfigData(true, null));
+
+            // a relative reference names the category calculated
+            Assert.Equal("ref [C.Width]|ref [Other.Depth]|6|x", value(data, "C", 1, "F"));
         }
 
         [Fact]

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using FarPoint.CalcEngine;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Renlerio.CalcEngine;
 using Renlerio.CalcEngine.Context;
 using Renlerio.CalcEngine.Data;
@@ -97,46 +101,65 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
-        public void TheCalcEngineCallsTheRegisteredFunctionsAndReportsTheirErrors()
+        public void TheCalcEngineSheetRunsTheFormulasWithItsRegisteredFunctions()
         {
-            // the engine and its function registry as MasterCache and ConfigContextFactory make them
+            // a compiled sheet's rows as ConfigDataAdapterFactory maps them (Frame's id row, then its
+            // properties), and the context and formulas ConfigContextFactory and FormulaRecordFactory make
             MasterServiceProvider.Initialize();
-            var engine = MasterServiceProvider.Current.GetRequiredService<ICalculationEngine>();
-            var functions = new CustomFunctionExecutor();
-            var host = PropSheet.ForCompile(1);
-            host.AllowCustomFunctionRecalc = true;
-            foreach (var fn in new CustomFunctionBase[] { new BitAnd(), new IsInList(), new RegexReplace() })
-                functions.Register(new CustomFunction(host, fn));
-            FormulaRecord formula(string code, string prop) => new FormulaRecord
+            var services = MasterServiceProvider.Current;
+            var props = new (string id, long flags, Type type, string formula)[]
             {
-                Code = code,
-                BoundProperties = { new PropertyBinding { PropRef = new Renlerio.CalcEngine.PropertyReference("Frame", prop) } },
+                ("Qty", PropSheetFlag.RowPropertyNum, typeof(double), null),
+                ("Mask", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "BITAND([.Qty], 3) + 4"),
+                ("Listed", PropSheetFlag.RowPropertyBool | PropSheetFlag.Calc, typeof(bool), "ISINLIST([.Qty], 4, 6)"),
+                ("Code", PropSheetFlag.RowPropertyText | PropSheetFlag.Calc, typeof(string), "REGEXREPLACE(\"ab-12\", \"[0-9]\", \"#\") & TEXTEX([.Mask], \"0.0\")"),
+                ("Bad", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "BITAND(\"two\", 1)"),
+                ("Missing", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "NOSUCHFUNCTION([.Qty])"),
             };
-            var formulas = new FormulaRecordLookup
+            var rows = Enumerable.Range(0, props.Length).ToDictionary(i => i + 2, i => new Renlerio.CalcEngine.PropertyReference("Frame", props[i].id));
+            var adapter = new ConfigDataAdapter(4, rows, new HashSet<int>(), new HashSet<int>(), new HashSet<int>(), new Dictionary<int, (string, bool)> { [1] = ("Frame", false) },
+                new HashSet<int>(), new HashSet<int>(), new List<string>(), new HashSet<int>(), new HashSet<int>(), new Dictionary<int, string>(), new RuleFlagPropRowsLookup(),
+                new List<(int, int, object)>(), new HashSet<string>(), new Dictionary<int, int> { [0] = 9, [1] = 8, [2] = 1, [3] = 7, [4] = 0, [5] = 0, [6] = 0 },
+                rows.Keys.ToDictionary(r => r, r => props[r - 2].flags), new Dictionary<int, object>(), new Dictionary<string, object>(), services.GetRequiredService<ILogger<ConfigDataAdapter>>());
+            var context = new ConfigContext { Id = "S1", FormulaParseModifier = new FormulaParseModifier(adapter), ExternalFunctions = new CustomFunctionExecutor() };
+            var formulas = new FormulaRecordLookup();
+            foreach (var p in props)
             {
-                ["Mask"] = formula("BITAND([.Qty], 3) + 4", "Mask"),
-                ["Listed"] = formula("ISINLIST([.Qty], 4, 6)", "Listed"),
-                ["Code"] = formula("REGEXREPLACE(\"ab-12\", \"[0-9]\", \"#\") & [.Mask]", "Code"),
-                ["Bad"] = formula("BITAND(\"two\", 1)", "Bad"),
-                ["Missing"] = formula("NOSUCHFUNCTION([.Qty])", "Missing"),
-            };
-            engine.Initialize(new ConfigContext { Id = "S1", ExternalFunctions = functions }, () => formulas);
-            engine.InitializeFormulas();
-            var data = new ConfigData();
-            var changes = new ConfigData(isChangeContext: true, null);
-            changes.SetProperty(new SelectionPath("Frame", 1, "Qty"), 6d);
-            changes.MarkForRecalculate(new SelectionPath("Frame", 1, "Bad"));
+                context.Properties[p.id] = new PropertyContext { Type = p.type };
+                if (p.formula != null)
+                    formulas[p.id] = new FormulaRecord { Code = p.formula, BoundProperties = { new PropertyBinding { PropRef = rows.Values.First(r => r.PropertyKey == p.id) } } };
+            }
+            var engine = services.GetRequiredService<ICalculationEngine>();
+            engine.Initialize(context, () => formulas);
 
-            engine.ApplyChanges(data, changes);
+            // the sheet FromCache makes, its functions registered and its layout read; no configuration
+            // session can start here (it loads the series from SQL Server), so the sheet has none
+            var sheet = new PropSheetCalcEngine(engine, adapter, Renlerio.Common.Messaging.MessageHelper.GetConfigStateChannel(), services.GetRequiredService<ILogger<PropSheetCalcEngine>>(),
+                TimeZoneInfo.Utc, (CompatEngine)FormatterServices.GetUninitializedObject(typeof(CompatEngine)));
+            typeof(PropSheet).GetField("CompatEngineProt", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sheet, null);
+            foreach (var step in new[] { "InitSheetFunctions", "initFlags" })
+                typeof(PropSheet).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sheet, null);
+            sheet.Initialize();
+            sheet.AllowCustomFunctionRecalc = true;
 
-            object value(string prop) => data.TryGetProperty(new SelectionPath("Frame", 1, prop), out var v) ? v : null;
-            Assert.Equal(6d, Convert.ToDouble(value("Mask")));
-            Assert.Equal(true, value("Listed"));
-            Assert.Equal("ab-##6", value("Code"));
-            // a function's CalcError comes back as the engine's special value
-            Assert.Equal("#VALUE!", value("Bad"));
-            Assert.Equal("#NAME?", value("Missing"));
-            Assert.True(PropSheetCalcEngine.IsPropSheetErrorImpl(value("Bad")));
+            // a selection is added as Selection.addProperties adds it: its input, then its calculated properties
+            Assert.True(sheet.SetProperty("6", 2, PropSheet.ColVal));
+            Assert.Equal(new[] { "Mask", "Listed", "Code", "Bad", "Missing" }, sheet.AddCalculatedProperties("Frame", PropSheet.ColVal).ToArray());
+            sheet.Recalculate();
+
+            Assert.Equal(6m, sheet.GetPropValue(3, PropSheet.ColVal));
+            Assert.Equal(true, sheet.GetPropValue(4, PropSheet.ColVal));
+            // TEXTEX takes its first argument as a reference: the property's row, flags and value
+            Assert.Equal("ab-##6.0", sheet.GetPropValue(5, PropSheet.ColVal));
+            // a function's CalcError and an unknown function are the engine's special values
+            Assert.Equal("#VALUE!", sheet.GetPropValue(6, PropSheet.ColVal));
+            Assert.Equal("#NAME?", sheet.GetPropValue(7, PropSheet.ColVal));
+
+            Assert.True(sheet.SetProperty("5", 2, PropSheet.ColVal));
+            sheet.Recalculate();
+            Assert.Equal(5m, sheet.GetPropValue(3, PropSheet.ColVal));
+            Assert.Equal(false, sheet.GetPropValue(4, PropSheet.ColVal));
+            Assert.Equal("ab-##5.0", sheet.GetPropValue(5, PropSheet.ColVal));
         }
     }
 }

@@ -44,10 +44,11 @@ namespace Renlerio.MPC.Common.CalcEngine
             {
                 // argumentIndex may equal MaxArgs and still be accepted, so the comparison is
                 // inclusive. Any index beyond it, or a function registered only through the
-                // delegate overload, returns null.
+                // delegate overload, returns null. An argument the function accepts as a reference
+                // gets the property reference, as the spreadsheet hands it a cell reference.
                 if (argumentIndex <= customFunction.MaxArgs)
                 {
-                    return typeof(object);
+                    return customFunction.AcceptsReference(argumentIndex) ? typeof(IPropertyReference) : typeof(object);
                 }
             }
 
@@ -156,8 +157,10 @@ namespace Renlerio.MPC.Common.CalcEngine
         public void Register(CustomFunction customFunction)
         {
             _customFunctionLookup[customFunction.Name] = customFunction;
-            // The adapter and context are discarded; a CustomFunction only receives the arguments.
-            _functions[customFunction.Name] = (_, context, args) => customFunction.Evaluate(args);
+            // The adapter and context are discarded; a CustomFunction only receives the arguments,
+            // a property reference as the sheet's reference to it (as ReplaceArgs_concatenateEx).
+            _functions[customFunction.Name] = (_, context, args) => customFunction.Evaluate(args
+                .Select(a => a is PropertyReference propRef ? _propSheet.GetPropReference(propRef.ToString()) : a).ToArray());
         }
 
         public void Register(string name, Func<IConfigDataAdapter, ExternalFunctionContext, object[], object> func)

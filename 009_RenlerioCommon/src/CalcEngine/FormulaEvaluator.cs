@@ -181,9 +181,10 @@ namespace Renlerio.CalcEngine
             {
                 var child = node.Children[i];
                 var type = _functions.GetArgumentType(name, i);
+                bool byReference = child.ValueType == typeof(IPropertyReference) || (type != null && typeof(IPropertyReference).IsAssignableFrom(type));
                 if (child.NodeType == FormulaNodeType.EmptyArgument)
                     args[i] = OptionalArgument.Missing;
-                else if (child.NodeType == FormulaNodeType.CalcProperty && (child.ValueType == typeof(IPropertyReference) || (type != null && typeof(IPropertyReference).IsAssignableFrom(type))))
+                else if (child.NodeType == FormulaNodeType.CalcProperty && byReference)
                 {
                     var r = reference(child);
                     args[i] = r.IsRelative ? r.ChangeCategory(_target.CategoryKey) : r;
@@ -193,7 +194,8 @@ namespace Renlerio.CalcEngine
                 else
                 {
                     var value = Evaluate(child);
-                    if (!SpecialValueUtility.IsSpecial(value) && !ValueConverter.TryConvert(value, type, out value))
+                    // any other argument where a reference is taken passes as evaluated
+                    if (!SpecialValueUtility.IsSpecial(value) && !byReference && !ValueConverter.TryConvert(value, type, out value))
                         return fail(SpecialValue.Invalid, $"Argument {i + 1} of {name} is no {type.Name}: {ValueConverter.ToText(value)}");
                     args[i] = value;
                 }

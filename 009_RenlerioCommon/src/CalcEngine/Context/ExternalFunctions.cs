@@ -58,7 +58,8 @@ namespace Renlerio.CalcEngine.Context
 
         /// <summary>
         /// The type an argument is wanted as (converted before the call); null or object leaves it
-        /// as evaluated. IPropertyReference passes a property reference itself.
+        /// as evaluated. IPropertyReference passes a property reference itself (any other argument
+        /// as evaluated).
         /// </summary>
         Type GetArgumentType(string functionName, int argumentIndex);
 
