@@ -1,9 +1,5 @@
 using System.Linq;
 using System.Xml.Linq;
-using System.Xml.Xsl;
-using Renlerio.Common;
-using Renlerio.Common.Xml;
-using Renlerio.Core.Utility;
 using Xunit;
 
 namespace Renlerio.MPC.Common.Tests
@@ -18,21 +14,13 @@ namespace Renlerio.MPC.Common.Tests
   <category id=""ASSEMBLE"" usage=""O"" assy=""DESK"" bomseq=""0""><option id=""OP10""><property id=""ERP_BOMAssy"">FRAME</property></option></category>
 </lineitem>";
 
-        // Steps 1 and 2 of BillOfMaterials.GetXml, with the stylesheets embedded in 001.
-        static XElement bom(string lineItemXml)
-        {
-            var asm = typeof(Renlerio.MPC.Common.Sdk.ConfigModel.Configuration).Assembly;
-            var xml = XmlTransformCommon.TransformDirect(lineItemXml, EmbeddedResources.GetString("Renlerio.MPC.Common.Documents.PreBomOverrides.xslt", asm));
-            xml = XmlTransformCommon.TransformDirect(xml, EmbeddedResources.GetString("Renlerio.MPC.Common.Documents.ConfigToBOM.xslt", asm),
-                () => { var args = new XsltArgumentList(); args.AddExtensionObject("urn:BomViewXmlUtil", new object()); return args; });
-            return XElement.Parse(xml);
-        }
-
         [Fact]
         public void LineItemBecomesAssemblyTree()
         {
-            var root = bom(LineItem);
+            var root = XElement.Parse(Renlerio.MPC.Common.Documents.BillOfMaterials.GetXml(LineItem));
             Assert.Equal("mpcbom", root.Name.LocalName);
+            // the properties the options carry, less the ERP ones
+            Assert.Equal(new[] { "Width" }, root.Element("propDefn").Elements("prop").Select(p => (string)p.Attribute("id")));
             var desk = Assert.Single(root.Elements("assembly"));
             Assert.Equal(("DESK1", "R1", "2", "Standing desk"), ((string)desk.Attribute("id"), (string)desk.Attribute("rid"), (string)desk.Attribute("qty"), (string)desk.Attribute("name")));
             Assert.Equal("160", desk.Elements("prop").Single(p => (string)p.Attribute("id") == "Width").Attribute("val").Value);

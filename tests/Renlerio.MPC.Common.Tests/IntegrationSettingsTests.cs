@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using Renlerio.MPC.Common.Integration;
+using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSCrm;
+using Renlerio.MPC.Common.Integration.MSNav;
 using Renlerio.MPC.Common.Integration.NetSuite;
 using Renlerio.MPC.Common.Integration.Salesforce;
 using Renlerio.MPC.Common.TargetSite;
@@ -44,6 +46,38 @@ namespace Renlerio.MPC.Common.Tests
             var info = Assert.IsType<SalesforceIntegrationInfo>(TargetSiteHelper.LoadFromXML("Sales", File.ReadAllText(path)).Integration);
             Assert.Equal("app-1", info.AppId);
             Assert.True(info.IsSandbox);
+        }
+
+        [Fact]
+        public void AxAndNavTargetSitesRoundTripAndAddressTheirServices()
+        {
+            var ax = new Integration.TargetSite("Ax")
+            {
+                Integration = new MSAxIntegration { Version = MSAxVersion.Ax2012, Url = "https://aos.contoso.local:8101/DynamicsAx/Services", CompanyName = "USMF", NetTcpEndpointPort = 8202 }
+            };
+            var nav = new Integration.TargetSite("Nav")
+            {
+                Integration = new MSNavIntegration { Version = "NAV 2018", Url = "http://nav.contoso.local:7047/DynamicsNAV110/ws/CRONUS", ConfiguratorUrl = "https://cfg.contoso.local/cpq" }
+            };
+            TargetSiteManager.Save(ax, _folder);
+            TargetSiteManager.Save(nav, _folder);
+
+            var loadedAx = TargetSiteManager.Load(Path.Combine(_folder, ax.GetFileName()));
+            Assert.True(loadedAx.Targets(HostIntegrationType.MSAx));
+            var axId = ((MSAxIntegration)loadedAx.Integration).CopyAxIdentifier();
+            Assert.Equal(("USMF", MSAxVersion.Ax2012), (axId.Company.Name, axId.AxVersion));
+            Assert.Equal("https://aos.contoso.local:8101/DynamicsAx/Services/ExpConfigService", axId.GetWebServiceUrl("ExpConfigService"));
+            Assert.Equal("net.tcp://aos.contoso.local:8202/DynamicsAx/Services/ExpConfigService", axId.GetNetTcpServiceUrl("ExpConfigService"));
+
+            // the company from the URL is stored beside the server's root URL
+            var loadedNav = (MSNavIntegration)TargetSiteManager.Load(Path.Combine(_folder, nav.GetFileName())).Integration;
+            var navId = loadedNav.CopyNavIdentifier();
+            Assert.Equal(("CRONUS", MSNavVersion.Nav2018), (loadedNav.CompanyName, loadedNav.NavVersion));
+            Assert.Equal("http://nav.contoso.local:7047/DynamicsNAV110/ws/CRONUS/Page/SalesOrder", navId.GetWebServiceUrl("SalesOrder", MSNavObjectType.Page));
+            Assert.Equal("http://nav.contoso.local:7047/DynamicsNAV110/ws/SystemService", navId.GetSystemWebServiceUrl());
+            Assert.Equal(Integration.TargetSite.ValidateResult.Success, loadedNav.Validate());
+            loadedNav.ConfiguratorUrl = "cpq";
+            Assert.Equal(Integration.TargetSite.ValidateResult.InvalidConfiguratorUrl, loadedNav.Validate());
         }
 
         [Fact]

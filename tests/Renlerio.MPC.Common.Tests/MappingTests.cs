@@ -25,6 +25,32 @@ namespace Renlerio.MPC.Common.Tests
             => MappingsValidatorFactory.GetValidator("MSCrm", (type, prop) => prop, propId => PropertyDataType.Number);
 
         [Fact]
+        public void ConfigurationAggregatesSummarizeAMappedPropertyOverTheLines()
+        {
+            const string config = @"<mpcconfiguration>
+  <lineitem id=""1""><category id=""DIMS""><option id=""A""><property id=""WIDTH"">10</property></option></category>
+    <category id=""TOP""><option id=""OAK""><property id=""WIDTH"">wide</property></option></category></lineitem>
+  <lineitem id=""2""><category id=""DIMS""><option id=""B""><property id=""WIDTH"">32</property></option></category></lineitem>
+</mpcconfiguration>";
+            // as ConfigurationDocument evaluates a configuration aggregate: the mapping's source resolved, then summarized
+            var navigator = Renlerio.Core.Utility.Xml.XmlCommon.GetNavigator(config);
+            string aggregate(string source, AggregateFunction function)
+            {
+                Assert.True(MappedOutboundProp.TryResolvePropRef(source, out var categoryId, out var propertyId));
+                return Integration.PropertyMappings.AggregateHelper.EvaluateAggregate(navigator, function, propertyId, categoryId);
+            }
+
+            Assert.Equal("42", aggregate("[DIMS.WIDTH]", AggregateFunction.SUM));
+            Assert.Equal("21", aggregate("[DIMS.WIDTH]", AggregateFunction.AVG));
+            // without a category every line's categories count; text that is no number is passed over
+            Assert.Equal("3", aggregate("WIDTH", AggregateFunction.COUNT));
+            Assert.Equal("32", aggregate("[.WIDTH]", AggregateFunction.MAX));
+            Assert.Equal("B", aggregate("[DIMS.SalesCode]", AggregateFunction.LAST));
+            Assert.Equal("#N/A", aggregate("[TOP.HEIGHT]", AggregateFunction.MIN));
+            Assert.Null(aggregate("[DIMS.WIDTH]", AggregateFunction.NONE));
+        }
+
+        [Fact]
         public void ValidOutboundMappingPasses()
         {
             var results = validator().ValidateMappedAttribute(mapping("[DIMS.WIDTH]", MappedDataType.Integer, "12", MissingBehavior.DefaultValue,

@@ -1,5 +1,8 @@
+using System;
+using System.Data;
 using System.Linq;
-using System.Text.RegularExpressions;
+using Renlerio.MPC.Common.Integration.Query;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.RegexLib.WebConfig;
 using Xunit;
 
@@ -7,24 +10,37 @@ namespace Renlerio.MPC.Common.Tests
 {
     public class PickerFilterTests
     {
-        [Fact]
-        public void ColumnFilterTextSplitsIntoLinkedTerms()
-        {
-            var terms = new RegOptionPickerFilter().Matches("red* OR >=10 AND NOT NULL -\"big box\" 1.5..2.5").Cast<Match>().ToArray();
+        // the picker's columns as a list picker makes them, with the filters the user typed
+        private static PickerColumnSet columns(params (string name, string dataType, string filter)[] cols) =>
+            new PickerColumnSet(cols.Select((c, i) => new PickerColumn(new PickerColumnInfo(c.name, c.name, c.dataType, null), null,
+                new PickerColumnDisplaySettings(i + 1, c.name, c.name, c.dataType, false, null, null, true) { ColumnFilter = c.filter }, "en-US")).ToList());
 
-            Assert.Equal(5, terms.Length);
-            Assert.True(terms[0].Groups["COMPARISON"].Success);
-            Assert.Equal("red*", terms[0].Groups["OPERAND"].Value);
-            Assert.Equal("OR", terms[1].Groups["LOGICAL"].Value);
-            Assert.Equal(">=", terms[1].Groups["OPERATOR"].Value);
-            Assert.Equal("10", terms[1].Groups["OPERAND"].Value);
-            Assert.Equal("AND", terms[2].Groups["LOGICAL"].Value);
-            Assert.True(terms[2].Groups["NEGNULL"].Success);
-            Assert.Equal("-", terms[3].Groups["LOGICAL"].Value);
-            Assert.Equal("big box", terms[3].Groups["OPERAND"].Value);
-            Assert.True(terms[4].Groups["RANGE"].Success);
-            Assert.Equal("1.5", terms[4].Groups["V1"].Value);
-            Assert.Equal("2.5", terms[4].Groups["V2"].Value);
+        private static string describe(Filter f) => f.FilterOperator + "(" + string.Join(", ",
+            f.Conditions.Select(c => (c.AttributeName + " " + c.Operator + " " + string.Join("|", c.Values ?? Enumerable.Empty<object>())).TrimEnd()).Concat(f.Filters.Select(describe))) + ")";
+
+        [Fact]
+        public void ColumnFiltersBecomeTheQueryFilterAndSelectTheLoadedRows()
+        {
+            var set = columns(("Name", "Text", "red* OR blue"), ("Width", "Number", ">=10 AND <=20"), ("Code", "Text", "NOT NULL"), ("Depth", "Number", "5..9"));
+            var parseData = new PickerFilterParseData();
+            parseData.InitForTesting(set, MatchBehavior.And, false, 0, "R");
+
+            // for a query: the quick filter (names starting with R) and the columns' terms
+            var filter = new PickerFilterParser(parseData, TimeZoneInfo.Utc).Parse();
+            Assert.Equal("And(Name IsLike R%, And(Or(Name IsLike red%, Name IsLike blue), And(Width GreaterEqual 10, Width LessOrEqualThan 20), And(Code NotNull), And(Depth Between 5|9)))", describe(filter));
+
+            // for rows already loaded (column 0 numbers them)
+            var rows = new DataTable();
+            foreach (var (name, type) in new[] { ("RowIndex", typeof(int)), ("Name", typeof(string)), ("Width", typeof(decimal)), ("Code", typeof(string)), ("Depth", typeof(decimal)) })
+                rows.Columns.Add(name, type);
+            rows.Rows.Add(1, "Red", 12m, "A", 6m);
+            rows.Rows.Add(2, "blue", 25m, "B", 6m);
+            rows.Rows.Add(3, "green", 15m, "C", 6m);
+            rows.Rows.Add(4, "BLUE", 10m, "D", 9m);
+            rows.Rows.Add(5, "red oak", 20m, null, 6m);
+            rows.Rows.Add(6, "red", 20m, "E", 2m);
+            var loaded = new OptionQueryFilter(LogicalOp.Or, set, false);
+            Assert.Equal(new[] { 1, 4 }, rows.Rows.Cast<DataRow>().Where(loaded.Apply).Select(r => (int)r[0]));
         }
 
         [Fact]

@@ -11,6 +11,22 @@ namespace Renlerio.MPC.Common.Tests
             PropertyValidatorFactory.Create("PARTNO", @"^[A-Z]{2}-\d{4}$", RegexOptions.None, "Enter a part number such as AB-1234.");
 
         [Fact]
+        public void MoneyAndFractionFormatsRenderAPropertysValue()
+        {
+            // a property's formats as MasterPropertySet reads them: the designer's mask, or a stored descriptor
+            var money = MasterProperty.GetFormat(PropertyDataType.Number, "$#,##0.00;($#,##0.00)", null, "en-US");
+            var fraction = MasterProperty.GetFormat(PropertyDataType.Number, null,
+                "{\"category\":\"Fraction\",\"data\":\"{\\\"mode\\\":\\\"GivenDenominator\\\",\\\"arg\\\":16,\\\"notation\\\":\\\"Mixed\\\",\\\"reduce\\\":true}\"}", "en-US");
+
+            Assert.IsType<NumberMoneyPropertyFormat>(money);
+            // rounded half to even before the mask, negatives in its parentheses
+            Assert.Equal("($1,234.56)", MasterProperty.ApplyFormat(-1234.565m, money, null, PropertyDataType.Number));
+            Assert.Equal("2 3/16", MasterProperty.ApplyFormat(2.1875, fraction, null, PropertyDataType.Number));
+            Assert.Equal("2 1/4", MasterProperty.ApplyFormat(2.25, fraction, null, PropertyDataType.Number));
+            Assert.Equal("#DIV/0!", MasterProperty.ApplyFormat("#DIV/0!", money, null, PropertyDataType.Number));
+        }
+
+        [Fact]
         public void AnInvalidValueIsRefusedWithTheFormatsMessage()
         {
             Assert.False(partNumber().TryValidate("ab-12", out var message));

@@ -1,6 +1,9 @@
+using System.Globalization;
+using System.IO;
 using Renlerio.Common.AbstractDataTypes;
 using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.Common.UI.Components;
+using Renlerio.MPC.Common.Web;
 using Xunit;
 
 namespace Renlerio.MPC.Common.Tests
@@ -42,6 +45,33 @@ namespace Renlerio.MPC.Common.Tests
 
             Assert.Equal("Hello Ann, you have 3 items {later}.", text.ToString());
             Assert.Equal("Hello Ann, you have 3 items now.", new FormatString(text).SetParam("later", "now").ToString());
+        }
+
+        [Fact]
+        public void StringsComeFromTheCulturesFilesWithTheLanguageAndBaseFilesBehind()
+        {
+            // outside a request the server files and site resources folders are the working folder
+            var files = new[]
+            {
+                ("Strings.base.config", "<add key=\"Save\" value=\"Save\" /><add key=\"Cancel\" value=\"Cancel\" /><add key=\"Close\" value=\"Close\" />"),
+                ("Strings.base.de.config", "<add key=\"Save\" value=\"Speichern\" /><add key=\"Cancel\" value=\"Abbrechen\" />"),
+                ("Strings.de-CH.config", "<add key=\"cancel\" value=\"Annullieren\" />"),
+            };
+            try
+            {
+                foreach (var (name, text) in files) File.WriteAllText(name, "<strings>" + text + "</strings>");
+                var cache = new System.Web.Caching.Cache();
+
+                var swiss = StringCache.GetStrings(new CultureInfo("de-CH"), cache);
+                Assert.Equal(("Speichern", "Annullieren", "Close"), (swiss["Save"], swiss["Cancel"], swiss["Close"]));
+                Assert.Equal("#MISSING (Print)", swiss.ResolveString(":Print"));
+                Assert.Same(swiss, StringCache.GetStrings(new CultureInfo("de-CH"), cache));
+                Assert.Equal("Save", StringCache.GetStrings(new CultureInfo("fr-FR"), cache)["Save"]);
+            }
+            finally
+            {
+                foreach (var (name, _) in files) File.Delete(name);
+            }
         }
 
         [Fact]
