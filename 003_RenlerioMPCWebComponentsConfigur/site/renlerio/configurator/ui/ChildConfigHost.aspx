@@ -6,6 +6,7 @@
 </head>
 <body>
   <form id="form1" runat="server">
+    <renlerio:ChildConfigSurface ID="config" runat="server" />
   </form>
 </body>
 </html>

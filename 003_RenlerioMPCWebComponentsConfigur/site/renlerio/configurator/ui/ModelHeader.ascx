@@ -1,1 +1,2 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="Renlerio.MPC.WebComponents.Configurator.UI.ModelHeader" %>
+<asp:Literal ID="pageTitle" runat="server" />
