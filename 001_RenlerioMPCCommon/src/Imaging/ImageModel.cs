@@ -197,7 +197,7 @@ namespace Renlerio.MPC.Common.Imaging
          {
             if (request.ContentType.AreEqual("text/xml"))
             {
-               using (var reqStream = request.GetBufferedInputStream())
+               using (var reqStream = request.InputStream)
                using (var bodyStream = new MemoryStream())
                {
                   reqStream.CopyTo(bodyStream);
@@ -219,7 +219,7 @@ namespace Renlerio.MPC.Common.Imaging
             }
             else if (request.ContentType.AreEqual("text/plain"))
             {
-               using (var reqStream = request.GetBufferedInputStream())
+               using (var reqStream = request.InputStream)
                using (var bodyStream = new MemoryStream())
                {
                   reqStream.CopyTo(bodyStream);
@@ -241,7 +241,7 @@ namespace Renlerio.MPC.Common.Imaging
             }
             else if (request.ContentType.AreEqual("application/json"))
             {
-               using (var reqStream = request.GetBufferedInputStream())
+               using (var reqStream = request.InputStream)
                using (var bodyStream = new MemoryStream())
                {
                   reqStream.CopyTo(bodyStream);
