@@ -52,6 +52,20 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 
         public string Log => File.Exists(Path.Combine(_runDir, "fastcgi.log")) ? File.ReadAllText(Path.Combine(_runDir, "fastcgi.log")) : "";
 
+        /// <summary>The site's own log entries (Renlerio's file log writes one XML file an entry to the host's temp folder).</summary>
+        public string SiteLog
+        {
+            get
+            {
+                string dir = Path.Combine(_runDir, "tmp");
+                var text = new System.Text.StringBuilder();
+                if (Directory.Exists(dir))
+                    foreach (string file in Directory.GetFiles(dir, "*.xml"))
+                        text.AppendLine(File.ReadAllText(file));
+                return text.ToString();
+            }
+        }
+
         public void Dispose()
         {
             Client?.Dispose();
@@ -70,6 +84,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             };
             psi.EnvironmentVariables["PORT"] = Port.ToString();
             psi.EnvironmentVariables["RUN_DIR"] = _runDir;
+            // The host's temp folder, where the site's log entries go, is the run folder's tmp/.
+            Directory.CreateDirectory(Path.Combine(_runDir, "tmp"));
+            psi.EnvironmentVariables["TMPDIR"] = Path.Combine(_runDir, "tmp");
             using (var p = Process.Start(psi))
             {
                 p.StandardOutput.ReadToEnd();

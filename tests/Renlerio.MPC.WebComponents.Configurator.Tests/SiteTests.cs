@@ -1,4 +1,9 @@
+using System;
 using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.ServiceModel;
+using Renlerio.Services.WebConfigurator.Contracts;
 using Xunit;
 
 namespace Renlerio.MPC.WebComponents.Configurator.Tests
@@ -13,7 +18,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 
         public SiteTests(SiteFixture site) { _site = site; }
 
-        [Fact] // W1: the modules start the application and a page is served
+        [Fact] // W1: the modules start the application (all of AppStartup.Initialize, time zones included) and a page is served
         public void StartsAndServesTheAboutPage()
         {
             var res = _site.Get(Ui + "About.aspx");
@@ -21,6 +26,20 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.True(HttpStatusCode.OK == res.StatusCode, body + _site.Log);
             Assert.Contains("9.4.0", body);
             Assert.Contains("Copyright (c) 2003-2022, Renlerio, LLC", body);
+            string log = _site.SiteLog;
+            Assert.DoesNotContain("application startup failed", log);
+            Assert.Contains("initializing series cache", log);
+        }
+
+        [Fact] // W3: a page's texts come from the string table (the message page's header and its no-messages text)
+        public void MessagePageShowsItsStrings()
+        {
+            var res = _site.Get(Ui + "ConfigurationMsg.aspx");
+            string body = res.Content.ReadAsStringAsync().Result;
+            Assert.True(HttpStatusCode.OK == res.StatusCode, body + _site.Log);
+            Assert.Contains("<span>Important Information</span>", body);
+            Assert.Contains("There are no messages.", body);
+            Assert.DoesNotContain("#MISSING", body);
         }
 
         [Fact] // W2: the bad-request page answers 400 with its notice
@@ -84,6 +103,37 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             var res = _site.Get(Handlers + "KeepAlive.ashx?stop");
             Assert.Equal(HttpStatusCode.OK, res.StatusCode);
             Assert.Equal("Success:  not running.", res.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact] // W3: Imaging.ashx reads a composition posted as text/xml and renders it; here the render stops where it
+               // looks up the publish set (the user's configuration, from the database), which the log names
+        public void ImagingReadsAPostedComposition()
+        {
+            var content = new StringContent("<Composition><Canvas Width=\"40\" Height=\"30\" Background=\"#FF336699\" /></Composition>");
+            content.Headers.ContentType = new MediaTypeHeaderValue("text/xml");
+            var res = _site.Client.PostAsync(Handlers + "Imaging.ashx", content).Result;
+            Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+            string log = _site.SiteLog;
+            Assert.Contains("ImagingRenderer.getCompatEngine", log);
+            Assert.DoesNotContain("ImagingQuery.FromHttpRequest", log);
+        }
+
+        [Fact] // W9: a WCF client on the service's own contract authenticates (the site accepts unauthenticated connections) and keeps alive
+        public void WebConfigServiceAuthenticatesOverSoap()
+        {
+            var factory = new ChannelFactory<IWebConfig>(new BasicHttpBinding(),
+                new EndpointAddress(new Uri(_site.Client.BaseAddress, "renlerio/services/webconfig.svc")));
+            try
+            {
+                IWebConfig service = factory.CreateChannel();
+                service.AuthenticateClient(new UnauthenticatedConnectInfo(), null);
+                service.KeepAlive();
+                Assert.Equal(CommunicationState.Opened, ((IClientChannel)service).State);
+            }
+            finally
+            {
+                factory.Abort();
+            }
         }
 
         [Fact] // W7: Recalculate.ashx answers a line id that is no number with an Exception-status JSON object
