@@ -47,7 +47,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
       }
 
       // Get the query from the request
-      using (var reader = new StreamReader(request.GetBufferedInputStream()))
+      using (var reader = new StreamReader(request.InputStream))
       {
         var queryJson = reader.ReadToEnd();
         // The status starts at 400 so every early return or failure below reports a bad request
