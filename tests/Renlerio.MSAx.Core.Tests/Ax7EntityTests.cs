@@ -69,6 +69,7 @@ namespace Renlerio.MSAx.Core.Tests
                 AxProxiesManager.UpdateEntity(context, order);
                 Assert.Equal("PO-2", (string)server.Records("ExpSalesOrderHeaders").Single()["CustomerRequisitionNumber"]);
                 Assert.True(AxProxiesManager.IsProxyCached(context, MSAxConfigurableType.SalesOrder));
+                Assert.True(AxProxiesManager.IsProxyCached(context, MSAxConfigurableType.SalesOrderLine));
             }
         }
 

@@ -183,6 +183,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
                 case MSAxConfigurableType.Exp_OpenRouteOperation:
                 case MSAxConfigurableType.RouteOperationProperties:
                 case MSAxConfigurableType.RouteOperationResourceRequirements:
+                case MSAxConfigurableType.SalesOrderLine:
+                case MSAxConfigurableType.OrderLine:
+                case MSAxConfigurableType.SalesQuotation:
+                case MSAxConfigurableType.SalesQuotationLine:
+                case MSAxConfigurableType.QuotationLine:
+                case MSAxConfigurableType.SystemUser:
+                case MSAxConfigurableType.SystemUserRole:
+                case MSAxConfigurableType.DocuRef:
                     // This always uses the freshly built path, never cached assembly bytes, to
                     // report generation results.
                     Ax7DynamicODataProxy proxy = new Ax7DynamicODataProxy(_context.AxIdentifier, _context.GetCredentials(), DynamicProxyBindingType.BasicHttp,_context.UsedOAuthHeader);
@@ -241,6 +249,14 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
                 case MSAxConfigurableType.Exp_OpenRouteOperation:
                 case MSAxConfigurableType.RouteOperationProperties:
                 case MSAxConfigurableType.RouteOperationResourceRequirements:
+                case MSAxConfigurableType.SalesOrderLine:
+                case MSAxConfigurableType.OrderLine:
+                case MSAxConfigurableType.SalesQuotation:
+                case MSAxConfigurableType.SalesQuotationLine:
+                case MSAxConfigurableType.QuotationLine:
+                case MSAxConfigurableType.SystemUser:
+                case MSAxConfigurableType.SystemUserRole:
+                case MSAxConfigurableType.DocuRef:
                     // All supported types share the one cache entry (data, DynamicAx7Proxy), the
                     // service and proxy identifier Ax7DynamicODataProxy is generated under, so they
                     // are cached or not together.
