@@ -117,7 +117,8 @@ namespace Renlerio.MPC.Common.Utility
       return pubClient;
     }
 
-    private static readonly bool ContextBindingSupported = Type.GetType("System.ServiceModel.WSHttpContextBinding, " + typeof(BasicHttpBinding).Assembly.FullName) != null;
+    /// <summary> False on a runtime without WSHttpContextBinding (Mono's WCF); 004's helper asks too. </summary>
+    public static readonly bool ContextBindingSupported = Type.GetType("System.ServiceModel.WSHttpContextBinding, " + typeof(BasicHttpBinding).Assembly.FullName) != null;
 
     /// <summary>
     /// Apart from CreateServiceClient, so that a runtime lacking WSHttpContextBinding never compiles
@@ -140,9 +141,9 @@ namespace Renlerio.MPC.Common.Utility
     }
 
     /// <summary>
-    /// The same limits over SOAP 1.1, text-encoded.
+    /// The same limits over SOAP 1.1, text-encoded: the binding where ContextBindingSupported is false.
     /// </summary>
-    private static Binding CreateBasicBinding(SecurityMode mode)
+    public static Binding CreateBasicBinding(SecurityMode mode)
     {
       BasicHttpBinding binding = new BasicHttpBinding(mode == SecurityMode.Transport ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None)
       {

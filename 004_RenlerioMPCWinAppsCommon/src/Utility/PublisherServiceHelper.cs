@@ -115,7 +115,7 @@ namespace Renlerio.MPC.WinApps.Common.Utility
 
             // create service binding; a runtime without WSHttpContextBinding (Mono's WCF) reaches the
             // service's BasicHttpBinding endpoint instead
-            Binding svcBnd = ContextBindingSupported ? CreateContextBinding(securityMode) : CreateBasicBinding(securityMode);
+            Binding svcBnd = MPC.Common.Utility.PublisherServiceHelper.ContextBindingSupported ? CreateContextBinding(securityMode) : MPC.Common.Utility.PublisherServiceHelper.CreateBasicBinding(securityMode);
 
             // configure service endpoint
             EndpointAddress endpoint = new EndpointAddress(fullServiceUrl);
@@ -134,8 +134,6 @@ namespace Renlerio.MPC.WinApps.Common.Utility
 
             return svcClnt;
         }
-
-        private static readonly bool ContextBindingSupported = Type.GetType("System.ServiceModel.WSHttpContextBinding, " + typeof(BasicHttpBinding).Assembly.FullName) != null;
 
         /// <summary>
         /// Apart from CreateServiceClient, so that a runtime lacking WSHttpContextBinding never
@@ -161,21 +159,6 @@ namespace Renlerio.MPC.WinApps.Common.Utility
             // enable web proxy
             svcBnd.UseDefaultWebProxy = true;
 
-            return svcBnd;
-        }
-
-        /// <summary>
-        /// The same limits over SOAP 1.1, text-encoded (Mono's WCF has no working MTOM).
-        /// </summary>
-        private static Binding CreateBasicBinding(SecurityMode securityMode)
-        {
-            BasicHttpBinding svcBnd = new BasicHttpBinding(securityMode == SecurityMode.Transport ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None)
-            {
-                MaxReceivedMessageSize = int.MaxValue
-            };
-            svcBnd.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-            svcBnd.ReaderQuotas.MaxArrayLength = int.MaxValue;
-            svcBnd.UseDefaultWebProxy = true;
             return svcBnd;
         }
 
