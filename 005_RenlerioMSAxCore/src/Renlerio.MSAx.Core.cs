@@ -134,6 +134,8 @@ namespace Renlerio.MSAx.Core
                 {
                     case MSAxConfigurableType.Order:
                         return MSAxConfigurableType.OrderLine;
+                    case MSAxConfigurableType.Quotation:
+                        return MSAxConfigurableType.QuotationLine;
                     case MSAxConfigurableType.Inventory:
                         return MSAxConfigurableType.InventoryLine;
                     case MSAxConfigurableType.Procurement:

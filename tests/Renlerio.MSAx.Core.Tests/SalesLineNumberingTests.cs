@@ -65,6 +65,27 @@ namespace Renlerio.MSAx.Core.Tests
         }
 
         [Fact]
+        public void QuotationLinesAreCreated()
+        {
+            const string xml = @"<configuration><lineitem id=""0"" seriesid="""" modelid=""STD"">
+  <category id=""DESK"" usage=""L""><option id=""DESK-100"" rid=""r1""><quantity>3</quantity></option></category>
+</lineitem></configuration>";
+            using (var server = new AxServer(Ax7EntityTests.csdl()))
+            {
+                var context = Ax7EntityTests.ax7Context(server);
+                context.EntityIdentifier = new AxEntityIdentifier { Type = MSAxConfigurableType.Quotation, Id = "QU-1" };
+                context.SaveContext = new Save();
+                context.ExistingLines = new List<MSAxEntity>();
+                var configuration = new AxConfiguration(context, new ConfigEntity(xml)[0]);
+
+                new SalesLineWorker(context).UpdateAxSalesLines(configuration);
+                AxProxiesManager.UpdateEntities(context, configuration.SalesLines.Select(l => l.UsedLine));
+
+                Assert.Equal(new[] { "DESK-100 3 r1 QU-1" }, server.Records("ExpSalesQuotationLines").Select(l => $"{l["ItemNumber"]} {(int)l["RequestedSalesQuantity"]} {l["Exp_recordid"]} {l["SalesQuotationNumber"]}"));
+            }
+        }
+
+        [Fact]
         public void NewLinesAreNumberedBesideTheirConfigurationAndKeysReadFromSelfLinks()
         {
             var lines = new List<LineNumberInfo>
