@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Reflection;
@@ -28,6 +29,7 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
         protected readonly List<string> _includeAssemblies = new List<string>();
         protected readonly List<string> _usedEntitySets = new List<string>();
         private ProxyGenerationResults _results;
+        private static readonly ConcurrentDictionary<string, object> _generationLocks = new ConcurrentDictionary<string, object>();
 
         protected DynamicProxyBase(IServiceIdentifier identifier, NetworkCredential credential, DynamicProxyBindingType bindingType)
         {
@@ -101,37 +103,41 @@ namespace Renlerio.MPC.Utilities.DynamicServiceProxy
                 return;
 
             var key = cacheKey(_identifier, ServiceName, ProxyIdentifier);
-            var results = DynamicProxyGenerator.GetCached(key);
-            if (results == null)
+            // One generation per key: parallel tasks wait here and share the cached assembly.
+            lock (_generationLocks.GetOrAdd(key, k => new object()))
             {
-                var bytes = GetAssemblyBytes();
-                var endpoint = GetAssemblyEndpoint();
-                if (bytes != null && endpoint != null)
+                var results = DynamicProxyGenerator.GetCached(key);
+                if (results == null)
                 {
-                    results = DynamicProxyGenerator.LoadProxy(bytes, endpoint, createBinding(null, endpoint.Uri));
-                }
-                else
-                {
-                    var generator = new DynamicProxyGenerator();
-                    generator.IncludeAssemblies.AddRange(_includeAssemblies);
-                    generator.BeforeCodeCompilation += OnBeforeCodeCompilation;
-                    var serviceUrl = _identifier.GetWebServiceUrl(ServiceName);
-                    if (ServiceType == DynamicServiceType.Odata)
+                    var bytes = GetAssemblyBytes();
+                    var endpoint = GetAssemblyEndpoint();
+                    if (bytes != null && endpoint != null)
                     {
-                        results = generator.GenerateODataProxy(new Uri(serviceUrl), ODataQueryString, _credential, ODataAuthorizationHeader, _usedEntitySets,
-                            new[] { typeof(DataServiceContext).Assembly.Location });
+                        results = DynamicProxyGenerator.LoadProxy(bytes, endpoint, createBinding(null, endpoint.Uri));
                     }
                     else
                     {
-                        results = generator.GenerateProxy(new Uri(serviceUrl + "?wsdl"), _credential, null,
-                            _bindingType == DynamicProxyBindingType.NetTcp ? "net.tcp" : null);
-                        if (results.ChannelEndpoint != null)
-                            results.ChannelBinding = createBinding(results.ChannelBinding, results.ChannelEndpoint.Uri);
+                        var generator = new DynamicProxyGenerator();
+                        generator.IncludeAssemblies.AddRange(_includeAssemblies);
+                        generator.BeforeCodeCompilation += OnBeforeCodeCompilation;
+                        var serviceUrl = _identifier.GetWebServiceUrl(ServiceName);
+                        if (ServiceType == DynamicServiceType.Odata)
+                        {
+                            results = generator.GenerateODataProxy(new Uri(serviceUrl), ODataQueryString, _credential, ODataAuthorizationHeader, _usedEntitySets,
+                                new[] { typeof(DataServiceContext).Assembly.Location });
+                        }
+                        else
+                        {
+                            results = generator.GenerateProxy(new Uri(serviceUrl + "?wsdl"), _credential, null,
+                                _bindingType == DynamicProxyBindingType.NetTcp ? "net.tcp" : null);
+                            if (results.ChannelEndpoint != null)
+                                results.ChannelBinding = createBinding(results.ChannelBinding, results.ChannelEndpoint.Uri);
+                        }
                     }
+                    DynamicProxyGenerator.AddToCache(key, results);
                 }
-                DynamicProxyGenerator.AddToCache(key, results);
+                _results = results;
             }
-            _results = results;
         }
 
         /// <summary>
