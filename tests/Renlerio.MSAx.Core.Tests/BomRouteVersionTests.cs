@@ -27,6 +27,12 @@ namespace Renlerio.MSAx.Core.Tests
   <category id=""STEPS"" usage=""O"" assy=""DESK"" bomseq=""20""><option id=""ASSEMBLE""><description>Assemble</description><quantity>1</quantity></option></category>
 </lineitem></mpcconfiguration>";
 
+        const string Table = @"<lineitem id=""1"" seriesid=""DESKS"" modelid=""STD"">
+  <category id=""TABLE"" usage=""L""><option id=""TABLE-200"" rid=""r2""><description>Table</description><property id=""ERP_ConfigType"">BomRoute</property><quantity>1</quantity></option></category>
+  <category id=""TOPS"" usage=""M"" assy=""TABLE"" bomseq=""10""><option id=""TOP-01""><description>Top</description><quantity>1</quantity></option></category>
+  <category id=""STEPS"" usage=""O"" assy=""TABLE"" bomseq=""20""><option id=""ASSEMBLE""><description>Assemble</description><quantity>1</quantity></option></category>
+</lineitem>";
+
         /// <summary>
         /// The context the integrator factory gives the AX integrator inside a web request, with the
         /// message channels the worker reports its steps on.
@@ -65,6 +71,29 @@ namespace Renlerio.MSAx.Core.Tests
                 Assert.Single(server.Records("ExpRouteRouteOperations"));
                 Assert.Equal(new[] { (string)bomVersion["BOMId"], (string)routeVersion["RouteId"] }.OrderBy(v => v), server.Records("ExpBomConfigurations").Select(r => (string)r["RefRecId"]).OrderBy(v => v));
                 Assert.Equal(new[] { bomVersion["BOMId"], routeVersion["RouteId"], server.Records("ExpConfigDimensions").First()["Name"] }.Select(v => (string)v), new[] { "BOMId", "RouteId", "ProductConfigurationId" }.Select(p => (string)line.GetValue(p)));
+            }
+        }
+
+        [Fact]
+        public void EachLineItemGetsItsOwnBomAndRoute()
+        {
+            using (var server = new AxServer(Ax7EntityTests.csdl()))
+            {
+                var context = Ax7EntityTests.ax7Context(server);
+                server.Add("ExpSalesOrderLines", new JObject { ["dataAreaId"] = "usmf", ["InventoryLotId"] = "LOT-1", ["SalesOrderNumber"] = "SO-1", ["Exp_recordid"] = "r1", ["Exp_nestedlinenumber"] = "001" });
+                server.Add("ExpSalesOrderLines", new JObject { ["dataAreaId"] = "usmf", ["InventoryLotId"] = "LOT-2", ["SalesOrderNumber"] = "SO-1", ["Exp_recordid"] = "r2", ["Exp_nestedlinenumber"] = "002" });
+                context.ExistingLines = AxProxiesManager.GetEntities(context, MSAxConfigurableType.SalesOrderLine, new[] { "SO-1" }).ToList();
+                // Written by hand: 001's reader reads one line item into a configuration. No series, as above.
+                var config = Saved.Replace("</mpcconfiguration>", Table + "</mpcconfiguration>").Replace(@"seriesid=""DESKS""", @"seriesid=""""");
+                var worker = new SalesLineBomRouteWorker(context);
+
+                worker.PrepareAssembliesFromConfigXml(config);
+                worker.Create(false);
+
+                var boms = server.Records("ExpBomVersions").ToDictionary(v => (string)v["ManufacturedItemNumber"], v => (string)v["BOMId"]);
+                var routes = server.Records("ExpRouteVersions").ToDictionary(v => (string)v["ItemNumber"], v => (string)v["RouteId"]);
+                Assert.Equal(new[] { $"r1 {boms["DESK-100"]} {routes["DESK-100"]}", $"r2 {boms["TABLE-200"]} {routes["TABLE-200"]}" }, context.ExistingLines.Select(l => $"{l.GetValue("Exp_recordid")} {l.GetValue("BOMId")} {l.GetValue("RouteId")}"));
+                Assert.Equal(2, context.ExistingLines.Select(l => (string)l.GetValue("ProductConfigurationId")).Where(id => !string.IsNullOrEmpty(id)).Distinct().Count());
             }
         }
     }

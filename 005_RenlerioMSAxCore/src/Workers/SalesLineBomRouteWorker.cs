@@ -23,6 +23,7 @@ namespace Renlerio.MSAx.Core.Workers
     {
         #region Members
         private AxConfiguration _axConfiguration;
+        private readonly List<AxConfiguration> _axConfigurations = new List<AxConfiguration>();
         private Dictionary<MSAxEntity, AxAssembly> _bomVersions = new Dictionary<MSAxEntity, AxAssembly>();
         private Dictionary<MSAxEntity, AxAssembly> _routeVersions = new Dictionary<MSAxEntity, AxAssembly>();
         private Dictionary<MSAxEntity, AxBom> _boms = new Dictionary<MSAxEntity, AxBom>();
@@ -90,11 +91,12 @@ namespace Renlerio.MSAx.Core.Workers
         #region Methods
         /// <summary>
         /// This replaces the current configuration. The version maps are not cleared, so repeated
-        /// calls add to one batch for Create.
+        /// calls add to one batch for Create, each assembly matched against its own configuration.
         /// </summary>
         public void PrepareAssemblies(AxConfiguration axConfiguration, bool isAuto = false)
         {
             _axConfiguration = axConfiguration;
+            _axConfigurations.Add(axConfiguration);
 
             // On an automatic run, a BOM or route version is prepared only when its process flag
             // is set. A manual run always prepares both. Create applies the same flags again.
@@ -442,7 +444,7 @@ namespace Renlerio.MSAx.Core.Workers
             if (this.DynamicServiceContext.ProcessFlags.HasFlag(SaveProcessFlags.BomVersionFlag) || !isAutoCreate)
             {
                 Log.WriteDiagIf(LogLevel.Normal, "Updating LeanSchedule Entry Items");
-                foreach (AxAssembly assemblyItem in _axConfiguration.GetUniqueRouteAssemblies())
+                foreach (AxAssembly assemblyItem in _axConfigurations.SelectMany(c => c.GetUniqueRouteAssemblies()))
                 {
                     UpdateLeanScheduleItems(assemblyItem);
                 }
@@ -557,12 +559,20 @@ namespace Renlerio.MSAx.Core.Workers
             }
         }
 
+        /// <summary>
+        /// The prepared configuration that holds the assembly.
+        /// </summary>
+        private AxConfiguration configurationOf(AxAssembly assembly)
+        {
+            return _axConfigurations.First(c => c.Assemblies.Contains(assembly));
+        }
+
         private void setSalesLineBomId(AxAssembly assemblyItem, string bomId)
         {
             // Every assembly in the same BOM hash group gets the id, so identical configurations
             // on several order lines share one BOM. The hash must exist in
             // UniqueBomAssemblyGroups, or the indexer throws.
-            List<AxAssembly> assembliesWithBom = _axConfiguration.UniqueBomAssemblyGroups[assemblyItem.BomHash];
+            List<AxAssembly> assembliesWithBom = configurationOf(assemblyItem).UniqueBomAssemblyGroups[assemblyItem.BomHash];
             foreach (AxAssembly assembly in assembliesWithBom)
             {
                 _dynamicServiceContext.AxDataBridge.ApplyBomIdToSalesLine(assembly.SalesLine.UsedLine, bomId);
@@ -574,9 +584,9 @@ namespace Renlerio.MSAx.Core.Workers
             List<AxAssembly> assembliesWithBom;
             // Grouped assemblies share one BOM, so every sales line in the group gets the same
             // dimensions. An assembly without a group still updates its own line if it has one.
-            if (_axConfiguration.UniqueBomAssemblyGroups.ContainsKey(assemblyItem.BomHash))
+            if (configurationOf(assemblyItem).UniqueBomAssemblyGroups.ContainsKey(assemblyItem.BomHash))
             {
-                assembliesWithBom = _axConfiguration.UniqueBomAssemblyGroups[assemblyItem.BomHash];
+                assembliesWithBom = configurationOf(assemblyItem).UniqueBomAssemblyGroups[assemblyItem.BomHash];
             }
             else if (assemblyItem.SalesLine != null)
             {
@@ -607,7 +617,7 @@ namespace Renlerio.MSAx.Core.Workers
         {
             // All sales lines whose assembly shares this route hash receive the same route id. The
             // hash must be present in the group map.
-            List<AxAssembly> assembliesWithBom = _axConfiguration.UniqueRouteAssemblyGroups[assemblyItem.RouteHash];
+            List<AxAssembly> assembliesWithBom = configurationOf(assemblyItem).UniqueRouteAssemblyGroups[assemblyItem.RouteHash];
             foreach (AxAssembly assembly in assembliesWithBom)
             {
                 _dynamicServiceContext.AxDataBridge.ApplyRouteIdToSalesLine(assembly.SalesLine.UsedLine, routeId);
@@ -618,7 +628,7 @@ namespace Renlerio.MSAx.Core.Workers
         {
             // This is the same lookup as setSalesLineDimensionsBoms, but without a fallback. The
             // route hash must exist in UniqueRouteAssemblyGroups.
-            List<AxAssembly> assembliesWithBom = _axConfiguration.UniqueRouteAssemblyGroups[assemblyItem.RouteHash];
+            List<AxAssembly> assembliesWithBom = configurationOf(assemblyItem).UniqueRouteAssemblyGroups[assemblyItem.RouteHash];
 
             // Dimensions are resolved in the order sales line, then assembly, then the passed
             // route value, taking the first one that is not empty.
@@ -1338,7 +1348,7 @@ namespace Renlerio.MSAx.Core.Workers
 
             this._dynamicServiceContext.ExecutionContext.MessageChannels.ClientStep(() => STEP_VALIDATING_BOM_ITEMS);
 
-            foreach (var c in _axConfiguration.Assemblies)
+            foreach (var c in _axConfigurations.SelectMany(x => x.Assemblies))
             {
                 createProductMasterVariants(c);
 
