@@ -10,7 +10,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 {
     /// <summary>
     /// Starts the web configurator with 003's start-site.sh (fastcgi-mono-server4 behind nginx) on a free
-    /// port, from a copy of the site whose web.config the test may adjust, and stops it at the end.
+    /// port, from a copy of the site whose web.config and settings.config the test may adjust, and stops it at the end.
     /// </summary>
     public class SiteFixture : IDisposable
     {
@@ -21,18 +21,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 
         public SiteFixture() : this(null) { }
 
-        protected SiteFixture(Func<string, string> editWebConfig)
+        protected SiteFixture(Func<string, string> editWebConfig, Func<string, string> editSettings = null)
         {
             string project = Path.Combine(findRoot(), "003_RenlerioMPCWebComponentsConfigur");
             _copy = Path.Combine(Path.GetTempPath(), "renlerio-site-" + Guid.NewGuid().ToString("N"));
             copyDir(Path.Combine(project, "site"), Path.Combine(_copy, "site"));
             copyDir(Path.Combine(project, "bin", "Debug", "net48"), Path.Combine(_copy, "bin", "Debug", "net48"));
             File.Copy(Path.Combine(project, "start-site.sh"), Path.Combine(_copy, "start-site.sh"));
-            if (editWebConfig != null)
-            {
-                string webConfig = Path.Combine(_copy, "site", "web.config");
-                File.WriteAllText(webConfig, editWebConfig(File.ReadAllText(webConfig)));
-            }
+            edit("web.config", editWebConfig);
+            edit("settings.config", editSettings);
             _runDir = Path.Combine(_copy, "run");
             Port = freePort();
             run("start");
@@ -72,6 +69,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             run("stop");
             Thread.Sleep(200);
             try { Directory.Delete(_copy, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+        }
+
+        private void edit(string file, Func<string, string> change)
+        {
+            if (change == null) return;
+            string path = Path.Combine(_copy, "site", file);
+            File.WriteAllText(path, change(File.ReadAllText(path)));
         }
 
         private void run(string arg)
@@ -140,6 +144,19 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
         public OAuthSiteFixture() : base(webConfig => webConfig
             .Replace("<authenticationType>Custom</authenticationType>", "<authenticationType>ConfiguratorOAuth</authenticationType>")
             .Replace("<stsUrl></stsUrl>", "<stsUrl>" + StsUrl + "</stsUrl>"))
+        {
+        }
+    }
+
+    /// <summary>
+    /// The site with the WebConfig service disabled in settings.config, and exception details in faults on:
+    /// Mono answers a service's plain FaultException with its text only then.
+    /// </summary>
+    public sealed class DisabledServiceSiteFixture : SiteFixture
+    {
+        public DisabledServiceSiteFixture() : base(
+            webConfig => webConfig.Replace("includeExceptionDetailInFaults=\"false\"", "includeExceptionDetailInFaults=\"true\""),
+            settings => settings.Replace("<webConfigurator enabled=\"true\"", "<webConfigurator enabled=\"false\""))
         {
         }
     }

@@ -172,4 +172,29 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.StartsWith(OAuthSiteFixture.StsUrl, res.Headers.Location.ToString());
         }
     }
+
+    /// <summary>W9: with the WebConfig service disabled (enabled="false"), a SOAP call, which has no session, is refused with the string table's text.</summary>
+    [Collection("site")]
+    public class DisabledServiceTests : IClassFixture<DisabledServiceSiteFixture>
+    {
+        private readonly DisabledServiceSiteFixture _site;
+
+        public DisabledServiceTests(DisabledServiceSiteFixture site) { _site = site; }
+
+        [Fact]
+        public void DisabledServiceAnswersItsRefusal()
+        {
+            var factory = new ChannelFactory<IWebConfig>(new BasicHttpBinding(),
+                new EndpointAddress(new Uri(_site.Client.BaseAddress, "renlerio/services/webconfig.svc")));
+            try
+            {
+                var fault = Assert.ThrowsAny<FaultException>(() => factory.CreateChannel().AuthenticateClient(new UnauthenticatedConnectInfo(), null));
+                Assert.Equal("The web configurator service is disabled.", fault.Message);
+            }
+            finally
+            {
+                factory.Abort();
+            }
+        }
+    }
 }

@@ -27,8 +27,8 @@ namespace Renlerio.MPC.Common.Web
         public static StringCacheEntry GetStrings(UserState userState = null, Cache cacheSource = null)
         {
             // The null default lets request code pick up the current user's culture without
-            // passing it in.
-            var culture = (userState ?? UserState.Get()).UILanguageCulture; //Note: Accessing UILanguageCulture in the UserState will create an instance of UserState if there wasn't already one in existence.
+            // passing it in; a request without a session (a service call) has no user and gets the default culture.
+            var culture = (userState ?? UserState.Get())?.UILanguageCulture ?? DefaultCulture; //Note: Accessing UILanguageCulture in the UserState will create an instance of UserState if there wasn't already one in existence.
             var cache = cacheSource ?? HttpRuntime.Cache;
 
             return GetStrings(culture, cache);
