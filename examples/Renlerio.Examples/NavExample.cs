@@ -32,7 +32,8 @@ namespace Renlerio.Examples
 
                     integration.SaveConfigurationXml(MSNavEntityType.SalesOrder, documentNo, xml);
                     var stored = integration.LoadConfigurationXml(MSNavEntityType.SalesOrder, documentNo);
-                    Console.WriteLine($"Configuration of {documentNo} ({stored.Length} chars): {stored}");
+                    // an empty record reads back as null, as a missing one does
+                    Console.WriteLine(stored == null ? $"Configuration of {documentNo}: nothing came back" : $"Configuration of {documentNo} ({stored.Length} chars): {stored}");
 
                     uiSetup.CreateButtonState(new RenlerioUiSetup
                     {
@@ -41,7 +42,7 @@ namespace Renlerio.Examples
                     });
                     foreach (var b in uiSetup.GetButtonStates())
                         Console.WriteLine($"UI button: {b.ObjectType} {b.ObjectID} button {b.ButtonID} enabled={b.IsUIEnabled} key={b.Key}");
-                    return stored == xml ? 0 : 1;
+                    return (stored ?? "") == xml ? 0 : 1;
                 }
             }
         }
