@@ -100,26 +100,16 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Throws<ArgumentException>(() => sheet.GetCustomFunctionByName("NOSUCHFUNCTION"));
         }
 
-        [Fact]
-        public void TheCalcEngineSheetRunsTheFormulasWithItsRegisteredFunctions()
+        // a compiled sheet's rows as ConfigDataAdapterFactory maps them (Frame's id row, then its
+        // properties), and the context and formulas ConfigContextFactory and FormulaRecordFactory make
+        private static PropSheetCalcEngine calcEngineSheet(params (string id, long flags, Type type, string formula)[] props)
         {
-            // a compiled sheet's rows as ConfigDataAdapterFactory maps them (Frame's id row, then its
-            // properties), and the context and formulas ConfigContextFactory and FormulaRecordFactory make
             MasterServiceProvider.Initialize();
             var services = MasterServiceProvider.Current;
-            var props = new (string id, long flags, Type type, string formula)[]
-            {
-                ("Qty", PropSheetFlag.RowPropertyNum, typeof(double), null),
-                ("Mask", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "BITAND([.Qty], 3) + 4"),
-                ("Listed", PropSheetFlag.RowPropertyBool | PropSheetFlag.Calc, typeof(bool), "ISINLIST([.Qty], 4, 6)"),
-                ("Code", PropSheetFlag.RowPropertyText | PropSheetFlag.Calc, typeof(string), "REGEXREPLACE(\"ab-12\", \"[0-9]\", \"#\") & TEXTEX([.Mask], \"0.0\")"),
-                ("Bad", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "BITAND(\"two\", 1)"),
-                ("Missing", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "NOSUCHFUNCTION([.Qty])"),
-            };
             var rows = Enumerable.Range(0, props.Length).ToDictionary(i => i + 2, i => new Renlerio.CalcEngine.PropertyReference("Frame", props[i].id));
-            var adapter = new ConfigDataAdapter(4, rows, new HashSet<int>(), new HashSet<int>(), new HashSet<int>(), new Dictionary<int, (string, bool)> { [1] = ("Frame", false) },
+            var adapter = new ConfigDataAdapter(5, rows, new HashSet<int>(), new HashSet<int>(), new HashSet<int>(), new Dictionary<int, (string, bool)> { [1] = ("Frame", false) },
                 new HashSet<int>(), new HashSet<int>(), new List<string>(), new HashSet<int>(), new HashSet<int>(), new Dictionary<int, string>(), new RuleFlagPropRowsLookup(),
-                new List<(int, int, object)>(), new HashSet<string>(), new Dictionary<int, int> { [0] = 9, [1] = 8, [2] = 1, [3] = 7, [4] = 0, [5] = 0, [6] = 0 },
+                new List<(int, int, object)>(), new HashSet<string>(), new Dictionary<int, int> { [0] = props.Length + 3, [1] = props.Length + 2, [2] = 1, [3] = props.Length + 1, [4] = 0, [5] = 0, [6] = 0 },
                 rows.Keys.ToDictionary(r => r, r => props[r - 2].flags), new Dictionary<int, object>(), new Dictionary<string, object>(), services.GetRequiredService<ILogger<ConfigDataAdapter>>());
             var context = new ConfigContext { Id = "S1", FormulaParseModifier = new FormulaParseModifier(adapter), ExternalFunctions = new CustomFunctionExecutor() };
             var formulas = new FormulaRecordLookup();
@@ -141,6 +131,19 @@ namespace Renlerio.MPC.Common.Tests
                 typeof(PropSheet).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sheet, null);
             sheet.Initialize();
             sheet.AllowCustomFunctionRecalc = true;
+            return sheet;
+        }
+
+        [Fact]
+        public void TheCalcEngineSheetRunsTheFormulasWithItsRegisteredFunctions()
+        {
+            var sheet = calcEngineSheet(
+                ("Qty", PropSheetFlag.RowPropertyNum, typeof(double), null),
+                ("Mask", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "BITAND([.Qty], 3) + 4"),
+                ("Listed", PropSheetFlag.RowPropertyBool | PropSheetFlag.Calc, typeof(bool), "ISINLIST([.Qty], 4, 6)"),
+                ("Code", PropSheetFlag.RowPropertyText | PropSheetFlag.Calc, typeof(string), "REGEXREPLACE(\"ab-12\", \"[0-9]\", \"#\") & TEXTEX([.Mask], \"0.0\")"),
+                ("Bad", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "BITAND(\"two\", 1)"),
+                ("Missing", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "NOSUCHFUNCTION([.Qty])"));
 
             // a selection is added as Selection.addProperties adds it: its input, then its calculated properties
             Assert.True(sheet.SetProperty("6", 2, PropSheet.ColVal));
@@ -160,6 +163,25 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal(5m, sheet.GetPropValue(3, PropSheet.ColVal));
             Assert.Equal(false, sheet.GetPropValue(4, PropSheet.ColVal));
             Assert.Equal("ab-##5.0", sheet.GetPropValue(5, PropSheet.ColVal));
+        }
+
+        [Fact]
+        public void ACustomFunctionReadsTheReferenceInTheSelectionBeingEvaluated()
+        {
+            var sheet = calcEngineSheet(
+                ("Height", PropSheetFlag.RowPropertyNum, typeof(double), null),
+                ("Label", PropSheetFlag.RowPropertyText | PropSheetFlag.Calc, typeof(string), "TEXTEX([.Height], \"0.0 cm\")"));
+
+            // two selections of Frame, each added as Selection.addProperties adds it, in its own column
+            foreach (var (col, height) in new[] { (PropSheet.ColVal, "72"), (PropSheet.ColVal + 1, "74") })
+            {
+                Assert.True(sheet.SetProperty(height, 2, col));
+                Assert.Equal(new[] { "Label" }, sheet.AddCalculatedProperties("Frame", col).ToArray());
+            }
+            sheet.Recalculate();
+
+            Assert.Equal("72.0 cm", sheet.GetPropValue(3, PropSheet.ColVal));
+            Assert.Equal("74.0 cm", sheet.GetPropValue(3, PropSheet.ColVal + 1));
         }
     }
 }

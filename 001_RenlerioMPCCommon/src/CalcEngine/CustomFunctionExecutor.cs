@@ -157,10 +157,14 @@ namespace Renlerio.MPC.Common.CalcEngine
         public void Register(CustomFunction customFunction)
         {
             _customFunctionLookup[customFunction.Name] = customFunction;
-            // The adapter and context are discarded; a CustomFunction only receives the arguments,
-            // a property reference as the sheet's reference to it (as ReplaceArgs_concatenateEx).
-            _functions[customFunction.Name] = (_, context, args) => customFunction.Evaluate(args
-                .Select(a => a is PropertyReference propRef ? _propSheet.GetPropReference(propRef.ToString()) : a).ToArray());
+            // A CustomFunction only receives the arguments: a reference to the formula's own category
+            // as the cell of the selection being evaluated (the compiler's relative "D" + row), any
+            // other property reference as the sheet's reference to it (as ReplaceArgs_concatenateEx).
+            _functions[customFunction.Name] = (adapter, context, args) => customFunction.Evaluate(args
+                .Select(a => !(a is PropertyReference propRef) ? a
+                    : string.Equals(propRef.CategoryKey, context.SelectionPath.CategoryKey, StringComparison.OrdinalIgnoreCase)
+                        ? _propSheet.GetPropReference(adapter.GetRow(propRef), adapter.GetColumn(context.SelectionPath))
+                        : _propSheet.GetPropReference(propRef.ToString())).ToArray());
         }
 
         public void Register(string name, Func<IConfigDataAdapter, ExternalFunctionContext, object[], object> func)

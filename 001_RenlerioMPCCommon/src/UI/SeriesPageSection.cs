@@ -397,14 +397,14 @@ namespace Renlerio.MPC.Common.UI
                 // SeqNo, then others by their lowest SeqNo, publish set order and description.
                 query = "SELECT ISNULL(ss.[Description], ss.SuperSeriesID) AS Description " +
                     "FROM dbo.CT_SuperSeries ss INNER JOIN dbo.CT_Series s ON s.PublishSetID = ss.PublishSetID AND s.SuperSeriesID = ss.SuperSeriesID INNER JOIN dbo.CT_PublishSetInfo psi ON s.PublishSetID = psi.PublishSetID " +
-                    "WHERE s." + constraintWhereClause + " GROUP BY ISNULL(ss.[Description], ss.SuperSeriesID) ORDER BY " +
+                    "WHERE " + constraintWhereClause.Replace("[SeriesID]", "s.[SeriesID]") + " GROUP BY ISNULL(ss.[Description], ss.SuperSeriesID) ORDER BY " +
                     "MIN(CASE WHEN ss.PublishSetID = " + psi.Id.ToString() + " THEN ss.SeqNo ELSE " + Int32.MaxValue.ToString(CultureInfo.InvariantCulture) + " END), MIN(ss.SeqNo), MIN(psi.SeqNo), [Description]";
             }
             else
             {
                 query = "SELECT ISNULL(ISNULL(ssl.[Description], ss.[Description]), ss.SuperSeriesID) AS Description " +
                     "FROM dbo.CT_SuperSeries ss INNER JOIN dbo.CT_Series s ON s.PublishSetID = ss.PublishSetID AND s.SuperSeriesID = ss.SuperSeriesID INNER JOIN dbo.CT_PublishSetInfo psi ON s.PublishSetID = psi.PublishSetID LEFT OUTER JOIN dbo.CT_SuperSeries_Lang ssl ON ssl.PublishSetID = ss.PublishSetID AND ssl.SuperSeriesID = ss.SuperSeriesID AND ssl.LangID = @langID " +
-                    "WHERE s." + constraintWhereClause + " GROUP BY ISNULL(ISNULL(ssl.[Description], ss.[Description]), ss.SuperSeriesID) ORDER BY " +
+                    "WHERE " + constraintWhereClause.Replace("[SeriesID]", "s.[SeriesID]") + " GROUP BY ISNULL(ISNULL(ssl.[Description], ss.[Description]), ss.SuperSeriesID) ORDER BY " +
                     "MIN(CASE WHEN ss.PublishSetID = " + psi.Id.ToString() + " THEN ss.SeqNo ELSE " + Int32.MaxValue.ToString(CultureInfo.InvariantCulture) + " END), MIN(ss.SeqNo), MIN(psi.SeqNo), [Description]";
             }
 
