@@ -28,9 +28,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             copyDir(Path.Combine(project, "site"), Path.Combine(_copy, "site"));
             copyDir(Path.Combine(project, "bin", "Debug", "net48"), Path.Combine(_copy, "bin", "Debug", "net48"));
             File.Copy(Path.Combine(project, "start-site.sh"), Path.Combine(_copy, "start-site.sh"));
+            _runDir = Path.Combine(_copy, "run");
+            // The site logs to its run's log/, not to the machine's default log folder or temp folder.
+            Directory.CreateDirectory(Path.Combine(_runDir, "log"));
+            edit("web.config", webConfig => webConfig.Replace("<logTarget>FileSystem</logTarget>",
+                "<logTarget>FileSystem</logTarget><logPath>" + Path.Combine(_runDir, "log") + "</logPath>"));
             edit("web.config", editWebConfig);
             edit("settings.config", editSettings);
-            _runDir = Path.Combine(_copy, "run");
             Port = freePort();
             run("start");
             Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() })
@@ -49,12 +53,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 
         public string Log => File.Exists(Path.Combine(_runDir, "fastcgi.log")) ? File.ReadAllText(Path.Combine(_runDir, "fastcgi.log")) : "";
 
-        /// <summary>The site's own log entries (Renlerio's file log writes one XML file an entry to the host's temp folder).</summary>
+        /// <summary>The site's own log entries (Renlerio's file log writes one XML file an entry to the site's logPath).</summary>
         public string SiteLog
         {
             get
             {
-                string dir = Path.Combine(_runDir, "tmp");
+                string dir = Path.Combine(_runDir, "log");
                 var text = new System.Text.StringBuilder();
                 if (Directory.Exists(dir))
                     foreach (string file in Directory.GetFiles(dir, "*.xml"))
@@ -88,7 +92,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             };
             psi.EnvironmentVariables["PORT"] = Port.ToString();
             psi.EnvironmentVariables["RUN_DIR"] = _runDir;
-            // The host's temp folder, where the site's log entries go, is the run folder's tmp/.
+            // The host's temp folder is the run folder's tmp/.
             Directory.CreateDirectory(Path.Combine(_runDir, "tmp"));
             psi.EnvironmentVariables["TMPDIR"] = Path.Combine(_runDir, "tmp");
             using (var p = Process.Start(psi))
