@@ -136,6 +136,8 @@ namespace Renlerio.MSAx.Core
                         return MSAxConfigurableType.OrderLine;
                     case MSAxConfigurableType.Quotation:
                         return MSAxConfigurableType.QuotationLine;
+                    case MSAxConfigurableType.ProjectQuotation:
+                        return MSAxConfigurableType.ProjectQuotationLine;
                     case MSAxConfigurableType.Inventory:
                         return MSAxConfigurableType.InventoryLine;
                     case MSAxConfigurableType.Procurement:

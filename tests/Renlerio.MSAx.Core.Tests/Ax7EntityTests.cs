@@ -35,7 +35,7 @@ namespace Renlerio.MSAx.Core.Tests
                 : type.StartsWith("ExpRoute") ? @"<Property Name=""RouteId"" Type=""Edm.String"" />"
                 : type == "ExpSalesOrderHeader" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""CustomerRequisitionNumber"" Type=""Edm.String"" /><Property Name=""OrderingCustomerAccountNumber"" Type=""Edm.String"" /><Property Name=""InvoiceCustomerAccountNumber"" Type=""Edm.String"" />"
                 : type == "ExpSalesOrderLine" ? @"<Property Name=""SalesOrderNumber"" Type=""Edm.String"" /><Property Name=""Exp_recordid"" Type=""Edm.String"" /><Property Name=""Exp_nestedlinenumber"" Type=""Edm.String"" /><Property Name=""Exp_linenumber"" Type=""Edm.Int32"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""OrderedSalesQuantity"" Type=""Edm.Decimal"" /><Property Name=""SalesPrice"" Type=""Edm.Decimal"" /><Property Name=""SalesUnitSymbol"" Type=""Edm.String"" /><Property Name=""LineDeliveryType"" Type=""Edm.String"" />"
-                : type == "ExpSalesQuotationLine" ? @"<Property Name=""SalesQuotationNumber"" Type=""Edm.String"" /><Property Name=""Exp_recordid"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""RequestedSalesQuantity"" Type=""Edm.Decimal"" />"
+                : type == "ExpSalesQuotationLine" ? @"<Property Name=""SalesQuotationNumber"" Type=""Edm.String"" /><Property Name=""Exp_recordid"" Type=""Edm.String"" /><Property Name=""Exp_nestedlinenumber"" Type=""Edm.String"" /><Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""RequestedSalesQuantity"" Type=""Edm.Decimal"" /><Property Name=""QuotationType"" Type=""Edm.String"" /><Property Name=""LineDeliveryType"" Type=""Microsoft.Dynamics.DataEntities.LineDeliveryType"" Nullable=""false"" />"
                 : type == "ExpEcoResProduct" ? @"<Property Name=""ProductNumber"" Type=""Edm.String"" /><Property Name=""ProductSubType"" Type=""Edm.String"" />"
                 : type == "ExpEcoResReleasedProduct" ? @"<Property Name=""ItemNumber"" Type=""Edm.String"" /><Property Name=""SalesUnitSymbol"" Type=""Edm.String"" />"
                 : type == "ExpSystemUser" ? @"<Property Name=""Alias"" Type=""Edm.String"" /><Property Name=""UserID"" Type=""Edm.String"" />"
@@ -46,6 +46,7 @@ namespace Renlerio.MSAx.Core.Tests
             return $@"<?xml version=""1.0"" encoding=""utf-8""?>
 <edmx:Edmx Version=""4.0"" xmlns:edmx=""http://docs.oasis-open.org/odata/ns/edmx""><edmx:DataServices>
 <Schema Namespace=""Microsoft.Dynamics.DataEntities"" xmlns=""http://docs.oasis-open.org/odata/ns/edm"">
+<EnumType Name=""LineDeliveryType""><Member Name=""OrderLine"" Value=""0"" /><Member Name=""OrderLineWithMultipleDeliveries"" Value=""1"" /><Member Name=""DeliveryLine"" Value=""2"" /></EnumType>
 <EntityType Name=""Customer""><Key><PropertyRef Name=""dataAreaId"" /><PropertyRef Name=""CustomerAccount"" /></Key><Property Name=""dataAreaId"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""CustomerAccount"" Type=""Edm.String"" Nullable=""false"" /><Property Name=""OrganizationName"" Type=""Edm.String"" /></EntityType>
 {types}
 <EntityContainer Name=""Resources""><EntitySet Name=""Customers"" EntityType=""Microsoft.Dynamics.DataEntities.Customer"" />{containers}</EntityContainer>

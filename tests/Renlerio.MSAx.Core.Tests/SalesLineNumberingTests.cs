@@ -86,6 +86,30 @@ namespace Renlerio.MSAx.Core.Tests
         }
 
         [Fact]
+        public void ProjectQuotationLinesAreCreatedAndUpdatedInPlace()
+        {
+            string xml(int quantity) => $@"<configuration><lineitem id=""0"" seriesid="""" modelid=""STD"">
+  <category id=""DESK"" usage=""L""><option id=""DESK-100"" rid=""r1""><property id=""ERP_ItemNo"">PQ-100</property><quantity>{quantity}</quantity></option></category>
+</lineitem></configuration>";
+            using (var server = new AxServer(Ax7EntityTests.csdl()))
+            {
+                var context = Ax7EntityTests.ax7Context(server);
+                context.EntityIdentifier = new AxEntityIdentifier { Type = MSAxConfigurableType.ProjectQuotation, Id = "QU-2" };
+                context.SaveContext = new Save();
+                context.ExistingLines = new List<MSAxEntity>();
+                foreach (var quantity in new[] { 3, 5 })
+                {
+                    var configuration = new AxConfiguration(context, new ConfigEntity(xml(quantity))[0]);
+                    new SalesLineWorker(context).UpdateAxSalesLines(configuration);
+                    AxProxiesManager.UpdateEntities(context, configuration.SalesLines.Select(l => l.UsedLine));
+                    context.ExistingLines = AxProxiesManager.GetEntities(context, MSAxConfigurableType.ProjectQuotationLine, new[] { "QU-2" }).ToList();
+                }
+
+                Assert.Equal(new[] { "PQ-100 5 Project QU-2" }, server.Records("ExpSalesQuotationLines").Select(l => $"{l["ItemNumber"]} {(int)l["RequestedSalesQuantity"]} {l["QuotationType"]} {l["SalesQuotationNumber"]}"));
+            }
+        }
+
+        [Fact]
         public void NewLinesAreNumberedBesideTheirConfigurationAndKeysReadFromSelfLinks()
         {
             var lines = new List<LineNumberInfo>

@@ -126,6 +126,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
                 case MSAxConfigurableType.SalesQuotation:
                 case MSAxConfigurableType.SalesQuotationLine:
                 case MSAxConfigurableType.QuotationLine:
+                case MSAxConfigurableType.ProjectQuotationLine:
                 case MSAxConfigurableType.SystemUser:
                 case MSAxConfigurableType.SystemUserRole:
                 case MSAxConfigurableType.DocuRef:

@@ -11,8 +11,9 @@ using Renlerio.MPC.Utilities.DynamicServiceProxy;
 namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
 {
     /// <summary>
-    /// Serves two pairs of configurable types, Quote with QuoteLines and SalesQuotation with
-    /// SalesQuotationLine, which both map to the same quotation header and line entities.
+    /// Serves three pairs of configurable types, Quote with QuoteLines, SalesQuotation with
+    /// SalesQuotationLine and ProjectQuotation with ProjectQuotationLine, which all map to the
+    /// same quotation header and line entities.
     /// </summary>
     class SalesQuotationProxyDef : AxDynamicProxyDef
     {
@@ -31,7 +32,9 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                     MSAxConfigurableType.QuoteLines,
                     MSAxConfigurableType.SalesQuotation,
                     MSAxConfigurableType.SalesQuotationLine,
-                    MSAxConfigurableType.QuotationLine
+                    MSAxConfigurableType.QuotationLine,
+                    MSAxConfigurableType.ProjectQuotation,
+                    MSAxConfigurableType.ProjectQuotationLine
                 };
             }
         }
@@ -94,19 +97,21 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         {
             switch (type)
             {
-                // Quote and SalesQuotation are treated as the same entity, so a change to one
-                // mapping should be made to both.
+                // Quote, SalesQuotation and ProjectQuotation are treated as the same entity, so a
+                // change to one mapping should be made to all.
                 case MSAxConfigurableType.Quote:
                 case MSAxConfigurableType.SalesQuotation:
+                case MSAxConfigurableType.ProjectQuotation:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesQuotationHeader");
-                // QuoteLines, SalesQuotationLine and QuotationLine (the line type the sales line
-                // worker builds) likewise share the quotation line entity.
+                // QuoteLines, SalesQuotationLine, QuotationLine and ProjectQuotationLine (the line
+                // types the sales line worker builds) likewise share the quotation line entity.
                 case MSAxConfigurableType.QuoteLines:
                 case MSAxConfigurableType.SalesQuotationLine:
                 case MSAxConfigurableType.QuotationLine:
+                case MSAxConfigurableType.ProjectQuotationLine:
                     return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpSalesQuotationLine");
             }
-            // Configurable types outside the five listed return null.
+            // Configurable types outside the seven listed return null.
             return null; //unknown type
         }
 
