@@ -183,5 +183,23 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("72.0 cm", sheet.GetPropValue(3, PropSheet.ColVal));
             Assert.Equal("74.0 cm", sheet.GetPropValue(3, PropSheet.ColVal + 1));
         }
+
+        [Fact]
+        public void ConcatenateExReadsItsOwnCategoryInTheSelectionBeingEvaluated()
+        {
+            var sheet = calcEngineSheet(
+                ("Height", PropSheetFlag.RowPropertyNum, typeof(double), null),
+                ("Heights", PropSheetFlag.RowPropertyText | PropSheetFlag.Calc, typeof(string), "CONCATENATEEX([.Height], \",\")"));
+
+            // three selections of Frame, as in the TEXTEX test; the second reads its own height, as the compiler's relative reference does
+            foreach (var (col, height) in new[] { (PropSheet.ColVal, "72"), (PropSheet.ColVal + 1, "74"), (PropSheet.ColVal + 2, "70") })
+            {
+                Assert.True(sheet.SetProperty(height, 2, col));
+                Assert.Equal(new[] { "Heights" }, sheet.AddCalculatedProperties("Frame", col).ToArray());
+            }
+            sheet.Recalculate();
+
+            Assert.Equal("74", sheet.GetPropValue(3, PropSheet.ColVal + 1));
+        }
     }
 }

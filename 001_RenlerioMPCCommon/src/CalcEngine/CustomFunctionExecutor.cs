@@ -159,7 +159,7 @@ namespace Renlerio.MPC.Common.CalcEngine
             _customFunctionLookup[customFunction.Name] = customFunction;
             // A CustomFunction only receives the arguments: a reference to the formula's own category
             // as the cell of the selection being evaluated (the compiler's relative "D" + row), any
-            // other property reference as the sheet's reference to it (as ReplaceArgs_concatenateEx).
+            // other property reference as the sheet's reference to its row (all of its category's selections).
             _functions[customFunction.Name] = (adapter, context, args) => customFunction.Evaluate(args
                 .Select(a => !(a is PropertyReference propRef) ? a
                     : string.Equals(propRef.CategoryKey, context.SelectionPath.CategoryKey, StringComparison.OrdinalIgnoreCase)
@@ -207,8 +207,9 @@ namespace Renlerio.MPC.Common.CalcEngine
                 (a, i) => (a as string)?.Replace("{RESOLVE_CATID}", context.SelectionPath.CategoryKey)
             ).ToArray();
 
+            // A property reference is mapped as Register maps it for every custom function.
             internal static object[] ReplaceArgs_concatenateEx(ExternalFunctionContext context, PropSheetCalcEngine propSheet, object[] functionArgs) => functionArgs
-                .Select(a => a is null ? string.Empty : a is PropertyReference propRef ? propSheet.GetPropReference(propRef.ToString()) : a).ToArray();
+                .Select(a => a is null ? string.Empty : a).ToArray();
 
             internal static object[] ReplaceArgs_hasChildConfiguration(ExternalFunctionContext context, PropSheetCalcEngine propSheet, object[] functionArgs) => functionArgs.Replace
             (
