@@ -54,6 +54,14 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("S:A OR S:B", ReprintVisitor.Reprint(ast));
         }
 
+        [Fact]
+        public void ParenthesesAroundValidParenthesesAreValid()
+        {
+            var pt = InvalidNodeVisitor.EvaluateInvalid(Parser.Parse(tokens("((S:A) OR (S:B))", "A")));
+            Assert.IsType<ParentheticalExpression>(pt.Root);
+            Assert.False(pt.Root.IsInvalid);
+        }
+
         [Theory]
         [InlineData("S:A AND")]
         [InlineData("(S:A OR S:B")]

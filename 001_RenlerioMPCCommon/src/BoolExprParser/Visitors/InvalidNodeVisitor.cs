@@ -84,10 +84,13 @@ namespace Renlerio.MPC.Common.BoolExprParser.Visitors
             // Revisit the parenthetical node.
             foreach(var child in node.Children)
             {
-                // A nested parenthetical is revisited to refresh its own flag, but it neither
-                // counts for nor against the enclosing result.
+                // A nested parenthetical is revisited to refresh its own flag, and that flag
+                // counts toward the enclosing result.
                 if (child is ParentheticalExpression parenNode)
-                    visit_Paren(parenNode);
+                {
+                    if (!visit_Paren(parenNode).IsInvalid)
+                        return false;
+                }
                 else if (!allChildrenInvalid(child))
                     return false;
             }
