@@ -147,9 +147,13 @@ namespace Renlerio.MPC.Common.BoolExprParser.Visitors
             // Insert parentheses on operands if expressed explicitly, and
             // not considered a leaf or parenthesized.
             exParen(ref opr0, oprIsLeaf_0, oprIsParenthesized_0);
+            if (!ExplicitParentheses && opStr == "AND" && node.Operands[0] is BooleanOperation_Or)
+                opr0 = "(".ToEnumerable().Concat(opr0).Concat(")".ToEnumerable());
             // With explicit parentheses, "a AND b OR c" built as OR(AND(a,b),c) prints "( a AND b
             // ) OR c"; without them it prints "a AND b OR c".
             exParen(ref opr1, oprIsLeaf_1, oprIsParenthesized_1);
+            if (!ExplicitParentheses && opStr == "AND" && node.Operands[1] is BooleanOperation_Or)
+                opr1 = "(".ToEnumerable().Concat(opr1).Concat(")".ToEnumerable());
 
             
             return opr0.Concat(opStr.ToEnumerable()).Concat(opr1);
