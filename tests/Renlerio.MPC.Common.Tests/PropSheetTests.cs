@@ -166,6 +166,17 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void AFormulaOfOneLiteralTokenGivesItsValue()
+        {
+            var sheet = calcEngineSheet(("Fixed", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "[@5]"));
+
+            Assert.Equal(new[] { "Fixed" }, sheet.AddCalculatedProperties("Frame", PropSheet.ColVal).ToArray());
+            sheet.Recalculate();
+
+            Assert.Equal(5m, sheet.GetPropValue(2, PropSheet.ColVal));
+        }
+
+        [Fact]
         public void ACustomFunctionReadsTheReferenceInTheSelectionBeingEvaluated()
         {
             var sheet = calcEngineSheet(

@@ -26,7 +26,7 @@ namespace Renlerio.MPC.Common.CalcEngine
             TreeUtility2.Visit(
                 tree.Root,
                 (x) => x.Children,
-                new ModifyFormulaVisitor(_dataAdapter, formulaId),
+                new ModifyFormulaVisitor(_dataAdapter, formulaId, tree),
                 result);
 
             return result.IsModified;
@@ -41,11 +41,13 @@ namespace Renlerio.MPC.Common.CalcEngine
         {
             private readonly IConfigDataAdapter _dataAdapter;
             private readonly string _formulaId;
+            private readonly FormulaTree _tree;
 
-            public ModifyFormulaVisitor(IConfigDataAdapter dataAdapter, string formulaId)
+            public ModifyFormulaVisitor(IConfigDataAdapter dataAdapter, string formulaId, FormulaTree tree)
             {
                 _dataAdapter = dataAdapter;
                 _formulaId = formulaId;
+                _tree = tree;
             }
 
             public object Visit(FormulaNode node, FormulaNode nodeParent, int depth, int childIndex, bool isLastChild, object recursiveData)
@@ -286,6 +288,7 @@ namespace Renlerio.MPC.Common.CalcEngine
             static internal bool ModifyLiteralTextToken(ModifyFormulaVisitor @this, FormulaNode node, FormulaNode nodeParent, int childIndex, string text)
             {
                 replaceNode(
+                    @this,
                     node,
                     nodeParent,
                     childIndex,
@@ -297,6 +300,7 @@ namespace Renlerio.MPC.Common.CalcEngine
             static internal bool ModifyLiteralNonTextToken<T>(ModifyFormulaVisitor @this, FormulaNode node, FormulaNode nodeParent, int childIndex, string valueAsText)
             {
                 replaceNode(
+                    @this,
                     node,
                     nodeParent,
                     childIndex,
@@ -308,6 +312,7 @@ namespace Renlerio.MPC.Common.CalcEngine
             static internal bool ModifyTableNameToken(ModifyFormulaVisitor @this, FormulaNode node, FormulaNode nodeParent, int childIndex, SpecialFormulaToken_TableName tableNameToken)
             {
                 replaceNode(
+                    @this,
                     node,
                     nodeParent,
                     childIndex,
@@ -328,11 +333,15 @@ namespace Renlerio.MPC.Common.CalcEngine
                 return true;
             }
 
-            private static void replaceNode(FormulaNode oldNode, FormulaNode nodeParent, int childIndex, Func<FormulaNode, FormulaNode> replaceNodeFunc)
+            private static void replaceNode(ModifyFormulaVisitor @this, FormulaNode oldNode, FormulaNode nodeParent, int childIndex, Func<FormulaNode, FormulaNode> replaceNodeFunc)
             {
                 // The parent's child slot is overwritten in place, so the visitor must not rely on
-                // the old node after this replacement.
-                nodeParent.Children[childIndex] = replaceNodeFunc(oldNode);
+                // the old node after this replacement. A root node has no parent slot, so its
+                // replacement becomes the tree's root.
+                if (nodeParent == null)
+                    @this._tree.Root = replaceNodeFunc(oldNode);
+                else
+                    nodeParent.Children[childIndex] = replaceNodeFunc(oldNode);
             }
 
             private static FormulaNode createNode_literal<T>(string valueAsText, bool isAggregateFunction = false, bool isAggregateArgument = false)
