@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renlerio.Core.Utility.Collections;
@@ -38,9 +39,8 @@ namespace Renlerio.MPC.Common
         private void initializeEngine(List<ComboPriceRule> rules, List<ComboPriceItem> items)
         {
             // Grouping by target means each target key is added once; keys differing only by case
-            // still form separate groups, and adding the second would throw in the
-            // case-insensitive dictionary.
-            foreach (var target in rules.GroupBy(r => r.TargetOptionId))
+            // fall into the same group, matching the case-insensitive dictionary.
+            foreach (var target in rules.GroupBy(r => r.TargetOptionId, StringComparer.InvariantCultureIgnoreCase))
             {
                 var targetId = target.Key;
                 var targetPriceRules = new List<PriceRuleInfo>();
@@ -65,7 +65,7 @@ namespace Renlerio.MPC.Common
                 }
             }
 
-            foreach (var item in items.GroupBy(i => i.OptionId))
+            foreach (var item in items.GroupBy(i => i.OptionId, StringComparer.InvariantCultureIgnoreCase))
             {
                 var priceItemId = item.Key;
                 var targets = new List<string>();

@@ -43,6 +43,19 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void OptionIdsThatDifferOnlyInCaseShareOneEntry()
+        {
+            var engine = new ComboPriceEngine(
+                new List<ComboPriceRule> { new ComboPriceRule(1, "FRAME-XL", 2, 950m), new ComboPriceRule(2, "Frame-XL", 1, 900m) },
+                new List<ComboPriceItem> { new ComboPriceItem(1, "WHEEL-26"), new ComboPriceItem(2, "Wheel-26") });
+
+            Assert.True(engine.IsPriceRuleTarget("frame-xl", out var rules));
+            Assert.Equal(new[] { 2, 1 }, rules.ConvertAll(r => r.Id));
+            Assert.True(engine.AffectsTarget("wheel-26", out var targets));
+            Assert.Equal(new[] { "FRAME-XL", "Frame-XL" }, targets);
+        }
+
+        [Fact]
         public void NoRulesWithItemsMeansNoTargetsAndUnreadableFactorsTakeTheDefault()
         {
             var engine = new ComboPriceEngine(new List<ComboPriceRule> { new ComboPriceRule(1, "FRAME-XL", 1, 900m) },
