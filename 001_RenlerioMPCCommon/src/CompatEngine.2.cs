@@ -111,7 +111,7 @@ namespace Renlerio.MPC.Common
                     var diagnosticsChannel = MessageHelper.GetDiagOutputChannel();
                     var effectiveConfigurationDate = UserState.EffectiveConfigurationDate;
 
-                    if (IsRootConfig)
+                    if (IsRootConfig && lineItemId == NoLineItemId)
                         effectiveConfigurationDate.InitForNew(plModelId);
 
                     var effectiveDate = (DateTime?)effectiveConfigurationDate.EffectiveConfigDate;
@@ -872,7 +872,7 @@ namespace Renlerio.MPC.Common
 
         public bool HasDeferredRulesInSelfOrChildren()
         {
-            var engines = Graph.EnumCompatEngineAndDescendants(this, includeCurrent: false);
+            var engines = Graph.EnumCompatEngineAndDescendants(this, includeCurrent: true);
             return engines.Any(e => e.HasDeferredRules);
         }
 
