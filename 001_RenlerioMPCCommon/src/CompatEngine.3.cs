@@ -566,7 +566,8 @@ namespace Renlerio.MPC.Common
 
                                         if ((selToClone is ConfigurableSelection csel) && csel.HasChildConfig && (rcSel = (selNew as ConfigurableSelection)) is { } && !string.IsNullOrEmpty(csel.ChildEngine.SeriesId) && !string.IsNullOrEmpty(csel.ChildEngine.ModelId))
                                         {
-                                            _newEngines = this.cloneEngine(csel, rcSel);
+                                            var clonedEngines = this.cloneEngine(csel, rcSel);
+                                            _newEngines = _newEngines == null ? clonedEngines : _newEngines.Concat(clonedEngines).ToArray();
 
                                             fc.IncrementChildConfigTriggerValue(category.PropSheetInfo.ChildConfigTriggerRow, selNew.Col);   //this will drive the postbackchange event
                                         }
