@@ -421,11 +421,12 @@ namespace Renlerio.MPC.Common
 
             // The row is marked affected even when the value turns out unchanged.
             _affectedInputProperties.Add(prop.Row);
+            var prevValue = Fps.GetPropValue(prop.Row, sel.Col);
             bool propChanged = _fps.SetPropertyFromUser(prop, propValue, sel);
             if (propChanged) {
-                // The undo entry is created only if the value actually changed, and lazily, so no
-                // undo work happens without an active context.
-                UndoContext.Current?.Add(() => new SetPropertyChange(prop, sel, Fps.GetPropValue(prop.Row, sel.Col), propValue));
+                // The undo entry is created only if the value actually changed, and lazily, using
+                // the value read before the change.
+                UndoContext.Current?.Add(() => new SetPropertyChange(prop, sel, prevValue, propValue));
                 sel.UserInputSync(prop, propValue);
             }
 
