@@ -92,7 +92,7 @@ namespace Renlerio.MPC.Common.Compiler
 
 		public List<CfgRule> GetStartRules()
 		{
-			return _rules[_startSymbol.Value];
+			return new List<CfgRule>(_rules[_startSymbol.Value]);
 		}
 
 		/// <summary>
