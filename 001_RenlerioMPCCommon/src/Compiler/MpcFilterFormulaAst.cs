@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Renlerio.MPC.Common.StateManagement;
 
@@ -258,12 +259,12 @@ namespace Renlerio.MPC.Common.Compiler
             }
 
             /// <summary>
-            /// This parses with the current culture, and Accept(NumberLiteral) formats with it as
+            /// This parses with the invariant culture, and Accept(NumberLiteral) formats with it as
             /// well.
             /// </summary>
             public NumberLiteral(string aval)
             {
-                val = double.Parse(aval);
+                val = double.Parse(aval, CultureInfo.InvariantCulture);
             }
             internal override string Accept(AstStringVisitor v)
             {
@@ -530,7 +531,7 @@ namespace Renlerio.MPC.Common.Compiler
 
             public string Accept(NumberLiteral n)
             {
-                return n.val.ToString();
+                return n.val.ToString(CultureInfo.InvariantCulture);
             }
 
             public string Accept(StringLiteral n)
