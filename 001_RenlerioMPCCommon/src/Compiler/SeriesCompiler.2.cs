@@ -509,9 +509,9 @@ namespace Renlerio.MPC.Common.Compiler
                 if (value is double || value is int)
                 {
                     var val = Convert.ToDouble(value);
-                    // A value whose integer part is 0 is written as "0", so 0.5 is also written as
-                    // "0".
-                    result = (int)val == 0 ? "0" : val.ToString(CultureInfo.InvariantCulture);
+                    // A value of exactly 0 is written as "0"; fractions such as 0.5 keep their
+                    // value.
+                    result = val == 0 ? "0" : val.ToString(CultureInfo.InvariantCulture);
                 }
                 else
                 {
