@@ -130,7 +130,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
         case "description":
           // Advances to the text node so that Value holds the description text instead of the
           // element's own empty value.
-          configXmlTextReader.Read();
+          if (!configXmlTextReader.IsEmptyElement) configXmlTextReader.Read();
           _engineParseContext.EngineProxy.UpdateSpecialProperty(_currentOptionContext.Selection,
             _currentOptionContext.RuntimeId, "Description", configXmlTextReader.Value, _currentOptionContext.PropSheetInfo);
           break;
@@ -187,7 +187,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
       // Only the literal "1" counts as overridden; any other value or a missing attribute means
       // not overridden.
       var isOverridden = configXmlTextReader.GetAttribute("isoverridden") == "1";
-      configXmlTextReader.Read();
+      if (!configXmlTextReader.IsEmptyElement) configXmlTextReader.Read();
       _engineParseContext.EngineProxy.UpdateQuantityOrPrice(_currentOptionContext.Selection,
         _currentOptionContext.PropSheetInfo.QtyRow, configXmlTextReader.Value, _currentOptionContext.AllowConstantOverride, 
         isOverridden, _engineParseContext.IsDefaultReadOnlyBehavior);
@@ -199,7 +199,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
         return;
 
       var isOverridden = configXmlTextReader.GetAttribute("isoverridden") == "1";
-      configXmlTextReader.Read();
+      if (!configXmlTextReader.IsEmptyElement) configXmlTextReader.Read();
       _engineParseContext.EngineProxy.UpdateQuantityOrPrice(_currentOptionContext.Selection,
         _currentOptionContext.PropSheetInfo.PriceRow, configXmlTextReader.Value, _currentOptionContext.AllowConstantOverride, 
         isOverridden, _engineParseContext.IsDefaultReadOnlyBehavior);

@@ -188,8 +188,11 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
         {
           if (configXmlTextReader.Name == "description")
           {
-            configXmlTextReader.Read();
-            description = configXmlTextReader.Value;
+            if (!configXmlTextReader.IsEmptyElement)
+            {
+              configXmlTextReader.Read();
+              description = configXmlTextReader.Value;
+            }
             break;
           }
           if (configXmlTextReader.NodeType == XmlNodeType.EndElement &&
