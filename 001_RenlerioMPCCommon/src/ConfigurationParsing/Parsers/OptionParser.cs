@@ -110,7 +110,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
         selection = opt.EnumSelections(s => s.Id == rtId).FirstOrDefault();
       }
       // If we didn't find a selection matching runtimeId, AddToConfig
-      if (selection == null)
+      if (selection == null && !isRuntimeCategory)
       {
         selection = opt.AddToConfig(null, null, null);
       }
