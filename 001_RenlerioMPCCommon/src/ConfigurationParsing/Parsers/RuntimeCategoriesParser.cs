@@ -117,7 +117,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
 
       // Returns the empty value, which then becomes the dictionary key and is treated as a
       // duplicate of any later option with no id.
-      return firstRuntimeValue;
+      return firstRuntimeValue ?? string.Empty;
     }
 
     private static IReadOnlyList<string> parseRuntimeInfo(XPathNavigator runtimeCategoryNavigator,
