@@ -56,8 +56,15 @@ namespace Renlerio.MPC.Common.CustomFunctions
             }
 
             // Convert.ToInt32 rounds half to even, so 2.5 becomes 2 and 3.5 becomes 4; values
-            // outside the int range throw.
-            output = Convert.ToInt32(value);
+            // outside the int range or that cannot be converted are rejected.
+            try
+            {
+                output = Convert.ToInt32(value);
+            }
+            catch (Exception ex) when (ex is OverflowException || ex is InvalidCastException || ex is FormatException)
+            {
+                return false;
+            }
             return true;
         }
     }
