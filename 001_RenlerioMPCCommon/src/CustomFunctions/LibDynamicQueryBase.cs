@@ -183,7 +183,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
                 else
                 {
                   // Default header values are the same as the name, without the leading '@' char
-                  headers[i] = nameAttr?.Substring(2);
+                  headers[i] = nameAttr?.Substring(1);
                 }
               }
               else
