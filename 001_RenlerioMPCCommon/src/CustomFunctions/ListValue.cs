@@ -49,7 +49,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
 				{
 					// When a category id is present, the category's runtime cache is used instead
 					// of the cache key.
-					string catId = args.Length > 6 ? args[6].ToString() : null;
+					string catId = args.Length > 6 ? args[6]?.ToString() : null;
 					Spew.WriteLine(() => $"cc  ListValue.Evaluate - catId={catId}");
 					RuntimeListCacheItemBase rlci;
 					if (catId != null)
