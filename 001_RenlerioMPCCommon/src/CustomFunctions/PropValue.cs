@@ -81,15 +81,15 @@ namespace Renlerio.MPC.Common.CustomFunctions
                         else
                         {
                             // Static properties are read from column 3 of the sheet; others come
-                            // from the category's first selection.
+                            // from the selection at the current column, or the first selection.
                             if (userProp.IsStatic)
                             {
                                 result = Fps.GetPropValue(userProp.Row, 3);
                             }
                             else
                             {
-                                var firstSel = cat.FirstSelection();
-                                result = firstSel?.GetPropValue(Fps, userProp.Row);
+                                var sel = (-1 == col) ? cat.FirstSelection() : cat.EnumSelections().FirstOrDefault(s => s.Col == col);
+                                result = sel?.GetPropValue(Fps, userProp.Row);
                             }
                         }
                     }
