@@ -31,7 +31,16 @@ namespace Renlerio.MPC.Common.CustomFunctions
       // not be null.
       RegexOptions options = (argsMaxIndex < 2) ? RegexOptions.None : RegexMatch.ParseRegexOptions(args[2].ToString());
       
-      var re = new Regex(pattern, options);
+      Regex re;
+      try
+      {
+        re = new Regex(pattern, options);
+      }
+      catch (Exception er)
+      {
+        Log.WriteException(er, $"Error in RegexExtract pattern:\r\nInput: {input}\r\nPattern: {pattern}\r\nOptions: {options}");
+        return CalcError.NotAvailable;
+      }
 
       // Note: If we don't specify a group, we'll just evaluate the whole pattern (index 0)
 
@@ -44,8 +53,8 @@ namespace Renlerio.MPC.Common.CustomFunctions
             : re.GroupNumberFromName(exGroup.ToString()))
           : 0;
 
-      // Errors from an invalid pattern happen while constructing the Regex above, which is outside
-      // this try, so they are not turned into CalcError.NotAvailable.
+      // Errors from an invalid pattern happen while constructing the Regex above, and are turned
+      // into CalcError.NotAvailable there.
       try
       {
         Match m = re.Match(input);
