@@ -164,8 +164,8 @@ namespace Renlerio.MPC.Common.CustomFunctions
     /// <summary>
     /// Two extra leading arguments: args[0] is the category id and args[1] is the condition.
     /// </summary>
-    public override int MinArgs { get { return base.MinArgs + 1; } }
-    public override int MaxArgs { get { return base.MaxArgs + 1; } }
+    public override int MinArgs { get { return base.MinArgs + 2; } }
+    public override int MaxArgs { get { return base.MaxArgs + 2; } }
     public override string CacheKey { get { return base.Name; } }
 
     public override object Evaluate(object[] args)
