@@ -34,6 +34,11 @@ namespace Renlerio.MPC.Common.Documents
                 PublishSetId.Equals(other.PublishSetId);
         }
 
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as PriceListFormatInfo);
+        }
+
         public override int GetHashCode()
         {
             Int32 xor1 = PublishSetId.GetHashCode();
