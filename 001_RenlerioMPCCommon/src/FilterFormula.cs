@@ -857,9 +857,9 @@ namespace Renlerio.MPC.Common
                 _extensionQuery = extensionQuery;
                 _sqlFilterFormula = sqlFilterFormula;
                 _propTypeGetter = propTypeGetter;
-                // Filter tokens are replaced only when a type getter is supplied. The runtime
-                // constructor passes null, so no formula is processed there.
-                _hasFilterFormula = null != _propTypeGetter;
+                // Filter tokens are replaced only when a type getter and a formula are supplied.
+                // The runtime constructor passes null, so no formula is processed there.
+                _hasFilterFormula = null != _propTypeGetter && null != _sqlFilterFormula;
 
                 _innerJoinList.Append("CT_Option o");
                 _innerJoinList.Append("CT_ModelOption mo ON mo.PublishSetID = @publishSetID AND mo.OptionID = o.OptionID AND mo.SeriesID = @seriesID AND mo.ModelID = @modelID");
