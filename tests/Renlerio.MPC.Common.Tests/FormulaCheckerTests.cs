@@ -48,5 +48,17 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Contains("string_literal<\"x\"\"y\">", tree);
             Assert.Null(FormulaParser.ParseToParseTree("1 +"));
         }
+
+        [Fact]
+        public void GlobalAggregatesAndNestedConfigFunctionsAreCheckedWithinLargerFormulas()
+        {
+            var (ok, messages) = check("[ALL_CATEGORIES.Width] + 1", "N");
+            Assert.False(ok);
+            Assert.Contains(messages, m => m.Contains("complex expression"));
+
+            (ok, messages) = check("IF([CAT.Width] > 0, SUM(PARENTVALUE(\"W\")), 0)", "N");
+            Assert.False(ok);
+            Assert.Contains(messages, m => m.Contains("Nested configuration functions"));
+        }
     }
 }

@@ -379,7 +379,8 @@ public sealed class FormulaChecker {
                     if (!AggregateFunctionNames.Contains(functionCallNode.FunctionName.ToUpperInvariant()))
                         EmitError($"Global aggregate property [{node.CatId}.{node.PropId}] appears in non-aggregate function {functionCallNode.FunctionName}.",
                             CompilerMessageType.Error);
-                }
+                } else if (CurrentParent != null)
+                    EmitError($"Global aggregate property [{node.CatId}.{node.PropId}] appears in complex expression.", CompilerMessageType.Error);
             }
 
             return null!; // indicates check is complete
@@ -472,12 +473,13 @@ public sealed class FormulaChecker {
             : base(errorMessageEmitterAction) { }
 
         /// <summary>
-        /// This override does not recurse, so only calls reached by the base walk are examined. A
+        /// This override also visits the arguments through the base walk, so nested calls are examined. A
         /// nested configuration function is caught only when it is a direct argument of the
         /// aggregate.
         /// </summary>
         public override VisitorResultBase Visit(FunctionCall node) {
             validateAggregateFunctionArgs(node);
+            base.Visit(node);
             return null!; // indicates check is complete
         }
 
