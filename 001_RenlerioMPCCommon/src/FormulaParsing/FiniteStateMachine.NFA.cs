@@ -204,12 +204,12 @@ namespace Renlerio.MPC.Common.FormulaParsing
                 int state = q.Dequeue();
                 var destinationStates = this._transitionTable[state][EpsilonSymbolIndex];
 
-                // Already-seen states other than startState are enqueued again, so an epsilon
-                // cycle that does not pass through startState keeps the loop running.
+                // Each state is enqueued only the first time it is seen, so an epsilon cycle
+                // cannot keep the loop running.
                 foreach (var toState in destinationStates.Where(s => s != startState)) // making sure we don't loop back to startState. we always include startState in the result set by default. if true loops are followed, then we end up with buggy/strange/leaky behavior as a result.
                 {
-                    result.Add(toState);
-                    q.Enqueue(toState);
+                    if (result.Add(toState))
+                        q.Enqueue(toState);
                 }
             }
 
