@@ -186,13 +186,13 @@ namespace Renlerio.MPC.Common.FormulaParsing.Visitors
         }
 
         /// <summary>
-        /// Type checking of unary expression (Positive, Negative, Not)
+        /// Type checking of unary expression (Positive, Negative)
         /// </summary>
         public VisitorResultBase Visit(UnaryExpression node)
         {
             ObservedTypeInfo operandType = ((VisitorResult<ObservedTypeInfo>)node.Operand.Accept(this)).Value;
-            // Unary Not is also checked against Number here, so a Boolean operand under Not is
-            // reported as a mismatch.
+            // The only unary operators are the signs + and -; logical NOT is the NOT() function,
+            // which is checked through its signature.
             expectType(DeclaredTypeInfo.MakeType(DesignCenterType.Number), operandType, "operand of '" + node.UnaryOp.ToDisplayString() + "' operation");
             return new VisitorResult<ObservedTypeInfo>(ObservedTypeInfo.MakeType(DesignCenterType.Number));
         }
