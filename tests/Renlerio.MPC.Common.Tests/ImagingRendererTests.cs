@@ -65,5 +65,11 @@ namespace Renlerio.MPC.Common.Tests
                 }
             }
         }
+
+        [Fact]
+        public void RenderQueryUniqueIdIsWrittenBackToTheQueryString()
+        {
+            Assert.Equal("q=[n=desk,rq=[f=Png,uid=7]]", new ImagingQuery("q=[n=desk,rq=[f=Png,uid=7]]").ToQueryString());
+        }
     }
 }

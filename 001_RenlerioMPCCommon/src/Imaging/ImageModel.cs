@@ -405,7 +405,7 @@ namespace Renlerio.MPC.Common.Imaging
       /// </summary>
       public bool ShouldSerializeCompositionQueries()
       {
-         return CompositionQueries.Count > 0;
+         return CompositionQueries?.Count > 0;
       }
 
       #region Overrides
@@ -426,7 +426,7 @@ namespace Renlerio.MPC.Common.Imaging
          AppendQueryKeyValue(queryBuilder, "f", Format);
          AppendQueryKeyValue(queryBuilder, "d", DeviceOverride);
 
-         if (CompositionQueries.Count > 0)
+         if (CompositionQueries?.Count > 0)
             AppendQueryKeyValue(queryBuilder, "q", string.Join(",", CompositionQueries));
 
          return queryBuilder.ToString();
@@ -706,6 +706,7 @@ namespace Renlerio.MPC.Common.Imaging
             AppendQueryKeyValue(queryBuilder, "sc", SmartCrop, ',');
             AppendQueryKeyValue(queryBuilder, "sct", SmartCropThreshold, ',');
          }
+         AppendQueryKeyValue(queryBuilder, "uid", UniqueId, ',');
          queryBuilder.Append("]");
 
          return queryBuilder.ToString();
