@@ -34,9 +34,12 @@ namespace Renlerio.MPC.Common.Imaging
         public bool PropertyValueAffectsComposition(string catId, string propId)
         {
             var key = catId + '.' + propId;
-            if (_propValueDependencies.Any(x => string.Equals(x, key, StringComparison.InvariantCulture)))
+            lock (_dependencyLock)
             {
-                return true;
+                if (_propValueDependencies.Any(x => string.Equals(x, key, StringComparison.InvariantCulture)))
+                {
+                    return true;
+                }
             }
             return false;
         }
@@ -49,13 +52,16 @@ namespace Renlerio.MPC.Common.Imaging
         /// </summary>
         public bool OptionSelectionAffectsComposition(string catId, string optId, int selIndex)
         {
-            if (_selectionDependencies.Any(x => string.Equals(x, catId, StringComparison.InvariantCulture)))
+            lock (_dependencyLock)
             {
-                return true;
-            }
-            if (_relativeSelSelectionDependencies.Count > 0 && _relativeSelSelectionDependencies.All(x => x != selIndex))
-            {
-                return true;
+                if (_selectionDependencies.Any(x => string.Equals(x, catId, StringComparison.InvariantCulture)))
+                {
+                    return true;
+                }
+                if (_relativeSelSelectionDependencies.Count > 0 && _relativeSelSelectionDependencies.All(x => x != selIndex))
+                {
+                    return true;
+                }
             }
             return false;
         }
