@@ -21,8 +21,8 @@ using Renlerio.MPC.Common.StateManagement;
 namespace Renlerio.MPC.Common.Imaging
 {
 	/// <summary>
-	/// Static entry point for rendering compositions; it shares static state (the publish set
-	/// directory, the file path cache and the exception flag) across all calls.
+	/// Static entry point for rendering compositions; it shares static state (the file path
+	/// cache and the exception flag) across all calls and keeps the publish set directory per thread.
 	/// </summary>
 	public static class ImagingRenderer
 	{
@@ -71,7 +71,10 @@ namespace Renlerio.MPC.Common.Imaging
 
 					// The file path cache is cleared even when no publish set is found, so the
 					// next resource lookup rescans the folder.
-					_pubSetFilePathCache.Clear();
+					lock (_pubSetFilePathCache)
+					{
+						_pubSetFilePathCache.Clear();
+					}
 				}
 			}
 
@@ -129,9 +132,9 @@ namespace Renlerio.MPC.Common.Imaging
 					// determine resources directory
 					var siteCompositingFolder =
 						WebPath.GetPath(WebPathEntry.SiteCompositingFolder, WebPathType.Physical);
-					// The publish set directory is held in a static field that resource resolution
-					// reads later, so concurrent requests for different publish sets share this
-					// value.
+					// The publish set directory is held in a per-thread static field that resource
+					// resolution reads later on the same thread, so concurrent requests do not share
+					// this value.
 					_pubSetDirectory = Path.Combine(siteCompositingFolder, pubSetId.PublishSetGuid.ToString());
 
 					// if composition is null, try to find it in the compositions table
@@ -391,6 +394,7 @@ namespace Renlerio.MPC.Common.Imaging
 					// pub set optimized file lookup
 					if (_pubSetDirectory != null)
 					{
+						lock (_pubSetFilePathCache)
 						if (!_pubSetFilePathCache.ContainsKey(_pubSetDirectory))
 						{
 							fileCache = new List<string>();
@@ -470,6 +474,7 @@ namespace Renlerio.MPC.Common.Imaging
 			ImagingEvents.UnavailableResource += RenderingDevice_UnavailableResource;
 		}
 
+		[ThreadStatic]
 		private static string _pubSetDirectory;
 
 		private static readonly CaseInsensitiveDictionary<IList<string>> _pubSetFilePathCache =
