@@ -116,6 +116,8 @@ namespace Renlerio.MPC.Common.InboundPropQueries
 			}
 			finally
 			{
+				if (this._cn != null && this._cn.State != ConnectionState.Closed)
+					this._cn.Close();
 				impersonator?.Dispose();
 			}
 
