@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using Renlerio.Core.Utility.Xml;
 
@@ -38,9 +39,9 @@ namespace Renlerio.MSAx.Core.Config
                 AssemblyId = assemblyElem.GetAttrValue("id");
                 SeriesId = assemblyElem.GetAttrValue("seriesid");
                 AssemblyName = assemblyElem.GetAttrValue("name");
-                // A missing qty falls back to "0"; Decimal.Parse uses the current culture, so
-                // "1.5" can fail or misread under a comma-decimal culture.
-                Quantity = Decimal.Parse(assemblyElem.GetAttrValue("qty", "0"));
+                // A missing qty falls back to "0"; Decimal.Parse uses the invariant culture, as
+                // the BOM XML is written.
+                Quantity = Decimal.Parse(assemblyElem.GetAttrValue("qty", "0"), CultureInfo.InvariantCulture);
                 // Properties always end up non-null so that ConfigElement lookups on this assembly
                 // never hit a null dictionary.
                 _properties = assemblyElem.GetXmlProperties();

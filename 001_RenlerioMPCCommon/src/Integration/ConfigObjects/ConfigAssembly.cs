@@ -1,6 +1,7 @@
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Renlerio.MPC.Common.Integration.ConfigObjects
@@ -48,9 +49,9 @@ namespace Renlerio.MPC.Common.Integration.ConfigObjects
                 // of their own.
                 SeriesId = assemblyElem.GetAttrValue("seriesid", seriesId);
                 AssemblyName = assemblyElem.GetAttrValue("name");
-                // decimal.Parse uses the current culture and throws on a malformed qty; a missing
+                // decimal.Parse uses the invariant culture and throws on a malformed qty; a missing
                 // qty yields 0.
-                Quantity = decimal.Parse(assemblyElem.GetAttrValue("qty", "0"));
+                Quantity = decimal.Parse(assemblyElem.GetAttrValue("qty", "0"), CultureInfo.InvariantCulture);
                 // Properties is never null after construction with an element, so the indexer can
                 // be used safely.
                 SetProperties(assemblyElem.GetXmlProperties() ?? new CaseInsensitiveDictionary<ConfigProperty>());
