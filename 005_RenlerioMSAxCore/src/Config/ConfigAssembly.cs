@@ -102,7 +102,7 @@ namespace Renlerio.MSAx.Core.Config
 
                 MaterialId = materialElem.GetAttrValue("id");
                 MaterialName = materialElem.GetAttrValue("name");
-                Quantity = Decimal.Parse(materialElem.GetAttrValue("qty", "0"));
+                Quantity = Decimal.Parse(materialElem.GetAttrValue("qty", "0"), CultureInfo.InvariantCulture);
                 _properties = materialElem.GetXmlProperties();
 
                 if (_properties == null)
