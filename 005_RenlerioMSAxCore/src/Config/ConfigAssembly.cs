@@ -135,7 +135,7 @@ namespace Renlerio.MSAx.Core.Config
 
                 OperationId = operationElem.GetAttrValue("id");
                 OperationName = operationElem.GetAttrValue("name");
-                Quantity = Decimal.Parse(operationElem.GetAttrValue("qty", "0"));
+                Quantity = Decimal.Parse(operationElem.GetAttrValue("qty", "0"), CultureInfo.InvariantCulture);
                 _properties = operationElem.GetXmlProperties();
 
                 if (_properties == null)

@@ -1,5 +1,6 @@
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Renlerio.MPC.Common.Integration.ConfigObjects
@@ -27,9 +28,9 @@ namespace Renlerio.MPC.Common.Integration.ConfigObjects
                 OperationXml = OperationElem.ToString(SaveOptions.DisableFormatting);
                 OperationId = operationElem.GetAttrValue("id");
                 OperationName = operationElem.GetAttrValue("name");
-                // decimal.Parse uses the current culture and throws on a malformed qty; a missing
+                // decimal.Parse uses the invariant culture and throws on a malformed qty; a missing
                 // qty yields 0.
-                Quantity = decimal.Parse(operationElem.GetAttrValue("qty", "0"));
+                Quantity = decimal.Parse(operationElem.GetAttrValue("qty", "0"), CultureInfo.InvariantCulture);
                 // Falls back to an empty dictionary so that Properties is never null here.
                 SetProperties(operationElem.GetXmlProperties() ?? new CaseInsensitiveDictionary<ConfigProperty>());
             }
