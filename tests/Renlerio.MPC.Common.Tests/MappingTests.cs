@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Renlerio.MPC.Common.Integration.ConfigObjects;
 using Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation;
 using Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation.Results;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
@@ -80,6 +84,23 @@ namespace Renlerio.MPC.Common.Tests
             var warning = Assert.Single(results);
             Assert.Equal(ValidationResultType.Warning, warning.ResultType);
             Assert.Contains("will not be applied", warning.ErrorMessage);
+        }
+
+        [Fact]
+        public void OptionQuantityAndPriceAreReadTheSameUnderACommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var option = new ConfigOption("DESKS", null, "DIMS", 1,
+                    XElement.Parse("<option id=\"A\" runtimeId=\"A\" childconfigid=\"9\"><quantity>1.5</quantity><unitprice>12.50</unitprice></option>"), null);
+                Assert.Equal((1.5m, 12.50m), (option.Quantity, option.UsedUnitPrice));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using Renlerio.Core.Utility.Xml;
 
@@ -66,11 +67,11 @@ namespace Renlerio.MSAx.Core.Config
                 var descElem = optionElem.Element("description");
                 OptionDesc = descElem != null ? descElem.Value : string.Empty;
                 var quantityElem = optionElem.Element("quantity");
-                // Missing quantity or unit price elements read as 0; parsing follows the current
-                // culture.
-                Quantity = decimal.Parse(quantityElem != null ? quantityElem.Value : "0");
+                // Missing quantity or unit price elements read as 0; parsing uses the invariant
+                // culture the line item XML is written in.
+                Quantity = decimal.Parse(quantityElem != null ? quantityElem.Value : "0", CultureInfo.InvariantCulture);
                 var unitPriceElem = optionElem.Element("unitprice");
-                UnitPrice = decimal.Parse(unitPriceElem != null ? unitPriceElem.Value : "0");
+                UnitPrice = decimal.Parse(unitPriceElem != null ? unitPriceElem.Value : "0", CultureInfo.InvariantCulture);
                 _properties = optionElem.GetXmlProperties();
 
                 if (_properties == null)
@@ -86,7 +87,7 @@ namespace Renlerio.MSAx.Core.Config
                 string crmPrice = this["CRM_Price"];
                 if (!string.IsNullOrEmpty(crmPrice))
                 {
-                    CrmPrice = decimal.Parse(crmPrice);
+                    CrmPrice = decimal.Parse(crmPrice, CultureInfo.InvariantCulture);
                 }
 
                 if (BomElem != null)

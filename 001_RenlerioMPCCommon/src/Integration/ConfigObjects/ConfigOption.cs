@@ -1,6 +1,7 @@
 using Renlerio.Core.Utility.Collections;
 using Renlerio.Core.Utility.Xml;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Renlerio.MPC.Common.Integration.ConfigObjects
@@ -112,8 +113,8 @@ namespace Renlerio.MPC.Common.Integration.ConfigObjects
                 _optionDesc = _optionElem.Element("description")?.Value ?? string.Empty;
                 // Quantity and unit price come from child elements rather than attributes; a
                 // missing one gives 0, and malformed text throws.
-                _quantity = decimal.Parse(_optionElem.Element("quantity")?.Value ?? "0");
-                _unitPrice = decimal.Parse(_optionElem.Element("unitprice")?.Value ?? "0");
+                _quantity = decimal.Parse(_optionElem.Element("quantity")?.Value ?? "0", CultureInfo.InvariantCulture);
+                _unitPrice = decimal.Parse(_optionElem.Element("unitprice")?.Value ?? "0", CultureInfo.InvariantCulture);
                 // A missing or non-integer childconfigid leaves the value null instead of
                 // throwing.
                 _childConfigId = int.TryParse(_optionElem.GetAttrValue("childconfigid"), out int childConfigId) ? (int?)childConfigId : null;
@@ -131,7 +132,7 @@ namespace Renlerio.MPC.Common.Integration.ConfigObjects
                 if (!string.IsNullOrEmpty(crmPriceValue))
                 {
                     // A non-empty but non-numeric CRM_Price throws here.
-                    _crmPrice = decimal.Parse(crmPriceValue);
+                    _crmPrice = decimal.Parse(crmPriceValue, CultureInfo.InvariantCulture);
                 }
 
                 if (_bomElem != null)
