@@ -27,15 +27,22 @@ namespace Renlerio.MPC.Common.Integration
                 // waiting, so they can run before the settings are loaded.
                 if (Monitor.TryEnter(_syncLock))
                 {
-                    // Another request may have held the lock and finished startup between the
-                    // first check and TryEnter.
-                    if (!_appStarted)
+                    try
                     {
-                        // We must test the flag again because the call to "TryEnter" might have been concurrent.
-                        onStart();
-                        // The flag is set only after onStart returns, so if onStart throws, a
-                        // later Init tries again.
-                        _appStarted = true;
+                        // Another request may have held the lock and finished startup between the
+                        // first check and TryEnter.
+                        if (!_appStarted)
+                        {
+                            // We must test the flag again because the call to "TryEnter" might have been concurrent.
+                            onStart();
+                            // The flag is set only after onStart returns, so if onStart throws, a
+                            // later Init tries again.
+                            _appStarted = true;
+                        }
+                    }
+                    finally
+                    {
+                        Monitor.Exit(_syncLock);
                     }
                 }
             }
