@@ -38,7 +38,8 @@ namespace Renlerio.MPC.Common.Integration.Features.Storage
                 }
                 catch (UnauthorizedAccessException uae)
                 {
-                    success = true;
+                    logger?.WriteIf(DiagLog.VERBOSE, () => storageImplementation.GetType().FullName + " produced the following result: " + uae.Message);
+                    ex = uae;
                 }
                 catch (Exception iEx)
                 {
