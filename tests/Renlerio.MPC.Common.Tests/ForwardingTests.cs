@@ -43,6 +43,24 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ExactlyXForwardsTheNewestOtherLinesBesideTheForwardedItem()
+        {
+            using var settings = SiteSettingsFile.Use("<cpq><integrationConfigForwarding forwardPolicy='ExactlyX' policyX='3' /></cpq>");
+            var doc = new ConfigurationDocument(@"<mpcconfiguration>
+  <lineitem id=""1"" forwardstate=""forward"" modifiedon=""2024-01-03T00:00:00Z"" />
+  <lineitem id=""2"" forwardstate=""hold"" modifiedon=""2024-01-01T00:00:00Z"" />
+  <lineitem id=""3"" forwardstate=""hold"" modifiedon=""2024-01-02T00:00:00Z"" />
+  <lineitem id=""4"" forwardstate=""hold"" modifiedon=""2023-12-01T00:00:00Z"" />
+</mpcconfiguration>");
+
+            var setter = ConfigurationForwardingFeature.GetForwardStateSetter(ConfigurationForwards.CurrentPolicy.GetPolicyEnforcementDelegate, "forward");
+            doc.TransformConfiguration(setter, 2);
+
+            // line 2 and the two newest other lines are forwarded, the oldest stays on hold
+            Assert.Equal(new[] { "forward", "forward", "forward", "hold" }, states(doc.GetRootNode()));
+        }
+
+        [Fact]
         public void PolicyRulesAndRefusals()
         {
             using (SiteSettingsFile.Use("<cpq><integrationConfigForwarding forwardPolicy='Any' /></cpq>"))

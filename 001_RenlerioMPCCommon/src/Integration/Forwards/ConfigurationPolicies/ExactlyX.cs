@@ -93,8 +93,9 @@ namespace Renlerio.MPC.Common.Integration.Forwards.ConfigurationPolicies
                                     .SetAttributeValue("forwardstate", "hold")
                                     .SetAttributeValue("modifiedon", DateTime.UtcNow.ToIso8601()));
                         break;
-                    // Below the target, the newest X - forwardPromotions lines of all lines are
-                    // forwarded. Lines taken here may already be forwarded.
+                    // Below the target, the newest X - forwardPromotions lines, not counting a
+                    // forwarded current item, are forwarded and the other forwarded lines are put
+                    // on hold. Lines taken here may already be forwarded.
                     case var d when d < 0:
                         // Removing a forwarded current item while more lines remain than the slots
                         // to fill is refused, and the user sees a message.
@@ -102,8 +103,19 @@ namespace Renlerio.MPC.Common.Integration.Forwards.ConfigurationPolicies
                         {
                             throw new UserNotifyException(cache["ERROR_EXACTLYX_DELETEOUTOFORDER"]);
                         }
-                        lineItems
+                        var takenItems = lineItems
+                            .Where(lineItem => !(wasForwarded && lineItem == currentItem))
                             .Take(settings.X - forwardPromotions)
+                            .ToArray();
+                        lineItems
+                            .Where(lineItem => !(wasForwarded && lineItem == currentItem)
+                                && !takenItems.Contains(lineItem)
+                                && lineItem.GetAttributeValue("forwardstate", "") == "forward")
+                            .ForEach(lineItem =>
+                                lineItem
+                                    .SetAttributeValue("forwardstate", "hold")
+                                    .SetAttributeValue("modifiedon", DateTime.UtcNow.ToIso8601()));
+                        takenItems
                             .ForEach(forwardedItem =>
                                 forwardedItem
                                     .SetAttributeValue("forwardstate", "forward")
