@@ -276,10 +276,9 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
         }
 
         /// <summary>
-        /// This requires both the client-secret and the user/password credential sets to be present
-        /// at the same time.
+        /// This requires either the client-secret or the user/password credential set to be present.
         /// </summary>
-        public static bool HasAuthCredentials => HasAuthClientCredentials && HasAuthUserNamePasswordCredentials;
+        public static bool HasAuthCredentials => HasAuthClientCredentials || HasAuthUserNamePasswordCredentials;
 
         public static bool HasAuthClientCredentials
         {
