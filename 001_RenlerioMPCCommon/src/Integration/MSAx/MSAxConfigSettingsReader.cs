@@ -34,7 +34,7 @@ namespace Renlerio.MPC.Common.Integration.MSAx
                 if (string.IsNullOrWhiteSpace(clientId))
                     clientId = "00000000-0000-0000-0000-000000000000";
                 var webServicePort = XmlCommon.GetNodeValue(nav, "webServicePort", 8101);
-                var tcpEndpointPort = XmlCommon.GetNodeValue(nav, "netTcpEndpointPort", 8101);
+                var tcpEndpointPort = XmlCommon.GetNodeValue(nav, "netTcpEndpointPort", 8201);
                 var webServiceSslEnabled = XmlCommon.GetNodeValue(nav, "webServiceSSLEnabled", false);
                 // A version string that doesn't match a known value becomes MSAxVersion.None,
                 // which takes the user name and password branch below.
