@@ -82,11 +82,11 @@ namespace Renlerio.MPC.Common.Integration.MSAx
         LeanScheduleItemEntrySingle,
         [System.Xml.Serialization.XmlEnum("Lean Schedule Item Entry Group")]
         LeanScheduleItemEntryGroup,
-        [System.Xml.Serialization.XmlEnum("Master Dimension Config")]
+        [System.Xml.Serialization.XmlEnum("Master Dimension Color")]
         MasterDimensionColor,
-        [System.Xml.Serialization.XmlEnum("Master Dimension Config")]
+        [System.Xml.Serialization.XmlEnum("Master Dimension Size")]
         MasterDimensionSize,
-        [System.Xml.Serialization.XmlEnum("Master Dimension Config")]
+        [System.Xml.Serialization.XmlEnum("Master Dimension Style")]
         MasterDimensionStyle,
         [System.Xml.Serialization.XmlEnum("Company")]
         Company,
