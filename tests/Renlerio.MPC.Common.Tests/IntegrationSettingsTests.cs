@@ -81,6 +81,21 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void Ax7TargetSiteKeepsItsOAuthAuthorityThroughItsFile()
+        {
+            var site = new Integration.TargetSite("Ax7")
+            {
+                Integration = new MSAxIntegration { Version = MSAxVersion.Ax7, Url = "https://ax.contoso.local/", OAuth_ClientId = "11111111-2222-3333-4444-555555555555", OAuth_AuthUri = "https://login.microsoftonline.com/contoso.example/" }
+            };
+
+            TargetSiteManager.Save(site, _folder);
+            var loaded = (MSAxIntegration)TargetSiteManager.Load(Path.Combine(_folder, site.GetFileName())).Integration;
+
+            Assert.Equal("https://login.microsoftonline.com/contoso.example/", loaded.OAuth_AuthUri);
+            Assert.Equal("11111111-2222-3333-4444-555555555555", loaded.OAuth_ClientId);
+        }
+
+        [Fact]
         public void NetSuiteVersionAliasesSerializeUnderTheVersionText()
         {
             var site = new Integration.TargetSite("Ns") { Integration = new NetSuiteIntegration { Version = NsVersion.v2016_1, Account = "TSTDRV1" } };

@@ -23,10 +23,11 @@ namespace Renlerio.MPC.Common.Integration.MSAx
         {
             if (AxIdentifier.IsOAuthRequired(this.Version))
             {
-                var clientId = this.OAuth_ClientId;
-                return string.IsNullOrWhiteSpace(this.OAuth_AuthUri)
+                var clientId = _authClientId ?? this.OAuth_ClientId;
+                var authUri = _authAuthorityUrl ?? this.OAuth_AuthUri;
+                return string.IsNullOrWhiteSpace(authUri)
                     ? new AzurePublicClientInteractiveCredential(clientId)
-                    : new AzurePublicClientInteractiveCredential(clientId, new Uri(this.OAuth_AuthUri));
+                    : new AzurePublicClientInteractiveCredential(clientId, new Uri(authUri));
             }
 
             return UserNamePasswordCredential.CreateDefault();
