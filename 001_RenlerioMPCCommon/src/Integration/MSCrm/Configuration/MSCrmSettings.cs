@@ -173,7 +173,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm.Configuration
         /// <summary>
         /// Checks for ADFS credential settings or Microsoft (Azure) Public/Confidential Client credential settings.
         /// </summary>
-        public static bool HasAuthCredentials => HasAuthClientCredentials && HasAuthUserNamePasswordCredentials;
+        public static bool HasAuthCredentials => HasAuthClientCredentials || HasAuthUserNamePasswordCredentials;
 
         /// <summary>
         /// The authority and client id always resolve to non-empty values through their fallbacks,
