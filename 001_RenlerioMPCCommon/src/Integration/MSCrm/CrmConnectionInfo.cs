@@ -129,10 +129,10 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
                 ? new NetworkCredential(ProxyServerCredentials.UserName, ProxyServerCredentials.Password)
                 : null;
 
-            // The impersonation flag is not passed on, so every clone gets the default of true.
+            // The impersonation flag is passed on, so every clone keeps the original setting.
             return new CrmConnectionInfo(CrmVersion, CrmWebUrl, CrmServiceUrl, CrmMetadataServiceUrl,
                 CrmGlobalDiscoveryServiceUrl, CrmDiscoveryServiceUrl, OrganizationName, OrganizationId,
-                withCredential ?? AuthCredentials, proxyCredential);
+                withCredential ?? AuthCredentials, proxyCredential, AllowOAuthImpersonation);
         }
         #endregion
 
