@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Renlerio.Core.Network.Security;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSCrm;
@@ -119,6 +120,19 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("http://crm.contoso.local/sales", sales);
             Assert.Equal("http://crm.contoso.local", byDefault);
             Assert.Equal(string.Empty, unspecified);
+        }
+
+        [Fact]
+        public void CrmIdentifierCloneKeepsItsRootUrl()
+        {
+            var id = new CrmConfiguratorIdentifier(MSCrmVersion.Crm90, "https://contoso.crm.dynamics.com", "https://cfg.example.com/cpq",
+                new CrmOrganizationIdentifier("contoso"), new AzurePublicClientInteractiveCredential("11111111-2222-3333-4444-555555555555"));
+
+            var clone = id.Clone();
+
+            Assert.Equal("https://contoso.crm.dynamics.com", clone.RootUrl);
+            Assert.True(clone.IsOAuthRequired());
+            Assert.Equal(id.GetUrl(IdentifierPathUrl.CrmWeb), clone.GetUrl(IdentifierPathUrl.CrmWeb));
         }
     }
 }

@@ -128,11 +128,11 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
 
         public override CrmIdentifier Clone( IAuthCredential withCredential = null )
         {
-	        // The discovery URL goes in as the root URL; the proxy credential is carried over by
+	        // The root URL is carried over as given; the proxy credential is carried over by
 	        // reference.
 	        return new CrmConfiguratorIdentifier(
                 CrmVersion,
-                GetDiscoveryUrl(),
+                RootUrl,
                 CrmServicesUrl,
                 _configuratorUrl,
                 Organization.Clone(),

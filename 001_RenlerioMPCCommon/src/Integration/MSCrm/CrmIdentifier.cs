@@ -904,7 +904,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
         IAuthServiceIdentifier IAuthServiceIdentifier.Clone(IAuthCredential withCredential) => Clone(withCredential);
 
         public virtual CrmIdentifier Clone(IAuthCredential withCredential = null)
-            => new CrmIdentifier(CrmVersion, GetDiscoveryUrl(), _crmServicesUrl, Organization.Clone(),
+            => new CrmIdentifier(CrmVersion, RootUrl, _crmServicesUrl, Organization.Clone(),
                     withCredential ?? AuthCredentials)
                 {ProxyCredential = ProxyCredential};
 
