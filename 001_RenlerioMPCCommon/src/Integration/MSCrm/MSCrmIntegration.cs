@@ -87,7 +87,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
 			CrmConfiguratorIdentifier currentId = getId() as CrmConfiguratorIdentifier;
 			IAuthCredential authCredentials = currentId.HasExplicitAuthCredentials ? currentId.AuthCredentials : null;
 			idNew = (CrmConfiguratorIdentifier)idNew.Clone( authCredentials );
-			_crmId = idNew;
+			setCrmIdentifier( idNew );
 		}
 
 		public CrmConfiguratorIdentifier CopyCrmIdentifier()
