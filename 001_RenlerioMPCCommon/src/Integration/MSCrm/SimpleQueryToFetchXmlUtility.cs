@@ -68,10 +68,10 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
 
             foreach (var sortExpression in sort)
             {
-                // Remove the @ symbol from the column name. The target columns in SimpleQuery's can be of the format
+                // Remove the entity name and @ symbol from the column name. The target columns in SimpleQuery's can be of the format
                 // "<entityName>@<attributeName>" (e.g. "incident@title"). The target columns in a Fetch XML query do
                 // not specify the entity name in the columnd definition. Instead this information is placed in the entity XML element.
-                var orderElement = new XElement("order", new XAttribute("attribute", sortExpression.ColumnName.Replace("@", "")));
+                var orderElement = new XElement("order", new XAttribute("attribute", sortExpression.ColumnName.Split('@').Last()));
                 if (sortExpression.Direction == Order.OrderDirection.Descending)
                 {
                     orderElement.Add(new XAttribute("descending", true));
@@ -97,6 +97,8 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
             foreach (var column in columns)
             {
                 string columnName = column.Name;
+                // Picker columns name the attribute before the @ and its source attribute after it
+                // (e.g. "primarycontactid@Name"), so the attribute part is kept.
                 if (column.Name.Contains("@"))
                     columnName = columnName.Split('@')[0];
 
