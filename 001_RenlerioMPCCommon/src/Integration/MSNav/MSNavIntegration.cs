@@ -24,9 +24,9 @@ namespace Renlerio.MPC.Common.Integration.MSNav
 
 		public override TargetSiteIntegrationBase Clone()
 		{
-			// Only the identifier and configurator URL are copied; the OAuth URIs and AuthClientId
-			// reset to their defaults in the clone.
-			return new MSNavIntegration { _navId = _navId.Clone(), ConfiguratorUrl = ConfiguratorUrl };
+			// The identifier, configurator URL, OAuth URIs and AuthClientId are copied to the clone.
+			return new MSNavIntegration { _navId = _navId.Clone(), ConfiguratorUrl = ConfiguratorUrl,
+				AuthClientId = AuthClientId, OAuthAuthorityUri = OAuthAuthorityUri, OAuthResourceUri = OAuthResourceUri };
 		}
 
 		/// <summary>
