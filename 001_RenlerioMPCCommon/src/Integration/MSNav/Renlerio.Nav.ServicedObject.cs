@@ -55,7 +55,7 @@ namespace Renlerio.MPC.Common.Integration.MSNav
             private string _companyPartialUrl;
             #endregion
             #region PUBLIC MEMBERS █████████████████████████████████████████████
-            public MSNavVersion NavVersion { get { return _navVersion; } set { _navVersion = value; setUrl(); } }
+            public MSNavVersion NavVersion { get { return _navVersion; } set { _navVersion = value; _navVerStr = null; setUrl(); } }
             public string ServerInstance { get { return _serverInstance; } set { _serverInstance = value; setUrl(); } }
             public string WebServiceServer { get { return _webServiceServer; } set { _webServiceServer = value; setUrl(); } }
             public int    WebServicePort { get { return _webServicePort; } set { _webServicePort = value; setUrl(); } }
@@ -372,7 +372,8 @@ namespace Renlerio.MPC.Common.Integration.MSNav
             }
             public static System.Net.NetworkCredential Clone(this System.Net.NetworkCredential networkCredential) {
                 // A new credential holding the same domain, user and password, so a later change
-                // to one does not show in the other.
+                // to one does not show in the other. The process default credentials are kept as is.
+                if (ReferenceEquals(networkCredential, System.Net.CredentialCache.DefaultNetworkCredentials)) return networkCredential;
                 return (networkCredential == null) ? null : new System.Net.NetworkCredential() { Domain = networkCredential.Domain, UserName = networkCredential.UserName, Password = networkCredential.Password };
             }
             public static string ToDebugString(this Renlerio.Core.Network.ProxyCredential proxyCredential) {
