@@ -98,9 +98,10 @@ public sealed class PropertyCache : Dictionary<string, object>
         if (cache == null)
             throw new InvalidOperationException("Unable to retrieve PropertyCache from session; PropertyCache not initialized (Key: " + key + ").");
         T value;
-        // A missing key leaves value at default(T), so a stored null, a missing key and, for value
-        // types, a stored zero all yield defaultValue only for reference or nullable types.
-        Current.TryGetValue(key, out value);
+        // A missing key yields defaultValue; a stored null also yields defaultValue for reference or
+        // nullable types.
+        if (!Current.TryGetValue(key, out value))
+            return defaultValue;
         return value ?? defaultValue;
     }
 
