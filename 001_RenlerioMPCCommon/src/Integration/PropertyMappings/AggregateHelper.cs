@@ -357,10 +357,12 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
                             }
                         }
                     }
-                    addNode(rootNode, attrMap.HostHeaderName, works.Average());
+                    if (works.Count > 0)
+                        addNode(rootNode, attrMap.HostHeaderName, works.Average());
                     break;
                 case AggregateFunction.MIN:
                     double minimum = double.MaxValue;
+                    bool foundMinimum = false;
                     foreach (var sel in selections)
                     {
                         if (tryGetProperty(sel.Category, attrMap.PropID, out UserProperty property))
@@ -373,13 +375,16 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
                                 // is still taken.
                                 if (tryNum <= minimum)
                                     minimum = tryNum;
+                                foundMinimum = true;
                             }
                         }
                     }
-                    addNode(rootNode, attrMap.HostHeaderName, minimum);
+                    if (foundMinimum)
+                        addNode(rootNode, attrMap.HostHeaderName, minimum);
                     break;
                 case AggregateFunction.MAX:
                     double maximum = double.MinValue;
+                    bool foundMaximum = false;
                     foreach (var sel in selections)
                     {
                         if (tryGetProperty(sel.Category, attrMap.PropID, out UserProperty property))
@@ -390,10 +395,12 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
                                 var tryNum = Convert.ToDouble(value);
                                 if (tryNum >= maximum)
                                     maximum = tryNum;
+                                foundMaximum = true;
                             }
                         }
                     }
-                    addNode(rootNode, attrMap.HostHeaderName, maximum);
+                    if (foundMaximum)
+                        addNode(rootNode, attrMap.HostHeaderName, maximum);
                     break;
                 case AggregateFunction.CONCATENATE:
                     var concatBuilder = new StringBuilder();
@@ -522,9 +529,9 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
             var it = configNavigator.Select(xpathQuery);
             while (it.MoveNext())
             {
-                // Values that do not parse are skipped silently. decimal.TryParse uses the current
-                // culture here, unlike the invariant formatting used for the result.
-                if (decimal.TryParse(it.Current.Value, out decimal cur) && cur > working)
+                // Values that do not parse are skipped silently. decimal.TryParse uses the invariant
+                // culture here, matching the invariant formatting used for the result.
+                if (decimal.TryParse(it.Current.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal cur) && cur > working)
                     working = cur;
             }
 
@@ -540,7 +547,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
             var it = configNavigator.Select(xpathQuery);
             while (it.MoveNext())
             {
-                if (decimal.TryParse(it.Current.Value, out decimal cur) && cur < working)
+                if (decimal.TryParse(it.Current.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal cur) && cur < working)
                     working = cur;
             }
 
@@ -556,7 +563,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
             var it = configNavigator.Select(xpathQuery);
             while (it.MoveNext())
             {
-                if (decimal.TryParse(it.Current.Value, out decimal cur))
+                if (decimal.TryParse(it.Current.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal cur))
                     works.Add(cur);
             }
 
