@@ -105,20 +105,20 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Conversion.Visitors
 
             // A maximum length is kept only for String targets and is cleared for every other
             // type.
-            if (mapping.MaxLength != null && mapping.TargetDataType != MappedDataType.String.ToString())
+            if (mapping.MaxLength != null && type != MappedDataType.String)
             {
                 mapping.MaxLength = null;
             }
 
             // Lookup and a referenced entity name must appear together. Either one without the
             // other causes the mapping to be skipped.
-            if (mapping.TargetDataType == MappedDataType.Lookup.ToString() && string.IsNullOrWhiteSpace(mapping.RefEntityName))
+            if (type == MappedDataType.Lookup && string.IsNullOrWhiteSpace(mapping.RefEntityName))
             {
                 this.ReportProgress($"Unable to create a Lookup mapping without an entity name to reference. Skipping mapping: {mapping}", true);
                 return false;
             }
 
-            if (! string.IsNullOrWhiteSpace(mapping.RefEntityName) && mapping.TargetDataType != MappedDataType.Lookup.ToString())
+            if (! string.IsNullOrWhiteSpace(mapping.RefEntityName) && type != MappedDataType.Lookup)
             {
                 this.ReportProgress($"Unable to create a mapping for an entity reference that isn't of type Lookup. Skipping mapping: {mapping}", true);
                 return false;
