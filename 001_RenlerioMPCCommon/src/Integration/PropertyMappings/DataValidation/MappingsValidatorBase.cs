@@ -182,13 +182,6 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation
 
             var allProps = this.recurse_FlattenInboundProps(mappingSet).ToArray();
 
-            // This holds one Env per flattened property, repeats included, from the whole set and
-            // not just the duplicate group. Two properties sharing one Env therefore contribute
-            // that Env twice to the count below.
-            var environments = allProps
-                .Select(prop => prop.Env)
-                .ToArray();
-
             // Duplicates are keyed on the lowercased PropID together with the parent
             // relationship's TypeCondition. Top-level properties have a non-relationship parent,
             // so their TypeCondition part is null. The same PropID under relationships with
@@ -207,7 +200,9 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation
             {
                 foreach (var inboundProp in dupeGrouping)
                 {
-                    var matchedEnvCount = environments.Count(environment => inboundProp.IsValidForEnvironment(environment));
+                    // Only the Envs of the duplicate group count, one per member, so two members
+                    // sharing one Env contribute that Env twice.
+                    var matchedEnvCount = dupeGrouping.Select(prop => prop.Env).Count(environment => inboundProp.IsValidForEnvironment(environment));
                     // A property is flagged only when more than one environment entry applies to
                     // it. A PropID repeated across properties that each cover a single distinct
                     // environment is not an error.
@@ -768,7 +763,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation
 
             if (!mapping.IsPropDataTypeSet)
             {
-                mapping.PropDataType = this.PropertyDataTypeProvider(mapping.SourcePropID);
+                mapping.PropDataType = this.PropertyDataTypeProvider?.Invoke(mapping.SourcePropID) ?? mapping.PropDataType;
                 mapping.IsPropDataTypeSet = false;
             }
 
