@@ -964,11 +964,19 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
 
         private void deleteMappingDescendants(MpcQuery db, MappingSetBase mappings)
         {
-            // Inbound sets delete their relationships, while outbound sets delete their reference
-            // entities. The set's own row is removed by the caller afterwards.
+            // Inbound sets delete their properties and relationships, while outbound sets delete
+            // their reference entities. The set's own row is removed by the caller afterwards.
             if (mappings is MappingInboundSet)
             {
                 var inboundSet = (MappingInboundSet) mappings;
+
+                if (inboundSet.HasProperties)
+                {
+                    foreach (var prop in inboundSet.Properties)
+                    {
+                        deleteInboundProp(db, prop);
+                    }
+                }
 
                 if (inboundSet.HasRelationships)
                 {
