@@ -192,16 +192,15 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
                 // reference keeps it.
                 mergeGlobalMappings(globalMappingsList, mappingsList);
                 mergeGlobalHeaderMappings(globalHeaderMappingsList, mappingsList);
+
+                // Global mappings are appended once after merging.
+                mappingsList.AddRange(globalMappingsList);
             }
             else
             {
                 mappingsList.AddRange(globalHeaderMappingsList);
                 mappingsList.AddRange(globalMappingsList);
             }
-
-            // Global mappings are appended here on both branches; when merging is off they were
-            // already added above, so each global set appears twice in the result.
-            mappingsList.AddRange(globalMappingsList);
 
             return mappingsList;
         }
@@ -210,7 +209,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
         {
             // Only entries whose kind is GlobalHeader are used, so a mixed list of global and
             // header mappings can be passed in.
-            foreach (var globalHeaderMap in globalHeaderMappings.Where(e => e.Entity.MappingKind == MappingKind.GlobalHeader))
+            foreach (var globalHeaderMap in globalHeaderMappings.Where(e => e.Entity != null && e.Entity.MappingKind == MappingKind.GlobalHeader))
             {
                 // Global header properties go to both Header and HeaderReference matches of the
                 // same type, found at any depth.
@@ -228,7 +227,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
         {
             // Only Global entries are used, and they are merged only into Reference matches of the
             // same type.
-            foreach (var globalMap in globalMappings.Where(e => e.Entity.MappingKind == MappingKind.Global))
+            foreach (var globalMap in globalMappings.Where(e => e.Entity != null && e.Entity.MappingKind == MappingKind.Global))
             {
                 var globalMatches = getMappingByTypeAndKindRecursive(globalMap.Entity.Type, MappingKind.Reference, mappings);
                 foreach (var match in globalMatches)
@@ -259,6 +258,8 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
 
             foreach (EntityMappings m in mappings)
             {
+                // A record loaded without an entity has no reference or collection entities either.
+                if (m.Entity == null) continue;
 
                 // A top-level record counts as a match only when both its type and its kind agree;
                 // its references are searched either way.
