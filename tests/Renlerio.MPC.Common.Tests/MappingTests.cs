@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Renlerio.MPC.Common.Integration.ConfigObjects;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.MPC.Common.Integration.PropertyMappings;
 using Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation;
 using Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation.Results;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
@@ -101,6 +103,27 @@ namespace Renlerio.MPC.Common.Tests
             {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
+        }
+
+        // A reader over stored reference entities, one per parent entity, as the database reader returns them.
+        private sealed class ParentReader : MappingsReaderBase
+        {
+            public ParentReader() : base(new PublishSetIdentifier(7, Guid.NewGuid(), "Bikes"), MappingKind.Header, "quote") { }
+            protected override IEnumerable<MappedInboundPropModel> RetrieveInboundProps() => null;
+            protected override IEnumerable<MappedRelationshipModel> RetrieveInboundRelationships() => null;
+            protected override MappedEntityModel RetrieveMappedEntity(string seriesId) => null;
+            protected override IEnumerable<MappedReferenceEntityModel> RetrieveMappedReferenceEntities(string seriesId, Guid parentEntityId)
+                => new List<MappedReferenceEntityModel> { new MappedReferenceEntityModel(Guid.NewGuid(), "MSCrm", "account-of-" + parentEntityId, null, null, MappingKind.Reference) };
+        }
+
+        [Fact]
+        public void ReferenceEntitiesAreReadForEachParentOfASeries()
+        {
+            var reader = new ParentReader();
+            Guid quote = Guid.NewGuid(), order = Guid.NewGuid();
+
+            Assert.Equal("account-of-" + quote, reader.GetMappedReferenceEntities("CHAIRS", quote).Single().Type);
+            Assert.Equal("account-of-" + order, reader.GetMappedReferenceEntities("CHAIRS", order).Single().Type);
         }
     }
 }

@@ -80,10 +80,10 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
 		private static readonly CaseInsensitiveDictionary<MappedEntityModel> _mappedEntityCache = new CaseInsensitiveDictionary<MappedEntityModel>();
 
 		/// <summary>
-		/// Per instance while the caches are static: every new instance starts at MinValue, so the
-		/// publish check only runs against GlobalState, never against what an earlier instance saw.
+		/// Shared like the caches, so the publish check compares GlobalState against the publish
+		/// date last seen by any instance.
 		/// </summary>
-		private DateTime _lastPublishTime = DateTime.MinValue;
+		private static DateTime _lastPublishTime = DateTime.MinValue;
 		private static readonly ReaderWriterLockSlim _inboundPropsLock = new ReaderWriterLockSlim();
 		private static readonly ReaderWriterLockSlim _inboundEntityRelsLock = new ReaderWriterLockSlim();
 		private static readonly ReaderWriterLockSlim _referenceEntitiesLock = new ReaderWriterLockSlim();
@@ -151,10 +151,10 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings
 
 		public IEnumerable<MappedReferenceEntity> GetMappedReferenceEntities(string seriesId, Guid parentEntityId)
 		{
-			var key = getCacheKey(seriesId);
-			// parentEntityId is not part of the key, so the first parent retrieved for a series is
-			// what later callers get for that series.
-			var mappedRefEntitiesDto = getValue_LockImpl(key, _referenceEntitiesLock, _referenceEntityCache, () => RetrieveMappedReferenceEntities(seriesId, parentEntityId), referenceEntities => SetCacheReferenceEntities(seriesId, referenceEntities));
+			var seriesParentKey = $"{seriesId}-{parentEntityId}";
+			var key = getCacheKey(seriesParentKey);
+			// parentEntityId is part of the key, so each parent of a series is cached separately.
+			var mappedRefEntitiesDto = getValue_LockImpl(key, _referenceEntitiesLock, _referenceEntityCache, () => RetrieveMappedReferenceEntities(seriesId, parentEntityId), referenceEntities => SetCacheReferenceEntities(seriesParentKey, referenceEntities));
 			var mappedRefEntities = mappedRefEntitiesDto?.Select(ce => ce.ToReadOnly(seriesId));
 			return mappedRefEntities;
 		}
