@@ -2005,7 +2005,7 @@ AND [IntegrationType] = {(isOleDb ? "?" : Param_IntegrationType)}";
         /// </summary>
         internal static string GetInsertEnvironmentSql(bool isOleDb = true)
         {
-            var sql = $"INSERT INTO CT_Environment ([Name]) SELECT TOP 1 ({ (isOleDb ? "?" : Param_Environment) }) FROM CT_Environment WHERE NOT EXISTS (SELECT 1 FROM CT_Environment WHERE [Name] = { (isOleDb ? "?" : Param_Environment) })";
+            var sql = $"INSERT INTO CT_Environment ([Name]) SELECT TOP 1 ({ (isOleDb ? "?" : Param_Environment) }) FROM (SELECT COUNT(*) AS [C] FROM CT_Environment) AS [T1] WHERE NOT EXISTS (SELECT 1 FROM CT_Environment WHERE [Name] = { (isOleDb ? "?" : Param_Environment) })";
 
             return sql;
         }
