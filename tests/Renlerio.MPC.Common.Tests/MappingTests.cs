@@ -125,5 +125,13 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("account-of-" + quote, reader.GetMappedReferenceEntities("CHAIRS", quote).Single().Type);
             Assert.Equal("account-of-" + order, reader.GetMappedReferenceEntities("CHAIRS", order).Single().Type);
         }
+
+        [Fact]
+        public void ReadOnlyEntityKeepsItsMappingKind()
+        {
+            var entity = new MappedEntityModel(Guid.NewGuid(), "MSCrm", "quotedetail", "Line", null, MappingKind.Collection, new List<MappedOutboundPropModel>());
+
+            Assert.Equal(MappingKind.Collection, entity.ToReadOnly().MappingKind);
+        }
     }
 }

@@ -43,9 +43,8 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
             // Null entries are dropped. A null Mappings list gives an empty array rather than
             // null.
             var attrs = Mappings?.Where(attr => attr != null && checkFilter(attr.SeriesID, seriesIdFilter) && checkFilter(attr.Env, envName)).Select(attr=> attr.ToReadOnly()).ToArray() ?? new MappedOutboundProp[0];
-            // The result is always tagged MappingKind.Header, whatever MappingKind this model
-            // holds.
-            return new MappedEntity(IntegrationType, Type, UseType, IdAttr, attrs, MappingKind.Header);
+            // The result is tagged with the MappingKind this model holds.
+            return new MappedEntity(IntegrationType, Type, UseType, IdAttr, attrs, MappingKind);
         }
 
         /// <summary>
