@@ -125,28 +125,28 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
            {
                case MappedDataType.Boolean:
                    bool boolValue;
-                   // Boolean parses any value's string form. Every other branch casts to string,
-                   // so a value that is not a string throws InvalidCastException there.
+                   // Boolean parses any value's string form. Every other branch parses the
+                   // string form as well.
                    return bool.TryParse(propValue.ToString(), out boolValue) ? boolValue : propValue ;
                case MappedDataType.DateTime:
                    double dateValue;
                    // The text is read as an OLE Automation date number. For example, "45000.5"
                    // becomes a DateTime at noon on that day.
-                   return double.TryParse((string) propValue, out dateValue) ? DateTime.FromOADate(dateValue) : propValue;
+                   return double.TryParse(propValue.ToString(), out dateValue) ? DateTime.FromOADate(dateValue) : propValue;
                case MappedDataType.Decimal:
                    decimal decValue;
-                   return decimal.TryParse((string) propValue, out decValue) ? decValue : propValue;
+                   return decimal.TryParse(propValue.ToString(), out decValue) ? decValue : propValue;
                case MappedDataType.Double:
                    double dblValue;
-                   return double.TryParse((string) propValue, out dblValue) ? dblValue : propValue;
+                   return double.TryParse(propValue.ToString(), out dblValue) ? dblValue : propValue;
                case MappedDataType.Integer:
                    int intValue;
                    // Parsing uses the current culture. When parsing fails, the original value is
                    // returned unchanged rather than an error being raised.
-                   return int.TryParse((string) propValue, out intValue) ? intValue : propValue;
+                   return int.TryParse(propValue.ToString(), out intValue) ? intValue : propValue;
                case MappedDataType.Money:
                    decimal moneyValue;
-                   return decimal.TryParse((string) propValue, out moneyValue) ? moneyValue : propValue;
+                   return decimal.TryParse(propValue.ToString(), out moneyValue) ? moneyValue : propValue;
            }
 
            return propValue;
