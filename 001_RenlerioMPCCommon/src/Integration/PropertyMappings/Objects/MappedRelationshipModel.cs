@@ -242,10 +242,11 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
 
         public MappedRelationship ToReadOnly(string entityUseTypeFilter = null)
         {
-            // hasUseType is not used below; the filter is only passed on to child relationships.
+            // When a filter is given, only child relationships of that use type are kept, at every level.
             bool hasUseType = !String.IsNullOrWhiteSpace(entityUseTypeFilter);
             var inboundProps = Properties.Select(p => p.ToReadOnly()).ToList();
-            var relationships = Relationships.Select(r => r.ToReadOnly(entityUseTypeFilter)).ToList();
+            var relationships = Relationships.Where(r => !hasUseType || r.EntityUseType == entityUseTypeFilter)
+                .Select(r => r.ToReadOnly(entityUseTypeFilter)).ToList();
             var keys = Keys.Select(k => k.ToReadOnly()).ToList();
             return new MappedRelationship(MappedEntityID, EntityType, EntityUseType, TypeCondition, ParentEntityID,
                 inboundProps, relationships, keys);
