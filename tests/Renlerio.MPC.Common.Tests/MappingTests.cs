@@ -133,5 +133,18 @@ namespace Renlerio.MPC.Common.Tests
 
             Assert.Equal(MappingKind.Collection, entity.ToReadOnly().MappingKind);
         }
+
+        [Fact]
+        public void ResetDirtyStateCleansAMappingAddedAfterLoading()
+        {
+            var entity = new MappedEntityModel(Guid.NewGuid(), new List<MappedOutboundPropModel>());
+            var prop = new MappedOutboundPropModel(Guid.NewGuid(), Guid.NewGuid());
+            entity.Mappings.Add(prop);
+            prop.DefaultValue = "12";
+
+            entity.ResetDirtyState();
+
+            Assert.False(prop.IsDirty);
+        }
     }
 }

@@ -139,6 +139,7 @@ namespace Renlerio.MPC.Common.Integration.PropertyMappings.Objects
             {
                 var collectionObject = (MappingsModelBase)list[e.NewIndex];
                 collectionObject.AddWatch(nameof(IsDirty), onReferenceIsDirtyChanged);
+                _referenceModels.Add(collectionObject);
                 OnReferenceObjectAdded(collectionObject);
 
                 // Adding a child marks the owner dirty even if the child itself is clean.
