@@ -7,6 +7,7 @@ namespace Renlerio.MPC.Common.Integration.Salesforce.Configuration
     using Renlerio.Core.Utility.Xml;
     using System;
     using System.Configuration;
+    using System.Globalization;
     using System.Xml;
     using System.Xml.Schema;
     using System.Xml.Serialization;
@@ -118,7 +119,7 @@ namespace Renlerio.MPC.Common.Integration.Salesforce.Configuration
             {
                 double nDec;
                 if (string.IsNullOrEmpty(VersionString) == false
-                    && double.TryParse(VersionString.TrimStart(new char[] { 'v' }), out nDec))
+                    && double.TryParse(VersionString.TrimStart(new char[] { 'v' }), NumberStyles.Float, CultureInfo.InvariantCulture, out nDec))
                 {
                     return (int)nDec;
                 }
