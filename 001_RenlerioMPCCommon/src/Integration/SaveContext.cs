@@ -114,17 +114,17 @@ public sealed class SaveContext : ISaveContext
     /// </summary>
     public bool IsDirectPriceCat(string seriesId, string catId)
     {
-        return _pubSetInfo.TryGetValue(seriesId, out var pubSetInfo) && pubSetInfo.IsDirectPriceCat(catId);
+        return _pubSetInfo != null && _pubSetInfo.TryGetValue(seriesId, out var pubSetInfo) && pubSetInfo.IsDirectPriceCat(catId);
     }
 
     public bool IsZeroNegQtyCat(string seriesId, string catId)
     {
-        return _pubSetInfo.TryGetValue(seriesId, out var pubSetInfo) && pubSetInfo.IsZeroNegQtyCat(catId);
+        return _pubSetInfo != null && _pubSetInfo.TryGetValue(seriesId, out var pubSetInfo) && pubSetInfo.IsZeroNegQtyCat(catId);
     }
 
     public bool IsSuppressSalesLineCat(string seriesId, string catId)
     {
-        return _pubSetInfo.TryGetValue(seriesId, out var pubSetInfo) && pubSetInfo.IsSuppressSalesLineCat(catId);
+        return _pubSetInfo != null && _pubSetInfo.TryGetValue(seriesId, out var pubSetInfo) && pubSetInfo.IsSuppressSalesLineCat(catId);
     }
 
     public IEnumerable<string> AllSeriesIds
