@@ -36,9 +36,9 @@ namespace Renlerio.MPC.Common.Integration
             // complex.
             if (type == typeof(string) || type == typeof(byte))
                 return false;
-            var type2 = Nullable.GetUnderlyingType(type);
-            // Only a nullable enum passes here, because GetUnderlyingType returns null for a
-            // non-nullable type, so a plain enum falls through and counts as complex.
+            var type2 = Nullable.GetUnderlyingType(type) ?? type;
+            // Both nullable and plain enums pass here; GetUnderlyingType returns null for a
+            // non-nullable type, so the type itself is tested then.
             if (type2 != null && type2.IsEnum)
                 return false;
 
@@ -64,7 +64,7 @@ namespace Renlerio.MPC.Common.Integration
                 return "Number";
             if (type == typeof(string) || type == typeof(byte))
                 return "Text";
-            var type2 = Nullable.GetUnderlyingType(type);
+            var type2 = Nullable.GetUnderlyingType(type) ?? type;
             if (type2 != null && type2.IsEnum)
                 return "Text";
 
