@@ -902,10 +902,10 @@ namespace Renlerio.MPC.Common.Integration
 
         private TargetAvailableResult compareVersion(string dll, TargetAvailableResult result)
         {
-            var dcVersion = new Version("9.4.0");
+            var dcVersion = normalizeVersion(new Version("9.4.0"));
             // The file is read into memory and loaded from bytes, so the DLL on disk is not opened
             // by the loader. The loaded assembly stays in the current AppDomain for each check.
-            var assemblyVersion = new Version(Assembly.Load(File.ReadAllBytes(dll)).GetFileVersion());
+            var assemblyVersion = normalizeVersion(new Version(Assembly.Load(File.ReadAllBytes(dll)).GetFileVersion()));
 
             // is the site newer than the Design Center?
             if (assemblyVersion > dcVersion)
@@ -925,6 +925,12 @@ namespace Renlerio.MPC.Common.Integration
         #endregion
 
         #region Helpers
+
+        private static System.Version normalizeVersion(System.Version v)
+        {
+            // Undefined build or revision parts count as 0 so "9.4.0" and "9.4.0.0" compare equal.
+            return new System.Version(v.Major, v.Minor, Math.Max(v.Build, 0), Math.Max(v.Revision, 0));
+        }
 
         private static bool isValidUrl(string url)
         {
