@@ -124,9 +124,9 @@ namespace Renlerio.MPC.Common.Integration
             switch (entry)
             {
                 case WebUserPathEntry.StyleFolder:
-                    // The "/renlerio/" prefix is hard-coded rather than taken from _rootPath.
+                    // The path is relative to the root; _rootPath is prepended below where needed.
                     // Physical mapping below then prepends _rootPath to this same string.
-                    virtPath = (WebPathType.RawVirtual == type ? "" : "/renlerio/") + "site/styles/" + ExpSettings.Site.UserInterface.Theme;
+                    virtPath = "site/styles/" + ExpSettings.Site.UserInterface.Theme;
                     break;
                 default: throw new ArgumentException("Unspecified user path.");
             }
