@@ -261,27 +261,33 @@ namespace Renlerio.MPC.Common
 		/// </summary>
 		internal bool IsLanguageDisabled(IPublishSetIdentifier identifier, string langId)
 		{
-			if (_allLangsEnabled.ContainsKey(identifier) && _allLangsEnabled[identifier])
+			lock (_disabledLangs)
 			{
-				return false;
+				if (_allLangsEnabled.ContainsKey(identifier) && _allLangsEnabled[identifier])
+				{
+					return false;
+				}
+				populateLanguages(identifier);
+				return _disabledLangs[identifier].Contains(langId);
 			}
-			populateLanguages(identifier);
-			return _disabledLangs[identifier].Contains(langId);
 		}
 
 		internal HashSet<string> GetEnabledLangIds(IPublishSetIdentifier identifier)
 		{
-			if (_enabledLangs.ContainsKey(identifier))
+			lock (_disabledLangs)
 			{
+				if (_enabledLangs.ContainsKey(identifier))
+				{
+					return _enabledLangs[identifier];
+				}
+				populateLanguages(identifier);
 				return _enabledLangs[identifier];
 			}
-			populateLanguages(identifier);
-			return _enabledLangs[identifier];
 		}
 
 		/// <summary>
-		/// The lock only covers adding entries; the loading query runs inside the lock, and the
-		/// first result stored for an identifier is kept.
+		/// Readers hold the same lock, so no read meets a write; the loading query runs inside the
+		/// lock, and the first result stored for an identifier is kept.
 		/// </summary>
 		private void populateLanguages(IPublishSetIdentifier identifier)
 		{
@@ -372,7 +378,7 @@ namespace Renlerio.MPC.Common
 			if (!string.IsNullOrEmpty(langId) && !"Default".IsEqualTo(langId) && !MasterCache.IsLanguageDisabled(identifier, langId) && !CultureInfo.InvariantCulture.Equals(new CultureInfo(langId)))
 			{
 				// A missing translation row falls back to the base CT_String value through ISNULL.
-				commandText = "SELECT ISNULL(sl.[Value], s.[Value]) AS [Value] FROM dbo.[CT_String] AS s LEFT OUTER JOIN dbo.[CT_String_Lang] AS sl ON sl.[Name] = s.[Name] AND sl.[LangID] = @langId WHERE s.[PublishSetID] = @publishSetId AND s.[Name] = @keyName COLLATE SQL_Latin1_General_CP1_CI_AS ";
+				commandText = "SELECT ISNULL(sl.[Value], s.[Value]) AS [Value] FROM dbo.[CT_String] AS s LEFT OUTER JOIN dbo.[CT_String_Lang] AS sl ON sl.[PublishSetID] = s.[PublishSetID] AND sl.[Name] = s.[Name] AND sl.[LangID] = @langId WHERE s.[PublishSetID] = @publishSetId AND s.[Name] = @keyName COLLATE SQL_Latin1_General_CP1_CI_AS ";
 				using DataCommand command = new DataCommand(commandText);
 				command.AddParameter("@langId", langId);
 				command.AddParameter("@publishSetId", identifier.PublishSetId);
@@ -389,7 +395,7 @@ namespace Renlerio.MPC.Common
 		public static bool HasLanguageCulture(PublishSetIdentifier publishSetIdentifier, UserState userState = null)
 		{
 			GetLanguageCulture(publishSetIdentifier, out var isInvariantLanguage, userState);
-			return isInvariantLanguage;
+			return !isInvariantLanguage;
 		}
 
 		/// <summary>
