@@ -110,6 +110,17 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public async Task AQueryValueWithAnAmpersandReachesTheServerWhole()
+        {
+            using (var api = client())
+            {
+                var get = new ExecutionPlan<Echo>(HttpMethod.Get, new FluentUri("v1", "echo").AddParameter("name", "Smith & Sons"));
+                await api.ExecuteAsync(get);
+                Assert.Equal("hello Smith & Sons", (await get.Completion).greeting);
+            }
+        }
+
+        [Fact]
         public async Task AnUnexpectedStatusFailsThePlan()
         {
             using (var api = client())

@@ -90,9 +90,9 @@ namespace Renlerio.MPC.Common.Network.WebClients
 					: builder.Path.TrimEnd('/') + '/' + containerUri.ToString().TrimStart('/');
 			}
 
-			// Keys and values are joined without URL encoding, so an & or = inside a value changes
-			// how the query parses.
-			string[] queryParameters = this.Select(parameter => parameter.Item1 + '=' + parameter.Item2)
+			// Values are URL encoded before joining, so an & or = inside a value stays part of
+			// that value.
+			string[] queryParameters = this.Select(parameter => parameter.Item1 + '=' + Uri.EscapeDataString(parameter.Item2 ?? string.Empty))
 				.ToArray();
 
 			// UriBuilder.Query returns its value with a leading ?, and setting it keeps that ? in
