@@ -111,7 +111,7 @@ namespace Renlerio.MPC.Common.Picker {
             /* PickerClientRow rows are composed of:
              * 
              * Id           - Paging Id
-             * ClientId     -- DataTable Column Index #4
+             * ClientId     -- DataTable Column Index #3
              * UniqueId     - unique ID open runtime list dialog, for listvalue prop types
              * Data[]       -- DataTable Columns Indexes #0-(CfgObjColumns)
              * 
@@ -127,12 +127,12 @@ namespace Renlerio.MPC.Common.Picker {
             for (int rx = 0; rx < view.PageSize; rx++) {
                 // Get the Paging ID we use for User Defined Category assignments.
                 string pagingId = view.GetListValue(rx);
-                // Column 4 holds the client ID because ColumnIndex_RowType is 4 in the parameters'
-                // layout, while ColumnIndex_ClientID is 3.
+                // Column 3 holds the client ID because ColumnIndex_ClientID is 3 in the parameters'
+                // layout, while ColumnIndex_RowType is 4.
                 PickerClientRow row = new PickerClientRow {
                     Id = pagingId,
                     UniqueId = pagingId,
-                    ClientId = (string)view[rx, 4],
+                    ClientId = (string)view[rx, 3],
                     Data = new string[Columns.Count]
                 };
 
