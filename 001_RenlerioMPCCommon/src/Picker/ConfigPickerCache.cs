@@ -61,13 +61,17 @@ namespace Renlerio.MPC.Common.Picker
 
         /// <summary>
         /// Clears the known total and the highest bucket key so that paging starts over. The _cache
-        /// dictionary itself is not cleared here.
+        /// dictionary is cleared as well.
         /// </summary>
         public bool ReInit(string source, PickerConfigSettings settings)
         {
             Initialized = false;
             TotalRecordCount = -1;
-            _maxBucketKey = -1;
+            lock (_cache)
+            {
+                _cache.Clear();
+                _maxBucketKey = -1;
+            }
 
             return Init(source, settings, State.PickerParameters.Args);
         }
@@ -80,6 +84,12 @@ namespace Renlerio.MPC.Common.Picker
             // the array keep their current filter.
             if (!Initialized || forceRequery)
             {
+                lock (_cache)
+                {
+                    _cache.Clear();
+                    _maxBucketKey = -1;
+                }
+
                 if (newSort != null)
                 {
                     State.ResetSort(newSort);
