@@ -56,6 +56,9 @@ namespace Renlerio.MPC.Common.Picker
         private readonly IWebIntegratorConfigPicker _configPickerProxy;
         private readonly IWebIntegratorQuery _integratorQueryProxy;
 
+        // An empty Source means the first entity, as in GetColumnData.
+        private string entityPredicate => string.IsNullOrEmpty(_pickerParams.Source) ? "[1]" : "[@name='" + _pickerParams.Source + "']";
+
         internal string GetKeyColumnName()
         {
             return _configPickerProxy.KeyColumnName;
@@ -111,7 +114,7 @@ namespace Renlerio.MPC.Common.Picker
                 yield break;
 
             // Get the sortOrder nodes.
-            var xPath = "//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity[@name='" + _pickerParams.Source + "']/sortOrder/column";
+            var xPath = "//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity" + entityPredicate + "/sortOrder/column";
             var sortFields = Nav.Select(xPath);
 
             // Yield sorting from the sortOrder nodes.
@@ -178,12 +181,12 @@ namespace Renlerio.MPC.Common.Picker
 
         protected override string GetAttributeValue(string column, string attributeName)
         {
-            return GetValue(() => "//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity[@name='" + _pickerParams.Source + "']/columns/column[@name='" + column + "']/@" + attributeName, null);
+            return GetValue(() => "//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity" + entityPredicate + "/columns/column[@name='" + column + "']/@" + attributeName, null);
         }
 
         protected override string GetDisplayName(string column)
         {
-            return GetValue(() => "//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity[@name='" + _pickerParams.Source + "']/columns/column[@name='" + column + "']/displayNames/displayName[@langId='" + LangId + "']/@value", null);
+            return GetValue(() => "//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity" + entityPredicate + "/columns/column[@name='" + column + "']/displayNames/displayName[@langId='" + LangId + "']/@value", null);
         }
 
         protected override string GetSettingsValue(string settingName)
@@ -194,7 +197,7 @@ namespace Renlerio.MPC.Common.Picker
         internal override Dictionary<string, string> GetFilterLists()
         {
             // The config picker has no global column section, only the entity's own columns.
-            return GetFilterListsImpl("//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity[@name='" + _pickerParams.Source + "']/columns/column", null, "name");
+            return GetFilterListsImpl("//configPicker/integration[@id='" + _pickerParams.IntegrationSystem + "']/entity" + entityPredicate + "/columns/column", null, "name");
         }
 
         /// <summary>
