@@ -109,9 +109,14 @@ namespace Renlerio.MPC.Common.Picker
                 }
                 State.ActiveFilterExactMatch = exactMatch;
 
-                // The query is rebuilt with the filter. Buckets already in _cache are not cleared
-                // here.
+                // The query is rebuilt with the filter, and buckets already in _cache are
+                // cleared.
                 _fullSql = getFullPopupQuerySql(applyFilter: true);
+                lock (_cache)
+                {
+                    _cache.Clear();
+                    _maxBucketKey = -1;
+                }
 
                 Initialized = true;
             }

@@ -127,9 +127,15 @@ namespace Renlerio.MPC.Common.Picker
 					// The sql script has probably been updated with a new ORDER BY or WHERE clause.
 					if (DataPagingEnabled)
 					{
-						// The full SQL, pagination type, and row limit have been updated.
+						// The full SQL, pagination type, and row limit have been updated, and the
+						// buckets loaded with the old SQL are dropped.
 						_fullSql = getFullPopupQuerySql(true, out bool dataPagingEnabled);
 						DataPagingEnabled = dataPagingEnabled;
+						lock (_cache)
+						{
+							_cache.Clear();
+							_maxBucketKey = -1;
+						}
 					}
 					else
 					{
