@@ -74,6 +74,23 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ListDateFiltersReadCellTextInTheUsersCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                var filter = ListPickerUtil.GetColumnListFilter("L1", columns(("Made", "DateTime", null))[0], "03/04/2020", false, LogicalOp.And);
+                Assert.True(filter.Accept("03/04/2020"));
+                Assert.False(filter.Accept("04/03/2020"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void FetchQueryColumnsAreNamedAsCrmReturnsThem()
         {
             const string fetch = "<fetch><entity name='account'><attribute name='name'/><attribute name='revenue' alias='rev'/>"

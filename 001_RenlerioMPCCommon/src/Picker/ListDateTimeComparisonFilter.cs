@@ -80,8 +80,8 @@ namespace Renlerio.MPC.Common.Picker
                 var op = GetOperator(operatorPart);
 
                 DateTime dateOperand;
-                // Operands go through the current culture, while cell text in Accept is parsed
-                // with the invariant culture. Both must read the same way for matches to line up.
+                // Operands go through the current culture, as does cell text in Accept.
+                // Both must read the same way for matches to line up.
                 if (DateTime.TryParse(operandPart, out dateOperand))
                 {
                     dateOperand = configureDateTime(dateOperand);
@@ -146,7 +146,7 @@ namespace Renlerio.MPC.Common.Picker
             DateTime dateTimeToFilter;
             // NoCurrentDateDefault gives a time-only cell text the 0001-01-01 date instead of
             // today. configureDateTime then replaces that date for time-only columns.
-            if (!DateTime.TryParse(textToFilter, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault,
+            if (!DateTime.TryParse(textToFilter, CultureInfo.CurrentCulture, DateTimeStyles.NoCurrentDateDefault,
                     out dateTimeToFilter))
                 return false;
             dateTimeToFilter = configureDateTime(dateTimeToFilter);

@@ -50,8 +50,7 @@ namespace Renlerio.MPC.Common.Picker.UserFilter
                 var op = GetOperator(strOp);
 
                 DateTime operand;
-                // The operand is parsed with the current culture, while values in Accept(string)
-                // use the invariant culture.
+                // The operand is parsed with the current culture, as are values in Accept(string).
                 if (!DateTime.TryParse(strOperand, out operand))
                 {
                     ListPickerUtil.LogFilterOperandParseWarning(listId, column, strOperand);
@@ -127,7 +126,7 @@ namespace Renlerio.MPC.Common.Picker.UserFilter
             DateTime dtFromString;
             return Valid &&
                 !string.IsNullOrEmpty(value) &&
-                DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out dtFromString) &&
+                DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.NoCurrentDateDefault, out dtFromString) &&
                 accept(configureDateTime(dtFromString));
         }
 
