@@ -185,9 +185,9 @@ namespace Renlerio.MPC.Common.Picker
                         {
                             if (DateTime.TryParse(value.ToString(), out var dateTime))
                             {
-                                // The text is treated as UTC and shown in server local time, not
-                                // the user's time zone held in _userTimeZoneInfo.
-                                parsedValue = TimeZoneInfo.ConvertTimeFromUtc(dateTime, TimeZoneInfo.Local);
+                                // The text is treated as UTC and shown in the user's time zone
+                                // held in _userTimeZoneInfo.
+                                parsedValue = TimeZoneInfo.ConvertTimeFromUtc(dateTime, _userTimeZoneInfo);
                                 return true;
                             }
                             else
