@@ -42,7 +42,7 @@ namespace Renlerio.MPC.Common.Picker
             : base(args)
         {
             // Exceptions are caught below, so when source is null or empty the collections stay
-            // null and later members that use them will fail.
+            // null and IsValid reports false.
             try
             {
                 if (String.IsNullOrEmpty(source))
@@ -98,6 +98,7 @@ namespace Renlerio.MPC.Common.Picker
             }
             catch (Exception ex)
             {
+                _isValid = false;
                 Log.WriteException(ex, "Error initializing the ListPickerParameters.");
             }
         }
@@ -202,6 +203,7 @@ namespace Renlerio.MPC.Common.Picker
             }
             else
             {
+                _isValid = false;
                 Log.WriteDiagIf(1, "Specified property '" + propId + "'  does not have a List source; invalid for Picker window.");
             }
         }
