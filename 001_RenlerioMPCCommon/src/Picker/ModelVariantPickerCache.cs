@@ -137,9 +137,15 @@ namespace Renlerio.MPC.Common.Picker
 
                 State.ActiveFilterExactMatch = exactMatch;
 
-                // The cached buckets are not cleared here, so pages already loaded keep their rows
-                // from the earlier query.
-                _fullSql = getFullPopupQuerySql(true);
+                // The cached buckets are cleared here, so every page is reloaded with the new
+                // query.
+                lock (_cache)
+                {
+                    _cache.Clear();
+                    _maxBucketKey = -1;
+                    TotalRecordCount = -1;
+                    _fullSql = getFullPopupQuerySql(true);
+                }
 
                 Initialized = true;
             }
