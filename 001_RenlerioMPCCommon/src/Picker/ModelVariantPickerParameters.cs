@@ -78,7 +78,7 @@ namespace Renlerio.MPC.Common.Picker
                     + "   AND ((mv.StartDate IS NULL OR N'" + configDate.ToSafeSqlFormat() + "' >= mv.StartDate) AND (mv.EndDate IS NULL OR N'"
                     + configDate.ToSafeSqlFormat() + "' < mv.EndDate))"
                 : "SELECT mv.ModelVariantID AS ID, ISNULL(mvl.Description, mv.Description) AS Description, ISNULL(mvl.Notes, mv.Notes) AS Notes, mv.SeqNo "
-                  + "FROM dbo.CT_ModelVariant mv LEFT OUTER JOIN dbo.CT_ModelVariant_Lang mvl ON mv.SeriesID = mvl.SeriesID AND mv.ModelID = mvl.ModelID AND mv.ModelVariantID = mvl.ModelVariantID AND mvl.LangID = '"
+                  + "FROM dbo.CT_ModelVariant mv LEFT OUTER JOIN dbo.CT_ModelVariant_Lang mvl ON mv.PublishSetID = mvl.PublishSetID AND mv.SeriesID = mvl.SeriesID AND mv.ModelID = mvl.ModelID AND mv.ModelVariantID = mvl.ModelVariantID AND mvl.LangID = '"
                   + _langId + "' "
                     + $"WHERE mv.PublishSetID = {_engine.PublishSetId} AND mv.SeriesID = N'{_engine.SeriesId}' AND mv.ModelID = N'{sqlLiteral(_modelId)}' AND mv.Hide = 0 "
                   + "   AND ((mv.StartDate IS NULL OR N'" + configDate.ToSafeSqlFormat() + "' >= mv.StartDate) AND (mv.EndDate IS NULL OR N'"
@@ -95,13 +95,13 @@ namespace Renlerio.MPC.Common.Picker
                     "    SELECT m.ModelID, m.ModelID AS ModelVariantID, m.Description, m.Notes, m.SeqNo" +
                     "    FROM dbo.CT_Model m " +
                     $"  LEFT OUTER JOIN dbo.CT_PriceListModel plm ON plm.PublishSetID = m.PublishSetID AND plm.PriceListID = {priceListId} AND plm.SeriesID = m.SeriesID AND plm.ModelID = m.ModelID AND plm.ModelVariantID = '(Base Model)' " +
-                    $"  WHERE m.SeriesID = N'{_engine.SeriesId}' AND m.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND plm.IsDefaultModelForPriceList = 0 AND plm.IsModelUnassignedForPriceList = 0" +
+                    $"  WHERE m.PublishSetID = {_engine.PublishSetId} AND m.SeriesID = N'{_engine.SeriesId}' AND m.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND plm.IsDefaultModelForPriceList = 0 AND plm.IsModelUnassignedForPriceList = 0" +
                     "    UNION ALL" +
                     "    SELECT mv.ModelID, mv.ModelVariantID, mv.Description, mv.Notes, mv.SeqNo" +
                     "    FROM dbo.CT_ModelVariant mv" +
-                    "    INNER JOIN dbo.CT_Model m ON mv.SeriesID = m.SeriesID AND mv.ModelID = m.ModelID " +
+                    "    INNER JOIN dbo.CT_Model m ON mv.PublishSetID = m.PublishSetID AND mv.SeriesID = m.SeriesID AND mv.ModelID = m.ModelID " +
                     $"  LEFT OUTER JOIN dbo.CT_PriceListModel plm ON plm.PublishSetID = mv.PublishSetID AND plm.PriceListID = {priceListId} AND plm.SeriesID = m.SeriesID AND plm.ModelID = m.ModelID AND plm.ModelVariantID = mv.ModelVariantID " +
-                    $"  WHERE m.[SeriesID] = N'{_engine.SeriesId}' AND mv.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND mv.Hide = 0 AND plm.IsDefaultModelForPriceList IS NULL AND plm.IsModelUnassignedForPriceList IS NULL" +
+                    $"  WHERE mv.PublishSetID = {_engine.PublishSetId} AND m.[SeriesID] = N'{_engine.SeriesId}' AND mv.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND mv.Hide = 0 AND plm.IsDefaultModelForPriceList IS NULL AND plm.IsModelUnassignedForPriceList IS NULL" +
                     " AND ((mv.StartDate IS NULL OR N'" + configDate.ToSafeSqlFormat() + "' >= mv.StartDate) AND (mv.EndDate IS NULL OR N'" + configDate.ToSafeSqlFormat() + "' < mv.EndDate)) "
                     + ") t "
                 : "SELECT t.ModelVariantID AS ID, t.Description, t.Notes, t.SeqNo " +
@@ -109,15 +109,15 @@ namespace Renlerio.MPC.Common.Picker
                     "    SELECT m.ModelID, m.ModelID AS ModelVariantID, ISNULL(ml.Description, m.Description) AS Description, ISNULL(ml.Notes, m.Notes) AS Notes, m.SeqNo" +
                     "    FROM dbo.CT_Model m " +
                     $"  LEFT OUTER JOIN dbo.CT_PriceListModel plm ON plm.PublishSetID = m.PublishSetID AND plm.PriceListID = {priceListId} AND plm.SeriesID = m.SeriesID AND plm.ModelID = m.ModelID AND plm.ModelVariantID = '(Base Model)' " +
-                    $"  LEFT OUTER JOIN dbo.CT_Model_Lang ml ON m.SeriesID = ml.SeriesID AND m.ModelID = ml.ModelID AND ml.LangID = '{_langId}' " +
-                    $"  WHERE m.SeriesID = N'{_engine.SeriesId}' AND m.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND plm.IsDefaultModelForPriceList = 0 AND plm.IsModelUnassignedForPriceList = 0" +
+                    $"  LEFT OUTER JOIN dbo.CT_Model_Lang ml ON m.PublishSetID = ml.PublishSetID AND m.SeriesID = ml.SeriesID AND m.ModelID = ml.ModelID AND ml.LangID = '{_langId}' " +
+                    $"  WHERE m.PublishSetID = {_engine.PublishSetId} AND m.SeriesID = N'{_engine.SeriesId}' AND m.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND plm.IsDefaultModelForPriceList = 0 AND plm.IsModelUnassignedForPriceList = 0" +
                     "    UNION ALL" +
                     "    SELECT mv.ModelID, mv.ModelVariantID, ISNULL(mvl.Description, mv.Description) AS Description, ISNULL(mvl.Notes, mv.Notes) AS Notes, mv.SeqNo" +
                     "    FROM dbo.CT_ModelVariant mv" +
-                    "    INNER JOIN dbo.CT_Model m ON mv.SeriesID = m.SeriesID AND mv.ModelID = m.ModelID " +
+                    "    INNER JOIN dbo.CT_Model m ON mv.PublishSetID = m.PublishSetID AND mv.SeriesID = m.SeriesID AND mv.ModelID = m.ModelID " +
                     $"  LEFT OUTER JOIN dbo.CT_PriceListModel plm ON plm.PublishSetID = mv.PublishSetID AND plm.PriceListID = {priceListId} AND plm.SeriesID = m.SeriesID AND plm.ModelID = m.ModelID AND plm.ModelVariantID = mv.ModelVariantID " +
-                    $"  LEFT OUTER JOIN dbo.CT_ModelVariant_Lang mvl ON mvl.SeriesID = mv.SeriesID AND mvl.ModelID = mv.ModelID AND mvl.ModelVariantID = mv.ModelVariantID AND mvl.LangID = '{_langId}' " +
-                    $"  WHERE m.[SeriesID] = N'{_engine.SeriesId}' AND mv.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND mv.Hide = 0 AND plm.IsDefaultModelForPriceList IS NULL AND plm.IsModelUnassignedForPriceList IS NULL" +
+                    $"  LEFT OUTER JOIN dbo.CT_ModelVariant_Lang mvl ON mvl.PublishSetID = mv.PublishSetID AND mvl.SeriesID = mv.SeriesID AND mvl.ModelID = mv.ModelID AND mvl.ModelVariantID = mv.ModelVariantID AND mvl.LangID = '{_langId}' " +
+                    $"  WHERE mv.PublishSetID = {_engine.PublishSetId} AND m.[SeriesID] = N'{_engine.SeriesId}' AND mv.ModelID = N'{sqlLiteral(_modelId)}' AND m.Hide = 0 AND mv.Hide = 0 AND plm.IsDefaultModelForPriceList IS NULL AND plm.IsModelUnassignedForPriceList IS NULL" +
                     " AND ((mv.StartDate IS NULL OR N'" + configDate.ToSafeSqlFormat() + "' >= mv.StartDate) AND (mv.EndDate IS NULL OR N'" + configDate.ToSafeSqlFormat() + "' < mv.EndDate)) "
                     + ") t ";
         }
