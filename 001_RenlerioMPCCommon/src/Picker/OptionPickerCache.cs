@@ -91,10 +91,16 @@ namespace Renlerio.MPC.Common.Picker
                             State.Columns[i].DisplaySettings.ColumnFilter = activeFilters[i];
                     }
                     // A new quick filter changes the result set, so the known total is reset to
-                    // unknown. The bucket cache is not cleared here.
+                    // unknown.
                     TotalRecordCount = -1;
                 }
                 State.ActiveFilterExactMatch = exactMatch;
+                // The query is rebuilt, so the buckets loaded with the old one are dropped.
+                lock (_cache)
+                {
+                    _cache.Clear();
+                    _maxBucketKey = -1;
+                }
                 _fullSql = getFullPopupQuerySqlFiltered();
                 Initialized = true;
             }
@@ -142,7 +148,7 @@ namespace Renlerio.MPC.Common.Picker
             if (State.ExcludedOptionsPosition == IncompatibleOptionPickerPosition.BottomOfAll)
             {
                 // For bottom of all, we want the entire data set
-                pageSize = bucketData.ResultSet.Rows.Count;
+                pageSize = bucketData.TotalRecordCount;
                 batchCount = pageSize;
             }
             else
@@ -218,10 +224,10 @@ namespace Renlerio.MPC.Common.Picker
                 foreach (var r in rows)
                 {
                     currentCount++;
-                    // The window is 1-based. Page 2 at PageSize 10 starts with the 21st row. The
+                    // The window is 1-based. Segment 2 at PageSize 10 starts with the 21st row. The
                     // window is taken out of the bucket's rows, and the rows are counted from the
                     // start of that bucket.
-                    var valueIndex = (pageIndex * this.PageSize) + 1;
+                    var valueIndex = (getBucketSegmentForPageIndex(pageIndex, State.PrefetchPageCount) * this.PageSize) + 1;
 
                     if ((valueIndex <= currentCount))
                     {
@@ -387,7 +393,7 @@ namespace Renlerio.MPC.Common.Picker
                         // The ids are sent in chunks of 2000, along with the remainder. The first
                         // call sends continuation 0, which starts a new list; later calls send 1
                         // to append.
-                        if (itemCount == maxItems || itemCount == 2000)
+                        if (itemCount == maxItems || itemCount % 2000 == 0)
                         {
                             dcmd.Parameters["@idList"].Value = excludedOptionList.ToString();
                             dcmd.Parameters["@continuation"].Value = init ? 0 : 1;
