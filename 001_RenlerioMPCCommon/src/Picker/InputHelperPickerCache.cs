@@ -147,8 +147,8 @@ namespace Renlerio.MPC.Common.Picker
                 {
                     var bucket = getBucket(_maxBucketKey);
                     int firstPageForBucket = getFirstPageForBucketKey(_maxBucketKey, State.PrefetchPageCount);
-                    // SegmentCount comes from the row count divided by PageSize, so a bucket
-                    // holding an exact multiple of PageSize rows adds one more page.
+                    // SegmentCount counts only pages that hold rows, so a bucket holding an exact
+                    // multiple of PageSize rows adds no empty page.
                     result = firstPageForBucket + (bucket.MoreDataExists ? State.PrefetchPageCount : bucket.SegmentCount(PageSize) - 1);
                 }
                 else
@@ -527,7 +527,7 @@ namespace Renlerio.MPC.Common.Picker
                 _view.RowFilter = string.Format("RowIndex >= {0} AND RowIndex <= {1}", firstIndex, lastIndex);
             }
 
-            private int calcMaxSegment(int pageSize) => TotalRecordCount / pageSize;
+            private int calcMaxSegment(int pageSize) => (TotalRecordCount - 1) / pageSize;
 
             // Data Access:
             public object this[int row, int col] { get { return hasData ? _view[row][col] : null; } }

@@ -545,9 +545,9 @@ namespace Renlerio.MPC.Common.Picker
 
             /// <summary>
             /// Uses the rows in this bucket, not the overall total; 50 rows at page size 10 gives
-            /// 5, one past a full last segment.
+            /// 4, the full last segment.
             /// </summary>
-            private int calcMaxSegment(int pageSize) => TotalRecordCount / pageSize;
+            private int calcMaxSegment(int pageSize) => (TotalRecordCount - 1) / pageSize;
 
             private int getFirstRowIndex() => hasData ? Convert.ToInt32(_data.Rows[0][0]) : -1;
 

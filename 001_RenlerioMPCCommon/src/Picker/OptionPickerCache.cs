@@ -685,18 +685,16 @@ namespace Renlerio.MPC.Common.Picker
             }
             private int calcMaxSegment(int pageSize)
             {
-                // Integer division of the bucket's row count by the page size. For example, 50
-                // rows at pageSize 10 gives 5. That is one past the last full segment, so a
-                // trailing partial segment still gets an index.
-                return (this.TotalRecordCount / pageSize); // Accounts for the off-by-one stuff
+                // Index of the last segment that holds rows. For example, 50 rows at pageSize 10
+                // gives 4 and 55 rows gives 5, so a trailing partial segment still gets an index.
+                return ((this.TotalRecordCount - 1) / pageSize);
             }
             public object this[int row, int col]
             {
                 get { return hasData ? View[row][col] : null; }
             }
             /// <summary>
-            /// Returns calcMaxSegment + 1. A bucket of 50 rows at page size 10 reports 6 segments,
-            /// not 5.
+            /// Returns calcMaxSegment + 1. A bucket of 50 rows at page size 10 reports 5 segments.
             /// </summary>
             public int SegmentCount(int pageSize) { return hasData ? (this.calcMaxSegment(pageSize) + 1) : 0; }
             public bool MoreDataExists { get; private set; }

@@ -755,7 +755,7 @@ namespace Renlerio.MPC.Common.Picker
 			}
 			private int calcMaxSegment(int pageSize)
 			{
-				return TotalRecordCount/pageSize;
+				return (TotalRecordCount-1)/pageSize;
 			}
 
 			public object this[int row, int col] => _hasData ? _view[row][col] : null;

@@ -64,7 +64,7 @@ namespace Renlerio.MPC.Common.Picker
         }
 
         /// <summary>
-        /// Clamps pageIndex to 0..TotalRecordCount/pageSize. With 25 rows, page size 10 and base 0,
+        /// Clamps pageIndex to 0..(TotalRecordCount-1)/pageSize. With 25 rows, page size 10 and base 0,
         /// page 2 filters RowIndex 20 to 29, giving 5 rows. pageSize must not be 0, or the division
         /// throws.
         /// </summary>
@@ -85,7 +85,7 @@ namespace Renlerio.MPC.Common.Picker
         [SuppressMessage( "Microsoft.Usage", "CA2233:OperationsShouldNotOverflow", MessageId = "pageCount-1" )]
         private int calcMaxPage( int pageSize )
         {
-            return TotalRecordCount / pageSize;
+            return ( TotalRecordCount - 1 ) / pageSize;
         }
 
         public object this[int row, int col]
@@ -94,8 +94,7 @@ namespace Renlerio.MPC.Common.Picker
         }
 
         /// <summary>
-        /// When the count divides exactly this reports one extra empty page: 20 rows at size 10
-        /// gives 3.
+        /// Counts only pages that hold rows: 20 rows at size 10 gives 2, 25 rows gives 3.
         /// </summary>
         public int PageCount( int pageSize )
         {
