@@ -44,6 +44,15 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ExactMatchSkipsAColumnWhoseTextIsNotOfItsType()
+        {
+            var set = columns(("Name", "Text", "red"), ("Width", "Number", "wide"));
+            var parseData = new PickerFilterParseData();
+            parseData.InitForTesting(set, MatchBehavior.And, true, -1, null);
+            Assert.Equal("Or(Name Equal red)", describe(new PickerFilterParser(parseData, TimeZoneInfo.Utc).Parse()));
+        }
+
+        [Fact]
         public void PostbackIdsAndPropertyReferencesAreTakenApart()
         {
             var change = new RegConfigPostback().Match("PT000A0001000");

@@ -70,9 +70,11 @@ namespace Renlerio.MPC.Common.Picker
 				{
 					// construct a condition with the typed value.
 					var baseValueType = PickerUtil.GetColumnBaseValueType(col.ColumnInfo);
-					// When the exact-match text cannot be converted to the column's type, a null
-					// operand is passed into the condition.
+					// When the exact-match text cannot be converted to the column's type, the
+					// column is skipped.
 					var operand = getTypedValue(col.ColumnInfo, col.DisplaySettings.ColumnFilter, baseValueType);
+
+					if (null == operand) continue;
 
 					var condition = new Condition(col.InternalName, baseValueType, ConditionOperator.Equal, operand);
 
@@ -433,7 +435,14 @@ namespace Renlerio.MPC.Common.Picker
 
 					// ConvertTimeToUtc can throw when the value's Kind does not match the given
 					// zone, or when the local time does not exist in that zone.
-					return TimeZoneInfo.ConvertTimeToUtc(typedValue, _userTimeZoneInfo);
+					try
+					{
+						return TimeZoneInfo.ConvertTimeToUtc(typedValue, _userTimeZoneInfo);
+					}
+					catch (ArgumentException)
+					{
+						return null;
+					}
 				}
 			}
 
