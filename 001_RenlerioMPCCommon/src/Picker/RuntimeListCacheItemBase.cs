@@ -76,7 +76,7 @@ namespace Renlerio.MPC.Common.Picker
         {
             List<string> rv = new List<string>();
 
-            foreach (var c in _columns)
+            foreach (var c in _columns ?? new RuntimeListColumnDefn[0])
             {
                 // Flags are sent as bool.ToString text, for example "True". Width is omitted when
                 // null.
@@ -117,7 +117,7 @@ namespace Renlerio.MPC.Common.Picker
             if (_columns == null || !_contents.TryGetValue(value, out string[] columnContents)) return null;
 
             int index = GetColumnIndex(columnName);
-            return (index >= 0) ? columnContents[index] : null;
+            return (index >= 0 && index < columnContents.Length) ? columnContents[index] : null;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Renlerio.MPC.Common.Picker
                 if (_contents.TryGetValue(value, out string[] values))
                 {
                     string[] result = new string[colCount];
-                    Array.Copy(values, result, colCount);
+                    Array.Copy(values, result, Math.Min(colCount, values.Length));
 
                     yield return result;
                 }
