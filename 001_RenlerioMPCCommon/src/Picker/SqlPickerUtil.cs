@@ -291,8 +291,8 @@ namespace Renlerio.MPC.Common.Picker
                     break;
                 case FilterOperandType.Unknown:
                 case FilterOperandType.Boolean:
-                    // Not supported; silently ignores the between clause
-                    break;
+                    // Not supported; the between clause is not processed
+                    return false;   // nothing processed
             }
 
             return true;
