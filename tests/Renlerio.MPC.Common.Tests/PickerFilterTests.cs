@@ -53,6 +53,20 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void NumberFiltersPassOverEmptyCellsOfLoadedRows()
+        {
+            var set = columns(("Depth", "Number", "5..9"), ("Width", "Number", ">=10"));
+            var rows = new DataTable();
+            foreach (var (name, type) in new[] { ("RowIndex", typeof(int)), ("Depth", typeof(decimal)), ("Width", typeof(decimal)) })
+                rows.Columns.Add(name, type);
+            rows.Rows.Add(1, DBNull.Value, 12m);
+            rows.Rows.Add(2, 6m, DBNull.Value);
+            rows.Rows.Add(3, 6m, 12m);
+            var loaded = new OptionQueryFilter(LogicalOp.Or, set, false);
+            Assert.Equal(new[] { 3 }, rows.Rows.Cast<DataRow>().Where(loaded.Apply).Select(r => (int)r[0]));
+        }
+
+        [Fact]
         public void PostbackIdsAndPropertyReferencesAreTakenApart()
         {
             var change = new RegConfigPostback().Match("PT000A0001000");

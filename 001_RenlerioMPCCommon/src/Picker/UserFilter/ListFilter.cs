@@ -400,7 +400,12 @@ namespace Renlerio.MPC.Common.Picker.UserFilter {
 					// Only a boxed DateTime passes; a date held as a string yields false here.
 					return (value as DateTime?).HasValue && accept((DateTime)value);
 				case ListFilterDataType.Number:
-					double d = Convert.ToDouble(value);
+					double d;
+					try {
+						d = Convert.ToDouble(value);
+					} catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException) {
+						return false;
+					}
 					return accept(d);
 				default:
 					return accept(value.ToString());

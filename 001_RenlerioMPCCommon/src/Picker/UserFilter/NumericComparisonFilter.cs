@@ -123,7 +123,15 @@ namespace Renlerio.MPC.Common.Picker.UserFilter
         {
             if (!Valid || value == null) return false;
 
-            var dblValue = Convert.ToDouble(value);              // handles all numeric types, including short, int and byte
+            double dblValue;
+            try
+            {
+                dblValue = Convert.ToDouble(value);              // handles all numeric types, including short, int and byte
+            }
+            catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
+            {
+                return false;
+            }
             return accept(dblValue);
         }
 
