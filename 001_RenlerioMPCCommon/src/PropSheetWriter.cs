@@ -6,6 +6,7 @@ using System.Collections;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using FarPoint.CalcEngine;
+using System.Globalization;
 
 namespace Renlerio.MPC.Common
 {
@@ -81,7 +82,8 @@ namespace Renlerio.MPC.Common
         }
         private void writeCustomNames(BinaryWriter bw, SheetView sheet)
         {
-            var customNames = getNames(((DefaultSheetDataModel)sheet.DataModel).GetCustomNameEnumerator());
+            var customNames = getNames(((DefaultSheetDataModel)sheet.DataModel).GetCustomNameEnumerator())
+                .FindAll(n => { var e = sheet.GetCustomName(n); return e is CellExpression || e is ExternalCellExpression; });
 
             // number of named cells  
             bw.Write(customNames.Count);
@@ -166,9 +168,14 @@ namespace Renlerio.MPC.Common
                     // Value
                     if (!writeByteFrom(vfWrite, val, bw))
                     {
-                        // Release builds skip this check, and the record then has no type byte, so
-                        // the formula string or the next record would be read in its place.
+                        // Release builds skip this check; the value is then stored as a double or as
+                        // its text so the record still has a type byte.
                         System.Diagnostics.Debug.Assert(false, $"Unexpected data in r,c [{r},{c}]: {val} ({val?.GetType().FullName ?? "NULL"})");
+                        var tc = Convert.GetTypeCode(val);
+                        if (tc >= TypeCode.SByte && tc <= TypeCode.Decimal)
+                            vfWrite[typeof(double)](bw, Convert.ToDouble(val, CultureInfo.InvariantCulture));
+                        else
+                            vfWrite[typeof(string)](bw, Convert.ToString(val, CultureInfo.InvariantCulture));
                     }
                     // Formula
                     if (!string.IsNullOrEmpty(fml))

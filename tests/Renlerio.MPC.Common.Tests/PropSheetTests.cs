@@ -77,6 +77,17 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ADecimalValueIsSavedWithATypeSoTheCellsAfterItStillLoad()
+        {
+            var sheet = compileAndLoad(
+                ("Qty", PropSheetFlag.RowPropertyNum, 6m, null),
+                ("Code", PropSheetFlag.RowPropertyText, "ab", null));
+
+            Assert.Equal(6m, sheet.GetPropValue(1, PropSheet.ColVal));
+            Assert.Equal("ab", sheet.GetPropValue(2, PropSheet.ColVal));
+        }
+
+        [Fact]
         public void TypeErrorsMissingFunctionsAndCircularReferencesStayInTheCell()
         {
             var sheet = compileAndLoad(
