@@ -103,12 +103,14 @@ namespace Renlerio.Common
             string[] seriesInPriceLists = seriesWithPriceList
                                             .Select( i => string.Format( "(SeriesID = N'{0}' AND PriceListID = {1} AND PublishSetID = {2})",
                                                             escapeSqlLiteral( i.Item1 ), i.Item2.Id, i.Item2.PublishSetIdentifier.PublishSetId ) ).ToArray();
+            string[] publishSetsInPriceLists = seriesWithPriceList
+                                            .Select( i => i.Item2.PublishSetIdentifier.PublishSetId.ToString() ).Distinct().ToArray();
             // Returns each series that has at least one CT_Model row with no matching
             // CT_PriceListModel row for its resolved price list. Series whose price list did not
             // resolve have no OR clause, so all their models stay unmatched and they are always
             // returned.
             string exceptStatement = @"SELECT DISTINCT(m.SeriesID) as rows FROM (SELECT m.SeriesID, m.ModelID, m.PublishSetID 
-                FROM CT_Model m WHERE m.SeriesID IN (" + string.Join( ",", seriesInPS ) + @") ) m " +
+                FROM CT_Model m WHERE m.SeriesID IN (" + string.Join( ",", seriesInPS ) + @") AND m.PublishSetID IN (" + string.Join( ",", publishSetsInPriceLists ) + @") ) m " +
                 @"LEFT JOIN (SELECT PublishSetID, PriceListId, SeriesID, ModelID, ModelVariantID, IsDefaultModelForPriceList, IsModelUnassignedForPriceList 
             FROM CT_PriceListModel WHERE (" + string.Join( " OR ", seriesInPriceLists ) + @") ) plm " +
             @"ON plm.SeriesID = m.SeriesID AND m.ModelID = plm.ModelID AND m.PublishSetID = plm.PublishSetID
