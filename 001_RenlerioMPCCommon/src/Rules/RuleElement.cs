@@ -140,6 +140,9 @@ namespace Renlerio.MPC.Common.Rules
             for (var i = 1; i <= loopCnt; ++i)
             {
                 var isLastLoop = i == 2;
+                isDeleting = doDelete;
+                itemChanged = doDelete;
+                activeOp = RuleOperator.Null;
 
                 foreach (var item in _items)
                 {
@@ -346,7 +349,8 @@ namespace Renlerio.MPC.Common.Rules
                     // Short-circuit: once the result is false, an AND, or a NOT that is not after
                     // an OR, can't make it true.
                     if (!doEval && (activeOp == RuleOperator.And ||
-                                    (activeOp == RuleOperator.Not && operation != RuleOperator.Or)) && !configChanged)
+                                    (activeOp == RuleOperator.Not && operation != RuleOperator.Or)) && !configChanged
+                        && (_flags & RuleComponent.Or) == 0)
                     {
                         return false;
                     }
