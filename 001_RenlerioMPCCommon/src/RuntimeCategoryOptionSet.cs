@@ -381,6 +381,8 @@ namespace Renlerio.MPC.Common
                 }
                 yield return new OptionRef(optionId, existingSelections[idx], OptionRefState.Existing);
             }
+
+            updateCacheItem();
         }
 	}
 }
