@@ -87,8 +87,11 @@ namespace Renlerio.MPC.Common
                     if (optRef.IsNew)
                     {
                         sel = engine.AddToConfig(Category, true, GetPropertyOverrides(optId, autoMaps));
-                        sel.RuntimeOptionExists = true;
-                        updatedConfigOptions.Add(sel);
+                        if (sel != null)
+                        {
+                            sel.RuntimeOptionExists = true;
+                            updatedConfigOptions.Add(sel);
+                        }
                     }
                     else
                     {

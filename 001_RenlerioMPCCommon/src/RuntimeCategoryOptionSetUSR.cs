@@ -89,9 +89,11 @@ namespace Renlerio.MPC.Common
                         // Only new options are added to the configuration here; existing ones are
                         // updated in place below.
                         var newOption = engine.AddToConfig(Category, true, GetPropertyOverrides(optValue, autoMaps));
-                        newOption.RuntimeOptionExists = true;
-
-                        appliedSelections.Add(newOption);
+                        if (newOption != null)
+                        {
+                            newOption.RuntimeOptionExists = true;
+                            appliedSelections.Add(newOption);
+                        }
                     }
                     else
                     {
