@@ -94,7 +94,7 @@ namespace Renlerio.MPC.Common.RuntimeExtensibility
 				string sSQL = "SELECT DotNetAssemblyID" +
 					" FROM dbo.CT_DotNetAssembly" +
 					" WHERE PublishSetID = " + publishSetId +
-					" AND Assembly = '" + (assemblyName ?? string.Empty).Replace("'", "''") + "'";
+					" AND AssemblyName = '" + (assemblyName ?? string.Empty).Replace("'", "''") + "'";
 
 				Guid id = Guid.Empty;
 				using (DataCommand comm = new DataCommand(sSQL))
