@@ -78,5 +78,13 @@ namespace Renlerio.MPC.Common.Tests
             var back = new ConfigurationSet(xml);
             Assert.Equal(new[] { "42", "43" }, back.Configurations.Select(c => c.Id.ToString()).ToArray());
         }
+
+        [Fact]
+        public void DeletingTheLastSelectionOfARuntimeOptionRemovesTheOption()
+        {
+            var base5 = ConfigurationReaderFactory.Read(Saved)["BASE"];
+            base5.DeleteSelection(base5.AddSelection("STAR4", "RT1"));
+            Assert.Equal(new[] { "STAR5" }, base5.Options.Select(o => o.Id).ToArray());
+        }
     }
 }

@@ -178,9 +178,9 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel
 
 			if (selection.Option.SelectionCount == 0)
 			{
-				// Removes by option Id while AddSelection keys by runtime id when one exists, so
-				// the two keys match only for options without a runtime id.
-				_options.Remove(selection.Option.Id);
+				// Removes by the same key AddSelection uses: the runtime id when one exists,
+				// otherwise the option id.
+				_options.Remove(selection.Option.RuntimeId ?? selection.Option.Id);
 			}
 			else
 			{
