@@ -86,5 +86,17 @@ namespace Renlerio.MPC.Common.Tests
             base5.DeleteSelection(base5.AddSelection("STAR4", "RT1"));
             Assert.Equal(new[] { "STAR5" }, base5.Options.Select(o => o.Id).ToArray());
         }
+
+        [Fact]
+        public void ReparentingAConfigurationRemovesOnlyItFromItsOldSet()
+        {
+            var old = new ConfigurationSet();
+            old.AddConfiguration(Saved);
+            var moved = ConfigurationReaderFactory.Read(Saved);
+            moved.Id = 43;
+            old.AddConfiguration(moved);
+            new ConfigurationSet().AddConfiguration(moved, AddOp.Reparent);
+            Assert.Equal(new[] { "42" }, old.Configurations.Select(c => c.Id.ToString()).ToArray());
+        }
     }
 }

@@ -37,7 +37,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel
 
 		public int IndexOf(string id)=> _configurations.FirstIndexOf(x => x.Id.ToString() == id);
 
-		public int IndexOf(IConfiguration configuration) => _configurations.OfType<ConfigurationSetItemObj>().FirstIndexOf(x => x.ConfigObj == configuration);
+		public int IndexOf(IConfiguration configuration) => _configurations.FirstIndexOf(x => x is ConfigurationSetItemObj o && o.ConfigObj == configuration);
 
 		/// <summary>
 		/// Sorting happens on every enumeration, so order by position here does not match
