@@ -405,6 +405,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.Diff
                 _config1.SeriesDescription == _config2.SeriesDescription &&
                 _config1.ModelId == _config2.ModelId &&
                 _config1.ModelDescription == _config2.ModelDescription &&
+                _config1.ModelVariantId == _config2.ModelVariantId &&
                 _config1.PriceListId == _config2.PriceListId &&
                 _config1.HasErrors == _config2.HasErrors &&
                 _config1.IsDraft == _config2.IsDraft &&
