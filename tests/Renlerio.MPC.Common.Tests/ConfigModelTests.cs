@@ -98,5 +98,14 @@ namespace Renlerio.MPC.Common.Tests
             new ConfigurationSet().AddConfiguration(moved, AddOp.Reparent);
             Assert.Equal(new[] { "42" }, old.Configurations.Select(c => c.Id.ToString()).ToArray());
         }
+
+        [Fact]
+        public void FullScopeSeesAChangedSelectionPropertyOfAnOption()
+        {
+            var changed = ConfigurationReaderFactory.Read(Saved);
+            changed["ARMS"][0]["Width"].Value = "70";
+            var diff = new ConfigurationDiff(ConfigurationReaderFactory.Read(Saved), changed);
+            Assert.True(diff["ARMS"]["FIXED"].IsChanged(IncludeScope.Full));
+        }
     }
 }

@@ -53,6 +53,6 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.Diff
         OptSelection = 1 << 4,
         Property = 1 << 5,
         ChildConfig = 1 << 6,
-        Full = Object | Category | Option | CatSelection | Property | ChildConfig
+        Full = Object | Category | Option | CatSelection | OptSelection | Property | ChildConfig
     }
 }
