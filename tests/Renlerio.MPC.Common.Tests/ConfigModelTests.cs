@@ -107,5 +107,18 @@ namespace Renlerio.MPC.Common.Tests
             var diff = new ConfigurationDiff(ConfigurationReaderFactory.Read(Saved), changed);
             Assert.True(diff["ARMS"]["FIXED"].IsChanged(IncludeScope.Full));
         }
+
+        [Fact]
+        public void EmptyChildConfigsOfAChildKeepsTheNextChild()
+        {
+            var config = ConfigurationReaderFactory.Read(@"<lineitem id=""3"" seriesid=""DESKS"" modelid=""STANDING"">
+  <category id=""DESK"" isconfigurable=""1""><option id=""DESK1"" childconfigid=""9"" /><option id=""DESK2"" childconfigid=""10"" /></category>
+  <childconfigs>
+    <lineitem id=""9"" seriesid=""LAMPS"" modelid=""ARM""><category id=""SHADE""><option id=""GREEN"" /></category><childconfigs /></lineitem>
+    <lineitem id=""10"" seriesid=""LAMPS"" modelid=""ARM""><category id=""SHADE""><option id=""RED"" /></category></lineitem>
+  </childconfigs>
+</lineitem>");
+            Assert.Equal("RED", config["DESK"][1].ChildConfig["SHADE"][0].Option.Id);
+        }
     }
 }

@@ -97,7 +97,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.IO
         return defaultValue;
 
       r.Read();
-      return (!String.IsNullOrWhiteSpace(r.Value) && Decimal.TryParse(r.Value, out var decimalVal)) ? decimalVal : defaultValue;
+      return (!String.IsNullOrWhiteSpace(r.Value) && Decimal.TryParse(r.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out var decimalVal)) ? decimalVal : defaultValue;
     }
 
     private static void skip(XmlReader r)
@@ -364,7 +364,7 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.IO
                   continue;
                 }
 
-                if (XmlNodeType.EndElement == r.NodeType)
+                if (XmlNodeType.EndElement == r.NodeType || r.IsEmptyElement)
                   break;
 
                 if (r.Read())
