@@ -313,9 +313,9 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.IO
                         bool hasAssyCategoryId = abom.AssemblyCategoryId != null;
                         if (config.IsChild && abom.LinkToParent) {
                             // A child linked to its parent writes linktoparentoption when it has
-                            // no assembly category, when that category has no selections, or when
-                            // the category is missing, because the null result falls back to true.
-                            // Otherwise it writes assy and bomseq.
+                            // no assembly category or when that category has no selections. As in
+                            // Documents.Configuration, an assembly category id with no matching
+                            // category counts as having selections, so assy and bomseq are written.
                             if (!hasAssyCategoryId || !(config.GetCategory(abom.AssemblyCategoryId)?.Selections.Any() ?? true)) {
                                 w.WriteAttributeString("linktoparentoption", TRUE);
                             }
@@ -504,10 +504,9 @@ namespace Renlerio.MPC.Common.Sdk.ConfigModel.IO
                 w.WriteStartElement("childconfigs");
                 foreach (var sel in childSels)
                 {
-                    // The compound assignment clears FullConfigurationDocument on this writer's
-                    // own Flags as well, so each child is written as a bare lineitem inside the
-                    // parent.
-                    using (var writer = new ConfigurationWriterXmlV1(sel.ChildConfig, Flags &= ~WriteConfigurationFlags.FullConfigurationDocument))
+                    // FullConfigurationDocument is cleared for the child writer only, so each
+                    // child is written as a bare lineitem inside the parent.
+                    using (var writer = new ConfigurationWriterXmlV1(sel.ChildConfig, Flags & ~WriteConfigurationFlags.FullConfigurationDocument))
                     {
                         writer.writeLineItemElement(w, sel.ChildConfig, sel);
                     }
