@@ -30,7 +30,7 @@ namespace Renlerio.MPC.Common.Sdk
 		public ConfigurationDataUtil()
 		{
 			_graph = getCompatEngineGraph();
-			_engine = _graph.CompatEngine;
+			_engine = _graph?.CompatEngine;
 		}
 
 		/// <summary>
