@@ -906,9 +906,9 @@ WHERE ( op.PublishSetID = {2} AND cp.PublishSetID = {3} )
                             string valueCatId = PropSheet.GetCatFromPropCode(value);
                             string valuePropId = PropSheet.GetPropFromPropCode(value);
 
-                            // An empty category part (a same-category reference) also maps to
-                            // column 3 here. This differs from the check in addPropertyWithRecalc.
-                            int opCol = valueCatId == cat.Id ? Col : 3;
+                            // An empty category part (a same-category reference) reads this
+                            // selection's column, as in addPropertyWithRecalc.
+                            int opCol = valueCatId == cat.Id || string.IsNullOrEmpty(valueCatId) ? Col : 3;
 
                             int referencedRow;
                             if (string.IsNullOrEmpty(valueCatId))
