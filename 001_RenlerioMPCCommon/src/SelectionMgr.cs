@@ -272,7 +272,7 @@ namespace Renlerio.MPC.Common
 
         public override OptionSelectability Selectability => OptionSelectability.OneOption;
 
-        public override bool HasAddedSelections => _sel != null;
+        public override bool HasAddedSelections => _sel != null && _sel.IsNewSelection;
         public override bool HasDeletedSelections => _deletedSel != null;
     }
 
@@ -331,6 +331,7 @@ namespace Renlerio.MPC.Common
             // whatever selection that option holds.
             string optionClientId = GetOptionClientId(selectionId);
             Selection sel = GetSelection(_selections, optionClientId);
+            if (sel == null) return;
             _deletedSelections.Add(new DeletedSelection(sel));
             _selections.Remove(optionClientId);
         }
