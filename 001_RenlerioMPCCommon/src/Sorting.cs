@@ -1160,8 +1160,8 @@ namespace Renlerio.MPC.Common
         private string[] getStandardList()
         {
             ListInfo list = CompatEngineCache.GetListByName(PublishSetIdentifier.PublishSetId, Id, null);
-            // A standard list with no content returns null rather than an empty array.
-            string[] ret = list.HasContent ? list.Content.EnumValues().ToArray() : null;
+            // A standard list with no content returns an empty array.
+            string[] ret = list.HasContent ? list.Content.EnumValues().ToArray() : new string[] { };
             return ret;
         }
 
@@ -1170,9 +1170,11 @@ namespace Renlerio.MPC.Common
             IPropSheetCalc fps = sel.Category.CompatEngine.Fps;
             ListInfo depList = CompatEngineCache.GetListByName(PublishSetIdentifier.PublishSetId, Id, null);
             string depValue = sel.GetListDependencyValue(this, fps);
-            // The result of TryGetDependency is ignored. When the dependency value is not found,
-            // listContent is whatever the call leaves in it.
-            depList.TryGetDependency(depValue, out var listContent);
+            // When the dependency value is not found, an empty array is returned.
+            if (!depList.TryGetDependency(depValue, out var listContent) || listContent == null)
+            {
+                return new string[] { };
+            }
             var enumValues = listContent.EnumValues().ToArray();
             return enumValues;
         }
