@@ -189,11 +189,14 @@ namespace Renlerio.MPC.Common.StateManagement
 			var match = m_sumAllCats.Match(formulaText);
 			if (match.Success)
 			{
-				var propId = match.Groups["PROPID"].Value;
-				var catIds = getCatsForPropFunc(propId);
-				// For example, propId ExPrice with categories A and B gives "(SUM(ref
-				// A.ExPrice)+SUM(ref B.ExPrice))", where each ref comes from MakePropRef.
-				return @"(" + string.Join(@"+", catIds.Select(catId => "SUM(" + AdapterIds.MakePropRef(catId, propId) + ")")) + ")";
+				return m_sumAllCats.Replace(formulaText, m =>
+				{
+					var propId = m.Groups["PROPID"].Value;
+					var catIds = getCatsForPropFunc(propId);
+					// For example, propId ExPrice with categories A and B gives "(SUM(ref
+					// A.ExPrice)+SUM(ref B.ExPrice))", where each ref comes from MakePropRef.
+					return @"(" + string.Join(@"+", catIds.Select(catId => "SUM(" + AdapterIds.MakePropRef(catId, propId) + ")")) + ")";
+				});
 			}
 			else
 			{
