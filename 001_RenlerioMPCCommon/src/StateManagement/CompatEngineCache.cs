@@ -31,7 +31,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
 		static readonly object _syncObj = new object();
 		static readonly Dictionary<CultureInfo, string[]> _cachedListFileNames = new Dictionary<CultureInfo, string[]>();
-		static DateTime _lastFileNamesCacheDate = DateTime.MinValue;
+		static readonly Dictionary<CultureInfo, DateTime> _lastFileNamesCacheDates = new Dictionary<CultureInfo, DateTime>();
 		static readonly Dictionary<int, string> _cachedListFileNameByPubSet = new Dictionary<int, string>();
 		/// <summary>
 		/// These are the file paths whose lists are currently in the ASP.NET cache. Entries leave
@@ -100,8 +100,8 @@ namespace Renlerio.MPC.Common.StateManagement
 					removeListCallback
 				);
 
-				// The lookup entry has no callback; it depends on the same file, so it is evicted
-				// together with the list entry.
+				// The lookup entry depends on the same file and uses the same callback, so its
+				// removal also clears the path from _cachedLists.
 				var listLookup = generateListLookup(lists.Select(kvp => kvp.Value));
 
 				cache.Insert(
@@ -111,7 +111,7 @@ namespace Renlerio.MPC.Common.StateManagement
 					Cache.NoAbsoluteExpiration,
 					Cache.NoSlidingExpiration,
 					CacheItemPriority.Normal,
-					null
+					removeListCallback
 				);
 
 				loaded = true;
@@ -151,6 +151,8 @@ namespace Renlerio.MPC.Common.StateManagement
 			// The key was built from a lower-cased path. _cachedLists ignores case, so this still
 			// removes the original path.
 			string scriptFilePath = key.Substring(ListCacheKeyRoot.Length);
+			if (scriptFilePath.EndsWith(":LOOKUP", StringComparison.Ordinal))
+				scriptFilePath = scriptFilePath.Substring(0, scriptFilePath.Length - ":LOOKUP".Length);
 
 			lock (_syncObj)
 			{
@@ -166,35 +168,40 @@ namespace Renlerio.MPC.Common.StateManagement
 		{
 			var cachedCultureInfo = LocalizationHelper.GetLanguageCulture(PublishSetIdentifier.Unspecified, out _, null);
 
-			_cachedListFileNames.TryGetValue(cachedCultureInfo, out string[] cachedListFileNames);
-			// The file list is rebuilt after any publish newer than the last rebuild. Because
-			// _lastFileNamesCacheDate is shared by all cultures, a rebuild for one culture can
-			// keep other cultures' lists stale.
-			if (cachedListFileNames == null || GlobalState.LastPublishDate > _lastFileNamesCacheDate)
+			lock (_syncObj)
 			{
-				//New or out-of-date
-				string sitePath = WebPath.GetPath(WebPathEntry.SiteScriptsFolder, WebPathType.Physical);
+				_cachedListFileNames.TryGetValue(cachedCultureInfo, out string[] cachedListFileNames);
+				_lastFileNamesCacheDates.TryGetValue(cachedCultureInfo, out DateTime lastCacheDate);
+				// The file list is rebuilt after any publish newer than this culture's last rebuild.
+				if (cachedListFileNames == null || GlobalState.LastPublishDate > lastCacheDate)
+				{
+					//New or out-of-date
+					string sitePath = WebPath.GetPath(WebPathEntry.SiteScriptsFolder, WebPathType.Physical);
 
-				cachedListFileNames = ListCompiler.GetListFiles(cachedCultureInfo, sitePath)
-					.ToArray();
+					cachedListFileNames = ListCompiler.GetListFiles(cachedCultureInfo, sitePath)
+						.ToArray();
 
-				_cachedListFileNames[cachedCultureInfo] = cachedListFileNames;
-				_lastFileNamesCacheDate = DateTime.Now;
+					_cachedListFileNames[cachedCultureInfo] = cachedListFileNames;
+					_lastFileNamesCacheDates[cachedCultureInfo] = DateTime.Now;
+				}
+
+				return cachedListFileNames;
 			}
-
-			return cachedListFileNames;
 		}
 
 		static string getCachedListFileName(int publishSetId)
 		{
 			// Each publish set is resolved only once, and the result is kept for the life of the
 			// process.
-			if (!_cachedListFileNameByPubSet.TryGetValue(publishSetId, out string cachedListFileName))
+			lock (_syncObj)
 			{
-				cachedListFileName = ListCompiler.GetListFile(publishSetId);
-				_cachedListFileNameByPubSet.Add(publishSetId, cachedListFileName);
+				if (!_cachedListFileNameByPubSet.TryGetValue(publishSetId, out string cachedListFileName))
+				{
+					cachedListFileName = ListCompiler.GetListFile(publishSetId);
+					_cachedListFileNameByPubSet.Add(publishSetId, cachedListFileName);
+				}
+				return cachedListFileName;
 			}
-			return cachedListFileName;
 		}
 
 		static string getListCacheKey(string scriptFilePath)
