@@ -491,9 +491,9 @@ namespace Renlerio.MPC.Common.StateManagement
          {
             msgChannel.Send(1, () => $"Child Config: Create for Selection and Context Switch. {sel.Id} ({sel.ClientId})");
 
-            // A new child is parented to the current config, not to the selection's category
-            // engine. AllocCompatEngine uses the category engine instead.
-            config = new ChildConfig(UserState, _current, sel, this, configId);
+            // A new child is parented to the config of the selection's category engine, as in
+            // AllocCompatEngine, falling back to the current config.
+            config = new ChildConfig(UserState, getConfig(sel.Category.CompatEngine) ?? _current, sel, this, configId);
             _configs.Add(key, config);               
             _current = config;
 
@@ -544,11 +544,12 @@ namespace Renlerio.MPC.Common.StateManagement
 
          if (_configs.TryGetValue(key, out config))
          {
-            // When the removed config is the current one, the context moves to its parent first,
-            // so that _current never refers to a disposed node.
-            if (ReferenceEquals(_current, config))
+            // When the removed config is the current one, or an ancestor of it, the context moves
+            // to its parent first, so that _current never refers to a disposed node.
+            if (ReferenceEquals(_current, config) || _configs.Values.EnumDescendants(config, false).Contains(_current))
             {
-               // Is current config
+               // Is current config or an ancestor of it
+               _current = config;
                unwindToParent(true);
             }
             else
@@ -998,7 +999,7 @@ namespace Renlerio.MPC.Common.StateManagement
             }
          }
 
-         if (!IsConfigurationInProgress)
+         if (!_configInProgress)
          {
             _context.SyncHostConfigState(true);
          }
