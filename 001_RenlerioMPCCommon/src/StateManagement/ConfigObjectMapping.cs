@@ -64,19 +64,15 @@ namespace Renlerio.MPC.Common.StateManagement
         public bool AddWithCheck(T obj, out T result)
         {
             var added = false;
-            // Double-checked: the first check runs without the lock to keep the common hit cheap,
-            // the second under the lock prevents two threads adding the same object. Reads are not
-            // locked.
-            if (!exists(obj, out result))
+            // The check and the add run under one lock, so a half-finished add by another thread
+            // is never seen and two threads never add the same object. Other reads are not locked.
+            lock (_syncObj)
             {
-                lock (_syncObj)
+                if (!exists(obj, out result))
                 {
-                    if (!exists(obj, out result))
-                    {
-                        addImpl(obj);
-                        result = obj;
-                        added = true;
-                    }
+                    addImpl(obj);
+                    result = obj;
+                    added = true;
                 }
             }
 
