@@ -152,7 +152,7 @@ public static class ConfigurationMgr
         {
             // Any failure while fetching, transforming or parsing the import is logged and
             // reported as false instead of thrown.
-            string? importXml = GetImportXml(configImportToken);
+            string? importXml = GetImportXml(configImportToken, engineGraph);
 
             if (!string.IsNullOrEmpty(importXml)) result = true;
 
