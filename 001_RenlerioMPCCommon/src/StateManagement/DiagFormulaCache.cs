@@ -130,16 +130,17 @@ namespace Renlerio.MPC.Common.StateManagement
 
 			// The left joins keep formulas that have no property or option, so OptionID and PropID
 			// may be null; the IN clause is added only when the engine has rule formulas, because
-			// an empty IN list is not valid SQL.
+			// an empty IN list is not valid SQL. Options and props of other models come back as
+			// null, so a rule formula they also use links only to this model's options.
 			var formulaSql = 
 			string.Format
-			(@"SELECT DISTINCT [f].[FormulaID], [f].[FormulaType] AS [Type], CAST([f].[Formula] AS NVARCHAR(MAX)) AS [Text], [o].[OptionID], [cp].[PropID] FROM [dbo].[CT_Formula] AS [f] LEFT OUTER JOIN [dbo].[CT_CatProp] AS [cp] ON [cp].[Source] = 'Formula' AND [f].[FormulaID] = [cp].[V1] AND [f].[PublishSetID] = [cp].[PublishSetID] LEFT OUTER JOIN [dbo].[CT_Option] AS [o] ON [o].[CatID] = [cp].[CatID] AND [o].[PublishSetID] = [cp].[PublishSetID] LEFT OUTER JOIN [dbo].[CT_ModelOption] AS [mo] ON [mo].[OptionID] = [o].[OptionID] AND [mo].[PublishSetID] = [o].[PublishSetID] WHERE [f].[PublishSetID] = '{0}' AND [f].[RuntimeType] IS NULL AND ( [mo].[ModelID] = '{1}' {2}) "
+			(@"SELECT DISTINCT [f].[FormulaID], [f].[FormulaType] AS [Type], CAST([f].[Formula] AS NVARCHAR(MAX)) AS [Text], CASE WHEN [mo].[ModelID] = @ModelID THEN [o].[OptionID] END AS [OptionID], CASE WHEN [mo].[ModelID] = @ModelID THEN [cp].[PropID] END AS [PropID] FROM [dbo].[CT_Formula] AS [f] LEFT OUTER JOIN [dbo].[CT_CatProp] AS [cp] ON [cp].[Source] = 'Formula' AND [f].[FormulaID] = [cp].[V1] AND [f].[PublishSetID] = [cp].[PublishSetID] LEFT OUTER JOIN [dbo].[CT_Option] AS [o] ON [o].[CatID] = [cp].[CatID] AND [o].[PublishSetID] = [cp].[PublishSetID] LEFT OUTER JOIN [dbo].[CT_ModelOption] AS [mo] ON [mo].[OptionID] = [o].[OptionID] AND [mo].[PublishSetID] = [o].[PublishSetID] WHERE [f].[PublishSetID] = '{0}' AND [f].[RuntimeType] IS NULL AND ( [mo].[ModelID] = '{1}' {2}) "
 			,	ModelIdent.PublishSetId
 			,	escapeSqlLiteral(ModelIdent.ModelId)
 			,	ruleFormulas.Length > 0 ? string.Format("OR [f].[FormulaId] IN ({0}) ", ruleFormulas) : string.Empty
 			);
 
-			using (var cmd = new DataCommand(formulaSql))
+			using (var cmd = new DataCommand(formulaSql) { Parameters = { new SqlParameter("@ModelID", ModelIdent.ModelId) } })
 			using (var dr = Data.GetDataReader(cmd))
 			{
 				while(dr.Read())
