@@ -48,13 +48,16 @@ public class GlobalState
         var stateMgr = getState<DataStateMgr>(DataStateMgr.FullCacheKey, cacheSource ?? HttpRuntime.Cache);
         var dict = stateMgr!.ErpSqlConnectionStrings;
 
-        // The dictionary is read and written without a lock, so every publish set builds its
+        // The dictionary is read and written under its own lock, so every publish set builds its
         // string once and reuses it from then on.
-        if (dict.ContainsKey(publishSetId)) connectionString = dict[publishSetId];
-        else
+        lock (dict)
         {
-            connectionString = ERPSQL.BuildERPDatabaseConnectionString(publishSetId);
-            dict.Add(publishSetId, connectionString);
+            if (dict.ContainsKey(publishSetId)) connectionString = dict[publishSetId];
+            else
+            {
+                connectionString = ERPSQL.BuildERPDatabaseConnectionString(publishSetId);
+                dict.Add(publishSetId, connectionString);
+            }
         }
 
         return connectionString;
