@@ -189,12 +189,12 @@ namespace Renlerio.MPC.Common.StateManagement
                         // just finished return here instead of querying again.
                         if (_lastPublishDate == lastPublishDate && !IsNullCache()) return;
 
-                        // Fresh dictionaries are assigned before the query runs. If the query
-                        // throws, the caches stay empty but not null, and _lastPublishDate keeps
-                        // its old value, so the next lookup tries again.
-                        _idCache = new CaseInsensitiveDictionary<SeriesIdentifier>();
-                        _guidCache = new CaseInsensitiveDictionary<SeriesIdentifier>();
-                        _pubIdSeriesIdCache = new CaseInsensitiveDictionary<SeriesIdentifier>();
+                        // Fresh dictionaries are filled locally and assigned only after the query
+                        // completes. If the query throws, the previous caches stay in place, and
+                        // _lastPublishDate keeps its old value, so the next lookup tries again.
+                        var idCache = new CaseInsensitiveDictionary<SeriesIdentifier>();
+                        var guidCache = new CaseInsensitiveDictionary<SeriesIdentifier>();
+                        var pubIdSeriesIdCache = new CaseInsensitiveDictionary<SeriesIdentifier>();
 
                         Log.WriteDiagIf(Log.DiagLevelType.Applic,"Begin Load identifiers: Series");
 
@@ -218,20 +218,24 @@ namespace Renlerio.MPC.Common.StateManagement
                                     IPublishSetIdentifier pubSet =
                                         IdentifiersUtil.PublishSet.FromCache(pubSetId, true, exDb); //use the cache already loaded
                                     SeriesIdentifier seriesIdentifier = new SeriesIdentifier(pubSet, seriesId);
-                                    // Dictionary Add throws on a key that already exists, which
-                                    // aborts the load partway.
-                                    _idCache.Add(seriesId, seriesIdentifier);
+                                    // The first row for a series id is kept; the same id in
+                                    // another publish set does not replace it.
+                                    if (!idCache.ContainsKey(seriesId))
+                                        idCache.Add(seriesId, seriesIdentifier);
                                     // Key is "<publish set guid>:<series id>". It is compared
                                     // case-insensitively.
-                                    _guidCache.Add(getSeriesCacheKey(seriesIdentifier.PublishSetGuid, seriesId), seriesIdentifier);
+                                    guidCache.Add(getSeriesCacheKey(seriesIdentifier.PublishSetGuid, seriesId), seriesIdentifier);
                                     // Key is "<publish set id>:<series id>", for example 12 and
                                     // "S100" give "12:S100". It is compared case-insensitively.
-                                    _pubIdSeriesIdCache.Add(getSeriesCacheKey(pubSetId, seriesId), seriesIdentifier);
+                                    pubIdSeriesIdCache.Add(getSeriesCacheKey(pubSetId, seriesId), seriesIdentifier);
                                 }
                             }
                         }
 
                         Log.WriteDiagIf(Log.DiagLevelType.Applic, "End Load identifiers: Series");
+                        _idCache = idCache;
+                        _guidCache = guidCache;
+                        _pubIdSeriesIdCache = pubIdSeriesIdCache;
                         // Stored last, so the cache only counts as current once every row has been
                         // added.
                         _lastPublishDate = lastPublishDate;
@@ -410,7 +414,8 @@ namespace Renlerio.MPC.Common.StateManagement
                         DateTime lastPublishDate = getPublishSetDependencyDate();
                         if (_lastPublishDate == lastPublishDate && !IsNullCache()) return;
 
-                        _seriesModelCache = new CaseInsensitiveDictionary<ModelIdentifier>();
+                        // Filled locally and assigned after the query, as in the series cache.
+                        var seriesModelCache = new CaseInsensitiveDictionary<ModelIdentifier>();
 
                         Log.WriteDiagIf(Log.DiagLevelType.Applic, "Begin Load identifiers: Model");
 
@@ -441,12 +446,13 @@ namespace Renlerio.MPC.Common.StateManagement
                                     ModelIdentifier model = new ModelIdentifier(series, modelId);
                                     // Add throws if the same series and model pair, compared
                                     // case-insensitively, appears twice.
-                                    _seriesModelCache.Add(getModelCacheKey(seriesId, modelId), model);
+                                    seriesModelCache.Add(getModelCacheKey(seriesId, modelId), model);
                                 }
                             }
                         }
 
                         Log.WriteDiagIf(Log.DiagLevelType.Applic, "End Load identifiers: Model");
+                        _seriesModelCache = seriesModelCache;
                         _lastPublishDate = lastPublishDate;
                     }
                 }
@@ -574,9 +580,10 @@ namespace Renlerio.MPC.Common.StateManagement
                         DateTime lastPublishDate = getPublishSetDependencyDate();
                         if (_lastPublishDate == lastPublishDate && !IsNullCache()) return;
 
-                        _idCache = new Dictionary<int, IPublishSetIdentifier>();
-                        _guidCache = new Dictionary<Guid, IPublishSetIdentifier>();
-                        _nameCache = new CaseInsensitiveDictionary<IPublishSetIdentifier>();
+                        // Filled locally and assigned after the load, as in the series cache.
+                        var idCache = new Dictionary<int, IPublishSetIdentifier>();
+                        var guidCache = new Dictionary<Guid, IPublishSetIdentifier>();
+                        var nameCache = new CaseInsensitiveDictionary<IPublishSetIdentifier>();
 
                         Log.WriteDiagIf(Log.DiagLevelType.Applic, "Begin Load identifiers: PublishSet");
 
@@ -586,14 +593,17 @@ namespace Renlerio.MPC.Common.StateManagement
                         {
                             PublishSetIdentifier publishSetIdentifier = new PublishSetIdentifier(dto.PublishSetId, dto.PublishSetGuid, dto.PublishSetName);
                             // Each id, Guid and name must be unique. Add throws on a repeat, which
-                            // stops the load and leaves the caches partly filled until the next
-                            // retry.
-                            _idCache.Add(dto.PublishSetId, publishSetIdentifier);
-                            _guidCache.Add(dto.PublishSetGuid, publishSetIdentifier);
-                            _nameCache.Add(dto.PublishSetName, publishSetIdentifier);
+                            // stops the load and leaves the previous caches in place until the
+                            // next retry.
+                            idCache.Add(dto.PublishSetId, publishSetIdentifier);
+                            guidCache.Add(dto.PublishSetGuid, publishSetIdentifier);
+                            nameCache.Add(dto.PublishSetName, publishSetIdentifier);
                         }
 
                         Log.WriteDiagIf(Log.DiagLevelType.Applic, "End Load identifiers: PublishSet");
+                        _idCache = idCache;
+                        _guidCache = guidCache;
+                        _nameCache = nameCache;
                         _lastPublishDate = lastPublishDate;
                     }
                 }
