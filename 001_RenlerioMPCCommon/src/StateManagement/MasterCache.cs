@@ -463,13 +463,16 @@ namespace Renlerio.MPC.Common.StateManagement
         {
             // Get-or-add, keyed by ModelIdentifier alone. Every price list and language of a model
             // shares the cache built from the first MasterCategoryOptionInfo seen.
-            if (!_calcEngineFormulaCache.TryGetValue(masterCategoryOptionInfo.ModelInfo.ModelIdentifier, out var formulaCache))
+            lock (_calcEngineFormulaCache)
             {
-                formulaCache = new CalcEngineFormulaCache(masterCategoryOptionInfo);
-                _calcEngineFormulaCache[masterCategoryOptionInfo.ModelInfo.ModelIdentifier] = formulaCache;
-            }
+                if (!_calcEngineFormulaCache.TryGetValue(masterCategoryOptionInfo.ModelInfo.ModelIdentifier, out var formulaCache))
+                {
+                    formulaCache = new CalcEngineFormulaCache(masterCategoryOptionInfo);
+                    _calcEngineFormulaCache[masterCategoryOptionInfo.ModelInfo.ModelIdentifier] = formulaCache;
+                }
 
-            return formulaCache;
+                return formulaCache;
+            }
         }
 
         /// <summary>
