@@ -53,7 +53,10 @@ namespace Renlerio.MPC.Common.StateManagement
             if (result == null)
                 return false;
 
-            return result.Any();
+            lock (result)
+            {
+                return result.Any();
+            }
         }
 
         internal MasterCategoryOptionInfo GetMasterCategoryOptionInfo(DateTime configDate, CultureInfo language, Cache cacheSource = null, bool initModel = true)
@@ -70,9 +73,14 @@ namespace Renlerio.MPC.Common.StateManagement
             Func<MasterCategoryOptionInfo> getFromCache = () =>
             {
                 var modelInfoColl = getCollFromCache();
+                if (modelInfoColl == null)
+                    return null;
 
-                return modelInfoColl?
-                    .FirstOrDefault(mcoi => configDate >= mcoi.EarliestValidDate && configDate <= mcoi.LatestValidDate);
+                lock (modelInfoColl)
+                {
+                    return modelInfoColl
+                        .FirstOrDefault(mcoi => configDate >= mcoi.EarliestValidDate && configDate <= mcoi.LatestValidDate);
+                }
             };
 
             var result = getFromCache();
@@ -112,9 +120,12 @@ namespace Renlerio.MPC.Common.StateManagement
                         }
                         else
                         {
-                            // This append runs under this instance's lock, but readers enumerate
-                            // the list without it, so a read can overlap the write.
-                            modelInfoColl.Add(result);
+                            // This append and every read of the list lock on the list itself,
+                            // so a read cannot overlap the write.
+                            lock (modelInfoColl)
+                            {
+                                modelInfoColl.Add(result);
+                            }
                         }
 
                         if (WebConfiguratorSettings.LogMasterCacheActivity)
@@ -137,10 +148,13 @@ namespace Renlerio.MPC.Common.StateManagement
             }
             else if (WebConfiguratorSettings.LogMasterCacheActivity)
             {
-                foreach (var mcoi in modelInfoColl)
+                lock (modelInfoColl)
                 {
-                    var m = mcoi.Model;
-                    Log.Write($"Removing model from cache.\r\nKey:         {key}\r\nPublish Set: {m.PublishSetName} ({m.PublishSetGuid})\r\nSeries:      {m.SeriesId}\r\nModel:       {m.ModelId} ({mcoi.ModelInfo.StartDate:yyyy-MM-dd} to {mcoi.ModelInfo.EndDate:yyyy-MM-dd})\r\nPrice List:  {m.PriceList.Id} ({m.PriceList.Name})\r\nReason:      {reason}");
+                    foreach (var mcoi in modelInfoColl)
+                    {
+                        var m = mcoi.Model;
+                        Log.Write($"Removing model from cache.\r\nKey:         {key}\r\nPublish Set: {m.PublishSetName} ({m.PublishSetGuid})\r\nSeries:      {m.SeriesId}\r\nModel:       {m.ModelId} ({mcoi.ModelInfo.StartDate:yyyy-MM-dd} to {mcoi.ModelInfo.EndDate:yyyy-MM-dd})\r\nPrice List:  {m.PriceList.Id} ({m.PriceList.Name})\r\nReason:      {reason}");
+                    }
                 }
             }
         }
