@@ -634,7 +634,7 @@ SELECT eq.[QueryID]
             var tempConnectionString = connectionString;
             if (!string.IsNullOrWhiteSpace(connectionString) && !connectionString.Contains("Provider="))
             {
-                connectionString = connectionString + "Provider=MSOLEDBSQL;";
+                connectionString = connectionString + (connectionString.TrimEnd().EndsWith(";") ? string.Empty : ";") + "Provider=MSOLEDBSQL;";
             }
 
             DiagTiming diagTiming = null;
