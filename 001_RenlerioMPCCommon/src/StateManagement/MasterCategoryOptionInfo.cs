@@ -2130,12 +2130,11 @@ ORDER BY F1, F2, F3, F4";
          else
          {
             validRange = false; // Date not in range..
-            // Start dates are inclusive, so an option that starts later makes the window end on
-            // its start date. Nothing in this method tests for "earlier than the current value" on
-            // equality, so an equal start date leaves the bound unchanged.
-            if (startDate < LatestValidDate)
+            // Start dates are inclusive, so an option that starts later makes the window end one
+            // minute before its start date.
+            if (startDate <= LatestValidDate)
             {
-               LatestValidDate = startDate;
+               LatestValidDate = startDate.AddMinutes(-1);
             }
          }
       }
