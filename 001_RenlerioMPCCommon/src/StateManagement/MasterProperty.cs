@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Renlerio.Common.AbstractDataTypes;
@@ -507,15 +508,16 @@ namespace Renlerio.MPC.Common.StateManagement
             var formatInfo = _formatInfo;
             var ripf = formatInfo as IPropertyReferenceFormat;
             var referenceChain = Id;
+            var visitedIds = new HashSet<string> { Id };
             // Property reference formats are followed until a non-reference format or an unknown
             // property is reached.
             while (ripf != null) {
                 var referencedProperty = fnGetProperty(ripf.PropRef);
                 if (referencedProperty != null) {
                     referenceChain = referenceChain + " -> " + referencedProperty.Id;
-                    // A chain that returns to this property drops the format entirely instead of
-                    // looping forever.
-                    if (referencedProperty.Id == Id) {
+                    // A chain that returns to this or any already visited property drops the
+                    // format entirely instead of looping forever.
+                    if (!visitedIds.Add(referencedProperty.Id)) {
                         string errorMsg = "Property " + Id + " has a PropertyReference format that refers to itself either directly or indirectly. This is invalid. No formatting will be applied. Reference Chain: " + referenceChain;
                         Log.WriteWarning(errorMsg);
                         setFormat(null, fnGetClientFormatIndex);
