@@ -441,7 +441,8 @@ INNER JOIN (
 	WHERE p.PublishSetID = @publishSetID
 ) x ON x.PublishSetID = v.PublishSetID AND x.ValidationID = v.ValidationID
 LEFT JOIN CT_Validation_Lang cvl
-	ON v.ValidationID = cvl.ValidationID
+	ON v.PublishSetID = cvl.PublishSetID
+	AND v.ValidationID = cvl.ValidationID
 	AND cvl.LangID = @langID
 WHERE v.PublishSetID = @publishSetID
 ";
