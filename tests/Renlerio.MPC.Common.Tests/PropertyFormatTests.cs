@@ -27,6 +27,20 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ACustomPatternRoundsToItsOwnPlacesInACommaDecimalCulture()
+        {
+            // German writes 1.234,5; the pattern still marks its decimal point with '.'
+            var german = new System.Globalization.CultureInfo("de-DE");
+            var whole = new NumberCustomPropertyFormat { FormatString = "#,##0" };
+            var cents = new NumberCustomPropertyFormat { FormatString = "#,##0.00" };
+
+            Assert.Equal(0, whole.GetRoundingDecimalPlaces(german));
+            Assert.Equal(2, cents.GetRoundingDecimalPlaces(german));
+            // rounded half to even at the pattern's places before the mask
+            Assert.Equal("1.234", MasterProperty.ApplyFormat(1234.5, whole, german, PropertyDataType.Number));
+        }
+
+        [Fact]
         public void AnInvalidValueIsRefusedWithTheFormatsMessage()
         {
             Assert.False(partNumber().TryValidate("ab-12", out var message));

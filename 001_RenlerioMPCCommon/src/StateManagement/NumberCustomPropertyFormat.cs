@@ -54,7 +54,7 @@ namespace Renlerio.MPC.Common.StateManagement
         /// <summary>
         /// Gets the number of decimal places needed to support the custom format
         /// </summary>
-        /// <param name="formatCulture">Use when calculating the number of significant decimal places</param>
+        /// <param name="formatCulture">Not used: '.' marks the decimal point of a custom pattern in every culture</param>
         public int GetRoundingDecimalPlaces(CultureInfo formatCulture = null)
         {
             var decimalPlaces = 0;
@@ -65,26 +65,14 @@ namespace Renlerio.MPC.Common.StateManagement
                 return decimalPlaces;
             }
 
-            if (formatCulture == null)
-            {
-                // With no culture given, this format's Culture is used, else the current UI
-                // culture.
-                formatCulture = string.IsNullOrEmpty(this.Culture) ? CultureInfo.CurrentUICulture : new CultureInfo(this.Culture);
-            }
-
-            var decimalPoint = formatCulture.NumberFormat.NumberDecimalSeparator;
-
-            // Dots are swapped for the culture's separator so that pattern and culture agree when
-            // the separator is searched for.
-            var format = this.FormatString.Replace(".", decimalPoint);
-
-            var indexOfDecimal = format.IndexOf(decimalPoint, System.StringComparison.OrdinalIgnoreCase);
+            // In a custom pattern '.' always marks the decimal point, whatever the culture.
+            var indexOfDecimal = this.FormatString.IndexOf('.');
 
             if (indexOfDecimal > -1)
             {
                 // Counts only the unbroken run of '0' and '#' after the separator; e.g.
                 // "#,##0.00#" gives 3, and "0.00%" gives 2.
-                decimalPlaces = format.Substring(indexOfDecimal + 1).TakeWhile(c => c == '0' || c == '#').Count();
+                decimalPlaces = this.FormatString.Substring(indexOfDecimal + 1).TakeWhile(c => c == '0' || c == '#').Count();
             }
 
             return decimalPlaces;
