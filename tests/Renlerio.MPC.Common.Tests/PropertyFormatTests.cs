@@ -41,6 +41,17 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void AMoneyFormatWithoutASymbolTellsTheClientSo()
+        {
+            // the designer's "No Symbol" entry stores an empty symbol; null means the culture's symbol
+            var noSymbol = new NumberMoneyPropertyFormat { Symbol = string.Empty };
+            var cultureSymbol = new NumberMoneyPropertyFormat();
+
+            Assert.Contains("\"s\":\"\"", noSymbol.GetReducedJson());
+            Assert.DoesNotContain("\"s\":", cultureSymbol.GetReducedJson());
+        }
+
+        [Fact]
         public void AnInvalidValueIsRefusedWithTheFormatsMessage()
         {
             Assert.False(partNumber().TryValidate("ab-12", out var message));

@@ -50,9 +50,9 @@ namespace Renlerio.MPC.Common.StateManagement
                 jw.WriteProperty("r", (int)this.Rounding);
             }
 
-            // An empty symbol is skipped just like null, so the client cannot tell "no symbol"
-            // apart from "use the culture's symbol" in this form.
-            if (!string.IsNullOrEmpty(this.Symbol))
+            // An empty symbol is written as is, so the client can tell "no symbol" apart from
+            // null, which means "use the culture's symbol".
+            if (this.Symbol != null)
             {
                 jw.WriteProperty("s", this.Symbol);
             }
