@@ -121,15 +121,31 @@ namespace Renlerio.MPC.Common.StateManagement
                     state = ConfigStateMgr.Instance.SetConfigState(webConfigContext, ConfigState.UserLocked, configId);
                     // The engine is resynchronised after the state changes so that it reflects the
                     // new lock.
-                    compatEngine.SyncConfigState(refreshDataOnResync: false);
+                    try
+                    {
+                        compatEngine.SyncConfigState(refreshDataOnResync: false);
+                    }
+                    catch
+                    {
+                        rollback(webConfigContext, state);
+                        throw;
+                    }
                     break;
 
                 case PreferredConfigState.GlobalLock:
                     // A global lock is stored on the host key and locks every configuration of the
                     // host.
                     state = ConfigStateMgr.Instance.SetHostConfigState(webConfigContext, ConfigState.UserLocked);
-                    webConfigContext.SyncHostConfigState(refreshDataOnResync: false);
-                    compatEngine.SyncConfigState(refreshDataOnResync: false);
+                    try
+                    {
+                        webConfigContext.SyncHostConfigState(refreshDataOnResync: false);
+                        compatEngine.SyncConfigState(refreshDataOnResync: false);
+                    }
+                    catch
+                    {
+                        rollback(webConfigContext, state);
+                        throw;
+                    }
                     break;
 
                 case PreferredConfigState.ConfigReadOnly:
@@ -156,7 +172,15 @@ namespace Renlerio.MPC.Common.StateManagement
                     // Even for a GlobalLock request, the source configuration's state is copied
                     // onto this configuration alone.
                     state = ConfigStateMgr.Instance.SetConfigState(webConfigContext, basedOnConfigState.State, configId);
-                    compatEngine.SyncConfigState(refreshDataOnResync: false);
+                    try
+                    {
+                        compatEngine.SyncConfigState(refreshDataOnResync: false);
+                    }
+                    catch
+                    {
+                        rollback(webConfigContext, state);
+                        throw;
+                    }
                     break;
 
                 case PreferredConfigState.ConfigReadOnly:
