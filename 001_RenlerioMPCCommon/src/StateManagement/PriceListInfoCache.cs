@@ -47,10 +47,10 @@ namespace Renlerio.MPC.Common.StateManagement
                         }
                     }
                     var sr = IdentifiersUtil.GetSeriesFromCache(mapping.SeriesId);
-                    if (sr != null)
+                    if (sr != null && !result.ContainsKey(sr))
                     {
-                        // Add throws on a second mapping for the same series, which aborts the
-                        // rest of the loop through the catch.
+                        // The first mapping for a series is kept; later rows for the same
+                        // series are skipped.
                         result.Add(sr, mapping.DefaultPriceList);
                     }
                 }
