@@ -136,14 +136,16 @@ namespace Renlerio.MPC.Common.StateManagement
             SheetView sheetView = null;
             try
             {
-                // Spins until a sheet is available; a failed load enqueues null, which this loop
-                // treats as empty and keeps waiting for the next item.
-                while (sheetView == null)
+                // Spins until an item is available; a failed load enqueues null, which is
+                // returned as is so the wait ends.
+                var taken = false;
+                while (!taken)
                 {
                     lock (_syncObj)
                     {
                         if (_pool.TryDequeue(out sheetView))
                         {
+                            taken = true;
                             _count--;
                             log(() => $"PropSheet pool [{Series.SeriesId}] dequeued; remaining: {_count}.");
                         }
