@@ -52,6 +52,20 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void AnHtmlElementFormatWithAValuelessAttributeIsWrittenForTheClient()
+        {
+            var format = new TextHtmlElementPropertyFormat
+            {
+                TagName = "input",
+                Attributes = new System.Collections.Generic.Dictionary<string, object> { { "readonly", null }, { "class", "qty" } },
+            };
+
+            var json = format.GetReducedJson();
+            Assert.Contains("readonly", json);
+            Assert.Contains("qty", json);
+        }
+
+        [Fact]
         public void AnInvalidValueIsRefusedWithTheFormatsMessage()
         {
             Assert.False(partNumber().TryValidate("ab-12", out var message));

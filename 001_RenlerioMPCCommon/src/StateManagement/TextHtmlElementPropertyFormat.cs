@@ -35,12 +35,12 @@ namespace Renlerio.MPC.Common.StateManagement
                 foreach (var attr in this.Attributes)
                 {
                     // Keys listed in NonAttributes become top-level JSON properties; all others go
-                    // inside "attr". A null value throws on ToString, and keys that differ only by
+                    // inside "attr". A null value is written as null, and keys that differ only by
                     // case throw in the case-insensitive dictionary.
                     if (StringFormatter.NonAttributes.Contains(attr.Key))
-                        jw.WriteProperty(attr.Key, attr.Value.ToString());
+                        jw.WriteProperty(attr.Key, attr.Value?.ToString());
                     else
-                        dict.Add(attr.Key, attr.Value.ToString());
+                        dict.Add(attr.Key, attr.Value?.ToString());
                 }
 
                 jw.WriteProperty("attr", Serializer.ToJson(dict));
