@@ -81,9 +81,9 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
             /// <returns>SnapshotItem enumerator.</returns>
             public System.Collections.Generic.IEnumerable<SnapshotItem> EnumItems()
             {
-                // Parsing as an element fragment lets the reader skip over the XML declaration and
-                // start at the config element.
-                XmlTextReader r = new XmlTextReader(_data, XmlNodeType.Element, null);
+                // Parsing as a whole document lets the reader accept the XML declaration and then
+                // reach the config element.
+                XmlTextReader r = new XmlTextReader(_data, XmlNodeType.Document, null);
                 while (r.Read())
                 {
                     SnapshotItem? item = null;
