@@ -115,6 +115,8 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
                 switch (item.Type)
                 {
                     case SnapshotItemType.Config:
+                        // Finish the previous configuration's last category before switching.
+                        bhd(category, existingSelectionIds);
                         compatEngine = graph.GetCompatEngine(item.Id);
                         propSheet = compatEngine.Fps;
                         category = null;
