@@ -311,6 +311,7 @@ namespace Renlerio.MPC.Common {
             switch( prop ) {
                 case SystemProperty.userid:
                 case SystemProperty.userculture:
+                case SystemProperty.userlanguage:
                 case SystemProperty.seriesid:
                 case SystemProperty.seriesdesc:
                 case SystemProperty.modelid:
