@@ -268,8 +268,8 @@ namespace Renlerio.MPC.Common.TargetSite
         }
 
         /// <summary>
-        /// Files that are missing or empty add null entries here, and the filters below then call
-        /// t.Integration on null. The list is read in full on every call.
+        /// Files that are missing or empty give null and are left out of the list. The list is
+        /// read in full on every call.
         /// </summary>
         public static IEnumerable<TargetSiteInfo> GetAllTargetSiteInfos()
         {
@@ -277,7 +277,8 @@ namespace Renlerio.MPC.Common.TargetSite
             foreach (var targetSiteName in EnumTargetSiteNames())
             {
                 TargetSiteInfo info = LoadByName(targetSiteName);
-                targetsites.Add(info);
+                if (info != null)
+                    targetsites.Add(info);
             }
             return targetsites;
         }
