@@ -37,6 +37,13 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void SingleQuotedAttributesEncodeTheirValues()
+        {
+            Assert.Equal("title='O&#39;Brien &amp; Co'", FluentHtmlExtensions.AsAttribute("title", "O'Brien & Co").UsingQuoteStyle(QuoteStyle.SingleQuote).Write());
+            Assert.Equal("title='O&#39;Brien &amp; Co'", "title".AsAttribute("O'Brien & Co").UsingQuoteStyle(QuoteStyle.SingleQuote).Write());
+        }
+
+        [Fact]
         public void FormatStringFillsKnownParametersAndKeepsTheOthers()
         {
             var text = FormatString.New("Hello {name}, you have {count} items {later}.")

@@ -56,9 +56,9 @@ namespace Renlerio.MPC.Common.UI.Components
 				return WriteWhenEmpty ? Name : string.Empty;
 			}
 
-			// Only double-quoted output is HTML-encoded; other quote styles write the joined
-			// values as they are.
-			var writeValues = (QuoteStyle == QuoteStyle.DoubleQuote) ? HttpUtility.HtmlAttributeEncode(string.Join(Separator, values)) : string.Join(Separator, values) ;
+			// Double-quoted output is attribute-encoded; other quote styles are HTML-encoded,
+			// which also encodes single quotes.
+			var writeValues = (QuoteStyle == QuoteStyle.DoubleQuote) ? HttpUtility.HtmlAttributeEncode(string.Join(Separator, values)) : HttpUtility.HtmlEncode(string.Join(Separator, values)) ;
 			// The quote character is the enum's numeric value cast to char.
 			var quote = (char)QuoteStyle;
 

@@ -34,9 +34,9 @@ namespace Renlerio.MPC.Common.UI.Components {
             var values = GetCurrentValues();
 
             if (values.Any()) {
-                // Only double-quoted output is HTML-attribute-encoded. Other quote styles write
-                // the joined values raw.
-                var valuesJoined = QuoteStyle == QuoteStyle.DoubleQuote ? HttpUtility.HtmlAttributeEncode(string.Join(Separator, values)) : string.Join(Separator, values);
+                // Double-quoted output is HTML-attribute-encoded. Other quote styles are
+                // HTML-encoded, which also encodes single quotes.
+                var valuesJoined = QuoteStyle == QuoteStyle.DoubleQuote ? HttpUtility.HtmlAttributeEncode(string.Join(Separator, values)) : HttpUtility.HtmlEncode(string.Join(Separator, values));
                 // The QuoteStyle value is cast straight to the quote character.
                 return $"{Name}={(char)QuoteStyle}{valuesJoined}{(char)QuoteStyle}";
             } else return WriteWhenEmpty ? Name : string.Empty;
