@@ -21,7 +21,7 @@ namespace Renlerio.MPC.Common.Tests
                 .WithContent("a < b & c")
                 .WithContent("br".AsHtmlElement());
 
-            Assert.Equal("<div class=\"xRgn fixed\" style=\"color:red;width:10px;\">a &lt; b &amp; c<br></br></div>", div.Write());
+            Assert.Equal("<div class=\"xRgn fixed\" style=\"color:red;width:10px;\">a &lt; b &amp; c<br></div>", div.Write());
             // Only XHTML self-closes an empty element; nested elements are always written as HTML.
             Assert.Equal("<br />", "br".AsHtmlElement().Write(RenderCompatibilityMode.Xhtml));
 

@@ -268,16 +268,16 @@ namespace Renlerio.MPC.Common.UI.Components
 
             writer.Write("<" + Name);
             if (renderedAttributes.Any()) writer.Write(" " + string.Join(" ", renderedAttributes));
-            // Example: XHTML "br" with no content renders "<br />"; HTML mode always writes a
-            // closing tag, e.g. "<br></br>".
+            // Example: XHTML "br" with no content renders "<br />"; HTML mode writes no closing
+            // tag for void elements, e.g. "<br>".
             writer.Write((canSelfClose ? " /" : string.Empty) + ">");
 
-            if (canSelfClose) return;
+            if (canSelfClose || _mustBeEmpty) return;
 
             foreach (var outputBuilder in _outputBuilders)
                 outputBuilder(writer);
 
-            // Always emitted when not self-closing, including for void elements in HTML mode.
+            // Always emitted when not self-closing, except for void elements.
             writer.Write("</" + Name + ">");
         }
 
