@@ -40,6 +40,7 @@ namespace Renlerio.MPC.Common.UI.Components
     {
         private readonly Dictionary<string, List<Func<string>>> _valueBuildersByStyle = new();
         private readonly List<Func<string>> _externalValueBuilders = new();
+        private readonly HashSet<Func<string>> _defaultValueBuilders = new();
 
         public FluentHtmlStyleAttribute() : base("style") => WriteWhenEmpty = false;
 
@@ -106,7 +107,9 @@ namespace Renlerio.MPC.Common.UI.Components
                                                 ? valueBuilder()
                                                 : string.Empty;
 
-            return WithProp(propertyName, valueBuilder: DefaultValueBuilder);
+            Func<string> defaultBuilder = DefaultValueBuilder;
+            _defaultValueBuilders.Add(defaultBuilder);
+            return WithProp(propertyName, valueBuilder: defaultBuilder);
         }
 
         public FluentHtmlStyleAttribute MergeWith(Conditional<Func<FluentHtmlStyleAttribute>> sourceBuilder) => sourceBuilder.Condition
@@ -127,7 +130,8 @@ namespace Renlerio.MPC.Common.UI.Components
             // carried over.
             foreach (var entry in source._valueBuildersByStyle)
                 foreach (var builder in source._valueBuildersByStyle[entry.Key])
-                    WithProp(entry.Key, builder);
+                    if (source._defaultValueBuilders.Contains(builder)) WithDefaultProp(entry.Key, builder);
+                    else WithProp(entry.Key, builder);
             return this;
         }
 
