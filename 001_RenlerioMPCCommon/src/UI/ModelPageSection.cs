@@ -241,7 +241,7 @@ namespace Renlerio.MPC.Common.UI
                     $"LEFT OUTER JOIN CT_PriceListModel plm ON plm.PublishSetID = mv.PublishSetID AND plm.PriceListID = {priceListId} AND " +
                         "plm.SeriesID = m.SeriesID AND plm.ModelID = m.ModelID AND plm.ModelVariantID = mv.ModelVariantID " +
                     $"{getModelWhereClause(configDate)}" +
-                        'A' + "ND mv.Hide = 0 " +
+                        'A' + "ND" + getModelVariantWhereClause(configDate).Substring(" WHERE".Length) +
                 ") t WHERE t.IsDefault = 1 ORDER BY t.ModSeqNo, t.VarSeqNo" :
 
                 "SELECT t.ModelID, t.Variant, t.Description, t.[Group], t.Notes, t.PictureFile, t.ModSeqNo, t.VarSeqNo, t.IsDefault " +
@@ -265,7 +265,7 @@ namespace Renlerio.MPC.Common.UI
                     "LEFT OUTER JOIN CT_ModelVariant_Lang mvl ON mvl.SeriesID = mv.SeriesID AND mvl.ModelID = mv.ModelID AND " +
                         "mvl.ModelVariantID = mv.ModelVariantID AND mvl.[LangID] = @langID " +
                     $"{getModelWhereClause(configDate)}" +
-                        'A' + "ND mv.Hide = 0 " +
+                        'A' + "ND" + getModelVariantWhereClause(configDate).Substring(" WHERE".Length) +
                 ") t WHERE t.IsDefault = 1 ORDER BY t.ModSeqNo, t.VarSeqNo";
         }
 
