@@ -61,7 +61,7 @@ namespace Renlerio.MPC.Common.UI.TransformHelpers {
         }
 
         public XPathNavigator GetPageDescription() {
-            var html = "<div class='xRecalcPageDesc'>" + _strings["RC_DESC"] + "</div>";
+            var html = "<div class='xRecalcPageDesc'>" + locXmlString("RC_DESC") + "</div>";
             return XElement.Parse(html).CreateNavigator();
         }
 
