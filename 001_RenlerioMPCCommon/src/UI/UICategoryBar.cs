@@ -34,7 +34,7 @@ namespace Renlerio.MPC.Common.UI
             Categories = categoryOptionInfo.EnumCategoriesForDisplay()
                 .Where(cat => !cat.HideHeading
                                 && !cat.HideOptions
-                                && (!userAccess.CanEdit() || cat.HasOptions)
+                                && (userAccess.CanEdit() || cat.HasOptions)
                                 && cat.JoinBehavior != JoinBehavior.Merge)
                 .Select(cat => new CategoryItem(cat, categoryOptionInfo.WillRenderSuperCategories))
                 .Cast<ICategory>()
