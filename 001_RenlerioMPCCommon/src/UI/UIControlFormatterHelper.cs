@@ -38,8 +38,8 @@ namespace Renlerio.MPC.Common.UI
 
 
             String fixedUp;
-            // Order matters for text: whitespace stripping and BR insertion run before formatting,
-            // and encoding runs last so the format output is encoded too.
+            // Order matters for text: whitespace stripping and BR insertion run before formatting
+            // (raw text formats insert BR after encoding), and encoding runs last so the format output is encoded too.
             if (prop.DataType == PropertyDataType.Text)
             {
                 String s = (newValue as String) ?? newValue.ToString();
@@ -48,12 +48,12 @@ namespace Renlerio.MPC.Common.UI
                 fixedUp = s.ContainsHtmlMarkup()
                               ? XmlCommon.StripXmlWhitespace(s)
                               : s;
-                fixedUp = fixedUp.ReplaceLineBreaksWithBR();
+                fixedUp = prop.HasRawTextFormat ? fixedUp : fixedUp.ReplaceLineBreaksWithBR();
                 fixedUp = prop.ApplyFormat(fixedUp, renderContext: renderContext);
-                // Raw text formats encode everything, so the inserted BR tags show as literal
-                // text; otherwise only non-markup characters are encoded.
+                // Raw text formats encode everything and then get BR tags for line breaks;
+                // otherwise only non-markup characters are encoded.
                 fixedUp = prop.HasRawTextFormat
-                              ? HttpUtility.HtmlEncode(fixedUp)
+                              ? HttpUtility.HtmlEncode(fixedUp).ReplaceLineBreaksWithBR()
                               : fixedUp.EncodeNonMarkup();
             }
             else
