@@ -311,6 +311,7 @@ namespace Renlerio.MPC.Common
             ExcludedBy.SyncRuleSetRef(srcOpt.ExcludedBy, rules, checkForExclusionChange);
             AllowedBy.SyncRuleSetRef(srcOpt.AllowedBy, rules, checkForExclusionChange);
             RequiredBy.SyncRuleSetRef(srcOpt.RequiredBy, rules, checkForExclusionChange);
+            ReqExcludedBy.SyncRuleSetRef(srcOpt.ReqExcludedBy, rules, checkForExclusionChange);
             SuggestedToAddBy.SyncRuleSetRef(srcOpt.SuggestedToAddBy, rules, checkForExclusionChange);
             SuggestedToDelBy.SyncRuleSetRef(srcOpt.SuggestedToDelBy, rules, checkForExclusionChange);
             ErrorBy.SyncRuleSetRef(srcOpt.ErrorBy, rules, checkForExclusionChange);
