@@ -90,9 +90,8 @@ namespace Renlerio.MPC.Common.Utility
 
         internal static DateTime DateTimeFromString(string value, long flags = 0)
         {
-            // The parsed value is relabelled Utc without any shift, whatever offset the text
-            // carried.
-            DateTime buffer = String.IsNullOrEmpty(value) ? GetUtcDateTimeDefault(TimeZoneInfo.Utc, false) : DateTime.SpecifyKind(DateTime.Parse(value), DateTimeKind.Utc);
+            // Text without an offset is taken as UTC, and text with an offset is converted to UTC.
+            DateTime buffer = String.IsNullOrEmpty(value) ? GetUtcDateTimeDefault(TimeZoneInfo.Utc, false) : DateTime.SpecifyKind(DateTime.Parse(value, null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal), DateTimeKind.Utc);
 
             if (flags == 0)
                 return buffer;
