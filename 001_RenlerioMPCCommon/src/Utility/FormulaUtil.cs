@@ -93,7 +93,7 @@ namespace Renlerio.MPC.Common.Utility
           // Strips at most one quote at each end; a lone "\"" is removed by the front check,
           // leaving empty text.
           int removeFront = _value[0] == '"' ? 1 : 0;
-          int removeBack = _value[_value.Length - 1] == '"' ? 1 : 0;
+          int removeBack = _value.Length > removeFront && _value[_value.Length - 1] == '"' ? 1 : 0;
           return _value.Substring(removeFront, _value.Length - removeFront - removeBack);
         }
       }
