@@ -124,9 +124,16 @@ namespace Renlerio.MPC.Common.Utility
 
             if (categoryId.IsEqualTo("MPC"))
             {
-                // The cast to string suits only T = string; MPC values never get converted to
-                // other types.
-                return (T)(object)getPropertyValueImpl(categoryId, propId, engine, null);
+                // MPC values are converted to T; a value that cannot be converted gives defaultValue.
+                string mpcValue = getPropertyValueImpl(categoryId, propId, engine, null);
+                try
+                {
+                    return (T)Convert.ChangeType(mpcValue, typeof(T));
+                }
+                catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
+                {
+                    return defaultValue;
+                }
             }
             else if (category == null)
             {
