@@ -23,7 +23,7 @@ namespace Renlerio.MPC.Common.Utility
     /// <summary>
     /// Any table type other than List is reported as a Lookup special token.
     /// </summary>
-    public SpecialFormulaToken_TableName(TableType tableType, string tableId, DatabaseObjectType internalTableUse) : base(tableType == TableType.List ? SpecialFormulaTokenType.List : SpecialFormulaTokenType.Lookup)
+    public SpecialFormulaToken_TableName(TableType tableType, string tableId, DatabaseObjectType internalTableUse) : base(tableType == TableType.List ? SpecialFormulaTokenType.ListTableName : SpecialFormulaTokenType.LookupTableName)
     {
       this.TableType = tableType;
       TableId = tableId;
