@@ -82,7 +82,8 @@ namespace Renlerio.MPC.Common.Utility
         // a warning.
         if (timeZoneInfo != null && unicodeTimeZoneId != null)
         {
-          addTimeZoneToDictionaries(unicodeTimeZoneId, timeZoneInfo, element);
+          foreach (var singleUnicodeTimeZoneId in unicodeTimeZoneId.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            addTimeZoneToDictionaries(singleUnicodeTimeZoneId, timeZoneInfo, element);
         }
       }
     }
