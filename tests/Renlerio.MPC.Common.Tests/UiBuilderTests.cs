@@ -82,6 +82,13 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void StringsScriptEscapesLineBreaksAndBackslashes()
+        {
+            var strings = new StringCacheEntry(new[] { ("HelpText", "Files go to C:\\Export.\r\nAsk your administrator.") });
+            Assert.Contains("\"HelpText\":\"Files go to C:\\\\Export.\\r\\nAsk your administrator.\"", strings.JavaScript);
+        }
+
+        [Fact]
         public void InputHelpersWriteTheirClientAttributes()
         {
             var reset = InputHelperValueFactory.Create(InputHelperType.Reset);

@@ -271,8 +271,8 @@ namespace Renlerio.MPC.Common.Web
         {
             var jw = new JavascriptWriter();
             
-            // Keys and values are written as they are, with no JSON escaping.
-            var kvps = _strings.Select(kvp => "\"" + kvp.Key + "\":\"" + kvp.Value + "\"");
+            // Keys and values are escaped as JavaScript string literals.
+            var kvps = _strings.Select(kvp => "\"" + HttpUtility.JavaScriptStringEncode(kvp.Key) + "\":\"" + HttpUtility.JavaScriptStringEncode(kvp.Value) + "\"");
             string varVal = "{" + DelimitedString.Build(kvps, ",") + "}";
             jw.WriteVariableAssignment("Strings", varVal, quoteValue: false);
 
