@@ -180,7 +180,8 @@ namespace Renlerio.MPC.Common.WebUpload
 			var userState = StateManagement.UserState.Get(true);
 			var optionInfo = userState.CompatEngineGraph.CompatEngine.CategoryOptionInfo;
 			var defaultOption = string.IsNullOrEmpty(_uploadDef.DefaultOptionId) ? null : optionInfo.LoadOptionById(_uploadDef.DefaultOptionId);
-			var hasOptionIdColumn = null != _uploadDef.GetOptionIdColumn();
+			var optionIdColDef = orderedColDefs[0];
+			var hasOptionIdColumn = null != _uploadDef.GetOptionIdColumn() && null != optionIdColDef && optionIdColDef.ActualSourceColumnIndex >= 0;
 			// c advances even for a null slot, so the value columns stay aligned with
 			// orderedColDefs.
 			foreach (var colDef in orderedColDefs)
@@ -207,10 +208,9 @@ namespace Renlerio.MPC.Common.WebUpload
 								var rowOption = defaultOption;
 								if (hasOptionIdColumn)
 								{
-									// A row's option id is read from sheet column 0, whatever the
-									// header range start; blank or unknown ids fall back to the
-									// default option.
-									var rowOptionId = _sheet.Cells[sheetRowIndex, 0].Value?.ToString();
+									// A row's option id is read from the mapped option id column;
+									// blank or unknown ids fall back to the default option.
+									var rowOptionId = _sheet.Cells[sheetRowIndex, _uploadDef.SourceHeaderRange.Column + optionIdColDef.ActualSourceColumnIndex].Value?.ToString();
 									if (!string.IsNullOrEmpty(rowOptionId))
 										rowOption = optionInfo.LoadOptionById(rowOptionId) ?? defaultOption;
 								}
