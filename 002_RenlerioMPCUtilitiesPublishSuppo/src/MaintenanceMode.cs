@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Renlerio.Common;
 using Renlerio.Common.Configuration.Settings;
@@ -15,7 +16,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
     internal sealed class MaintenanceMode : IDisposable
     {
         readonly TargetSite _targetSite;
-        bool _entered;
+        readonly List<string> _enteredPaths = new List<string>();
         bool _exited;
 
         public MaintenanceMode(TargetSite targetSite)
@@ -44,13 +45,13 @@ namespace Renlerio.MPC.Utilities.Publish.Support
                     }
 
                     SiteMaintenanceMode mode;
-                    // _entered reflects only the most recent path. If a later path fails, exit
-                    // still walks every path, including ones that were never entered.
-                    _entered = ExpSettings.TryEnterMaintenanceMode(settingsConfigFile, out mode);
-                    if (!_entered)
+                    // Each entered path is recorded. If a later path fails, exit resets only the
+                    // paths entered so far.
+                    if (!ExpSettings.TryEnterMaintenanceMode(settingsConfigFile, out mode))
                     {
                         throw new PublishException("Unable to publish to {0}; site is currently under maintenance ({1}).".FormatWith(path, mode));
                     }
+                    _enteredPaths.Add(path);
                 }
             }
             catch (Exception)
@@ -62,15 +63,16 @@ namespace Renlerio.MPC.Utilities.Publish.Support
 
         void exit()
         {
-            // Does nothing twice and does nothing if no path was entered. Errors from all paths
-            // are collected first, so one failing path does not stop the others from being reset.
-            if (_exited || !_entered)
+            // Does nothing twice and does nothing if no path was entered. Errors from all entered
+            // paths are collected first, so one failing path does not stop the others from being
+            // reset.
+            if (_exited || _enteredPaths.Count == 0)
             {
                 return;
             }
 
             var errorBuffer = new DelimitedString("; ");
-            foreach (string path in _targetSite.GetRenlerioWebConfiguratorPaths())
+            foreach (string path in _enteredPaths)
             {
                 string settingsConfigFile = Path.Combine(path, ExpSettings.SettingsConfigFileName);
                 try

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using Renlerio.Common.Archive;
+using Renlerio.Common.Configuration.Settings;
 using Renlerio.Core.Utility.Xml;
+using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Utilities.Publish.Support;
 using Renlerio.MPC.Utilities.Publish.Support.Archive;
 using Renlerio.MPC.Utilities.Publish.Support.IdLists;
@@ -152,6 +154,32 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Tests
             Assert.Equal(PublishInclude.Data | PublishInclude.Images, fromManifest);
             Assert.Equal(new[] { 2, 2, 0, 1, 0 }, new[] { tables, images, comps, templates, auth });
             Assert.Equal("Bikes", rootAttribs["publishSetName"]);
+        }
+
+        // A site with two configurator folders, the second under administrative maintenance: the
+        // first, entered before the failure, leaves maintenance again and the second keeps its mode.
+        [Fact]
+        public void MaintenanceModeResetsTheFoldersItEnteredWhenALaterOneFails()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "maint002-" + Guid.NewGuid().ToString("N"));
+            var first = Path.Combine(root, "a");
+            var second = Path.Combine(root, "b");
+            try
+            {
+                Directory.CreateDirectory(first);
+                Directory.CreateDirectory(second);
+                File.WriteAllText(Path.Combine(first, ExpSettings.SettingsConfigFileName), "<configuration><site /></configuration>");
+                File.WriteAllText(Path.Combine(second, ExpSettings.SettingsConfigFileName), "<configuration><site maintenanceMode=\"Admin\" /></configuration>");
+                var site = new TargetSite("site") { WebConfiguratorRootPath = first + "|" + second };
+
+                Assert.Throws<PublishException>(() => new MaintenanceMode(site));
+                Assert.Equal(SiteMaintenanceMode.Normal, ExpSettings.GetSiteMaintenanceModeDirect(Path.Combine(first, ExpSettings.SettingsConfigFileName)));
+                Assert.Equal(SiteMaintenanceMode.Admin, ExpSettings.GetSiteMaintenanceModeDirect(Path.Combine(second, ExpSettings.SettingsConfigFileName)));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
         }
     }
 }
