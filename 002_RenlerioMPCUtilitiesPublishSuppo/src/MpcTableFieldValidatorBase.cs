@@ -37,7 +37,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             /// Serves as the fixed date prefix for time-only values, written in the invariant short
             /// date pattern.
             /// </summary>
-            private static readonly string TimeOnlyDate = DateTime.Parse("1899-12-30").ToString(CultureInfo.InvariantCulture.DateTimeFormat.ShortDatePattern);
+            private static readonly string TimeOnlyDate = DateTime.Parse("1899-12-30", CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture.DateTimeFormat.ShortDatePattern, CultureInfo.InvariantCulture);
             private static readonly CultureInfo culture = CultureInfo.InvariantCulture;
             private static readonly DateTimeFormatInfo dateFormat = culture.DateTimeFormat;
             private static readonly NumberFormatInfo numFormat = culture.NumberFormat;
@@ -52,7 +52,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
                 DateTime tryMe;
                 if (!DateTime.TryParse(val, dateFormat, DateTimeStyles.None, out tryMe)) return null;
                 // The output always has both date and time parts, whatever the input held.
-                return tryMe.ToString(dateFormat.ShortDatePattern + " " + dateFormat.ShortTimePattern);
+                return tryMe.ToString(dateFormat.ShortDatePattern + " " + dateFormat.ShortTimePattern, dateFormat);
             });
 
             private static readonly convImpl convDateOnly = (val =>
@@ -61,7 +61,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
                 DateTime tryMe;
                 if (!DateTime.TryParse(val, dateFormat, DateTimeStyles.None, out tryMe)) return null;
                 // Any time part in the input is dropped and replaced by midnight.
-                return tryMe.ToString(dateFormat.ShortDatePattern) + " 00:00";
+                return tryMe.ToString(dateFormat.ShortDatePattern, dateFormat) + " 00:00";
             });
 
             private static readonly convImpl convTimeOnly = (val =>
@@ -71,7 +71,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
                 if (!DateTime.TryParse(val, dateFormat, DateTimeStyles.None, out tryMe)) return null;
                 // Any date part in the input is dropped, so every time-only value shares the same
                 // 1899-12-30 date.
-                return TimeOnlyDate + " " + tryMe.ToString(dateFormat.ShortTimePattern);
+                return TimeOnlyDate + " " + tryMe.ToString(dateFormat.ShortTimePattern, dateFormat);
             });
 
             private static readonly convImpl convDouble = (val =>
