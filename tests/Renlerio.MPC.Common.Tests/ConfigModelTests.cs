@@ -78,5 +78,47 @@ namespace Renlerio.MPC.Common.Tests
             var back = new ConfigurationSet(xml);
             Assert.Equal(new[] { "42", "43" }, back.Configurations.Select(c => c.Id.ToString()).ToArray());
         }
+
+        [Fact]
+        public void DeletingTheLastSelectionOfARuntimeOptionRemovesTheOption()
+        {
+            var base5 = ConfigurationReaderFactory.Read(Saved)["BASE"];
+            base5.DeleteSelection(base5.AddSelection("STAR4", "RT1"));
+            Assert.Equal(new[] { "STAR5" }, base5.Options.Select(o => o.Id).ToArray());
+        }
+
+        [Fact]
+        public void ReparentingAConfigurationRemovesOnlyItFromItsOldSet()
+        {
+            var old = new ConfigurationSet();
+            old.AddConfiguration(Saved);
+            var moved = ConfigurationReaderFactory.Read(Saved);
+            moved.Id = 43;
+            old.AddConfiguration(moved);
+            new ConfigurationSet().AddConfiguration(moved, AddOp.Reparent);
+            Assert.Equal(new[] { "42" }, old.Configurations.Select(c => c.Id.ToString()).ToArray());
+        }
+
+        [Fact]
+        public void FullScopeSeesAChangedSelectionPropertyOfAnOption()
+        {
+            var changed = ConfigurationReaderFactory.Read(Saved);
+            changed["ARMS"][0]["Width"].Value = "70";
+            var diff = new ConfigurationDiff(ConfigurationReaderFactory.Read(Saved), changed);
+            Assert.True(diff["ARMS"]["FIXED"].IsChanged(IncludeScope.Full));
+        }
+
+        [Fact]
+        public void EmptyChildConfigsOfAChildKeepsTheNextChild()
+        {
+            var config = ConfigurationReaderFactory.Read(@"<lineitem id=""3"" seriesid=""DESKS"" modelid=""STANDING"">
+  <category id=""DESK"" isconfigurable=""1""><option id=""DESK1"" childconfigid=""9"" /><option id=""DESK2"" childconfigid=""10"" /></category>
+  <childconfigs>
+    <lineitem id=""9"" seriesid=""LAMPS"" modelid=""ARM""><category id=""SHADE""><option id=""GREEN"" /></category><childconfigs /></lineitem>
+    <lineitem id=""10"" seriesid=""LAMPS"" modelid=""ARM""><category id=""SHADE""><option id=""RED"" /></category></lineitem>
+  </childconfigs>
+</lineitem>");
+            Assert.Equal("RED", config["DESK"][1].ChildConfig["SHADE"][0].Option.Id);
+        }
     }
 }

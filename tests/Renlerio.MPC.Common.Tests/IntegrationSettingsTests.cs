@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Renlerio.Core.Network.Security;
 using Renlerio.MPC.Common.Integration;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSCrm;
@@ -81,6 +82,21 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void Ax7TargetSiteKeepsItsOAuthAuthorityThroughItsFile()
+        {
+            var site = new Integration.TargetSite("Ax7")
+            {
+                Integration = new MSAxIntegration { Version = MSAxVersion.Ax7, Url = "https://ax.contoso.local/", OAuth_ClientId = "11111111-2222-3333-4444-555555555555", OAuth_AuthUri = "https://login.microsoftonline.com/contoso.example/" }
+            };
+
+            TargetSiteManager.Save(site, _folder);
+            var loaded = (MSAxIntegration)TargetSiteManager.Load(Path.Combine(_folder, site.GetFileName())).Integration;
+
+            Assert.Equal("https://login.microsoftonline.com/contoso.example/", loaded.OAuth_AuthUri);
+            Assert.Equal("11111111-2222-3333-4444-555555555555", loaded.OAuth_ClientId);
+        }
+
+        [Fact]
         public void NetSuiteVersionAliasesSerializeUnderTheVersionText()
         {
             var site = new Integration.TargetSite("Ns") { Integration = new NetSuiteIntegration { Version = NsVersion.v2016_1, Account = "TSTDRV1" } };
@@ -104,6 +120,19 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("http://crm.contoso.local/sales", sales);
             Assert.Equal("http://crm.contoso.local", byDefault);
             Assert.Equal(string.Empty, unspecified);
+        }
+
+        [Fact]
+        public void CrmIdentifierCloneKeepsItsRootUrl()
+        {
+            var id = new CrmConfiguratorIdentifier(MSCrmVersion.Crm90, "https://contoso.crm.dynamics.com", "https://cfg.example.com/cpq",
+                new CrmOrganizationIdentifier("contoso"), new AzurePublicClientInteractiveCredential("11111111-2222-3333-4444-555555555555"));
+
+            var clone = id.Clone();
+
+            Assert.Equal("https://contoso.crm.dynamics.com", clone.RootUrl);
+            Assert.True(clone.IsOAuthRequired());
+            Assert.Equal(id.GetUrl(IdentifierPathUrl.CrmWeb), clone.GetUrl(IdentifierPathUrl.CrmWeb));
         }
     }
 }

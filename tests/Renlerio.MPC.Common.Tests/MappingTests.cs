@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Renlerio.MPC.Common.Integration.ConfigObjects;
+using Renlerio.Core.Mpc.DataAccess.Identifiers;
+using Renlerio.MPC.Common.Integration.PropertyMappings;
 using Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation;
 using Renlerio.MPC.Common.Integration.PropertyMappings.DataValidation.Results;
 using Renlerio.MPC.Common.Integration.PropertyMappings.Objects;
@@ -80,6 +86,65 @@ namespace Renlerio.MPC.Common.Tests
             var warning = Assert.Single(results);
             Assert.Equal(ValidationResultType.Warning, warning.ResultType);
             Assert.Contains("will not be applied", warning.ErrorMessage);
+        }
+
+        [Fact]
+        public void OptionQuantityAndPriceAreReadTheSameUnderACommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var option = new ConfigOption("DESKS", null, "DIMS", 1,
+                    XElement.Parse("<option id=\"A\" runtimeId=\"A\" childconfigid=\"9\"><quantity>1.5</quantity><unitprice>12.50</unitprice></option>"), null);
+                Assert.Equal((1.5m, 12.50m), (option.Quantity, option.UsedUnitPrice));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        // A reader over stored reference entities, one per parent entity, as the database reader returns them.
+        private sealed class ParentReader : MappingsReaderBase
+        {
+            public ParentReader() : base(new PublishSetIdentifier(7, Guid.NewGuid(), "Bikes"), MappingKind.Header, "quote") { }
+            protected override IEnumerable<MappedInboundPropModel> RetrieveInboundProps() => null;
+            protected override IEnumerable<MappedRelationshipModel> RetrieveInboundRelationships() => null;
+            protected override MappedEntityModel RetrieveMappedEntity(string seriesId) => null;
+            protected override IEnumerable<MappedReferenceEntityModel> RetrieveMappedReferenceEntities(string seriesId, Guid parentEntityId)
+                => new List<MappedReferenceEntityModel> { new MappedReferenceEntityModel(Guid.NewGuid(), "MSCrm", "account-of-" + parentEntityId, null, null, MappingKind.Reference) };
+        }
+
+        [Fact]
+        public void ReferenceEntitiesAreReadForEachParentOfASeries()
+        {
+            var reader = new ParentReader();
+            Guid quote = Guid.NewGuid(), order = Guid.NewGuid();
+
+            Assert.Equal("account-of-" + quote, reader.GetMappedReferenceEntities("CHAIRS", quote).Single().Type);
+            Assert.Equal("account-of-" + order, reader.GetMappedReferenceEntities("CHAIRS", order).Single().Type);
+        }
+
+        [Fact]
+        public void ReadOnlyEntityKeepsItsMappingKind()
+        {
+            var entity = new MappedEntityModel(Guid.NewGuid(), "MSCrm", "quotedetail", "Line", null, MappingKind.Collection, new List<MappedOutboundPropModel>());
+
+            Assert.Equal(MappingKind.Collection, entity.ToReadOnly().MappingKind);
+        }
+
+        [Fact]
+        public void ResetDirtyStateCleansAMappingAddedAfterLoading()
+        {
+            var entity = new MappedEntityModel(Guid.NewGuid(), new List<MappedOutboundPropModel>());
+            var prop = new MappedOutboundPropModel(Guid.NewGuid(), Guid.NewGuid());
+            entity.Mappings.Add(prop);
+            prop.DefaultValue = "12";
+
+            entity.ResetDirtyState();
+
+            Assert.False(prop.IsDirty);
         }
     }
 }

@@ -44,6 +44,29 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ExactMatchSkipsAColumnWhoseTextIsNotOfItsType()
+        {
+            var set = columns(("Name", "Text", "red"), ("Width", "Number", "wide"));
+            var parseData = new PickerFilterParseData();
+            parseData.InitForTesting(set, MatchBehavior.And, true, -1, null);
+            Assert.Equal("Or(Name Equal red)", describe(new PickerFilterParser(parseData, TimeZoneInfo.Utc).Parse()));
+        }
+
+        [Fact]
+        public void NumberFiltersPassOverEmptyCellsOfLoadedRows()
+        {
+            var set = columns(("Depth", "Number", "5..9"), ("Width", "Number", ">=10"));
+            var rows = new DataTable();
+            foreach (var (name, type) in new[] { ("RowIndex", typeof(int)), ("Depth", typeof(decimal)), ("Width", typeof(decimal)) })
+                rows.Columns.Add(name, type);
+            rows.Rows.Add(1, DBNull.Value, 12m);
+            rows.Rows.Add(2, 6m, DBNull.Value);
+            rows.Rows.Add(3, 6m, 12m);
+            var loaded = new OptionQueryFilter(LogicalOp.Or, set, false);
+            Assert.Equal(new[] { 3 }, rows.Rows.Cast<DataRow>().Where(loaded.Apply).Select(r => (int)r[0]));
+        }
+
+        [Fact]
         public void PostbackIdsAndPropertyReferencesAreTakenApart()
         {
             var change = new RegConfigPostback().Match("PT000A0001000");
@@ -71,6 +94,23 @@ namespace Renlerio.MPC.Common.Tests
             var attributes = Renlerio.Core.Utility.Xml.XPathNavigatorExtensions.GetAttributes(nav);
             Assert.Equal(new[] { "name=Size", "width=80px" }, attributes.Select(a => a.First + "=" + a.Second));
             Assert.Equal("column", nav.Name);
+        }
+
+        [Fact]
+        public void ListDateFiltersReadCellTextInTheUsersCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                var filter = ListPickerUtil.GetColumnListFilter("L1", columns(("Made", "DateTime", null))[0], "03/04/2020", false, LogicalOp.And);
+                Assert.True(filter.Accept("03/04/2020"));
+                Assert.False(filter.Accept("04/03/2020"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

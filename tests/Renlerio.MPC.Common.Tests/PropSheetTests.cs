@@ -77,6 +77,17 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ADecimalValueIsSavedWithATypeSoTheCellsAfterItStillLoad()
+        {
+            var sheet = compileAndLoad(
+                ("Qty", PropSheetFlag.RowPropertyNum, 6m, null),
+                ("Code", PropSheetFlag.RowPropertyText, "ab", null));
+
+            Assert.Equal(6m, sheet.GetPropValue(1, PropSheet.ColVal));
+            Assert.Equal("ab", sheet.GetPropValue(2, PropSheet.ColVal));
+        }
+
+        [Fact]
         public void TypeErrorsMissingFunctionsAndCircularReferencesStayInTheCell()
         {
             var sheet = compileAndLoad(
@@ -163,6 +174,17 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal(5m, sheet.GetPropValue(3, PropSheet.ColVal));
             Assert.Equal(false, sheet.GetPropValue(4, PropSheet.ColVal));
             Assert.Equal("ab-##5.0", sheet.GetPropValue(5, PropSheet.ColVal));
+        }
+
+        [Fact]
+        public void AFormulaOfOneLiteralTokenGivesItsValue()
+        {
+            var sheet = calcEngineSheet(("Fixed", PropSheetFlag.RowPropertyNum | PropSheetFlag.Calc, typeof(double), "[@5]"));
+
+            Assert.Equal(new[] { "Fixed" }, sheet.AddCalculatedProperties("Frame", PropSheet.ColVal).ToArray());
+            sheet.Recalculate();
+
+            Assert.Equal(5m, sheet.GetPropValue(2, PropSheet.ColVal));
         }
 
         [Fact]

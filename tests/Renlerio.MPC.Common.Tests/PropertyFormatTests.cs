@@ -27,6 +27,45 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ACustomPatternRoundsToItsOwnPlacesInACommaDecimalCulture()
+        {
+            // German writes 1.234,5; the pattern still marks its decimal point with '.'
+            var german = new System.Globalization.CultureInfo("de-DE");
+            var whole = new NumberCustomPropertyFormat { FormatString = "#,##0" };
+            var cents = new NumberCustomPropertyFormat { FormatString = "#,##0.00" };
+
+            Assert.Equal(0, whole.GetRoundingDecimalPlaces(german));
+            Assert.Equal(2, cents.GetRoundingDecimalPlaces(german));
+            // rounded half to even at the pattern's places before the mask
+            Assert.Equal("1.234", MasterProperty.ApplyFormat(1234.5, whole, german, PropertyDataType.Number));
+        }
+
+        [Fact]
+        public void AMoneyFormatWithoutASymbolTellsTheClientSo()
+        {
+            // the designer's "No Symbol" entry stores an empty symbol; null means the culture's symbol
+            var noSymbol = new NumberMoneyPropertyFormat { Symbol = string.Empty };
+            var cultureSymbol = new NumberMoneyPropertyFormat();
+
+            Assert.Contains("\"s\":\"\"", noSymbol.GetReducedJson());
+            Assert.DoesNotContain("\"s\":", cultureSymbol.GetReducedJson());
+        }
+
+        [Fact]
+        public void AnHtmlElementFormatWithAValuelessAttributeIsWrittenForTheClient()
+        {
+            var format = new TextHtmlElementPropertyFormat
+            {
+                TagName = "input",
+                Attributes = new System.Collections.Generic.Dictionary<string, object> { { "readonly", null }, { "class", "qty" } },
+            };
+
+            var json = format.GetReducedJson();
+            Assert.Contains("readonly", json);
+            Assert.Contains("qty", json);
+        }
+
+        [Fact]
         public void AnInvalidValueIsRefusedWithTheFormatsMessage()
         {
             Assert.False(partNumber().TryValidate("ab-12", out var message));

@@ -21,7 +21,7 @@ namespace Renlerio.MPC.Common.Tests
                 .WithContent("a < b & c")
                 .WithContent("br".AsHtmlElement());
 
-            Assert.Equal("<div class=\"xRgn fixed\" style=\"color:red;width:10px;\">a &lt; b &amp; c<br></br></div>", div.Write());
+            Assert.Equal("<div class=\"xRgn fixed\" style=\"color:red;width:10px;\">a &lt; b &amp; c<br></div>", div.Write());
             // Only XHTML self-closes an empty element; nested elements are always written as HTML.
             Assert.Equal("<br />", "br".AsHtmlElement().Write(RenderCompatibilityMode.Xhtml));
 
@@ -34,6 +34,13 @@ namespace Renlerio.MPC.Common.Tests
                 .WithContent("item".AsXmlElement().Having(("qty", "2").AsAttribute()))
                 .WithAllContent(new[] { "note".AsXmlElement().WithContent("\"a\" & b") });
             Assert.Equal("<line id=\"1\"><item qty=\"2\" /><note>&quot;a&quot; &amp; b</note></line>", xml.Write());
+        }
+
+        [Fact]
+        public void SingleQuotedAttributesEncodeTheirValues()
+        {
+            Assert.Equal("title='O&#39;Brien &amp; Co'", FluentHtmlExtensions.AsAttribute("title", "O'Brien & Co").UsingQuoteStyle(QuoteStyle.SingleQuote).Write());
+            Assert.Equal("title='O&#39;Brien &amp; Co'", "title".AsAttribute("O'Brien & Co").UsingQuoteStyle(QuoteStyle.SingleQuote).Write());
         }
 
         [Fact]
@@ -72,6 +79,13 @@ namespace Renlerio.MPC.Common.Tests
             {
                 foreach (var (name, _) in files) File.Delete(name);
             }
+        }
+
+        [Fact]
+        public void StringsScriptEscapesLineBreaksAndBackslashes()
+        {
+            var strings = new StringCacheEntry(new[] { ("HelpText", "Files go to C:\\Export.\r\nAsk your administrator.") });
+            Assert.Contains("\"HelpText\":\"Files go to C:\\\\Export.\\r\\nAsk your administrator.\"", strings.JavaScript);
         }
 
         [Fact]

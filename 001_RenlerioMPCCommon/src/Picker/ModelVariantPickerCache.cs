@@ -137,9 +137,15 @@ namespace Renlerio.MPC.Common.Picker
 
                 State.ActiveFilterExactMatch = exactMatch;
 
-                // The cached buckets are not cleared here, so pages already loaded keep their rows
-                // from the earlier query.
-                _fullSql = getFullPopupQuerySql(true);
+                // The cached buckets are cleared here, so every page is reloaded with the new
+                // query.
+                lock (_cache)
+                {
+                    _cache.Clear();
+                    _maxBucketKey = -1;
+                    TotalRecordCount = -1;
+                    _fullSql = getFullPopupQuerySql(true);
+                }
 
                 Initialized = true;
             }
@@ -539,9 +545,9 @@ namespace Renlerio.MPC.Common.Picker
 
             /// <summary>
             /// Uses the rows in this bucket, not the overall total; 50 rows at page size 10 gives
-            /// 5, one past a full last segment.
+            /// 4, the full last segment.
             /// </summary>
-            private int calcMaxSegment(int pageSize) => TotalRecordCount / pageSize;
+            private int calcMaxSegment(int pageSize) => (TotalRecordCount - 1) / pageSize;
 
             private int getFirstRowIndex() => hasData ? Convert.ToInt32(_data.Rows[0][0]) : -1;
 

@@ -110,7 +110,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
         selection = opt.EnumSelections(s => s.Id == rtId).FirstOrDefault();
       }
       // If we didn't find a selection matching runtimeId, AddToConfig
-      if (selection == null)
+      if (selection == null && !isRuntimeCategory)
       {
         selection = opt.AddToConfig(null, null, null);
       }
@@ -188,8 +188,11 @@ namespace Renlerio.MPC.Common.ConfigurationParsing.Parsers
         {
           if (configXmlTextReader.Name == "description")
           {
-            configXmlTextReader.Read();
-            description = configXmlTextReader.Value;
+            if (!configXmlTextReader.IsEmptyElement)
+            {
+              configXmlTextReader.Read();
+              description = configXmlTextReader.Value;
+            }
             break;
           }
           if (configXmlTextReader.NodeType == XmlNodeType.EndElement &&
