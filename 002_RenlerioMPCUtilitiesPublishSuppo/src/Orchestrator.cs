@@ -44,8 +44,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support
 
 		/// <summary>
 		/// Set by abortOperation and read by publisherFeedback, which can run on other threads, so
-		/// every read and write goes through _cancelSyncObj. Nothing in this class sets it back to
-		/// false, so an instance that has aborted once keeps telling publishers to cancel.
+		/// every read and write goes through _cancelSyncObj. preInit sets it back to false at the
+		/// start of each run.
 		/// </summary>
 		private bool Cancel
 		{
@@ -189,6 +189,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
         /// </summary>
         private bool preInit()
         {
+            Cancel = false;
             // clear runtime cache
             if (notify("Clearing temporary cache.", PublishEventType.Phase) == false)
             {
