@@ -20,7 +20,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support
 
         /// <summary>
         /// One ID list per type. A list passed to AddPublishIds is stored as given, not copied, so
-        /// later changes through this class change the caller's list too.
+        /// later changes through this class change the caller's list too, unless it is read-only.
         /// </summary>
         readonly Dictionary<T, IList<string>> _idLists = new Dictionary<T, IList<string>>();
 
@@ -43,6 +43,11 @@ namespace Renlerio.MPC.Utilities.Publish.Support
             else
             {
                 var existingList = _idLists[type];
+                if (existingList.IsReadOnly)
+                {
+                    existingList = new List<string>(existingList);
+                    _idLists[type] = existingList;
+                }
                 foreach (string id in idList)
                 {
                     // AreEqual decides what counts as a duplicate; each new ID is compared against

@@ -156,6 +156,14 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Tests
             Assert.Equal("Bikes", rootAttribs["publishSetName"]);
         }
 
+        // P3: a bare type gives the fixed list ["ALL"]; ids given later for the same type join it.
+        [Fact]
+        public void P3_IdsForATypeGivenTwiceAreMerged()
+        {
+            var selective = PublishUtil.GetPublishIdSpec<SelectivePublishOptions>(new[] { "Lists", "Lists:L1,L2" });
+            Assert.Equal(new[] { "ALL", "L1", "L2" }, selective.GetPublishIds(PublishSelectiveType.Lists));
+        }
+
         // A site with two configurator folders, the second under administrative maintenance: the
         // first, entered before the failure, leaves maintenance again and the second keeps its mode.
         [Fact]
