@@ -198,7 +198,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support
 			// They are ordered by precedence, and OrderBy is stable, so ties keep table order and
 			// then attach order. A script with no precedence loads as int.MaxValue, so it runs
 			// last.
-			return _tables.Where( t => t.AttachedScripts != null)
+			return (_tables ?? Enumerable.Empty<PublishManifestTableInfo>())
+						  .Where( t => t.AttachedScripts != null)
 						  .Select( t => t.AttachedScripts )
 						  .ConcatAll()
 						  .Where( s => s.Succession == succession )

@@ -72,6 +72,17 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Tests
             Assert.Throws<ArgumentException>(() => PublishManifest.LoadFromXml("<publishManifest/>"));
         }
 
+        // A manifest carrying only images has no table scripts to run.
+        [Fact]
+        public void P1_AManifestWithoutTablesHasNoTableScripts()
+        {
+            var xml = ManifestXml.Remove(ManifestXml.IndexOf("<tables"), ManifestXml.IndexOf("<images>") - ManifestXml.IndexOf("<tables"));
+            var m = PublishManifest.LoadFromXml(xml);
+
+            Assert.Equal(0, m.TableCount);
+            Assert.Empty(m.EnumTableScripts(TableScriptExecutionSuccession.AfterPublish));
+        }
+
         // P2: a staged folder packs into a .publish archive whose manifest reads back, and offline
         // publish options take their contents from it.
         [Fact]
