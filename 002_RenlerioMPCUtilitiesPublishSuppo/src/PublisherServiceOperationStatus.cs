@@ -30,12 +30,12 @@ namespace Renlerio.MPC.Utilities.Publish.Support
         public string GetStatusText()
         {
             // Position 1 is the running operation, so a position of N leaves N - 1 operations
-            // ahead. For example, 3 gives "Waiting for 2 other operation(s)". Position 0 also
-            // lands here and would report -1 waiting.
-            if (QueuePosition != 1)
+            // ahead. For example, 3 gives "Waiting for 2 other operation(s)". Position 0 does
+            // not land here.
+            if (QueuePosition > 1)
                 return string.Format("Waiting for {0} other operation(s) to finish, most recently queued at {1:G}.",
                     QueuePosition - 1, PreviousQueuedDateTime);
-            // Only position 1 reaches this line.
+            // Only positions 0 and 1 reach this line.
             return "Operation will commence immediately.";
         }
     }
