@@ -871,9 +871,12 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
 
 				var db = this.Context.TargetSite.GetDataConnectionInfo();
 
-				if (!this.Notify("Compiling.", PublishEventType.Phase, stepsEntered++, totalSteps))
-					goto Cancel;
-				this.compileDataMaint();
+				if (doCompile || doRegenIds)
+				{
+					if (!this.Notify("Compiling.", PublishEventType.Phase, stepsEntered++, totalSteps))
+						goto Cancel;
+					this.compileDataMaint();
+				}
 
 				// optimize must follow compile
 				if (doOptimize)
