@@ -169,7 +169,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
          }
          catch (Exception ex)
          {
-            return !Notify($"Failed to copy file: {evtDesc}", ex, false);
+            return Notify($"Failed to copy file: {evtDesc}", ex, false);
          }
       }
 
