@@ -149,20 +149,20 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                                 {
                                     // copy file
                                     index++;
-                                    if (!NotifyInProgressAction(fileInfo, sourceFolder, index, stepsMax)) break;
+                                    if (!NotifyInProgressAction(fileInfo, sourceFolder, index, stepsMax)) goto CancelledReturn;
 
                                     if (fileInfo.FileExists)
                                     {
                                         if (!CopyFile(fileInfo, sourceFolder, publishPath, false))
                                         {
-                                            break; // exit the loop
+                                            goto CancelledReturn;
                                         }
                                     }
                                     else
                                     {
                                         if (!NotifyMissing(fileInfo, Path.Combine(sourceFolder, fileInfo.Name), true))
                                         {
-                                            break; // exit the loop
+                                            goto CancelledReturn;
                                         }
                                     }
                                 }
