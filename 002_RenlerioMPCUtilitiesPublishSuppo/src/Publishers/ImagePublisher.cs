@@ -178,15 +178,15 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                            ++progCounter;
 
                            if (!NotifyInProgressAction(file, srcFolder, progCounter, progMax))
-                              break;
+                              goto GiveUp;
 
                            if (file.FileExists)
                            {
                               if (!CopyFile(file, srcFolder, destFolder, fixupFileNameForTarget: false))
-                                 break;
+                                 goto GiveUp;
                            }
                            else if (!NotifyMissing(file, Path.Combine(srcFolder, file.Name), warn: true))
-                              break;
+                              goto GiveUp;
                         }
                      }
                   }
