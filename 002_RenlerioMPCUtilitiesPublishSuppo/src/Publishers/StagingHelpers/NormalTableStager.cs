@@ -324,6 +324,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                             {
                                 return 0;
                             }
+                            _includeField[i] = false;
+                            _fieldData.RemoveAt(_fieldData.Count - 1);
                         }
                     }
                     // Truncation applies only to values formatted in the default branch; float,
@@ -523,7 +525,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                             {
                                 string outMsg = PublishEventType.Warning == eventType
                                     ? string.Format("Data conversion failed: {0} --> ({1})", colVal, error)
-                                    : string.Format("Data validation notice: {0} --> {1}", (colVal.Length > 0 ? colVal : "EMPTY"), (validatedValue ?? "NULL"));
+                                    : string.Format("Data validation notice: {0} --> {1}", (colVal == null ? "NULL" : colVal.Length > 0 ? colVal : "EMPTY"), (validatedValue ?? "NULL"));
                                 if (notice != null)
                                 {
                                     outMsg = outMsg + " " + notice;
