@@ -250,8 +250,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                 if( manifest.TemplateCount == 0 ) {
                     if( !Notify( "No templates to publish.", PublishEventType.Phase ) )
                         goto Cancelled;
-                } else
-                    publishTemplates( manifest );
+                } else if( !publishTemplates( manifest ) )
+                    goto Cancelled;
 
                 if( !Notify( "Templates copied to publishing folder.", PublishEventType.Phase, string.Empty ) )
                     goto Cancelled;
@@ -275,7 +275,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
         /// Copies every manifest template into each target folder. Progress counting restarts for
         /// each folder.
         /// </summary>
-        private void publishTemplates( PublishManifest manifest )
+        private bool publishTemplates( PublishManifest manifest )
         {
             string sourcePath = Context.GetStagingFolder( NamedStagingFolder.Templates );
 
@@ -289,37 +289,38 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                     Directory.CreateDirectory( destPath );
 
                     if( !Notify( "Creating target template folder: " + destPath ) )
-                        return;
+                        return false;
                 }
 
                 foreach( PublishManifestFileInfo file in manifest.EnumTemplates() ) {
                     iter++;
 
-                    // A false result here, or from CopyFile or NotifyMissing, ends only the loop
-                    // for this folder. The outer loop continues with the next folder.
+                    // A false result here, or from CopyFile or NotifyMissing, stops publishing.
                     if( !NotifyInProgressAction( file, sourcePath, iter, maxIter ) )
-                        break;
+                        return false;
 
                     // Staging set FileExists to false for files it could not find in the source,
                     // so those files are reported again instead of copied.
                     if( file.FileExists ) {
                         if( !CopyFile( file, sourcePath, destPath, false ) )
-                            break;
+                            return false;
                     }
                     else {
                         string missingFilePath = Path.Combine( sourcePath, file.Name );
 
                         if( file.Name.EndsWith( "_None.ascx", StringComparison.InvariantCultureIgnoreCase ) ) {
                             if( !NotifyMissing( file, missingFilePath, false ) )
-                                break;
+                                return false;
                         }
                         else {
                             if( !NotifyMissing( file, missingFilePath, true ) )
-                                break;
+                                return false;
                         }
                     }
                 }
             }
+
+            return true;
         }
 
         protected override void OnUnpublish( IsAlsoPublishing isAlsoPublishing )
@@ -468,9 +469,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                 throw new PublishException( "Global templates not set." );
 
             // Part IIb. Resolve template file names and copy: page section templates, global
-            if( files_pubSet.Count == 0 ) {
-                // With no page section templates, global templates are not copied either, because
-                // their loop sits in the else branch.
+            if( files_pubSet.Count == 0 && files_global.Count == 0 ) {
+                // Reached only when both lists are empty.
                 if( !Notify( "No templates to stage.", PublishEventType.Phase ) )
                     return false;
             } else {
@@ -482,9 +482,9 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                 foreach( PublishManifestFileInfo file in files_pubSet ) {
                     iter++;
 
-                    // This break exits only the page section loop. The global loop still runs.
+                    // A cancellation here stops staging.
                     if( !NotifyInProgressAction( file, SourcePath, iter, maxIter ) )
-                        break;
+                        return false;
 
                     string missingFilePath = Path.Combine( SourcePath, file.Name );
 
@@ -517,7 +517,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
                     iter++;
 
                     if( !NotifyInProgressAction( file, SourcePath, iter, maxIter ) )
-                        break;
+                        return false;
 
                     string missingFilePath = Path.Combine( SourcePath, file.Name );
 
