@@ -273,17 +273,17 @@ namespace Renlerio.MPC.WebComponents.Configurator.Authentication
             string provider = ( req["provider"] ?? session["provider"] ) as string;
             if ( !string.IsNullOrEmpty( provider ) )
             {
-                url += $"&provider={provider}";
+                url += $"&provider={HttpUtility.UrlEncode( provider )}";
             }
 
             if ( oAuthUniqueId != null )
             {
-                url += $"&oauthuniqueid={oAuthUniqueId}";
+                url += $"&oauthuniqueid={HttpUtility.UrlEncode( oAuthUniqueId )}";
             }
 
             if ( refreshToken != null )
             {
-                url += $"&refreshtoken={refreshToken}";
+                url += $"&refreshtoken={HttpUtility.UrlEncode( refreshToken )}";
             }
 
             if ( req.QueryString["framed"] == "1" )
@@ -294,13 +294,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.Authentication
             string authStrategy = req.QueryString["auth_strategy"];
             if ( !string.IsNullOrEmpty( authStrategy ) )
             {
-                url += $"&auth_strategy={authStrategy}";
+                url += $"&auth_strategy={HttpUtility.UrlEncode( authStrategy )}";
             }
 
             string origRef = req["HTTP_REFERER"];
             if ( !string.IsNullOrEmpty( origRef ) )
             {
-                url += $"&orig_referer={origRef}";
+                url += $"&orig_referer={HttpUtility.UrlEncode( origRef )}";
             }
 
             return url;
