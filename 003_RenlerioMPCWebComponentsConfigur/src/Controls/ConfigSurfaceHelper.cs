@@ -228,7 +228,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
         // 5
         settings.CategoryBar.AllowFilter ? "true" : "false",
         // 6
-        userState.CompatEngineGraph.IsRootConfig() ? ExpSettings.Site.KeepAliveInterval * 1000 : 0,
+        (userState.CompatEngineGraph == null || userState.CompatEngineGraph.IsRootConfig()) ? ExpSettings.Site.KeepAliveInterval * 1000 : 0,
         // 7
         userAccess.CanEdit() ? ((settings.CategoryBar.ClickBehavior == CategoryBarClickBehavior.DisplayNextLevel) ? "true" : "false") : "false",
         // 8
