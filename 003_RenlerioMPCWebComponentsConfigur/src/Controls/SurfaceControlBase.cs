@@ -15,9 +15,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 
         protected string GetCssString()
         {
-            // The class value is written unquoted, so a CssClass with spaces would split into
-            // extra attributes; empty or null gives no attribute.
-            return string.IsNullOrEmpty(CssClass) ? string.Empty : " class=" + CssClass;
+            // The class value is written quoted, so a CssClass with several space-separated
+            // names stays one attribute; empty or null gives no attribute.
+            return string.IsNullOrEmpty(CssClass) ? string.Empty : " class=\"" + CssClass + "\"";
         }
     }
 }
