@@ -157,8 +157,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             {
                 return new
                 {
-                    success = 0,
-                    error = 1,
+                    success = 1,
+                    error = 0,
                     content = getConfigurationGraph()
                 };
             }
