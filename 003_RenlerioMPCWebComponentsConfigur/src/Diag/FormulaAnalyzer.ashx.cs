@@ -87,10 +87,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag {
 						tokensForLine.Add(propertyMatch.Value);
 						startIdx = (propertyMatch.Index + propertyMatch.Length);
 					}
-					// The comparison is against Length - 1, so a trailing remainder of exactly one
-					// character (for example a closing parenthesis) is not added as a literal
+					// Any trailing remainder after the last property token, even a single
+					// character (for example a closing parenthesis), is added as a literal
 					// token.
-					if (startIdx < line.Length - 1)
+					if (startIdx < line.Length)
 						tokensForLine.Add(line.Substring(startIdx, line.Length - startIdx));
 					tokensByLine.Add(tokensForLine);
 				}
