@@ -399,7 +399,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
          else
          {
             sel = uco.GetSelectionByClientId(selectionClientId);
-            cat = sel.Category;
+            cat = sel == null ? null : sel.Category;
          }
 
          retval = new InspectProperty();
@@ -463,6 +463,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
          // children[0] is then the rule whose attributes are shown, and an id with no match leaves
          // the array empty.
          var children = engine.EnumRules(null).Where(r => r.Id.AreEqual(id) || r.IsSubRuleOf(id)).OrderBy(r => r.Id).ToArray();
+         if (children.Length == 0)
+         {
+            return null;
+         }
+
          IUserRule rule = children[0];
 
          InspectRule retval = new InspectRule
