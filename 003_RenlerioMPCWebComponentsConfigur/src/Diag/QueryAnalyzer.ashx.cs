@@ -90,6 +90,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 		[WebMethod(EnableSession = true)]
 		public static object AnalyzeQuery(string queryId, int pageSize, string filterType = "All", string filterText = "", QueryNavigationType navType = QueryNavigationType.None)
 		{
+			checkPanelAvailability();
+
 			// -2 marks "no navigation happened"; the navigation helpers set -1 or higher, and only
 			// those values are returned as pageIndex.
 			int queryPageIndex = -2;
