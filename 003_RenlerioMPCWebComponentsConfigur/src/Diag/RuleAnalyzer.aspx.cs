@@ -275,7 +275,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                 {
                     pageIndex,
                     pageSize,
-                    hasNext = lastPageIndex < ruleCount,
+                    hasNext = (Math.Max(pageIndex, 0) + 1) * pageSize < ruleCount,
                     lastPageIndex = ruleCount,
                     totalRules = ruleGraph.Length,
                     totalPages = (int)Math.Ceiling((double)ruleCount / pageSize),
@@ -619,9 +619,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                                 break;
 
                             case 'R':
-                                // R tokens are set to null but still added below, so the list can
-                                // hold null entries. The evaluatePremiseInvalidTokens and
-                                // All(isInvalid) steps would then meet a null element.
+                                // R tokens are set to null and are not added to the list below.
                                 rulePart = null;
                                 break;
 
@@ -632,7 +630,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                         }
                     }
 
-                    tokenList.Add(rulePart);
+                    if (rulePart != null)
+                        tokenList.Add(rulePart);
                 }
             }
 
@@ -881,22 +880,27 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             {
                 case RuleNavigationType.Next:
                     rule = getNextRule(ruleId, pageSize, engine, searchText, out pageIndex);
+                    string firstNextId = rule?.Id;
 
                     // Skips sub-rules when they are shown under their parent. If every filtered
-                    // rule is a sub-rule this never ends, and a null rule from an empty list
-                    // throws.
-                    while (includeAllConclusions && rule.IsSubRule())
+                    // rule is a sub-rule, or the list is empty, no rule is returned.
+                    while (includeAllConclusions && rule != null && rule.IsSubRule())
                     {
                         rule = getNextRule(rule.Id, pageSize, engine, searchText, out pageIndex);
+                        if (rule != null && StringExt.AreEqual(firstNextId, rule.Id))
+                            rule = null;
                     }
                     break;
 
                 case RuleNavigationType.Prev:
                     rule = getPrevRule(ruleId, pageSize, engine, searchText, out pageIndex);
+                    string firstPrevId = rule?.Id;
 
-                    while (includeAllConclusions && rule.IsSubRule())
+                    while (includeAllConclusions && rule != null && rule.IsSubRule())
                     {
                         rule = getPrevRule(rule.Id, pageSize, engine, searchText, out pageIndex);
+                        if (rule != null && StringExt.AreEqual(firstPrevId, rule.Id))
+                            rule = null;
                     }
                     break;
 
@@ -954,9 +958,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
                     continue;
                 }
 
-                // ignore subrules that are not withing a user rule
+                // ignore subrules that are not withing a user rule; before the page starts they
+                // push the start back by one, as the page is counted in top-level rules
                 if (curRule.IsSubRule())
+                {
+                    if (curRuleEntry == null)
+                        firstPageIndex++;
                     continue;
+                }
 
                 // stop building page after number of rules equals page size
                 if (graphPage.Count == pageSize)
@@ -970,8 +979,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             }
 
             // When the loop breaks early this is the index of the first rule past the page; when
-            // it runs out it is the last index. GetRuleList compares it with the top-level rule
-            // count to decide hasNext.
+            // it runs out it is the last index.
             lastPageIndex = ruleIndex;
 
             return graphPage;
