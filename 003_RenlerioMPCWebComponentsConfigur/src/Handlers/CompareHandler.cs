@@ -363,11 +363,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 // non-line-item columns this is a span of 1.
                 summaryRow.Cells.Add(new TableCell() { ColumnSpan = (nonLineItemColumns - 1) });
                 summaryRow.Cells.Add(new TableCell() { CssClass = "label", Text = getSummaryRowLabel(id, summaries) + ":" });
-                // One cell per line item that has this id. A line item without it adds no cell, so
-                // later cells shift left in that row.
-                foreach (CompareSummary s in summaries.SelectMany(summaryColections => summaryColections.Where(summary => summary.Id == id)))
+                // One cell per line item. A line item without this id gets an empty cell, so
+                // later cells stay aligned in that row.
+                foreach (List<CompareSummary> summaryColection in summaries)
                 {
-                    summaryRow.Cells.Add(string.IsNullOrEmpty(s.Value)
+                    CompareSummary s = summaryColection.FirstOrDefault(summary => summary.Id == id);
+                    summaryRow.Cells.Add(s == null || string.IsNullOrEmpty(s.Value)
                         ? new TableCell() { CssClass = "itemNa" }
                         : new TableCell() { CssClass = "item", Text = s.Value });
                 }
@@ -609,8 +610,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
                 // Summary timing depends on settings. Before the transform, the summary comes from
                 // the raw XML and is added only if the summary XSL exists. After the transform, it
-                // runs only when a transform was applied, and the list is added even when it is
-                // null.
+                // runs only when a transform was applied, and the list is added only if the
+                // summary XSL exists.
                 if (hasSummaryXsl && summarizeBeforeTransform)
                 {
                     var summaryList = GetSummaryXml(xpn.OuterXml, resolveXslFile(modelId, seriesId, true), priceFormat);
@@ -632,7 +633,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
                 if (lineItemTransformed && hasSummaryXsl && !summarizeBeforeTransform)
                 {
-                    Summaries.Add(GetSummaryXml(xpn.OuterXml, resolveXslFile(modelId, seriesId, true), priceFormat));
+                    var summaryList = GetSummaryXml(xpn.OuterXml, resolveXslFile(modelId, seriesId, true), priceFormat);
+                    if (summaryList != null)
+                    {
+                        Summaries.Add(summaryList);
+                    }
                 }
 
                 // The publish set is resolved from the possibly transformed XML, while seriesId
