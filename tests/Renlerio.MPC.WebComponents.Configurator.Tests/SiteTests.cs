@@ -141,7 +141,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
         {
             var res = _site.Get(Handlers + "Recalculate.ashx?lineItemId=abc");
             Assert.Equal(HttpStatusCode.OK, res.StatusCode);
-            Assert.Equal("application/json", res.Content.Headers.ContentType.MediaType);
+            Assert.Equal("text/html", res.Content.Headers.ContentType.MediaType); // for the iframe transport
             Assert.Equal("{\"ExceptionMsg\":\"The line item id 'abc' is not valid.\",\"LineId\":0,\"MissingOptions\":null,\"Status\":\"Exception\"}",
                 res.Content.ReadAsStringAsync().Result);
         }

@@ -19,8 +19,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
          HttpResponse response = context.Response;
          response.Buffer = true;
          response.Cache.SetCacheability(HttpCacheability.NoCache);
-         // This content type is replaced with application/json before the body is written, so the
-         // client only ever receives it on a path that writes no body.
+         // This content type is kept when the body is written, so iframe transport receives the
+         // JSON as text/html.
          response.ContentType = "text/html"; // NOTE: setting to text/html to simulate async form post
          // NOTE: setting to text/html to support iframe transport for cross-domain Contextual Configurator
 
@@ -51,7 +51,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
          RecalculateResponse responseObj = recalculate(lineIdParam, fixCompatErrs, ignoreMissingAttributes);
 
-         response.ContentType = "application/json";
+         response.ContentType = "text/html";
          DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(RecalculateResponse));
          serializer.WriteObject(response.OutputStream, responseObj);
       }
