@@ -107,6 +107,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 									// with no matching category are dropped.
 									var delims = scopes.Split(new[] { ',', ';' });
 									cats.AddRange(delims.Select(cid => optionManager.GetCategoryByClientId(cid)).Where(cat => null != cat));
+									if (cats.Count == 0) { return; }
 									// A runtime category as the first scope becomes the only scope
 									// and uses the list cache. Otherwise only non-runtime
 									// categories are kept, joined with commas.
