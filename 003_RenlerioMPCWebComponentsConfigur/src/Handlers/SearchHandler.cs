@@ -585,7 +585,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                 return;
             }
 
-            if (!criteria.IncludeHidden && opt.Category.DisplayState == ClientDisplayState.Hidden) {
+            if (!criteria.IncludeHidden && ((opt.Category as UserCategory)?.HideOptions == true || opt.Category.DisplayState == ClientDisplayState.Hidden || (opt.Category.JoinedToCat != null && opt.Category.JoinedToCat.DisplayState == ClientDisplayState.Hidden))) {
                 return;
             }
 
@@ -905,6 +905,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                 }  else {
                     if (!match.IsMatch) {
                         string trimmed = match.Text.Trim();
+                        if (trimmed.Length == 0) {
+                            continue;
+                        }
                         // "+" works as a synonym for AND. Operator words only count when unquoted
                         // and standing alone as a group.
                         if (trimmed.Equals("AND", StringComparison.InvariantCultureIgnoreCase) || trimmed.Equals("+", StringComparison.InvariantCultureIgnoreCase)) {
@@ -921,14 +924,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                             // not/operator state, so pending NOT or AND from this level does not
                             // reach those words.
                             if (splitText.Length > 1) {
-                                var splitResult = splitText.Select(x => new SplitGroupMatch(x, false)).ToList();
+                                var splitResult = splitText.Select(x => new SplitGroupMatch(x.Equals("NOT", StringComparison.InvariantCultureIgnoreCase) ? x + " " : x, false)).ToList();
                                 parseSearchValue(match.Text, searchValues, splitResult);
                                 continue;
                             }
                         }
                     }
 
-                    string text2 = match.Text;
+                    string text2 = match.IsMatch ? match.Text : match.Text.Trim();
                     if (!match.IsMatch) {
                         text2 = text2.Contains('*') ? text2 : $"*{text2}*";
                     }
