@@ -42,14 +42,14 @@ public static class StateGraphUtil
                                                   : graph.GetCompatEngine(parameters.Id);
 
 
-        // This dereferences CategoryOptionInfo without a null check. populateConfigurationState
-        // checks the same property before adding categories.
-        Renlerio.MPC.Common.IPropSheetCalc fps = engine.CategoryOptionInfo.PropSheet;
+        // CategoryOptionInfo may be null, in which case fps is null and system values are left out.
+        // populateConfigurationState checks the same property before adding categories.
+        Renlerio.MPC.Common.IPropSheetCalc fps = engine.CategoryOptionInfo?.PropSheet;
 
         StateGraphSpec usedSpec = parameters.UsedSpec;
         ConfigurationStateGraphBase result = createConfigurationStateGraphObject(parameters.GraphType);
 
-        if (usedSpec.HasFlag(StateGraphSpec.System))
+        if (usedSpec.HasFlag(StateGraphSpec.System) && fps != null)
         {
             result.Sys = getSystemProperties(fps);
         }
