@@ -358,10 +358,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.ChildConfig
 				return;
 			}
 
-			// Both "display" and "labels" elements must be present, or Element returns null and
-			// this line throws.
-			var display = root.Element("display").Elements("action");
-			var labels = root.Element("labels").Elements("label").ToArray();
+			// A missing "display" element gives no actions, and a missing "labels" element gives
+			// no labels.
+			var display = root.Element("display")?.Elements("action") ?? Enumerable.Empty<XElement>();
+			var labels = root.Element("labels")?.Elements("label").ToArray();
 
 			foreach (var action in display)
 			{
