@@ -866,11 +866,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             }
             if (_brkPaddingLeft != null)
             {
-                AddStyle(sbStyle, "width", _brkPaddingLeft);
+                AddStyle(sbStyle, "padding-left", _brkPaddingLeft);
             }
             if (_brkPaddingRight != null)
             {
-                AddStyle(sbStyle, "width", _brkPaddingRight);
+                AddStyle(sbStyle, "padding-right", _brkPaddingRight);
             }
 
             return sbStyle.ToString();
