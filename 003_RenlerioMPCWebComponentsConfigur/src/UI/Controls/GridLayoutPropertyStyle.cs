@@ -387,6 +387,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 								break;
 							}
 
+						case "ObjectLinkIndex":
+							{
+								gridLayoutPropertyStyle._objectLinkIndex = item.Second;
+								break;
+							}
+
 						case "SubCatHeaderAlignment":
 							{
 								gridLayoutPropertyStyle._subCatHeaderAlignment = item.Second;

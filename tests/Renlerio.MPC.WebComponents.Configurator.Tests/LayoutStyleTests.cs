@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Xml.XPath;
+using Renlerio.MPC.WebComponents.Configurator.UI.Controls;
+using Xunit;
+
+namespace Renlerio.MPC.WebComponents.Configurator.Tests
+{
+    /// <summary>The grid layout styles read from a category's layout XML (internal, reached by reflection).</summary>
+    public class LayoutStyleTests
+    {
+        private static readonly Type GridStyle = typeof(PropertyGridBuilder).Assembly.GetType("Renlerio.MPC.WebComponents.Configurator.UI.Controls.GridLayoutPropertyStyle");
+
+        private static object load(string xml)
+        {
+            XPathNavigator nav = new XPathDocument(new StringReader(xml)).CreateNavigator().SelectSingleNode("/*");
+            return GridStyle.GetMethod("LoadForLayoutElement", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { nav });
+        }
+
+        [Fact]
+        public void GridSettingsReadTheObjectLinkColumn()
+        {
+            object style = load("<gridSettings ObjectLinkIndex=\"2\" />");
+            Assert.Equal("2", GridStyle.GetProperty("ObjectLinkIndex").GetValue(style));
+        }
+    }
+}
