@@ -127,8 +127,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                     // Only the quote character matching quoteChar gets the extra backslash level;
                     // the other kind needs just one escape, because it cannot end the outer
                     // literal.
-                    case '"' : { sb.Append('\'' == quoteChar ? @"\""" : @"\\"""); break; }
-                    case '\'' : { sb.Append('"' == quoteChar ? @"\'" : @"\\'"); break; }
+                    case '"' : { sb.Append('\'' == quoteChar ? @"\""" : @"\\\"""); break; }
+                    case '\'' : { sb.Append('"' == quoteChar ? @"\'" : @"\\\'"); break; }
                     default : { sb.Append(c); break; }
 	            }
             }
