@@ -129,13 +129,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             }
 
             // Italic and Underline are flags: any non-empty value turns them on. Both set gives
-            // "font-style: italic underline;".
+            // "font-style: italic;text-decoration: underline;".
             if (!String.IsNullOrEmpty(Italic) || !String.IsNullOrEmpty(Underline))
             {
-                sb.Append("font-style:");
-                if (!string.IsNullOrEmpty(Italic)) sb.Append(" italic");
-                if (!string.IsNullOrEmpty(Underline)) sb.Append(" underline");
-                sb.Append(";");
+                if (!string.IsNullOrEmpty(Italic)) sb.Append("font-style: italic;");
+                if (!string.IsNullOrEmpty(Underline)) sb.Append("text-decoration: underline;");
             }
 
             return sb;
