@@ -184,7 +184,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
             if (!string.IsNullOrEmpty(sWatermarkText)) 
             {
-                writer.Write(" placeholder='{0}'", sWatermarkText);
+                writer.Write(" placeholder='{0}'", HttpUtility.HtmlEncode(sWatermarkText));
             }
 
             RenderFormattingAttributes(writer);
@@ -357,7 +357,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
             if (!string.IsNullOrEmpty(sWatermarkText))
             {
-                writer.Write(" placeholder='{0}'", sWatermarkText);
+                writer.Write(" placeholder='{0}'", HttpUtility.HtmlEncode(sWatermarkText));
             }
 
             RenderFormattingAttributes(writer);
