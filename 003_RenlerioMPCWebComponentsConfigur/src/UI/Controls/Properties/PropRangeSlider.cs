@@ -86,7 +86,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
       PropertyGridValue value)
     {
       NumericRange<double> range = this.getRange();
-      double defVal = value != null ? Convert.ToDouble(value.Value) : 0.0;
+      double defVal = value != null && !string.IsNullOrEmpty(value.Value?.ToString()) ? Convert.ToDouble(value.Value) : 0.0;
       double constraintValue1 = this.getConstraintValue(range.GetMinConstraint(), defVal);
       double constraintValue2 = this.getConstraintValue(range.GetMaxConstraint(), defVal);
       writer.Write(string.Format(" min='{0}' max='{1}'", (object) Math.Min(constraintValue1, constraintValue2), (object) Math.Max(constraintValue1, constraintValue2)));
@@ -137,7 +137,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
         writer.WriteSingleQuotedValuePair(" sliderAllowBlank", "true");
       if (value == null)
         return;
-      string str = string.IsNullOrEmpty(value.Value?.ToString()) && inWebConfiguratorNow ? "-" : value.Value?.ToString();
+      string str = HttpUtility.HtmlEncode(string.IsNullOrEmpty(value.Value?.ToString()) && inWebConfiguratorNow ? "-" : value.Value?.ToString());
       writer.Write(" listVal='" + str + "'");
       if (this.PromptOnChange)
         writer.Write(" defVal='" + str + "'");
