@@ -189,14 +189,18 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                             else
                             {
                                 // Template cells look the property up by the merged category's id,
-                                // not _catId. A property that category lacks adds no cell at all,
-                                // so that template row ends up shorter than the column list.
+                                // not _catId. A property that category lacks gets an empty skip
+                                // cell, so the template row stays as long as the column list.
                                 if(props.TryPeek(category.Id, propId, out var property))
                                 {                               
                                     temp.WithContent("td".AsHtmlElement().WithPureContent(new Action<TextWriter>(_ =>
                                     {
                                         property.RenderControl(_jsw, null, style, getPropCustomAttributes(property,null), false, null, false, PropGridType.Horizontal,null);
                                     })));
+                                }
+                                else
+                                {
+                                    temp.WithContent("td".AsHtmlElement().Having("skip".AsAttribute()));
                                 }
                             }
                         }
