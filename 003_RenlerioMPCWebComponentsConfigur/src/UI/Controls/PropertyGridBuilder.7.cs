@@ -430,10 +430,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				if (tabIds != null && tabIds.Length > 0)
 				{
 					XPathNodeIterator fieldNodes = rowNode.Select("descendant::f");
-					if (fieldNodes.Count == 0)
+					if (fieldNodes.Count == 0 && (rowsLeft != 1 || !props.GetClone().ConsumeNext(out _)))
 					{
 						// If there are no fields in the row, there is no reason to
-						// render it at all.
+						// render it at all, unless it is the last row and there are leftovers to write.
 						return false;
 					}
 				}
@@ -687,7 +687,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 								switch (style.BreakType)
 								{
 									case "Tab":
-										flowXml.Append("</c></r><r StartNewTab='True' TabText='" + style.BreakLabel + "'><c>");
+										flowXml.Append("</c></r><r StartNewTab='True' TabText='" + System.Security.SecurityElement.Escape(style.BreakLabel) + "'><c>");
 										break;
 									case "Row":
 										flowXml.Append("</c></r><r><c>");
