@@ -143,7 +143,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 						.WriteRow (pb.ClientId, GetPropertyValue( pb.ClientId ), null, pb);
 				}
 
-				Jsw.Write("</table>");
+				Jsw.Write("</table></td></tr></table>");
 				// only if debugging ...
 #if DEBUG
 				System.Diagnostics.Debug.WriteLine(string.Format("{0} completed in {1} ms", "Render Up Groups", watch.ElapsedMilliseconds));
