@@ -78,12 +78,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 			private GridLayoutPropertyStyle getGridSettingsStyle()
 			{
-				// Once the property styles are cached, this returns the empty style rather than
-				// the configured one.
-				if (this._propStyles != null)
-				{
-					return GridLayoutPropertyStyle.Empty;
-				}
 				return GetGridSettingsStyle(this.CatId, this.Grid.Layout);
 			}
 
