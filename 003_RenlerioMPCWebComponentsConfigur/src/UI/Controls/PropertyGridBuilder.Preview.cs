@@ -260,11 +260,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			}
 
 			/// <summary>
-			/// propStyle is dereferenced without a null check here, unlike the other helpers in
-			/// this class.
+			/// A property with no layout style gets an empty value cell style.
 			/// </summary>
 			private string getValueCellStyle(PropertyBase prop, FlowLayoutPropertyStyle propStyle)
 			{
+				if (propStyle == null)
+				{
+					return string.Empty;
+				}
+
 				// Cell style comes first and control style is appended after it, with no separator
 				// added between them.
 				string capStyle = propStyle.HasCellStyle ? propStyle.GetCellStyle(prop.ControlType) : string.Empty;
