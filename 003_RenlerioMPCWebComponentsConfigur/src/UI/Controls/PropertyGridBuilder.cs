@@ -52,10 +52,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         private PropGridPropertySet getPreviewProperties(CategoryOption catOption)
         {
             PropertyBase[] props = _arrDefns ?? (_arrDefns = _defnList.ToArray());
-            // This join yields one flag per matching pair, in the order of props, and drops
-            // properties the option doesn't list. So the flag array can be shorter than props and
-            // is not index-aligned with it when some are missing.
-            var joiner = props.Join(catOption.EnumProps(), p => p.ClientId, cp => cp.ClientId, (p, cp) => cp.IsPreviewable);
+            // This group join yields one flag per property, in the order of props, so the flag
+            // array stays index-aligned with it; properties the option doesn't list get false.
+            var joiner = props.GroupJoin(catOption.EnumProps(), p => p.ClientId, cp => cp.ClientId, (p, cps) => cps.Any(cp => cp.IsPreviewable));
             return new PropGridPropertySet(props.ToArray(), joiner.ToArray());
         }
 
@@ -187,8 +186,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                         // The label from the property's own attribute wins; the line item's shared
                         // labels list is the fallback. If both are missing the label is null and
                         // nothing is written for it.
-                        label = navShell.GetNodeValue(propValPath + "/@label") ??
-                            navShell.GetNodeValue($"//mpcconfiguration/lineitem[@id='{lineItemId}']/labels/label[@id='{propId}']");
+                        label = serverUtility.HtmlEncode(navShell.GetNodeValue(propValPath + "/@label") ??
+                            navShell.GetNodeValue($"//mpcconfiguration/lineitem[@id='{lineItemId}']/labels/label[@id='{propId}']"));
                         value = navShell.GetNodeValue(propValPath);
                         break;
                 }
