@@ -58,7 +58,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 foreach (var pair in cache.EnumTemplates())
                 {
                     var e = pair.Value;
-                    if (e.TemplateHtml.Length > 0)
+                    if (!string.IsNullOrEmpty(e.TemplateHtml))
                     {
                         // Keys and html go inside double quotes unchanged, so they must already be
                         // valid JavaScript string content.
@@ -155,7 +155,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 {
                     var e = pair.Value;
 
-                    if (e.TemplateHtml.Length > 0)
+                    if (!string.IsNullOrEmpty(e.TemplateHtml))
                     {
                         sb.Append("expAppendNewGridTemplate(");
                         sb.Append("\"" + pair.Key + "\",");
@@ -329,7 +329,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         {
             TemplateEntry tEntry;
             _templates.TryGetValue(templateKey, out tEntry);
-            return tEntry != null ? tEntry.TemplateHtml : string.Empty;
+            return tEntry?.TemplateHtml ?? string.Empty;
         }
 	}
 	
