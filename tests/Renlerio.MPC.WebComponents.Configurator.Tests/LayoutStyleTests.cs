@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Xml.XPath;
+using Renlerio.MPC.Common.Controls;
 using Renlerio.MPC.WebComponents.Configurator.UI.Controls;
 using Xunit;
 
@@ -23,6 +24,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
         {
             object style = load("<gridSettings ObjectLinkIndex=\"2\" />");
             Assert.Equal("2", GridStyle.GetProperty("ObjectLinkIndex").GetValue(style));
+        }
+
+        [Fact]
+        public void APropertysOwnInputHelperWinsOverTheDefault()
+        {
+            object generic = load("<field InputHelper='{\"url\":\"default.aspx\"}' />");
+            object specific = load("<field InputHelper='{\"url\":\"own.aspx\"}' />");
+            object merged = GridStyle.GetMethod("MergeStyles", BindingFlags.Static | BindingFlags.Public).Invoke(null, new[] { generic, specific });
+            Assert.Equal("own.aspx", ((InputHelperValueDialog)GridStyle.GetProperty("InputHelper").GetValue(merged)).Url);
         }
     }
 }

@@ -71,13 +71,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         }
 
         /// <summary>
-        /// Unlike the string overload, here the generic value wins whenever it is non-null; the
-        /// specific one is used only when the generic is null.
+        /// Like the string overload, the specific value wins whenever it is non-null; the
+        /// generic one is used only when the specific is null.
         /// </summary>
         protected static T Merge<T>(T generic, T specific)
             where T : class
         {
-            return generic ?? specific;
+            return specific ?? generic;
         }
 
         /// <summary>
