@@ -276,7 +276,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 				// A selection from a different category is dropped so the value is calculated for
 				// the requested category without it.
-				if (sel != null && !catId.IsEqualTo (sel.Category.Id))
+				if (sel != null && !string.IsNullOrEmpty (catId) && !catId.IsEqualTo (sel.Category.Id))
 				{
 					sel = null;
 				}
