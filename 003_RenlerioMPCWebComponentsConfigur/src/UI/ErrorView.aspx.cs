@@ -281,7 +281,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
             // Unwraps ASP.NET wrapper exceptions to reach the real cause; stops at a null inner
             // exception.
-            while (innerMostException is HttpUnhandledException || innerMostException is HttpException)
+            while ((innerMostException is HttpUnhandledException || innerMostException is HttpException) && innerMostException.InnerException != null)
             {
                innerMostException = innerMostException.InnerException;
             }
