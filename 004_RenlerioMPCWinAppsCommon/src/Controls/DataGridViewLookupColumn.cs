@@ -104,6 +104,9 @@ namespace Renlerio.MPC.WinApps.Common.Controls {
     /// </summary>
     public FormulaTokenBase GetBoundValue(int rowIndex) {
       object bound = getBoundObject(rowIndex);
+      if (bound == null) {
+        return null;
+      }
       string propName = DataGridView.Columns[Index].DataPropertyName;
 
       PropertyInfo prop = bound.GetType().GetProperty(propName);
