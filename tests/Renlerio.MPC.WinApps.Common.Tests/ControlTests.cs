@@ -85,6 +85,17 @@ namespace Renlerio.MPC.WinApps.Common.Tests
         }
 
         [Fact]
+        public void StatusProgressBarFillsFromItsMinimum()
+        {
+            using (var bar = new StatusProgressBar { Size = new Size(200, 20), Max = 20, Min = 10, Value = 15 })
+            using (var bmp = new Bitmap(200, 20))
+            {
+                bar.DrawToBitmap(bmp, new Rectangle(0, 0, 200, 20));
+                Assert.NotEqual(bmp.GetPixel(150, 10), bmp.GetPixel(50, 10));
+            }
+        }
+
+        [Fact]
         public void ConfigDatabasesGetSmallerDefaults()
         {
             Assert.True(DatabaseSize.GetDefaultDbSize(DatabaseType.MpcConfig).DbFileSize < DatabaseSize.GetDefaultDbSize(DatabaseType.DesignCenter).DbFileSize);

@@ -94,7 +94,7 @@ namespace Renlerio.MPC.WinApps.Common.Controls
             base.OnResize(e);
             // Only the region right of the filled part is invalidated, from one pixel short of the
             // bar edge to the right edge.
-            double percentFilled = (double)_value / (double)(_max - _min);
+            double percentFilled = (double)(_value - _min) / (double)(_max - _min);
             int barWidth = (int)(this.ClientRectangle.Width * percentFilled);
             this.Invalidate(new Rectangle(barWidth, 0, this.ClientSize.Width - barWidth + 1, this.ClientSize.Height));
         }
@@ -116,9 +116,8 @@ namespace Renlerio.MPC.WinApps.Common.Controls
             // Draw the progress bar.
             if (_value > _min)
             {
-                // The fraction divides Value by the range width without subtracting Min, so it
-                // matches the visual fill only when Min is 0.
-                double percentFilled = (double)_value / (double)(_max - _min);
+                // The fraction is the offset of Value from Min divided by the range width.
+                double percentFilled = (double)(_value - _min) / (double)(_max - _min);
                 int barWidth = (int)(this.ClientRectangle.Width * percentFilled);
                 if (_barStyle == StatusProgressBarStyle.Default) // Default
                 {
