@@ -99,6 +99,14 @@ namespace Renlerio.MPC.WinApps.Common.Controls
                 // label.
                 SuspendLayout();
                 Controls.Clear();
+                if (_labels != null)
+                {
+                    foreach (var oldLabel in _labels)
+                    {
+                        ext.SetSupportTracking(oldLabel, false);
+                        oldLabel.Dispose();
+                    }
+                }
                 _totalItemCount = 0;
                 // Focus and selection are reset without raising any events.
                 _focusedIndex = -1;
@@ -524,7 +532,7 @@ namespace Renlerio.MPC.WinApps.Common.Controls
 
         private bool navToItem(int newIndex)
         {
-            if (newIndex != _focusedIndex)
+            if (newIndex != _focusedIndex && _labels != null && newIndex >= 0 && newIndex < _labels.Count)
             {
                 setItemFocus(newIndex);
             }
