@@ -7,6 +7,7 @@ using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.WinApps.Common.Dialogs;
 using Renlerio.MPC.WinApps.Common.Editors.CategoryDisplaySettings;
+using Renlerio.MPC.WinApps.Common.Editors.PropertyDisplaySettings;
 using Renlerio.MPC.WinApps.Common.Editors.Verbosity;
 using Xunit;
 
@@ -60,6 +61,17 @@ namespace Renlerio.MPC.WinApps.Common.Tests
                 Ui.WhenShown(f => Ui.Find<Button>(f, "btnOk").PerformClick());
                 Assert.Equal(DialogResult.OK, form.ShowDialog());
                 Assert.Equal(Log.GetLogVerbosityString(LogVerbosity.Minimal), form.Value);
+            }
+        }
+
+        [Fact]
+        public void RangeDisplaySettingsTakeTheDefaultStepWhenTheStepIsCleared()
+        {
+            using (var form = new PropertyDisplaySettingsForm(Renlerio.MPC.Common.StateManagement.PropertySourceType.Range))
+            {
+                form.Show();
+                Ui.Find<TextBox>(form, "txtStep").Text = "";
+                Assert.Equal(1m, Serializer.FromJsonString<Renlerio.MPC.Common.Controls.PropertyDisplaySettings>(form.Value).RangeSettings.Step);
             }
         }
 

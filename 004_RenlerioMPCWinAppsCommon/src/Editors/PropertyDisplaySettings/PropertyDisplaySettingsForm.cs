@@ -103,11 +103,13 @@ namespace Renlerio.MPC.WinApps.Common.Editors.PropertyDisplaySettings
 
         #region Methods
         /// <summary>
-        /// Only ListSettings or RangeSettings is filled, and the other stays null. On Reset the
-        /// object is still built, then discarded.
+        /// Only ListSettings or RangeSettings is filled, and the other stays null. On Reset no
+        /// object is built and null is returned.
         /// </summary>
         private string getPropertyDisplaySettingsString()
         {
+            if (_isReset) return null;
+
             var settings = new Renlerio.MPC.Common.Controls.PropertyDisplaySettings();
 
             switch (_source)
@@ -121,14 +123,16 @@ namespace Renlerio.MPC.WinApps.Common.Editors.PropertyDisplaySettings
                     };
                     break;
                 case PropertySourceType.Range:
-                    // Convert.ToDecimal throws on empty or non-numeric step text and parses with
+                    // Empty or non-numeric step text falls back to the default step; parsing uses
                     // the current culture.
+                    decimal step;
+                    if (!decimal.TryParse(txtStep.Text, out step)) step = new PropertyRangeDisplaySettings().Step;
                     settings.RangeSettings = new PropertyRangeDisplaySettings
                     {
                         DisplayMode = (PropertyRangeDisplayMode)cboDisplayMode.SelectedValue,
                         ValueMode = (PropertyRangeValueMode)cboRangeValue.SelectedValue,
                         UpdateServer = (PropertyRangeUpdateServer)cboRangeUpdate.SelectedValue,
-                        Step = Convert.ToDecimal(txtStep.Text)
+                        Step = step
                     };
                     break;
             }
