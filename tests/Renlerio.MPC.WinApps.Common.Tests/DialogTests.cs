@@ -65,6 +65,17 @@ namespace Renlerio.MPC.WinApps.Common.Tests
         }
 
         [Fact]
+        public void VerbosityEditorKeepsAnExceptionTraceWithoutAHeader()
+        {
+            using (var form = new VerbosityForm { Value = "OneLevelExceptionTrace" })
+            {
+                form.Show();
+                Ui.Find<Button>(form, "btnOk").PerformClick();
+                Assert.Equal(Log.GetLogVerbosityString(LogVerbosity.OneLevelExceptionTrace), form.Value);
+            }
+        }
+
+        [Fact]
         public void RangeDisplaySettingsTakeTheDefaultStepWhenTheStepIsCleared()
         {
             using (var form = new PropertyDisplaySettingsForm(Renlerio.MPC.Common.StateManagement.PropertySourceType.Range))

@@ -474,8 +474,8 @@ namespace Renlerio.MPC.WinApps.Common.Editors.Verbosity
 				// Cast the items into Entry objects since that's what they are
 				//
 				Entry header = (Entry) cboHeader.SelectedItem;
-				// SelectedItem is null when a dropdown has no selection, so every dropdown needs a
-				// selected entry before OK is pressed.
+				// SelectedItem is null when a dropdown has no selection; such a dropdown
+				// contributes no bits.
 				Entry exceptionTrace = (Entry) cboExceptionTrace.SelectedItem;
 				Entry callStackTrace = (Entry) cboCallStackTrace.SelectedItem;
 				Entry webSettings = (Entry) cboWebSettings.SelectedItem;
@@ -484,7 +484,11 @@ namespace Renlerio.MPC.WinApps.Common.Editors.Verbosity
 				//
 				// OR all the values together to form the verbosity number
 				//
-				retVal = header.Value | exceptionTrace.Value | callStackTrace.Value | webSettings.Value | assemblies.Value;
+				retVal = (header == null ? LogVerbosity.None : header.Value)
+					| (exceptionTrace == null ? LogVerbosity.None : exceptionTrace.Value)
+					| (callStackTrace == null ? LogVerbosity.None : callStackTrace.Value)
+					| (webSettings == null ? LogVerbosity.None : webSettings.Value)
+					| (assemblies == null ? LogVerbosity.None : assemblies.Value);
 			}
 			return retVal;
 		}
