@@ -141,7 +141,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms
 			bool success = fillCategoryList(fnEmphasizeCategory);
 			if (! success)
 			{
-				Close();
+				Load += (sender, e) => Close();
 			}
 			// Items were inserted in column 0 order, so the list is sorted again by sequence
 			// number.
