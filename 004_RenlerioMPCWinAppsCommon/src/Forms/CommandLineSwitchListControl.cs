@@ -65,7 +65,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms {
             if (this.Controls.Count > 0) {
                 // Restarts the total from the first control's Top, since docked children move when
                 // the width changes.
-                _nextTop = this.Controls[0].Top;
+                _nextTop = this.Controls[this.Controls.Count - 1].Top;
             }
 
             // The cast fails if any child is not a CommandLineSwitchControl.
