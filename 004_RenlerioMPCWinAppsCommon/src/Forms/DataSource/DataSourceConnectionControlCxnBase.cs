@@ -325,8 +325,16 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
 
 		public void Revert()
 		{
-			cloneConnectionStrings(_initConnection);
-			populate(_initConnection);
+			if (_initConnection != null)
+			{
+				cloneConnectionStrings(_initConnection);
+				populate(_initConnection);
+			}
+			else
+			{
+				_connectionStrings.Clear();
+				IsConnectionDisabled = false;
+			}
 			Changed = false;
 		}
 
