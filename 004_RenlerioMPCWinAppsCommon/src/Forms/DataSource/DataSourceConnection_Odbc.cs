@@ -144,6 +144,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
             txtDriver.Style = BrowseTextBoxStyle.Default;
             txtDriver.TabIndex = 6;
             txtDriver.Browse += txtDriver_Browse;
+            txtDriver.TextChanged += textChanged;
             // 
             // cboConnectionType
             // 
@@ -521,8 +522,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.DataSource
                 FormManager.ShowItemSelectionForm(this, OdbcUtil.EnumDrivers, "ODBC Drivers", txtDriver.Text.Trim(),
                     out result))
             {
-                // The driver box has no TextChanged handler, so picking a driver does not call
-                // Change() by itself.
+                // TextChanged on the driver box then raises Change().
                 txtDriver.Text = result;
             }
         }
