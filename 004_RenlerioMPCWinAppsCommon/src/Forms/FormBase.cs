@@ -9,6 +9,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms {
 		private const int WM_CLOSE = 0x0010;
 		private const int WM_SYSCOMMAND = 0x0112;
 		private const int WM_ENDSESSION = 0x0016;
+		private const int WM_QUERYENDSESSION = 0x0011;
 		private const int SC_CLOSE = 0xF060;
 
 		private bool _closeButton;
@@ -39,6 +40,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms {
 						unloadMode = FormBaseUnloadMode.FormControlMenu;
 					}
 					break;
+				case WM_QUERYENDSESSION:
 				case WM_ENDSESSION:
 					unloadMode = FormBaseUnloadMode.OperatingSystemShutDown;
 					break;
