@@ -50,6 +50,13 @@ namespace Renlerio.MPC.WinApps.Common.Tests
             Reopen(new NumberCustomEditor(), new NumberCustomPropertyFormat { Rounding = MidpointRounding.AwayFromZero, FormatString = "0.00E+00" });
         }
 
+        [Fact]
+        public void SavedBooleanImagesReadBackFromTheirEditor()
+        {
+            var images = (BooleanGraphicalPropertyFormat)Reopen(new BooleanGraphicalEditor(), new BooleanGraphicalPropertyFormat { TrueValue = "BooleanTrue04", FalseValue = "BooleanFalse04" });
+            Assert.Equal(("BooleanTrue04", "BooleanFalse04"), (images.TrueValue, images.FalseValue));
+        }
+
         /// <summary>Opens the saved format in its editor on a shown form and checks that the editor gives the same format back.</summary>
         private static PropertyFormatBase Reopen(FormatEditorBase editor, PropertyFormatBase saved)
         {

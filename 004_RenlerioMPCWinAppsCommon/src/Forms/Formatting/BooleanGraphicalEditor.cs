@@ -10,7 +10,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
     public partial class BooleanGraphicalEditor : BooleanEditorBase
     {
         /// <summary>
-        /// Stays null until a list item is selected outside a matching pass; FormatMetadata
+        /// Stays null until a list item is selected or matched; FormatMetadata
         /// dereferences it without a check.
         /// </summary>
         private BooleanPattern _selectedPattern;
@@ -77,8 +77,8 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
             if(meta == null)
                 return;
 
-            // Suppresses the selection handler so loading saved formats does not overwrite
-            // _selectedPattern; the change event is raised once here instead.
+            // Suppresses the selection handler while loading saved formats; the matched pattern
+            // is stored by tryFindMatch and the change event is raised once here instead.
             _matching = true;
             tryFindMatch(meta.TrueValue, meta.FalseValue);
             OnFormatPropertyChanged();
@@ -110,6 +110,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
             if(-1 != index)
             {
                 lvImages.Items[index].Selected = true;
+                _selectedPattern = (BooleanPattern)lvImages.Items[index].Tag;
             }
             _matching = false;
         }
