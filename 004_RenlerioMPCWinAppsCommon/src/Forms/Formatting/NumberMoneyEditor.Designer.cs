@@ -121,7 +121,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
       if (symbol != null)
         nfi.CurrencySymbol = symbol;
 
-      value = Math.Round(value, Convert.ToInt32(udMaxDecimalPlaces.Value), _rounding);
+      value = Math.Round(value, Math.Min(15, Convert.ToInt32(udMaxDecimalPlaces.Value)), _rounding);
 
       return value.ToString(formatString, nfi);
     }
@@ -172,7 +172,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
 
         if (hasSymbol & leftAligned)
         {
-          builder.Append(cs.Symbol);
+          builder.Append(escapeFormatLiteral(cs.Symbol));
 
           if (chkPaddingSpace.Checked)
             builder.Append(" ");
@@ -192,7 +192,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
         if (hasSymbol && leftAligned == false)
         {
           builder.Append(" ");
-          builder.Append(cs.Symbol);
+          builder.Append(escapeFormatLiteral(cs.Symbol));
         }
 
         if (seg == 1 && parentheses)
@@ -200,6 +200,18 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
       }
 
       return builder.ToString();
+    }
+
+    private static string escapeFormatLiteral(string s)
+    {
+      System.Text.StringBuilder sb = new System.Text.StringBuilder();
+      foreach (char ch in s)
+      {
+        if (char.IsDigit(ch) || ".,%‰#;\\'\"eE".IndexOf(ch) >= 0)
+          sb.Append('\\');
+        sb.Append(ch);
+      }
+      return sb.ToString();
     }
 
     private bool isCurrencySymbolLeftAligned(CurrencySymbol cs)
