@@ -41,6 +41,14 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ANumberFormatWithSixteenDecimalPlacesRendersAValue()
+        {
+            // the designer's decimal-place spinners go up to 16
+            var sixteen = new NumberNumberPropertyFormat { MinDecimalPlaces = 0, MaxDecimalPlaces = 16, FormatString = "0.################" };
+            Assert.Equal("2.5", MasterProperty.ApplyFormat(2.5, sixteen, System.Globalization.CultureInfo.InvariantCulture, PropertyDataType.Number));
+        }
+
+        [Fact]
         public void AMoneyFormatWithoutASymbolTellsTheClientSo()
         {
             // the designer's "No Symbol" entry stores an empty symbol; null means the culture's symbol

@@ -382,14 +382,14 @@ namespace Renlerio.MPC.Common.StateManagement
                         // The percentage format may replace the culture, and the rounding places
                         // are taken from that replaced culture.
                         culture = fpf.UpdateCultureInfo(culture);
-                        var p = Math.Round(Convert.ToDouble(value), fpf.GetRoundingDecimalPlaces(culture), fpf.Rounding);
+                        var p = Math.Round(Convert.ToDouble(value), Math.Min(fpf.GetRoundingDecimalPlaces(culture), 15), fpf.Rounding);
                         return string.Format(culture, percentFormatString, p);
                     case NamedNumberFormat.Number:
                     case NamedNumberFormat.WholeNumber:
                     case NamedNumberFormat.Custom:
                         var numberFormatString = "{0:" + formatString + "}";
                         var nvf = format as IMidpointRounding;
-                        var nvr = Math.Round(Convert.ToDouble(value), nvf.GetRoundingDecimalPlaces(culture), nvf.Rounding);
+                        var nvr = Math.Round(Convert.ToDouble(value), Math.Min(nvf.GetRoundingDecimalPlaces(culture), 15), nvf.Rounding);
                         return string.Format(culture, numberFormatString, nvr);
                     case NamedNumberFormat.General:
                     default:

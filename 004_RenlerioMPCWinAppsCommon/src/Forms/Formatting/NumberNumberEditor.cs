@@ -79,7 +79,7 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
     {
       // Rounding happens before formatting so the chosen midpoint mode wins. The format string's
       // own rounding of a double could land a half differently.
-      value = Math.Round(value, Convert.ToInt32(udMaxDecimalPlaces.Value), _rounding);
+      value = Math.Round(value, Math.Min(Convert.ToInt32(udMaxDecimalPlaces.Value), 15), _rounding);
       return value.ToString(getExplicitFormatString(), (Culture ?? CultureInfo.CurrentUICulture));
     }
 
