@@ -50,9 +50,14 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
 				intVal = (value > 0 ? int.MaxValue : int.MinValue);
 			}
 
-			// The sample 2500 with a length of 4 formats as "09C4", or "09c4" when lowercase is
-			// checked. The length spinner runs from 1 to 8, which matches the eight hex digits of
-			// an int.
+			// In hexadecimal, the sample 2500 with a length of 4 formats as "09C4", or "09c4" when
+			// lowercase is checked. The length spinner runs from 1 to 8, which matches the eight hex
+			// digits of an int.
+			int radix = cboRadix.SelectedIndex >= 0 ? radixValues[cboRadix.SelectedIndex] : 16;
+			if (radix == 10)
+				return intVal.ToString("D" + udLength.Value.ToString(CultureInfo.InvariantCulture), Culture ?? CultureInfo.CurrentUICulture);
+			if (radix != 16)
+				return toRadix(intVal, radix, chkLowercase.Checked, (int)udLength.Value);
 			return intVal.ToString(formatString, Culture ?? CultureInfo.CurrentUICulture);
 		}
 
@@ -77,6 +82,25 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
 		private void chkLowercase_CheckedChanged(object sender, EventArgs e)
 		{
 			OnFormatPropertyChanged();
+		}
+
+		/// <summary>
+		/// Radix values in the same order as the items yielded by getRadices.
+		/// </summary>
+		private static readonly int[] radixValues = { 2, 8, 10, 16, 36 };
+
+		private static string toRadix(int value, int radix, bool lowercase, int length)
+		{
+			const string digits = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+			uint n = unchecked((uint)value);
+			var result = new StringBuilder();
+			do
+			{
+				result.Insert(0, digits[(int)(n % (uint)radix)]);
+				n /= (uint)radix;
+			} while (n != 0);
+			string text = result.ToString().PadLeft(length, '0');
+			return lowercase ? text.ToLowerInvariant() : text;
 		}
 
 		/// <summary>
