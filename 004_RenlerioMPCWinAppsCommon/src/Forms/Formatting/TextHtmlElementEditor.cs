@@ -17,8 +17,12 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
 
         private DictionaryAdapter _adapter;
 
+        private readonly Dictionary<string, Dictionary<string, object>> _defaultAttributes;
+
         public TextHtmlElementEditor()
         {
+            _defaultAttributes = _attributes.ToDictionary(p => p.Key, p => new Dictionary<string, object>(p.Value));
+
             InitializeComponent();
 
             if (!DesignMode)
@@ -111,6 +115,10 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
             if (sv < 0)
                 sv = 0;
 
+            foreach (var entry in _defaultAttributes)
+                foreach (var kvp in entry.Value)
+                    _attributes[entry.Key][kvp.Key] = kvp.Value;
+
             // Attributes are written into _attributes before the tag is selected, so the adapter
             // built by the selection change shows the stored values.
             if (et != null && fmt.Attributes != null)
@@ -121,9 +129,12 @@ namespace Renlerio.MPC.WinApps.Common.Forms.Formatting
                     updateProperty(attr.Key, et.TagName, attr.Value);
             }
 
-            // Assigning SelectedIndex raises cboHtmlTag_SelectedIndexChanged, which rebuilds the
-            // grid from _attributes.
+            // Assigning a different SelectedIndex raises cboHtmlTag_SelectedIndexChanged; for the
+            // same index it is called directly. Either way it rebuilds the grid from _attributes.
+            bool sameIndex = cboHtmlTag.SelectedIndex == sv;
             cboHtmlTag.SelectedIndex = sv;
+            if (sameIndex)
+                cboHtmlTag_SelectedIndexChanged(cboHtmlTag, EventArgs.Empty);
             chkAllowFormatOnReports.Checked = fmt.IsValidOnReports;
         }
 
