@@ -82,25 +82,25 @@ public enum AccessMasks : int
 	/// <summary>
 	/// Delete
 	/// </summary>
-	Delete = 512,
+	Delete = 65536,
 
 	/// <summary>
 	/// Read Control
 	/// </summary>
-	ReadControl = 1024,
+	ReadControl = 131072,
 
 	/// <summary>
 	/// Write DAC
 	/// </summary>
-	WriteDAC = 2048,
+	WriteDAC = 262144,
 
 	/// <summary>
 	/// Write Owner
 	/// </summary>
-	WriteOwner = 4096,
+	WriteOwner = 524288,
 
 	/// <summary>
 	/// Synchronize
 	/// </summary>
-	Synchronize = 8192,
+	Synchronize = 1048576,
 }
