@@ -42,7 +42,7 @@ namespace Renlerio.Windows.Wmi
 				col.CopyTo(array, index);
 				// After the raw copy, each slot is wrapped again so callers get Directory objects
 				// instead of ManagementObject.
-				for (int i = 0; i < array.Length; i++)
+				for (int i = index; i < index + col.Count; i++)
 					array.SetValue(new Directory((ManagementObject)array.GetValue(i)), i);
 			}
 
