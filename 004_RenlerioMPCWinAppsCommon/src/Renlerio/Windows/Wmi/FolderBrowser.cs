@@ -65,7 +65,7 @@ namespace Renlerio.Windows.Wmi
 			/// <summary>
 			/// Rebuilt on every read from the stored drive types. With no filter it is an empty
 			/// string. A single value 3 gives "DriveType=3", and further values are joined with "
-			/// AND ".
+			/// OR ".
 			/// </summary>
 			public string Condition
 			{
@@ -77,7 +77,7 @@ namespace Renlerio.Windows.Wmi
 						for (int i=0; i<_driveTypes.Length; i++)
 						{
 							if (i > 0)
-								cond.Append(" AND ");
+								cond.Append(" OR ");
 
 							cond.Append("DriveType=" + (int)_driveTypes[i]);
 						}
