@@ -299,9 +299,11 @@ namespace Renlerio.Windows.Wmi
             if (path != null)
             {
                 string[] pathSegments = path.Split(Path.DirectorySeparatorChar);
-                // Requires at least one top-level node, or indexing throws. Matching starts under
-                // the first one.
-                TreeNodeCollection folderNodes = tvFolders.Nodes[0].Nodes;
+                // Matching starts at the drives: under the computer node when it is shown,
+                // otherwise at the top level.
+                TreeNodeCollection folderNodes = tvFolders.Nodes;
+                if (_data.ShowRoot && folderNodes.Count > 0)
+                    folderNodes = folderNodes[0].Nodes;
                 foreach (string segment in pathSegments)
                 {
                     // "C:\Windows" splits into "C:" and "Windows", which are compared against tags
