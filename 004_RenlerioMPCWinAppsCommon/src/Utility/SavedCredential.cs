@@ -95,6 +95,7 @@ namespace Renlerio.MPC.WinApps.Common.Utility
                 {
                     throw new KeyNotFoundException("Specified target does not exist", wix);
                 }
+                throw;
             }
             finally
             {
@@ -294,7 +295,10 @@ namespace Renlerio.MPC.WinApps.Common.Utility
             // CredFree on the native buffer.
             byte[] secretBlob = new byte[(int)nativeCred.CredentialBlobSize];
 
-            Marshal.Copy(nativeCred.CredentialBlob, secretBlob, 0, (int)nativeCred.CredentialBlobSize);
+            if (nativeCred.CredentialBlob != IntPtr.Zero)
+            {
+                Marshal.Copy(nativeCred.CredentialBlob, secretBlob, 0, (int)nativeCred.CredentialBlobSize);
+            }
 
             // The secret is read as UTF-16, matching toNativeCred. For example, "abc" is stored as
             // 6 bytes.
