@@ -61,18 +61,30 @@ namespace Renlerio.MSAx.Core
         {
             string key = Key(itemId, configId, company);
 
-            // The lock makes the lookup and the removal of a faulted task one step against the
-            // creation method, which takes the same lock.
-            lock (_productConfigurationTasks)
-                if (_productConfigurationTasks.TryGetValue(key, out Task<bool> cacheTask))
-                {
-                    // A faulted task is dropped so the next creation call starts a new one. False
-                    // is returned for it, the same as for a missing key.
-                    if (cacheTask.IsFaulted)
-                        _productConfigurationTasks.TryRemove(key, out Task<bool> _);
-                    else
-                        return cacheTask.Result;
-                }
+            return CacheContains(_productConfigurationTasks, key);
+        }
+
+        private static bool CacheContains(ConcurrentDictionary<string, Task<bool>> tasks, string key)
+        {
+            // The lookup and the removal of a faulted task each take the same lock as the
+            // creation method; the wait for a running task happens outside it.
+            Task<bool> cacheTask;
+            lock (tasks)
+                if (!tasks.TryGetValue(key, out cacheTask))
+                    return false;
+
+            try
+            {
+                return cacheTask.Result;
+            }
+            catch (AggregateException)
+            {
+                // A faulted task is dropped so the next creation call starts a new one. False
+                // is returned for it, the same as for a missing key.
+                lock (tasks)
+                    if (tasks.TryGetValue(key, out Task<bool> currentTask) && currentTask == cacheTask)
+                        tasks.TryRemove(key, out Task<bool> _);
+            }
             return false;
         }
 
@@ -101,15 +113,7 @@ namespace Renlerio.MSAx.Core
             // forms of one item are cached apart.
             string key = Key(itemId, isAssembly);
 
-            lock (_itemTasks)
-                if (_itemTasks.TryGetValue(key, out Task<bool> cacheTask))
-                {
-                    if (cacheTask.IsFaulted)
-                        _itemTasks.TryRemove(key, out Task<bool> _);
-                    else
-                        return cacheTask.Result;
-                }
-            return false;
+            return CacheContains(_itemTasks, key);
         }
 
         internal static Task<bool> CacheItemCreationTaskAsync(string itemId, bool isAssembly, Func<bool> createAxItem)
@@ -135,15 +139,7 @@ namespace Renlerio.MSAx.Core
         {
             string key = Key(itemId, color, company);
 
-            lock (_colorsTasks)
-                if (_colorsTasks.TryGetValue(key, out Task<bool> cacheTask))
-                {
-                    if (cacheTask.IsFaulted)
-                        _colorsTasks.TryRemove(key, out Task<bool> _);
-                    else
-                        return cacheTask.Result;
-                }
-            return false;
+            return CacheContains(_colorsTasks, key);
         }
 
         internal static Task<bool> CacheColorCreationTaskAsync(string itemId, string color, string company, Func<bool> createColorDimension)
@@ -167,15 +163,7 @@ namespace Renlerio.MSAx.Core
         {
             string key = Key(itemId, style, company);
 
-            lock (_stylesTasks)
-                if (_stylesTasks.TryGetValue(key, out Task<bool> cacheTask))
-                {
-                    if (cacheTask.IsFaulted)
-                        _stylesTasks.TryRemove(key, out Task<bool> _);
-                    else
-                        return cacheTask.Result;
-                }
-            return false;
+            return CacheContains(_stylesTasks, key);
         }
 
         internal static Task<bool> CacheStyleCreationTaskAsync(string itemId, string style, string company, Func<bool> createStyle)
@@ -199,15 +187,7 @@ namespace Renlerio.MSAx.Core
         {
             string key = Key(itemId, size, company);
 
-            lock (_sizesTasks)
-                if (_sizesTasks.TryGetValue(key, out Task<bool> cacheTask))
-                {
-                    if (cacheTask.IsFaulted)
-                        _sizesTasks.TryRemove(key, out Task<bool> _); //ignor value
-                    else
-                        return cacheTask.Result;
-                }
-            return false;
+            return CacheContains(_sizesTasks, key);
         }
 
         /// <summary>
@@ -234,15 +214,7 @@ namespace Renlerio.MSAx.Core
         internal static bool CacheContainsVariant(string itemId, string variant, string company)
         {
             string key = Key(itemId, variant, company);
-            lock (_variantsTasks)
-                if (_variantsTasks.TryGetValue(key, out Task<bool> cacheTask))
-                {
-                    if (cacheTask.IsFaulted)
-                        _variantsTasks.TryRemove(key, out Task<bool> _);
-                    else
-                        return cacheTask.Result;
-                }
-            return false;
+            return CacheContains(_variantsTasks, key);
         }
 
         internal static Task<bool> CacheVariantCreationTaskAsync(string itemId, string variant, string company, Func<bool> createVariant)
@@ -268,15 +240,7 @@ namespace Renlerio.MSAx.Core
             // CacheCombinationCreationTaskAsync for a lookup to find its task.
             string key = Key(itemId, config, color, size, style, company);
 
-            lock (_combinationTasks)
-                if (_combinationTasks.TryGetValue(key, out Task<bool> cacheTask))
-                {
-                    if (cacheTask.IsFaulted)
-                        _combinationTasks.TryRemove(key, out Task<bool> _);
-                    else
-                        return cacheTask.Result;
-                }
-            return false;
+            return CacheContains(_combinationTasks, key);
         }
 
         internal static Task<bool> CacheCombinationCreationTaskAsync(string itemId, string config, string color, string size, string style, string company, Func<bool> createCombination)
@@ -302,15 +266,7 @@ namespace Renlerio.MSAx.Core
         /// </summary>
         internal static bool CacheContainsConfigMaster(string configId)
         {
-            lock (_configMastersTasks)
-                if (_configMastersTasks.TryGetValue(configId, out Task<bool> cacheTask))
-                {
-                    if (cacheTask.IsFaulted)
-                        _configMastersTasks.TryRemove(configId, out Task<bool> _);
-                    else
-                        return cacheTask.Result;
-                }
-            return false;
+            return CacheContains(_configMastersTasks, configId);
         }
 
         internal static Task<bool> CacheApplyGeneratedConfigIdTaskAsync(string configId, Func<bool> applyGeneratedConfigId)
