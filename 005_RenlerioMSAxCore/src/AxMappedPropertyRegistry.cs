@@ -116,9 +116,13 @@ namespace Renlerio.MSAx.Core
 
 				var propKey = getPropKey(seriesId, entity.Type, usageType);
 
-				// Add throws if the key already exists, for example when the same child type shows
-				// up twice under one use type. This is unlike the root loop, which skips
-				// duplicates.
+				// If the key already exists, for example when the same child type shows up twice
+				// under one use type, only the first is kept, as in the root loop.
+				if (_propSets.ContainsKey(propKey))
+				{
+					continue;
+				}
+
 				_propSets.Add(propKey, entity);
 
 				ConvertChildMappings(seriesId, entity.ReferenceEntities, usageType);
