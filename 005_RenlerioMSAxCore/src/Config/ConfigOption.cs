@@ -26,7 +26,7 @@ namespace Renlerio.MSAx.Core.Config
 
         public string UsedOptionDesc
         {
-            get { return !string.IsNullOrEmpty(CrmProductDesc) ? CrmProductDesc : OptionId; }
+            get { return !string.IsNullOrEmpty(CrmProductDesc) ? CrmProductDesc : !string.IsNullOrEmpty(OptionDesc) ? OptionDesc : OptionId; }
         }
 
         public string Rid { get; }
