@@ -147,7 +147,7 @@ namespace Renlerio.MSAx.Core
                     {
                         // No numbered line follows, so the line is appended after the current
                         // maximum, e.g. max 5.03 gives 6.
-                        CurrentLineNum = Math.Floor(MaxLineNum + 1.0M);
+                        CurrentLineNum = Math.Floor(Math.Max(MaxLineNum, lineInfos.Max(d => d.LineNum)) + 1.0M);
                         MaxLineNum = CurrentLineNum;
                     }
                 }

@@ -130,5 +130,18 @@ namespace Renlerio.MSAx.Core.Tests
             Assert.Equal("000123", SelfLinkParser.GetNaturalKey(MSAxConfigurableType.OrderLine, selfLink));
             Assert.Null(SelfLinkParser.GetNaturalKey(MSAxConfigurableType.OrderLine, "SalesOrderLines"));
         }
+
+        [Fact]
+        public void NewLinesOfDifferentConfigurationsGetDistinctNumbers()
+        {
+            var lines = new List<LineNumberInfo>
+            {
+                new LineNumberInfo { LineNum = 0, ConfigLineNum = 1 },
+                new LineNumberInfo { LineNum = 0, ConfigLineNum = 2 },
+            };
+
+            LineNumberBehaviorUtility.PreserveLineNumbers(lines);
+            Assert.Equal(new[] { 1m, 2m }, lines.Select(l => l.LineNum));
+        }
     }
 }
