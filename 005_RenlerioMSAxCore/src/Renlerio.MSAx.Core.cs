@@ -320,12 +320,12 @@ namespace Renlerio.MSAx.Core
             }
 
             // The context is built without extension or execution context, so message channels are
-            // null; connect parameters are assigned after construction, so for Ax7 the user header
-            // was already requested while no user credentials existed yet and stays unset.
-            var context = new DynamicServiceContext(null, null, identifier, dataBridge, null);
+            // null; connect parameters are passed to the constructor so for Ax7 the user header
+            // is requested with the supplied user credentials.
             var connectParams = new AxConnectParameters();
             connectParams.Company  = identifier.Company.Name;
             connectParams.AuthCredentials = creds;
+            var context = new DynamicServiceContext(null, null, identifier, dataBridge, connectParams);
             context.ConnectParameters = connectParams;
             return context;
         }
@@ -728,11 +728,10 @@ namespace Renlerio.MSAx.Core
                 type == typeof(float)
                 )
             {
-                // Empty or null text returns a boxed int 0 regardless of the requested numeric
-                // type, so callers unboxing to long, decimal or double from this path will fail;
-                // non-empty text goes through Convert.ChangeType and keeps the requested type.
+                // Empty or null text returns a zero of the requested numeric type; non-empty
+                // text goes through Convert.ChangeType and keeps the requested type.
                 if (string.IsNullOrEmpty(value))
-                    return 0;
+                    return Convert.ChangeType(0, type);
 
                 // Convert.ChangeType uses the current culture, so "1.5" and "1,5" parse
                 // differently depending on the thread culture; text that does not parse throws
@@ -760,10 +759,9 @@ namespace Renlerio.MSAx.Core
 
                 var invokeInfo = Activator.CreateInstance(type);
 
-                // Nullable bool is checked before the empty-string test, so an empty string
-                // reaches bool.Parse and throws instead of returning null; only a null value gives
-                // the default here.
-                if (type == typeof(bool?))
+                // Nullable bool is parsed only for non-empty text; an empty string falls through
+                // to the empty-string test below and returns null.
+                if (type == typeof(bool?) && !string.IsNullOrEmpty(value))
                 {
                     invokeInfo = bool.Parse(value);
                     return invokeInfo;

@@ -77,5 +77,13 @@ namespace Renlerio.MSAx.Core.Tests
             Assert.Equal(12.5m, DynamicEntityUtil.ConvertValue("12.5", typeof(decimal?)));
             Assert.Null(DynamicEntityUtil.ConvertValue("", typeof(long?)));
         }
+
+        [Fact]
+        public void EmptyMappedTextConvertsToTheRequestedType()
+        {
+            Assert.Equal(0m, "".ConvertStringToType(typeof(decimal)));
+            Assert.Equal(0L, "".ConvertStringToType(typeof(long)));
+            Assert.Null("".ConvertStringToType(typeof(bool?)));
+        }
     }
 }
