@@ -1217,7 +1217,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009
                 var criteriaElement2 = new Ax2009Exp_ConfigurationService.CriteriaElement();
                 criteriaElement2.DataSourceName = "Exp_ConfigurationTable";
                 criteriaElement2.FieldName = "ConfigType";
-                criteriaElement2.Operator = Ax2009Exp_ConfigurationService.Operator.GreaterOrEqual;
+                criteriaElement2.Operator = Ax2009Exp_ConfigurationService.Operator.Equal;
                 criteriaElement2.Value1 = _context.EntityIdentifier.Type.ToString();
 
                 queryCriteria.CriteriaElement = new Ax2009Exp_ConfigurationService.CriteriaElement[]{
