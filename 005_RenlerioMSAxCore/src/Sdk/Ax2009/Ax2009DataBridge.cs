@@ -457,7 +457,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009
         /// </summary>
         public override void SaveConfigurationXml(string xmlConfiguration, SaveType saveType)
         {
-            var configService = Ax2009ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials());
+            using (var configService = Ax2009ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials()))
+            {
 
             // The returned XML is not used here, but the call stores ExpConfigRecId and
             // ExpConfigDocumentHash in the context. The null check below uses that id to choose
@@ -513,6 +514,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009
                 var keys = new Ax2009Exp_ConfigurationService.EntityKey[] { keyData };
                 configService.update(keys, entity);
                 _context.ExpConfigRecId = entity.Exp_ConfigurationTable[0].RecId;
+            }
             }
         }
 
@@ -1205,7 +1207,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009
             string result = null;
             using (var timing = new Common.Diagnostics.DiagTiming(_diagLog, "Ax2009DataBridge::GetConfigXml ServiceType:Exp_ConfigurationService MessageId: "))
             {
-                var configService = Ax2009ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials());
+                using (var configService = Ax2009ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials()))
+                {
                 configService.Open();
                 var queryCriteria = new Ax2009Exp_ConfigurationService.QueryCriteria();
                 var criteriaElement = new Ax2009Exp_ConfigurationService.CriteriaElement();
@@ -1250,6 +1253,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009
 
                 Common.Utility.Log.WriteDiagIf(3, "Could not find configuration for Type:" + _context.EntityIdentifier.Type.ToString() + ", ConfigId:" + _context.EntityIdentifier.Id);
                 return string.Empty;
+                }
             }
         }
 

@@ -517,7 +517,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012
 
         public override void SaveConfigurationXml(String xmlConfiguration, SaveType saveType)
         {
-            var configClient = Ax2012ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials());
+            using (var configClient = Ax2012ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials()))
+            {
 
             var callContext = new CallContext();
             callContext.Company = _context.EntityIdentifier.Company;
@@ -588,6 +589,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012
                     _context.ExpConfigRecId = configuration.Exp_ConfigurationTable[0].RecId;
                 }
 
+            }
             }
         }
 
@@ -1553,7 +1555,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012
 
         public override string GetConfigXml()
         {
-            var configClient = Ax2012ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials());
+            using (var configClient = Ax2012ProxyGenerator.GenerateConfigurationProxy(_context.AxIdentifier, _context.GetCredentials()))
+            {
             configClient.Open();
             var callContext = new CallContext();
             callContext.Company = _context.EntityIdentifier.Company;
@@ -1597,6 +1600,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012
             // No matching record leaves ExpConfigRecId and ExpConfigDocumentHash as they were, so
             // a later FullCreate save creates a new record only if no RecId was cached before.
             return string.Empty;
+            }
         }
 
         /// <summary>
