@@ -97,7 +97,7 @@ internal class LeanScheduleItemEntryGroupProxyDef : AxDynamicProxyDef
                                                 // because search will not let us find null values on workcenter we need manually filter it here
                                                 if (elementWorkCell == null && result.EntryGroup != null && result.EntryGroup.Count() > 1){{
                                                    var nullWorkCenter = result.EntryGroup.FirstOrDefault(r => r.GroupItem[0].ScheduleGroup.WorkCell_WrkCtrId == null);
-                                                   result.EntryGroup = new AxdEntity_EntryGroup[] {{ nullWorkCenter }};
+                                                   result.EntryGroup = nullWorkCenter == null ? new AxdEntity_EntryGroup[0] : new AxdEntity_EntryGroup[] {{ nullWorkCenter }};
                                                 }}
 
                                                 return result;"));
