@@ -143,7 +143,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions
                                                 // because search will not let us find null values on workcenter we need manually filter it here
                                                 if (elementWorkCell == null && result.EntrySingle != null && result.EntrySingle.Count() > 1){
                                                    var nullWorkCenter = result.EntrySingle.FirstOrDefault(r => r.GroupItem[0].ScheduleGroup.WorkCell_WrkCtrId == null);
-                                                   result.EntrySingle = new AxdEntity_EntrySingle[] { nullWorkCenter };
+                                                   result.EntrySingle = nullWorkCenter == null ? new AxdEntity_EntrySingle[0] : new AxdEntity_EntrySingle[] { nullWorkCenter };
                                                 }
 
                                                 return result;"));
