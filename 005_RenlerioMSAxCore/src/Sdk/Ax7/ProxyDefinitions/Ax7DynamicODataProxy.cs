@@ -463,13 +463,13 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             foreach (var entity in entities)
             {
                 // The order of these values must match the parameters of GetDocuRefsForExpOption
-                // in the DocuRef branch of GetEntities. Each GetValue result is dereferenced with
-                // ToString, so a null value for any of these keys throws here.
+                // in the DocuRef branch of GetEntities. The lot id may be null; a null value for
+                // any of the other keys throws here.
                 var searchParams = new[]{
                     entity.GetValue("Exp_linenumber").ToString(),
                     entity.GetValue("Exp_nestedlinenumber").ToString(),
                     entity.GetValue("Exp_recordid").ToString(),
-                    entity.GetValue("InventoryLotId").ToString(),
+                    entity.GetValue("InventoryLotId")?.ToString(),
                     linetype,
                     entity.GetValue("DataAreaId").ToString(),
                 };
