@@ -22,8 +22,8 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         public override void AddExtensionMethods(BeforeCodeCompilationEventArgs e)
         {
             var codeParent = e.CodeCompileUnit as CodeSnippetCompileUnit;
-            // Arguments go into the filter exactly as given. The line number is unquoted, so it
-            // must be numeric text. The other values sit inside single quotes, and the record type
+            // Arguments go into the filter with single quotes doubled. The line number is unquoted, so it
+            // is parsed as a number. The other values sit inside single quotes, and the record type
             // is written as an enum literal. Setting cross-company to true lets the query span
             // every company, and dataAreaId in the filter narrows it back to one. CreateDocuRefs
             // adds every item as an ExpDocuRef, then saves them all in a single SaveChanges call
@@ -37,7 +37,12 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                                     public partial class Resources : Renlerio.MSAx.Core.Sdk.Ax7.IAx7ExtensionProxy { 
                                        public IEnumerable<object> GetDocuRefsForExpOption(string exp_linenumber, string exp_nestedlinenumber, string exp_recordid, string naturalKey, string expRefRecTypeName, string dataAreaId) {
                                           return ExpDocuRefs.AddQueryOption(""$filter"", string.Format(""Exp_linenumber eq {0} and Exp_nestedlinenumber eq '{1}' and Exp_recordid eq '{2}' and ExpRefRecNaturalKey eq '{3}' and ExpRefRecType eq Microsoft.Dynamics.DataEntities.ExpRefRecType'{4}' and dataAreaId eq '{5}'"",
-                                                                               exp_linenumber, exp_nestedlinenumber, exp_recordid, naturalKey, expRefRecTypeName, dataAreaId)).AddQueryOption(""cross-company"", ""true"").ToList();
+                                                                               decimal.Parse(exp_linenumber, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                                                               EscapeFilterValue(exp_nestedlinenumber), EscapeFilterValue(exp_recordid), EscapeFilterValue(naturalKey), EscapeFilterValue(expRefRecTypeName), EscapeFilterValue(dataAreaId))).AddQueryOption(""cross-company"", ""true"").ToList();
+                                       }
+
+                                       private static string EscapeFilterValue(string value) {
+                                          return value == null ? null : value.Replace(""'"", ""''"");
                                        }
 
                                        public IEnumerable<object> CreateDocuRefs(IEnumerable<object> docuRefs) {
