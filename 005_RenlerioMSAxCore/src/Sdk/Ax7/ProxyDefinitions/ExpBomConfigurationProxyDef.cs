@@ -43,7 +43,12 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
                                        "}" +
 
                                     "public void BeginExpBomConfigChangeTracking(object expBomConfig, bool isExisting) {" +
-                                          "AddToExpBomConfigurations(expBomConfig as ExpBomConfiguration);" +
+                                          "if (isExisting) {" +
+                                             "AttachTo(\"ExpBomConfigurations\", expBomConfig);" +
+                                             "UpdateObject(expBomConfig);" +
+                                          "} else {" +
+                                             "AddToExpBomConfigurations(expBomConfig as ExpBomConfiguration);" +
+                                          "}" +
 
                                        "}" +
                                     "}" +
