@@ -25,7 +25,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             var codeParent = e.CodeCompileUnit as CodeSnippetCompileUnit;
             // The lookup filters on product master number and size id across all companies. It
             // returns the first match, or null when none match. Values are placed inside quotes
-            // exactly as given. Create adds the object as a ProductMasterSize and saves at once
+            // with single quotes doubled. Create adds the object as a ProductMasterSize and saves at once
             // with default options, returning the save response. Unlike the attachment helpers, no
             // batch option is passed.
             codeParent.Value += @"namespace ODataClient.Microsoft.Dynamics.DataEntities {
@@ -36,7 +36,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                                     public partial class Resources : Renlerio.MSAx.Core.Sdk.Ax7.IAx7ExtensionProxy { 
                                        public object GetMasterDimensionSize(string productNumber, string size) {
                                           return ProductMasterSizes.AddQueryOption(""$filter"", string.Format(""ProductMasterNumber eq '{0}' and ProductSizeId eq '{1}'"",
-                                          productNumber, size)).AddQueryOption(""cross-company"", ""true"").FirstOrDefault();
+                                          (productNumber ?? """").Replace(""'"", ""''""), (size ?? """").Replace(""'"", ""''""))).AddQueryOption(""cross-company"", ""true"").FirstOrDefault();
                                        }
 
                                        public object CreateMasterDimensionSize(object masterSize) {
