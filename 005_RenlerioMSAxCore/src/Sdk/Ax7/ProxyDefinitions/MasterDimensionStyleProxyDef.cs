@@ -25,7 +25,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
             var codeParent = e.CodeCompileUnit as CodeSnippetCompileUnit;
             // The lookup filters on product master number and style id across all companies. It
             // returns the first match, or null when none match. Values are placed inside quotes
-            // exactly as given. Create adds the object as a ProductMasterStyle and saves at once
+            // with any single quote doubled. Create adds the object as a ProductMasterStyle and saves at once
             // with default options, returning the save response. Unlike the attachment helpers, no
             // batch option is passed.
             codeParent.Value += @"namespace ODataClient.Microsoft.Dynamics.DataEntities {
@@ -36,7 +36,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
                                     public partial class Resources : Renlerio.MSAx.Core.Sdk.Ax7.IAx7ExtensionProxy { 
                                        public object GetMasterDimensionStyle(string productNumber, string styleId) {
                                           return ProductMasterStyles.AddQueryOption(""$filter"", string.Format(""ProductMasterNumber eq '{0}' and ProductStyleId eq '{1}'"",
-                                          productNumber, styleId)).AddQueryOption(""cross-company"", ""true"").FirstOrDefault();
+                                          (productNumber ?? """").Replace(""'"", ""''""), (styleId ?? """").Replace(""'"", ""''""))).AddQueryOption(""cross-company"", ""true"").FirstOrDefault();
                                        }
 
                                        public object CreateMasterDimensionStyle(object masterStyle) {
