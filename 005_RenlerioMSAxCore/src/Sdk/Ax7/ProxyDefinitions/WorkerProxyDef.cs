@@ -46,7 +46,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions
         {
             // The same type name is returned for every configurable type; if the compiled client
             // has no type by that name, GetType returns null.
-            return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.Workers");
+            return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.Worker");
         }
 
         public override MSAxEntity GetFirstEntityFromResponse(object responseObject, Assembly dynamicProxyAssembly) {
