@@ -143,5 +143,13 @@ namespace Renlerio.MSAx.Core.Tests
             LineNumberBehaviorUtility.PreserveLineNumbers(lines);
             Assert.Equal(new[] { 1m, 2m }, lines.Select(l => l.LineNum));
         }
+
+        [Fact]
+        public void LineNotesAreSplitOnAMultiCharacterDelimiter()
+        {
+            var note = ExpDocuRef.Parse("Spec||Note||Oak top||c:\\docs\\desk.pdf", "||").Single();
+
+            Assert.Equal(new[] { "Spec", "Note", "Oak top", "c:\\docs\\desk.pdf" }, new[] { note.Name, note.TypeId, note.Note, note.FilePath });
+        }
     }
 }

@@ -34,17 +34,17 @@ namespace Renlerio.MSAx.Core.Sdk
                     var expDocuRef = new ExpDocuRef();
 
                     expDocuRef.Name = unparsedValue.Substring(previous, current - previous);
-                    previous = current = current + 1;
+                    previous = current = current + Math.Max(delimiter.Length, 1);
 
                     current = unparsedValue.IndexOf(delimiter, previous, StringComparison.InvariantCultureIgnoreCase);
                     // If a delimiter is missing here, current is -1 and the negative length makes
                     // Substring throw. That error is rethrown below as ArgumentException.
                     expDocuRef.TypeId = unparsedValue.Substring(previous, current - previous);
-                    previous = current = current + 1;
+                    previous = current = current + Math.Max(delimiter.Length, 1);
 
                     current = unparsedValue.IndexOf(delimiter, previous, StringComparison.InvariantCultureIgnoreCase);
                     expDocuRef.Note = unparsedValue.Substring(previous, current - previous);
-                    previous = current = current + 1;
+                    previous = current = current + Math.Max(delimiter.Length, 1);
 
                     current = unparsedValue.IndexOf(delimiter, previous, StringComparison.InvariantCultureIgnoreCase);
                     // The last entry's FilePath may run to the end of the string without a
@@ -56,7 +56,7 @@ namespace Renlerio.MSAx.Core.Sdk
                     else
                     {
                         expDocuRef.FilePath = unparsedValue.Substring(previous, current - previous);
-                        previous = current + 1;
+                        previous = current + Math.Max(delimiter.Length, 1);
                         current = unparsedValue.IndexOf(delimiter, previous, StringComparison.InvariantCultureIgnoreCase);
                     }
                     parsedDocuRefs.Add(expDocuRef);
