@@ -283,7 +283,7 @@ namespace Renlerio.MSAx.Core.Workers
             // Only versions that will actually be created are registered. Variant-only
             // configurations, and versions with no route lines and no existing header to reuse,
             // are left out. For those, only the sales line dimensions are set.
-            if (assembly.UsedConfigTypeRoute != ConfigType.CreateVariantOnlyConfigId && assembly.UsedConfigTypeBom != ConfigType.CreateVariantOnlyDefault &&
+            if (assembly.UsedConfigTypeRoute != ConfigType.CreateVariantOnlyConfigId && assembly.UsedConfigTypeRoute != ConfigType.CreateVariantOnlyDefault &&
                 (assembly.Routes.Any() || (assembly.UsedConfigTypeRoute == ConfigType.UseExistingHeader && !string.IsNullOrEmpty(assembly.ExistingRouteHeaderId))))
             {
                 _routeVersions.Add(assembly.RouteVersion, assembly);
@@ -788,7 +788,7 @@ namespace Renlerio.MSAx.Core.Workers
                         Log.WriteDiagIf(LogLevel.Detail, "Looping Bom lines");
                         foreach (DynamicEntity bomLine in bomLines)
                         {
-                            MSAxEntity msaxBomLine = MSAxEntity.FromDynamicEntity(bomLine,MSAxConfigurableType.BomTable);
+                            MSAxEntity msaxBomLine = MSAxEntity.FromDynamicEntity(bomLine,MSAxConfigurableType.Bom);
 
                             bomlinesToReplace.Add(msaxBomLine);
 
@@ -911,8 +911,7 @@ namespace Renlerio.MSAx.Core.Workers
 
                 AxContext extensionWrapper = new AxContext(_dynamicServiceContext, msaxEntity);
                 Log.WriteDiagIf(LogLevel.Detail, "OriginalBomXml: " + axAssemblyItem.OriginalBomXml);
-                // The cancel flag is overwritten by each call, and a break leaves only the
-                // innermost loop. The value returned is the one from the last extension that ran.
+                // A cancel from any extension ends every loop, and that cancel is returned.
                 AxIntegratorExtensionUtility.BeforeCreateEntity(DynamicServiceContext, extensionWrapper, axAssemblyItem.OriginalBomXml, out cancel);
 
                 if (cancel)
@@ -962,6 +961,16 @@ namespace Renlerio.MSAx.Core.Workers
                             break;
                         }
                     }
+
+                    if (cancel)
+                    {
+                        break;
+                    }
+                }
+
+                if (cancel)
+                {
+                    break;
                 }
             }
 
@@ -1204,7 +1213,22 @@ namespace Renlerio.MSAx.Core.Workers
                                 }
                             }
                         }
+
+                        if (cancel)
+                        {
+                            break;
+                        }
                     }
+
+                    if (cancel)
+                    {
+                        break;
+                    }
+                }
+
+                if (cancel)
+                {
+                    break;
                 }
             }
 
