@@ -258,10 +258,15 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
             }
 
             var fieldValueRef1 = nsFieldRef as NsFieldValueRef;
+            if (fieldValueRef1 == null)
+            {
+                return;
+            }
 
             targetRef.GetType().GetProperty("internalId").SetValue(targetRef, fieldValueRef1.InternalId, null);
             targetRef.GetType().GetProperty("scriptId").SetValue(targetRef, fieldValueRef1.ScriptId, null);
             targetRef.GetType().GetProperty("value").SetValue(targetRef, fieldValueRef1.Value, null);
+            setPropertyAndSpecifiedValue(targetInfo, target, targetRef);
         }
 
         /// <summary>
@@ -295,7 +300,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
         private static void copyArray(NsProperty nsProp, NsObjectBase arrayNsObject, object target, PropertyInfo targetInfo)
         {
 
-            if (arrayNsObject.Properties.Count > 0)
+            if (arrayNsObject != null && arrayNsObject.Properties.Count > 0)
             {
                 // Element order follows the order of the generic properties' values.
                 var childNsProperties = arrayNsObject.Properties.Values.ToArray();
