@@ -42,9 +42,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
             }
 
             record.CopyChangesTo(customRecord);
-            context.SaveCustom(customRecord, isNew);
-            // The saved record's reference is never returned; callers always get null here.
-            return null;
+            return new NsRecordRef(NsRecordType.CustomRecord, context.SaveCustom(customRecord, isNew), null, null);
         }
 
         public override NsMetaDataRecord GetCustomMetaData(ServiceContext context)
