@@ -220,6 +220,14 @@ namespace Renlerio.NetSuite.Core.Sdk.Tests
         }
 
         [Fact]
+        public void N6_RoutingAWorkOrderTheServerRejectsFails()
+        {
+            var proxy = _ns.Login();
+            var e = Assert.Throws<ApplicationException>(() => proxy.ApplyManufacturingRoutingToWorkOrder("999999", "1"));
+            Assert.Contains("does not exist", e.Message);
+        }
+
+        [Fact]
         public void N7_WebServiceUrlFollowsTheVersion()
         {
             Assert.Equal("https://dc.example/services/NetSuitePort_2017_2?c=ACME", Globals.GetWebServiceUrlFromVersion(NsVersion.Ns2017_2, "https://dc.example", "ACME"));

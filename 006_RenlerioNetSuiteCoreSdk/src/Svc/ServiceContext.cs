@@ -1273,8 +1273,12 @@ using Renlerio.Core.Utility;
             };
             wo.isWip = true;
             wo.isWipSpecified = true;
-            // The write response is not inspected, so a failed update does not throw here.
-            _limitedAccessManager.ExecuteFunc(() => _client.update(wo));
+            // A failed update throws with the server's error messages.
+            var resp = _limitedAccessManager.ExecuteFunc(() => _client.update(wo));
+            if (!resp.status.isSuccess)
+            {
+                throw new ApplicationException(resp.status.GetErrorMessages());
+            }
         }
     }
 }
