@@ -456,7 +456,7 @@ namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 			// columns that no longer exist in the base list.
 			var queryNamePrefix = $"t_{listLang.BaseList.Id}_Lang_";
 			foreach (var viewName in this.Database.QueryDefs.Cast<QueryDef>()
-				.Where(q => q.Name.StartsWith(queryNamePrefix)).Select(q => q.Name))
+				.Where(q => q.Name.StartsWith(queryNamePrefix)).Select(q => q.Name).ToList())
 			{
 				this.Database.DeleteQueryDef(viewName);
 			}
