@@ -612,7 +612,7 @@ namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 			// OLE DB binds parameters by position, not by name, so the "?" placeholders must match
 			// the order in which the parameters are added below: every column in DataTable order,
 			// then the key for the WHERE clause.
-			var updateCommand = new OleDbCommand(string.Format("UPDATE [{0}] SET {1} WHERE [{2}] = ?", tableInfo.InternalTableName, setStatements, "_ID_"));
+			var updateCommand = new OleDbCommand(string.Format("UPDATE [{0}] SET {1} WHERE [{2}] = ?", tableInfo.InternalTableName, setStatements, "_ID_"), this._cn);
 			foreach (DataColumn column in data.Columns.Cast<DataColumn>())
 			{
 				if (column.ColumnName == "_ID_")
@@ -781,6 +781,8 @@ namespace Renlerio.TableDesigner.Support.DatabaseHelpers
 				cmd.Parameters.AddWithValue("@publishSetId", tableInfo.PublishSetIdent.PublishSetId);
 				cmd.Parameters.AddWithValue("@oldId", tableInfo.Id);
 				cmd.Parameters.AddWithValue("@tableType", tableInfo.TableType.ToString());
+
+				cmd.ExecuteNonQuery();
 			}
 		}
 
