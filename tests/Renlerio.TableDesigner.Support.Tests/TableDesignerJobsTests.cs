@@ -135,6 +135,22 @@ namespace Renlerio.TableDesigner.Support.Tests
             Assert.Equal(new[] { "Colour" }, metadata.EnumIndexes.Single().KeyColumns);
         }
 
+        // A list row added without a SeqNo gets the next multiple of 10 after the rows before it.
+        [Fact]
+        public void ListRowAddedWithoutSeqNoFollowsTheLastRow()
+        {
+            var table = new ConfigListDataTable("Colors");
+            table.Columns.Add("_ID_", typeof(System.Guid));
+            table.Columns.Add("SeqNo", typeof(int));
+            table.Rows.Add(System.Guid.NewGuid(), 10);
+            table.Rows.Add(System.Guid.NewGuid(), 20);
+            var row = table.NewRow();
+            row.ItemArray = new object[] { System.Guid.NewGuid(), System.DBNull.Value };
+            table.Rows.Add(row);
+
+            Assert.Equal(new[] { 10, 20, 30 }, table.Rows.Cast<System.Data.DataRow>().Select(r => (int)r["SeqNo"]).ToArray());
+        }
+
         // T1: a new list's table: SeqNo, the value column (its index) and a detail column, as valid T-SQL.
         [Fact]
         public void T1_ListTableDdl()

@@ -62,14 +62,22 @@ namespace Renlerio.TableDesigner.Support.Model
         }
 
         /// <summary>
-        /// Reads only the last row, not the highest value, so rows must be kept in ascending SeqNo
-        /// order. A deleted last row or an empty table yields 0.
+        /// Reads only the last row (or the one before it when the last row's SeqNo is empty), not
+        /// the highest value, so rows must be kept in ascending SeqNo order. A deleted last row or
+        /// an empty table yields 0.
         /// </summary>
         private int getMaxSequence()
         {
-            if (Rows.Count > 0)
+            int index = Rows.Count - 1;
+            if (index >= 0 && Rows[index].RowState != DataRowState.Deleted
+                && String.IsNullOrEmpty(Rows[index]["SeqNo"].ToString()))
             {
-                DataRow lastRow = Rows[Rows.Count - 1];
+                index--;
+            }
+
+            if (index >= 0)
+            {
+                DataRow lastRow = Rows[index];
                 if (lastRow.RowState != DataRowState.Deleted)
                 {
                     object val = lastRow["SeqNo"];
