@@ -83,11 +83,11 @@ namespace Renlerio.TableDesigner.Support.Model
 
         /// <summary>
         /// Always returns the base type, so a list or formula source loses its subtype and its
-        /// FormulaText; SourceValues gets a new array.
+        /// FormulaText; SourceValues gets a new array, except that None returns the shared instance.
         /// </summary>
         public ConfigPropertySource Clone()
         {
-            return new ConfigPropertySource(this);
+            return SourceType == ConfigPropertySourceType.None ? None : new ConfigPropertySource(this);
         }
 
         #endregion
