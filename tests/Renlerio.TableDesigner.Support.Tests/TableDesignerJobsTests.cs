@@ -135,6 +135,22 @@ namespace Renlerio.TableDesigner.Support.Tests
             Assert.Equal(new[] { "Colour" }, metadata.EnumIndexes.Single().KeyColumns);
         }
 
+        [Fact]
+        public void T3_ColumnWidthRoundTripsUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var metadata = ConfigTableMetadata.FromXml("<metadata><columnSettings><column name='Color' width='12.5' /></columnSettings></metadata>");
+                Assert.Equal(12.5f, metadata.GetColumnMetadata("Color").ColumnWidth);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         // A list row added without a SeqNo gets the next multiple of 10 after the rows before it.
         [Fact]
         public void ListRowAddedWithoutSeqNoFollowsTheLastRow()

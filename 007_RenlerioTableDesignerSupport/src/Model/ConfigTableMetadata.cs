@@ -303,9 +303,8 @@ namespace Renlerio.TableDesigner.Support.Model
                     // column keeps no stored width.
                     float colWidth;
                     string colWidthString = columnElem.GetAttributeStringValue("width", null);
-                    // The parse uses the current culture. A value such as "12,5" is read
-                    // differently under a comma-decimal culture than under an invariant one.
-                    if (float.TryParse(colWidthString, out colWidth))
+                    // The parse uses the invariant culture, matching how the width is written.
+                    if (float.TryParse(colWidthString, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out colWidth))
                     {
                         columnMetadata.ColumnWidth = colWidth;
                     }
