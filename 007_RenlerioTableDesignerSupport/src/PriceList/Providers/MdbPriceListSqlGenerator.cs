@@ -416,7 +416,7 @@ namespace Renlerio.TableDesigner.Support.PriceList.Providers
                          p.MarkupPct
                          {selectColumnsExt}
                       FROM CT_Price p
-                           LEFT OUTER JOIN price{0:0000}_PriceExt x
+                           LEFT OUTER JOIN price{publishSetId:0000}_PriceExt x
                            ON x.PriceListID = p.PriceListID AND x.PriceListItemID = p.PriceListItemID
                       WHERE p.PublishSetID = {publishSetId}
                          AND p.PriceListID = @priceListID
@@ -504,7 +504,7 @@ namespace Renlerio.TableDesigner.Support.PriceList.Providers
                          p.MarkupPct
                          {selectColumnsExt}
                       FROM CT_Price p
-                           LEFT OUTER JOIN price{0:0000}_PriceExt x
+                           LEFT OUTER JOIN price{publishSetId:0000}_PriceExt x
                            ON x.PriceListID = p.PriceListID AND x.PriceListItemID = p.PriceListItemID
                       WHERE p.PublishSetID = {publishSetId}
                          AND p.PriceListID = @priceListID
@@ -587,7 +587,7 @@ namespace Renlerio.TableDesigner.Support.PriceList.Providers
                     case "SeriesID":
                     case "ModelID":
                     case "OptionID":
-                        return "CT_Price.";
+                        return "price.";
                     default:
                         return string.Empty;
                 }
@@ -1092,7 +1092,8 @@ WHERE PriceListItemID IN
        (SELECT CatID
         FROM CT_CatProp
          WHERE ModelSpecific = 'S'
-            AND PropID = 'Price')
+            AND PropID = 'Price'
+            AND PublishSetID = @publishSetID)
        AND SeriesID <> 'All'
        AND ModelID <> 'All'
        AND PublishSetID = @publishSetID)";
@@ -1113,7 +1114,8 @@ WHERE PriceListItemID IN
       (SELECT CatID
        FROM CT_CatProp
        WHERE ModelSpecific = 'M'
-         AND PropID = 'Price')
+         AND PropID = 'Price'
+         AND PublishSetID = @publishSetID)
        AND SeriesID = 'All'
        AND ModelID = 'All'
        AND PublishSetID = @publishSetID)";
