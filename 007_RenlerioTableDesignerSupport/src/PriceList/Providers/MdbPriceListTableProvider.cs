@@ -1040,8 +1040,8 @@ namespace Renlerio.TableDesigner.Support.PriceList.Providers
             {
                 try
                 {
-                    // Looks up the table name for publish set 0, not the current publish set.
-                    return dao.ExistsTableColumn(GetPriceListPropTableName(0), propId);
+                    // Looks up the table name for the current publish set.
+                    return dao.ExistsTableColumn(GetPriceListPropTableName(PublishSetIdent.PublishSetId), propId);
                 }
                 catch
                 {
