@@ -692,8 +692,8 @@ WHERE  PublishSetID = ? /*@publishSetID*/
         }
 
         /// <summary>
-        /// Deletes model-specific rows from categories now marked 'S'. The CT_CatProp subquery does
-        /// not filter on publish set, so a category marked 'S' in any publish set qualifies.
+        /// Deletes model-specific rows from categories now marked 'S'. The CT_CatProp subquery is
+        /// matched on the publish set of each price row.
         /// </summary>
         public static string RemovePriceListItemsInvalidForAssignLevelS()
         {
@@ -706,7 +706,8 @@ WHERE PriceListItemID IN
       (SELECT CatID
        FROM CT_CatProp
           WHERE ModelSpecific = 'S'
-             AND PropID = 'Price')
+             AND PropID = 'Price'
+             AND CT_CatProp.PublishSetID = CT_Price.PublishSetID)
       AND SeriesID <> 'All'
       AND ModelID <> 'All'
       AND PublishSetID = ? /*@publishSetID*/)";
@@ -726,7 +727,8 @@ WHERE PriceListItemID IN
       (SELECT CatID
        FROM CT_CatProp
          WHERE ModelSpecific = 'M'
-            AND PropID = 'Price')
+            AND PropID = 'Price'
+            AND CT_CatProp.PublishSetID = CT_Price.PublishSetID)
       AND SeriesID = 'All'
       AND ModelID = 'All'
       AND PublishSetID = ? /*@publishSetID*/)";
@@ -817,8 +819,7 @@ CREATE TABLE {0}.[{1}] (
             // For each category and option this takes the newest price at or before
             // @effectiveDate. Model-specific rows and 'All' rows are both candidates. It then
             // joins back to CT_Price on option, date and list to reach the extension columns. That
-            // join-back leaves out CatID, SeriesID and ModelID, so two rows sharing option, date
-            // and list can both match.
+            // join-back also matches CatID, publish set and the same series and model filter.
             string priceListPropJoin2 = @"
 LEFT OUTER JOIN (
    SELECT p2.CatID, p2.OptionID
@@ -834,6 +835,8 @@ LEFT OUTER JOIN (
    ) p2
    LEFT OUTER JOIN dbo.CT_Price p
       ON p2.OptionID = p.OptionID AND p2.EffectiveDate = p.EffectiveDate AND p2.PriceListID = p.PriceListID
+         AND p.PublishSetID = @publishSetID AND p2.CatID = p.CatID
+         AND (( p.SeriesID = @seriesID AND p.ModelID = @modelID ) OR ( p.SeriesID = N'All' ))
    LEFT OUTER JOIN dbo.price" + pubSetIdToken + @"_PriceExt x
    ON x.PriceListID = @priceListID AND x.PriceListItemID = p.PriceListItemID
 ) p3
@@ -884,6 +887,8 @@ LEFT OUTER JOIN (
    ) p2
    LEFT OUTER JOIN dbo.CT_Price p
       ON p2.OptionID = p.OptionID AND p2.EffectiveDate = p.EffectiveDate AND p2.PriceListID = p.PriceListID
+         AND p.PublishSetID = @publishSetID AND p2.CatID = p.CatID
+         AND (( p.SeriesID = @seriesID AND p.ModelID = @modelID ) OR ( p.SeriesID = N'All' ))
    LEFT OUTER JOIN dbo.price" + pubSetIdToken + @"_PriceExt x
    ON x.PriceListID = @priceListID AND x.PriceListItemID = p.PriceListItemID
 ) p3
