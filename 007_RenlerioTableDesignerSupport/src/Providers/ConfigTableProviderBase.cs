@@ -197,14 +197,14 @@ namespace Renlerio.TableDesigner.Support.Providers
 
                 foreach (SchemaColumnInfo localizedColumn in localizedColumns)
                 {
-                    yield return ConfigLang.GetForExisting(_tableAdapter, languageTable.Name, languageTable.GetLangBaseTable(), localizedColumn.Name);
+                    yield return ConfigLang.GetForExisting(GetTableAdapter(), languageTable.Name, languageTable.GetLangBaseTable(), localizedColumn.Name);
                 }
             }
         }
 
         internal ConfigLangStrings GetStringsLangTable()
         {
-            return ConfigLang.GetStringsTable(_tableAdapter);
+            return ConfigLang.GetStringsTable(GetTableAdapter());
         }
 
         internal IEnumerable<ConfigListLangDetail> GetListLangDetailTables()
