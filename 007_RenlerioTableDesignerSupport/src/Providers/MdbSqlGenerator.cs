@@ -610,8 +610,8 @@ PIVOT       x.LangID", listColumnName.GetSqlQuotedName(), "_ID_".GetSqlQuotedNam
 
       /// <summary>
       /// Deletes translations whose name no longer exists in CT_String for the publish set bound to
-      /// the ?. The outer delete matches on Name only, so a culled name is removed from
-      /// CT_String_Lang in every publish set.
+      /// the ?. The subquery is tied to the outer row's publish set, so only that publish set's
+      /// translations are removed.
       /// </summary>
       public static string GetSQL_CullStringLangTable()
       {
@@ -622,6 +622,7 @@ PIVOT       x.LangID", listColumnName.GetSqlQuotedName(), "_ID_".GetSqlQuotedNam
                ON  s.PublishSetID = sl.PublishSetID
                AND s.[Name] = sl.[Name]
    WHERE    sl.PublishSetID = ?
+     AND    sl.PublishSetID = CT_String_Lang.PublishSetID
      AND    s.[Name] IS NULL
 )";
       }
