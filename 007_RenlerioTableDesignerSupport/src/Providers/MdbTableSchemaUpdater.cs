@@ -23,7 +23,7 @@ namespace Renlerio.TableDesigner.Support.Providers
         readonly ConfigListLang _listLang;
         readonly bool _isListWithLocalizations;
 
-        const string Convert_MMDDYY_HHMMSS_Statement = @"UPDATE [{0}] SET [{1}] = FORMAT(CDATE({1}), 'mm/dd/yyyy hh:nn:ss AM/PM') ";
+        const string Convert_MMDDYY_HHMMSS_Statement = @"UPDATE [{0}] SET [{1}] = FORMAT(CDATE([{1}]), 'mm/dd/yyyy hh:nn:ss AM/PM') ";
         const string NewIndexColumn_DefaultValues = @"UPDATE [{0}] SET [{1}] = {2} WHERE [{1}] IS NULL";
 
         readonly ViewRebuilder _viewRebuilder;
@@ -110,11 +110,14 @@ namespace Renlerio.TableDesigner.Support.Providers
 
         void updateColumn(ConfigTableColumnDef updatedColumnDef)
         {
-            // A column both new and marked for deletion falls through to addColumn, since it never
+            // A column both new and marked for deletion is skipped, since it never
             // existed in the file and cannot be deleted.
-            if (updatedColumnDef.IsMarkedForDeletion && !updatedColumnDef.IsNew)
+            if (updatedColumnDef.IsMarkedForDeletion)
             {
-                deleteColumn(updatedColumnDef);
+                if (!updatedColumnDef.IsNew)
+                {
+                    deleteColumn(updatedColumnDef);
+                }
                 return;
             }
 
@@ -525,7 +528,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                 // colIndex is the 1-based position among index and index-changed columns, e.g. the
                 // third such column gets 3, including columns counted only to keep positions.
                 int colIndex = 0;
-                foreach (var columnDef in _schemaUpdater._newColumnDefs.Where(c => c.IsIndex || c.IsIndexChanged))
+                foreach (var columnDef in _schemaUpdater._newColumnDefs.Where(c => !c.IsMarkedForDeletion && (c.IsIndex || c.IsIndexChanged)))
                 {
                     colIndex++;
                     // New columns and columns that became an index get a new usage; unchanged
@@ -569,8 +572,12 @@ namespace Renlerio.TableDesigner.Support.Providers
 
             public void ColumnRemoved(ConfigTableColumnDef updatedColumnDef)
             {
-                // Only the first matching name is removed; an absent name is ignored.
-                _currentColumns.Remove(updatedColumnDef.Name);
+                // Only the first matching name is removed, falling back to InitialName when the
+                // current name is absent; an absent name is ignored.
+                if (!_currentColumns.Remove(updatedColumnDef.Name))
+                {
+                    _currentColumns.Remove(updatedColumnDef.InitialName);
+                }
             }
 
             public void ColumnAppended(ConfigTableColumnDef updatedColumnDef)
