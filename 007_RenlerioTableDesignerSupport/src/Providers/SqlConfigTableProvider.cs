@@ -28,7 +28,7 @@ namespace Renlerio.TableDesigner.Support.Providers
         /// <summary>
         /// Copies the old column values, keyed by _ID_, into a session temp table before the ALTER.
         /// The ALTER changes the type and loses the original date formatting. {2} must be the
-        /// column's name before the change.
+        /// column's current name, after any rename.
         /// </summary>
         private const string copyDateTimeColumnToTemp = "CREATE TABLE #Temp (ID UNIQUEIDENTIFIER, TempDateTime DATETIME) INSERT INTO #Temp SELECT [_ID_], [{2}] FROM {0}.[{1}] ";
         /// <summary>
@@ -1289,10 +1289,10 @@ namespace Renlerio.TableDesigner.Support.Providers
                             {
                                 command.CommandText = String.Format(dropColumnStatement, TABLE_SCHEMA, table.InternalTableName, col.InitialName);
                                 command.ExecuteNonQuery();
-                                // The lang table is checked for the column over a separate
-                                // connection, outside the transaction. The lang table may not have
+                                // The lang table is checked for the column on this connection,
+                                // inside the transaction. The lang table may not have
                                 // every base column.
-                                if (hasLangTableSchema && doesColumnExistInMSSQLTable(this.ConnectionString, langTable.InternalTableName, col.InitialName))
+                                if (hasLangTableSchema && columnExistsInTable(connection, transaction, langTable.InternalTableName, col.InitialName))
                                 {
                                     command.CommandText = String.Format(dropColumnStatement, TABLE_SCHEMA, langTable.InternalTableName, col.InitialName);
                                     command.ExecuteNonQuery();
@@ -1494,6 +1494,18 @@ namespace Renlerio.TableDesigner.Support.Providers
             }
         }
 
+        private static bool columnExistsInTable(OleDbConnection connection, OleDbTransaction transaction, string tableName, string columnName)
+        {
+            using (OleDbCommand command = connection.CreateCommand())
+            {
+                command.Transaction = transaction;
+                command.CommandText = "SELECT COUNT(*) FROM sys.columns WHERE Name = ? AND Object_ID = Object_ID(?)";
+                command.Parameters.AddWithValue("@columnName", columnName ?? string.Empty);
+                command.Parameters.AddWithValue("@tableName", tableName ?? string.Empty);
+                return (int)command.ExecuteScalar() > 0;
+            }
+        }
+
         static bool doesColumnExistInMSSQLTable(string connectionString, string tableName, string columnName)
         {
            
@@ -1562,7 +1574,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                 var sb = new System.Text.StringBuilder();
                 if (conversionFormat == DataTypeConversionFormat.MMDDYYYY_HHMMSS)
                 {
-                    sb.Append(String.Format(copyDateTimeColumnToTemp, TABLE_SCHEMA, table.InternalTableName, modifiedColumn.InitialName));
+                    sb.Append(String.Format(copyDateTimeColumnToTemp, TABLE_SCHEMA, table.InternalTableName, modifiedColumn.Name));
                 }
                 
                 returnStatement = sb.ToString();
@@ -2094,8 +2106,8 @@ namespace Renlerio.TableDesigner.Support.Providers
         internal override void RenameListValueColumn(ConfigurationModel.ConfigList list, String newValueColumnName)
         {
             var columnDefs = this.GetColumnDefs(list);
-            // Single throws unless exactly one current column already has the new name.
-            var updatedCol = columnDefs.Single(c => c.Name == newValueColumnName);
+            // Single throws unless exactly one current column has the old value column name.
+            var updatedCol = columnDefs.Single(c => c.Name == list.ValueColumnName);
 
             using (OleDbConnection connection = new OleDbConnection(this.ConnectionString))
             {
@@ -2166,12 +2178,14 @@ namespace Renlerio.TableDesigner.Support.Providers
                 // Here it gets the bare internal table name, and only the first column of each row
                 // is compared.
                 command.Parameters.AddWithValue("@object_id", list.InternalTableName);
-                OleDbDataReader rs = command.ExecuteReader();
-                while ((rs != null) && (rs.Read()))
+                using (OleDbDataReader rs = command.ExecuteReader())
                 {
-                    if (rs.GetString(0) == list.ValueColumnName)
+                    while ((rs != null) && (rs.Read()))
                     {
-                        found = true;
+                        if (rs.GetString(0) == list.ValueColumnName)
+                        {
+                            found = true;
+                        }
                     }
                 }
             }
@@ -2695,7 +2709,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                 using (OleDbCommand command = new OleDbCommand(SqlGenerator.SetListDependency(), connection))
                 {
                     command.Parameters.Add(new OleDbParameter("@DependencyType", newDependsOn.SpecifierType));
-                    command.Parameters.Add(new OleDbParameter("@DependsOn", newDependsOn.SpecifierText));
+                    command.Parameters.Add(new OleDbParameter("@DependsOn", newDependsOn.SpecifierText ?? (object)DBNull.Value));
                     command.Parameters.Add(new OleDbParameter("@Behavior", (int)behavior));
                     AddPubSetId(command.Parameters);
                     command.Parameters.Add(new OleDbParameter("@ListID", (list.Id ?? String.Empty)));
@@ -3109,7 +3123,7 @@ namespace Renlerio.TableDesigner.Support.Providers
         {
             // The comparison operator is written in its symbolic form, matching how GetLookups
             // reads it back through ToComparisonOperator.
-            string sqlStatement = "UPDATE CT_LookupMaster SET ComparisonOp = ? WHERE LookupID = ?";
+            string sqlStatement = "UPDATE CT_LookupMaster SET ComparisonOp = ? WHERE PublishSetID = ? AND LookupID = ?";
 
             using (OleDbConnection connection = new OleDbConnection(this.ConnectionString))
             {
@@ -3118,6 +3132,7 @@ namespace Renlerio.TableDesigner.Support.Providers
                 using (OleDbCommand command = new OleDbCommand(sqlStatement, connection))
                 {
                     command.Parameters.AddWithValue("@comparisonOp", newComparisonOperator.ToSymbolic() ?? string.Empty);
+                    AddPubSetId(command.Parameters);
                     command.Parameters.AddWithValue("@lookupId", lookup.Id ?? string.Empty);
                     command.ExecuteNonQuery();
                 }
