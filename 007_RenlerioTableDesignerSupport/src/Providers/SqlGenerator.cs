@@ -76,7 +76,7 @@ namespace Renlerio.TableDesigner.Support.Providers
 
          if ( indexColumns.Length > 0 )
          {
-            statement += getIndexStatement( tableName, indexColumns );
+            statement += string.Format( "CREATE INDEX {0} ON {1}.{2} ({3});", bracketName( "idx_" + tableName ), schemaName, bracketName( tableName ), indexColumns );
          }
 
         return statement ;
@@ -367,15 +367,13 @@ namespace Renlerio.TableDesigner.Support.Providers
       {
          string tableName = "CT_String_Lang";
          string statement = string.Format(
-@"DELETE {0}.{1} WHERE [Name] IN (
-   SELECT   sl.[Name]
+@"DELETE sl
    FROM     {0}.{1} sl
             LEFT OUTER JOIN {0}.CT_String s
                ON  s.PublishSetID = sl.PublishSetID
                AND s.[Name] = sl.[Name]
    WHERE    sl.PublishSetID = ?
-     AND    s.[Name] IS NULL
-)", tableSchema, tableName );
+     AND    s.[Name] IS NULL", tableSchema, tableName );
          return statement;
       }
 
@@ -1044,7 +1042,7 @@ namespace Renlerio.TableDesigner.Support.Providers
          {
             if ( !column.Name.Equals( "SeqNo" ) )
             {
-               columns.AppendFormat( ", CAST({0} AS NVARCHAR) AS {0}  ", bracketName( column.Name ) );
+               columns.AppendFormat( ", CAST({0} AS NVARCHAR(MAX)) AS {0}  ", bracketName( column.Name ) );
             }
          }
 
@@ -1379,7 +1377,7 @@ WHERE  PublishSetID = ? /*@publishSetID*/
             else
             {
                columns.AppendFormat( "{0}{1} ", first ? "," : string.Empty, column.ColumnName );
-               values.AppendFormat( "{0}@{1} ", first ? "," : string.Empty, column.ColumnName );
+               values.AppendFormat( "{0}? ", first ? "," : string.Empty );
                first = true;
             }
 
