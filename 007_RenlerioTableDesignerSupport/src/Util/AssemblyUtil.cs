@@ -140,13 +140,13 @@ namespace Renlerio.TableDesigner.Support.Util
 			}
 			else if (type.IsGenericType)
 			{
-				// Uses the IEnumerable<> argument only while it is still open
-				// (ContainsGenericParameters); otherwise falls back to the type's first generic
-				// argument, which for Dictionary<K,V> is K rather than the pair.
+				// Uses the IEnumerable<> argument when it is closed (no ContainsGenericParameters);
+				// otherwise falls back to the type's first generic argument, so Dictionary<K,V>
+				// gives the key-value pair.
 				Type genericTypeInterface = type.GetInterfaces()
 					.FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>));
 
-				elementType = genericTypeInterface != null && genericTypeInterface.ContainsGenericParameters
+				elementType = genericTypeInterface != null && !genericTypeInterface.ContainsGenericParameters
 					? genericTypeInterface.GetGenericArguments()[0]: type.GetGenericArguments()[0];
 			}
 
