@@ -79,8 +79,8 @@ using Renlerio.Core.Utility.Xml;
 		#region Fields
 
 		/// <summary>
-		/// Parse only appends to this list and never clears it, so parsing twice with one instance
-		/// accumulates parameters from both formulas.
+		/// Parse clears this list on each match, so it holds only the last parsed formula's
+		/// parameters.
 		/// </summary>
 		private readonly List<String> _substParams = new List<String>();
 
@@ -120,6 +120,7 @@ using Renlerio.Core.Utility.Xml;
 					AttributeXml = (attribs.Length > 0 ? XElement.Parse(attribs) : null);
 					DefaultValue = match.Groups["DEFAULTVAL"].Value;
 					ErrorValue = match.Groups["ERRORVAL"].Value;
+					_substParams.Clear();
 					// A PARAM group can capture many times, once per parameter in the formula, and
 					// the captures come back in formula order, so list position matches the
 					// parameter index.

@@ -130,6 +130,7 @@ namespace Renlerio.TableDesigner.Support.Util
                     CaptureCollection nameOfs = m.Groups["PARAMNAME"].Captures;
                     CaptureCollection typeOfs = m.Groups["PARAMTYPE"].Captures;
                     CaptureCollection valOfs = m.Groups["PARAMVALUE"].Captures;
+                    _params.Clear();
                     // The count comes from the PARAMCOUNT group, not from the captures, so a text
                     // whose count exceeds its captured name, type or value groups throws here
                     // instead of returning false.
@@ -147,8 +148,8 @@ namespace Renlerio.TableDesigner.Support.Util
                             // always has a value to write back.
                             val = MissingParameterValue;                            
                         }
-                        // Parse only appends and never clears, so calling it twice on one instance
-                        // accumulates the parameters of both formulas.
+                        // The list is cleared on each successful match, so it holds only the
+                        // parameters of the most recently parsed formula.
                         _params.Add(new SavedMethodParamInfo(name, type, val));
                     }
 

@@ -24,8 +24,7 @@ namespace Renlerio.TableDesigner.Support.Util
                                                                 RegexOptions.IgnorePatternWhitespace);
 
         /// <summary>
-        /// Not cleared by Parse, so parsing twice on one instance appends the second formula's
-        /// parameters after the first's.
+        /// Cleared by Parse on each match, so they hold only the last parsed formula's parameters.
         /// </summary>
         private readonly List<string> _sqlParams = new List<string>();
         private readonly List<string> _substParams = new List<string>();
@@ -75,6 +74,8 @@ namespace Renlerio.TableDesigner.Support.Util
                     ErrorValue = match.Groups["ERRORVAL"].Value;
                     var substParamCount = int.Parse(match.Groups["SUBSTPARAMS"].Value);
                     var paramCollection = match.Groups["PARAM"].Captures;
+                    _substParams.Clear();
+                    _sqlParams.Clear();
 
                     var index = 0;
                     foreach (Capture param in paramCollection)
