@@ -62,6 +62,12 @@ namespace Renlerio.TableDesigner.Support.Tests
         }
 
         [Fact]
+        public void T2_ExtractColumnsReadsAParenthesizedUnion()
+        {
+            Assert.Equal(new[] { "Name" }, SqlParser.ExtractColumns("(SELECT Name FROM dbo.Parts UNION SELECT Name FROM dbo.Kits)").ToList());
+        }
+
+        [Fact]
         public void T2_ExtractColumnsGivesNothingForTextThatIsNotSql()
         {
             Assert.Empty(SqlParser.ExtractColumns("this is not sql at all"));

@@ -110,6 +110,10 @@ namespace Renlerio.TableDesigner.Support.Util
                 {
                     var queryParenExpression = selectStatement.QueryExpression as QueryParenthesisExpression;
                     var querySpecification = queryParenExpression.QueryExpression as QuerySpecification;
+                    if (querySpecification == null)
+                    {
+                        return parseSelectStatement(new SelectStatement { QueryExpression = queryParenExpression.QueryExpression });
+                    }
                     
                     return parseQuerySpecification(querySpecification);
                 }
