@@ -4,7 +4,8 @@ using System.IO;
 namespace Renlerio.Core.Mpc.DataAccess
 {
     /// <summary>
-    /// Builds a SQL Server connection string by concatenation; values are not quoted or escaped.
+    /// Builds a SQL Server connection string by concatenation; a server, user or password value
+    /// that would otherwise end early or lose characters is quoted.
     /// </summary>
     public class ExpConnectionStringBuilder
     {
@@ -22,9 +23,9 @@ namespace Renlerio.Core.Mpc.DataAccess
         {
             StringBuilder connectionString = new StringBuilder();
             if (IntegratedSecurity)
-                connectionString = connectionString.Append("Data Source=" + Server + "; Integrated Security=SSPI;");
+                connectionString = connectionString.Append("Data Source=" + QuoteValue(Server) + "; Integrated Security=SSPI;");
             else
-                connectionString = connectionString.Append("Data Source=" + Server + "; User ID=" + UserName + "; Password=" + Password + ";");
+                connectionString = connectionString.Append("Data Source=" + QuoteValue(Server) + "; User ID=" + QuoteValue(UserName) + "; Password=" + QuoteValue(Password) + ";");
             if (!string.IsNullOrEmpty(Database))
             {
                 // A database naming an existing file is attached by full path instead of being
@@ -51,6 +52,15 @@ namespace Renlerio.Core.Mpc.DataAccess
             if (pooling && MaxPoolSize > 0)
                 connectionString.Append(string.Format(" Max Pool Size={0};", MaxPoolSize));
             return connectionString.ToString();
+        }
+
+        private static string QuoteValue(string value)
+        {
+            if (string.IsNullOrEmpty(value) || (value.IndexOf(';') < 0 && value[0] != '\'' && value[0] != '"' && value.Trim() == value))
+                return value;
+            if (value.IndexOf('"') >= 0 && value.IndexOf('\'') < 0)
+                return "'" + value + "'";
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }

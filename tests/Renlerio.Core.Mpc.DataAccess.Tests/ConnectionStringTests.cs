@@ -25,6 +25,14 @@ namespace Renlerio.Core.Mpc.DataAccess.Tests
             Assert.Equal("Data Source=db1; Integrated Security=SSPI; Pooling=false;", sspi.GetConnectionString(ConnectionPoolOption.NotPooled));
         }
 
+        [Fact]
+        public void APasswordWithASemicolonStaysOneValue()
+        {
+            var cs = new DatabaseCredentials("db1", "Products", "sa", "se;cret").GetConnectionString();
+            Assert.Equal("se;cret", new System.Data.Common.DbConnectionStringBuilder { ConnectionString = cs }["Password"]);
+            Assert.Equal("se;cret", DatabaseCredentials.FromConnectionString(cs).Password);
+        }
+
         [Fact] // the server is tested without the database, so a missing database is not reported as an unreachable server
         public void ServerCredentialsLeaveTheDatabaseOut()
         {

@@ -38,10 +38,11 @@ namespace Renlerio.Core.Mpc.DataAccess.Utility
 			// The key must come at the start of the string, after optional spaces, or right after
 			// a ';'. This stops "Source" from matching inside "Data Source". valueName goes into
 			// the pattern unescaped, so regex metacharacters in it take effect. The value ends at
-			// the next ';'.
-			var regex = new Regex("(^[ ]*?|;[ ]*?)" + valueName + "=(?'VALUE'[^;]+);?", RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			// the next ';' unless it is quoted; a quoted value is returned without its quotes.
+			var regex = new Regex("(^[ ]*?|;[ ]*?)" + valueName + "=(\"(?'DQ'([^\"]|\"\")*)\"|'(?'SQ'([^']|'')*)'|(?'VALUE'[^;]+));?", RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			var match = regex.Match(connectionString);
-			result = match.Success ? match.Groups["VALUE"].Value : null;
+			result = !match.Success ? null : match.Groups["DQ"].Success ? match.Groups["DQ"].Value.Replace("\"\"", "\"")
+				: match.Groups["SQ"].Success ? match.Groups["SQ"].Value.Replace("''", "'") : match.Groups["VALUE"].Value;
 
 			return match.Success;
 		}
