@@ -169,8 +169,8 @@ namespace Renlerio.Core.Mpc.DataAccess
                         case DataType.TinyInt:
                         case DataType.Decimal:
                         case DataType.BigInt:
-                            // Numbers are only checked, not reformatted, so the text goes into the
-                            // SQL as written in the formatting culture.
+                            // Numbers are parsed in the formatting culture and written back in the
+                            // invariant culture for the SQL text.
                             result = cleanNumeric(value, dataType);
                             retval = true;
                             break;
@@ -218,10 +218,13 @@ namespace Renlerio.Core.Mpc.DataAccess
         private string cleanNumeric(string value, DataType dataType)
         {
             double result;
+            decimal exact;
             // Parsing uses the chosen culture, so "1,5" passes under a comma-decimal culture and
-            // is emitted unchanged.
+            // is emitted as "1.5".
+            if (decimal.TryParse(value, NumberStyles.Any, this._formattingCulture.NumberFormat, out exact))
+                return exact.ToString(CultureInfo.InvariantCulture);
             if (double.TryParse(value, NumberStyles.Any, this._formattingCulture.NumberFormat, out result))
-                return value;
+                return result.ToString("R", CultureInfo.InvariantCulture);
             else
                 throw new ArgumentException("Invalid value for data type " + dataType.ToString() + ":  " + value);
         }

@@ -27,6 +27,12 @@ namespace Renlerio.Core.Mpc.DataAccess.Tests
         }
 
         [Fact]
+        public void NumbersOfTheFormattingCultureAreWrittenInvariant()
+        {
+            Assert.Equal("1.5, 1000", FieldValueList.BuildList(DataType.Float, new[] { "1,5", "1.000" }, new System.Globalization.CultureInfo("de-DE")));
+        }
+
+        [Fact]
         public void RejectsBadTableNameAndBadNumbers()
         {
             Assert.Throws<ArgumentException>(() => new InsertStatement("CT Item; DROP", Fields));
