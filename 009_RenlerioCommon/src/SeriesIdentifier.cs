@@ -163,6 +163,7 @@ namespace Renlerio.Common
       public override bool Equals(object obj)
       {
          if (obj == null) return false;
+         if (obj.GetType() != GetType()) return false;
          ModelIdentifier objAsModelIdentifier = obj as ModelIdentifier;
          return (objAsModelIdentifier != null) && Equals(objAsModelIdentifier);
       }

@@ -38,6 +38,7 @@ namespace Renlerio.Core.Mpc.DataAccess.Identifiers
         public override bool Equals(object obj)
         {
             if (ReferenceEquals(null, obj)) return false;
+            if (obj.GetType() != GetType()) return false;
             var other = obj as ModelIdentifier;
             // Equality requires the other object to be a ModelIdentifier, so a plain
             // SeriesIdentifier with the same series never equals a model.
