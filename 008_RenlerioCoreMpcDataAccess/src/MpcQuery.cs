@@ -151,7 +151,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         {
             List<T> items = new List<T>();
 
-            using (OleDbConnection conn = new OleDbConnection(_cn.ConnectionString))
+            using (OleDbConnection conn = new OleDbConnection(ConnectionString))
             {
                 conn.Open();
 
@@ -439,6 +439,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         public bool TableExists(string tableName)
         {
             object[] restrictions = { null, null, tableName };
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             // Restriction slots are catalog, schema, table name; the null entries match any
             // catalog and schema.
             DataTable schemaTable = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, restrictions);
@@ -450,6 +451,7 @@ namespace Renlerio.Core.Mpc.DataAccess
             object[] schemaRestrictions = { null, null, tableName };
             // Counts rows of the primary key schema, that is one row per primary key column, not
             // the number of indexes.
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             DataTable schemaTable = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Primary_Keys, schemaRestrictions);
             return schemaTable?.Rows.Count ?? 0;
         }
@@ -457,6 +459,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         public IEnumerable<String> GetTableColumnNames(string tableName)
         {
             object[] schemaRestrictions = { null, null, tableName };
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             DataTable schemaTable = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, schemaRestrictions);
 
             // this probably happens because the tableName doesn't exist. Shouldn't be returning NULL, but safety first
@@ -469,6 +472,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         public IEnumerable<String> GetTableIndexColumnNamesByType(string tableName, OleDbType columnType)
         {
             object[] schemaRestrictions = { null, null, tableName };
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             DataTable schemaTable = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, schemaRestrictions);
             // Unlike GetTableColumnNames, a null schema table is not guarded against here.
             return from row in schemaTable.EnumDataRows()
@@ -547,8 +551,7 @@ namespace Renlerio.Core.Mpc.DataAccess
             // CT_Renlerio table marks a Design Studio DB.
             if (!IsAccessDb)
             {
-                // The connection must be open because the schema call in TableExists does not open
-                // it.
+                // The connection is opened here before the schema probe in TableExists.
                 if (_cn.State == ConnectionState.Closed) _cn.Open();
                 isDbADsDb = !TableExists("CT_Renlerio");
             }
