@@ -152,7 +152,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         {
             get
             {
-                var m = _regDataSource.Match(ConnectionString);
+                var m = _regDataSource.Match(ConnectionString ?? string.Empty);
                 return m.Success ? m.Groups["DBPATH"].Value : string.Empty;
             }
         }
@@ -182,7 +182,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         {
             get
             {
-                var m = _regProvider.Match(ConnectionString);
+                var m = _regProvider.Match(ConnectionString ?? string.Empty);
                 return m.Success ? m.Groups["PROVIDER"].Value : string.Empty;
             }
         }
@@ -200,7 +200,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         {
             get
             {
-                var m = _regInitialCatalog.Match(ConnectionString);
+                var m = _regInitialCatalog.Match(ConnectionString ?? string.Empty);
                 return m.Success ? m.Groups["CATALOG"].Value : string.Empty;
             }
         }
@@ -332,7 +332,7 @@ namespace Renlerio.Core.Mpc.DataAccess
         {
             switch (connectionType)
             {
-                case SavedConnectionType.Special_WebConfigDb:
+                case SavedConnectionType.Special_MSCrmWebSvc:
                 case SavedConnectionType.Special_RenlerioSalesforceSvc:
                     return true;
 
