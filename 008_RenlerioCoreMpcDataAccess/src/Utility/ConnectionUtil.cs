@@ -48,14 +48,14 @@ namespace Renlerio.Core.Mpc.DataAccess.Utility
 		}
 
 		/// <summary>
-		/// index is meant to give the position of the matching name in valueNames. It starts at -1
-		/// and is increased only after a miss, so a match on the first name reports -1 and a match
-		/// on the third reports 1. When nothing matches, index is -1 and result is null.
+		/// index is meant to give the position of the matching name in valueNames. It starts at 0
+		/// and is increased only after a miss, so a match on the first name reports 0 and a match
+		/// on the third reports 2. When nothing matches, index is -1 and result is null.
 		/// </summary>
 		public static bool TryExtractFromConnectionString(string connectionString, IEnumerable<string> valueNames, out int index, out string result)
 		{
 			bool foundOne = false;
-			index = -1;
+			index = 0;
 			result = null;
 
 			foreach (string valueName in valueNames)
