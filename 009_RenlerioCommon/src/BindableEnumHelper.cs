@@ -75,7 +75,7 @@ namespace Renlerio.Core.Utility
 		private static IEnumerable<Enum> getEnumValues(Type enumType, IList<object> values)
 		{
 			foreach (var v in values)
-				yield return (Enum)Convert.ChangeType(v, enumType);
+				yield return (Enum)(v is string ? Enum.Parse(enumType, (string)v) : Enum.ToObject(enumType, v));
 		}
 
 		private static IEnumerable<BindableEnumValue<T>> getEnumValues<T>(Type enumType, bool includeAll = false, IList<T> usedValues = null) where T : struct
