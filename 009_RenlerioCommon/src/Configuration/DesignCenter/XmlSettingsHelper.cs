@@ -118,9 +118,9 @@ namespace Renlerio.Common.Configuration.DesignCenter
 					}
 					else
 					{
-						// InnerXml keeps escaped markup as written, so the value comes back still
-						// XML-encoded, matching the XmlEncode step on write.
-						return (settingNode.InnerXml ?? string.Empty);
+						// InnerText decodes escaped markup, so the value comes back as it was
+						// before the XmlEncode step on write.
+						return (settingNode.InnerText ?? string.Empty);
 					}
 				}
 			}
