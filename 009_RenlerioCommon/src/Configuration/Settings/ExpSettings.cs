@@ -431,12 +431,18 @@ namespace Renlerio.Common.Configuration.Settings
         {
             if (_refreshSettings)
             {
-                initImpl<GlobalSettingsBase>(null, _preferredSettingsFile, true);
-                // Keeps reloading on every access while publishing, so the end of maintenance is
-                // seen even if no file change event fires.
-                if (_maintenanceMode == SiteMaintenanceMode.Publishing)
+                lock (_refreshSyncObj)
                 {
-                    _refreshSettings = true;
+                    if (_refreshSettings)
+                    {
+                        initImpl<GlobalSettingsBase>(null, _preferredSettingsFile, true);
+                        // Keeps reloading on every access while publishing, so the end of maintenance is
+                        // seen even if no file change event fires.
+                        if (_maintenanceMode == SiteMaintenanceMode.Publishing)
+                        {
+                            _refreshSettings = true;
+                        }
+                    }
                 }
             }
         }
@@ -645,6 +651,7 @@ namespace Renlerio.Common.Configuration.Settings
 		const string settingsFileName = "RenlerioSettings.config";
 
 		static readonly object _syncObj = new object();
+		static readonly object _refreshSyncObj = new object();
         static ConfigData _configData;
 
         /// <summary>
