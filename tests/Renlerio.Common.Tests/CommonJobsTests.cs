@@ -8,6 +8,7 @@ using Renlerio.Common;
 using Renlerio.Common.AbstractDataTypes.Middleware;
 using Renlerio.Common.Archive;
 using Renlerio.Common.Configuration.Settings;
+using Renlerio.Common.Configurator;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Xunit;
@@ -194,6 +195,14 @@ namespace Renlerio.Common.Tests
             Assert.Equal(1433, Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/port", 0));
             Assert.True(Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/on", false));
             Assert.Equal("none", Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/user", "none"));
+        }
+
+        [Fact] // series/model constraints: an intersection never allows more than either side
+        public void IntersectedConstraintsAllowOnlyWhatBothAllow()
+        {
+            Assert.False(SeriesModelConstraints.Intersect(new SeriesModelConstraints("A:x;B"), new SeriesModelConstraints("A:y;B")).IsAllowed("A", "x"));
+            Assert.False(SeriesModelConstraints.Intersect(new SeriesModelConstraints("A"), new SeriesModelConstraints("[C]")).IsAllowed("B"));
+            Assert.False(SeriesModelConstraints.Intersect(SeriesModelConstraints.GetFullyConstrained(), new SeriesModelConstraints("A")).IsAllowed("A"));
         }
 
         [Fact] // C6

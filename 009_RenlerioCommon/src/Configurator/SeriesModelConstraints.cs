@@ -319,9 +319,9 @@ namespace Renlerio.Common.Configurator
             {
                 if (_dictAllow.TryGetValue(seriesId, out HashSet<string> htModel))
                 {
-                    // Removing the last model leaves an empty set under the series, and an empty
-                    // allow set is read as all models of that series.
-                    htModel.Remove(modelId);
+                    // Removing the last model drops the series, since an empty allow set would be
+                    // read as all models of that series.
+                    if (htModel.Remove(modelId) && 0 == htModel.Count) _dictAllow.Remove(seriesId);
                 }
             }
         }
@@ -404,7 +404,10 @@ namespace Renlerio.Common.Configurator
                     else if (b2unspecified)
                         fnAddModelList2Allow(target, seriesId, set1);
                     else
-                        fnAddModelList2Allow(target, seriesId, set1.Intersect(set2));
+                    {
+                        var common = set1.Intersect(set2, System.StringComparer.InvariantCultureIgnoreCase).ToList();
+                        if (common.Count > 0) fnAddModelList2Allow(target, seriesId, common);
+                    }
                 } // foreach seriesId
             });
             // Action<target, src1, src2> that finds the Denies from the union of src1.Deny and src2.Deny, and adds them to target
@@ -435,9 +438,8 @@ namespace Renlerio.Common.Configurator
 
             SeriesModelConstraints ret;
 
-            // Fully constrained combined with fully constrained or unconstrained stays fully
-            // constrained.
-            if ((smc1.IsFullyConstrained && smc2.IsFullyConstrained) || (smc1.IsFullyConstrained && smc2.IsUnconstrained) || (smc1.IsUnconstrained && smc2.IsFullyConstrained))
+            // Fully constrained combined with anything stays fully constrained.
+            if (smc1.IsFullyConstrained || smc2.IsFullyConstrained)
             {
                 ret = GetFullyConstrained();
             }
@@ -447,14 +449,14 @@ namespace Renlerio.Common.Configurator
 
                 // When one side has no allow entries of its own, the other side's allows are
                 // copied without intersecting.
-                if (smc1.IsFullyConstrained || smc1.IsUnconstrained)
+                if (smc1.IsFullyConstrained || !smc1.HasAllowances)
                 {
                     // simplistic optimization, as there can only ever be allows in these cases, they are
                     // added to the new one as-is, and not intersected
                     // ------------------------------------------------
                     fnUseAllAllows(ret, smc2);
                 }
-                else if (smc2.IsFullyConstrained || smc2.IsUnconstrained)
+                else if (smc2.IsFullyConstrained || !smc2.HasAllowances)
                 {
                     // (ditto)
                     fnUseAllAllows(ret, smc1);
