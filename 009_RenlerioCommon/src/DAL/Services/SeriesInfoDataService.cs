@@ -72,7 +72,7 @@ namespace Renlerio.Common.DAL.Services
             "WHERE SecID IN ( " +
             "  SELECT SecID FROM dbo.CT_AuthSecurable " +
             "  WHERE ( " +
-            " (SecTypeID = {0} AND SecID = '{1}') " +
+            " (SecTypeID = {0} AND IID = '{1}') " +
             "        {2} " +
             "        )) " +
             "GROUP BY PublishSetID, SeriesID, ModelID",
