@@ -92,7 +92,7 @@ namespace Renlerio.Common.DataAccess
 
         /// <summary>
         /// The same DataSet receives both attempts. A fill that failed partway can leave tables in
-        /// it before the retry fills again.
+        /// it, so the retry resets it before filling again.
         /// </summary>
         private static DataSet getDataSet(string tableName, DataCommand command)
         {
@@ -106,6 +106,7 @@ namespace Renlerio.Common.DataAccess
                 if (isSqlCommunicationError(er))
                 {
                     // try one more time with a non-pooled connection
+                    ds.Reset();
                     getDataSetImpl(ds, tableName, command.Command, DataConnection.AcquireNonPooled(command.Credentials));
                 }
                 else
@@ -174,7 +175,15 @@ namespace Renlerio.Common.DataAccess
         private static SqlDataReader getDataReaderImpl(DataCommand cm, SqlConnection cn)
         {
             cm.Connection = cn;
-            return cm.Command.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return cm.Command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                cn?.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
