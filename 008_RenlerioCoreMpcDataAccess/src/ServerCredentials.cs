@@ -85,11 +85,11 @@ namespace Renlerio.Core.Mpc.DataAccess
 		public int CompareTo(object obj)
 		{
 			// Throws if obj is not a ServerCredentials. Ordering is by Server and then by
-			// UserName, and a null Server or UserName throws. Database and Password are ignored,
+			// UserName, and a null Server or UserName sorts first. Database and Password are ignored,
 			// so credentials that differ only in those compare as 0.
 			var oth = (ServerCredentials)obj;
-			return !Server.Equals(oth.Server) ? Server.CompareTo(oth.Server)
-				: !UserName.Equals(oth.UserName) ? UserName.CompareTo(oth.UserName) :
+			return !string.Equals(Server, oth.Server) ? string.Compare(Server, oth.Server)
+				: !string.Equals(UserName, oth.UserName) ? string.Compare(UserName, oth.UserName) :
 				0;
 		}
 

@@ -113,8 +113,8 @@ namespace Renlerio.Common.DataAccess
         }
 
         /// <summary>
-        /// Throws InvalidCastException for a non-DatabaseCredentials argument and
-        /// NullReferenceException when Database is null and the server parts compare equal. Server
+        /// Throws InvalidCastException for a non-DatabaseCredentials argument. A null Database
+        /// sorts before any name. Server
         /// settings decide order first, then the database name.
         /// </summary>
         [Pure]
@@ -126,9 +126,9 @@ namespace Renlerio.Common.DataAccess
             int compareResult = _serverCredentials.CompareTo(otherCreds._serverCredentials);
 
             // compare database names 2nd
-            if (compareResult == 0 && !Database.Equals(otherCreds.Database))
+            if (compareResult == 0 && !string.Equals(Database, otherCreds.Database))
             {
-                compareResult = Database.CompareTo(otherCreds.Database);
+                compareResult = string.Compare(Database, otherCreds.Database);
             }
 
             return compareResult;

@@ -101,14 +101,14 @@ namespace Renlerio.Common.DataAccess
 
 		public int CompareTo(object obj)
 		{
-			// The cast throws for any other type, and a null Server or UserName on this instance
-			// throws. Order is by server first, then by user name.
+			// The cast throws for any other type; a null Server or UserName sorts before any name.
+			// Order is by server first, then by user name.
 			ServerCredentials target = (ServerCredentials) obj;
-			if (Server.Equals(target.Server))
+			if (string.Equals(Server, target.Server))
             {
-                return UserName.Equals(target.UserName) ? 0 : UserName.CompareTo(target.UserName);
+                return string.Equals(UserName, target.UserName) ? 0 : string.Compare(UserName, target.UserName);
 			}
-			return Server.CompareTo(target.Server);
+			return string.Compare(Server, target.Server);
 		}
 
 		#endregion IComparable Members
