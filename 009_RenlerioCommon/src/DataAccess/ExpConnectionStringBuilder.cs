@@ -64,10 +64,10 @@ namespace Renlerio.Common.DataAccess
         public string GetConnectionString()
         {
             StringBuilder sb = new StringBuilder();
-            // The password goes in as plain text. A value that contains ";" is not quoted, so it
-            // splits the key.
-            sb = IntegratedSecurity ? sb.Append("Data Source=" + Server + "; Integrated Security=SSPI;") :
-                sb.Append(string.Format("Data Source={0}; User ID={1}; Password={2};", Server, UserName, Password));
+            // The password goes in as plain text. A value that contains ";" or a quote is wrapped
+            // in double quotes so it stays one value.
+            sb = IntegratedSecurity ? sb.Append("Data Source=" + QuoteValue(Server) + "; Integrated Security=SSPI;") :
+                sb.Append(string.Format("Data Source={0}; User ID={1}; Password={2};", QuoteValue(Server), QuoteValue(UserName), QuoteValue(Password)));
 
             if (!string.IsNullOrEmpty(Database))
             {
@@ -97,6 +97,15 @@ namespace Renlerio.Common.DataAccess
             }
 
             return sb.ToString();
+        }
+
+        private static string QuoteValue(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value.IndexOfAny(new[] { ';', '\'', '"' }) < 0)
+            {
+                return value;
+            }
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }
