@@ -219,9 +219,9 @@ namespace Renlerio.Core.Mpc.DataAccess
                 }
                 else if (prop.PropertyType != val.GetType())
                 {
-                    // Convert.ChangeType handles widening such as Int16 to Int32, but throws for a
-                    // Nullable<T> property type, since it does not unwrap Nullable.
-                    val = Convert.ChangeType(val, prop.PropertyType);
+                    // Convert.ChangeType handles widening such as Int16 to Int32; a Nullable<T>
+                    // property type is converted to its underlying type.
+                    val = Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
                 }
                 
                 prop.SetValue(obj, val);

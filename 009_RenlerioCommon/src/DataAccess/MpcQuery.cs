@@ -226,7 +226,7 @@ namespace Renlerio.Common.DataAccess
                 else if (propertyInfo.PropertyType != value.GetType())
                 {
                     // Only values whose runtime type differs are converted.
-                    value = Convert.ChangeType(value, propertyInfo.PropertyType);
+                    value = Convert.ChangeType(value, Nullable.GetUnderlyingType(propertyInfo.PropertyType) ?? propertyInfo.PropertyType);
                 }
 
                 propertyInfo.SetValue(item, value);
@@ -314,8 +314,8 @@ namespace Renlerio.Common.DataAccess
             using (var cm = CreateCommand(sql))
             {
                 var retval = cm.ExecuteScalar();
-                // Here only DBNull gives the default; a null result is cast to T as it is.
-                return (DBNull.Value != retval) ? (T)retval : default(T);
+                // Both null, when there are no rows, and DBNull give the default.
+                return (DBNull.Value != retval && retval != null) ? (T)retval : default(T);
             }
         }
 
@@ -439,6 +439,7 @@ namespace Renlerio.Common.DataAccess
                 tableName,  // table name
             };
             // A null entry in the restrictions places no limit on that schema field.
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             var schema = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, restrictions);
             return schema != null && schema.Rows.Count > 0;
         }
@@ -452,6 +453,7 @@ namespace Renlerio.Common.DataAccess
                 tableName  // table name
             };
             // This counts primary key rows, one per key column, not the number of indexes.
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             var schema = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Primary_Keys, restrictions);
             return schema.Rows.Count;
         }
@@ -464,6 +466,7 @@ namespace Renlerio.Common.DataAccess
                 null, // table schema
                 tableName  // table name
             };
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             var schema = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, restrictions);
             foreach (DataRow dataRow in schema.Rows)
             {
@@ -481,6 +484,7 @@ namespace Renlerio.Common.DataAccess
                 null, // table schema
                 tableName,  // table name
             };
+            if (_cn.State == ConnectionState.Closed) _cn.Open();
             var schema = _cn.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, restrictions);
             // The type filter runs here in memory after all columns of the table are loaded.
             return schema.EnumDataRows().Where(row => (int)row["DATA_TYPE"] == (int)columnType).Select(row => row.ItemArray[3].ToString());
