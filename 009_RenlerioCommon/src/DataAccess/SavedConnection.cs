@@ -109,8 +109,8 @@ namespace Renlerio.Common.DataAccess
             get
             {
                 // Only the default environment's string is read. If no default was stored, the
-                // value is null and Match throws.
-                var match = _regDataSource.Match(ConnectionString);
+                // value is treated as empty.
+                var match = _regDataSource.Match(ConnectionString ?? string.Empty);
 
                 if (match.Success == false)
                 {
@@ -145,7 +145,7 @@ namespace Renlerio.Common.DataAccess
         {
             get
             {
-                var match = _regInitialCatalog.Match(ConnectionString);
+                var match = _regInitialCatalog.Match(ConnectionString ?? string.Empty);
 
                 if (match.Success == false)
                 {
@@ -246,11 +246,11 @@ namespace Renlerio.Common.DataAccess
 
 
         /// <summary>
-        /// Only the web.config database type counts as a web service connection here.
+        /// Only the CRM web service type counts as a web service connection here.
         /// </summary>
         private static bool calcIsWebServiceConnection(SavedConnectionType connectionType)
         {
-            if (connectionType == SavedConnectionType.Special_WebConfigDb)
+            if (connectionType == SavedConnectionType.Special_MSCrmWebSvc)
             {
                 return true;
             }
