@@ -113,12 +113,12 @@ namespace Renlerio.Common.DataAccess
             var isDisabled = !string.IsNullOrEmpty(cn.IsDisabled) && bool.Parse(cn.IsDisabled);
             var isFamily = !string.IsNullOrEmpty(cn.IsFamily) && bool.Parse(cn.IsFamily);
 
-            var data = StringEncryptor.Decrypt(cn.Data);
+            var data = parseConnectionStrings(cn.Data).ToArray();
             DateTime? lastAccessed = cn.DateLastAccessed != null ? DateTime.Parse(cn.DateLastAccessed) : default(DateTime?);
 
             // Entries need a name. Empty data is accepted only for types that take their
             // connection string at runtime.
-            if (string.IsNullOrEmpty(name) || (string.IsNullOrEmpty(data) && !SavedConnection.CalcIsRuntimeConnectionString(type)))
+            if (string.IsNullOrEmpty(name) || (data.All(x => string.IsNullOrEmpty(x.connectionString)) && !SavedConnection.CalcIsRuntimeConnectionString(type)))
               continue;
 
             var item = new SavedConnection(id, name, data, type) { IsDisabled = isDisabled, IsFamily = isFamily, DateLastAccessed = lastAccessed };
