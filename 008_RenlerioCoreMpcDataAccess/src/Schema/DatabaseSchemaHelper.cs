@@ -55,8 +55,7 @@ namespace Renlerio.Core.Mpc.DataAccess.Schema
 		public static SchemaTableInfo GetTable(string tableName)
 		{
 			// The table name is placed inside a quoted XPath literal, so a name that contains an
-			// apostrophe breaks the query. Returns whatever SchemaTableInfo.FromXElement makes of
-			// a null element when no table matches.
+			// apostrophe breaks the query. Returns null when no table matches.
 			return getTable("//tables/table[@name='" + tableName + "']");
 		}
 
@@ -106,7 +105,7 @@ namespace Renlerio.Core.Mpc.DataAccess.Schema
 		private static SchemaTableInfo getTable(string xpath)
 		{
 			var xElement = XDoc.XPathSelectElement(xpath);
-			var schemaTableInfo = SchemaTableInfo.FromXElement(xElement);
+			var schemaTableInfo = xElement != null ? SchemaTableInfo.FromXElement(xElement) : null;
 			return schemaTableInfo;
 		}
 

@@ -93,9 +93,8 @@ namespace Renlerio.Common.DataAccess.Schema
         private static SchemaTableInfo getTable(string xpath)
         {
             var elem = XDoc.XPathSelectElement(xpath);
-            // When no table matches, elem is null and FromXElement throws, unlike getColumn, which
-            // returns null.
-            var result = SchemaTableInfo.FromXElement(elem);
+            // When no table matches, elem is null and the result is null, as in getColumn.
+            var result = elem != null ? SchemaTableInfo.FromXElement(elem) : null;
             return result;
         }
 
