@@ -58,7 +58,7 @@ namespace Renlerio.Common
 		{
 			if (ContainsKey(key))
 			{
-				_idx.Remove(key);
+				_idx.RemoveAll(k => Comparer.Equals(k, key));
 				Remove(key);
 			}
 		}

@@ -205,6 +205,22 @@ namespace Renlerio.Common.Tests
             Assert.False(SeriesModelConstraints.Intersect(SeriesModelConstraints.GetFullyConstrained(), new SeriesModelConstraints("A")).IsAllowed("A"));
         }
 
+        sealed class NameIndex : IndexedDictionaryBase<int>
+        {
+            public NameIndex() : base(false) { }
+            public void Put(string key, int value) => AddItem(key, value);
+        }
+
+        [Fact] // C6: a case-insensitive key deleted in other letter case leaves the positions in step
+        public void DeletedKeyLeavesThePositions()
+        {
+            var index = new NameIndex();
+            index.Put("Width", 1);
+            index.Put("Depth", 2);
+            index.DeleteItem("WIDTH");
+            Assert.Equal(2, index[0]);
+        }
+
         [Fact] // C6
         public void MiddlewareAddedLastRunsFirst()
         {
