@@ -9,6 +9,7 @@ using Renlerio.Common.AbstractDataTypes.Middleware;
 using Renlerio.Common.Archive;
 using Renlerio.Common.Configuration.Settings;
 using Renlerio.Common.Configurator;
+using Renlerio.Common.Network;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Xunit;
@@ -195,6 +196,15 @@ namespace Renlerio.Common.Tests
             Assert.Equal(1433, Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/port", 0));
             Assert.True(Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/on", false));
             Assert.Equal("none", Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/user", "none"));
+        }
+
+        [Fact] // C5: an IPv4-mapped IPv6 block, whose bounds have leading zero bytes
+        public void MappedAddressBlockHoldsItsAddresses()
+        {
+            var range = new IPAddressRange("::ffff:192.168.1.0/120");
+            Assert.True(range.IsValid);
+            Assert.True(range.IsInRange("::ffff:192.168.1.200"));
+            Assert.False(range.IsInRange("::ffff:192.168.2.0"));
         }
 
         [Fact] // series/model constraints: an intersection never allows more than either side

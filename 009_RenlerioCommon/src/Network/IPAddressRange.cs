@@ -262,8 +262,7 @@ namespace Renlerio.Common.Network
             {
                 case AddressFamily.InterNetwork:
 
-                    // Shorter arrays are passed as they are; for small sums IPAddress then
-                    // receives fewer than 4 bytes.
+                    // Shorter arrays are padded with leading zero bytes to 4 bytes.
                     if (numBytes.Length > 4)
                     {
                         result = new byte[4];
@@ -271,7 +270,8 @@ namespace Renlerio.Common.Network
                     }
                     else
                     {
-                        result = numBytes;
+                        result = new byte[4];
+                        Array.Copy(numBytes, 0, result, 4 - numBytes.Length, numBytes.Length);
                     }
 
                     break;
@@ -284,7 +284,8 @@ namespace Renlerio.Common.Network
                     }
                     else
                     {
-                        result = numBytes;
+                        result = new byte[16];
+                        Array.Copy(numBytes, 0, result, 16 - numBytes.Length, numBytes.Length);
                     }
 
                     break;
