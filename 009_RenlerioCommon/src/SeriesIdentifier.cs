@@ -91,7 +91,7 @@ namespace Renlerio.Common
          // A null SeriesId leaves the base hash unchanged, so the instance hashes like its publish
          // set alone.
          if (SeriesId != null)
-            hashCode = (hashCode * 397) ^ SeriesId.GetHashCode();
+            hashCode = (hashCode * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(SeriesId);
          return hashCode;
       }
 
@@ -172,7 +172,7 @@ namespace Renlerio.Common
       {
          int hashCode = base.GetHashCode();
          if (ModelId != null)
-            hashCode = (hashCode * 397) ^ ModelId.GetHashCode();
+            hashCode = (hashCode * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(ModelId);
          return hashCode;
       }
 
@@ -260,7 +260,7 @@ namespace Renlerio.Common
       {
          int hashCode = base.GetHashCode();
          if (ModelVariantId != null)
-            hashCode = (hashCode * 397) ^ ModelVariantId.GetHashCode();
+            hashCode = (hashCode * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(ModelVariantId);
          return hashCode;
       }
 
