@@ -35,6 +35,9 @@ namespace Renlerio.Common.Threading {
 
 				// wait for them to complete
 				latch.Wait();
+				if (taskWorker.Error != null) {
+					throw new InvalidOperationException("A parallel operation failed.", taskWorker.Error);
+				}
 			} catch (System.Exception ex) {
 				Log.WriteException(ex, "An error occurred while performing parallel operations.");
 				throw;
@@ -81,6 +84,11 @@ namespace Renlerio.Common.Threading {
 			/// process rather than restarting at 0.
 			/// </summary>
 			private static int _threadIndexCounter = -1;
+			private System.Exception _error;
+
+			public System.Exception Error {
+				get { return _error; }
+			}
 
 			public TaskWorker(CountdownLatch latch, Barrier barrier, ExecuteParallelCallback[] callbacks) {
 				_latch = latch;
@@ -91,9 +99,14 @@ namespace Renlerio.Common.Threading {
 			public void Execute() {
 				_threadIndex = Interlocked.Increment(ref _threadIndexCounter);
 				foreach (var callback in _callbacks) {
-					callback(_threadIndex);
+					try {
+						callback(_threadIndex);
+					} catch (System.Exception ex) {
+						Log.WriteException(ex, "An error occurred while performing parallel operations.");
+						Interlocked.CompareExchange(ref _error, ex, null);
+					}
 					// Every thread must finish a callback before any thread starts the next. A
-					// thread that throws leaves the others blocked here.
+					// thread whose callback throws still arrives here.
 					_barrier.Wait();
 				}
 
