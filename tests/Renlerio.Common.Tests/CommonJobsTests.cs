@@ -231,6 +231,15 @@ namespace Renlerio.Common.Tests
             Assert.Equal(2, index[0]);
         }
 
+        [Fact] // C5: clearing a uint mask leaves the upper 32 bits of a long or ulong as they were
+        public void SetOffWithAUintMaskKeepsTheUpperBits()
+        {
+            long wide = 0x10000000FL;
+            ulong uwide = 0x10000000FUL;
+            Assert.Equal(0x10000000EL, BitOp.SetOff(ref wide, 1u));
+            Assert.Equal(0x10000000EUL, BitOp.SetOff(ref uwide, 1u));
+        }
+
         [Fact] // C6
         public void MiddlewareAddedLastRunsFirst()
         {

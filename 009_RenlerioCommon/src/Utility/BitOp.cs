@@ -231,7 +231,7 @@ namespace Renlerio.Core.Utility
 
         public static long SetOff(ref long value, uint bits)
         {
-            return value &= ~bits;
+            return value &= ~(long)bits;
         }
 
         public static long SetOff(ref long value, long bits)
@@ -302,7 +302,7 @@ namespace Renlerio.Core.Utility
 
         public static ulong SetOff(ref ulong value, uint bits)
         {
-            return value &= ~bits;
+            return value &= ~(ulong)bits;
         }
 
         public static ulong SetOff(ref ulong value, long bits)
