@@ -36,7 +36,7 @@ namespace Renlerio.Common.Utility
 
     /// <summary>
     /// Each token is split at the first ':' or '=' into a name and value; the name drops one
-    /// leading '/' or '-' and is upper-cased. An empty token makes token[0] throw.
+    /// leading '/' or '-' and is upper-cased. An empty token becomes a switch with an empty name.
     /// </summary>
     public CommandLine(string[] args)
     {
@@ -63,7 +63,7 @@ namespace Renlerio.Common.Utility
         {
           // Tokens with no separator, including the executable path from GetCommandLineArgs, are
           // switches with an empty value.
-          string key = ((token[0] == '/' || token[0] == '-') ? token.Substring(1) : token).ToUpper();
+          string key = ((token.Length > 0 && (token[0] == '/' || token[0] == '-')) ? token.Substring(1) : token).ToUpper();
           _list.Add(key, new CommandLineSwitch(key, string.Empty, token));
         }
       }
