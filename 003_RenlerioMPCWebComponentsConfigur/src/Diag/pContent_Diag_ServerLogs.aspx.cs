@@ -558,9 +558,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
             {
                 foreach (var ex in msg.ExceptionStack)
                 {
-                    // Exception messages are encoded only when they contain "html". A null Message
-                    // would throw here.
-                    if (ex.Message.Contains("html")) ex.Message = HttpUtility.HtmlEncode(ex.Message);
+                    // Every exception message is encoded, as the database reader does.
+                    ex.Message = HttpUtility.HtmlEncode(ex.Message);
                 }
             }
             return msg;

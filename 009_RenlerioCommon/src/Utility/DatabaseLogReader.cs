@@ -241,13 +241,12 @@ namespace Renlerio.Common.Utility
             reader.XmlResolver = null;
             var message = serializer.Deserialize(reader) as LogMessage;
 
-            // Title and Body are HTML-encoded before display. Exception messages are encoded only
-            // when they contain the text "html"; the others are returned as stored.
+            // Title, Body and every exception message are HTML-encoded before display.
             message.Title = HttpUtility.HtmlEncode(message.Title);
             message.Body = HttpUtility.HtmlEncode(message.Body);
             if (message.ExceptionStack != null)
             {
-                foreach (var exItem in message.ExceptionStack.Where(ex => ex.Message.Contains("html")))
+                foreach (var exItem in message.ExceptionStack)
                 {
                     exItem.Message = HttpUtility.HtmlEncode(exItem.Message);
                 }
