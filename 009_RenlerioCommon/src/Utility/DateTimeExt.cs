@@ -20,7 +20,7 @@ namespace Renlerio.Common.Utility {
         /// Returns the DateTime in a SQL string format "yyyy-MM-ddTHH:mm:ss.fff"
         /// </summary>
         public static string ToSafeSqlFormat(this DateTime value) {
-            return value.ToString("yyyy-MM-ddTHH:mm:ss.fff");
+            return value.ToString("yyyy-MM-ddTHH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
