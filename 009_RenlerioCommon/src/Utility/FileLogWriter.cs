@@ -25,6 +25,10 @@ namespace Renlerio.Common.Utility
             try
             {
                 var target = message.Target;
+                if (string.IsNullOrEmpty(Path.GetDirectoryName(fileName)))
+                {
+                    fileName = Path.Combine(Environment.ExpandEnvironmentVariables(SharedSettings.LogPath), fileName);
+                }
                 createLogDirectoryIfNeeded(target, fileName);
                 writeToFileImpl(fileName, messageXml, message.CreateTime);
             }
