@@ -211,10 +211,10 @@ namespace Renlerio.Common.Utility
                 _sb.Append("null");
             else if (quoteValue)
             {
-                // Unlike WriteQuotedText, the value is put between quotes without EscapeString, so
-                // it must not contain a double quote, a backslash or a line break.
+                // As in WriteQuotedText, the value is passed through EscapeString before it is put
+                // between quotes.
                 _sb.Append("\"");
-                _sb.Append(value);
+                _sb.Append(EscapeString(value));
                 _sb.Append("\"");
             }
             else
