@@ -240,6 +240,25 @@ namespace Renlerio.Common.Tests
             Assert.Equal(0x10000000EUL, BitOp.SetOff(ref uwide, 1u));
         }
 
+        [Fact] // C5: a comma-decimal culture, a quote char and a form feed still give valid JSON
+        public void JsonWriterEscapesCharsAndIgnoresTheCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var jw = new JsonWriter();
+                jw.WriteProperty("w", 1.5);
+                jw.WriteProperty("q", '"');
+                jw.WriteProperty("t", "a\fb");
+                Assert.Equal("{\"w\":1.5,\"q\":\"\\\"\",\"t\":\"a\\fb\"}", jw.ToString());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [Fact] // C6
         public void MiddlewareAddedLastRunsFirst()
         {

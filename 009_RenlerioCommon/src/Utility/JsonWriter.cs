@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -103,9 +104,12 @@ namespace Renlerio.Core.Utility
         public void WriteProperty(string propertyName, double value)
         {
             writePropName(propertyName);
-            // Appends with the current culture, so a culture using a comma decimal separator
-            // writes something like 1,5, and NaN or infinity come out as non-JSON words.
-            _sb.Append(value);
+            // Formats with the invariant culture; NaN and infinity have no JSON form and are
+            // written as null.
+            if(double.IsNaN(value) || double.IsInfinity(value))
+                _sb.Append("null");
+            else
+                _sb.Append(value.ToString(CultureInfo.InvariantCulture));
             _hasProp = true;
         }
         /// <summary>
@@ -119,7 +123,7 @@ namespace Renlerio.Core.Utility
                 _sb.Append("null");
             else {
                 _sb.Append("\"");
-                _sb.Append(value);
+                _sb.Append(EscapeString(value.ToString()));
                 _sb.Append("\"");
             }
             _hasProp = true;
@@ -162,9 +166,15 @@ namespace Renlerio.Core.Utility
                     case '"': sb.Append("\\\""); break;
                     //SPEC: \v does not exist
                     //SPEC: \/ not needed according to spec ... 
-                    case '\v': sb.Append(c); break;
-                    case '\f': sb.Append(c); break;
-                    default: sb.Append(c); break;
+                    case '\v': sb.Append("\\u000b"); break;
+                    case '\f': sb.Append("\\f"); break;
+                    case '\b': sb.Append("\\b"); break;
+                    default:
+                        if(c < 0x20)
+                            sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
+                        else
+                            sb.Append(c);
+                        break;
                 }
             }
             return sb.ToString();
