@@ -1049,9 +1049,9 @@ namespace Renlerio.Common.Utility
             if (ExpSettings.Log.Async)
             {
                 // EndInvoke in the callback completes the asynchronous call and rethrows anything
-                // the writer threw there, on the pool thread. The caller therefore never sees
-                // failures from background writes.
-                dele.BeginInvoke(logMessage, destination, r => { var d = (LogDelegate)r.AsyncState; d.EndInvoke(r); }, dele);
+                // the writer threw there, on the pool thread, where it is discarded. The caller
+                // therefore never sees failures from background writes.
+                dele.BeginInvoke(logMessage, destination, r => { var d = (LogDelegate)r.AsyncState; try { d.EndInvoke(r); } catch (Exception) { } }, dele);
             }
             else
             {
