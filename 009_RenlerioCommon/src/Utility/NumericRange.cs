@@ -245,17 +245,17 @@ namespace Renlerio.Core.Utility
         /// </summary>
         public static NumericRange<T> Unconstrained { get; } = new NumericRange<T>();
         /// <summary>
-        /// Text without a colon gives the shared Unconstrained instance, which callers can mutate.
+        /// Text without a colon gives a new unconstrained range.
         /// Otherwise "1:10" is split at the first colon and each side is parsed as a constraint.
         /// </summary>
         public static NumericRange<T> Parse(string range)
         {
             if(string.IsNullOrWhiteSpace(range))
-                return Unconstrained;
+                return new NumericRange<T>();
             range = range.Trim();
             int colon = range.IndexOf(':');
             if(-1 == colon)
-                return Unconstrained;
+                return new NumericRange<T>();
             string min = range.Substring(0, colon);
             string max = range.Substring(colon + 1);
             return new NumericRange<T>(min , max);
