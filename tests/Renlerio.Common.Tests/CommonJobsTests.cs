@@ -259,6 +259,19 @@ namespace Renlerio.Common.Tests
             }
         }
 
+        [Fact] // C5: a UTF-8 file without a byte-order mark; a caller's writer stays open after WriteJson
+        public void JsonFileInUtf8IsReadAndTheWriterStaysOpen()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "rj-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, "{\"width\":42}", new UTF8Encoding(false));
+            Assert.Equal(42, Serializer.FromJsonFile<System.Collections.Generic.Dictionary<string, int>>(path)["width"]);
+
+            var sw = new StringWriter();
+            sw.WriteJson(new[] { 1, 2 });
+            sw.Write("!");
+            Assert.Equal("[1,2]!", sw.ToString());
+        }
+
         [Fact] // C6
         public void MiddlewareAddedLastRunsFirst()
         {

@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System.Globalization;
 using System.Data;
 using System.Linq;
+using System.Collections.Concurrent;
 
 namespace Renlerio.Common.Utility
 {
@@ -39,9 +40,18 @@ namespace Renlerio.Common.Utility
             }
         }
 
+        private static readonly ConcurrentDictionary<string, XmlSerializer> rootSerializers = new ConcurrentDictionary<string, XmlSerializer>();
+
+        private static XmlSerializer GetSerializer(Type type, XmlRootAttribute root)
+        {
+            if (root == null) return new XmlSerializer(type);
+            string key = type.AssemblyQualifiedName + "|" + root.ElementName + "|" + root.Namespace + "|" + root.DataType + "|" + root.IsNullable;
+            return rootSerializers.GetOrAdd(key, k => new XmlSerializer(type, root));
+        }
+
         public static object FromXml(Type type, XmlRootAttribute root, string xml)
         {
-            XmlSerializer ser = new XmlSerializer(type, root);
+            XmlSerializer ser = GetSerializer(type, root);
 
             using (StringReader sr = new StringReader(xml))
             {
@@ -83,7 +93,7 @@ namespace Renlerio.Common.Utility
 
         public static T FromXml<T>(XmlRootAttribute root, string xml)
         {
-            XmlSerializer ser = new XmlSerializer(typeof(T), root);
+            XmlSerializer ser = GetSerializer(typeof(T), root);
 
             using (StringReader sr = new StringReader(xml))
             {
@@ -97,7 +107,7 @@ namespace Renlerio.Common.Utility
         {
             using (StringWriter sw = new StringWriter(CultureInfo.InvariantCulture))
             {
-               XmlSerializer ser = (root != null) ? new XmlSerializer(obj.GetType(), root) : new XmlSerializer(obj.GetType()); ;
+               XmlSerializer ser = (root != null) ? GetSerializer(obj.GetType(), root) : new XmlSerializer(obj.GetType()); ;
                ser.Serialize(sw, obj);
                var xml = sw.ToString();
                return xml.Substring(xml.IndexOf("?>", 0) + 2).TrimStart(); // past the declaration and its line break, "\r\n" or "\n"
@@ -135,7 +145,7 @@ namespace Renlerio.Common.Utility
             XmlWriterSettings xmlWriterSetting = new XmlWriterSettings();
             xmlWriterSetting.NewLineHandling = NewLineHandling.Entitize;
 
-            XmlSerializer ser = (root != null) ? new XmlSerializer(obj.GetType(), root) : new XmlSerializer(obj.GetType());
+            XmlSerializer ser = (root != null) ? GetSerializer(obj.GetType(), root) : new XmlSerializer(obj.GetType());
             XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
             if (!includeDefaultNamespaces)
             {
@@ -232,7 +242,7 @@ namespace Renlerio.Common.Utility
 
             using (FileStream fstream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                result = (T) FromJsonStream<T>(fstream);
+                result = (T) FromJsonStream<T>(fstream, Encoding.UTF8);
             }
 
             return result;
@@ -378,8 +388,9 @@ namespace Renlerio.Common.Utility
         {
             using (JsonTextWriter jsonWriter = new JsonTextWriter(writer))
             {
+                jsonWriter.CloseOutput = false;
                 JsonSerializer serializer = new JsonSerializer();
-                serializer.Serialize(writer, data);
+                serializer.Serialize(jsonWriter, data);
                 jsonWriter.Flush();
             }
         }
