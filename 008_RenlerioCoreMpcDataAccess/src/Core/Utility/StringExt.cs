@@ -707,7 +707,7 @@ namespace Renlerio.Core.Utility
                     }                    
                     stack.Push(i);
                 }
-                else if (currentChar == suffix)
+                else if (currentChar == suffix && stack.Count > 0)
                 {
                     int groupBegin = stack.Pop() + 1;
                     int groupEnd = i;
