@@ -204,10 +204,16 @@ namespace Renlerio.Common.Web
             string tridentVersion = null;
             // A user agent usually holds several tokens, such as Chrome and Safari together. The
             // last successful match wins for each group, so a later token overrides an earlier
-            // one; for example, Chrome followed by Edge is reported as Edge.
+            // one; for example, Chrome followed by Edge is reported as Edge. A Safari token after
+            // another browser token is only a compatibility marker and does not override it.
             for (Match match = _regexUserAgent.Match(userAgent); match.Success; match = match.NextMatch())
             {
                 string agent = match.Groups["BROWSER"].Value;
+                if (agent == USERAGENT_SF && agentString != null)
+                {
+                    continue;
+                }
+
                 if (!string.IsNullOrEmpty(agent))
                 {
                     agentString = agent;
@@ -254,12 +260,11 @@ namespace Renlerio.Common.Web
 
             browserType = BrowserType.Unsupported;
 
-            if (USERAGENT_IE == agentString)
+            if (USERAGENT_IE == agentString && version != null)
             {
-                // Version throws on a single component such as "9". This does not happen for IE,
-                // because the regex for MSIE allows a bare number, but the later checks rely on at
-                // least one dot being present.
-                var uaVersion = new Version(version);
+                // Version throws on a single component such as "9", which the regex for MSIE
+                // allows, so a bare number is given a minor part before parsing.
+                var uaVersion = new Version(version.IndexOf('.') < 0 ? version + ".0" : version);
                 var minVersion = new Version(7, 0);
                 // Versions below 7.0 leave the type as Unsupported.
                 if (uaVersion.CompareTo(minVersion) >= 0)
@@ -288,7 +293,7 @@ namespace Renlerio.Common.Web
 
                 // IE in compatibility view reports MSIE 8 or lower. The Trident engine version
                 // reveals the real version: 5.0 means 9, 6.0 means 10, and 7.0 means 11.
-                if (BrowserType.IE8 == browserType)
+                if (BrowserType.IE8 == browserType || BrowserType.IE7 == browserType)
                 {
                     if (tridentVersion == "5.0")
                     {
