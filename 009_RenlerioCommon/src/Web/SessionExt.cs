@@ -21,10 +21,16 @@ namespace Renlerio.Common.Web
             try
             {
                 HttpSessionState session = getSession();
-                // A missing key yields null, which casts successfully for reference types, so the
-                // method returns true with a null result. A missing session, or a null value cast
-                // to a value type, returns false.
-                result = (T)session[key];
+                // A missing key yields null, which is treated as not found and returns false.
+                // A missing session, or a value that cannot be cast to T, also returns false.
+                object value = session[key];
+                if (value == null)
+                {
+                    result = default(T);
+                    return false;
+                }
+
+                result = (T)value;
                 return true;
             }
             catch (Exception)
