@@ -272,6 +272,12 @@ namespace Renlerio.Common.Tests
             Assert.Equal("[1,2]!", sw.ToString());
         }
 
+        [Fact] // C8: a tag with an unquoted attribute value stays markup; only the text is encoded
+        public void EncodeNonMarkupKeepsTagsWithUnquotedAttributes()
+        {
+            Assert.Equal("<a href=x>b&amp;c</a>", Renlerio.Common.Web.WebCommon.EncodeNonMarkup("<a href=x>b&c</a>", Renlerio.Common.Web.EncodingType.Xml));
+        }
+
         [Fact] // C6
         public void MiddlewareAddedLastRunsFirst()
         {

@@ -26,7 +26,7 @@ using Renlerio.Core.Utility.Xml;
         /// closing "&gt;" after it counts as text.
         /// </summary>
         private static readonly Regex _regNonHtmlMarkup = new Regex(
-            @"(</?\w+((\s+\w+(\s*=\s*("".*?""|'.*?'|[\^'"">\s]+))?)+\s*|\s*)/?>)?(?'VALUE'([^\<]|\<(?![^\<]+[\>]))*)",
+            @"(</?\w+((\s+\w+(\s*=\s*("".*?""|'.*?'|[^'"">\s]+))?)+\s*|\s*)/?>)?(?'VALUE'([^\<]|\<(?![^\<]+[\>]))*)",
             RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.Singleline);
 
         /// <summary>
