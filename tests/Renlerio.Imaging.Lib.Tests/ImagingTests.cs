@@ -40,6 +40,22 @@ namespace Renlerio.Imaging.Lib.Tests
         }
 
         [Fact]
+        public void I1_AreaTextIsReadBackUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.True(Area.TryParse(new Area(1.5, 2, 30.25, 4).ToAreaString(), out var area));
+                Assert.Equal(new[] { 1.5, 2, 30.25, 4 }, new[] { area.X, area.Y, area.Width, area.Height });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void I2_StackPanelStacksWithPaddingAndMargins()
         {
             var composition = Composition.Deserialize(Xml);

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Xml.Serialization;
 using Renlerio.Imaging.Lib.Core.Serialization;
 
@@ -141,10 +142,9 @@ namespace Renlerio.Imaging.Lib.Core
 		/// <returns>The comma delimited string</returns>
 		public string ToAreaString()
 		{
-			// This is the format TryParse reads back. The current culture is used for both, so a
-			// culture with a comma decimal separator writes text that no longer splits into
-			// exactly four parts.
-			return string.Format("{0},{1},{2},{3}", X, Y, Width, Height);
+			// This is the format TryParse reads back. The invariant culture is used for both, so
+			// the text splits into exactly four parts whatever the current culture.
+			return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", X, Y, Width, Height);
 		}
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace Renlerio.Imaging.Lib.Core
 			// output, but the method still returns false.
 			var success = true;
 			double number;
-			if (double.TryParse(value[0], out number))
+			if (double.TryParse(value[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
 			{
 				area.X = number;
 			}
@@ -192,7 +192,7 @@ namespace Renlerio.Imaging.Lib.Core
 				success = false;
 			}
 
-			if (double.TryParse(value[1], out number))
+			if (double.TryParse(value[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
 			{
 				area.Y = number;
 			}
@@ -201,7 +201,7 @@ namespace Renlerio.Imaging.Lib.Core
 				success = false;
 			}
 
-			if (double.TryParse(value[2], out number))
+			if (double.TryParse(value[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
 			{
 				area.Width = number;
 			}
@@ -210,7 +210,7 @@ namespace Renlerio.Imaging.Lib.Core
 				success = false;
 			}
 
-			if (double.TryParse(value[3], out number))
+			if (double.TryParse(value[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
 			{
 				area.Height = number;
 			}
@@ -417,16 +417,17 @@ namespace Renlerio.Imaging.Lib.Core
 		/// <param name="area">The area to combine.</param>
 		public void Union(Area area)
 		{
-			// X and Y are moved first, so the later Width and Height use the new origin. Right and
-			// Bottom are only tested for growth, so moving the origin alone does not extend the
-			// far edge back to where it was.
+			// Moving X or Y keeps the far edge fixed, so the later Right and Bottom tests compare
+			// against the original far edges.
 			if (area.X < X)
 			{
+				Width = Right - area.X;
 				X = area.X;
 			}
 
 			if (area.Y < Y)
 			{
+				Height = Bottom - area.Y;
 				Y = area.Y;
 			}
 
@@ -474,9 +475,9 @@ namespace Renlerio.Imaging.Lib.Core
 		/// <returns>The clamped area.</returns>
 		public Area Clamp(Area bounds)
 		{
-			var area = new Area();
+			var area = Copy();
 			area.X = Math.Min(bounds.Width, Math.Max(area.X, bounds.X));
-			area.Y = Math.Min(bounds.Height, Math.Max(area.Y, bounds.X));
+			area.Y = Math.Min(bounds.Height, Math.Max(area.Y, bounds.Y));
 			area.Width = Math.Min(bounds.Width - area.X, Math.Max(area.Width, bounds.X));
 			area.Height = Math.Min(bounds.Height - area.Y, Math.Max(area.Height, bounds.Y));
 			if (area.IsEmpty)
@@ -515,12 +516,11 @@ namespace Renlerio.Imaging.Lib.Core
 		/// <param name="mode">The method to round the value by.</param>
 		public void Round(int decimals = 0, MidpointRounding mode = MidpointRounding.ToEven)
 		{
-			// Each value is rounded to the given decimals and then cast to int, so the fractional
-			// part is dropped whatever the value of decimals.
-			X = (int) Math.Round(X, decimals, mode);
-			Y = (int) Math.Round(Y, decimals, mode);
-			Width = (int) Math.Round(Width, decimals, mode);
-			Height = (int) Math.Round(Height, decimals, mode);
+			// Each value is rounded to the given number of decimals.
+			X = Math.Round(X, decimals, mode);
+			Y = Math.Round(Y, decimals, mode);
+			Width = Math.Round(Width, decimals, mode);
+			Height = Math.Round(Height, decimals, mode);
 		}
 
 		/// <summary>
