@@ -44,7 +44,7 @@ namespace Renlerio.Imaging.Lib.Core.Device
                 {
                     if (stream != null)
                     {
-                        var fileStream = File.Open(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite);
+                        var fileStream = new FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
                         stream.CopyTo(fileStream);
                         fileStream.Position = 0;
                         return fileStream;
