@@ -41,7 +41,7 @@ namespace Renlerio.Imaging.Lib.Core.Effect.Runtime
 			{
 				for (int x = 0; x < renderArea.Width; ++x)
 				{
-					int pixelIndex = y * bitmapStride + (x * 4);
+					int pixelIndex = (bitmapStride < 0 ? (int)renderArea.Height - 1 - y : y) * Math.Abs(bitmapStride) + (x * 4);
 
 					float cellA = bitmapData[pixelIndex + 3] / 255f;
 					double cellR = (bitmapData[pixelIndex + 2] / 255f);

@@ -54,7 +54,7 @@ namespace Renlerio.Imaging.Lib.Core.Effect.Runtime
 				{
 					for (int x = 0; x < renderArea.Width; ++x)
 					{
-						int ix = y * bitmapStride + (x * 4);
+						int ix = (bitmapStride < 0 ? (int)renderArea.Height - 1 - y : y) * Math.Abs(bitmapStride) + (x * 4);
 						float baseR = bitmapData[ix + 2] / 255f;
 						float baseG = bitmapData[ix + 1] / 255f;
 						float baseB = bitmapData[ix + 0] / 255f;

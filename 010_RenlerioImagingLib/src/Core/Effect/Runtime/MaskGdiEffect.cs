@@ -50,7 +50,7 @@ namespace Renlerio.Imaging.Lib.Core.Effect.Runtime
 				{
 					for (int x = 0; x < renderArea.Width; ++x)
 					{
-						int ix = y * bitmapStride + (x * 4);
+						int ix = (bitmapStride < 0 ? (int)renderArea.Height - 1 - y : y) * Math.Abs(bitmapStride) + (x * 4);
 						int maskIx = y * maskStride + (x * 4);
 
 						// A mask alpha of 128 gives 0.502, so a source alpha of 200 becomes 100.
