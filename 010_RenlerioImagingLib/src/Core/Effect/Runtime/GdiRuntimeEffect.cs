@@ -55,9 +55,16 @@ namespace Renlerio.Imaging.Lib.Core.Effect.Runtime
             renderArea = renderArea.Clamp(new Area(0, 0, layer.Bitmap.Width - 1, layer.Bitmap.Height - 1));
 
             var rectangle = renderArea.ToRectangle();
-            var bitmapData = layer.Bitmap.LockBits(rectangle, System.Drawing.Imaging.ImageLockMode.ReadWrite, layer.Bitmap.PixelFormat);
+            // The whole 32-bit bitmap is locked and the pointer moved to the area: Mono's libgdiplus
+            // writes a locked sub-rectangle back at the origin.
+            var bitmapData = layer.Bitmap.LockBits(new System.Drawing.Rectangle(0, 0, layer.Bitmap.Width, layer.Bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, layer.Bitmap.PixelFormat);
 
-            var bitmapPointer = bitmapData.Scan0;
+            var bitmapPointer = IntPtr.Add(bitmapData.Scan0, rectangle.Y * bitmapData.Stride + rectangle.X * 4);
+            if (bitmapData.Stride < 0)
+            {
+                // A bottom-up bitmap's first row sits at the highest address; start from the lowest row.
+                bitmapPointer = IntPtr.Add(bitmapPointer, bitmapData.Stride * (rectangle.Height - 1));
+            }
             // Uses the absolute stride so a bottom-up bitmap still gives a positive length.
             int rawBitmapLength = Math.Abs(bitmapData.Stride) * rectangle.Height;
             byte[] rawBitmap = new byte[rawBitmapLength];
