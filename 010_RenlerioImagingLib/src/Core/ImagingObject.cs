@@ -263,8 +263,17 @@ namespace Renlerio.Imaging.Lib.Core
                         // value after the conversions above.
                         if (converter != null && Type.GetType(converter.ConverterTypeName) is Type tc)
                         {
-                            TypeConverter tobj = (TypeConverter)Activator.CreateInstance(tc);
-                            if (tobj.CanConvertFrom(value.GetType()))
+                            var ctors = tc.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                            TypeConverter tobj = null;
+                            if (ctors.Any(x => x.GetParameters().Length == 0))
+                            {
+                                tobj = (TypeConverter)Activator.CreateInstance(tc);
+                            }
+                            else if (ctors.Any(x => x.GetParameters().Length == 1))
+                            {
+                                tobj = (TypeConverter)Activator.CreateInstance(tc, asType);
+                            }
+                            if (tobj?.CanConvertFrom(value.GetType()) == true)
                             {
                                 value = tobj.ConvertFrom(value);
                             }
