@@ -16,6 +16,8 @@ namespace Renlerio.Imaging.Lib.Core
             angle %= 360;
             if (angle > 180)
                 angle = -(360 - angle);
+            else if (angle <= -180)
+                angle += 360;
 
             // At exactly ±90 degrees tan is huge but finite, so atan gives about ±PI/2 and the top
             // or bottom point comes out.
