@@ -10,7 +10,7 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
   {
     public override bool CanConvertToString(object value)
     {
-      return value is ImageSource s && !s.IsSourceVisual;
+      return value is ImageSource s && !s.IsSourceVisual && s.Source != null;
     }
 
     public override bool CanConvertFromString(string value)
