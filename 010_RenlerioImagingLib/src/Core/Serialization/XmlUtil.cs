@@ -543,7 +543,8 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 								{
 									if (value == null)
 									{
-										value = (IEnumerable)imagingObj.GetValue(prop);
+										value = (IEnumerable)Activator.CreateInstance(prop.PropertyType, true);
+										setValue = true;
 									}
 								}
 								else
@@ -799,7 +800,6 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 			var imagingProps = ImagingObject.GetProperties(imagingObj);
 			if (imagingProps == null)
 			{
-				writer.WriteEndElement();
 				return false;
 			}
 
