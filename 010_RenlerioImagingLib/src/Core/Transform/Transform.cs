@@ -91,7 +91,7 @@ namespace Renlerio.Imaging.Lib.Core.Transform
 			}
 			else if (b is CompositeTransform)
 			{
-				(b as CompositeTransform).Children.Add(a);
+				(b as CompositeTransform).Children.Insert(0, a);
 				return (b as CompositeTransform);
 			}
 
