@@ -67,6 +67,16 @@ namespace Renlerio.Imaging.Lib.Tests
         }
 
         [Fact]
+        public void I2_AChildMeasuredAgainAfterItsHeightChangesHasTheNewHeight()
+        {
+            var composition = Composition.Deserialize(Xml);
+            composition.Precompile();
+            Assert.Equal(20, composition.MeasureVisual("a").Height);
+            ((Canvas)composition.FindVisualByName("a")).Height = 30;
+            Assert.Equal(30, composition.MeasureVisual("a").Height);
+        }
+
+        [Fact]
         public void I3_RendersPngWithBordersAndGdiEffect()
         {
             var composition = Composition.Deserialize(Xml);

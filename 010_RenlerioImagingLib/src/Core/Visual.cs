@@ -64,6 +64,12 @@ namespace Renlerio.Imaging.Lib.Core
         [Scriptable]
         public void ClearEffects()
         {
+            foreach (var effect in this.Effects)
+            {
+                if (Equals(effect.GetParent(), this))
+                    effect.SetParent(null);
+            }
+
             this.Effects.Clear();
         }
 
@@ -151,21 +157,20 @@ namespace Renlerio.Imaging.Lib.Core
         protected abstract void OnRender(RenderDevice device);
 
         /// <summary>
-        /// The invalidate calls pass true, so this visual is marked dirty but its parents are not
-        /// notified.
+        /// The invalidate calls pass false, so this visual and its parents are marked dirty.
         /// </summary>
         protected override void OnValueSet(ImagingProperty property, object oldValue, object newValue)
         {
             if (property.Metadata != null)
             {
                 if ((property.Metadata.Flags & ImagingPropertyMetadataFlags.AffectsMeasure) == ImagingPropertyMetadataFlags.AffectsMeasure)
-                    InvalidateMeasure(true);
+                    InvalidateMeasure(false);
 
                 if ((property.Metadata.Flags & ImagingPropertyMetadataFlags.AffectsArrange) == ImagingPropertyMetadataFlags.AffectsArrange)
-                    InvalidateArrange(true);
+                    InvalidateArrange(false);
 
                 if ((property.Metadata.Flags & ImagingPropertyMetadataFlags.AffectsRender) == ImagingPropertyMetadataFlags.AffectsRender)
-                    InvalidateRender(true);
+                    InvalidateRender(false);
             }
 
             base.OnValueSet(property, oldValue, newValue);
