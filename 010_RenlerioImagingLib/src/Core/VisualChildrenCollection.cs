@@ -137,8 +137,16 @@ namespace Renlerio.Imaging.Lib.Core
         public Visual this[int index]
         {
             get { return _children[index]; }
-            // The setter changes no parent and raises no event, unlike Add, Insert and Remove.
-            set { _children[index] = value; }
+            // The setter unparents the old child, parents the new one and raises events, like RemoveAt and Insert.
+            set
+            {
+                var replaced = _children[index];
+                replaced.SetParent(null);
+                _children[index] = value;
+                value.SetParent(_owner);
+                CollectionChanged?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Remove, replaced));
+                CollectionChanged?.Invoke(this, new CollectionChangeEventArgs(CollectionChangeAction.Add, value));
+            }
         }
     }
 }
