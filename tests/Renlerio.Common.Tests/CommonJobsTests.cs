@@ -8,6 +8,8 @@ using Renlerio.Common;
 using Renlerio.Common.AbstractDataTypes.Middleware;
 using Renlerio.Common.Archive;
 using Renlerio.Common.Configuration.Settings;
+using Renlerio.Common.Configurator;
+using Renlerio.Common.Network;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Utility;
 using Xunit;
@@ -194,6 +196,86 @@ namespace Renlerio.Common.Tests
             Assert.Equal(1433, Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/port", 0));
             Assert.True(Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/on", false));
             Assert.Equal("none", Renlerio.Core.Utility.Xml.XmlCommon.GetNodeValue(nav, "/db/user", "none"));
+        }
+
+        [Fact] // C5: an IPv4-mapped IPv6 block, whose bounds have leading zero bytes
+        public void MappedAddressBlockHoldsItsAddresses()
+        {
+            var range = new IPAddressRange("::ffff:192.168.1.0/120");
+            Assert.True(range.IsValid);
+            Assert.True(range.IsInRange("::ffff:192.168.1.200"));
+            Assert.False(range.IsInRange("::ffff:192.168.2.0"));
+        }
+
+        [Fact] // series/model constraints: an intersection never allows more than either side
+        public void IntersectedConstraintsAllowOnlyWhatBothAllow()
+        {
+            Assert.False(SeriesModelConstraints.Intersect(new SeriesModelConstraints("A:x;B"), new SeriesModelConstraints("A:y;B")).IsAllowed("A", "x"));
+            Assert.False(SeriesModelConstraints.Intersect(new SeriesModelConstraints("A"), new SeriesModelConstraints("[C]")).IsAllowed("B"));
+            Assert.False(SeriesModelConstraints.Intersect(SeriesModelConstraints.GetFullyConstrained(), new SeriesModelConstraints("A")).IsAllowed("A"));
+        }
+
+        sealed class NameIndex : IndexedDictionaryBase<int>
+        {
+            public NameIndex() : base(false) { }
+            public void Put(string key, int value) => AddItem(key, value);
+        }
+
+        [Fact] // C6: a case-insensitive key deleted in other letter case leaves the positions in step
+        public void DeletedKeyLeavesThePositions()
+        {
+            var index = new NameIndex();
+            index.Put("Width", 1);
+            index.Put("Depth", 2);
+            index.DeleteItem("WIDTH");
+            Assert.Equal(2, index[0]);
+        }
+
+        [Fact] // C5: clearing a uint mask leaves the upper 32 bits of a long or ulong as they were
+        public void SetOffWithAUintMaskKeepsTheUpperBits()
+        {
+            long wide = 0x10000000FL;
+            ulong uwide = 0x10000000FUL;
+            Assert.Equal(0x10000000EL, BitOp.SetOff(ref wide, 1u));
+            Assert.Equal(0x10000000EUL, BitOp.SetOff(ref uwide, 1u));
+        }
+
+        [Fact] // C5: a comma-decimal culture, a quote char and a form feed still give valid JSON
+        public void JsonWriterEscapesCharsAndIgnoresTheCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var jw = new JsonWriter();
+                jw.WriteProperty("w", 1.5);
+                jw.WriteProperty("q", '"');
+                jw.WriteProperty("t", "a\fb");
+                Assert.Equal("{\"w\":1.5,\"q\":\"\\\"\",\"t\":\"a\\fb\"}", jw.ToString());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact] // C5: a UTF-8 file without a byte-order mark; a caller's writer stays open after WriteJson
+        public void JsonFileInUtf8IsReadAndTheWriterStaysOpen()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "rj-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, "{\"width\":42}", new UTF8Encoding(false));
+            Assert.Equal(42, Serializer.FromJsonFile<System.Collections.Generic.Dictionary<string, int>>(path)["width"]);
+
+            var sw = new StringWriter();
+            sw.WriteJson(new[] { 1, 2 });
+            sw.Write("!");
+            Assert.Equal("[1,2]!", sw.ToString());
+        }
+
+        [Fact] // C8: a tag with an unquoted attribute value stays markup; only the text is encoded
+        public void EncodeNonMarkupKeepsTagsWithUnquotedAttributes()
+        {
+            Assert.Equal("<a href=x>b&amp;c</a>", Renlerio.Common.Web.WebCommon.EncodeNonMarkup("<a href=x>b&c</a>", Renlerio.Common.Web.EncodingType.Xml));
         }
 
         [Fact] // C6

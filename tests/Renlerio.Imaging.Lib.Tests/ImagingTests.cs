@@ -40,6 +40,22 @@ namespace Renlerio.Imaging.Lib.Tests
         }
 
         [Fact]
+        public void I1_AreaTextIsReadBackUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.True(Area.TryParse(new Area(1.5, 2, 30.25, 4).ToAreaString(), out var area));
+                Assert.Equal(new[] { 1.5, 2, 30.25, 4 }, new[] { area.X, area.Y, area.Width, area.Height });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void I2_StackPanelStacksWithPaddingAndMargins()
         {
             var composition = Composition.Deserialize(Xml);
@@ -48,6 +64,16 @@ namespace Renlerio.Imaging.Lib.Tests
             Assert.Equal(60, area.Width); // twice(size) from the script resource
             Assert.Equal(5, area.X);
             Assert.Equal(5 + 20 + 6, area.Y);
+        }
+
+        [Fact]
+        public void I2_AChildMeasuredAgainAfterItsHeightChangesHasTheNewHeight()
+        {
+            var composition = Composition.Deserialize(Xml);
+            composition.Precompile();
+            Assert.Equal(20, composition.MeasureVisual("a").Height);
+            ((Canvas)composition.FindVisualByName("a")).Height = 30;
+            Assert.Equal(30, composition.MeasureVisual("a").Height);
         }
 
         [Fact]

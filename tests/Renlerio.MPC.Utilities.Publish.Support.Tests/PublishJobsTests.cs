@@ -72,6 +72,17 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Tests
             Assert.Throws<ArgumentException>(() => PublishManifest.LoadFromXml("<publishManifest/>"));
         }
 
+        // A manifest carrying only images has no table scripts to run.
+        [Fact]
+        public void P1_AManifestWithoutTablesHasNoTableScripts()
+        {
+            var xml = ManifestXml.Remove(ManifestXml.IndexOf("<tables"), ManifestXml.IndexOf("<images>") - ManifestXml.IndexOf("<tables"));
+            var m = PublishManifest.LoadFromXml(xml);
+
+            Assert.Equal(0, m.TableCount);
+            Assert.Empty(m.EnumTableScripts(TableScriptExecutionSuccession.AfterPublish));
+        }
+
         // P2: a staged folder packs into a .publish archive whose manifest reads back, and offline
         // publish options take their contents from it.
         [Fact]
@@ -154,6 +165,14 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Tests
             Assert.Equal(PublishInclude.Data | PublishInclude.Images, fromManifest);
             Assert.Equal(new[] { 2, 2, 0, 1, 0 }, new[] { tables, images, comps, templates, auth });
             Assert.Equal("Bikes", rootAttribs["publishSetName"]);
+        }
+
+        // P3: a bare type gives the fixed list ["ALL"]; ids given later for the same type join it.
+        [Fact]
+        public void P3_IdsForATypeGivenTwiceAreMerged()
+        {
+            var selective = PublishUtil.GetPublishIdSpec<SelectivePublishOptions>(new[] { "Lists", "Lists:L1,L2" });
+            Assert.Equal(new[] { "ALL", "L1", "L2" }, selective.GetPublishIds(PublishSelectiveType.Lists));
         }
 
         // A site with two configurator folders, the second under administrative maintenance: the

@@ -130,5 +130,26 @@ namespace Renlerio.MSAx.Core.Tests
             Assert.Equal("000123", SelfLinkParser.GetNaturalKey(MSAxConfigurableType.OrderLine, selfLink));
             Assert.Null(SelfLinkParser.GetNaturalKey(MSAxConfigurableType.OrderLine, "SalesOrderLines"));
         }
+
+        [Fact]
+        public void NewLinesOfDifferentConfigurationsGetDistinctNumbers()
+        {
+            var lines = new List<LineNumberInfo>
+            {
+                new LineNumberInfo { LineNum = 0, ConfigLineNum = 1 },
+                new LineNumberInfo { LineNum = 0, ConfigLineNum = 2 },
+            };
+
+            LineNumberBehaviorUtility.PreserveLineNumbers(lines);
+            Assert.Equal(new[] { 1m, 2m }, lines.Select(l => l.LineNum));
+        }
+
+        [Fact]
+        public void LineNotesAreSplitOnAMultiCharacterDelimiter()
+        {
+            var note = ExpDocuRef.Parse("Spec||Note||Oak top||c:\\docs\\desk.pdf", "||").Single();
+
+            Assert.Equal(new[] { "Spec", "Note", "Oak top", "c:\\docs\\desk.pdf" }, new[] { note.Name, note.TypeId, note.Note, note.FilePath });
+        }
     }
 }

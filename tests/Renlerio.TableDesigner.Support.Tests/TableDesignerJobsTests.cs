@@ -62,6 +62,12 @@ namespace Renlerio.TableDesigner.Support.Tests
         }
 
         [Fact]
+        public void T2_ExtractColumnsReadsAParenthesizedUnion()
+        {
+            Assert.Equal(new[] { "Name" }, SqlParser.ExtractColumns("(SELECT Name FROM dbo.Parts UNION SELECT Name FROM dbo.Kits)").ToList());
+        }
+
+        [Fact]
         public void T2_ExtractColumnsGivesNothingForTextThatIsNotSql()
         {
             Assert.Empty(SqlParser.ExtractColumns("this is not sql at all"));
@@ -133,6 +139,38 @@ namespace Renlerio.TableDesigner.Support.Tests
             Assert.NotNull(metadata.GetColumnMetadata("Colour"));
             Assert.Null(metadata.GetColumnMetadata("Size"));
             Assert.Equal(new[] { "Colour" }, metadata.EnumIndexes.Single().KeyColumns);
+        }
+
+        [Fact]
+        public void T3_ColumnWidthRoundTripsUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var metadata = ConfigTableMetadata.FromXml("<metadata><columnSettings><column name='Color' width='12.5' /></columnSettings></metadata>");
+                Assert.Equal(12.5f, metadata.GetColumnMetadata("Color").ColumnWidth);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        // A list row added without a SeqNo gets the next multiple of 10 after the rows before it.
+        [Fact]
+        public void ListRowAddedWithoutSeqNoFollowsTheLastRow()
+        {
+            var table = new ConfigListDataTable("Colors");
+            table.Columns.Add("_ID_", typeof(System.Guid));
+            table.Columns.Add("SeqNo", typeof(int));
+            table.Rows.Add(System.Guid.NewGuid(), 10);
+            table.Rows.Add(System.Guid.NewGuid(), 20);
+            var row = table.NewRow();
+            row.ItemArray = new object[] { System.Guid.NewGuid(), System.DBNull.Value };
+            table.Rows.Add(row);
+
+            Assert.Equal(new[] { 10, 20, 30 }, table.Rows.Cast<System.Data.DataRow>().Select(r => (int)r["SeqNo"]).ToArray());
         }
 
         // T1: a new list's table: SeqNo, the value column (its index) and a detail column, as valid T-SQL.

@@ -38,23 +38,24 @@ namespace Renlerio.Core.Mpc.DataAccess.Utility
 			// The key must come at the start of the string, after optional spaces, or right after
 			// a ';'. This stops "Source" from matching inside "Data Source". valueName goes into
 			// the pattern unescaped, so regex metacharacters in it take effect. The value ends at
-			// the next ';'.
-			var regex = new Regex("(^[ ]*?|;[ ]*?)" + valueName + "=(?'VALUE'[^;]+);?", RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			// the next ';' unless it is quoted; a quoted value is returned without its quotes.
+			var regex = new Regex("(^[ ]*?|;[ ]*?)" + valueName + "=(\"(?'DQ'([^\"]|\"\")*)\"|'(?'SQ'([^']|'')*)'|(?'VALUE'[^;]+));?", RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			var match = regex.Match(connectionString);
-			result = match.Success ? match.Groups["VALUE"].Value : null;
+			result = !match.Success ? null : match.Groups["DQ"].Success ? match.Groups["DQ"].Value.Replace("\"\"", "\"")
+				: match.Groups["SQ"].Success ? match.Groups["SQ"].Value.Replace("''", "'") : match.Groups["VALUE"].Value;
 
 			return match.Success;
 		}
 
 		/// <summary>
-		/// index is meant to give the position of the matching name in valueNames. It starts at -1
-		/// and is increased only after a miss, so a match on the first name reports -1 and a match
-		/// on the third reports 1. When nothing matches, index is -1 and result is null.
+		/// index is meant to give the position of the matching name in valueNames. It starts at 0
+		/// and is increased only after a miss, so a match on the first name reports 0 and a match
+		/// on the third reports 2. When nothing matches, index is -1 and result is null.
 		/// </summary>
 		public static bool TryExtractFromConnectionString(string connectionString, IEnumerable<string> valueNames, out int index, out string result)
 		{
 			bool foundOne = false;
-			index = -1;
+			index = 0;
 			result = null;
 
 			foreach (string valueName in valueNames)
