@@ -171,6 +171,16 @@ namespace Renlerio.Imaging.Lib.Tests
 
             Assert.True(composition.TryGetResource("factor", out var factor));
             Assert.Equal(3.0, factor);
+
+            // An element and its brush that refer to each other are scanned and wrapped once each; scripts read through them.
+            var c = new Canvas { Name = "c", Width = 40 };
+            var brush = new Core.SolidBrush(Colors.Red);
+            c.SetValue(ImagingObject.DataContextProperty, brush);
+            brush.SetValue(ImagingObject.DataContextProperty, c);
+            ((Panel)composition.RootVisual).Children.Add(c);
+            composition.Precompile();
+            a.SetValue(Visual.OpacityProperty, new InlineScript("System.GetElement('c').DataContext.DataContext.Width / 160"));
+            Assert.Equal(0.25, a.Opacity);
         }
 
         [Fact]

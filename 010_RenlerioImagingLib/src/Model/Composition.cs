@@ -45,6 +45,12 @@ namespace Renlerio.Imaging.Lib.Model
 		/// </summary>
 		private readonly StringBuilder _printBuilder = new StringBuilder();
 
+		/// <summary>
+		/// The objects whose scan for scripts is under way, so properties that lead back to one of
+		/// them do not scan it again.
+		/// </summary>
+		private readonly HashSet<ImagingObject> _objectsInScan = new HashSet<ImagingObject>();
+
 		internal ScriptEngine ScriptEngine { get; } = new ScriptEngine();
 
 		public Composition()
@@ -67,6 +73,7 @@ namespace Renlerio.Imaging.Lib.Model
 		public void Precompile()
 		{
 			ScriptEngine.Reset();
+			_objectsInScan.Clear();
 			addScripts((ImagingObject)this);
 			ScriptEngine.Evaluate();
 		}
@@ -182,6 +189,8 @@ namespace Renlerio.Imaging.Lib.Model
 			var fields = ImagingObject.GetProperties(obj);
 			if (fields == null)
 				return;
+			if (!_objectsInScan.Add(obj))
+				return;
 
 			// Scan all of the resources
 			foreach (var item in obj.Resources)
@@ -222,6 +231,7 @@ namespace Renlerio.Imaging.Lib.Model
 					}
 				}
 			}
+			_objectsInScan.Remove(obj);
 		}
 
 		public void DefineUserVariable(string variableName, object value)

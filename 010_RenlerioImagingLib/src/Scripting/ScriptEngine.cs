@@ -28,6 +28,8 @@ namespace Renlerio.Imaging.Lib.Scripting
 
         private readonly Dictionary<string, object> _userDefinedVariables = new Dictionary<string, object>();
 
+        private readonly List<(object Target, ImagingClassInstance Instance)> _instancesInProgress = new List<(object Target, ImagingClassInstance Instance)>();
+
         private static readonly string _imagingAssemblyName;
 
         #endregion
@@ -472,14 +474,23 @@ namespace Renlerio.Imaging.Lib.Scripting
                 var properties=ImagingObject.GetProperties(imagingObject);
                 // Only properties whose value is an ImagingObject are set on the wrapper, each
                 // wrapped recursively; other values are left off. Objects that refer back to each
-                // other would recurse without end.
-                foreach(var p in properties)
+                // other reuse the wrapper that is already being built for them.
+                _instancesInProgress.Add((targetObject, ci));
+                try
                 {
-                    var v=imagingObject.GetValueExpression(p);
-                    if(v is ImagingObject o)
+                    foreach(var p in properties)
                     {
-                        ci.Set(new Token(TokenType.Identifier, p.Name), GenerateClassInstance(o));
+                        var v=imagingObject.GetValueExpression(p);
+                        if(v is ImagingObject o)
+                        {
+                            var existing = _instancesInProgress.FirstOrDefault(x => ReferenceEquals(x.Target, o)).Instance;
+                            ci.Set(new Token(TokenType.Identifier, p.Name), existing ?? GenerateClassInstance(o));
+                        }
                     }
+                }
+                finally
+                {
+                    _instancesInProgress.RemoveAt(_instancesInProgress.Count - 1);
                 }
             }
 
