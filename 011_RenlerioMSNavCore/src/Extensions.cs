@@ -214,7 +214,7 @@ namespace Renlerio.MSNav.Core
                                 Diag.DiagInfo(connectParameters.Company, ""),
                                 Diag.EnumInfo(connectParameters.HeaderType),
                                 Diag.StringInfo(connectParameters.HeaderId),
-                                Diag.StringInfo(connectParameters.OAuthHeader),
+                                Diag.SensitiveStringInfo(connectParameters.OAuthHeader),
                                 Diag.ObjectInfo(connectParameters.Credentials, (o => o.ToDebugString(linePrefix + "             ")))
                                 );
         }

@@ -80,7 +80,7 @@ namespace Renlerio.MSNav.Core
         public virtual string ToDebugString(string linePrefix = "")
         {
             string result = $@"
-{linePrefix}OAuthHeaderToken: {Diag.StringInfo(OAuthHeaderToken)}
+{linePrefix}OAuthHeaderToken: {Diag.SensitiveStringInfo(OAuthHeaderToken)}
 {linePrefix}NavIdentifier   : {Diag.ObjectInfo(NavIdentifier, o => o.ToDebugString(linePrefix + "                "))}";
 
             return result;

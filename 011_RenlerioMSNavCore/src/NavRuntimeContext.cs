@@ -48,7 +48,7 @@ namespace Renlerio.MSNav.Core
 {linePrefix}NavEntityType   : {Diag.EnumInfo(NavEntityType)}
 {linePrefix}NavEntityId     : {Diag.StringInfo(NavEntityId)}
 {linePrefix}NavIdentifier   : {Diag.ObjectInfo(NavIdentifier, o=>o.ToDebugString(linePrefix + "                "))}
-{linePrefix}OAuthHeaderToken: {Diag.StringInfo(OAuthHeaderToken)}";
+{linePrefix}OAuthHeaderToken: {Diag.SensitiveStringInfo(OAuthHeaderToken)}";
 
             return result;
         }
