@@ -51,10 +51,11 @@ namespace Renlerio.MSNav.Core
                 // For current page, build as many inList entries as we can.
                 DelimitedString currentCriteria = new DelimitedString("|");
 
-                // Packs values until the next one plus its separator would pass the limit.
+                // Packs values until the next one plus its separator would pass the limit; a value
+                // too long on its own is still sent alone on its page.
                 // Example: with 600 chars used, a 430-char value needs 1031 and starts the next
                 // page.
-                for (; inListIndex < inList.Length && currentCriteria.TotalLength + "|".Length + inList[inListIndex].Length <= MaxStringLength; inListIndex++)
+                for (; inListIndex < inList.Length && (currentCriteria.TotalLength == 0 || currentCriteria.TotalLength + "|".Length + inList[inListIndex].Length <= MaxStringLength); inListIndex++)
                 {
                     currentCriteria.Append(inList[inListIndex]);
                 }
