@@ -17,6 +17,7 @@ namespace Renlerio.MSNav.Core.Tests
             Assert.True(VersionTag.FromExpVersionNumber("8.31").Equals(VersionTag.CurrentRenlerioVersion));
             Assert.False(VersionTag.FromVersionTagString("Exp8.31").IsValidFormat());
             Assert.Equal("", VersionTag.FromVersionTagString("CUSTOM").Code);
+            Assert.Equal("NAV", VersionTag.FromVersionTagString("NAV7").Code);
         }
     }
 }

@@ -54,9 +54,9 @@ namespace Renlerio.MSNav.Core.ObjectVersions
         private static int getKnownCodeLength(string versionTagString)
         {
             // A "NAV" tag takes a five-character code, so "NAVW17.10" splits into "NAVW1" and
-            // "7.10". Strings shorter than five characters starting with "NAV" make Substring
-            // throw.
-            if (versionTagString.StartsWith("NAV")) return 5;
+            // "7.10". Strings shorter than five characters starting with "NAV" are split at their
+            // first digit instead.
+            if (versionTagString.StartsWith("NAV") && versionTagString.Length >= 5) return 5;
             if (versionTagString.StartsWith("EXP")) return 3;
             return -1;
         }
