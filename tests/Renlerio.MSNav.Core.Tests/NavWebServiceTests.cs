@@ -82,6 +82,18 @@ namespace Renlerio.MSNav.Core.Tests
             }
         }
 
+        [Fact] // V3: with the server gone, a configuration read fails rather than reading as absent, and TryReadSetting answers false
+        public void Integration_reads_when_the_server_is_unreachable()
+        {
+            using (var svc = new IntegrationServiceProxy(context()))
+            {
+                _nav.Dispose();
+                Assert.ThrowsAny<Exception>(() => svc.LoadConfigurationXml(MSNavEntityType.SalesOrder, "SO00001"));
+                Assert.False(svc.TryReadSetting("CompressConfigurations", out var value));
+                Assert.Equal("", value);
+            }
+        }
+
         [Fact] // V3: a codeunit error (a missing production order) comes back from the proxy as false
         public void Integration_codeunit_errors_come_back_as_false()
         {

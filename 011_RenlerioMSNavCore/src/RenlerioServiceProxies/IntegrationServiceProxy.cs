@@ -173,9 +173,10 @@ namespace Renlerio.MSNav.Core.RenlerioServiceProxies
             }
             catch (Exception ex)
             {
-                // Errors are logged and not rethrown, so callers receive null here exactly as they
-                // would for a record that does not exist.
+                // Errors are logged and then rethrown, so callers can tell a failed read apart from
+                // a record that does not exist.
                 Log.WriteException(ex, $"Error reading configuration (type={(int)objectTypeId}, id={objectId})");
+                throw;
             }
 
             DiagLog?.WriteIf(
@@ -490,9 +491,19 @@ namespace Renlerio.MSNav.Core.RenlerioServiceProxies
                       + "settingName: " + Diag.StringInfo(settingName));
 
             settingValue = string.Empty;
-            // This call is not wrapped in a try block, so transport and SOAP exceptions reach the
-            // caller; only failures the service reports itself come back as false.
-            bool success = _svc.TryReadSetting(settingName, ref settingValue);
+            // Transport and SOAP exceptions are logged and come back as false, as do failures the
+            // service reports itself.
+            bool success;
+            try
+            {
+                success = _svc.TryReadSetting(settingName, ref settingValue);
+            }
+            catch (Exception ex)
+            {
+                Log.WriteException(ex, $"Unable to read setting (name={settingName})");
+                settingValue = string.Empty;
+                success = false;
+            }
 
             // An out parameter cannot be captured in a lambda, so its value is copied to a local
             // for the deferred log message.
