@@ -137,9 +137,9 @@ namespace Renlerio.MSNav.Core.Sdk.EntityModel
                 }
                 else if (inputValueType.IsEnum)
                 {
-                    // An enum input for a non-enum target is rebuilt as targetType and converted
-                    // again; Enum.ToObject throws if targetType is not an enum.
-                    returnValue = convertValue(Enum.ToObject(targetType, input), targetType, targetPropName);
+                    // An enum input for a non-enum target is turned into its underlying number and
+                    // converted again to targetType.
+                    returnValue = convertValue(Convert.ChangeType(input, Enum.GetUnderlyingType(inputValueType)), targetType, targetPropName);
                 }
                 else
                 {
