@@ -93,7 +93,7 @@ namespace Renlerio.MSNav.Core.Sdk.EntityModel
         /// </returns>
         public bool IsReadOnly
         {
-            get { return ((ICollection<MSNavProperty>)_properties).IsReadOnly; }
+            get { return ((ICollection<KeyValuePair<string, MSNavProperty>>)_properties).IsReadOnly; }
         }
 
         /// <summary>
