@@ -48,24 +48,20 @@ namespace Renlerio.MSNav.Core.Sdk
 			//// generate the proxy key
 			string proxyKey = string.Format("{0}:{1}", entityType.ToString(), webServiceInfo.GetHashCode());
 
-			if (!_cachedProxies.ContainsKey(proxyKey))
+			// Every read and write of the cache happens inside the lock, since Dictionary is not
+			// safe for concurrent reads alongside an Add.
+			lock (_cachedProxiesSyncRoot)
 			{
-				// A second check inside the lock keeps two threads that both missed the first
-				// check from adding the same key, which Dictionary.Add would reject with an
-				// exception.
-				lock (_cachedProxiesSyncRoot)
+				if (!_cachedProxies.ContainsKey(proxyKey))
 				{
-					if (!_cachedProxies.ContainsKey(proxyKey))
-					{
-						// The credential override is captured only when the proxy is first built;
-						// later calls with another override reuse that cached proxy.
-						var proxy = NavProxyFactory.CreatePageProxy(navContext, credentialOverride, entityType);
-						_cachedProxies.Add(proxyKey, proxy);
-					}
+					// The credential override is captured only when the proxy is first built;
+					// later calls with another override reuse that cached proxy.
+					var proxy = NavProxyFactory.CreatePageProxy(navContext, credentialOverride, entityType);
+					_cachedProxies.Add(proxyKey, proxy);
 				}
-			}
 
-			return _cachedProxies[proxyKey];
+				return _cachedProxies[proxyKey];
+			}
 		}
 
 		#endregion
