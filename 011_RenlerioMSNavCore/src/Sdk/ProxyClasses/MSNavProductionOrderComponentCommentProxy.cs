@@ -45,10 +45,11 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
 			createMultiple.Parameters.Add(new System.CodeDom.CodeParameterDeclarationExpression(typeof(DynamicProxyObject[]), "entities") { Direction = System.CodeDom.FieldDirection.Ref });
 			// The snippet casts every element to the generated record type; an element of any
 			// other type makes the cast fail at run time. The converted array is a new array, so
-			// records written back by the service land in that copy, not in the caller's array.
+			// records written back by the service are copied back into the caller's array.
 			createMultiple.Statements.Add(new System.CodeDom.CodeSnippetExpression(
 			$@"var dynamicObjects =  System.Array.ConvertAll(entities, e => ({WebServiceName}) e);
-              {nameof(Renlerio.MSNav.Core.Sdk.ProxyInterfaces.IProductionOrderCommentServiceClient.CreateMultiple)}(ref dynamicObjects   );"
+              {nameof(Renlerio.MSNav.Core.Sdk.ProxyInterfaces.IProductionOrderCommentServiceClient.CreateMultiple)}(ref dynamicObjects   );
+              entities = System.Array.ConvertAll(dynamicObjects, e => ({typeof(DynamicProxyObject).FullName}) e)"
 
 			));
 			createMultiple.Attributes = System.CodeDom.MemberAttributes.Public;
@@ -83,6 +84,13 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
             var dynamicObjects = entities.Select((e, i) => PopulateDynamicObject(e, WebServiceName)).ToArray();
 
             ExecuteWithHeader(proxy => proxy.CreateMultiple(ref dynamicObjects));
+
+            for (var i = 0; i < entities.Count; i++)
+            {
+                // The properties sent give way to the record the service wrote back.
+                entities[i].Properties.Clear();
+                PopulateNavEntityFromDynamicObject(entities[i], dynamicObjects[i]);
+            }
         }
 
         public override System.Collections.Generic.IList<MSNavEntity> ReadMultiple(System.Collections.Generic.IList<MSNavEntityFilter> filters, string bookmarkKey, int setSize)

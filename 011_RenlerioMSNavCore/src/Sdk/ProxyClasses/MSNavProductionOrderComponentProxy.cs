@@ -43,10 +43,12 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
 
 			createMultiple.Parameters.Add(new System.CodeDom.CodeParameterDeclarationExpression(typeof(DynamicProxyObject[]), "entities") { Direction = System.CodeDom.FieldDirection.Ref });
 			// Each element must be of the generated record type or the cast fails. Records
-			// returned by the service fill the converted copy, not the array passed in.
+			// returned by the service fill the converted copy, which is copied back into the array
+			// passed in.
 			createMultiple.Statements.Add(new System.CodeDom.CodeSnippetExpression(
 			$@"var dynamicObjects =  System.Array.ConvertAll(entities, e => ({WebServiceName}) e);
-              {nameof(Renlerio.MSNav.Core.Sdk.ProxyInterfaces.IProductionOrderComponentServiceClient.CreateMultiple)}(ref dynamicObjects   );"
+              {nameof(Renlerio.MSNav.Core.Sdk.ProxyInterfaces.IProductionOrderComponentServiceClient.CreateMultiple)}(ref dynamicObjects   );
+              entities = System.Array.ConvertAll(dynamicObjects, e => ({typeof(DynamicProxyObject).FullName}) e)"
 			));
 			createMultiple.Attributes = System.CodeDom.MemberAttributes.Public;
 			AddMethod(e.CodeCompileUnit, createMultiple);
@@ -97,6 +99,13 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
             var dynamicObjects = entities.Select((e, i) => PopulateDynamicObject(e,WebServiceName)).ToArray();
 
             ExecuteWithHeader(proxy => proxy.CreateMultiple(ref dynamicObjects));
+
+            for (var i = 0; i < entities.Count; i++)
+            {
+                // The properties sent give way to the record the service wrote back.
+                entities[i].Properties.Clear();
+                PopulateNavEntityFromDynamicObject(entities[i], dynamicObjects[i]);
+            }
         }
 
         public override System.Collections.Generic.IList<MSNavEntity> ReadMultiple(System.Collections.Generic.IList<MSNavEntityFilter> filters, string bookmarkKey, int setSize)

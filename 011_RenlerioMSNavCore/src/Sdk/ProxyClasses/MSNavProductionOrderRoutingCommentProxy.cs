@@ -42,10 +42,12 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
 
             createMultiple.Parameters.Add(new System.CodeDom.CodeParameterDeclarationExpression(typeof(DynamicProxyObject[]), "entities") { Direction = System.CodeDom.FieldDirection.Ref });
             // Elements that are not of the generated record type fail the cast at run time.
-            // Records written back by the service fill the converted copy, not the caller's array.
+            // Records written back by the service fill the converted copy, which is copied back
+            // into the caller's array.
             createMultiple.Statements.Add(new System.CodeDom.CodeSnippetExpression(
             $@"var dynamicObjects =  System.Array.ConvertAll(entities, e => ({WebServiceName}) e);
-              {nameof(Renlerio.MSNav.Core.Sdk.ProxyInterfaces.IProductionOrderCommentServiceClient.CreateMultiple)}(ref dynamicObjects   );"
+              {nameof(Renlerio.MSNav.Core.Sdk.ProxyInterfaces.IProductionOrderCommentServiceClient.CreateMultiple)}(ref dynamicObjects   );
+              entities = System.Array.ConvertAll(dynamicObjects, e => ({typeof(DynamicProxyObject).FullName}) e)"
 
             ));
             createMultiple.Attributes = System.CodeDom.MemberAttributes.Public;
@@ -82,6 +84,13 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
                 .ToArray();
 
             ExecuteWithHeader(proxy => proxy.CreateMultiple(ref dynamicObjects));
+
+            for (var i = 0; i < entities.Count; i++)
+            {
+                // The properties sent give way to the record the service wrote back.
+                entities[i].Properties.Clear();
+                PopulateNavEntityFromDynamicObject(entities[i], dynamicObjects[i]);
+            }
         }
 
         public override System.Collections.Generic.IList<MSNavEntity> ReadMultiple(

@@ -51,10 +51,12 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses {
             };
             createMultipleMethod.Parameters.Add(new CodeParameterDeclarationExpression(typeof(DynamicProxyObject[]), "entities") { Direction = FieldDirection.Ref });
             // Each element is cast to the generated comment type; an element of any other type
-            // makes the cast throw at runtime.
+            // makes the cast throw at runtime. The records the service returns are copied back
+            // into the array passed in.
             createMultipleMethod.Statements.Add(new CodeSnippetExpression(
 @"var dynamicObjects =  System.Array.ConvertAll(entities, e => (RenlerioSalesComment) e);
-CreateMultiple(ref dynamicObjects   );"));
+CreateMultiple(ref dynamicObjects   );
+entities = System.Array.ConvertAll(dynamicObjects, e => (Renlerio.MSNav.Core.Sdk.DynamicProxyGeneration.DynamicProxyObject) e);"));
             createMultipleMethod.Attributes = MemberAttributes.Public;
             AddMethod(e.CodeCompileUnit, createMultipleMethod);
 
@@ -79,9 +81,16 @@ return ReadMultiple(dynamicFilters, bookmarkKey, setSize);"));
         public override void CreateMultiple(IList<MSNavEntity> entities)
         {
             // Every entity is converted, whatever its property states; the array is passed by ref
-            // and may be replaced by the service.
+            // and may be replaced by the service, whose records then fill the entities.
             var dynamicObjects = entities.Select((e, i) => PopulateDynamicObject(e, WebServiceName)).ToArray();
             ExecuteWithHeader(proxy => proxy.CreateMultiple(ref dynamicObjects));
+
+            for (var i = 0; i < entities.Count; i++)
+            {
+                // The properties sent give way to the record the service wrote back.
+                entities[i].Properties.Clear();
+                PopulateNavEntityFromDynamicObject(entities[i], dynamicObjects[i]);
+            }
         }
 
         public override IList<MSNavEntity> ReadMultiple(IList<MSNavEntityFilter> filters, string bookmarkKey, int setSize) {
