@@ -79,12 +79,13 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
             };
 
             create.Parameters.Add(new System.CodeDom.CodeParameterDeclarationExpression(typeof(DynamicProxyObject), "entity") { Direction = System.CodeDom.FieldDirection.Ref });
-            // The entity is cast into a new local and that local is passed by ref. If the service
-            // replaces the record, only the local sees it, so the caller's reference keeps the
-            // object it passed.
+            // The entity is cast into a new local and that local is passed by ref. The local is
+            // then assigned back to the entity, so the caller's reference gets the record the
+            // service returned.
             create.Statements.Add(new System.CodeDom.CodeSnippetExpression(
             $@"var dynamicObject =  ({WebServiceName})entity; 
-                     {nameof(IProductionOrderComponentServiceClient.Create)}(ref dynamicObject);"));
+                     {nameof(IProductionOrderComponentServiceClient.Create)}(ref dynamicObject);
+                     entity = dynamicObject;"));
             create.Attributes = System.CodeDom.MemberAttributes.Public;
             AddMethod(e.CodeCompileUnit, create);
 
