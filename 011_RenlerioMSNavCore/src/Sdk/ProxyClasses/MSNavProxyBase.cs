@@ -455,9 +455,9 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
         {
             if (disposing)
             {
-                // Reading Proxy here creates the proxy if it was never used, so disposing an
-                // unused instance still generates it.
-                var clientChannel = Proxy as IClientChannel;
+                // The field is read rather than Proxy, so disposing an unused instance does not
+                // generate it.
+                var clientChannel = _dynamicProxy as ICommunicationObject;
 
                 if (clientChannel != null)
                 {
