@@ -112,6 +112,11 @@ namespace Renlerio.Salesforce.Core.Tests
             Assert.All(chunks, c => Assert.True(((string)c["Renlerio__ChunkData__c"]).Length <= 100000));
             Assert.Equal(xml, sf.GetConfig(opportunity));
 
+            // The relationship query may give the chunks in another order; SeqNo__c puts them back.
+            foreach (var pair in new[] { (chunks[0], chunks[1]), (chunks[1], chunks[0]) })
+                _server.Org.Update("Renlerio__ConfigurationChunk__c", (string)pair.Item1["Id"], new JObject { ["Renlerio__SeqNo__c"] = pair.Item2["Renlerio__SeqNo__c"], ["Renlerio__ChunkData__c"] = pair.Item2["Renlerio__ChunkData__c"] });
+            Assert.Equal(xml, sf.GetConfig(opportunity));
+
             var smaller = configuration(3);
             string internalId;
             Assert.Equal(headerId, sf.SaveConfig(smaller, opportunity));

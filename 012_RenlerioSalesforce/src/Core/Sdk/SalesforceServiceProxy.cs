@@ -309,9 +309,9 @@ namespace Renlerio.Salesforce.Core.Sdk {
         return null;
       }
 
-      // Chunks are joined in the order the relationship query returns them; no sort by SeqNo__c is
-      // applied here. An empty ChunkData__c field adds nothing to the joined text.
-      var xml = chunks.Aggregate(String.Empty, (current, chunk) => current + chunk.GetString("Renlerio__ChunkData__c", ""));
+      // Chunks are joined in SeqNo__c order. An empty ChunkData__c field adds nothing to the
+      // joined text.
+      var xml = chunks.OrderBy(chunk => chunk.GetDouble("Renlerio__SeqNo__c", 0d)).Aggregate(String.Empty, (current, chunk) => current + chunk.GetString("Renlerio__ChunkData__c", ""));
       var configuration = xml;
 
       // Text that does not decompress (stored uncompressed, e.g. while compression was off or
