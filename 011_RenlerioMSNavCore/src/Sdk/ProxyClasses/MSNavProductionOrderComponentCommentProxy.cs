@@ -85,12 +85,7 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
 
             ExecuteWithHeader(proxy => proxy.CreateMultiple(ref dynamicObjects));
 
-            for (var i = 0; i < entities.Count; i++)
-            {
-                // The properties sent give way to the record the service wrote back.
-                entities[i].Properties.Clear();
-                PopulateNavEntityFromDynamicObject(entities[i], dynamicObjects[i]);
-            }
+            RefillNavEntitiesFromDynamicObjects(entities, dynamicObjects);
         }
 
         public override System.Collections.Generic.IList<MSNavEntity> ReadMultiple(System.Collections.Generic.IList<MSNavEntityFilter> filters, string bookmarkKey, int setSize)

@@ -169,6 +169,19 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
             }
         }
 
+        /// <summary>
+        /// Fills each entity from the record the service wrote back at its index; the properties
+        /// sent give way to that record.
+        /// </summary>
+        protected void RefillNavEntitiesFromDynamicObjects(IList<MSNavEntity> entities, DynamicProxyObject[] dynamicObjects)
+        {
+            for (var i = 0; i < entities.Count; i++)
+            {
+                entities[i].Properties.Clear();
+                PopulateNavEntityFromDynamicObject(entities[i], dynamicObjects[i]);
+            }
+        }
+
         protected MSNavParentEntity CreateNavObjectFromResponse(DynamicProxyObject responseObject,
                                                                         MSNavEntityType entityType,
                                                                         string detailLinePropName = null)

@@ -85,12 +85,7 @@ return ReadMultiple(dynamicFilters, bookmarkKey, setSize);"));
             var dynamicObjects = entities.Select((e, i) => PopulateDynamicObject(e, WebServiceName)).ToArray();
             ExecuteWithHeader(proxy => proxy.CreateMultiple(ref dynamicObjects));
 
-            for (var i = 0; i < entities.Count; i++)
-            {
-                // The properties sent give way to the record the service wrote back.
-                entities[i].Properties.Clear();
-                PopulateNavEntityFromDynamicObject(entities[i], dynamicObjects[i]);
-            }
+            RefillNavEntitiesFromDynamicObjects(entities, dynamicObjects);
         }
 
         public override IList<MSNavEntity> ReadMultiple(IList<MSNavEntityFilter> filters, string bookmarkKey, int setSize) {
