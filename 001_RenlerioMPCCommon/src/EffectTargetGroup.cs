@@ -1,51 +1,51 @@
-using System;
-using System.Collections.Generic;
+using Renlerio.MPC.Common.StateManagement;
 using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Diagnostics;
 
 namespace Renlerio.MPC.Common
 {
     /// <summary>
-    /// Holds the effect targets for one category, together with the tab state that was captured
-    /// when the group was made.
+    /// Collects the rule effects for one category and its tab, plus whether that tab is hidden or
+    /// in error.
     /// </summary>
-    [Serializable]
+    [DebuggerDisplay("EffectTargetGroup: {CatId} (Tab: {TabId}, Hide: {TabIsHidden}, Err: {TabIsError}), FxCount: {EffectTargets.Count}")]
     public class EffectTargetGroup
     {
-        [JsonProperty("catId")]
-        public string CatId { get; set; }
-
-        [JsonProperty("catTabId")]
-        public string CatTabId { get; set; }
-
-        [JsonProperty("catTabIsHidden", DefaultValueHandling = DefaultValueHandling.Ignore)]
-        public bool CatTabIsHidden { get; set; }
-
-        [JsonProperty("catTabIsError", DefaultValueHandling = DefaultValueHandling.Ignore)]
-        public bool CatTabIsError { get; set; }
-
-        [JsonProperty("fx")]
-        public List<EffectTarget> EffectTargets { get; set; }
-
-        /// <summary>
-        /// Because of Ignore, the tab flags appear in the JSON only when they are true.
-        /// </summary>
-        internal int EffectTargetCount => EffectTargets.Count;
-
-        public EffectTargetGroup()
+        public EffectTargetGroup(string catClientId, string tabId, bool tabIsHidden, bool tabIsError)
         {
-            // The list is never null after construction, so Add and the count can be used right
-            // away.
+            CatId = catClientId;
+            TabId = tabId;
+            TabIsHidden = tabIsHidden;
+            TabIsError = tabIsError;
             EffectTargets = new List<EffectTarget>();
         }
 
-        public EffectTargetGroup(string catId, string catTabId, bool catTabIsHidden, bool catTabIsError) : this()
+        /// <summary>
+        /// Null effects are dropped so the serialized "fx" list never holds null entries.
+        /// </summary>
+        internal void Add(EffectTarget effectTarget)
         {
-            CatId = catId;
-            CatTabId = catTabId;
-            CatTabIsHidden = catTabIsHidden;
-            CatTabIsError = catTabIsError;
+            if (null != effectTarget)
+                EffectTargets.Add(effectTarget);
         }
 
-        internal void Add(EffectTarget effect) => EffectTargets.Add(effect);
+        [JsonProperty("cat")]
+        public string           CatId               { get; }
+        [JsonProperty("tabId")]
+        public string           TabId               { get; }
+        /// <summary>
+        /// Settable so the tab state can be changed after the group is built.
+        /// </summary>
+        [JsonProperty("tabHide")]
+        public bool             TabIsHidden         { get; set; }
+        [JsonProperty("tabError")]
+        public bool             TabIsError          { get; set; }
+        /// <summary>
+        /// Starts as an empty list, so serialization gives an empty array rather than null when no
+        /// effect was added.
+        /// </summary>
+        [JsonProperty("fx")]
+        public List<EffectTarget>   EffectTargets       { get; set; }
     }
 }

@@ -1,249 +1,234 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
-using Renlerio.Common;
-using Renlerio.Core.Mpc.DataAccess;
-using Renlerio.MPC.Common.RuntimeExtensibility.Plugin;
-using Renlerio.MPC.Common.Utility;
+
+using Renlerio.Common.Utility;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Diagnostics;
+using Renlerio.MPC.Common.CalcEngine;
+using Renlerio.MPC.Common.StateManagement;
 
 namespace Renlerio.MPC.Common.CustomFunctions
 {
-  internal class RuntimeCat_CreateListLibUser : RuntimeCat_CreateListLib
-  {
-    public RuntimeCat_CreateListLibUser(ICustomFunctionCache cache) : base(cache)
-    {
-    }
+	public sealed class RuntimeCat : CustomFunctionBase
+	{
+		internal const string FunctionName = "RUNTIMECAT";
 
-    public override string Name { get { return "RuntimeCat_CreateListLibUser"; } }
-  }
+		private readonly Dictionary<IUserCategory, SingleItemCustomFunctionCache> _catCache;
+		private readonly ICustomFunctionCache _cache;
 
-  internal class RuntimeCat_CreateListLibUserIF : RuntimeCat_CreateListLibIF
-  {
-    public RuntimeCat_CreateListLibUserIF(ICustomFunctionCache cache) : base(cache)
-    {
-    }
+		public RuntimeCat(ICustomFunctionCache cache)
+			: base(null)
+		{
+			_catCache = new Dictionary<IUserCategory, SingleItemCustomFunctionCache>();
+			_cache = cache;
+		}
 
-    public override string Name { get { return "RuntimeCat_CreateListLibUserIF"; } }
-  }
+		public override string Name
+		{
+			get { return FunctionName; }
+		}
 
-  internal class RuntimeCat_CreateListLibGlobal :  RuntimeCat_CreateListLib
-  {
-    public RuntimeCat_CreateListLibGlobal(ICustomFunctionCache cache) : base(cache)
-    {
-    }
-    
-    public override string Name { get { return "RuntimeCat_CreateListLibGlobal"; } }
-  }
+		public override int MinArgs
+		{
+			get { return 3; }
+		}
+		public override int MaxArgs
+		{
+			get { return 3; }
+		}
 
-  internal class RuntimeCat_CreateListLibGlobalIF : RuntimeCat_CreateListLibIF
-  {
-    public RuntimeCat_CreateListLibGlobalIF(ICustomFunctionCache cache) : base(cache)
-    {
-    }
+		internal void ClearCacheForCategory(
+			UserCategory cat)
+		{
+			SingleItemCustomFunctionCache cache;
+			if (_catCache.TryGetValue(cat, out cache))
+			{
+				var cacheKey = cache.Key;
 
-    public override string Name { get { return "RuntimeCat_CreateListLibGlobalIF"; } }
-  }
+				cache.Clear();
 
-  internal class CreateListLibIF : CreateListLib
-  {
-    public const string FunctionName = "CreateListLibIF";
+				if (!String.IsNullOrEmpty(cacheKey))
+				{
+					clearCustomFunctionCacheBase(_cache, cacheKey);
+				}
+			}
+		}
 
-    public CreateListLibIF(ICustomFunctionCache cache)
-            : base(cache)
-    {
-    }
+		internal void clearCustomFunctionCacheBase(ICustomFunctionCache cache, string key)
+		{
+			object valueObj;
+			if (cache.TryGetValue(key, out valueObj)
+				&& valueObj is CustomFunctionCacheBase)
+			{
+				((CustomFunctionCacheBase)valueObj).Clear();
+			}
+		}
 
-    public override string Name { get { return FunctionName; } }
-    /// <summary>
-    /// One extra leading argument, the condition, is taken before the base function's own
-    /// arguments.
-    /// </summary>
-    public override int MinArgs { get { return base.MinArgs + 1; } }
-    public override int MaxArgs { get { return base.MaxArgs + 1; } }
-    /// <summary>
-    /// The cache key uses the base function's name, so the conditional and plain variants share
-    /// cached entries.
-    /// </summary>
-    public override string CacheKey { get { return base.Name; } }
+		internal SingleItemCustomFunctionCache GetCategoryCache(
+			IUserCategory cat)
+		{
+			Spew.WriteLine(() => "cc> RuntimeCat.GetCategoryCache - cat: " + cat?.Id);
+			SingleItemCustomFunctionCache cache;
+			if (!_catCache.TryGetValue(cat, out cache))
+			{
+				Spew.WriteLine(() => "cc  RuntimeCat.GetCategoryCache - new");
+				cache = new SingleItemCustomFunctionCache();
 
-    public override object Evaluate(object[] args)
-    {
-      // The condition in args[0] is stripped before the base arguments are parsed, so the state
-      // sees the same layout as the plain function.
-      var state = new EvaluateState(this, args.Skip(1).ToArray(), false);
-      // When the condition is false, the function queries nothing and caches and returns an error
-      // object under the cache key with ":DEFAULT" appended.
-      var result = MiscUtil.SafeConvertToBool(args[0])
-        ? EvaluateImpl(state, BuildRuntimeListObjectToCache, BuildErrorObjectToCache).Item1
-        : SaveToCache(this, state.CacheKey + ":DEFAULT", BuildErrorObjectToCache(null));
+				_catCache.Add(cat, cache);
+			}
+			else
+				Spew.WriteLine(() => "cc  RuntimeCat.GetCategoryCache - existing");
+			Spew.WriteLine(() => "cc< RuntimeCat.GetCategoryCache - returning: " + Diag.ObjectInfo<SingleItemCustomFunctionCache>(cache));
 
-      return result;
-    }
-  }
+			return cache;
+		}
 
-  internal class CreateListLibUserIF : CreateListLibIF
-  {
-    public CreateListLibUserIF(ICustomFunctionCache cache) : base(cache)
-    {
-    }
+		internal static bool Evaluate(
+			RuntimeCatActionState state,
+			PropSheet fps)
+		{
+			Spew.WriteLine(() =>
+				"cc> RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - " +
+				$"trigger row/col/val: {state.TriggerRow}/{state.TriggerCol}/{state.TriggerValue}, " +
+				"function: " + state.Function.Name + ", " +
+				$"args ({state.Function.Args.Length}): {string.Join(", ", state.Function.Args)}");
+			
+			var engine = fps.Engine;
 
-    public override string Name { get { return "CreateListLibUserIF"; } }
-  }
+			var oldListCacheKey = state.Cat.RuntimeOptions.CacheKey;
+			Spew.WriteLine(() => "cc  RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - oldListCacheKey: " + Diag.StringInfo(oldListCacheKey));
+			state.Cat.RuntimeOptions.CacheKey = state.ListCacheKey;
+			
+			Spew.WriteLine(() =>
+				$"cc< RuntimeCat.Evaluate/intl [cat:{state.Cat?.Id}] - " +
+				$"oldListCacheKey == state.ListCacheKey : {oldListCacheKey == state.ListCacheKey}, " +
+				$"engine.LoadComplete : {engine.LoadComplete}, " +
+				$"engine.HierarchyChainUpdatedThisCycle : {engine.HierarchyChainUpdatedThisCycle}, " +
+				$"engine.ParentHasChildRef : {engine.ParentHasChildRef}, " +
+				$"engine.IsChildConfig : {engine.IsChildConfig}");
+			if (
+				(oldListCacheKey == state.ListCacheKey) &&
+				(engine.LoadComplete ||
+					(!engine.HierarchyChainUpdatedThisCycle &&
+					(engine.ParentHasChildRef ||
+					engine.IsChildConfig))))
+			{
+				Spew.WriteLine(() => "cc< RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - exit early (returning false)");
+				return false;
+			}
 
-  internal class CreateListLibGlobalIF : CreateListLibIF
-  {
-    public CreateListLibGlobalIF(ICustomFunctionCache cache) : base(cache)
-    {
-    }
+			Renlerio.MPC.Common.StateManagement.RuntimeListCacheItem list;
+				list = fps.GetCachedDynamicQueryResult<RuntimeListCacheItem>(state.ListCacheKey,
+					state.Cat);
 
-    public override string Name { get { return "CreateListLibGlobalIF"; } }
-  }
+				if (list == null)
+				{
+					Spew.WriteLine(() => "cc  RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - list==null");
 
-  internal class RuntimeCat_CreateListSQL : CreateListSQL
-  {
-    public const string FunctionName = "RuntimeCat_CreateListSQL";
+					if (engine.InitComplete)
+					{
+						Spew.WriteLine(() => "cc  RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - list==null (InitComplete)");
+						CustomFunctionHelper.TryLogDiagMessage(
+							3, FunctionName,
+							() => "NULL result for Runtime Category; may indicate an error state in processing result set previously." +
+								"\r\nCategory: " + state.Cat.Id);
+					}
 
-    public RuntimeCat_CreateListSQL(ICustomFunctionCache cache)
-            : base(cache)
-    {
-    }
+					Spew.WriteLine(() => "cc< RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - returning false");
+					return false;
+				}
 
-    public override string Name { get { return FunctionName; } }
-    /// <summary>
-    /// The extra leading argument is the runtime category id, read from args[0] after evaluation.
-    /// </summary>
-    public override int MinArgs { get { return base.MinArgs + 1; } }
-    public override int MaxArgs { get { return base.MaxArgs + 1; } }
-    public override string CacheKey { get { return base.Name; } }
+			CustomFunctionHelper.TryLogDiagMessage(
+				3, FunctionName,
+				() => $"Processing Runtime Category result set.\r\n{list.Count} results.\r\nCategory: {state.Cat.Id}");
 
-    public override object Evaluate(object[] args)
-    {
-      // The category id is skipped so the base query arguments line up with what CreateListSQL
-      // expects.
-      EvaluateState state = new EvaluateState(this, args.Skip(1).ToArray(), false);
-      (string result, bool success) = EvaluateImpl(state, BuildRuntimeCatObjectToCache, BuildErrorObjectToCache);
+			if (
+				(list.Count >= 200) &&
+				(state.Cat.RuntimeType != RuntimeCategoryType.USR) &&
+				(state.Cat.RuntimeType != RuntimeCategoryType.URM))
+			{
+				Log.WriteWarning($"Runtime category '{state.Cat.Id}' has {list.Count} results which may have a negative impact on performance.");
+			}
 
-      // The runtime category cache is updated only after a successful evaluation, so a failed
-      // query never replaces its stored list.
-      if (success)
-      {
-        updateRuntimeCatCache(args[0].ToString(), result);
-      }
+			var selections = state.Cat.RuntimeOptions.ImportOptions(engine, list, RuntimeCategoryOptionSet.ImportOptionMode.Normal).ToList();
 
-      return result;
-    }
+			var allowCalcPropInit =
+				selections.Any() &&
+				state.Cat.HasCalcDefaults &&
+				(engine.LoadComplete || engine.LineItemId == -1);
+			if (allowCalcPropInit)
+			{
+				Spew.WriteLine(() => "cc  RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - allowCalcPropInit");
+				engine.EnqueuePostRecalcAction(new CustomFunctionDeferredAction(state.Function, () => {
+					foreach (ISelection sel in selections.Where(s => s.IsNewSelection))
+					{
+						sel.InitCalculatedPropertiesToDefaults();
+					}
 
-    /// <summary>
-    /// Copies the cached list stored under key into the category's single-item cache. Nothing is
-    /// written when the key is unchanged or the list is not in the function cache.
-    /// </summary>
-    private void updateRuntimeCatCache(string catId, string key)
-    {
-      var catCache = CustomFunctionUtil.GetRuntimeCategoryCache(this, catId);
-      if (catCache != null)
-      {
-        // Skipping an unchanged key avoids rewriting the same entry on every recalculation.
-        if (key != catCache.Key)
-        {
-          if (TryGetFromCache2(this, key, out object cacheValue))
-          {
-            catCache.SetValue(key, cacheValue);
-          }
-        }
-      }
-    }
-  }
+					return true;
+				}));
+			}
 
-  internal class RuntimeCat_CreateListSQLIF : CreateListSQL
-  {
-    public const string FunctionName = "RuntimeCat_CreateListSQLIF";
+			Spew.WriteLine(() => "cc  RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - SetCellValueDirect");
+			fps.SetCellValueDirect(state.TriggerRow, state.TriggerCol, state.TriggerValue + 1, false);
 
-    public RuntimeCat_CreateListSQLIF(ICustomFunctionCache cache) : base(cache)
-    {
-    }
+			Spew.WriteLine(() => "cc< RuntimeCat.Evaluate/intl [cat:" + state.Cat?.Id + "] - returning true");
+			return true;
+		}
 
-    public override string Name { get { return FunctionName; } }
-    /// <summary>
-    /// Two extra leading arguments: args[0] is the category id and args[1] is the condition.
-    /// </summary>
-    public override int MinArgs { get { return base.MinArgs + 2; } }
-    public override int MaxArgs { get { return base.MaxArgs + 2; } }
-    public override string CacheKey { get { return base.Name; } }
+		public override object Evaluate(object[] args)
+		{
+			Spew.WriteLine(() => "cc RuntimeCat.Evaluate(" + String.Join(", ", args) + ")");
 
-    public override object Evaluate(object[] args)
-    {
-      string result;
-      bool success;
+			var trigger_value = (int)args[1];
+			var list_cachekey = (string)args[2];
 
-      // The condition is args[1], not args[0], because args[0] holds the category id.
-      var condition = MiscUtil.SafeConvertToBool(args[1]);
-      if (condition)
-      {
-        EvaluateState state = new EvaluateState(this, args.Skip(2).ToArray(), false);
-        (result, success) = EvaluateImpl(state, BuildRuntimeCatObjectToCache, BuildErrorObjectToCache);
-      }
-      else
-      {
-        // The false branch counts as success, so the category cache is pointed at the cached
-        // "DEFAULT" error entry.
-        result = SaveToCache(this, "DEFAULT", BuildErrorObjectToCache(null));
-        success = true;
-      }
+			var catId = (string)args[0];
+			var cat = CustomFunctionUtil.GetCategory(this, catId);
+			if ((cat != null) && (cat.IsRuntimeCategory) && cat.HasOptions)
+			{
+				if (cat.RuntimeOptions != null)
+				{
+					if (list_cachekey != cat.RuntimeOptions.CacheKey)
+					{
+						var state = new RuntimeCatActionState(this, cat, trigger_value, list_cachekey);
+						Fps.Engine.EnqueuePostRecalcAction(new CustomFunctionDeferredAction(this, () => Evaluate(state, Fps)));
+					}
+				}
+				else
+				{
+					Log.WriteError("Runtime category '" + cat.Id + "' has undefined type: " + cat.RuntimeType.ToStringValue());
+				}
+			}
 
-      if (success)
-      {
-        updateRuntimeCatCache(args[0].ToString(), result);
-      }
+			return args[2];
+		}
 
-      return result;
-    }
-    private void updateRuntimeCatCache(string catId, string key)
-    {
-      var catCache = CustomFunctionUtil.GetRuntimeCategoryCache(this, catId);
-      if (catCache != null)
-      {
-        if (key != catCache.Key)
-        {
-          if (TryGetFromCache2(this, key, out object cacheValue))
-          {
-            catCache.SetValue(key, cacheValue);
-          }
-        }
-      }
-    }
-  }
+		internal class RuntimeCatActionState
+		{
+			public RuntimeCatActionState(CustomFunctionBase function, UserCategory cat, int triggerValue, string listCacheKey)
+			{
+				Function = function;
+				Cat = cat;
+				TriggerValue = triggerValue;
+				ListCacheKey = listCacheKey;
+			}
 
-  internal class RuntimeCat_CreateListSQLUser : RuntimeCat_CreateListSQL
-  {
-    public RuntimeCat_CreateListSQLUser(ICustomFunctionCache cache) : base(cache)
-    {
-    }
+			public CustomFunctionBase Function { get; }
+			public UserCategory Cat { get; }
+			public int TriggerValue { get; }
+			public string ListCacheKey { get; }
 
-    public override string Name { get { return "RuntimeCat_CreateListSQLUser"; } }
-  }
+			public int TriggerRow
+			{
+				get => Cat.PropSheetInfo.TopRow + (Cat.PropSheetInfo.CatStateFormulaRow > 0 ? 2 : 1);
+			}
 
-  internal class RuntimeCat_CreateListSQLUserIF : RuntimeCat_CreateListSQLIF
-  {
-    public RuntimeCat_CreateListSQLUserIF(ICustomFunctionCache cache) : base(cache)
-    {
-    }
-
-    public override string Name { get { return "RuntimeCat_CreateListSQLUserIF"; } }
-  }
-
-  internal class RuntimeCat_CreateListSQLGlobal : RuntimeCat_CreateListSQL
-  {
-    public RuntimeCat_CreateListSQLGlobal(ICustomFunctionCache cache) : base(cache)
-    {
-    }
-
-    public override string Name { get { return "RuntimeCat_CreateListSQLGlobal"; } }
-  }
-
-  internal class RuntimeCat_CreateListSQLGlobalIF : RuntimeCat_CreateListSQLIF
-  {
-    public RuntimeCat_CreateListSQLGlobalIF(ICustomFunctionCache cache) : base(cache)
-    {
-    }
-
-    public override string Name { get { return "RuntimeCat_CreateListSQLGlobalIF"; } }
-  }
+			public int TriggerCol
+			{
+				get => 4;
+			}
+		}
+	}
 }

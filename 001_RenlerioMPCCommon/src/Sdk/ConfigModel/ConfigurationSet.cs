@@ -1,255 +1,221 @@
-using System;
-using System.Text.RegularExpressions;
-using Renlerio.Common.Configurator;
-using Renlerio.Core.Utility.Collections;
+using Renlerio.Core.Utility;
+using Renlerio.Core.Utility.Xml;
 using Renlerio.MPC.Common.Sdk.ConfigModel.IO;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
 
 namespace Renlerio.MPC.Common.Sdk.ConfigModel
 {
-    /// <summary>
-    /// Entry of a configuration set. Subclasses hold the configuration as raw XML, as an object, or
-    /// as an id only.
-    /// </summary>
-    public abstract class ConfigurationSetItem
-    {
-        protected ConfigurationSetItem(ConfigurationSet owner)
-        {
-            Owner = owner;
-        }
+	/// <summary>
+	/// A set of configuration items kept in insertion order; enumeration yields them sorted by Id,
+	/// while indexers and IndexOf use insertion positions.
+	/// </summary>
+	public sealed class ConfigurationSet
+		: IConfigurationSet, IEnumerable<ConfigurationSetItem>, IEnumerable
+	{
+		public ConfigurationSet()
+		{
+			Spec = ConfigurationSpec.XmlV1;
+			Revision = -1;
+		}
+		public ConfigurationSet(string rawConfiguration, bool autoConvert=false)
+			: this()
+		{
+			initFromString(rawConfiguration, autoConvert);
+		}
 
-        /// <summary>
-        /// Returns the raw configuration string (this could be the XML SWF/IDLE representation or JSON).
-        /// </summary>
-        public abstract string ConfigRaw { get; }
+		public ConfigurationSpec Spec { get; set; }
 
-        /// <summary>
-        /// Lazily parses the raw configuration into a rich object.
-        /// </summary>
-        public abstract Configuration ConfigObj { get; }
+		public int Count => _configurations.Count;
 
-        /// <summary>
-        /// Returns this configuration's ID.
-        /// </summary>
-        public abstract int Id { get; }
+		public int Revision { get; set; }
+		public ConfigurationSetItem this[int index]  => _configurations[index];
 
-        /// <summary>
-        /// Returns this configuration's revision.
-        /// </summary>
-        public abstract int Revision { get; }
+		public int IndexOf(string id)=> _configurations.FirstIndexOf(x => x.Id.ToString() == id);
 
-        /// <summary>
-        /// Returns this configuration's series ID.
-        /// </summary>
-        public abstract string SeriesId { get; }
+		public int IndexOf(IConfiguration configuration) => _configurations.FirstIndexOf(x => x is ConfigurationSetItemObj o && o.ConfigObj == configuration);
 
-        /// <summary>
-        /// Returns this configuration's model ID.
-        /// </summary>
-        public abstract string ModelId { get; }
+		/// <summary>
+		/// Sorting happens on every enumeration, so order by position here does not match
+		/// this[index].
+		/// </summary>
+		public IEnumerable<ConfigurationSetItem> Configurations
+		{ get { foreach (var kp in _configurations.OrderBy(x => x.Id)) { yield return kp; } } }
 
-        /// <summary>
-        /// Returns this configuration's "draft" state.
-        /// </summary>
-        public abstract bool IsDraft { get; }
+		public static readonly IConfigurationSet Unknown = new UnknownConfigurationSet();
 
-        /// <summary>
-        /// Returns the configuration's forward state.
-        /// </summary>
-        public abstract string ForwardState { get; }
+		public IEnumerator<ConfigurationSetItem> GetEnumerator() { return Configurations.GetEnumerator(); }
 
-        /// <summary>
-        /// Returns the configuration set that owns this item.
-        /// </summary>
-        public ConfigurationSet Owner { get; }
-    }
+		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
-    /// <summary>
-    /// Set entry built from raw XML. Header fields are read once by pattern matching, without
-    /// parsing the whole document.
-    /// </summary>
-    public sealed class ConfigurationSetItemXml : ConfigurationSetItem
-    {
-        internal ConfigurationSetItemXml(ConfigurationSet owner, string configuration) : base(owner)
-        {
-            if (String.IsNullOrWhiteSpace(configuration))
-                throw new ArgumentException("Configuration cannot be EMPTY or NULL", nameof(configuration));
-            ConfigRaw = configuration;
+		public ConfigurationSet AddConfiguration(string configuration, AddOp flags= AddOp.None)
+		{
+			Configuration config;
 
-            // Missing or unparsable attributes fall back to the "new" id and "no revision",
-            // matching a fresh Configuration.
-            Id = readAttribute("id", Configuration.NewConfigId);
-            Revision = readAttribute("revision", Configuration.NoRevision);
-            SeriesId = readAttribute("seriesid");
-            ModelId = readAttribute("modelid");
-            IsDraft = readAttribute("isdraft", false);
-            ForwardState = readAttribute("forwardstate", "");
-        }
+			if (string.IsNullOrWhiteSpace(configuration))
+				throw new ArgumentNullException("configuration");
 
-        public override string ConfigRaw { get; }
+			if (flags.HasFlag(AddOp.Validate) && !ConfigurationReaderFactory.IsValid(configuration, out List<string> parseIssues))
+			{
+				throw new ArgumentException("Configuration failed validation and will not be added to the set.");
+			}
 
-        /// <summary>
-        /// Parses ConfigRaw again on every read and returns a new object each time. Changes to one
-        /// result are not kept.
-        /// </summary>
-        public override Configuration ConfigObj
-        {
-            get
-            {
-                var config = ConfigurationReaderFactory.Read(ConfigRaw, false, ReadConfigurationFlags.None);
-                config.Owner = Owner;
-                return config;
-            }
-        }
+			try
+			{
+				// Only the header is read, to get the Id for the duplicate check; if it cannot be
+				// read, the duplicate check is skipped and the raw text is still added.
+				config = ConfigurationReaderFactory.Read(configuration, false, ReadConfigurationFlags.ReadConfigHeaderInfoOnly);
+			}
+			catch
+			{
+				config = null;
+			}
+			if (config != null &&
+				_configurations.Any(x => x.Id == config.Id))
+			{
+				throw new Exception("Unable to add a configuration with a duplicate ID.");
+			}
 
-        public override int Id { get; }
+			var item = new ConfigurationSetItemXml(this, configuration);
+			_configurations.Add(item);
+			return this;
+		}
 
-        public override int Revision { get; }
+		public ConfigurationSet AddConfiguration(Configuration configuration, AddOp flags=AddOp.None)
+		{
+			if (configuration == null)
+				throw new ArgumentNullException("configuration");
 
-        public override string SeriesId { get; }
+			if (_configurations.Any(x => x.ConfigObj == configuration))
+			{
+				throw new ArgumentException("This configuration already exists in the ConfigurationSet.");
+			}
 
-        public override string ModelId { get; }
+			if (_configurations.Any(x => x.Id == configuration.Id))
+			{
+				throw new ArgumentException("Unable to add a configuration with a duplicate ID.");
+			}
 
-        public override bool IsDraft { get; }
+			if (configuration.Owner != null)
+			{
+				var reparent = flags.HasFlag(AddOp.Reparent);
 
-        public override string ForwardState { get; }
+				if (reparent)
+				{
+					// An index of -1 means the old owner no longer lists it, so reparenting
+					// proceeds without removal.
+					var i = configuration.Owner.IndexOf(configuration);
+					if (i >= 0 && !configuration.Owner.RemoveConfiguration(i))
+					{
+						throw new Exception("Unable to remove configuration from its owning ConfigurationSet.");
+					}
+				}
+				else
+				{
+					throw new Exception("Unable to add a configuration that belongs to another ConfigurationSet.");
+				}
+			}
+			// Ownership is set before the item is added, so a later add to another set fails
+			// unless Reparent is given.
+			configuration.Owner = this;
 
-        private Match readAttr(string attributeName)
-        {
-            // Matches the first attribute of that name inside a lineitem tag. The value runs up to
-            // the first quote, so it cannot contain quotes. For example, id="42" yields VALUE
-            // "42".
-            var pattern = @"<lineitem[^/]*?\b" + attributeName + @"=[""'](?'VALUE'[^""']+)[""']";
-            return Regex.Match(ConfigRaw, pattern, RegexOptions.ExplicitCapture);
-        }
+			var item = new ConfigurationSetItemObj(this, configuration);
+			_configurations.Add(item);
+			return this;
+		}
 
-        /// <summary>
-        /// Accepts "true" or "false" and also integers, where any value above 0 counts as true. For
-        /// example, "1" gives true and "0" gives false. Anything else gives the default.
-        /// </summary>
-        private bool readAttribute(string attributeName, bool defaultValue)
-        {
-            var match = readAttr(attributeName);
-            return match.Success && Boolean.TryParse(match.Groups["VALUE"].Value, out var result)
-                ? result
-                : match.Success && Int32.TryParse(match.Groups["VALUE"].Value, out var intResult)
-                    ? intResult > 0
-                    : defaultValue;
-        }
+		public bool RemoveConfiguration(int index)
+		{
+			// Out-of-range indexes return false instead of throwing, which the reparent path
+			// relies on.
+			if (index < 0 || index >= _configurations.Count)
+				return false;
 
-        private int readAttribute(string attributeName, int defaultValue)
-        {
-            var match = readAttr(attributeName);
-            return match.Success && Int32.TryParse(match.Groups["VALUE"].Value, out var result) ? result : defaultValue;
-        }
+			_configurations.RemoveAt(index);
+			return true;
+		}
 
-        /// <summary>
-        /// An attribute that is present is returned exactly as written, with no trimming.
-        /// </summary>
-        private string readAttribute(string attributeName, string defaultValue = null)
-        {
-            var match = readAttr(attributeName);
-            return match.Success ? match.Groups["VALUE"].Value : defaultValue;
-        }
-    }
+		public override string ToString()
+		{
+			return ToXml();
+		}
 
-    /// <summary>
-    /// Set entry that wraps a configuration object. Every header field reads live from that object.
-    /// </summary>
-    public sealed class ConfigurationSetItemObj : ConfigurationSetItem
-    {
-        internal ConfigurationSetItemObj(ConfigurationSet owner, Configuration configuration) : base(owner)
-        {
-            ConfigObj = configuration ?? throw new ArgumentException("Configuration cannot be NULL", nameof(configuration));
-        }
+		public string ToXml(WriteConfigurationFlags flags= WriteConfigurationFlags.None)
+		{
+			using (var w = ConfigurationSetWriterFactory.GetWriter(this, ConfigurationSpec.XmlV1, flags))
+			{
+				return w.Write();
+			}
+		}
 
-        /// <summary>
-        /// Serialized on every read, using the owning set's spec, or Auto when there is no owner.
-        /// </summary>
-        public override string ConfigRaw => ConfigurationWriterFactory.Write(ConfigObj, Owner?.Spec ?? ConfigurationSpec.Auto, WriteConfigurationFlags.None);
+		readonly List<ConfigurationSetItem> _configurations = new List<ConfigurationSetItem>();
+		private void initFromString(string configuration, bool autoConvert)
+		{
+			if (string.IsNullOrWhiteSpace(configuration))
+				return;
 
-        public override Configuration ConfigObj { get; }
+			// How we process the content...
+			// 1) determine the format of the configuration (ConfigurationSet/Configurations) is XML; wrapped or unwrapped
+			// 2) we assume that we will pick off all the config elements in the root level.
+			// 3) optionally adapt any configurations that are not XML (v1) to XML (v1)
 
-        public override int Id => ConfigObj.Id;
+			using (var r = XmlReader.Create(new StringReader(configuration)))
+			{
+				r.MoveToContent();
+				// Content whose root element is not mpcconfiguration leaves the set empty instead
+				// of throwing.
+				if (r.Name != "mpcconfiguration")
+					return;
 
-        public override int Revision => ConfigObj.Revision;
+				// Revision becomes 0 when the attribute is absent, unlike the -1 of an empty or
+				// unparsed set.
+				Revision = r.GetAttributeValue("revision", 0);
 
-        public override string SeriesId => ConfigObj.SeriesId;
+				while (!r.EOF)
+				{
+					if (XmlNodeType.Element == r.NodeType)
+					{
+						switch (r.Name)
+						{
+							case "lineitem":
+								if (autoConvert)
+								{
+									var reader = new ConfigurationReaderXmlV1(r);
+									AddConfiguration(reader.ReadConfig(ReadConfigurationFlags.None));
+								}
+								else
+								{
+									// ReadOuterXml advances the reader past the element, so no
+									// extra Read is needed before the loop continues.
+									AddConfiguration(r.ReadOuterXml());
+								}
+								break;
 
-        public override string ModelId => ConfigObj.ModelId;
-
-        public override bool IsDraft => ConfigObj.IsDraft;
-
-        public override string ForwardState => ConfigObj.ForwardState;
-    }
-
-    /// <summary>
-    /// Set entry known only by configuration id. Only Id and ConfigObj are usable; the other fields
-    /// throw.
-    /// </summary>
-    public sealed class ConfigurationSetItemPtr : ConfigurationSetItem
-    {
-        public ConfigurationSetItemPtr(ConfigurationSet owner, int configId) : base(owner)
-        {
-            Id = configId;
-        }
-
-        public override string ConfigRaw => null;
-
-        /// <summary>
-        /// Returns a new, empty configuration each time, carrying only the id.
-        /// </summary>
-        public override Configuration ConfigObj => new Configuration { Id = Id };
-
-        public override int Id { get; }
-
-        public override int Revision => throw new InvalidOperationException("The configuration set item is a pointer reference only.");
-
-        public override string SeriesId => throw new InvalidOperationException("The configuration set item is a pointer reference only.");
-
-        public override string ModelId => throw new InvalidOperationException("The configuration set item is a pointer reference only.");
-
-        public override bool IsDraft => throw new InvalidOperationException("The configuration set item is a pointer reference only.");
-
-        public override string ForwardState => throw new InvalidOperationException("The configuration set item is a pointer reference only.");
-    }
-
-
-    /// <summary>
-    /// Lets Json.NET create a concrete type when it deserializes interface-typed metadata.
-    /// </summary>
-    internal class StorageMetadataConverter : CustomCreationConverter<IConfigurationStorageMetadata>
-    {
-        public override IConfigurationStorageMetadata Create(Type objectType) => new ConfigurationStorageMetadata();
-    }
-
-    internal class ConfigurationSetMetadataConverter : CustomCreationConverter<IConfigurationSetMetadata>
-    {
-        public override IConfigurationSetMetadata Create(Type objectType) => new ConfigurationSetMetadata();
-    }
-
-    public sealed class ConfigurationStorageMetadata : IConfigurationStorageMetadata
-    {
-        /// <summary>
-        /// A CompressedLength of 0 or less means the data is stored uncompressed.
-        /// </summary>
-        public bool IsCompressed => CompressedLength > 0;
-
-        public long CompressedLength { get; set; }
-
-        public long UncompressedLength { get; set; }
-
-        public int PartitionCount { get; set; }
-    }
-
-    public sealed class ConfigurationSetMetadata : IConfigurationSetMetadata
-    {
-        public int Revision { get; set; }
-
-        public string Scheme { get; set; }
-
-        [JsonConverter(typeof(StorageMetadataConverter))]
-        public IConfigurationStorageMetadata Storage { get; set; }
-    }
+							case "hostheader":
+								{
+									r.Skip();
+								}
+								break;
+							default:
+								{
+									// Unknown elements, including the root, are entered rather
+									// than skipped so lineitem children at any depth below them
+									// are still found.
+									r.Read();	// force read to move beyond this element and onto it's contents.
+								}
+								break;
+						}
+					}
+					else
+					{
+						r.Read();
+					}
+				}
+			}
+		}
+	}
 }
