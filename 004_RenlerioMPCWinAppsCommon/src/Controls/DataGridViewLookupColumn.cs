@@ -83,12 +83,12 @@ namespace Renlerio.MPC.WinApps.Common.Controls {
       Brush textBrush = textColor.IsSystemColor ? SystemBrushes.FromSystemColor(textColor) : new SolidBrush(textColor);
 
       // Compute the drawing rectangle.
-      Rectangle rect1 = DataGridView.GetCellDisplayRectangle(Index, e.RowIndex, false);
+      Rectangle cellRect = DataGridView.GetCellDisplayRectangle(Index, e.RowIndex, false);
       // Starts 3 pixels in from the cell edge and centres the text vertically in the cell.
-      Rectangle rect2 = new Rectangle(rect1.Left + 3, rect1.Top + (rect1.Height - (int)textSize.Height) / 2, width, (int)textSize.Height);
+      Rectangle textRect = new Rectangle(cellRect.Left + 3, cellRect.Top + (cellRect.Height - (int)textSize.Height) / 2, width, (int)textSize.Height);
 
       StringFormat format = new StringFormat(StringFormatFlags.NoWrap) { Trimming = StringTrimming.EllipsisCharacter };
-      e.Graphics.DrawString(text, DataGridView.Font, textBrush, rect2, format);
+      e.Graphics.DrawString(text, DataGridView.Font, textBrush, textRect, format);
       if (!textColor.IsSystemColor) {
         textBrush.Dispose();
       }

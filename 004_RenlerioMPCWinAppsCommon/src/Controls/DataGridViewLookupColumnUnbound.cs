@@ -56,12 +56,12 @@ namespace Renlerio.MPC.WinApps.Common.Controls {
       Brush textBrush = textColor.IsSystemColor ? SystemBrushes.FromSystemColor(textColor) : new SolidBrush(textColor);
 
       // Compute the drawing rectangle.
-      Rectangle rect1 = DataGridView.GetCellDisplayRectangle(Index, e.RowIndex, false);
+      Rectangle cellRect = DataGridView.GetCellDisplayRectangle(Index, e.RowIndex, false);
       // Starts 3 pixels in from the cell edge, centred vertically; text longer than the width is
       // clipped, not shortened with an ellipsis.
-      Rectangle rect2 = new Rectangle(rect1.Left + 3, rect1.Top + (rect1.Height - (int)textSize.Height) / 2, width, (int)textSize.Height);
+      Rectangle textRect = new Rectangle(cellRect.Left + 3, cellRect.Top + (cellRect.Height - (int)textSize.Height) / 2, width, (int)textSize.Height);
 
-      graphics.DrawString(text, DataGridView.Font, textBrush, rect2, StringFormat.GenericTypographic);
+      graphics.DrawString(text, DataGridView.Font, textBrush, textRect, StringFormat.GenericTypographic);
       if (!textColor.IsSystemColor) {
         textBrush.Dispose();
       }
