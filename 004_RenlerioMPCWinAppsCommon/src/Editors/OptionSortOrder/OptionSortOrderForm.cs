@@ -116,13 +116,13 @@ namespace Renlerio.MPC.WinApps.Common.Editors.OptionSortOrder {
 				if (item.Contains(OptionSortOrderProperty.SortProperty.ToString())) {
 					// Strips the name and any direction so only the number remains for
 					// Int32.Parse.
-					var index2 = item.Replace(OptionSortOrderProperty.SortProperty.ToString(), String.Empty);
-					index2 = index2.Replace("ASC", String.Empty);
-					index2 = index2.Replace("DESC", String.Empty);
-					index2 = index2.Trim();
+					var sortNumber = item.Replace(OptionSortOrderProperty.SortProperty.ToString(), String.Empty);
+					sortNumber = sortNumber.Replace("ASC", String.Empty);
+					sortNumber = sortNumber.Replace("DESC", String.Empty);
+					sortNumber = sortNumber.Trim();
 					// Each SortProperty number must be unique, because SortedDictionary.Add throws
 					// on a duplicate key.
-					items.Add(Int32.Parse(index2), index);
+					items.Add(Int32.Parse(sortNumber), index);
 				}
 				index++;
 			}
