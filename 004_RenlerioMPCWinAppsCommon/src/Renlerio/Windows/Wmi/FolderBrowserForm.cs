@@ -208,17 +208,17 @@ namespace Renlerio.Windows.Wmi
                             text = text + " [ " + disk.VolumeName + " ]";
                         }
 
-                        TreeNode temp = new TreeNode(text);
+                        TreeNode driveNode = new TreeNode(text);
                         // A drive's tag is "C:\", so joining tags from the drive down gives a full
                         // path such as "C:\Windows\".
-                        temp.Tag = disk.DeviceID + Path.DirectorySeparatorChar;
+                        driveNode.Tag = disk.DeviceID + Path.DirectorySeparatorChar;
                         // Children load lazily on first expand.
-                        temp.Nodes.Add( new TreeNode(UndeterminedChildren) );
+                        driveNode.Nodes.Add( new TreeNode(UndeterminedChildren) );
                         
-                        temp.ImageIndex = FOLDER_CLOSED;
-                        temp.SelectedImageIndex = FOLDER_CLOSED;
+                        driveNode.ImageIndex = FOLDER_CLOSED;
+                        driveNode.SelectedImageIndex = FOLDER_CLOSED;
                         
-                        children.Add(temp);
+                        children.Add(driveNode);
                     }
                 }
                 catch(NullReferenceException)
@@ -269,9 +269,9 @@ namespace Renlerio.Windows.Wmi
                         if (okToShowDirectory(dir))
                         {
                             // Name is a full path, so "C:\Windows\System32" gives "System32".
-                            string temp = dir.Name.Substring(dir.Name.LastIndexOf(Path.DirectorySeparatorChar)+1);
-                            TreeNode folderNode = new TreeNode(temp);
-                            folderNode.Tag = temp + Path.DirectorySeparatorChar;
+                            string folderName = dir.Name.Substring(dir.Name.LastIndexOf(Path.DirectorySeparatorChar)+1);
+                            TreeNode folderNode = new TreeNode(folderName);
+                            folderNode.Tag = folderName + Path.DirectorySeparatorChar;
                             folderNode.Nodes.Add( new TreeNode(UndeterminedChildren) );
 
                             folderNode.ImageIndex = FOLDER_CLOSED;
