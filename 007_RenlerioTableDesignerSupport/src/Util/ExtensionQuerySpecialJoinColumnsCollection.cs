@@ -139,8 +139,8 @@ namespace Renlerio.TableDesigner.Support.Util
         public void SetColumn(string name, string column)
         {
             // Throws InvalidOperationException if no column has this exact name.
-            var column1 = _items.First(itm => itm.Name == name);
-            column1.Column = column;
+            var joinColumn = _items.First(itm => itm.Name == name);
+            joinColumn.Column = column;
         }
 
         public delegate void SpecialJoinColumnPropertyChangedEventHandler(object sender, SpecialJoinColumnPropertyChangedEventArgs e);
