@@ -803,7 +803,7 @@ CREATE TABLE {0}.[{1}] (
 
             // The template comes from the captioned fragment of CreateProcedures.sql, and the prop
             // column and join markers are spliced into it below.
-            string funcButt = extractDbScript(
+            string funcTemplate = extractDbScript(
                 "CreateProcedures.sql",
                 "Creating function CF_PriceListItems...");
 
@@ -846,7 +846,7 @@ ON p3.CatID = o.CatID AND p3.OptionID = o.OptionID";
             // ***...***" markers. String.Replace silently does nothing when one is missing, so the
             // function is then created unchanged. If extractDbScript returns null because no
             // fragment has that caption, this call throws NullReferenceException.
-            return funcButt
+            return funcTemplate
                 .Replace("CREATE FUNCTION dbo.CF_PriceListItems(", "CREATE FUNCTION dbo.price" + pubSetIdToken + "_PriceListItems(")
                 .Replace("-- ***PRICE_LIST_PROP_COLS***", priceListPropCols)
                 .Replace("-- ***PRICE_LIST_PROP_JOIN***", priceListPropJoin)
@@ -858,7 +858,7 @@ ON p3.CatID = o.CatID AND p3.OptionID = o.OptionID";
         {
             var propNamesList = propNames.ToList();
 
-            string funcButt = extractDbScript(
+            string funcTemplate = extractDbScript(
                 "CreateProcedures.sql",
                 "Creating function CF_PriceListItemsByCat...");
 
@@ -896,7 +896,7 @@ ON p3.CatID = o.CatID AND p3.OptionID = o.OptionID";
 
             // This relies on the same template markers as CreatePriceListFunc. Only the function
             // header differs, which becomes price<token>_PriceListItemsByCat.
-            return funcButt
+            return funcTemplate
                 .Replace("CREATE FUNCTION dbo.CF_PriceListItemsByCat(", "CREATE FUNCTION dbo.price" + pubSetIdToken + "_PriceListItemsByCat(")
                 .Replace("-- ***PRICE_LIST_PROP_COLS***", priceListPropCols)
                 .Replace("-- ***PRICE_LIST_PROP_JOIN***", priceListPropJoin)
