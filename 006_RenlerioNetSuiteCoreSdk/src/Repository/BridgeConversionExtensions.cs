@@ -228,7 +228,7 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
             {
                 return;
             }
-            var fieldValueRef = nsFieldRef as NsFieldListRef;
+            var fieldListRef = nsFieldRef as NsFieldListRef;
             var type = targetInfo.PropertyType;
             if (null == type)
             {
@@ -237,35 +237,35 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
             var targetRef = Activator.CreateInstance(type);
             var selectCustomFieldRef = targetRef as SelectCustomFieldRef;
             // A single select takes only the first entry of the list.
-            if (selectCustomFieldRef != null && fieldValueRef != null)
+            if (selectCustomFieldRef != null && fieldListRef != null)
             {
                 selectCustomFieldRef.internalId = nsFieldRef.InternalId;
                 selectCustomFieldRef.scriptId = nsFieldRef.ScriptId;
-                selectCustomFieldRef.value = fieldValueRef.List.FirstOrDefault().toListOrRecordRef();
+                selectCustomFieldRef.value = fieldListRef.List.FirstOrDefault().toListOrRecordRef();
                 setPropertyAndSpecifiedValue(targetInfo, target, selectCustomFieldRef);
                 return;
             }
 
             var mselectCustomFieldRef = targetRef as MultiSelectCustomFieldRef;
-            if (mselectCustomFieldRef != null && fieldValueRef != null)
+            if (mselectCustomFieldRef != null && fieldListRef != null)
             {
                 mselectCustomFieldRef.internalId = nsFieldRef.InternalId;
                 mselectCustomFieldRef.scriptId = nsFieldRef.ScriptId;
                 // A multi-select sends every entry, in list order.
-                mselectCustomFieldRef.value = fieldValueRef.List.ToArray().toListOrRecordRef();
+                mselectCustomFieldRef.value = fieldListRef.List.ToArray().toListOrRecordRef();
                 setPropertyAndSpecifiedValue(targetInfo, target, mselectCustomFieldRef);
                 return;
             }
 
-            var fieldValueRef1 = nsFieldRef as NsFieldValueRef;
-            if (fieldValueRef1 == null)
+            var fieldValueRef = nsFieldRef as NsFieldValueRef;
+            if (fieldValueRef == null)
             {
                 return;
             }
 
-            targetRef.GetType().GetProperty("internalId").SetValue(targetRef, fieldValueRef1.InternalId, null);
-            targetRef.GetType().GetProperty("scriptId").SetValue(targetRef, fieldValueRef1.ScriptId, null);
-            targetRef.GetType().GetProperty("value").SetValue(targetRef, fieldValueRef1.Value, null);
+            targetRef.GetType().GetProperty("internalId").SetValue(targetRef, fieldValueRef.InternalId, null);
+            targetRef.GetType().GetProperty("scriptId").SetValue(targetRef, fieldValueRef.ScriptId, null);
+            targetRef.GetType().GetProperty("value").SetValue(targetRef, fieldValueRef.Value, null);
             setPropertyAndSpecifiedValue(targetInfo, target, targetRef);
         }
 
@@ -331,8 +331,8 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
                     }
                     else if (childNsProperty.Value is NsFieldRef)
                     {
-                        var fieldValueRef = childNsProperty.Value as NsFieldListRef;
-                        if (fieldValueRef != null)
+                        var fieldListRef = childNsProperty.Value as NsFieldListRef;
+                        if (fieldListRef != null)
                         {
                             // A list ref of any kind other than Select or MultiSelect keeps the
                             // freshly created element.
@@ -340,41 +340,41 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
                             {
                                 arrayElement = new SelectCustomFieldRef
                                 {
-                                    internalId = fieldValueRef.InternalId,
-                                    scriptId = fieldValueRef.ScriptId,
-                                    value = fieldValueRef.List.toListOrRecordRef().FirstOrDefault()
+                                    internalId = fieldListRef.InternalId,
+                                    scriptId = fieldListRef.ScriptId,
+                                    value = fieldListRef.List.toListOrRecordRef().FirstOrDefault()
                                 };
                             }
                             else if (childNsProperty.PropType == NsPropType.MultiSelect)
                             {
                                 arrayElement = new MultiSelectCustomFieldRef
                                 {
-                                    internalId = fieldValueRef.InternalId,
-                                    scriptId = fieldValueRef.ScriptId,
-                                    value = fieldValueRef.List.toListOrRecordRef()
+                                    internalId = fieldListRef.InternalId,
+                                    scriptId = fieldListRef.ScriptId,
+                                    value = fieldListRef.List.toListOrRecordRef()
                                 };
                             }
                         }
                         else
                         {
-                            var fieldValueRef1 = childNsProperty.Value as NsFieldValueRef;
+                            var fieldValueRef = childNsProperty.Value as NsFieldValueRef;
                             // A single-value ref of MultiSelect kind is sent as a one-entry list
                             // whose internalId is the value's text.
-                            if (fieldValueRef1.PropertyType == NsPropType.MultiSelect)
+                            if (fieldValueRef.PropertyType == NsPropType.MultiSelect)
                             {
                                 arrayElement = new MultiSelectCustomFieldRef
                                 {
-                                    internalId = fieldValueRef1.InternalId,
-                                    scriptId = fieldValueRef1.ScriptId,
-                                    value = new[] { new ListOrRecordRef {internalId = fieldValueRef1.Value.ToString()} }
+                                    internalId = fieldValueRef.InternalId,
+                                    scriptId = fieldValueRef.ScriptId,
+                                    value = new[] { new ListOrRecordRef {internalId = fieldValueRef.Value.ToString()} }
                                 };
                             }
                             else
                             {
-                                arrayElement = Activator.CreateInstance(getNsServiceType(fieldValueRef1.PropertyType));
-                                arrayElement.GetType().GetProperty("internalId").SetValue(arrayElement, fieldValueRef1.InternalId, null);
-                                arrayElement.GetType().GetProperty("scriptId").SetValue(arrayElement, fieldValueRef1.ScriptId, null);
-                                arrayElement.GetType().GetProperty("value").SetValue(arrayElement, fieldValueRef1.Value, null);
+                                arrayElement = Activator.CreateInstance(getNsServiceType(fieldValueRef.PropertyType));
+                                arrayElement.GetType().GetProperty("internalId").SetValue(arrayElement, fieldValueRef.InternalId, null);
+                                arrayElement.GetType().GetProperty("scriptId").SetValue(arrayElement, fieldValueRef.ScriptId, null);
+                                arrayElement.GetType().GetProperty("value").SetValue(arrayElement, fieldValueRef.Value, null);
                             }
                         }
                     }
