@@ -691,16 +691,16 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7
                                         // These are the entities under each operation, such as the
                                         // properties added by AddRoutePropertiesToRoute. Their
                                         // notes need the saved RouteId too.
-                                        foreach (var janky in operation.RelatedEntities)
+                                        foreach (var operationProperties in operation.RelatedEntities)
                                         {
-                                            foreach (var note in janky.Notes)
+                                            foreach (var note in operationProperties.Notes)
                                             {                                            
                                                 // This key has six values in this order:
                                                 // OperationId, ItemNumber, ProductConfigurationId,
                                                 // RouteId, ProductionSiteId, RouteGroupId. A null
                                                 // value interpolates as empty, so "Cut||C1|R-0001||"
                                                 // is possible.
-                                                note.SetValue("ExpRefRecNaturalKey", $"{janky.GetValue("OperationId")}|{janky.GetValue("ItemNumber")}|{janky.GetValue("ProductConfigurationId")}|{resultRouteVersion}|{janky.GetValue("ProductionSiteId")}|{janky.GetValue("RouteGroupId")}");
+                                                note.SetValue("ExpRefRecNaturalKey", $"{operationProperties.GetValue("OperationId")}|{operationProperties.GetValue("ItemNumber")}|{operationProperties.GetValue("ProductConfigurationId")}|{resultRouteVersion}|{operationProperties.GetValue("ProductionSiteId")}|{operationProperties.GetValue("RouteGroupId")}");
                                             }
                                         }
                                     }
