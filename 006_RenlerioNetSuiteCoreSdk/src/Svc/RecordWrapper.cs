@@ -94,8 +94,8 @@ namespace Renlerio.NetSuite.Core.Sdk.Svc
             pi.SetValue(this._updated, val, null);
             // A property such as "memo" has a companion "memoSpecified" flag, which must be true
             // for the copied value to be sent.
-            var filp = propName + "Specified";
-            pi = this._typeT.GetProperty(filp);
+            var specifiedPropName = propName + "Specified";
+            pi = this._typeT.GetProperty(specifiedPropName);
             if (pi != null)
             {
                 pi.SetValue(this._updated, true, null);
