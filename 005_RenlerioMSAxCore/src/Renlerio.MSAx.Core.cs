@@ -845,14 +845,14 @@ namespace Renlerio.MSAx.Core
         public static CaseInsensitiveDictionary<string> GetXmlProperties(this XElement element)
         {
             CaseInsensitiveDictionary<string> properties = null;
-            var propElements = element.XPathSelectElements("property");
+            var propertyElements = element.XPathSelectElements("property");
             // When any "property" elements exist, "prop" elements are ignored entirely; a repeated
             // id among "property" elements makes Add throw, whereas repeated "prop" ids below let
             // the last one win.
-            if (propElements != null && propElements.Any())
+            if (propertyElements != null && propertyElements.Any())
             {
                 properties = new CaseInsensitiveDictionary<string>();
-                foreach (var prop in propElements)
+                foreach (var prop in propertyElements)
                 {
                     properties.Add(prop.GetAttrValue("id"), prop.Value);
                 }
@@ -860,14 +860,14 @@ namespace Renlerio.MSAx.Core
                 return properties;
             }
 
-            var propElements2 = element.XPathSelectElements("prop");
+            var propElements = element.XPathSelectElements("prop");
             // XPathSelectElements never returns null, so this branch always runs and the method
             // returns an empty dictionary rather than null when neither form is present; the final
             // null return is not reached.
-            if (propElements2 != null)
+            if (propElements != null)
             {
                 properties = new CaseInsensitiveDictionary<string>();
-                foreach (var prop in propElements2)
+                foreach (var prop in propElements)
                 {
                     var id = prop.GetAttrValue("id");
                     var val = prop.GetAttrValue("val");
