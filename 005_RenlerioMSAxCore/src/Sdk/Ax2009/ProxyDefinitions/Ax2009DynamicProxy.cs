@@ -92,7 +92,7 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009.ProxyDefinitions
 
         public override MSAxEntity GetEntity(string[] searchParams, MSAxConfigurableType entityType)
         {
-            object vas = null;
+            object entityResult = null;
 
             AxDynamicProxyDef proxyDef = GetProxyByType(entityType);
 
@@ -106,17 +106,17 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009.ProxyDefinitions
             {
                 using (IAx2009ExtensionProxy proxy = GetProxy(proxyDef.ClientTypeName))
                 {
-                    vas = proxy.GetEntity(searchParams, _axIdentifier.Company.Name, messageId);
+                    entityResult = proxy.GetEntity(searchParams, _axIdentifier.Company.Name, messageId);
                 }
             }
 
             // Returns null when the response holds no entity.
-            return proxyDef.GetFirstEntityFromResponse(vas, DynamicProxyAssembly);
+            return proxyDef.GetFirstEntityFromResponse(entityResult, DynamicProxyAssembly);
         }
 
         public override IEnumerable<MSAxEntity> GetEntitiesByEntityKey(MSAxEntity keyEntity, MSAxConfigurableType entityType)
         {
-            object vas = null;
+            object entityResult = null;
 
             AxDynamicProxyDef proxyDef = GetProxyByType(entityType);
 
@@ -128,11 +128,11 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2009.ProxyDefinitions
 
                 using (IAx2009ExtensionProxy proxy = GetProxy(proxyDef.ClientTypeName))
                 {
-                    vas = proxy.GetEntitiesByEntityKey(arrayArgument, _axIdentifier.Company.Name, messageId);
+                    entityResult = proxy.GetEntitiesByEntityKey(arrayArgument, _axIdentifier.Company.Name, messageId);
                 }
             }
 
-            return proxyDef.GetEntitiesFromResponse(vas, DynamicProxyAssembly);
+            return proxyDef.GetEntitiesFromResponse(entityResult, DynamicProxyAssembly);
         }
         public override void UpdateEntity(MSAxEntity entity)
         {
