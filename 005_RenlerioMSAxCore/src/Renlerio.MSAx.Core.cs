@@ -315,7 +315,7 @@ namespace Renlerio.MSAx.Core
                     dataBridge = new Ax2012DataBridge(null);
                     break;
                 case MSAxVersion.Ax7:
-                    dataBridge = new Sdk.Ax7.Ax7DataBridge((AxEntityIdentifier)null);
+                    dataBridge = new Sdk.Ax7.Ax7DataBridge(null);
                     break;
             }
 

@@ -112,7 +112,7 @@ namespace Renlerio.NetSuite.Core.Sdk
 
                     // Roles are read through the new context, so this must follow its creation. A
                     // null result leaves SsoRoles null.
-                    _credential.SsoRoles = GetAvailableUserRoles()?.ToList() as IList<NsRoleRef>;
+                    _credential.SsoRoles = GetAvailableUserRoles()?.ToList();
 
                     return;
                 }

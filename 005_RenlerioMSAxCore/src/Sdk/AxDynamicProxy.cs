@@ -105,7 +105,7 @@ namespace Renlerio.MSAx.Core.Sdk
             {
                 using (DataCommand cmd = new DataCommand(sql))
                 {
-                    cmd.Credentials = (IDataCredentials)Renlerio.Common.DataAccess.DataContext.Current.GetCredentials();
+                    cmd.Credentials = Renlerio.Common.DataAccess.DataContext.Current.GetCredentials();
 
                     using (SqlDataReader reader = Data.GetDataReader(cmd))
                     {
@@ -146,7 +146,7 @@ namespace Renlerio.MSAx.Core.Sdk
             {
                 using (DataCommand cmd = new DataCommand(sql))
                 {
-                    cmd.Credentials = (IDataCredentials)Renlerio.Common.DataAccess.DataContext.Current.GetCredentials();
+                    cmd.Credentials = Renlerio.Common.DataAccess.DataContext.Current.GetCredentials();
 
                     using (SqlDataReader reader = Data.GetDataReader(cmd))
                     {

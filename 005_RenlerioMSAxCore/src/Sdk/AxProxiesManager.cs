@@ -165,8 +165,8 @@ namespace Renlerio.MSAx.Core.Sdk
 
         public static IEnumerable<MSAxEntity> GetEntities(IDynamicServiceContext context, MSAxConfigurableType entityType)
         {
-            // The cast picks the string[] overload, and null means no search filter.
-            return GetEntities(context, entityType, (string[])null);
+            // null means no search filter.
+            return GetEntities(context, entityType, null);
         }
 
         public static IEnumerable<MSAxEntity> GetEntities(IDynamicServiceContext context, MSAxConfigurableType entityType,

@@ -851,7 +851,7 @@ namespace Renlerio.MSAx.Core.Workers
                     continue;
                 }
 
-                IEnumerable<MSAxEntity> bomTablesAsMSAxEntity = (IEnumerable<MSAxEntity>)bomTables.Cast<MSAxEntity>();
+                IEnumerable<MSAxEntity> bomTablesAsMSAxEntity = bomTables.Cast<MSAxEntity>();
                 
                 foreach (MSAxEntity bomTable in bomTablesAsMSAxEntity)
                 {
@@ -1081,7 +1081,7 @@ namespace Renlerio.MSAx.Core.Workers
                 {
                     continue;
                 }
-                IEnumerable<MSAxEntity> routeTablesAsMSAxEntity = (IEnumerable<MSAxEntity>)routeTables.Cast<MSAxEntity>();
+                IEnumerable<MSAxEntity> routeTablesAsMSAxEntity = routeTables.Cast<MSAxEntity>();
 
                 foreach (MSAxEntity routeTable in routeTablesAsMSAxEntity)
                 {
