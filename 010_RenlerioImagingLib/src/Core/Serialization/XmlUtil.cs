@@ -38,9 +38,9 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 					.ToArray();
 
 
-			Type[] asmTypes2 = Assembly.GetAssembly(typeof(object)).GetTypes();
+			Type[] corlibTypes = Assembly.GetAssembly(typeof(object)).GetTypes();
 
-			return ReadXml(reader, asmTypes.Concat(asmTypes2).ToArray());
+			return ReadXml(reader, asmTypes.Concat(corlibTypes).ToArray());
 		}
 
 		public static object ReadXml(System.Xml.XmlReader reader, Type[] types)
@@ -238,16 +238,16 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 
 			if (stringValue != null)
 			{
-				double xx;
-				if (double.TryParse(stringValue, out xx))
+				double doubleValue;
+				if (double.TryParse(stringValue, out doubleValue))
 				{
-					return xx;
+					return doubleValue;
 				}
 
-				bool bx;
-				if (bool.TryParse(stringValue, out bx))
+				bool boolValue;
+				if (bool.TryParse(stringValue, out boolValue))
 				{
-					return bx;
+					return boolValue;
 				}
 
 				if (propertyType == typeof(object))
@@ -392,8 +392,8 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 
 			int startDepth = reader.Depth;
 			string ownerName;
-			string propertyName2;
-			getOwnerPropertyName(reader, out ownerName, out propertyName2);
+			string elementTypeName;
+			getOwnerPropertyName(reader, out ownerName, out elementTypeName);
 
 			bool isEmpty = reader.IsEmptyElement;
 			if (reader.MoveToFirstAttribute())
@@ -651,7 +651,7 @@ namespace Renlerio.Imaging.Lib.Core.Serialization
 
 					getOwnerPropertyName(reader, out ownerTypeName, out propertyName);
 				} while (reader.NodeType != XmlNodeType.EndElement &&
-					(reader.Depth == startDepth + 1 || String.Equals(propertyName2, ownerTypeName)));
+					(reader.Depth == startDepth + 1 || String.Equals(elementTypeName, ownerTypeName)));
 			}
 		}
 
