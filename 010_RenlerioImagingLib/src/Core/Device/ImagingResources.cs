@@ -58,14 +58,14 @@ namespace Renlerio.Imaging.Lib.Core.Device
 
             if (error != null)
             {
-                var args2 = new UnavailableResourceArgs(uri, error);
-                ImagingEvents.RaiseUnavailableResource(requester, args2);
+                var unavailableArgs = new UnavailableResourceArgs(uri, error);
+                ImagingEvents.RaiseUnavailableResource(requester, unavailableArgs);
 
-                if (args2.IsHandled)
+                if (unavailableArgs.IsHandled)
                 {
-                    if (args2.Resource != null && args2.Resource.CanRead)
+                    if (unavailableArgs.Resource != null && unavailableArgs.Resource.CanRead)
                     {
-                        return args2.Resource;
+                        return unavailableArgs.Resource;
                     }
                 }
                 else
