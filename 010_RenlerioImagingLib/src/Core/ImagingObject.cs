@@ -557,14 +557,14 @@ namespace Renlerio.Imaging.Lib.Core
                             var resCopy = (ResourceDictionary)copyValue;
                             foreach (var resKey in res.Keys)
                             {
-                                var res2 = res[resKey];
-                                var cloneRes = res2 as ICloneable;
+                                var resValue = res[resKey];
+                                var cloneRes = resValue as ICloneable;
                                 if (cloneRes != null)
                                 {
-                                    res2 = cloneRes.Clone();
+                                    resValue = cloneRes.Clone();
                                 }
                                 // Add throws if the copy's dictionary already holds the key.
-                                resCopy.Add(resKey, res2);
+                                resCopy.Add(resKey, resValue);
                             }
                         }
                         else if (typeof(System.Collections.IDictionary).IsAssignableFrom(vType))
