@@ -140,9 +140,9 @@ namespace Renlerio.MSNav.Core.Sdk.EntityModel
                 if (!_properties.ContainsKey(propertyName))
                     throw new ArgumentException(string.Format("The property '{0}' does not exist in the collection.", propertyName));
 
-                var entityPropreorty = _properties[propertyName];
-                if (entityPropreorty != null)
-                    entityPropreorty.Value = value;
+                var entityProperty = _properties[propertyName];
+                if (entityProperty != null)
+                    entityProperty.Value = value;
             }
         }
     }
