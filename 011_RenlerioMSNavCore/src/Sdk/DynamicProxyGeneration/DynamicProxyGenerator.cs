@@ -189,10 +189,10 @@ namespace Renlerio.MSNav.Core.Sdk.DynamicProxyGeneration
             var errorMessageBuilder = new StringBuilder();
             foreach (object error in compilerErrorCollection)
             {
-                var rWarning = error as CompilerError;
-                if (rWarning != null)
+                var compilerError = error as CompilerError;
+                if (compilerError != null)
                 {
-                    errorMessageBuilder.AppendFormat("{0}:{1}{2}", rWarning.ErrorNumber, rWarning.ErrorText, Environment.NewLine);
+                    errorMessageBuilder.AppendFormat("{0}:{1}{2}", compilerError.ErrorNumber, compilerError.ErrorText, Environment.NewLine);
                 }
                 else
                 {
