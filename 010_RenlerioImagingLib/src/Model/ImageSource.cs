@@ -112,7 +112,7 @@ namespace Renlerio.Imaging.Lib.Model
                     var rtb = new RenderTargetBitmap(
                         (int)v.DesiredSize.Width,
                         (int)v.DesiredSize.Height,
-                        96, 96,
+                        RenderDevice.DefaultDpi, RenderDevice.DefaultDpi,
                         System.Windows.Media.PixelFormats.Default);
                     rtb.Render(drawingVisual);
 
