@@ -110,10 +110,9 @@ namespace Renlerio.Imaging.Lib.Core
 				}
 
 				// Make sure that the evaluated value is a boolean type and determine if it is true. The last match is kept.
-				var data = false;
 				// Only a real bool true matches. A string "true", a number or null never selects
 				// an item.
-				if(condition is bool && (data = (bool)condition) == true)
+				if(condition is bool && (bool)condition == true)
 				{
 					caseObj = item;
 				}
