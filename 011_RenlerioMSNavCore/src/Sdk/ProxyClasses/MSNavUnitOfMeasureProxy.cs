@@ -69,12 +69,12 @@ return ReadMultiple(dynamicFilters, bookmarkKey, setSize);"));
 
             // bookmarkKey and setSize are passed through unchanged for paging; each result is
             // mapped to a new entity in the order returned.
-            var idprProxies = ExecuteWithHeader(proxy => proxy.ReadMultiple(dynamicFilters.ToArray(), bookmarkKey, setSize));
+            var dynamicObjects = ExecuteWithHeader(proxy => proxy.ReadMultiple(dynamicFilters.ToArray(), bookmarkKey, setSize));
 
-            var entities = new List<MSNavEntity>(idprProxies.Count());
-            foreach (var idprProxy in idprProxies) {
+            var entities = new List<MSNavEntity>(dynamicObjects.Count());
+            foreach (var dynamicObject in dynamicObjects) {
                 var entity = CreateEntityInstance();
-                PopulateNavEntityFromDynamicObject(entity, idprProxy);
+                PopulateNavEntityFromDynamicObject(entity, dynamicObject);
                 entities.Add(entity);
             }
             return entities;
