@@ -194,9 +194,9 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses
                 // The named property must be a non-null array; null makes this loop throw.
                 foreach (var detailObject in responseObject.GetPropertyValue<DynamicProxyObject[]>(detailLinePropName))
                 {
-                    var materialLine = new MSNavEntity(entityType);
-                    PopulateNavEntityFromDynamicObject(materialLine, detailObject);
-                    entity.Details.Add(materialLine);
+                    var detailLine = new MSNavEntity(entityType);
+                    PopulateNavEntityFromDynamicObject(detailLine, detailObject);
+                    entity.Details.Add(detailLine);
                 }
             }
 
