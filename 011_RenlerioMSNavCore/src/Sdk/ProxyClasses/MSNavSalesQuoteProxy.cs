@@ -80,20 +80,20 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses {
 
         public override MSNavParentEntity GetEntity(string entityId) {
             // A null response means the quote was not found and yields null rather than an entity.
-            var salesOrderObject = ExecuteWithHeader(proxy => proxy.GetSalesQuote(entityId));
-            if (salesOrderObject == null) return null;
+            var salesQuoteObject = ExecuteWithHeader(proxy => proxy.GetSalesQuote(entityId));
+            if (salesQuoteObject == null) return null;
 
-            return CreateNavObjectFromResponse(salesOrderObject, MSNavEntityType.SalesQuote, DetailsPropertyName);
+            return CreateNavObjectFromResponse(salesQuoteObject, MSNavEntityType.SalesQuote, DetailsPropertyName);
         }
 
         public override MSNavParentEntity UpdateEntity(
             MSNavParentEntity entity)
         {
-            var salesOrderObject = PopulateDynamicObject(entity, WebServiceName);
+            var salesQuoteObject = PopulateDynamicObject(entity, WebServiceName);
 
             // The array is sized to every detail line and typed from the generated SalesLines
             // property, so each index matches its position in entity.Details.
-            var array = Array.CreateInstance(salesOrderObject.GetType().GetProperty(DetailsPropertyName).PropertyType.GetElementType(), entity.Details.Count);
+            var array = Array.CreateInstance(salesQuoteObject.GetType().GetProperty(DetailsPropertyName).PropertyType.GetElementType(), entity.Details.Count);
             for (var i = 0; i < entity.Details.Count; i++) {
                 var detailEntity = entity.Details[i];
                 // Lines whose properties are all Unchanged are skipped and their slot stays null.
@@ -103,11 +103,11 @@ namespace Renlerio.MSNav.Core.Sdk.ProxyClasses {
                 var detailDynamicObject = PopulateDynamicObject(detailEntity, getDetailsTypeName());
                 array.SetValue(detailDynamicObject, i);
             }
-            salesOrderObject.SetPropertyValue(DetailsPropertyName, array);
+            salesQuoteObject.SetPropertyValue(DetailsPropertyName, array);
 
-            // Sent by ref, so salesOrderObject may be replaced by the service's version of the
+            // Sent by ref, so salesQuoteObject may be replaced by the service's version of the
             // quote.
-            var updatedSalesQuote = ExecuteWithHeader(proxy => proxy.UpdateSalesQuote(ref salesOrderObject));
+            var updatedSalesQuote = ExecuteWithHeader(proxy => proxy.UpdateSalesQuote(ref salesQuoteObject));
 
             return CreateNavObjectFromResponse(updatedSalesQuote, MSNavEntityType.SalesQuote, DetailsPropertyName);
         }
