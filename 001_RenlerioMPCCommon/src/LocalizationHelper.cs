@@ -46,7 +46,7 @@ namespace Renlerio.MPC.Common
 		/// </summary>
 		internal string GetLocalizedString(IPublishSetIdentifier identifier, object recordIdentifier, string columnName, string baseTableName, string langId = null)
 		{
-			string text = baseTableName + "_Lang";
+			string langTableName = baseTableName + "_Lang";
 			if (langId == null)
 			{
 				langId = GetLanguageCulture(identifier, out var _).Name;
@@ -58,23 +58,23 @@ namespace Renlerio.MPC.Common
 			}
 			if (recordIdentifier is OptionPropIdentifier optionPropIdentifier)
 			{
-				return getLocalizedString_OptionProp(optionPropIdentifier, columnName, text, langId);
+				return getLocalizedString_OptionProp(optionPropIdentifier, columnName, langTableName, langId);
 			}
 			if (recordIdentifier is SeriesCatIdentifier seriesCatIdentifier)
 			{
-				return getLocalizedString_SeriesCat(seriesCatIdentifier, columnName, text, langId);
+				return getLocalizedString_SeriesCat(seriesCatIdentifier, columnName, langTableName, langId);
 			}
 			// The null comparison goes through the ModelIdentifier equality operator instead of an
 			// is-pattern, and it is checked only after the option-property and series-category
 			// cases.
 			if ((ModelIdentifier)null != (recordIdentifier as ModelIdentifier))
 			{
-				return getLocalizedString_Model(recordIdentifier as ModelIdentifier, columnName, text, langId);
+				return getLocalizedString_Model(recordIdentifier as ModelIdentifier, columnName, langTableName, langId);
 			}
 			// Table and column names cannot be bound as parameters, so they are built into the
 			// text with any closing bracket doubled; the record values are still passed as
 			// parameters.
-			string commandText = $"SELECT t.[{quoteIdentifier(columnName)}]   FROM dbo.[{quoteIdentifier(text)}] t WHERE t.[PublishSetID] = @pubSetId AND t.[{quoteIdentifier(getRecordIdColumnName(text))}] = @recordId AND t.[LangID] = @langId ";
+			string commandText = $"SELECT t.[{quoteIdentifier(columnName)}]   FROM dbo.[{quoteIdentifier(langTableName)}] t WHERE t.[PublishSetID] = @pubSetId AND t.[{quoteIdentifier(getRecordIdColumnName(langTableName))}] = @recordId AND t.[LangID] = @langId ";
 			using (DataCommand command = new DataCommand(commandText))
 			{
 				command.AddParameter("@pubSetId", identifier.PublishSetId);
@@ -188,21 +188,21 @@ namespace Renlerio.MPC.Common
 		/// </summary>
 		internal string GetUsageLangIdOrParentMatch(IPublishSetIdentifier identifier, string langId)
 		{
-			string text = null;
+			string matchedLangId = null;
 			try
 			{
-				text = getLangIdExistsForPublishSet(identifier, langId);
-				if (string.IsNullOrEmpty(text))
+				matchedLangId = getLangIdExistsForPublishSet(identifier, langId);
+				if (string.IsNullOrEmpty(matchedLangId))
 				{
 					// Only reached after the exact id missed; a null or invalid langId throws here
 					// and falls through to the empty-string result.
 					CultureInfo cultureInfo = new CultureInfo(langId);
 					if (cultureInfo.Parent != null)
 					{
-						text = getLangIdExistsForPublishSet(identifier, cultureInfo.Parent.Name);
-						if (string.IsNullOrEmpty(text) && cultureInfo.Parent.Parent != null)
+						matchedLangId = getLangIdExistsForPublishSet(identifier, cultureInfo.Parent.Name);
+						if (string.IsNullOrEmpty(matchedLangId) && cultureInfo.Parent.Parent != null)
 						{
-							text = getLangIdExistsForPublishSet(identifier, cultureInfo.Parent.Parent.Name);
+							matchedLangId = getLangIdExistsForPublishSet(identifier, cultureInfo.Parent.Parent.Name);
 						}
 					}
 				}
@@ -210,24 +210,24 @@ namespace Renlerio.MPC.Common
 			catch (ArgumentException)
 			{
 			}
-			return text ?? string.Empty;
+			return matchedLangId ?? string.Empty;
 		}
 
 		internal string GetUsageLangIdOrParentMatchAcrossPublishSets(string langId)
 		{
-			string text = null;
+			string matchedLangId = null;
 			try
 			{
-				text = getLangIdExistsAcrossAllPublishSets(langId);
-				if (string.IsNullOrEmpty(text))
+				matchedLangId = getLangIdExistsAcrossAllPublishSets(langId);
+				if (string.IsNullOrEmpty(matchedLangId))
 				{
 					CultureInfo cultureInfo = new CultureInfo(langId);
 					if (cultureInfo.Parent != null)
 					{
-						text = getLangIdExistsAcrossAllPublishSets(cultureInfo.Parent.Name);
-						if (string.IsNullOrEmpty(text) && cultureInfo.Parent.Parent != null)
+						matchedLangId = getLangIdExistsAcrossAllPublishSets(cultureInfo.Parent.Name);
+						if (string.IsNullOrEmpty(matchedLangId) && cultureInfo.Parent.Parent != null)
 						{
-							text = getLangIdExistsAcrossAllPublishSets(cultureInfo.Parent.Parent.Name);
+							matchedLangId = getLangIdExistsAcrossAllPublishSets(cultureInfo.Parent.Parent.Name);
 						}
 					}
 				}
@@ -235,7 +235,7 @@ namespace Renlerio.MPC.Common
 			catch (ArgumentException)
 			{
 			}
-			return text ?? string.Empty;
+			return matchedLangId ?? string.Empty;
 		}
 
 		/// <summary>
@@ -244,15 +244,15 @@ namespace Renlerio.MPC.Common
 		/// </summary>
 		private string getRecordIdColumnName(string langTableName)
 		{
-			SchemaColumnInfo[] array = (from c in DatabaseSchemaHelper.GetTableKeyColumns(langTableName)
+			SchemaColumnInfo[] keyColumns = (from c in DatabaseSchemaHelper.GetTableKeyColumns(langTableName)
 				where c.IsLangBaseTableKey
 				select c).ToArray();
-			if (array.Length == 0)
+			if (keyColumns.Length == 0)
 			{
 				return null;
 			}
-			Debug.Assert(1 == array.Length);
-			return string.Join(", ", array.Select((SchemaColumnInfo c) => c.Name).ToArray()).Trim();
+			Debug.Assert(1 == keyColumns.Length);
+			return string.Join(", ", keyColumns.Select((SchemaColumnInfo c) => c.Name).ToArray()).Trim();
 		}
 
 		/// <summary>
@@ -293,14 +293,14 @@ namespace Renlerio.MPC.Common
 		{
 			lock (_disabledLangs)
 			{
-				var (collection, collection2) = loadLanguages(identifier);
+				var (enabledLangs, disabledLangs) = loadLanguages(identifier);
 				if (!_disabledLangs.ContainsKey(identifier))
 				{
-					_disabledLangs.Add(identifier, collection2);
+					_disabledLangs.Add(identifier, disabledLangs);
 				}
 				if (!_enabledLangs.ContainsKey(identifier))
 				{
-					_enabledLangs.Add(identifier, collection);
+					_enabledLangs.Add(identifier, enabledLangs);
 				}
 			}
 		}
@@ -312,8 +312,8 @@ namespace Renlerio.MPC.Common
 		private (HashSet<string> _enabledLangs, HashSet<string> _disabledLangs) loadLanguages(IPublishSetIdentifier identifier)
 		{
 			Debug.Assert(identifier != null && -1 != identifier.PublishSetId);
-			HashSet<string> hashSet = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
-			HashSet<string> hashSet2 = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
+			HashSet<string> enabledLangs = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
+			HashSet<string> disabledLangs = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
 			try
 			{
 				using (DataCommand command = new DataCommand("SELECT [LangID], [IsEnabled] FROM dbo.[CT_Lang] WHERE [PublishSetID] = @publishSetId"))
@@ -324,16 +324,16 @@ namespace Renlerio.MPC.Common
 					{
 						do
 						{
-							string @string = dataReader.GetString(0);
+							string langId = dataReader.GetString(0);
 							if (dataReader.GetBoolean(1))
 							{
 								setAllLangsEnabled(identifier, value: true);
-								hashSet.Add(@string);
+								enabledLangs.Add(langId);
 							}
 							else
 							{
 								setAllLangsEnabled(identifier, value: false);
-								hashSet2.Add(@string);
+								disabledLangs.Add(langId);
 							}
 						}
 						while (dataReader.Read());
@@ -350,7 +350,7 @@ namespace Renlerio.MPC.Common
 			{
 				Log.WriteException(exception, "Unable to load disabled languages.");
 			}
-			return (hashSet, hashSet2);
+			return (enabledLangs, disabledLangs);
 		}
 
 		/// <summary>
@@ -386,10 +386,10 @@ namespace Renlerio.MPC.Common
 				return Data.GetValue<string>(command, null);
 			}
 			commandText = "SELECT s.[Value] FROM dbo.[CT_String] AS s WHERE s.[PublishSetID] = @publishSetId AND s.[Name] = @keyName COLLATE SQL_Latin1_General_CP1_CI_AS ";
-			using DataCommand command2 = new DataCommand(commandText);
-			command2.AddParameter("@publishSetId", identifier.PublishSetId);
-			command2.AddParameter("@keyName", keyName);
-			return Data.GetValue<string>(command2, null);
+			using DataCommand baseValueCommand = new DataCommand(commandText);
+			baseValueCommand.AddParameter("@publishSetId", identifier.PublishSetId);
+			baseValueCommand.AddParameter("@keyName", keyName);
+			return Data.GetValue<string>(baseValueCommand, null);
 		}
 
 		public static bool HasLanguageCulture(PublishSetIdentifier publishSetIdentifier, UserState userState = null)
@@ -405,37 +405,37 @@ namespace Renlerio.MPC.Common
 		/// </summary>
 		public static CultureInfo GetLanguageCulture(IPublishSetIdentifier publishSetIdentifier, out bool isInvariantLanguage, UserState userState = null)
 		{
-			CultureInfo cultureInfo2;
+			CultureInfo languageCulture;
 			try
 			{
 				if (userState == null)
 				{
 					userState = UserState.Get(true);
 				}
-				CultureInfo cultureInfo = ((userState != null) ? userState.UILanguageCulture : null) ?? _defaultLanguageCulture;
+				CultureInfo userCulture = ((userState != null) ? userState.UILanguageCulture : null) ?? _defaultLanguageCulture;
 				if (publishSetIdentifier == PublishSetIdentifier.Unspecified)
 				{
 					LocalizationHelper localizationHelper = new LocalizationHelper();
 					// An empty match builds the invariant culture, because new CultureInfo("") is
 					// invariant.
-					cultureInfo2 = new CultureInfo(localizationHelper.GetUsageLangIdOrParentMatchAcrossPublishSets(cultureInfo.Name));
+					languageCulture = new CultureInfo(localizationHelper.GetUsageLangIdOrParentMatchAcrossPublishSets(userCulture.Name));
 				}
-				else if (!cultureInfo.Equals(_defaultLanguageCulture))
+				else if (!userCulture.Equals(_defaultLanguageCulture))
 				{
-					CultureInfo cultureInfo3 = new CultureInfo(MasterCache.GetUsageLangIdOrParentMatch(publishSetIdentifier, cultureInfo.Name));
-					cultureInfo2 = (MasterCache.IsLanguageDisabled(publishSetIdentifier, cultureInfo3.Name) ? _defaultLanguageCulture : cultureInfo3);
+					CultureInfo matchedCulture = new CultureInfo(MasterCache.GetUsageLangIdOrParentMatch(publishSetIdentifier, userCulture.Name));
+					languageCulture = (MasterCache.IsLanguageDisabled(publishSetIdentifier, matchedCulture.Name) ? _defaultLanguageCulture : matchedCulture);
 				}
 				else
 				{
-					cultureInfo2 = cultureInfo;
+					languageCulture = userCulture;
 				}
 			}
 			catch (Exception)
 			{
-				cultureInfo2 = _defaultLanguageCulture;
+				languageCulture = _defaultLanguageCulture;
 			}
-			isInvariantLanguage = CultureInfo.InvariantCulture.Equals(cultureInfo2);
-			return cultureInfo2;
+			isInvariantLanguage = CultureInfo.InvariantCulture.Equals(languageCulture);
+			return languageCulture;
 		}
 	}
 }
