@@ -1111,11 +1111,11 @@ namespace Renlerio.MPC.Common
         /// </summary>
         private static DateTime? getEffectiveConfigDateFromItemXml(XPathNavigator nav)
         {
-            string text = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrUserConfigDate, (string)null);
-            if (string.IsNullOrEmpty(text))
-                text = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrCalcConfigDate, (string)null);
+            string dateText = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrUserConfigDate, (string)null);
+            if (string.IsNullOrEmpty(dateText))
+                dateText = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrCalcConfigDate, (string)null);
 
-            return string.IsNullOrEmpty(text) ? (DateTime?)null : DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+            return string.IsNullOrEmpty(dateText) ? (DateTime?)null : DateTime.Parse(dateText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
         }
     }
 }

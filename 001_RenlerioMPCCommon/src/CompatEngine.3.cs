@@ -108,9 +108,9 @@ namespace Renlerio.MPC.Common
 
                     vr.Read();
                     vr.MoveToContent();
-                    var value2 = vr.Value;
+                    var postedValue = vr.Value;
 
-                    var isChecked = value2 == "true";
+                    var isChecked = postedValue == "true";
                     NeedsValidate = true;
 
                     // some options handle adds directly (like multi-options), but
@@ -137,7 +137,7 @@ namespace Renlerio.MPC.Common
                             else
                             {
                                 var propId = matchId.Groups["propId"].Value;
-                                this.setPropertyValue(sel, propId, value2);
+                                this.setPropertyValue(sel, propId, postedValue);
                             }
                             propChanged = true;
                             sel.Category.ActiveObject = sel;
@@ -215,10 +215,10 @@ namespace Renlerio.MPC.Common
                             }
 
                             var resolve = this.resolveOptAndCat(ControlIdPrefix.Option, null, opt.ClientId);
-                            var opt_1 = resolve.Item1;
+                            var resolvedOpt = resolve.Item1;
                             var cat = resolve.Item2;
 
-                            var newSel = this.evalAddOption(ControlIdPrefix.Option, cat, opt_1, delayRecalcContext);
+                            var newSel = this.evalAddOption(ControlIdPrefix.Option, cat, resolvedOpt, delayRecalcContext);
                             if (newSel != null) UndoContext.Current?.Add(() => new AddSelectionChange(newSel));
                         }
                         else

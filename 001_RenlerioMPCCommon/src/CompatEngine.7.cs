@@ -715,8 +715,8 @@ namespace Renlerio.MPC.Common {
         {
             // Without a selection, column 3 is used.
             var column = sel?.Col ?? 3;
-            var flag = this.UpdateRangeConstraints(cat, dynamicRange.Range, sel);
-            if (flag)
+            var changed = this.UpdateRangeConstraints(cat, dynamicRange.Range, sel);
+            if (changed)
             {
                 var property = cat.GetProperty(dynamicRange.Key.PropId);
                 if (property != null)
@@ -732,11 +732,11 @@ namespace Renlerio.MPC.Common {
                     }
                 }
             }
-            return flag;
+            return changed;
         }
         private bool ApplyDynamicRanges(UserCategory cat)
         {
-            var flag = false;
+            var changed = false;
             if (cat.HasActiveDynamicMinMaxRange)
             {
                 foreach (var dynamicRange in cat.EnumDynamicRanges())
@@ -749,12 +749,12 @@ namespace Renlerio.MPC.Common {
                     {
                         if (this.ApplyDynamicRange(cat, dynamicRange, sel))
                         {
-                            flag = true;
+                            changed = true;
                         }
                     }
                 }
             }
-            return flag;
+            return changed;
         }
 
         internal class DelayRecalcPropRef
@@ -820,14 +820,14 @@ namespace Renlerio.MPC.Common {
                 var fps = this._engine.Fps;
                 foreach (var item in this._propRefUpdates)
                 {
-                    var num = fps.RowDataType(item.RefRow);
+                    var dataType = fps.RowDataType(item.RefRow);
                     // These row data types are handled as date values. They are copied as ISO
                     // sortable text with a 'Z' appended, or as empty text when null, and the type
                     // is passed along. All other types are copied as unformatted text.
-                    if (65536L == num || 16384L == num || 32768L == num)
+                    if (65536L == dataType || 16384L == dataType || 32768L == dataType)
                     {
                         var propDateTime = fps.GetPropDateTime(item.RefRow, item.RefCol);
-                        fps.SetProperty(!propDateTime.HasValue ? string.Empty : propDateTime.Value.ToString("s") + "Z", item.Row, item.Col, num);
+                        fps.SetProperty(!propDateTime.HasValue ? string.Empty : propDateTime.Value.ToString("s") + "Z", item.Row, item.Col, dataType);
                     }
                     else
                     {
@@ -865,9 +865,9 @@ namespace Renlerio.MPC.Common {
                     }
                     if (option.Category.HasChildControlDisplayState)
                     {
-                        foreach (var item2 in option.EnumSelections())
+                        foreach (var sel in option.EnumSelections())
                         {
-                            item2.UpdateChildControlDisplayState();
+                            sel.UpdateChildControlDisplayState();
                         }
                     }
                 }
