@@ -34,8 +34,8 @@ namespace Renlerio.MPC.Common.CustomFunctions
       if (string.IsNullOrEmpty(state.Sql))
         return BuildErrorObjectToCache(null);
 
-      var (f1, _) = EvaluateImpl(state, BuildRuntimeListObjectToCache, BuildErrorObjectToCache, null);
-      return f1;
+      var (result, _) = EvaluateImpl(state, BuildRuntimeListObjectToCache, BuildErrorObjectToCache, null);
+      return result;
     }
 
     protected RuntimeListCacheItem BuildErrorObjectToCache(object value)

@@ -71,9 +71,9 @@ namespace Renlerio.MPC.Common.CustomFunctions
 		{
 			string str = value as string;
 			double numResult = 0.0;
-			bool flag = str != null && double.TryParse(str, out numResult);
+			bool parsed = str != null && double.TryParse(str, out numResult);
 			// An empty string, or a string that does not parse as a number, is logged and gives 0.
-			if (!(str == null || str.Length != 0) || (str != null && !flag))
+			if (!(str == null || str.Length != 0) || (str != null && !parsed))
 			{
 				Log.WriteDiagIf(2, () => "Unable to convert value to number: "+value + evalDiagMsg(fnDiagMsg));
 				return 0.0;
@@ -82,7 +82,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
 			{
 				// Dates become OLE Automation numbers, so 1900-01-01 gives 2.0; parsed strings
 				// reuse the earlier parse result.
-				return !(value is DateTime) ? (flag ? numResult : Convert.ToDouble(value)) : ((DateTime)value).ToOADate();
+				return !(value is DateTime) ? (parsed ? numResult : Convert.ToDouble(value)) : ((DateTime)value).ToOADate();
 			}
 			catch (Exception er)
 			{
@@ -110,18 +110,18 @@ namespace Renlerio.MPC.Common.CustomFunctions
 
 		public static double ConvertToOADateTime(string value, long flags, Func<string> fnDiagMsg = null)
 		{
-			double num;
+			double oaDate;
 			try
 			{
 				// On any parse failure the result is 0, which is the OLE Automation base date.
-				num = DateTimeUtil.DateTimeFromString(value, flags).ToOADate();
+				oaDate = DateTimeUtil.DateTimeFromString(value, flags).ToOADate();
 			}
 			catch (Exception er)
 			{
 				Log.WriteDiagIf(2, () => "Error converting value to datetime: " + value + Environment.NewLine + er.Message + evalDiagMsg(fnDiagMsg));
-				num = 0.0;
+				oaDate = 0.0;
 			}
-			return num;
+			return oaDate;
 		}
 
 		public static SingleItemCustomFunctionCache GetRuntimeCategoryCache(CustomFunctionBase fn, string categoryId)

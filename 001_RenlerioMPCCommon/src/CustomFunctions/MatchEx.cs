@@ -63,7 +63,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
 
 				int valueType;
 
-				var prop1 = new BitField(searchRange.GetValue(searchRange.Row, 1));
+				var rowFlags = new BitField(searchRange.GetValue(searchRange.Row, 1));
 				string textValue = String.Empty;
 				string closestTextValue = String.Empty;
 				double doubleValue = 0;
@@ -72,13 +72,13 @@ namespace Renlerio.MPC.Common.CustomFunctions
 				DateTime closestDtValue = new DateTime(0);
 				DateTime nullDateTime = new DateTime(0);
 
-				if (prop1.IsSet((BitField.Bit)1)) // template.TypeText
+				if (rowFlags.IsSet((BitField.Bit)1)) // template.TypeText
 				{
 					valueType = 0;
 					if (args[0] != null)
 						textValue = args[0].ToString();
 				}
-				else if (prop1.IsAnySet(DateTypeFlags)) // template.TypeDate
+				else if (rowFlags.IsAnySet(DateTypeFlags)) // template.TypeDate
 				{
 					valueType = 1;
 					dtValue = (args[0].GetType().Name == "DateTime") ? Convert.ToDateTime(args[0]) : DateTime.FromOADate(Convert.ToDouble(args[0]));
