@@ -5,7 +5,7 @@ using Renlerio.MPC.Common.Utility;
 namespace Renlerio.MPC.Common.CustomFunctions
 {
   /// <summary>
-  /// Builds a date from year, month and day after a flags argument and returns an OLE Automation
+  /// Builds a date from year, month and day after a row argument and returns an OLE Automation
   /// date.
   /// </summary>
   internal class InternalDate : CustomFunctionBase
@@ -41,8 +41,8 @@ namespace Renlerio.MPC.Common.CustomFunctions
       object result;
       try
       {
-        var flags = (double)args[0];
-        var isParameterStrUtc = Fps.HasFlag((int)flags, 281474976710656L);
+        var row = (double)args[0];
+        var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
         var dateObjectToXlate = DateTimeUtil.GetUtcDate(year, month, day, isParameterStrUtc, _userTimeZoneInfo);
         result = dateObjectToXlate.ToOADate();
       }

@@ -41,9 +41,9 @@ namespace Renlerio.MPC.Common.CustomFunctions
 
       try
       {
-        var flags = (double)args[0];
+        var row = (double)args[0];
         // The same UTC flag bit used by the other Internal time functions.
-        var isParameterStrUtc = Fps.HasFlag((int)flags, 281474976710656L);
+        var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
         var dateTimeAsString = args[1].ToString();
         var dateObjectToXlate = DateTimeUtil.GetUtcDate(dateTimeAsString, isParameterStrUtc, _userTimeZoneInfo);
 

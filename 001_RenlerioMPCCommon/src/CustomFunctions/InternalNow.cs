@@ -34,9 +34,9 @@ namespace Renlerio.MPC.Common.CustomFunctions
 
     public override object Evaluate(object[] args)
     {
-      // This sits outside any try, so a non-double flags argument throws to the engine.
-      var flags = (double)args[0];
-      var isParameterStrUtc = Fps.HasFlag((int)flags, 281474976710656L);
+      // This sits outside any try, so a non-double row argument throws to the engine.
+      var row = (double)args[0];
+      var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
       return DateTimeUtil.GetUtcTimeDefault(_userTimeZoneInfo, isParameterStrUtc);
     }
   }

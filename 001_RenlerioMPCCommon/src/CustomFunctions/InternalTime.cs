@@ -5,7 +5,7 @@ using Renlerio.MPC.Common.Utility;
 namespace Renlerio.MPC.Common.CustomFunctions
 {
   /// <summary>
-  /// Builds a time from hour, minute and second, after a flags argument, and returns it as an OLE
+  /// Builds a time from hour, minute and second, after a row argument, and returns it as an OLE
   /// Automation date.
   /// </summary>
   internal class InternalTime : CustomFunctionBase
@@ -42,8 +42,8 @@ namespace Renlerio.MPC.Common.CustomFunctions
       object result;
       try
       {
-        var flags = (double)args[0];
-        var isParameterStrUtc = Fps.HasFlag((int)flags, 281474976710656L);
+        var row = (double)args[0];
+        var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
         var dateObjectToXlate = DateTimeUtil.GetUtcTime(tHour, tMinute, tSecond, isParameterStrUtc, _userTimeZoneInfo);
         result = dateObjectToXlate.ToOADate();
       }

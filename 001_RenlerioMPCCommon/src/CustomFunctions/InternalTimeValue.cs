@@ -44,10 +44,10 @@ namespace Renlerio.MPC.Common.CustomFunctions
           var hoursMinutesSecondsAsString = args[1].ToString();
           // args[0] must arrive as a boxed double; any other type throws inside the try and
           // becomes #VALUE!.
-          var flags = (double)args[0];
+          var row = (double)args[0];
           // This flag bit marks the input string as already UTC; otherwise it is read in the
           // user's time zone.
-          var isParameterStrUtc = Fps.HasFlag((int)flags, 281474976710656L);
+          var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
           var dateObjectToXlate = DateTimeUtil.GetUtcTime(hoursMinutesSecondsAsString, isParameterStrUtc, _userTimeZoneInfo);
           return dateObjectToXlate.ToOADate();
       }

@@ -33,8 +33,8 @@ namespace Renlerio.MPC.Common.CustomFunctions
 
     public override object Evaluate(object[] args)
     {
-      var flags = (double)args[0];
-      var isParameterStrUtc = Fps.HasFlag((int)flags, 281474976710656L);
+      var row = (double)args[0];
+      var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
       return DateTimeUtil.GetUtcDateDefault(_userTimeZoneInfo, isParameterStrUtc);
     }
   }

@@ -12,13 +12,13 @@ namespace Renlerio.MPC.Common.CustomFunctions
         public override object Evaluate(object[] args)
         {
             var value = (string)base.Evaluate(args);
-            int flags = Convert.ToInt32(args[4]);
-            // The flags argument is read from the fifth slot even when more list arguments follow
+            int targetRow = Convert.ToInt32(args[4]);
+            // The target row argument is read from the fifth slot even when more list arguments follow
             // it.
-            var dateTimeFlags = Fps.GetFlags(flags);
+            var dateTimeFlags = Fps.GetFlags(targetRow);
             // An empty value yields a null expression only when this flag bit is set; otherwise it
             // converts and becomes 0.
-            return string.IsNullOrEmpty(value) && Fps.HasFlag(flags, 1099511627776L) ?
+            return string.IsNullOrEmpty(value) && Fps.HasFlag(targetRow, 1099511627776L) ?
                 NullExpression.Instance :
                 (object)CustomFunctionUtil.ConvertToOADateTime(value, dateTimeFlags, () => AdditionalDiagErrorMessage(args));
         }
