@@ -1111,9 +1111,9 @@ namespace Renlerio.MPC.Common
         /// </summary>
         private static DateTime? getEffectiveConfigDateFromItemXml(XPathNavigator nav)
         {
-            string dateText = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrUserConfigDate, (string)null);
+            string dateText = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrUserConfigDate, null);
             if (string.IsNullOrEmpty(dateText))
-                dateText = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrCalcConfigDate, (string)null);
+                dateText = XmlCommon.GetNodeValue(nav, "//lineitem[not(ancestor::childconfigs)]/@" + AttrCalcConfigDate, null);
 
             return string.IsNullOrEmpty(dateText) ? (DateTime?)null : DateTime.Parse(dateText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
         }

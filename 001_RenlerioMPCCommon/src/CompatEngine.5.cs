@@ -137,8 +137,7 @@ namespace Renlerio.MPC.Common
             rulesToRun.Add(RuleMgr[_fwChainRules]);
 
             Spew.WriteLine(() => $"cc === [{SSeriesId}] calcRulesToRun() - returning:  rulesToRun[{rulesToRun.Count}]:  {string.Join(", ", rulesToRun.Select(r => r.Key + " -> " + r.Value.Id))}");
-            RuleSet ret = rulesToRun;
-            return ret;
+            return rulesToRun;
         }
 
         private RuleSet calcFirstTimeDeferredRuleRun()

@@ -2865,7 +2865,7 @@ namespace Renlerio.MPC.Common
                     if(col != null)
                     {
                         return reader.IsDBNull(col.Ordinal)
-                            ? (string)null
+                            ? null
                             : reader.GetValue(col.Ordinal)
                                 .ToString();
                     }
@@ -2876,7 +2876,7 @@ namespace Renlerio.MPC.Common
                     if(col != null)
                     {
                         return reader.IsDBNull(col.Ordinal)
-                            ? (string)null
+                            ? null
                             : reader.GetValue(col.Ordinal)
                                 .ToString();
                     }

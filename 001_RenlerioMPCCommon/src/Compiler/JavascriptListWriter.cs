@@ -43,7 +43,7 @@ namespace Renlerio.MPC.Common.Compiler
                     //Check to be sure we do not try and select data from a view that does not exist
                     using (DataCommand cmd = getCommand("SELECT COUNT(*) FROM sys.views WHERE [type] = 'V' AND '%' + @viewName + '%' LIKE '%'+[name]+'%'"))
                     {
-                        cmd.AddParameter("@viewName", (object)(list.SourceViewName ?? string.Empty));
+                        cmd.AddParameter("@viewName", list.SourceViewName ?? string.Empty);
                         using (SqlDataReader dr = Data.GetDataReader(cmd))
                         {
                             // The view name is wrapped in %, so a view counts as present when its

@@ -56,7 +56,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
       string[] columns = args
         .Skip(2)
         .Take(count)
-        .Select(a => a == null ? (string) null : a.ToString()) // Null strings cause failures
+        .Select(a => a == null ? null : a.ToString()) // Null strings cause failures
         .ToArray();
       return EvaluateImpl((string)args[1], columns);
     }
