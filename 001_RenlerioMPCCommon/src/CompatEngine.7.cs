@@ -714,7 +714,7 @@ namespace Renlerio.MPC.Common {
         private bool ApplyDynamicRange(UserCategory cat, NumericRangeKeyPair<double> dynamicRange, Selection sel)
         {
             // Without a selection, column 3 is used.
-            var column = sel?.Col ?? 3;
+            var column = sel?.Col ?? PropSheet.ColVal;
             var changed = this.UpdateRangeConstraints(cat, dynamicRange.Range, sel);
             if (changed)
             {

@@ -1115,13 +1115,13 @@ namespace Renlerio.MPC.Common
 		public object GetPropValue(UserProperty prop,Selection sel = null)
 		{
 			// Without a selection, the value is read from the first selection column, 3.
-			var result = CompatEngine.Fps.GetPropData(PropData.Value,prop.Row,sel != null ? sel.Col : 3);
+			var result = CompatEngine.Fps.GetPropData(PropData.Value,prop.Row,sel != null ? sel.Col : PropSheet.ColVal);
 			return result;
 		}
 
 		public object GetPropCalculatedValue(UserProperty prop, Selection sel = null)
 		{
-			var result = CompatEngine.Fps.GetPropData(PropData.CalculatedValue, prop.Row, sel != null ? sel.Col : 3);
+			var result = CompatEngine.Fps.GetPropData(PropData.CalculatedValue, prop.Row, sel != null ? sel.Col : PropSheet.ColVal);
 			return result;
 		}
 
