@@ -824,7 +824,7 @@ namespace Renlerio.MPC.Common {
                     // These row data types are handled as date values. They are copied as ISO
                     // sortable text with a 'Z' appended, or as empty text when null, and the type
                     // is passed along. All other types are copied as unformatted text.
-                    if (65536L == dataType || 16384L == dataType || 32768L == dataType)
+                    if (PropSheetFlag.RowPropertyTimespanDays == dataType || PropSheetFlag.RowPropertyDate == dataType || PropSheetFlag.RowPropertyTime == dataType)
                     {
                         var propDateTime = fps.GetPropDateTime(item.RefRow, item.RefCol);
                         fps.SetProperty(!propDateTime.HasValue ? string.Empty : propDateTime.Value.ToString("s") + "Z", item.Row, item.Col, dataType);

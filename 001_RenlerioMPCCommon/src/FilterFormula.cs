@@ -211,7 +211,7 @@ namespace Renlerio.MPC.Common
                 return "''";
             }
             string dataType = ps.GetPropDataType(row);
-            string strVal = ps.GetPropTextUnformatted(row, 3);
+            string strVal = ps.GetPropTextUnformatted(row, PropSheet.ColVal);
 
             switch (dataType)
             {
@@ -219,14 +219,14 @@ namespace Renlerio.MPC.Common
                     var rowType = ps.RowDataType(row);
                     switch (rowType)
                     {
-                        case 2:
+                        case PropSheetFlag.RowPropertyNum:
                             return strVal;
-                        case 16384:
+                        case PropSheetFlag.RowPropertyDate:
                             // Date-only values keep the first 10 characters, for example
                             // "2020-05-01 13:00" gives '2020-05-01T00:00:00'. Shorter text falls
                             // back to the zero date 1899-12-30.
                             return string.Format("'{0}T00:00:00'", strVal.Length < 10 ? ZeroDateStr : strVal.Substring(0, 10));
-                        case 32768:
+                        case PropSheetFlag.RowPropertyTime:
                             // Time-only values keep the text after position 11 on the zero date,
                             // for example "1899-12-30 08:15:00" gives '1899-12-30T08:15:00'.
                             return string.Format("'{0}T{1}'", ZeroDateStr, strVal.Length <= 10 ? ZeroTimeStr : strVal.Substring(11));

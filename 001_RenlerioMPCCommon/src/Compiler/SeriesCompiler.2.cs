@@ -502,9 +502,10 @@ namespace Renlerio.MPC.Common.Compiler
         private string prepValueForFormula(long dataType, object value)
         {
             string result;
-            // The test is true when dataType is 16384, 32768 or 65536; those values are written as
-            // numbers, with dates turned into OLE automation serial numbers.
-            if (!(16384L != dataType && 32768L != dataType) || 65536L == dataType)
+            // The test is true when dataType is RowPropertyDate, RowPropertyTime or
+            // RowPropertyTimespanDays; those values are written as numbers, with dates turned into
+            // OLE automation serial numbers.
+            if (!(PropSheetFlag.RowPropertyDate != dataType && PropSheetFlag.RowPropertyTime != dataType) || PropSheetFlag.RowPropertyTimespanDays == dataType)
             {
                 if (value is double || value is int)
                 {

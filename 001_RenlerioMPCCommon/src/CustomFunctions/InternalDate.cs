@@ -42,7 +42,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
       try
       {
         var row = (double)args[0];
-        var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
+        var isParameterStrUtc = Fps.HasFlag((int)row, PropSheetFlag.RowTimeZoneIndependent);
         var dateObjectToXlate = DateTimeUtil.GetUtcDate(year, month, day, isParameterStrUtc, _userTimeZoneInfo);
         result = dateObjectToXlate.ToOADate();
       }

@@ -43,7 +43,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
       {
         var row = (double)args[0];
         // The same UTC flag bit used by the other Internal time functions.
-        var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
+        var isParameterStrUtc = Fps.HasFlag((int)row, PropSheetFlag.RowTimeZoneIndependent);
         var dateTimeAsString = args[1].ToString();
         var dateObjectToXlate = DateTimeUtil.GetUtcDate(dateTimeAsString, isParameterStrUtc, _userTimeZoneInfo);
 

@@ -36,7 +36,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
     {
       // This sits outside any try, so a non-double row argument throws to the engine.
       var row = (double)args[0];
-      var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
+      var isParameterStrUtc = Fps.HasFlag((int)row, PropSheetFlag.RowTimeZoneIndependent);
       return DateTimeUtil.GetUtcTimeDefault(_userTimeZoneInfo, isParameterStrUtc);
     }
   }

@@ -47,7 +47,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
           var row = (double)args[0];
           // This flag bit marks the input string as already UTC; otherwise it is read in the
           // user's time zone.
-          var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
+          var isParameterStrUtc = Fps.HasFlag((int)row, PropSheetFlag.RowTimeZoneIndependent);
           var dateObjectToXlate = DateTimeUtil.GetUtcTime(hoursMinutesSecondsAsString, isParameterStrUtc, _userTimeZoneInfo);
           return dateObjectToXlate.ToOADate();
       }

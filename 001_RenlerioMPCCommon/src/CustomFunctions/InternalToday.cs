@@ -34,7 +34,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
     public override object Evaluate(object[] args)
     {
       var row = (double)args[0];
-      var isParameterStrUtc = Fps.HasFlag((int)row, 281474976710656L);
+      var isParameterStrUtc = Fps.HasFlag((int)row, PropSheetFlag.RowTimeZoneIndependent);
       return DateTimeUtil.GetUtcDateDefault(_userTimeZoneInfo, isParameterStrUtc);
     }
   }
