@@ -394,7 +394,7 @@ namespace Renlerio.MPC.Common
             _fps.SetProperty(value, r, c);
             // Rows carrying this flag are not added to the affected input properties after an
             // undo.
-            if (_fps.HasFlag(r, 262144L)) return;
+            if (_fps.HasFlag(r, PropSheetFlag.Hide)) return;
             _affectedInputProperties.Add(r);
         }
 
@@ -416,7 +416,7 @@ namespace Renlerio.MPC.Common
                     prop.ClientId,
                     sel.Id,
                     sel.ClientId,
-                    string.IsNullOrEmpty(propValue) ? (_fps.HasFlag(prop.Row, 1099511627776L) ? "<NULL>" : "<EMPTY>") : propValue)
+                    string.IsNullOrEmpty(propValue) ? (_fps.HasFlag(prop.Row, PropSheetFlag.AllowNulls) ? "<NULL>" : "<EMPTY>") : propValue)
             );
 
             // The row is marked affected even when the value turns out unchanged.

@@ -1154,29 +1154,29 @@ namespace Renlerio.MPC.Common
 
         public string GetPropSource(int r)
         {
-            // 4088 is bits 3 through 11 (8 + 16 + ... + 2048), one bit per source. Exactly one
-            // must be set; none, or more than one, falls to SrcSystem. Reads _flags, so initFlags
-            // must have run.
-            long f = (_flags[r] & 4088L); 
+            // AllPropertySources is bits 3 through 11 (8 + 16 + ... + 2048), one bit per source.
+            // Exactly one must be set; none, or more than one, falls to SrcSystem. Reads _flags, so
+            // initFlags must have run.
+            long f = (_flags[r] & PropSheetFlag.AllPropertySources); 
             switch (f)
             {
-                case 8L:
+                case PropSheetFlag.SrcConstant:
                     return SrcConstant;
-                case 16L:
+                case PropSheetFlag.SrcField:
                     return SrcField;
-                case 32L:
+                case PropSheetFlag.SrcQuery:
                     return SrcQuery;
-                case 64L:
+                case PropSheetFlag.SrcInput:
                     return SrcInput;
-                case 128L:
+                case PropSheetFlag.SrcList:
                     return SrcList;
-                case 256L:
+                case PropSheetFlag.SrcRange:
                     return SrcRange;
-                case 512L:
+                case PropSheetFlag.SrcFormula:
                     return SrcFormula;
-                case 1024L:
+                case PropSheetFlag.SrcLookup:
                     return SrcLookup;
-                case 2048L:
+                case PropSheetFlag.SrcMatch:
                     return SrcMatch;
                 default:
                     return SrcSystem;
@@ -1598,9 +1598,9 @@ namespace Renlerio.MPC.Common
             if (!HasFlag(r, PropSheetFlag.RowHasDynamicQuery)) return 0;
 
             return r
-                   + (HasFlag(r, 34359738368L) ? 1 : 0)
+                   + (HasFlag(r, PropSheetFlag.Overridable) ? 1 : 0)
                    + (HasFlag(r, PropSheetFlag.RowHasError) ? 1 : 0)
-                   + (HasFlag(r, 67108864L) ? 1 : 0)
+                   + (HasFlag(r, PropSheetFlag.PropStateFormula) ? 1 : 0)
                    + 1;
         }
 
@@ -1637,9 +1637,9 @@ namespace Renlerio.MPC.Common
         /// </summary>
         public int GetPropDataRow(PropData propData, int r)
         {
-            int offsCalc = HasFlag(r, 34359738368L) ? OffsetActualFormula : 0;
+            int offsCalc = HasFlag(r, PropSheetFlag.Overridable) ? OffsetActualFormula : 0;
             int offsError = HasFlag(r, PropSheetFlag.RowHasError) ? 1 : 0;
-            int offsDisplay = HasFlag(r, 67108864L) ? 1 : 0;
+            int offsDisplay = HasFlag(r, PropSheetFlag.PropStateFormula) ? 1 : 0;
             int offsDL = HasFlag(r, PropSheetFlag.RowHasDynamicQuery) ? 1 : 0;
             int offsChild = HasFlag(r, PropSheetFlag.RowHasChildConfigurationTrigger) ? 1 : 0;
 
@@ -1676,13 +1676,13 @@ namespace Renlerio.MPC.Common
                 case PropData.IsError:
                     return (HasFlag(r, PropSheetFlag.RowHasError) && dataRow != -1 && GetPropBoolean(dataRow, c));
                 case PropData.IsHidden:
-                    // The 262144L flag hides the row outright; otherwise the display-state row
+                    // The Hide flag hides the row outright; otherwise the display-state row
                     // decides.
-                    return HasFlag(r, 262144L)
-                    || (HasFlag(r, 67108864L)
+                    return HasFlag(r, PropSheetFlag.Hide)
+                    || (HasFlag(r, PropSheetFlag.PropStateFormula)
                     && GetPropertyDisplayStateDirect(dataRow, c) == ClientDisplayState.Hidden);
                 case PropData.IsReadOnly:
-                    return HasFlag(r, 67108864L) && GetPropertyDisplayStateDirect(dataRow, c) == ClientDisplayState.PropertyLocked;
+                    return HasFlag(r, PropSheetFlag.PropStateFormula) && GetPropertyDisplayStateDirect(dataRow, c) == ClientDisplayState.PropertyLocked;
                 case PropData.DynamicListId:
                     return HasFlag(r, PropSheetFlag.RowHasDynamicQuery) ? GetListInfo(dataRow) : null;
                 case PropData.DynamicQueryCacheKey:
@@ -1990,9 +1990,9 @@ namespace Renlerio.MPC.Common
                         double numValue;
                         // Parsed with the current culture; unparsable text leaves 0.
                         double.TryParse(val, NumberStyles.Any, CultureInfo.CurrentCulture, out numValue);
-                        // Rows with the 256L flag are clamped to the selection's range, except
+                        // Rows with the SrcRange flag are clamped to the selection's range, except
                         // when flag checks are off or an undo is in progress.
-                        if (allowFlagCheck && HasFlag(r, 256L) && 
+                        if (allowFlagCheck && HasFlag(r, PropSheetFlag.SrcRange) && 
                             !(CompatEngineProt.UserState.CompatEngineGraph.UndoHistory?.IsUndoInProgress ?? false))
                         {
                             UserCategory category = CompatEngineProt.CategoryOptionInfo.GetCategoryByRow(r);
@@ -2085,9 +2085,9 @@ namespace Renlerio.MPC.Common
         /// </summary>
         protected void updateCellAccordingToFlags(int r, int c, Func<object> rawValue, Func<object> formulaValue)
         {
-            bool clearOnHide = HasFlag(r, 8589934592L);
+            bool clearOnHide = HasFlag(r, PropSheetFlag.ClearOnHide);
             bool notifyEval = HasFlag(r, PropSheetFlag.RowHasNotify);
-            bool overridable = HasFlag(r, 34359738368L);
+            bool overridable = HasFlag(r, PropSheetFlag.Overridable);
 
             if (!IsTemporary) Spew.WriteLine(()=>string.Format("cc> () [{0}] {1}({2,2},{3,2},flags:{4}) ...", SSeriesId, nameof(updateCellAccordingToFlags), r, c, (clearOnHide, notifyEval, overridable)));
             updateCellAccordingToFlags_wrapped(r, c, rawValue, formulaValue, (clearOnHide, notifyEval, overridable));
@@ -2517,7 +2517,7 @@ namespace Renlerio.MPC.Common
                         // 524288L flag.
                         if (StringExt.AreEqual(flagAlias, "SalesCode") ||
                             (StringExt.AreEqual(flagAlias, "Price") &&
-                                !HasFlag(rowProp.row, 524288L)))
+                                !HasFlag(rowProp.row, PropSheetFlag.Calc)))
                             continue;
 
                         // Ids are embedded in the SQL text, so single quotes are doubled.
@@ -2690,7 +2690,7 @@ namespace Renlerio.MPC.Common
                 }
 
                 // Prepare the model option price row
-                if ((!isRuntime || HasFlag(priceRow, PropSheetFlag.RowHasRuleFlag)) && !HasFlag(priceRow, 524288L))
+                if ((!isRuntime || HasFlag(priceRow, PropSheetFlag.RowHasRuleFlag)) && !HasFlag(priceRow, PropSheetFlag.Calc))
                 {
                     // The price row is filled unless it has the 524288L flag; at runtime it must
                     // also carry the rule flag.
@@ -3147,7 +3147,7 @@ namespace Renlerio.MPC.Common
 
         /// <summary>
         /// Any bit of 68719476864L gives 'C'. Rows with neither RowHasCR nor the 256L flag are
-        /// labels unless they carry the 34359738368L flag; the rest take their code from the data
+        /// labels unless they carry the Overridable flag; the rest take their code from the data
         /// type.
         /// </summary>
         public char GetClientPropertyControlTypeCode(int row)
@@ -3155,9 +3155,9 @@ namespace Renlerio.MPC.Common
             if (HasAnyFlag(row, 68719476864L))
                 return 'C';
 
-            if (!HasFlag(row, PropSheetFlag.RowHasCR) && !HasFlag(row, 256L))
+            if (!HasFlag(row, PropSheetFlag.RowHasCR) && !HasFlag(row, PropSheetFlag.SrcRange))
             {
-                if(HasFlag(row, 34359738368L))
+                if(HasFlag(row, PropSheetFlag.Overridable))
                     return getClientPropertyControlTypeCodeByDataType(row);
                 
                 return 'L'; // label
@@ -3193,8 +3193,8 @@ namespace Renlerio.MPC.Common
         public string GetClientPropertyControlType(int row)
         {            
             if (HasAnyFlag(row, 68719476864L)) return "C";
-            if (HasFlag(row, 256L)) return "R";
-            if (!HasFlag(row, PropSheetFlag.RowHasCR) && !HasFlag(row, 34359738368L)) return "L"; // label
+            if (HasFlag(row, PropSheetFlag.SrcRange)) return "R";
+            if (!HasFlag(row, PropSheetFlag.RowHasCR) && !HasFlag(row, PropSheetFlag.Overridable)) return "L"; // label
 
             return getClientPropertyControlTypeByDataType(row);
         }
@@ -3212,8 +3212,8 @@ namespace Renlerio.MPC.Common
                 case PropSheetFlag.RowPropertyTimespanDays:
                     return "DT";
                 case PropSheetFlag.RowPropertyNum:
-                    // Numbers with the 34359738368L flag also give "R".
-                    return  HasFlag(row, 34359738368L) ? "R" : "N";
+                    // Numbers with the Overridable flag also give "R".
+                    return  HasFlag(row, PropSheetFlag.Overridable) ? "R" : "N";
                 case PropSheetFlag.RowPropertyBool:
                     return "B";
                 case PropSheetFlag.RowPropertyText:
@@ -3607,11 +3607,11 @@ namespace Renlerio.MPC.Common
                     int propRow;
                     rowInfo.PropId = getPrevPropId(r, out propRow);
 
-                    // The row directly after a property with the 34359738368L flag is that
+                    // The row directly after a property with the Overridable flag is that
                     // property's actual formula row.
-                    if (propRow == r - 1 && HasFlag(propRow, 34359738368L))
+                    if (propRow == r - 1 && HasFlag(propRow, PropSheetFlag.Overridable))
                         rowInfo.IsActualCalcRow = true;
-                    else if (HasFlag(r, 262144L) || HasFlag(r, 67108864L))
+                    else if (HasFlag(r, PropSheetFlag.Hide) || HasFlag(r, PropSheetFlag.PropStateFormula))
                         rowInfo.OtherInfo = "Display state formula";
                     else if (HasFlag(r, PropSheetFlag.RowHasError))
                         rowInfo.OtherInfo = "Error formula";

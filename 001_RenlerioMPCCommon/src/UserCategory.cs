@@ -146,9 +146,9 @@ namespace Renlerio.MPC.Common
 			if (_categoryOptionInfo.EnumDynamicRanges().Any(x => string.Equals(x.Key.CatId, Id)))
 				_flags |= CategoryFlags.HasDynamicMinMaxRange;
 
-			if (categoryOptionInfo.PropSheet.HasFlag(PropSheetInfo.TopRow, 70368744177664))
+			if (categoryOptionInfo.PropSheet.HasFlag(PropSheetInfo.TopRow, PropSheetFlag.HasParentRef))
 				_flags |= CategoryFlags.HasParentRef;
-			if (categoryOptionInfo.PropSheet.HasFlag(PropSheetInfo.TopRow, 140737488355328))
+			if (categoryOptionInfo.PropSheet.HasFlag(PropSheetInfo.TopRow, PropSheetFlag.HasChildRef))
 				_flags |= CategoryFlags.HasChildRef;
 		}
 
@@ -1512,7 +1512,7 @@ namespace Renlerio.MPC.Common
 
 				props.Add(uprop);
 				
-				if (uprop.IsPreviewable && !fps.HasFlag(r, 262144L))
+				if (uprop.IsPreviewable && !fps.HasFlag(r, PropSheetFlag.Hide))
 					HasPreviewableProperty = true;
 				if (uprop.InputSync)
 					HasInputSync = true;
@@ -1533,9 +1533,9 @@ namespace Renlerio.MPC.Common
 				r <= maxR;
 				r++)
 			{
-				bool usesList = fps.HasAnyFlag(r, 128L);
+				bool usesList = fps.HasAnyFlag(r, PropSheetFlag.SrcList);
 				bool hasDynamicListField =
-					fps.HasAnyFlag(r, 68719476736L);
+					fps.HasAnyFlag(r, PropSheetFlag.OverrideAsList);
 
 				if (!usesList && !hasDynamicListField)
 					continue;
@@ -1545,7 +1545,7 @@ namespace Renlerio.MPC.Common
 				// A flagged dynamic-list row reads its list id from column 3. Otherwise an id of
 				// the form "name:n" yields the list name and the key offset n, and also counts as
 				// a dynamic list.
-				if (fps.HasFlag(r, 2147483648L)
+				if (fps.HasFlag(r, PropSheetFlag.DynamicQuery)
 				    && usesList)
 				{
 					listId = (string)fps.GetPropData(PropData.DynamicListId, r, 3);
@@ -1595,7 +1595,7 @@ namespace Renlerio.MPC.Common
 				r <= maxR;
 				r++)
 			{
-				if (fps.HasFlag(r, 1125899906842624L))
+				if (fps.HasFlag(r, PropSheetFlag.HasRef))
 				{
 					if (currRange == null)
 					{
@@ -1650,7 +1650,7 @@ namespace Renlerio.MPC.Common
 
 			// The error-property list is computed once and cached for the life of the category.
 			if (_errorProperties == null)
-				_errorProperties = EnumProperties().Where(x => PropSheetInstance.HasFlag(x.Row,33554432L)).ToList();
+				_errorProperties = EnumProperties().Where(x => PropSheetInstance.HasFlag(x.Row,PropSheetFlag.ErrorFormula)).ToList();
 			foreach (UserProperty uprop in _errorProperties)
 			{
 				foreach (Selection sel in EnumSelections())

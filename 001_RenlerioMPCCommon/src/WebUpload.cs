@@ -132,8 +132,8 @@ namespace Renlerio.MPC.Common
 				if (srcType == "List")
 				{
 					// use the query row for a dynamic list query
-					row = psCalcObj.HasFlag(row, 2147483648L) ? psCalcObj.GetRowForDynamicQuery(row) : row;
-					setListInfo(tcp, psCalcObj.GetListInfo(row), psCalcObj.HasFlag(row, 4096L), compatEngine.PublishSetId);
+					row = psCalcObj.HasFlag(row, PropSheetFlag.DynamicQuery) ? psCalcObj.GetRowForDynamicQuery(row) : row;
+					setListInfo(tcp, psCalcObj.GetListInfo(row), psCalcObj.HasFlag(row, PropSheetFlag.DepList), compatEngine.PublishSetId);
 				}
 
 				return tcp;
