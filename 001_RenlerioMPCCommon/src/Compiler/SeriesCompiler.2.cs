@@ -380,9 +380,9 @@ namespace Renlerio.MPC.Common.Compiler
                         continue;
                     }
 
-                    // 16 and 32 are raw flag bits; only rows that carry one of them take a
-                    // generated formula, and all others are logged as invalid and skipped.
-                    if (_fps.HasFlag(targetRow, 16L) || _fps.HasFlag(targetRow, 32L))
+                    // Only rows that carry SrcField or SrcQuery take a generated formula, and all
+                    // others are logged as invalid and skipped.
+                    if (_fps.HasFlag(targetRow, PropSheetFlag.SrcField) || _fps.HasFlag(targetRow, PropSheetFlag.SrcQuery))
                     {
                         // For an overridable target the formula goes on the next row, the override
                         // row that defineCellNamesAndFormats places straight after it.

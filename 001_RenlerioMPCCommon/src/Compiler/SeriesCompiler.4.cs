@@ -88,7 +88,7 @@ namespace Renlerio.MPC.Common.Compiler
 
                         rowRef = _fps.GetCellRow(ch);
 
-                        _fps.AddFlag(rowRef, 1125899906842624L);
+                        _fps.AddFlag(rowRef, PropSheetFlag.HasRef);
                     }
                     else if (isMatchExFunction(formula, ch))
                     {
@@ -115,8 +115,8 @@ namespace Renlerio.MPC.Common.Compiler
                         // Both the formula row and its enclosing category row get the
                         // child-configuration flag. findCatRow returns 0 when no category row lies
                         // above.
-                        _fps.AddFlag(rf, 140737488355328L);
-                        _fps.AddFlag(findCatRow(rf), 140737488355328L);
+                        _fps.AddFlag(rf, PropSheetFlag.HasChildRef);
+                        _fps.AddFlag(findCatRow(rf), PropSheetFlag.HasChildRef);
 
                         int Row;
                         if (tryGetTriggerRow(catId, out Row))
@@ -142,8 +142,8 @@ namespace Renlerio.MPC.Common.Compiler
                     }
                     else if (isChildValueFunction(formula, ch))
                     {
-                        _fps.AddFlag(rf, 140737488355328L);
-                        _fps.AddFlag(findCatRow(rf), 140737488355328L);
+                        _fps.AddFlag(rf, PropSheetFlag.HasChildRef);
+                        _fps.AddFlag(findCatRow(rf), PropSheetFlag.HasChildRef);
 
                         int Row;
                         if (tryGetTriggerRow(catId, out Row))
@@ -165,15 +165,15 @@ namespace Renlerio.MPC.Common.Compiler
                     }
                     else if (isParentValueFunction(formula, ch))
                     {
-                        _fps.AddFlag(rf, 70368744177664L);
-                        _fps.AddFlag(findCatRow(rf), 70368744177664L);
+                        _fps.AddFlag(rf, PropSheetFlag.HasParentRef);
+                        _fps.AddFlag(findCatRow(rf), PropSheetFlag.HasParentRef);
                         ch = "PARENTVALUE(" + "$E$1" + ", ";
                         m = readToParen(m);
                     }
                     else if (isParentReferenceFunction(formula, ch))
                     {
-                        _fps.AddFlag(rf, 70368744177664L);
-                        _fps.AddFlag(findCatRow(rf), 70368744177664L);
+                        _fps.AddFlag(rf, PropSheetFlag.HasParentRef);
+                        _fps.AddFlag(findCatRow(rf), PropSheetFlag.HasParentRef);
                         ch = "PARENTREFERENCE(" + "$E$1" + ", ";
                         m = readToParen(m);
                         isParentReferenceInFormula = true;
@@ -321,7 +321,7 @@ namespace Renlerio.MPC.Common.Compiler
                 {
                     // Formulas spanning all categories are flagged on their row and expanded later
                     // by compileGlobalAggregates. The parentheses keep the token separable there.
-                    _fps.AddFlag(rf, 131072L);
+                    _fps.AddFlag(rf, PropSheetFlag.AllCat);
                     ch = "(" + ch + ")";
                 }
 
@@ -447,7 +447,7 @@ namespace Renlerio.MPC.Common.Compiler
             //	find category this is in
             for (int i = propRow; i >= 0; i--)
             {
-                if (_fps.HasFlag(i, 2097152L))
+                if (_fps.HasFlag(i, PropSheetFlag.IsCategory))
                 {
                     parentCatRow = i;
                     break;
@@ -840,11 +840,11 @@ namespace Renlerio.MPC.Common.Compiler
             n = _fps.CategoryTop;
             while (n <= bottomRow)
             {
-                if (_fps.HasFlag(n, 131072L) | noGAPropsFound)
+                if (_fps.HasFlag(n, PropSheetFlag.AllCat) | noGAPropsFound)
                 {
                     i = 0;
                     conRow = newRow;
-                    if (_fps.HasFlag(n, 34359738368L))
+                    if (_fps.HasFlag(n, PropSheetFlag.Overridable))
                         n += 1;
                     fcA = noGAPropsFound ? "SUM( (_ALL_CATEGORIES.ExtPrice_) )" : _fps.GetFormula(n, 3);
                     Debug.WriteLine(fcA);
@@ -867,7 +867,7 @@ namespace Renlerio.MPC.Common.Compiler
                         for (Int32 n2 = _fps.CategoryTop + 1; n2 <= bottomRow; n2++)
                         {
                             propID = _fps.GetPropId(n2);
-                            if (_fps.HasFlag(n2, 2097152L))
+                            if (_fps.HasFlag(n2, PropSheetFlag.IsCategory))
                                 catID = propID;
                             else if (ch.AreEqual(propID))
                             {
@@ -888,7 +888,7 @@ namespace Renlerio.MPC.Common.Compiler
                                     _fps.SetFormula(newRow, 0, left + PropSheetUtil.MakeCellRef(newRow, 1, false) + ":" + PropSheetUtil.MakeCellRef(newRow, 255, false) + fc);
                                     i = 0;
                                 }
-                                _fps.AddFlag(n2, 1125899906842624L);
+                                _fps.AddFlag(n2, PropSheetFlag.HasRef);
                             }
                         }
                         // If no category has the property, the formula is removed and the cell set
