@@ -392,8 +392,8 @@ namespace Renlerio.MPC.Common.CalcEngine
             IEnumerable<(string, string)> affectsRuleFlagProps =
                 PropSheetUtil2.EnumPropSheetProperties(propSheet)
 
-                .Where(x => propSheet.HasFlag(x.Item1, 1073741824L)         // affects RuleFlag
-                    && propSheet.HasFlag(x.Item1, 524288L)         // remove this condition to add LDC-based formulas to __RuleFlag__/{optionId}/* properties
+                .Where(x => propSheet.HasFlag(x.Item1, PropSheetFlag.AffectsRuleFlag)         // affects RuleFlag
+                    && propSheet.HasFlag(x.Item1, PropSheetFlag.Calc)         // remove this condition to add LDC-based formulas to __RuleFlag__/{optionId}/* properties
                 )
                 .Select(x => (x.Item2.Item2, x.Item3));
 
@@ -424,8 +424,8 @@ namespace Renlerio.MPC.Common.CalcEngine
                         row,
                         property.Item2.Item2,
                         property.Item3,
-                        propSheet.HasFlag(row, 1073741824L) ? "A" : "-",
-                        propSheet.HasFlag(row, 524288L) ? "C" : "-");
+                        propSheet.HasFlag(row, PropSheetFlag.AffectsRuleFlag) ? "A" : "-",
+                        propSheet.HasFlag(row, PropSheetFlag.Calc) ? "C" : "-");
                 }
             }
         }

@@ -18,7 +18,7 @@ namespace Renlerio.MPC.Common.CustomFunctions
             var dateTimeFlags = Fps.GetFlags(targetRow);
             // An empty value yields a null expression only when this flag bit is set; otherwise it
             // converts and becomes 0.
-            return string.IsNullOrEmpty(value) && Fps.HasFlag(targetRow, 1099511627776L) ?
+            return string.IsNullOrEmpty(value) && Fps.HasFlag(targetRow, PropSheetFlag.AllowNulls) ?
                 NullExpression.Instance :
                 (object)CustomFunctionUtil.ConvertToOADateTime(value, dateTimeFlags, () => AdditionalDiagErrorMessage(args));
         }
