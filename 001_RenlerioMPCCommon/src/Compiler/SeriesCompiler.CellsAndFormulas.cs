@@ -380,9 +380,9 @@ namespace Renlerio.MPC.Common.Compiler
                         continue;
                     }
 
-                    // 16 and 32 are raw flag bits; only rows that carry one of them take a
-                    // generated formula, and all others are logged as invalid and skipped.
-                    if (_fps.HasFlag(targetRow, 16L) || _fps.HasFlag(targetRow, 32L))
+                    // Only rows that carry SrcField or SrcQuery take a generated formula, and all
+                    // others are logged as invalid and skipped.
+                    if (_fps.HasFlag(targetRow, PropSheetFlag.SrcField) || _fps.HasFlag(targetRow, PropSheetFlag.SrcQuery))
                     {
                         // For an overridable target the formula goes on the next row, the override
                         // row that defineCellNamesAndFormats places straight after it.
@@ -502,9 +502,10 @@ namespace Renlerio.MPC.Common.Compiler
         private string prepValueForFormula(long dataType, object value)
         {
             string result;
-            // The test is true when dataType is 16384, 32768 or 65536; those values are written as
-            // numbers, with dates turned into OLE automation serial numbers.
-            if (!(16384L != dataType && 32768L != dataType) || 65536L == dataType)
+            // The test is true when dataType is RowPropertyDate, RowPropertyTime or
+            // RowPropertyTimespanDays; those values are written as numbers, with dates turned into
+            // OLE automation serial numbers.
+            if (!(PropSheetFlag.RowPropertyDate != dataType && PropSheetFlag.RowPropertyTime != dataType) || PropSheetFlag.RowPropertyTimespanDays == dataType)
             {
                 if (value is double || value is int)
                 {
