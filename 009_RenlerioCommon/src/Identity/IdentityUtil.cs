@@ -7,7 +7,7 @@ namespace Renlerio.Common.Identity
     {
         public static string Translate(this IdentityReference identityReference)
         {
-            if ((IdentityReference)null == identityReference)
+            if (null == identityReference)
             {
                 return null;
             }

@@ -242,7 +242,7 @@ namespace Renlerio.Common.Utility
 
             using (FileStream fstream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                result = (T) FromJsonStream<T>(fstream, Encoding.UTF8);
+                result = FromJsonStream<T>(fstream, Encoding.UTF8);
             }
 
             return result;
@@ -263,7 +263,7 @@ namespace Renlerio.Common.Utility
 
             using (var ms = new MemoryStream((encoding ?? Encoding.Unicode).GetBytes(json)))
             {
-                result = (T) ms.FromJsonStream<T>(encoding);
+                result = ms.FromJsonStream<T>(encoding);
             }
 
             return result;
