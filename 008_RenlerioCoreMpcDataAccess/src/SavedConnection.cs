@@ -71,12 +71,9 @@ namespace Renlerio.Core.Mpc.DataAccess
                 // populate
                 foreach ((var connectionEnvironment, var connectionString) in connectionStrings)
                 {
-                    var environmentName = connectionEnvironment;
-                    var cs = connectionString;
-
                     // Goes through the indexer so keys are upper-cased; a later duplicate
                     // environment name overwrites an earlier one.
-                    this[environmentName] = cs;
+                    this[connectionEnvironment] = connectionString;
                 }
             }
 
