@@ -495,9 +495,9 @@ namespace Renlerio.Core.Utility
 
         fixed (char* pSrc = src)
         {
-        var unsecureString = new SecureString(pSrc, src.Length);
-        unsecureString.MakeReadOnly();
-        return unsecureString;
+        var secureString = new SecureString(pSrc, src.Length);
+        secureString.MakeReadOnly();
+        return secureString;
         }
     }
     #endregion
