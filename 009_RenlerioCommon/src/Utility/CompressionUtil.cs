@@ -138,9 +138,9 @@ namespace Renlerio.Common.Utility
 
       using (MemoryStream inputStream = new MemoryStream(inputBuffer, writable: false))
       {
-        using (Stream gzip = new BZip2InputStream(inputStream))
+        using (Stream bzip2 = new BZip2InputStream(inputStream))
         {
-          using (var reader = new StreamReader(gzip, enc))
+          using (var reader = new StreamReader(bzip2, enc))
           {
             return reader.ReadToEnd();
           }
@@ -155,10 +155,10 @@ namespace Renlerio.Common.Utility
 
       using (MemoryStream outputStream = new MemoryStream())
       {
-        using (var gzip = new BZip2OutputStream(outputStream))
+        using (var bzip2 = new BZip2OutputStream(outputStream))
         {
-          gzip.Write(inputBuffer, 0, inputBuffer.Length);
-          gzip.Close();
+          bzip2.Write(inputBuffer, 0, inputBuffer.Length);
+          bzip2.Close();
           // The BZip2 bytes are read as Windows-1252 text, then written as UTF-8, before Base64;
           // the decoder reverses both steps, so their order must stay matched.
           var compressedBuffer = Encoding.UTF8.GetBytes(enc.GetString(outputStream.ToArray()));
@@ -220,9 +220,9 @@ namespace Renlerio.Common.Utility
           // If SevenZip cannot read the data, it is rewound and decoded directly as a BZip2
           // stream; failure here propagates to the caller.
           inputStream.Position = 0;
-          using (Stream gzip = new BZip2InputStream(inputStream))
+          using (Stream bzip2 = new BZip2InputStream(inputStream))
           {
-            using (var reader = new StreamReader(gzip, encoding))
+            using (var reader = new StreamReader(bzip2, encoding))
             {
               result = reader.ReadToEnd();
               return result;
