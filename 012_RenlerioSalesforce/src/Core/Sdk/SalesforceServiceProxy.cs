@@ -444,10 +444,10 @@ namespace Renlerio.Salesforce.Core.Sdk {
     }
 
     private String doCompress(String configuration) {
-      String temporaryFilename;
+      String compressedConfiguration;
       // When compression fails, the uncompressed text is stored instead. The header's
       // CompressedLength__c still records its length whenever compression is enabled.
-      return CompressionUtil.CompressToBase64(configuration, out temporaryFilename) == CompressionResult.Failure ? configuration : temporaryFilename;
+      return CompressionUtil.CompressToBase64(configuration, out compressedConfiguration) == CompressionResult.Failure ? configuration : compressedConfiguration;
     }
 
     private Int32 getCurrentRevisionNo(SalesforceEntity cfgHeader) {
