@@ -314,13 +314,13 @@ namespace Renlerio.Common.DataAccess
     /// </summary>
     private static SavedConnection createFromReader(IDataReader dr)
     {
-      var connectionId = dr.GetString(1);
-      var connectionName = dr.GetString(2);
-      var connectionType = dr.GetString(3);
-      var isDisabled = dr.GetBoolean(5);
-      var isFamily = dr.GetBoolean(6);
-      var data = dr.GetString(7);
-      DateTime? lastAccessed = dr.IsDBNull(8) ? default(DateTime?) : dr.GetDateTime(8);
+      var connectionId = dr.GetString(COL_CXN_ID);
+      var connectionName = dr.GetString(COL_CXN_NAME);
+      var connectionType = dr.GetString(COL_CXN_TYPE);
+      var isDisabled = dr.GetBoolean(COL_IS_DISABLED);
+      var isFamily = dr.GetBoolean(COL_IS_FAMILY);
+      var data = dr.GetString(COL_DATA);
+      DateTime? lastAccessed = dr.IsDBNull(COL_LAST_ACCESSED) ? default(DateTime?) : dr.GetDateTime(COL_LAST_ACCESSED);
 
       var cxnStrings = parseConnectionStrings(data);
 
