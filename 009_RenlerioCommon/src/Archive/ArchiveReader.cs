@@ -29,7 +29,7 @@ namespace Renlerio.Common.Archive
 		internal static ArchiveFileHeader ReadHeader(Stream stream, ref ArchiveFileMetadataSet metadata)
 		{
 			stream.Seek(0, SeekOrigin.Begin);
-			if (stream.Position == stream.Length || stream.Length < 128)
+			if (stream.Position == stream.Length || stream.Length < ArchiveFileHeader.HeaderSize)
 			{
 				return null;
 			}
@@ -42,7 +42,7 @@ namespace Renlerio.Common.Archive
 
 			var fileItems = new List<ArchiveFileItem>();
 			var itemTypes = new Dictionary<string, ConstructorInfo>();
-			stream.Seek(128, SeekOrigin.Begin);
+			stream.Seek(ArchiveFileHeader.HeaderSize, SeekOrigin.Begin);
 			int index = 0;
 			while (stream.Position < stream.Length)
 			{

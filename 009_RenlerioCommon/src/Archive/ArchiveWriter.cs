@@ -25,9 +25,9 @@ namespace Renlerio.Common.Archive
 		public void WriteArchiveHeader()
 		{
 			long savePos = BaseStream.Position;
-			var headerBytes = new byte[128];
+			var headerBytes = new byte[ArchiveFileHeader.HeaderSize];
 			BaseStream.Seek(0, SeekOrigin.Begin);
-			BaseStream.Write(headerBytes, 0, 128);
+			BaseStream.Write(headerBytes, 0, ArchiveFileHeader.HeaderSize);
 
 			BaseStream.Seek(0, SeekOrigin.Begin);
 			//Byte
@@ -47,7 +47,7 @@ namespace Renlerio.Common.Archive
 				return;
 			}
 
-			BaseStream.Position = 128;
+			BaseStream.Position = ArchiveFileHeader.HeaderSize;
 		}
 
 		public void AppendItem(ArchiveItemBase item)
