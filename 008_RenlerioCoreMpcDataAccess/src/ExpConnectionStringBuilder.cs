@@ -40,7 +40,7 @@ namespace Renlerio.Core.Mpc.DataAccess
                 }
             }
             // 15 and 0 are left out of the string.
-            if (15 != ConnectionTimeout && ConnectionTimeout != 0)
+            if (DataConstants.DefaultConnectionTimeout != ConnectionTimeout && ConnectionTimeout != 0)
                 connectionString.Append(" Connection Timeout=" + ConnectionTimeout.ToString() + ";");
             // Any option other than Default disables pooling, and then pool sizes are ignored.
             bool pooling = ConnectionPoolOption == ConnectionPoolOption.Default;
