@@ -287,7 +287,7 @@ namespace Renlerio.Common.DataAccess
             }
 
             // 15 seconds is the SqlClient default, so that value is left out of the string.
-            if (15 != ConnectionTimeout)
+            if (DefaultConnectionTimeout != ConnectionTimeout)
             {
                 bldr.ConnectionTimeout = ConnectionTimeout;
             }
