@@ -533,7 +533,7 @@ namespace Renlerio.Core.Mpc.DataAccess
 
                 // A Design Center database holds exactly one publish set, and its id is 0; any
                 // other shape, or any query failure, counts as not a Design Center DB.
-                isDbADcDb = (psIds.Count == 1) && psIds[0] == 0;
+                isDbADcDb = (psIds.Count == 1) && psIds[0] == PublishSetIdentifier.DesignCenterId;
             }
             catch (Exception)
             {
