@@ -383,7 +383,7 @@ namespace Renlerio.MPC.Common.Picker
             {
                 // An explicit column name takes precedence over the index; indices outside the
                 // column range are skipped.
-                var colName = s.ColumnName ?? bim(s.ColumnIndex);
+                var colName = s.ColumnName ?? getColName(s.ColumnIndex);
                 if (null == colName) continue;
 
                 var descending = 
@@ -398,13 +398,13 @@ namespace Renlerio.MPC.Common.Picker
             // Default sort order - first column, ascending
             if (0 == ds.Length)
             {
-                ds.Append("[" + bim(0) + "]");
+                ds.Append("[" + getColName(0) + "]");
             }
 
             return ds.ToString();
         }
 
-        private string bim(int colIndex) =>
+        private string getColName(int colIndex) =>
             colIndex >= 0 && colIndex < State.PickerParameters.ColumnCount
                 ? State.PickerParameters.ColumnInformation[colIndex].Name
                 : null;
