@@ -74,8 +74,8 @@ namespace Renlerio.MPC.Common.Picker
 
 			if (string.IsNullOrWhiteSpace(queryInfo.TargetOptionId)) throw new Exception("Option Query target option not specified.");
 
-			queryInfo.RelCategoryId = bic(queryInfo.RelCategoryId);
-			queryInfo.TargetOptionId = bic(queryInfo.TargetOptionId, queryInfo.RelCategoryId);
+			queryInfo.RelCategoryId = resolvePropertyReference(queryInfo.RelCategoryId);
+			queryInfo.TargetOptionId = resolvePropertyReference(queryInfo.TargetOptionId, queryInfo.RelCategoryId);
 
 			TargetOption = _engine.CategoryOptionInfo.LoadOptionById(queryInfo.TargetOptionId);
 			if (TargetOption == null) throw new Exception("Target Option not found: " + queryInfo.TargetOptionId + ".");
@@ -574,7 +574,7 @@ namespace Renlerio.MPC.Common.Picker
 			public QueryMappings ColumnMappings { get; }
 		}
 
-		private string bic(string value, string relCatId = null)
+		private string resolvePropertyReference(string value, string relCatId = null)
 		{
 			var pft = new PropertyFormulaToken(value);
 			if (pft.IsValid && !string.IsNullOrEmpty(pft.CatId ?? relCatId))
