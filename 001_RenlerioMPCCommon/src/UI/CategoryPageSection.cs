@@ -129,8 +129,8 @@ namespace Renlerio.MPC.Common.UI
             {
                 // The add-option link is allowed when this category qualifies, or when it is not a
                 // merge member and any merged category qualifies.
-                return bgc(_cat) ||
-                    (_cat.JoinBehavior != JoinBehavior.Merge && _cat.JoinedMergeCats.Any(bgc));
+                return allowsAddOptionLink(_cat) ||
+                    (_cat.JoinBehavior != JoinBehavior.Merge && _cat.JoinedMergeCats.Any(allowsAddOptionLink));
             }
         }
         public CategoryDisplaySettings DisplaySettings { get { return _cat.DisplaySettings; } }
@@ -718,7 +718,7 @@ namespace Renlerio.MPC.Common.UI
 
         #endregion
 
-        internal static bool bgc(UserCategory cat)
+        internal static bool allowsAddOptionLink(UserCategory cat)
         {
             // Only pop-up categories qualify. Runtime categories qualify only for the listed
             // runtime types.
