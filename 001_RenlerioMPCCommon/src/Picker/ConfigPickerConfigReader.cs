@@ -171,7 +171,7 @@ namespace Renlerio.MPC.Common.Picker
         /// <summary>
         /// The PrefetchPageCount dictates how many pages should be returned with each call to the webconnector.
         /// </summary>
-        private int etPrefetchPageCount(out bool explicitlyAssigned)
+        private int getPrefetchPageCount(out bool explicitlyAssigned)
         {
             // The result is kept within 4..10. The cache asserts that same range for its bucket
             // size, and updateSettingsForQueryLimit never goes below 4.
@@ -216,7 +216,7 @@ namespace Renlerio.MPC.Common.Picker
                 if (0 < pageSize)
                     settings.PageSize = pageSize;
             }
-            int prefetchPageCount = etPrefetchPageCount(out explicitlyAssigned);
+            int prefetchPageCount = getPrefetchPageCount(out explicitlyAssigned);
             if (explicitlyAssigned)
             {
                 if (0 < prefetchPageCount)
