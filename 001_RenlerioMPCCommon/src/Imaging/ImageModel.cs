@@ -889,15 +889,15 @@ namespace Renlerio.MPC.Common.Imaging
          if (string.IsNullOrWhiteSpace(queryString))
             return result;
 
-         var girlScoutCookieArr = splitQueryString(queryString);
-         if (girlScoutCookieArr.Length > 1)
+         var pieces = splitQueryString(queryString);
+         if (pieces.Length > 1)
          {
-            string key = girlScoutCookieArr[0];
-            for (int i = 1; i < girlScoutCookieArr.Length; ++i)
+            string key = pieces[0];
+            for (int i = 1; i < pieces.Length; ++i)
             {
                string trail = null;
 
-               string value = girlScoutCookieArr[i];
+               string value = pieces[i];
 
                // we don't want to skip cropToElementName value which can contain comma
                if (!value.EndsWith("]"))
@@ -925,7 +925,7 @@ namespace Renlerio.MPC.Common.Imaging
                if (trail != null)
                {
                   key = trail;
-                  if (i == girlScoutCookieArr.Length - 1)
+                  if (i == pieces.Length - 1)
                      result.Add(key, string.Empty);
                }
             }
