@@ -481,7 +481,7 @@ namespace Renlerio.MPC.Common.Documents {
       var childList = new List<ChildConfigurationInfo>();
       IPropSheetCalc fpsCalc = engine.Fps;
       var model = engine.Model;
-      var engineslList = engine.CategoryOptionInfo;
+      var categoryOptionInfo = engine.CategoryOptionInfo;
       w.WriteStartElement(LineItemElementName);
       // This local is set by the CleanXml flag, not by FormatXml.
       var formatXml = options.HasFlag(ConfigurationOptions.CleanXml);
@@ -615,14 +615,14 @@ namespace Renlerio.MPC.Common.Documents {
       }
 
       // seriesdesc, modeldesc
-      w.WriteElementString("seriesdesc", engineslList.SeriesInfo.Name);
-      w.WriteElementString("modeldesc", engineslList.ModelInfo.Name);
+      w.WriteElementString("seriesdesc", categoryOptionInfo.SeriesInfo.Name);
+      w.WriteElementString("modeldesc", categoryOptionInfo.ModelInfo.Name);
       // The line total uses CultureUtil.DefaultCulture, while option prices below use the
       // invariant culture.
       w.WriteElementString("unitprice", fpsCalc.TotalPrice.ToString(CultureUtil.DefaultCulture));
 
       // Skip empty categories (no selections and no static properties)
-      var printableCats = engineslList.EnumAllCategories().Where(
+      var printableCats = categoryOptionInfo.EnumAllCategories().Where(
           c => {
             var hasSelectionsOrStatics = c.HasSelections || c.HasStaticProperties;
             // A runtime category that tracks deleted options is kept even when it is empty, so its
@@ -672,7 +672,7 @@ namespace Renlerio.MPC.Common.Documents {
               // A child link to the parent option is written when there is no assy, or when the
               // assy category has no selections. An assy id with no matching category counts as
               // having selections, so assy is written instead.
-              if (!hasAssy || !(engineslList.GetCategoryById(bomInfo.Assy)?.HasSelections ?? true)) {
+              if (!hasAssy || !(categoryOptionInfo.GetCategoryById(bomInfo.Assy)?.HasSelections ?? true)) {
                 w.WriteAttributeString("linktoparentoption", "1");
               }
               else if (hasAssy) {
