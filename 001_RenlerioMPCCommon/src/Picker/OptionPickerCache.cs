@@ -49,13 +49,13 @@ namespace Renlerio.MPC.Common.Picker
         {
             if (!Initialized)
             {
-                var params1 = new OptionPickerParameters(source, args);
+                var optionParams = new OptionPickerParameters(source, args);
 
                 // Invalid parameters leave the cache uninitialized, so a later call can try again.
-                if (params1.IsValid == false)
+                if (optionParams.IsValid == false)
                     return false;
 
-                State = new PickerCacheState(params1, settings);
+                State = new PickerCacheState(optionParams, settings);
                 // The excluded-option list is written per session before any page query runs. The
                 // queries built next use the session id, so this order is required.
                 initSession(State, System.Web.HttpContext.Current.Session.SessionID);
@@ -302,8 +302,8 @@ namespace Renlerio.MPC.Common.Picker
         private static void initSession(PickerCacheState state, string sessionId)
         {
             var excludedOptions = new List<string>();
-            var params1 = (OptionPickerParameters)state.PickerParameters;
-            var sortedCategories = params1.EnumCategories().OrderBy(c => c.ClientId);
+            var optionParams = (OptionPickerParameters)state.PickerParameters;
+            var sortedCategories = optionParams.EnumCategories().OrderBy(c => c.ClientId);
 
             foreach (var cat in sortedCategories)
             {
@@ -414,7 +414,7 @@ namespace Renlerio.MPC.Common.Picker
             }
             catch (Exception ex)
             {
-                var cat_list = string.Join(",", params1.EnumCategories().Select(cat => cat.Id).ToArray());
+                var cat_list = string.Join(",", optionParams.EnumCategories().Select(cat => cat.Id).ToArray());
                 Log.WriteException(ex, "An error occurred while processing the list of excluded options for the Option Picker window (Categories:" + cat_list + ")");
             }
             finally
