@@ -72,7 +72,7 @@ namespace Renlerio.MPC.Common.Picker
             this.InitialValue = _engine.GetPropValue(SourceSelection, actualPropId)?.ToString();
 
             #region resolve data source
-            var useItem = _engine.GetUITemplateCacheItem(sourceCatId, sourcePropId) as InputHelperValueDialog;
+            var useItem = _engine.GetUITemplateCacheItem(sourceCatId, sourcePropId);
             if (useItem != null)
             {
                 var connId = useItem.ConnectionId;

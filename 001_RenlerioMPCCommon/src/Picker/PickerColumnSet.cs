@@ -242,7 +242,7 @@ namespace Renlerio.MPC.Common.Picker
             {
                 int tempSortOrder = 0;
                 //Step #1 we run through the check and see what our final seq is going to look in theory from what the user provides.
-                foreach (PickerColumn col in _cols.OrderBy(item => (int)item.DisplaySettings.DisplayIndex).ThenBy(item => (string)item.DisplaySettings.DisplayName))
+                foreach (PickerColumn col in _cols.OrderBy(item => item.DisplaySettings.DisplayIndex).ThenBy(item => item.DisplaySettings.DisplayName))
                 {
                     // A negative index takes the next position in the running sequence.
                     if (col.DisplaySettings.DisplayIndex < 0) //Set to -1 means figure it out
@@ -260,7 +260,7 @@ namespace Renlerio.MPC.Common.Picker
                 }
 
                 //Step #2 we get the new array of PickerColumns we sorted on the above
-                PickerColumn[] tempArray = _cols.OrderBy(item => (int)item.FinalSortOrder).ThenBy(item => (string)item.DisplaySettings.DisplayName).ToArray<PickerColumn>();
+                PickerColumn[] tempArray = _cols.OrderBy(item => item.FinalSortOrder).ThenBy(item => item.DisplaySettings.DisplayName).ToArray<PickerColumn>();
 
                 //Step #3 we whip though the recent array and fix our Sort order so that it has NO GAPS, in the new FinalSortOrder.
                 int tempSortOrder2 = 0;
@@ -272,7 +272,7 @@ namespace Renlerio.MPC.Common.Picker
                 }
 
                 //Step #4 we return the array back to _cols after one more time through new FinalSortOrder with now (hole) filled sortseq.
-                _cols = _cols.OrderBy(item => (int)item.FinalSortOrder).ThenBy(item => (string)item.DisplaySettings.DisplayName).ToList();
+                _cols = _cols.OrderBy(item => item.FinalSortOrder).ThenBy(item => item.DisplaySettings.DisplayName).ToList();
 
             }
         }

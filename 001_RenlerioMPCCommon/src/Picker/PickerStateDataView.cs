@@ -76,8 +76,8 @@ namespace Renlerio.MPC.Common.Picker
             pageIndex = pageIndex.ToRange( 0, calcMaxPage( pageSize ) );
             var baseRow = getFirstRowIndex();
 
-            var fromRow = (int) ( baseRow + ( pageIndex * pageSize ) );
-            var toRow = (int) ( baseRow + ( pageIndex + 1 ) * pageSize - 1 );
+            var fromRow = baseRow + ( pageIndex * pageSize );
+            var toRow = baseRow + ( pageIndex + 1 ) * pageSize - 1;
 
             _view.RowFilter = string.Format( "RowIndex >= {0} AND RowIndex <= {1}", fromRow, toRow );
         }
