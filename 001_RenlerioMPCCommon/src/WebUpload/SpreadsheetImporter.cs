@@ -46,9 +46,7 @@ namespace Renlerio.MPC.Common.WebUpload
 			findMappedSheet();
 			findMappedColumns();
 			findRowExtent();
-			var temp = importCells();
-
-			return temp;
+			return importCells();
 		}
 
 		private void readSpreadsheet(byte[] spreadsheetData)
