@@ -109,7 +109,7 @@ namespace Renlerio.MPC.Common.Picker
         /// </summary>
         public PropertyDataType DataType { get; private set; }
         /// <summary>
-        /// work around for bug 7687.  This is the sort order well assumed by the client.
+        /// This is the sort order well assumed by the client.
         /// </summary>
         public int FinalSortOrder { set; get; }
         /// <summary>
