@@ -259,13 +259,13 @@ namespace Renlerio.MPC.Common.Picker
 
                 // The prefetch count is never cut below 4. When that floor is reached, the page
                 // size shrinks instead.
-                if (settings.PrefetchPageCount - excessPages < 4)
+                if (settings.PrefetchPageCount - excessPages < PickerConfigSettings.MinPrefetchPageCount)
                 {
                     //Setting PrefetchPageCount to 4 and adjust the PageSize so that PageSize * PrefetchPageCount is within limits.
 
                     //So if _integratorQueryProxy.QueryResultLimit is 4000 (current as of this writing),
                     //then 4000 / 4 = 1000
-                    settings.PrefetchPageCount = 4;
+                    settings.PrefetchPageCount = PickerConfigSettings.MinPrefetchPageCount;
 
                     int totalRecords = settings.PrefetchPageCount * settings.PageSize;
                     int pageReduction = totalRecords - _integratorQueryProxy.QueryResultLimit;

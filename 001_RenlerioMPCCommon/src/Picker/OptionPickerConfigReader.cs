@@ -32,7 +32,7 @@ namespace Renlerio.MPC.Common.Picker
 		internal int GetPrefetchPageCount(out bool explicitlyAssigned)
 		{
 			// Clamped to 4..10, for example 2 becomes 4; a non-number gives 8.
-			return GetSettingsValueInt("prefetchPageCount", 4, 10, 8, out explicitlyAssigned);
+			return GetSettingsValueInt("prefetchPageCount", PickerConfigSettings.MinPrefetchPageCount, PickerConfigSettings.MaxPrefetchPageCount, PickerConfigSettings.DefaultPrefetchPageCount, out explicitlyAssigned);
 		}
 
 		internal bool StartWithData(out bool explicitlyAssigned)
@@ -68,7 +68,7 @@ namespace Renlerio.MPC.Common.Picker
 		internal int MaxCountInput(out bool explicitlyAssigned)
 		{
 			// Clamped to 1..1000; a non-number gives 100.
-			return GetSettingsValueInt("maxCountInput", 1, 1000, 100, out explicitlyAssigned);
+			return GetSettingsValueInt("maxCountInput", PickerConfigSettings.MinMaxCountInput, PickerConfigSettings.MaxMaxCountInput, PickerConfigSettings.DefaultMaxCountInput, out explicitlyAssigned);
 		}
 
 		internal bool AutoFocusInput(out bool explicitlyAssigned)

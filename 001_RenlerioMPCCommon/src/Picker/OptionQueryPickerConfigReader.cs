@@ -36,7 +36,7 @@ namespace Renlerio.MPC.Common.Picker
         /// Reads maxCountInput with a default of 100; the arguments 1 and 1000 are passed as its
         /// lower and upper bounds.
         /// </summary>
-        internal int MaxCountInput(out bool explicitlyAssigned) => GetSettingsValueInt("maxCountInput", 1, 1000, 100, out explicitlyAssigned);
+        internal int MaxCountInput(out bool explicitlyAssigned) => GetSettingsValueInt("maxCountInput", PickerConfigSettings.MinMaxCountInput, PickerConfigSettings.MaxMaxCountInput, PickerConfigSettings.DefaultMaxCountInput, out explicitlyAssigned);
         internal string GetKeyColumnName() => GetSettingsValue("keyColumnName");
         internal override IEnumerable<PickerSort> GetSortSpec(Func<string, int> fnResolveColumnIndex)
         {

@@ -212,7 +212,7 @@ namespace Renlerio.MPC.Common.Picker
 		{
 			// Values are clamped to 1..1000; for example 5000 becomes 1000 and 0 becomes 1, and a
 			// non-number gives 50.
-			return GetSettingsValueInt("rowsPerPage", 1, 1000, 50, out explicitlyAssigned);
+			return GetSettingsValueInt("rowsPerPage", PickerConfigSettings.MinRowsPerPage, PickerConfigSettings.MaxRowsPerPage, PickerConfigSettings.DefaultRowsPerPage, out explicitlyAssigned);
 		}
 
 		internal LogicalOp LogicalOperatorStyle(out bool explicitlyAssigned)
