@@ -374,7 +374,7 @@ namespace Renlerio.MPC.Common.Picker
 		{
 			// Time-zone-independent columns keep the value as typed. All other columns are
 			// converted to UTC.
-			var isDateTimeField = columnInfo.IsTimeZoneIndependent;
+			var isTimeZoneIndependent = columnInfo.IsTimeZoneIndependent;
 			var applyAdjustedMaxDateTime = columnInfo.HasDateFormat && !columnInfo.HasTimeFormat;
 
 			if (string.IsNullOrEmpty(operandText)) return null;
@@ -430,7 +430,7 @@ namespace Renlerio.MPC.Common.Picker
 					if (applyAdjustedMaxDateTime)
 						typedValue = new DateTime(typedValue.Year, typedValue.Month, typedValue.Day, 0, 0, 0, DateTimeKind.Unspecified);
 
-					if (isDateTimeField)
+					if (isTimeZoneIndependent)
 						return typedValue;
 
 					// ConvertTimeToUtc can throw when the value's Kind does not match the given
