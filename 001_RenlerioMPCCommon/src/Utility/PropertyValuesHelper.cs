@@ -120,7 +120,7 @@ namespace Renlerio.MPC.Common.Utility
         {
             var cat = engine.CategoryOptionInfo;
 
-            Selection category = cat.EnumSelections().FirstOrDefault(x => x.Category.Id.AreEqual(categoryId));
+            Selection selection = cat.EnumSelections().FirstOrDefault(x => x.Category.Id.AreEqual(categoryId));
 
             if (categoryId.IsEqualTo("MPC"))
             {
@@ -135,17 +135,17 @@ namespace Renlerio.MPC.Common.Utility
                     return defaultValue;
                 }
             }
-            else if (category == null)
+            else if (selection == null)
             {
                 return defaultValue;
             }
-            var propertyDefaultRefs = category.Category.GetProperty(propId);
-            return getPropValue<T>(propertyDefaultRefs, engine, category, defaultValue);
+            var prop = selection.Category.GetProperty(propId);
+            return getPropValue<T>(prop, engine, selection, defaultValue);
         }
 
         private static string getPropertyValueImpl(string catId, string propId, CompatEngine engine, ISelection selection = null, bool wrapInQuotes = false)
         {
-            string sortPropValue = PropSheetCalcError.NotAvailable.ToString();
+            string notAvailable = PropSheetCalcError.NotAvailable.ToString();
             var cat = engine.CategoryOptionInfo;
 
             if (catId.IsEqualTo("MPC"))
@@ -161,7 +161,7 @@ namespace Renlerio.MPC.Common.Utility
                 {
                     return wrapInQuotes ? "\"" + x.Value + "\"" : x.Value;
                 }
-                else return sortPropValue;
+                else return notAvailable;
             }
             else if (catId.IsEqualTo("ALL_CATEGORIES"))
             {
@@ -179,12 +179,12 @@ namespace Renlerio.MPC.Common.Utility
             }
 
             // A missing property or selection gives the NotAvailable marker instead of null.
-            object prop_value = (selectionMatchingCat != null) && (prop != null) ? engine.GetPropValue(selectionMatchingCat, prop.Row) : sortPropValue;
+            object prop_value = (selectionMatchingCat != null) && (prop != null) ? engine.GetPropValue(selectionMatchingCat, prop.Row) : notAvailable;
 
-            var sortpropvalue = prop_value?.ToString() ?? sortPropValue;
+            var propValueText = prop_value?.ToString() ?? notAvailable;
             // Quotes are added only around Text properties; other types come back unquoted even
             // when wrapInQuotes is set.
-            return (prop != null && prop.DataType == PropertyDataType.Text) && wrapInQuotes ? "\"" + sortpropvalue + "\"" : sortpropvalue;
+            return (prop != null && prop.DataType == PropertyDataType.Text) && wrapInQuotes ? "\"" + propValueText + "\"" : propValueText;
         }
     }
 }
