@@ -171,7 +171,7 @@ namespace Renlerio.MPC.Common.Picker
         /// <summary>
         /// The PrefetchPageCount dictates how many pages should be returned with each call to the webconnector.
         /// </summary>
-        private int etPrefetchPageCount(out bool explicitlyAssigned)
+        private int getPrefetchPageCount(out bool explicitlyAssigned)
         {
             // The result is kept within 4..10. The cache asserts that same range for its bucket
             // size, and updateSettingsForQueryLimit never goes below 4.
@@ -216,7 +216,7 @@ namespace Renlerio.MPC.Common.Picker
                 if (0 < pageSize)
                     settings.PageSize = pageSize;
             }
-            int prefetchPageCount = etPrefetchPageCount(out explicitlyAssigned);
+            int prefetchPageCount = getPrefetchPageCount(out explicitlyAssigned);
             if (explicitlyAssigned)
             {
                 if (0 < prefetchPageCount)
@@ -259,13 +259,13 @@ namespace Renlerio.MPC.Common.Picker
 
                 // The prefetch count is never cut below 4. When that floor is reached, the page
                 // size shrinks instead.
-                if (settings.PrefetchPageCount - excessPages < 4)
+                if (settings.PrefetchPageCount - excessPages < PickerConfigSettings.MinPrefetchPageCount)
                 {
                     //Setting PrefetchPageCount to 4 and adjust the PageSize so that PageSize * PrefetchPageCount is within limits.
 
                     //So if _integratorQueryProxy.QueryResultLimit is 4000 (current as of this writing),
                     //then 4000 / 4 = 1000
-                    settings.PrefetchPageCount = 4;
+                    settings.PrefetchPageCount = PickerConfigSettings.MinPrefetchPageCount;
 
                     int totalRecords = settings.PrefetchPageCount * settings.PageSize;
                     int pageReduction = totalRecords - _integratorQueryProxy.QueryResultLimit;
