@@ -47,8 +47,8 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
                     // example 5 Add Selection and 1 Set Model give "Add Selection: a, b, c, ...;
                     // Set Model: x".
                     var groups = _changes.GroupBy(x => x.ChangeKind, x => x).ToArray();
-                    if (1 == groups.Length) return bhc(groups[0]);
-                    else return DelimitedString.Build(groups.Select(bhc), "; ");
+                    if (1 == groups.Length) return describeChangeGroup(groups[0]);
+                    else return DelimitedString.Build(groups.Select(describeChangeGroup), "; ");
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
                 {
                     case SnapshotItemType.Config:
                         // Finish the previous configuration's last category before switching.
-                        bhd(category, existingSelectionIds);
+                        deleteRemainingSelections(category, existingSelectionIds);
                         compatEngine = graph.GetCompatEngine(item.Id);
                         propSheet = compatEngine.Fps;
                         category = null;
@@ -125,13 +125,13 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
                     case SnapshotItemType.Category:
                         // Before we start a new category, we need to delete any options that should not be here.
                         // Do this with a helper function; it's used repeatedly.
-                        bhd(category, existingSelectionIds);
+                        deleteRemainingSelections(category, existingSelectionIds);
 
                         // Switch to a new category.
                         category = compatEngine!.CategoryOptionInfo.GetCategoryByClientId(item.Id);
                         // Every selection now in the category starts as a candidate for deletion;
                         // selections found in the snapshot are removed from that set below.
-                        bhe(category, existingSelectionIds);
+                        addCurrentSelectionIds(category, existingSelectionIds);
                         selection = null;
                         break;
                     case SnapshotItemType.Option:
@@ -183,10 +183,10 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
             }
 
             // Delete remaining (pre-existing) options. No new ones should be present.
-            bhd(category, existingSelectionIds);
+            deleteRemainingSelections(category, existingSelectionIds);
         }
 
-        internal static string bhc(IGrouping<string, HistoryItemChangeBase> group)
+        internal static string describeChangeGroup(IGrouping<string, HistoryItemChangeBase> group)
         {
             StringBuilder builder = new StringBuilder();
             builder.Append(group.Key);
@@ -196,7 +196,7 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
             return builder.ToString();
         }
 
-        private static void bhd(UserCategory? c, HashSet<string> selections)
+        private static void deleteRemainingSelections(UserCategory? c, HashSet<string> selections)
         {
             // A null category occurs before the first Category item; the candidate set is left as
             // it is and cleared later.
@@ -222,7 +222,7 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
             selections.Clear();
         }
 
-        internal static void bhe(UserCategory c, HashSet<string> selections)
+        internal static void addCurrentSelectionIds(UserCategory c, HashSet<string> selections)
         {
             selections.AddRange(c.EnumSelections().Select(s => s.ClientId));
         }
