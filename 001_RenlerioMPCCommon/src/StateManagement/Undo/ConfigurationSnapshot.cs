@@ -103,11 +103,11 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
                             item = new SnapshotItem(SnapshotItemType.Option, id);
                             // Each of these attributes is copied only if present, so an item
                             // carries only what writeConfig emitted for that selection.
-                            etf(item, r, XMLATTRIB_RID);
-                            etf(item, r, XMLATTRIB_RT_ID);
-                            etf(item, r, XMLATTRIB_RT_DESC);
-                            etf(item, r, XMLATTRIB_RT_LONGDESC);
-                            etf(item, r, XMLATTRIB_RT_SUBCAT);
+                            copyAttributeIfPresent(item, r, XMLATTRIB_RID);
+                            copyAttributeIfPresent(item, r, XMLATTRIB_RT_ID);
+                            copyAttributeIfPresent(item, r, XMLATTRIB_RT_DESC);
+                            copyAttributeIfPresent(item, r, XMLATTRIB_RT_LONGDESC);
+                            copyAttributeIfPresent(item, r, XMLATTRIB_RT_SUBCAT);
                         }
                         else if (r.Name == XMLELEM_PROP)
                         {
@@ -286,7 +286,7 @@ namespace Renlerio.MPC.Common.StateManagement.Undo
             /// Copies one attribute onto the item only when the reader has it, which keeps absent
             /// attributes absent.
             /// </summary>
-            internal static void etf(SnapshotItem item, XmlTextReader reader, string attribName)
+            internal static void copyAttributeIfPresent(SnapshotItem item, XmlTextReader reader, string attribName)
             {
                 string val = reader.GetAttribute(attribName);
                 if (val != null) item[attribName] = val;
