@@ -125,13 +125,13 @@ namespace Renlerio.MPC.Common.Integration.GenericIntegrator.Configuration {
                         case "oauth_ClientSecret":
                             // A secret that fails to decrypt is kept as written, so both encrypted
                             // and plain-text values are accepted.
-                            _auth_ClientSecret = StringEncryptor.TryDecrypt(text, out string _0) ? _0 : text;
+                            _auth_ClientSecret = StringEncryptor.TryDecrypt(text, out string decryptedClientSecret) ? decryptedClientSecret : text;
                             break;
                         case "auth_userName":
                             this._auth_UserName = text;
                             break;
                         case "auth_password":
-                            this._auth_Password = StringEncryptor.TryDecrypt(text, out string _1) ? _1 : text;
+                            this._auth_Password = StringEncryptor.TryDecrypt(text, out string decryptedPassword) ? decryptedPassword : text;
                             break;
                         case "tokenEndpointUrl":
                             this._tokenEndpointUrl = text;

@@ -310,11 +310,11 @@ namespace Renlerio.MPC.Common.Integration.Salesforce.Configuration
                             case "auth_password":
                                 // Unlike the SoqlQuery settings, a value that fails decryption is
                                 // kept as plain text.
-                                _authPassword = StringEncryptor.TryDecrypt(sVal, out string securer) ? securer : sVal;
+                                _authPassword = StringEncryptor.TryDecrypt(sVal, out string decryptedPassword) ? decryptedPassword : sVal;
                                 break;
 
                             case "auth_securitytoken":
-                                _authSecurityToken = StringEncryptor.TryDecrypt(sVal, out string plainer) ? plainer : sVal;
+                                _authSecurityToken = StringEncryptor.TryDecrypt(sVal, out string decryptedSecurityToken) ? decryptedSecurityToken : sVal;
                                 break;
 
                             case "app_id":
@@ -322,7 +322,7 @@ namespace Renlerio.MPC.Common.Integration.Salesforce.Configuration
                                 break;
 
                             case "app_secret":
-                                _appSecret = StringEncryptor.TryDecrypt(sVal, out string plains) ? plains : sVal;
+                                _appSecret = StringEncryptor.TryDecrypt(sVal, out string decryptedAppSecret) ? decryptedAppSecret : sVal;
                                 break;
 
                             case "cfgrooturl":
@@ -334,7 +334,7 @@ namespace Renlerio.MPC.Common.Integration.Salesforce.Configuration
                                 break;
 
                             case "portal_password":
-                                _portalPassword = StringEncryptor.TryDecrypt(sVal, out string clearer) ? clearer : sVal;
+                                _portalPassword = StringEncryptor.TryDecrypt(sVal, out string decryptedPortalPassword) ? decryptedPortalPassword : sVal;
                                 break;
 
                             default:
