@@ -72,7 +72,7 @@ namespace Renlerio.MPC.Common.StateManagement
 			Spew.WriteLine(() => spew_formulas(nameof(globalAggregateFormulas), globalAggregateFormulas));
 
 			//  Total Price always comes last because it uses RuleFormula, which claims to be global and SUM every ExPrice from every category.
-			var skyNet = rowFormulas.Where(f => !isGlobalAggregate(f))
+			var formulaUsages = rowFormulas.Where(f => !isGlobalAggregate(f))
 				.Concat(catStateFormulas)
 				.Concat(propStateFormulas)
 				.Concat(errorFormulas)
@@ -91,7 +91,7 @@ namespace Renlerio.MPC.Common.StateManagement
 			
 			// Deduplicates by formula id, keeping the first occurrence. Because of that, the order
 			// of the Concat chain above decides which text wins when two sources share an id.
-			var distinctFormulas = skyNet.Distinct(formula => formula.Id);
+			var distinctFormulas = formulaUsages.Distinct(formula => formula.Id);
 
 			this._formulas = new CaseInsensitiveDictionary<DiagFormula>(
 				distinctFormulas.ToDictionary(formula => formula.Id, formula => new DiagFormula(formula.Id, formula.Type, formula.Text)));
@@ -107,11 +107,11 @@ namespace Renlerio.MPC.Common.StateManagement
 
 			// Unlike _formulas, these indexes are built from the full undeduplicated list. An id
 			// therefore collects options from every source row that carries it.
-			var formulasWithOptionId = skyNet.Where(f => f.OptionId != null);
+			var formulasWithOptionId = formulaUsages.Where(f => f.OptionId != null);
 			this._formulaOptions = new CaseInsensitiveDictionary<HashSet<string>>(formulasWithOptionId.GroupBy(f => f.Id, f => f.OptionId)
 				.ToDictionary(grp => grp.Key, grp => new HashSet<string>(grp, StringComparer.InvariantCultureIgnoreCase)));
 
-			var formulasWithPropIds = skyNet.Where(f => f.OptionId != null && f.PropId != null);
+			var formulasWithPropIds = formulaUsages.Where(f => f.OptionId != null && f.PropId != null);
 			// The key combines formula id and option id, so the same formula can map to different
 			// properties under different options.
 			this._formulaOptionProps = new CaseInsensitiveDictionary<HashSet<string>>(formulasWithPropIds.GroupBy(f => AdapterIds.MakeOptionFormulaPropId(f.Id, f.OptionId), f => f.PropId)
@@ -120,7 +120,7 @@ namespace Renlerio.MPC.Common.StateManagement
 			//  For Token test, dedupe by usage display.
 
 			//  _formulaUsages must exclude any row with null Cat or Prop (because we need a Cat/Prop per line in the displayed Token DiagOutput), but otherwise must be complete (no missing formulaUsage.FormulaId entries).
-			var formulasWithCat = skyNet.Where(f => f.PropId != null && f.OptionId != null && f.CatId != null);
+			var formulasWithCat = formulaUsages.Where(f => f.PropId != null && f.OptionId != null && f.CatId != null);
 			// Keyed by UsageDisplay, so two usages that display the same way collapse to the
 			// first. ToDictionary would throw on duplicate keys without the Distinct.
 			this._formulaUsages = new CaseInsensitiveDictionary<DiagFormulaUsage>(
