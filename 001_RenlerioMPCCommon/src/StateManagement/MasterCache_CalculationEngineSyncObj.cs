@@ -47,7 +47,7 @@ namespace Renlerio.MPC.Common.StateManagement
         {
           // This re-read under the lock catches an engine cached by another thread between the
           // first check and taking the lock.
-          if (!(cache.Get(seriesCacheKey) is ICalculationEngine                   calculationEngine2))
+          if (!(cache.Get(seriesCacheKey) is ICalculationEngine cachedEngine))
           {
             calculationEngine = Initialize(masterCategoryOptionInfo, compatEngine, dataAdapter);
             // Kept until the series is published again, as its PropSheet pool is.
@@ -55,7 +55,7 @@ namespace Renlerio.MPC.Common.StateManagement
               MasterCache.GetCacheFileDependencyName(_seriesIdentifier), WebPathType.Physical)));
           }
           else
-            calculationEngine = calculationEngine2;
+            calculationEngine = cachedEngine;
         }
       }
 
@@ -70,7 +70,7 @@ namespace Renlerio.MPC.Common.StateManagement
       });
       // The engine comes from the per-request scope when there is an HttpContext, otherwise from
       // the root provider, so its lifetime follows MasterServiceProvider.Current.
-      var  calculationEngine2 = MasterServiceProvider.Current.GetRequiredService<ICalculationEngine>();
+      var calculationEngine = MasterServiceProvider.Current.GetRequiredService<ICalculationEngine>();
       var measure            = MeasureWrap.StartNew("ConfigContextFactory.Create", WebConfiguratorSettings.PerfMeasureForceGarbageCollection);
       var configContext =
         ConfigContextFactory.Create(masterCategoryOptionInfo, dataAdapter);
@@ -78,10 +78,10 @@ namespace Renlerio.MPC.Common.StateManagement
       Spew.WriteLine(() => PropSheetCalcEngine.spew_debugWriteConfigContext(configContext, "configContext (before initialization)", compatEngine.SeriesId));
       // The formula records are passed as a factory, so building them is left to the engine's
       // Initialize.
-      calculationEngine2.Initialize(configContext,
+      calculationEngine.Initialize(configContext,
         () => FormulaRecordFactory.Create(masterCategoryOptionInfo, compatEngine));
       Spew.WriteLine(() => $"MasterCache_CalculationEngineSyncObj.Initialize - returning");
-      return calculationEngine2;
+      return calculationEngine;
     }
   }
 }
