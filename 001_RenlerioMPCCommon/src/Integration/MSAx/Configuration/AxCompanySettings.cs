@@ -256,7 +256,7 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
         {
             var settings = new AxCompanySettings();
 
-            settings.CompanyName = ((XElement)companyElem).GetAttrValue(AttrName_name, (string)null);
+            settings.CompanyName = companyElem.GetAttrValue(AttrName_name, (string)null);
             var createProductsElem = companyElem.Element(NodeName_createItemsForSalesLines);
             if (createProductsElem != null) settings.CreateProducts = (createProductsElem.Value.ToLowerInvariant() == "true");
             var createBomsElem = companyElem.Element(NodeName_createItemsForBillOfMaterials);

@@ -779,9 +779,9 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
         {
             FieldDefaultInfo fieldDefault = new FieldDefaultInfo()
             {
-                EntityTypeWithHeir = ((XElement)defaultElem).GetAttrValue(AttrName_entityType, (string)null),
-                FieldName = ((XElement)defaultElem).GetAttrValue(AttrName_fieldId, (string)null),
-                FieldTypeName = ((XElement)defaultElem).GetAttrValue(AttrName_fieldTypeName, (string)null)
+                EntityTypeWithHeir = defaultElem.GetAttrValue(AttrName_entityType, (string)null),
+                FieldName = defaultElem.GetAttrValue(AttrName_fieldId, (string)null),
+                FieldTypeName = defaultElem.GetAttrValue(AttrName_fieldTypeName, (string)null)
             };
 
             // The order of defaultValue elements matters, because SelectValue takes only the first
@@ -815,8 +815,8 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
             FieldDefaultValue defaultValue = new FieldDefaultValue()
             {
                 ParentDefault = parentDefault,
-                For = ((XElement)defaultValueElem).GetAttrValue(AttrName_for, (string)null),
-                Value = ((XElement)defaultValueElem).GetAttrValue(AttrName_value, (string)null),
+                For = defaultValueElem.GetAttrValue(AttrName_for, (string)null),
+                Value = defaultValueElem.GetAttrValue(AttrName_value, (string)null),
             };
 
             return defaultValue;
@@ -846,9 +846,9 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
             FieldNameMapping mapping = new FieldNameMapping()
             {
                 ObjectType = (MSAxMappableObjectType)Enum.Parse(typeof(MSAxMappableObjectType),
-                    ((XElement)fieldMappingElem).GetAttrValue(AttrName_objectType, (string)null)),
-                OriginalFieldName = ((XElement)fieldMappingElem).GetAttrValue(AttrName_fieldId, (string)null),
-                FieldNameReplacement = ((XElement)fieldMappingElem).GetAttrValue(AttrName_fieldOverride, (string)null),
+                    fieldMappingElem.GetAttrValue(AttrName_objectType, (string)null)),
+                OriginalFieldName = fieldMappingElem.GetAttrValue(AttrName_fieldId, (string)null),
+                FieldNameReplacement = fieldMappingElem.GetAttrValue(AttrName_fieldOverride, (string)null),
             };
 
             return mapping;
