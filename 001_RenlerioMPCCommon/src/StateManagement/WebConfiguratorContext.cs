@@ -210,8 +210,7 @@ namespace Renlerio.MPC.Common.StateManagement
 
         public bool SupportsWebIntegratorFeature(WebIntegratorFeature feature)
         {
-            bool b = WebIntegratorFeatures?.Contains(feature) ?? false;
-            return b;
+            return WebIntegratorFeatures?.Contains(feature) ?? false;
         }
 
         public bool UseIndividualConcurrentConfigLock()
