@@ -73,7 +73,7 @@ namespace Renlerio.MPC.Common.StateManagement
                                                  SeriesCompiler.CreateConfigFileName(_seriesIdentifier),
                                                  WebPathType.Physical);
 
-            var poppo = new PropSheetPool(cacheInfo, configFilePath);
+            var pool = new PropSheetPool(cacheInfo, configFilePath);
 
             var cacheDependencyFileName = MasterCache.GetCacheFileDependencyName(_seriesIdentifier);
             var cacheDependencyPath = WebPath.GetPath(WebPathEntry.SiteConfigFolder, cacheDependencyFileName, WebPathType.Physical);
@@ -82,7 +82,7 @@ namespace Renlerio.MPC.Common.StateManagement
             // still returned to the caller. NotRemovable keeps memory pressure from evicting it,
             // so only the dependency or explicit removal does.
             cache.Add(cacheKey,
-                      poppo,
+                      pool,
                       new System.Web.Caching.CacheDependency(cacheDependencyPath),
                       System.Web.Caching.Cache.NoAbsoluteExpiration,
                       System.Web.Caching.Cache.NoSlidingExpiration,
@@ -98,7 +98,7 @@ namespace Renlerio.MPC.Common.StateManagement
                                     cacheInfo.BackfillSize,
                                     cacheInfo.AutoFill));
 
-            return poppo;
+            return pool;
         }
 
         /// <summary>
