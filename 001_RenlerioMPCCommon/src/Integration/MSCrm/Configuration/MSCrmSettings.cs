@@ -377,7 +377,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm.Configuration
             private bool             _combineConfigurations        = MSCrmSettings.DefaultCombineConfigurations;
             private bool             _resolveUserSid               = false;
             private bool             _auth_IdentifyCaller          = true;
-            private int              _auth_maxClockSkew            = 300;
+            private int              _auth_maxClockSkew            = MSCrmSettings.DefaultAuthMaxClockSkew;
             private TimeSpan         _cacheTimeout                 = TimeSpan.FromMinutes(MSCrmSettings.DefaultCacheTimeoutMinutes);
 
             /// <summary>
