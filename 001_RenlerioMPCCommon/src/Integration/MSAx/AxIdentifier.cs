@@ -57,7 +57,7 @@ namespace Renlerio.MPC.Common.Integration.MSAx
         /// Defaults: port 8101 for web services and 8201 for net.tcp, no SSL, no server.
         /// </summary>
         public AxIdentifier()
-            : this(MSAxVersion.None, string.Empty, string.Empty, 8101, 8201, false, AxCompanyIdentifier.Unspecified, null)
+            : this(MSAxVersion.None, string.Empty, string.Empty, MSAxConstants.DefaultWebServicePort, MSAxConstants.DefaultNetTcpEndpointPort, false, AxCompanyIdentifier.Unspecified, null)
         { }
 
         public AxIdentifier(MSAxVersion axVersion, string serverInstance, string webServiceServer, int webServicePort, int netTcpEndpointPort, bool isWebServiceSslEnabled,

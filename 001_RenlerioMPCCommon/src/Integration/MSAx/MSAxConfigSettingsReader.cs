@@ -21,20 +21,20 @@ namespace Renlerio.MPC.Common.Integration.MSAx
             if (nav != null)
             {
                 var axVersion = XmlCommon.GetNodeValue(nav, "axVersion", "AX 2012");
-                var serverInstance = XmlCommon.GetNodeValue(nav, "serverInstance", "DynamicsAx/Services");
-                var webServiceServer = XmlCommon.GetNodeValue(nav, "webServiceServer", "localhost");
+                var serverInstance = XmlCommon.GetNodeValue(nav, "serverInstance", MSAxConstants.DefaultServerInstance);
+                var webServiceServer = XmlCommon.GetNodeValue(nav, "webServiceServer", MSAxConstants.DefaultWebServiceServer);
                 var configuratorUrl = XmlCommon.GetNodeValue(nav, "cfgRootUrl", default(string));
                 // A missing or blank client id falls back to the all-zero placeholder, so the
                 // credential constructors never get null or whitespace.
-                var clientId = XmlCommon.GetNodeValue(nav, "oauth_ClientId", "00000000-0000-0000-0000-000000000000");
+                var clientId = XmlCommon.GetNodeValue(nav, "oauth_ClientId", MSAxConstants.FinOpsOAuthClientId);
                 var authUrl = XmlCommon.GetNodeValue(nav, "oauth_AuthUri", default(string));
                 var domain = XmlCommon.GetNodeValue(nav, "auth_domain", default(string));
                 var userName = XmlCommon.GetNodeValue(nav, "auth_userName", default(string));
                 var password = XmlCommon.GetNodeValue(nav, "auth_password", default(string));
                 if (string.IsNullOrWhiteSpace(clientId))
-                    clientId = "00000000-0000-0000-0000-000000000000";
-                var webServicePort = XmlCommon.GetNodeValue(nav, "webServicePort", 8101);
-                var tcpEndpointPort = XmlCommon.GetNodeValue(nav, "netTcpEndpointPort", 8201);
+                    clientId = MSAxConstants.FinOpsOAuthClientId;
+                var webServicePort = XmlCommon.GetNodeValue(nav, "webServicePort", MSAxConstants.DefaultWebServicePort);
+                var tcpEndpointPort = XmlCommon.GetNodeValue(nav, "netTcpEndpointPort", MSAxConstants.DefaultNetTcpEndpointPort);
                 var webServiceSslEnabled = XmlCommon.GetNodeValue(nav, "webServiceSSLEnabled", false);
                 // A version string that doesn't match a known value becomes MSAxVersion.None,
                 // which takes the user name and password branch below.

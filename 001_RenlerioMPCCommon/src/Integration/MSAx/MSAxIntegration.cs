@@ -115,12 +115,12 @@ namespace Renlerio.MPC.Common.Integration.MSAx
         {
             // Prefers the live credential's id; otherwise the stored string, or the all-zero
             // placeholder when nothing is stored.
-            get => _axId?.AuthCredentials is IAuthClientCredential clientCredential ? clientCredential.ClientId : _authClientId ?? "00000000-0000-0000-0000-000000000000";
+            get => _axId?.AuthCredentials is IAuthClientCredential clientCredential ? clientCredential.ClientId : _authClientId ?? MSAxConstants.FinOpsOAuthClientId;
             set
             {
                 // Setting the id rebuilds the credential at once, replacing any credential
                 // assigned through AuthCredentials.
-                _authClientId = !string.IsNullOrWhiteSpace(value) ? value : "00000000-0000-0000-0000-000000000000";
+                _authClientId = !string.IsNullOrWhiteSpace(value) ? value : MSAxConstants.FinOpsOAuthClientId;
                 _axId.AuthCredentials = getAuthCredentials();
             }
         }

@@ -117,7 +117,7 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
                 // Without a configured client ID, an all-zero GUID string is returned. This means
                 // HasAuthClientCredentials and HasAuthUserNamePasswordCredentials never fail on
                 // the client ID.
-                return (!String.IsNullOrEmpty(Impl.Instance.OAuth_ClientId)) ? Impl.Instance.OAuth_ClientId : "00000000-0000-0000-0000-000000000000";
+                return (!String.IsNullOrEmpty(Impl.Instance.OAuth_ClientId)) ? Impl.Instance.OAuth_ClientId : MSAxConstants.FinOpsOAuthClientId;
             }
         }
 
@@ -369,9 +369,9 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
         {
             ThrottleResilience = new ThrottleResilienceSettings
             {
-                ThrottledResponseThreshold = 2,
-                ThrottledDownDuration = 3,
-                ThrottledDownRetryAfter = 100
+                ThrottledResponseThreshold = MSAxConstants.DefaultThrottledResponseThreshold,
+                ThrottledDownDuration = MSAxConstants.DefaultThrottledDownDuration,
+                ThrottledDownRetryAfter = MSAxConstants.DefaultThrottledDownRetryAfter
             }
         };
 
@@ -724,10 +724,10 @@ namespace Renlerio.MPC.Common.Integration.MSAx.Configuration
             /// These are the defaults used for any element that is absent from the section, or for
             /// the whole object when the section itself is missing.
             /// </summary>
-            private string _serverInstance = "DynamicsAx/Services";
-            private string _webServiceServer = "localhost";
-            private int _webServicePort = 8101;
-            private int _netTcpEndpointPort = 8201;
+            private string _serverInstance = MSAxConstants.DefaultServerInstance;
+            private string _webServiceServer = MSAxConstants.DefaultWebServiceServer;
+            private int _webServicePort = MSAxConstants.DefaultWebServicePort;
+            private int _netTcpEndpointPort = MSAxConstants.DefaultNetTcpEndpointPort;
             private bool _webServiceSSLEnabled = false;
             private bool _compressConfigXmlEnabled = true;
 
