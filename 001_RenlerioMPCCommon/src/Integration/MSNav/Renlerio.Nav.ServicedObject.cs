@@ -88,7 +88,7 @@ namespace Renlerio.MPC.Common.Integration.MSNav
             /// The defaults describe a local on-premises server: instance DynamicsNAV, port 7047,
             /// plain http, no company and no version.
             /// </summary>
-            public NavIdentifier() : this(MSNavVersion.None, "DynamicsNAV", "localhost", 7047, false, false, NavCompanyIdentifier.Unspecified, string.Empty, string.Empty, string.Empty) { }
+            public NavIdentifier() : this(MSNavVersion.None, Constants.DefaultServerInstance, Constants.DefaultWebServiceServer, Constants.DefaultWebServicePort, false, false, NavCompanyIdentifier.Unspecified, string.Empty, string.Empty, string.Empty) { }
             public NavIdentifier(MSNavVersion navVersion, string serverInstance, string webServiceServer, int webServicePort, bool isWebServiceSSLEnabled, bool useNtlmOnly, NavCompanyIdentifier company, string oauth_ClientId, string oauth_AuthUri, string oauth_ResourceUri) {
                 _navVersion = navVersion;
                 _serverInstance = serverInstance;
