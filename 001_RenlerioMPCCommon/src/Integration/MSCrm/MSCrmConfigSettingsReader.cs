@@ -23,7 +23,7 @@ namespace Renlerio.MPC.Common.Integration.MSCrm
                 var userName = XmlCommon.GetNodeValue(nav, "auth_userName");
                 var password = XmlCommon.GetNodeValue(nav, "auth_password");
 
-                clientId = !string.IsNullOrWhiteSpace(clientId) ? clientId : "00000000-0000-0000-0000-000000000000";
+                clientId = !string.IsNullOrWhiteSpace(clientId) ? clientId : Constants.CrmOAuthClientId;
 
                 IAuthCredential authCredential =
                     (!CrmIdentifier.IsCrmOnlineUrl(url))
