@@ -315,7 +315,7 @@ namespace Renlerio.MPC.Common.Integration
         ///     The parameterless (default) constructor is required for deserialization (from the serializer).
         /// </summary>
         public TargetSite()
-            : this(new DatabaseCredentials(), null, 180)
+            : this(new DatabaseCredentials(), null, RuntimeGlobals.DefaultCommandTimeout)
         {
         }
 

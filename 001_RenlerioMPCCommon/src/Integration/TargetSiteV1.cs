@@ -123,7 +123,7 @@ namespace Renlerio.MPC.Common.Integration
 		/// <summary>
 		/// 180 is kept when the XML has no commandTimeout element.
 		/// </summary>
-		private int _commandTimeout = 180;
+		private int _commandTimeout = RuntimeGlobals.DefaultCommandTimeout;
 
 	}
 }
