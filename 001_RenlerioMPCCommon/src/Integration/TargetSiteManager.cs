@@ -17,7 +17,7 @@ namespace Renlerio.MPC.Common.Integration
 		{
 			// A bare site name is turned into a file name under the default folder. A name already
 			// ending in ".targetsite" is used as given, matched without regard to case.
-			if (!fileName.EndsWith(".targetsite", System.StringComparison.InvariantCultureIgnoreCase))
+			if (!fileName.EndsWith(TargetSite.DefaultExt, System.StringComparison.InvariantCultureIgnoreCase))
 				fileName = Path.Combine(GetDefaultTargetSitePath(), TargetSite.GetTargetSiteFileName(fileName));
 
 			string xml = File.ReadAllText(fileName);
@@ -143,7 +143,7 @@ namespace Renlerio.MPC.Common.Integration
 		/// </summary>
 		public static bool Exists(string name, string folder = null)
 		{
-			if (!name.EndsWith(".targetsite", System.StringComparison.InvariantCultureIgnoreCase))
+			if (!name.EndsWith(TargetSite.DefaultExt, System.StringComparison.InvariantCultureIgnoreCase))
 				name = TargetSite.GetTargetSiteFileName(name);
 
 			string fileName = Path.Combine(folder ?? GetDefaultTargetSitePath(), name);
@@ -151,7 +151,7 @@ namespace Renlerio.MPC.Common.Integration
 			// This catches a name whose file-name conversion produced no extension, so the check
 			// still targets a ".targetsite" file.
 			if (!Path.HasExtension(fileName))
-				fileName += ".targetsite";
+				fileName += TargetSite.DefaultExt;
 
 			return System.IO.File.Exists(fileName);
 		}
