@@ -404,7 +404,7 @@ namespace Renlerio.MPC.Common.Integration
                         // their own 'extensionData' node somewhere, it is most likely because they are not aware of this
                         // mechanism and they most likely want the iosystem data to still be there when retrieved later.
 
-                        // LXS-15418:  Since we'll be getting a hold of a generic configuration along with its lineItemId and not actually
+                        // Since we'll be getting a hold of a generic configuration along with its lineItemId and not actually
                         // have an XmlSerializable type that we should be able to easily update to our liking, we'll need to do some old fashioned
                         // source modifications to the XML.
 
