@@ -37,14 +37,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
       PropGridType gridLayout = PropGridType.Flow,
       PropertyRenderContext renderContext = null)
     {
-      string str = this._settings.IsValueVisable ? string.Empty : "vis=0";
+      string valueVisibility = this._settings.IsValueVisable ? string.Empty : "vis=0";
       BrowserType browser = this.PropDefn.UIDefn.Browser;
       bool inGridLayout = gridLayout != 0;
       writer.Write("<div class=xSliderShell>");
       writer.Write("<div class=xSliderFill></div>");
       writer.Write("<div class=xSliderTrack></div>");
       writer.Write("<div class=xSliderThumb></div>");
-      writer.Write("<div class=xSliderValue " + str);
+      writer.Write("<div class=xSliderValue " + valueVisibility);
       this.RenderStyle(writer, style, KnownControlProperty.None);
       writer.Write("></div>");
       writer.Write("<input type=range class=xSlider dType=R");
@@ -87,9 +87,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
     {
       NumericRange<double> range = this.getRange();
       double defVal = value != null && !string.IsNullOrEmpty(value.Value?.ToString()) ? Convert.ToDouble(value.Value) : 0.0;
-      double constraintValue1 = this.getConstraintValue(range.GetMinConstraint(), defVal);
-      double constraintValue2 = this.getConstraintValue(range.GetMaxConstraint(), defVal);
-      writer.Write(string.Format(" min='{0}' max='{1}'", (object) Math.Min(constraintValue1, constraintValue2), (object) Math.Max(constraintValue1, constraintValue2)));
+      double minConstraintValue = this.getConstraintValue(range.GetMinConstraint(), defVal);
+      double maxConstraintValue = this.getConstraintValue(range.GetMaxConstraint(), defVal);
+      writer.Write(string.Format(" min='{0}' max='{1}'", (object) Math.Min(minConstraintValue, maxConstraintValue), (object) Math.Max(minConstraintValue, maxConstraintValue)));
       if (value == null)
         return;
       if (!string.IsNullOrEmpty(value.Value?.ToString()))
@@ -118,29 +118,29 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
       UIListPropDefn listPropDefn,
       bool inGridLayout)
     {
-      string s = (string) (value?.CustomAttribute("list") ?? (object) listPropDefn.ListDefn.List);
+      string list = (string) (value?.CustomAttribute("list") ?? (object) listPropDefn.ListDefn.List);
       TwoColumnProp comboBoxDropDown = style.ComboBoxDropDown;
-      if (string.IsNullOrEmpty(s))
+      if (string.IsNullOrEmpty(list))
         return;
-      if (!s.StartsWith("expList"))
+      if (!list.StartsWith("expList"))
         writer.Write(" initialize='true'");
       if (inGridLayout)
-        writer.WriteSingleQuotedValuePairRaw(" list", HttpUtility.HtmlEncode(s));
+        writer.WriteSingleQuotedValuePairRaw(" list", HttpUtility.HtmlEncode(list));
       else
-        writer.WriteSingleQuotedValuePair(" list", HttpUtility.HtmlEncode(s));
+        writer.WriteSingleQuotedValuePair(" list", HttpUtility.HtmlEncode(list));
       if (this.parseBoolProp(comboBoxDropDown, "displayDetails"))
         writer.WriteSingleQuotedValuePair(" sliderDisplayColumn", "2");
       bool propertyAllowBlanks = listPropDefn.AllowBlanks;
-      bool flag = this.parseBoolProp(comboBoxDropDown, "allowBlank");
-      bool inWebConfiguratorNow = propertyAllowBlanks && flag || flag && this.PropDefn.Nullability == PropertyNullability.BlankIsNull;
-      if (inWebConfiguratorNow)
+      bool styleAllowsBlank = this.parseBoolProp(comboBoxDropDown, "allowBlank");
+      bool allowBlank = propertyAllowBlanks && styleAllowsBlank || styleAllowsBlank && this.PropDefn.Nullability == PropertyNullability.BlankIsNull;
+      if (allowBlank)
         writer.WriteSingleQuotedValuePair(" sliderAllowBlank", "true");
       if (value == null)
         return;
-      string str = HttpUtility.HtmlEncode(string.IsNullOrEmpty(value.Value?.ToString()) && inWebConfiguratorNow ? "-" : value.Value?.ToString());
-      writer.Write(" listVal='" + str + "'");
+      string listVal = HttpUtility.HtmlEncode(string.IsNullOrEmpty(value.Value?.ToString()) && allowBlank ? "-" : value.Value?.ToString());
+      writer.Write(" listVal='" + listVal + "'");
       if (this.PromptOnChange)
-        writer.Write(" defVal='" + str + "'");
+        writer.Write(" defVal='" + listVal + "'");
       if (!value.IsReadOnly)
         return;
       writer.Write(" disabled");
