@@ -39,7 +39,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
     {
       string valueVisibility = this._settings.IsValueVisable ? string.Empty : "vis=0";
       BrowserType browser = this.PropDefn.UIDefn.Browser;
-      bool inGridLayout = gridLayout != 0;
+      bool inGridLayout = gridLayout != PropGridType.Flow;
       writer.Write("<div class=xSliderShell>");
       writer.Write("<div class=xSliderFill></div>");
       writer.Write("<div class=xSliderTrack></div>");
@@ -68,7 +68,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
       else
         writer.Write(this._settings.UpdateOnMouseUp ? " onmouseup='expUpdateRangeSlider(this, event)' oninput='expUpdateRangeSlider(this)' onkeydown='expHandleRangeKeyDown(this, event)'" : " oninput='expUpdateRangeSlider(this, event)'");
       writer.Write(" onfocus=rangeOnFocus(this) onblur=rangeOnBlur(this)");
-      writer.Write(string.Format(" step={0}", (object) this._settings.Step));
+      writer.Write(string.Format(" step={0}", this._settings.Step));
       if (this.PromptOnChange)
         writer.Write(" chgPrompt=':CTL_CHANGEPROMPT'");
       if (customAttributes != null)
@@ -89,14 +89,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
       double defVal = value != null && !string.IsNullOrEmpty(value.Value?.ToString()) ? Convert.ToDouble(value.Value) : 0.0;
       double minConstraintValue = this.getConstraintValue(range.GetMinConstraint(), defVal);
       double maxConstraintValue = this.getConstraintValue(range.GetMaxConstraint(), defVal);
-      writer.Write(string.Format(" min='{0}' max='{1}'", (object) Math.Min(minConstraintValue, maxConstraintValue), (object) Math.Max(minConstraintValue, maxConstraintValue)));
+      writer.Write(string.Format(" min='{0}' max='{1}'", Math.Min(minConstraintValue, maxConstraintValue), Math.Max(minConstraintValue, maxConstraintValue)));
       if (value == null)
         return;
       if (!string.IsNullOrEmpty(value.Value?.ToString()))
       {
-        writer.Write(string.Format(" value={0}", (object) value.Value));
+        writer.Write(string.Format(" value={0}", value.Value));
         if (this.PromptOnChange)
-          writer.Write(string.Format(" defVal={0}", (object) value.Value));
+          writer.Write(string.Format(" defVal={0}", value.Value));
       }
       if (!value.IsReadOnly)
         return;
@@ -118,7 +118,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
       UIListPropDefn listPropDefn,
       bool inGridLayout)
     {
-      string list = (string) (value?.CustomAttribute("list") ?? (object) listPropDefn.ListDefn.List);
+      string list = (string) (value?.CustomAttribute("list") ?? listPropDefn.ListDefn.List);
       TwoColumnProp comboBoxDropDown = style.ComboBoxDropDown;
       if (string.IsNullOrEmpty(list))
         return;
