@@ -182,16 +182,16 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		{
 			// The navigators are cloned so that the selections below do not move the caller's
 			// navigators.
-			System.Xml.XPath.XPathNavigator xPathNavigator = globalStyleNav != null ? globalStyleNav.Clone() : null;
-			System.Xml.XPath.XPathNavigator xPathNavigator2 = propStyleNav != null ? propStyleNav.Clone() : null;
+			System.Xml.XPath.XPathNavigator globalStyleClone = globalStyleNav != null ? globalStyleNav.Clone() : null;
+			System.Xml.XPath.XPathNavigator propStyleClone = propStyleNav != null ? propStyleNav.Clone() : null;
 			// Merge order is global entry, then the property's entry in the global style, then the
 			// category-qualified entry in the property style. MergeStyles takes the later, more
 			// specific style over the earlier one.
-			System.Xml.XPath.XPathNavigator nav = xPathNavigator != null ? xPathNavigator.SelectSingleNode("field[@pid='global']") : null;
-			Configurator.UI.Controls.GridLayoutPropertyStyle config = fromNode(nav);
+			System.Xml.XPath.XPathNavigator nav = globalStyleClone != null ? globalStyleClone.SelectSingleNode("field[@pid='global']") : null;
+			Configurator.UI.Controls.GridLayoutPropertyStyle globalEntry = fromNode(nav);
 
-			string xpath;
-			string xpath2;
+			string globalPropXpath;
+			string catPropXpath;
 
 			// Ids starting with "$" are built-in grid columns. They are looked up by their bare id
 			// in both sources. Ordinary properties use ".pid" in the global style and "cat.pid" in
@@ -201,18 +201,18 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			{
 				// The ids are concatenated into the XPath without escaping, so an id containing a
 				// single quote yields an invalid expression.
-				xpath = "field[@pid='" + propertyId + "']";
-				xpath2 = "field[@pid='" + propertyId + "']";
+				globalPropXpath = "field[@pid='" + propertyId + "']";
+				catPropXpath = "field[@pid='" + propertyId + "']";
 			}
 			else
 			{
-				xpath = "field[@pid='." + propertyId + "']";
-				xpath2 = "field[@pid='" + categoryId + "." + propertyId + "']";
+				globalPropXpath = "field[@pid='." + propertyId + "']";
+				catPropXpath = "field[@pid='" + categoryId + "." + propertyId + "']";
 			}
 
-			Configurator.UI.Controls.GridLayoutPropertyStyle config2 = fromNode(xPathNavigator != null ? xPathNavigator.SelectSingleNode(xpath) : null);
-			Configurator.UI.Controls.GridLayoutPropertyStyle config3 = fromNode(xPathNavigator2 != null ? xPathNavigator2.SelectSingleNode(xpath2) : null);
-			Configurator.UI.Controls.GridLayoutPropertyStyle gridLayoutPropertyStyle = MergeStyles(MergeStyles(config, config2), config3);
+			Configurator.UI.Controls.GridLayoutPropertyStyle globalPropEntry = fromNode(globalStyleClone != null ? globalStyleClone.SelectSingleNode(globalPropXpath) : null);
+			Configurator.UI.Controls.GridLayoutPropertyStyle catPropEntry = fromNode(propStyleClone != null ? propStyleClone.SelectSingleNode(catPropXpath) : null);
+			Configurator.UI.Controls.GridLayoutPropertyStyle gridLayoutPropertyStyle = MergeStyles(MergeStyles(globalEntry, globalPropEntry), catPropEntry);
 
 			// Only the fully merged InputHelper is cached, keyed by category and property. A
 			// helper set at any level therefore reaches the cache.
