@@ -216,7 +216,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 			// Only the fully merged InputHelper is cached, keyed by category and property. A
 			// helper set at any level therefore reaches the cache.
-			if ((object)gridLayoutPropertyStyle.InputHelper != null)
+			if (gridLayoutPropertyStyle.InputHelper != null)
 			{
 				Renlerio.MPC.Common.StateManagement.UserState.Util.GetEngineDirect((Renlerio.MPC.Common.StateManagement.UserState)null)
 					.SetUITemplateCacheItem(categoryId, propertyId, gridLayoutPropertyStyle.InputHelper);
@@ -2341,8 +2341,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		// MPC-9363 DT #: 7699
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetTableHeaderStyle()
 		{
-			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute result = this.getHeaderStyle();
-			return result;
+			return this.getHeaderStyle();
 		}
 
 		// MPC-9148 DT #: 7675
