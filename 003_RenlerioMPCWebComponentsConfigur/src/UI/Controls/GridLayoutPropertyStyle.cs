@@ -172,8 +172,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 		private string _ccoSeparator;
 
-		// MPC-57350 Doc Task #: 7734
-
 		internal static GridLayoutPropertyStyle LoadForProperty(
 			System.Xml.XPath.XPathNavigator globalStyleNav,
 			System.Xml.XPath.XPathNavigator propStyleNav,
@@ -225,8 +223,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return gridLayoutPropertyStyle;
 		}
 
-		// MPC-57354 DT #: 7698
-
 		internal static GridLayoutPropertyStyle LoadForLayoutElement(System.Xml.XPath.XPathNavigator styleNav)
 		{
 			// Unlike LoadForProperty, this overload does not merge any styles, and it dereferences
@@ -234,12 +230,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return fromNode(styleNav.Clone());
 		}
 
-		// MPC-57352 DT #: 7700
-
 		private static GridLayoutPropertyStyle fromNode(System.Xml.XPath.XPathNavigator nav)
 		{
-			// MPC-57342 DT #: 7702
-
 			Configurator.UI.Controls.GridLayoutPropertyStyle gridLayoutPropertyStyle = new Configurator.UI.Controls.GridLayoutPropertyStyle();
 
 			if (nav != null)
@@ -784,7 +776,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 								break;
 							}
 
-						// MPC-57355 DT #: 7701
 						case "pid":
 							{
 								break;
@@ -805,7 +796,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			GridLayoutPropertyStyle generic,
 			GridLayoutPropertyStyle specific)
 		{
-			// MPC-57341 DT #: 7703
 			return new Configurator.UI.Controls.GridLayoutPropertyStyle()
 			{
 				ComboBoxDropDown = Merge(generic.ComboBoxDropDown, specific.ComboBoxDropDown),
@@ -898,7 +888,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				_markup = Merge(generic._markup, specific._markup)
 			};
 		}
-		// MPC-57350 Doc Task # : 7734
 		internal string GetSetting(string settingName)
 		{
 			switch (settingName)
@@ -1120,7 +1109,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 					return null;
 			}
 		}
-		// MPC-9407 DT #: 7626
 		public string GetCloneOptionLink(bool isOptionReorderingEnabled = false)
 		{
 			// The link text is resolved through the string cache before it is passed to the
@@ -1145,7 +1133,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			}
 			else
 			{
-				// MPC-58595 DT #: 7657 - generate only the before/after links enabled
+				// generate only the before/after links enabled
 				string htmlString = string.Empty;
 
 				// Before and after links are appended in that order, so the "before" markup always
@@ -1161,14 +1149,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				return htmlString;
 			}
 		}
-		// MPC-9406 DT #: 7627
 		public string GetOptionInfoLink()
 		{
 			string linkText = StringCache.ResolveString(_linkText, (Renlerio.MPC.Common.StateManagement.UserState)null);
 			ButtonAppearance appearance = Renlerio.Core.Utility.StringExt.ToEnumValue<ButtonAppearance>(_appearance, ButtonAppearance.Image, false);
 			return OptionInfoLink.BuildLink(appearance, linkText, _markup);
 		}
-		// MPC-9409 DT #: 7628
 		public string GetNewOptionLink(bool isOptionReorderingEnabled = false)
 		{
 			string linkText = StringCache.ResolveString(_linkText, (Renlerio.MPC.Common.StateManagement.UserState)null);
@@ -1184,7 +1170,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			}
 			else
 			{
-				// MPC-58595 DT #: 7657 - generate only the before/after links enabled
+				// generate only the before/after links enabled
 				string htmlString = string.Empty;
 
 				if (AddBefore)
@@ -1198,14 +1184,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				return htmlString;
 			}
 		}
-		// MPC-9572 DT #: 7632
 		public string GetChildConfigControls(Renlerio.MPC.Common.UI.UIOptionBase option)
 		{
 			ButtonAppearance appearance = Renlerio.Core.Utility.StringExt.ToEnumValue<ButtonAppearance>(_appearance, ButtonAppearance.Image, false);
 			return ChildConfigControls.BuildLinks(option, appearance, _ccoSettingsEncoded, CharacterCasing.Normal.ToString(), _visible, _ccoSeparator);
 		}
 
-		// MPC-9338 DT #: 7629
 		private bool hasHeaderStyle()
 		{
 			if (!string.IsNullOrEmpty(_headerBackColor)
@@ -1237,14 +1221,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return false;
 		}
 
-		// MPC-9204 DT #: 7641
 		public bool HasTableHeaderStyle(BrowserType browser)
 		{
 			return _headerText != null
 				|| hasHeaderStyle();
 		}
 
-		// MPC-9337 DT #: 7630
 		public bool HasColumnHeaderStyle(BrowserType browser)
 		{
 			// On WebKit, Opera and other browsers the column width is also put on the header cell,
@@ -1253,7 +1235,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				|| ((browser & BrowserType.IE) == 0 && (_width != null || _minWidth != null));
 		}
 
-		// MPC-9390 DT #: 7642
 		public bool HasSubCategoryHeaderStyle()
 		{
 			if (!string.IsNullOrEmpty(_subCatHeaderBackColor)
@@ -1281,7 +1262,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return false;
 		}
 
-		// MPC-9344 DT #: 7633
 		public bool HasColumnStyle(string propId, ControlType controlType)
 		{
 			bool returnValue = _width != null
@@ -1299,7 +1279,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				|| "$CloneOptionLink" == propId
 				|| "$NewOptionLink" == propId)
 			{
-				// MPC-57877 DT #: 10280
 				if (!string.IsNullOrEmpty(_markup))
 				{
 					return returnValue;
@@ -1314,7 +1293,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				|| ControlType.ComboBox == controlType;
 		}
 
-		// MPC-9270 DT #: 7639
 		public bool HasSetWidth()
 		{
 			if (!string.IsNullOrEmpty(_width))
@@ -1324,7 +1302,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return false;
 		}
 
-		// MPC-9271 DT #: 7640
 		public override bool HasControlStyle(ControlType controlType)
 		{
 			// Only text boxes report a control style here, yet GetControlStyle also emits styles
@@ -1395,7 +1372,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			}
 		}
 
-		// MPC-9349 DT #: 7634
 		public bool HasCellStyle(ControlType controlType)
 		{
 			// Text boxes are styled on the control itself, so their cells never get a cell style.
@@ -1410,7 +1386,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				return true;
 			}
 
-			// MPC-57880 DT #: 9838
 			if ("True" == _wordWrap)
 			{
 				return true;
@@ -1471,7 +1446,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				|| _showBorder2 != null;
 		}
 
-		// MPC-9248 DT #: 7635
 		public bool HasOptionWidthForCol(BrowserType browser)
 		{
 			// On these browsers the option width goes onto the option header instead of the
@@ -1483,7 +1457,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return _optionWidth != null || _optionMinWidth != null;
 		}
 
-		// MPC-9209 DT #: 7638
 		public bool HasOptionHeaderStyle(BrowserType browser)
 		{
 			return ((browser & BrowserType.IE) == 0 && (_optionWidth != null || _optionMinWidth != null))
@@ -1492,10 +1465,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 		// Methods
 
-		// MPC-57146 DT # : 7653
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetColumnStyle(string propId, ControlType controlType, bool isOptionReorderingEnabled = false)
 		{
-			// MPC-9348 DT #: 7521, 7653, 11254
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute result = new Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute();
 			if ("$OptionInfoLink" == propId
 				|| "$CloneOptionLink" == propId
@@ -1565,10 +1536,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return result;
 		}
 
-		// MPC-57855 DT #: 7653
 		public override string GetControlStyle(ControlType controlType, KnownControlProperty excludedPropertyStyles)
 		{
-			// MPC-9311 DT #: 7523
 			System.Text.StringBuilder sbResult = new System.Text.StringBuilder();
 			switch (controlType)
 			{
@@ -1616,7 +1585,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 					}
 					// The explicit width is skipped when the caller's excluded set contains the
 					// Width flag.
-					if (null != _explicitControlWidth && (KnownControlProperty.Width & excludedPropertyStyles) != KnownControlProperty.Width)		// MPC-57856 DT #: 7653
+					if (null != _explicitControlWidth && (KnownControlProperty.Width & excludedPropertyStyles) != KnownControlProperty.Width)
 					{
 						AddStyle(sbResult, "width", _explicitControlWidth);
 					}
@@ -1701,7 +1670,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return sbResult.ToString();
 		}
 
-		// MPC-9146 DT #: 7655
 		public override string GetControlWidth()
 		{
 			return _width;
@@ -1712,7 +1680,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			_explicitControlWidth = width;
 		}
 
-		// MPC-9250 DT #: 7651
 		public string GetOptionWidthForCol(BrowserType browser)
 		{
 			if ((browser & BrowserType.IE) == 0)
@@ -1731,7 +1698,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return result.ToString();
 		}
 
-		// MPC-9208 DT #: 7652
 		public string GetOptionHeaderStyle(BrowserType browser)
 		{
 			System.Text.StringBuilder result = new System.Text.StringBuilder();
@@ -1755,7 +1721,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 		// Non-Style Attributes:
 
-		// MPC-9266 DT #: 7689
 		#region Orientation
 
 		public string Orientation
@@ -1769,7 +1734,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 		#endregion properties
 
-		// MPC-9212 DT #: 7658
 		#region OptionsAcross
 
 		public int OptionsAcross
@@ -1789,7 +1753,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 		#endregion properties
 
-		// MPC-9153 DT #: 7673
 		#region GridMargin
 
 		public Renlerio.Common.Web.Controls.Padding GetGridMargin()
@@ -2037,7 +2000,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 		#region AllowPropertiesToHide
 
-		public bool AllowPropertiesToHide // MPC-13831 DT #: 9571
+		public bool AllowPropertiesToHide
 		{
 			get
 			{
@@ -2232,13 +2195,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		#endregion Properties
 
 
-		// MPC-9193 DT #: 7646
 		public string GetHeaderText(LocalizableTokenStringData locData)
 		{
 			return GetDispText(_headerText, locData);
 		}
 
-		// MPC-9160 DT #: 7666
 		public string GetClasses()
 		{
 			if (!HasCustomCssClass)
@@ -2248,10 +2209,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return @"xCatGrid " + _customCssClass;
 		}
 
-		// MPC-9145 DT #: 7677
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetGridStyle()
 		{
-			// MPC-57146 DT #: 7677 convert FluentHtmlStyleAttribute instead of complete html string
+			// convert FluentHtmlStyleAttribute instead of complete html string
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute attribute = new Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute();
 			if (_gridWidth != null)
 			{
@@ -2285,11 +2245,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return attribute;
 		}
 
-		// MPC-9147 DT #: 7661
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetRowStyle()
 		{
-			// MPC-9322 DT #: 7518
-			// MPC-57852 DT #: 7525
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute result = new Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute();
 			if (_rowHeight != null)
 			{
@@ -2298,7 +2255,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return result;
 		}
 
-		// MPC-9206 DT #: 7681
 		private Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute getHeaderStyle()
 		{
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute attribute = new Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute();
@@ -2338,13 +2294,11 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return attribute;
 		}
 
-		// MPC-9363 DT #: 7699
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetTableHeaderStyle()
 		{
 			return this.getHeaderStyle();
 		}
 
-		// MPC-9148 DT #: 7675
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetColumnHeaderStyle(BrowserType browser)
 		{
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute result = this.getHeaderStyle();
@@ -2363,8 +2317,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return result;
 		}
 
-		// MPC-9320 DT #: 7678
-		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetSubCategoryHeaderStyle() // MPC-13529 DT #: 9568
+		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetSubCategoryHeaderStyle()
 		{
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute attribute = new Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute();
 
@@ -2398,10 +2351,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return attribute;
 		}
 
-		// MPC-9070 DT #: 7660
 		public Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute GetCellStyle(ControlType controlType, bool supportsSelection = true)
 		{
-			// MPC-9346 DT #: 7519, 7660, 13230, 13530, 13531
 			Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute result = new Renlerio.MPC.Common.UI.Components.FluentHtmlStyleAttribute();
 			if (controlType == ControlType.TextBox)
 			{
@@ -2457,10 +2408,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return result;
 		}
 
-		// MPC-9149 DT #: 7663
 		public string GetVertCellStyle(ControlType controlType, bool supportsSelection = true)
 		{
-			// MPC-9217 DT #: 7635
 			System.Text.StringBuilder sbResult = new System.Text.StringBuilder();
 			if (controlType == ControlType.TextBox)
 			{
@@ -2476,7 +2425,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				AddStyle(sbResult, "vertical-align", _verticalAlignment);
 			}
 
-			// MPC-57880 DT #: 9838
 			if ("True" == _wordWrap)
 			{
 				AddStyle(sbResult, "white-space", "normal");
@@ -2533,7 +2481,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return sbResult.ToString();
 		}
 
-		// MPC-9234 DT #: 7650; 7784
 		public string GetBandedVertCellStyle()
 		{
 			if (!IsBanded)
@@ -2548,7 +2495,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return sbResult.ToString();
 		}
 
-		// MPC-9381 DT #: 7638
 		public bool DoesSelect(string propId)
 		{
 			// Built-in link and control columns never select the option. Other columns select
@@ -2564,7 +2510,6 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			return _doesSelect != "False";
 		}
 
-		// MPC-9106 DT #: 7644
 		private static string GetDispText(string text, LocalizableTokenStringData locData)
 		{	
 			// The resolved text is HTML-encoded for output. This requires a current HttpContext,
