@@ -511,9 +511,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                     }
                 }
 
-                var iterator2 = catNav.Select("option");
-                while (iterator2.MoveNext()) {
-                    var optNav = iterator2.Current;
+                var optionIterator = catNav.Select("option");
+                while (optionIterator.MoveNext()) {
+                    var optNav = optionIterator.Current;
                     if (criteria.IncludeOptions) {
                         string optId = optNav.GetAttribute("id", string.Empty);
                         if (isSearchMatch(searchValues, optId)) {
@@ -892,15 +892,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                     if (match.Text.Length == "NOT ".Length) {
                         not = true;
                     } else {
-                        string text2 = match.Text.Substring("NOT ".Length, match.Text.Length - "NOT ".Length);
+                        string term = match.Text.Substring("NOT ".Length, match.Text.Length - "NOT ".Length);
                         // Unquoted text without a wildcard is wrapped as "*text*", so it matches
                         // anywhere. Quoted text stays literal and must match the whole field.
                         if(!match.IsMatch) {
-                            text2 = text2.Contains('*') ? text2 : $"*{text2}*";
+                            term = term.Contains('*') ? term : $"*{term}*";
                         }
                         // An inline "NOT x" is always added as OR and leaves the pending operator
                         // alone. Any preceding AND therefore carries over to the next term.
-                        searchValues.Add(new SearchValue(text2, true, SearchValue.SearchValueOperator.Or));
+                        searchValues.Add(new SearchValue(term, true, SearchValue.SearchValueOperator.Or));
                     }
                 }  else {
                     if (!match.IsMatch) {
@@ -931,12 +931,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                         }
                     }
 
-                    string text2 = match.IsMatch ? match.Text : match.Text.Trim();
+                    string term = match.IsMatch ? match.Text : match.Text.Trim();
                     if (!match.IsMatch) {
-                        text2 = text2.Contains('*') ? text2 : $"*{text2}*";
+                        term = term.Contains('*') ? term : $"*{term}*";
                     }
 
-                    searchValues.Add(new SearchValue(text2, not, matchOperator));
+                    searchValues.Add(new SearchValue(term, not, matchOperator));
                     not = false;
                     // The operator applies only to the term right after it. Example: "a AND b c"
                     // gives a(Or), b(And), c(Or).

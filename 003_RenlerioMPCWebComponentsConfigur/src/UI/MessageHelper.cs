@@ -118,7 +118,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
 
             // default
             ret.Add(UIMessageType.ParseError, 1);
-            int num = 2;
+            int nextRank = 2;
 
             // setting defined orders
             var order = ExpSettings.Site.UserInterface.Dialogs.MessageDialog.MessageSettings;
@@ -130,7 +130,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                     {
                         // Overwrites rather than adds, so a repeated or ParseError-mapped setting moves
                         // that type to its last configured position.
-                        ret[ut] = num++;
+                        ret[ut] = nextRank++;
                     }
                 }
             }
@@ -142,7 +142,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 {
                     if (!ret.ContainsKey(ut))
                     {
-                        ret[ut] = num++;
+                        ret[ut] = nextRank++;
                     }
                 }
             }
@@ -154,19 +154,19 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 // other type.
                 if (!ret.ContainsKey(ut) && ut != UIMessageType.SuggestAdd && ut != UIMessageType.SuggestRemove)
                 {
-                    ret[ut] = num++;
+                    ret[ut] = nextRank++;
                 }
             }
 
             // ensure suggestions are last
             if (!ret.ContainsKey(UIMessageType.SuggestAdd))
             {
-                ret[UIMessageType.SuggestAdd] = num++;
+                ret[UIMessageType.SuggestAdd] = nextRank++;
             }
 
             if (!ret.ContainsKey(UIMessageType.SuggestRemove))
             {
-                ret[UIMessageType.SuggestRemove] = num++;
+                ret[UIMessageType.SuggestRemove] = nextRank++;
             }
 
             // only messages of given types are to be returned
@@ -262,7 +262,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
         {
             Dictionary<UIMessageType, int> dict = getUIMessageDisplayOrder(messageTypes);
 
-            int num = 0;
+            int messageCount = 0;
 
             // Sorting happens before grouping, so groups appear in rank order. Within a group,
             // messages with text come first, because false sorts before true. Hidden types (rank
@@ -287,7 +287,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 list.DataBind();
 
                 panel.Controls.Add(list);
-                num += msgs.Length;
+                messageCount += msgs.Length;
             }
 
             // This looks at all messages passed in, including types filtered out above, so the
@@ -301,7 +301,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI
                 // DeferredRule message is present.
                 panel.Controls.Add(new LiteralControl(@"<script type=""text/javascript"">isSaveInterruption = true;</script>"));
             }
-            return num;
+            return messageCount;
         }
 
         private static string getString(string key)

@@ -392,9 +392,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             };
             string html = PropGrid.GetGridLayoutTable(pgs, secDefn.Category, LocalizationData, options, settings);
 
-            var xxx = new LiteralControl(html);
+            var gridLiteral = new LiteralControl(html);
             // The whole property grid is rendered as one HTML string into the first column.
-            cols[0].Controls.Add(xxx);
+            cols[0].Controls.Add(gridLiteral);
         }
 
         protected virtual IEnumerable<UIOptionBase> GetOptions(UIDefnOptionPageSectionBase secDefn)

@@ -170,7 +170,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                         // client id + "_template", and it goes inside thead after the header row.
                         // Its leading skip cells follow the same three flags as the colgroup, so
                         // an added row lines up with the real columns.
-                        var temp=
+                        var templateRow=
                             "tr".AsHtmlElement().Having("class".AsAttribute("template")).Having("id".AsAttribute("G"+category.ClientId+"_template")).WithContent(
                                 "td".AsHtmlElement().Having("skip".AsAttribute()).If(optionReordering.IsEnabled)).WithContent(
                                 "td".AsHtmlElement().Having("skip".AsAttribute()).If(gridStyle.ShowLineNumbers)).WithContent(
@@ -184,7 +184,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                             // the following cells stay aligned with their columns.
                             if(propId.StartsWith("$"))
                             {
-                                temp.WithContent("td".AsHtmlElement().Having("skip".AsAttribute()));
+                                templateRow.WithContent("td".AsHtmlElement().Having("skip".AsAttribute()));
                             }
                             else
                             {
@@ -193,19 +193,19 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                 // cell, so the template row stays as long as the column list.
                                 if(props.TryPeek(category.Id, propId, out var property))
                                 {                               
-                                    temp.WithContent("td".AsHtmlElement().WithPureContent(new Action<TextWriter>(_ =>
+                                    templateRow.WithContent("td".AsHtmlElement().WithPureContent(new Action<TextWriter>(_ =>
                                     {
                                         property.RenderControl(_jsw, null, style, getPropCustomAttributes(property,null), false, null, false, PropGridType.Horizontal,null);
                                     })));
                                 }
                                 else
                                 {
-                                    temp.WithContent("td".AsHtmlElement().Having("skip".AsAttribute()));
+                                    templateRow.WithContent("td".AsHtmlElement().Having("skip".AsAttribute()));
                                 }
                             }
                         }
 
-                        headers.WithContent(temp);
+                        headers.WithContent(templateRow);
                     }
                     return (columns, headers);
                 }

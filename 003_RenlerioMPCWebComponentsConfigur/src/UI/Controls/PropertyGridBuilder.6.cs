@@ -190,12 +190,12 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                             .Having(FluentExtensions.AsAttribute("onfocusin", "expEnterCell(this);"))
                                             .Having(FluentExtensions.AsAttribute("onfocusout", "expLeaveCell(event, this);"))
                                             .Having(FluentExtensions.AsAttribute("onclick", "selOpt(event);").If(style.DoesSelect(propId))));
-                                        String tt2;
+                                        String tooltipKey;
                                         // The cache key includes tt. Columns that leave tt unset
                                         // share one key per section.
-                                        if (TooltipHelper.TryCache(() => "tgh" + tt + settings.CatSection.ClientId, style.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out tt2))
+                                        if (TooltipHelper.TryCache(() => "tgh" + tt + settings.CatSection.ClientId, style.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out tooltipKey))
                                         {
-                                            cell.Having(FluentExtensions.AsAttribute("onmousemove", "tip.show(event, \"" + tt2 + "\");"))
+                                            cell.Having(FluentExtensions.AsAttribute("onmousemove", "tip.show(event, \"" + tooltipKey + "\");"))
                                                 .Having(FluentExtensions.AsAttribute("onmouseout", "tip.hide();"));
                                         }
                                         // Values with a master property are formatted through it,
@@ -277,10 +277,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                                                                         .If(pgv != null)))
                                                             .Having(FluentExtensions.AsAttribute("pv").WithValue(() => HttpUtility.HtmlEncode(prop.GetStaticDisplayValue(pgv, true, pgv.RenderContext, true)))
                                                                 .If(pgv != null && pgv.IsPreviewable && pgv.Value != null)));
-                                            String tt3;
-                                            if (TooltipHelper.TryCache(() => "tgh" + settings.CatSection.ClientId + prop.ClientId, style.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out tt3))
+                                            String tooltipKey;
+                                            if (TooltipHelper.TryCache(() => "tgh" + settings.CatSection.ClientId + prop.ClientId, style.Tooltip, CustomTooltipSupport.Template, CustomTooltipEncoding.Base64, out tooltipKey))
                                             {
-                                                cell.Having(FluentExtensions.AsAttribute("onmousemove", "tip.show(event, \"" + tt3 + "\");"))
+                                                cell.Having(FluentExtensions.AsAttribute("onmousemove", "tip.show(event, \"" + tooltipKey + "\");"))
                                                     .Having(FluentExtensions.AsAttribute("onmouseout", "tip.hide();"));
                                             }
                                             // A control is rendered only for a selected option or

@@ -198,26 +198,26 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 						dictionary.Add(id, new ColumnPosition(index.Value, positioning.Value));
 						return;
 					};
-					Dictionary<string, ColumnPosition> dictionary1 = new Dictionary<string, ColumnPosition>();
-					addToPositionDictionary(dictionary1, "$OptionID", gridStyle.OptionIdIndex);
-					addToPositionDictionary(dictionary1, "$OptionDesc", gridStyle.OptionDescriptionIndex);
-					addToPositionDictionary(dictionary1, "$OptionLongDesc", gridStyle.OptionLongDescriptionIndex);
-					addToPositionDictionary(dictionary1, "$OptionImage", gridStyle.OptionImageIndex);
-					addToPositionDictionary(dictionary1, "$OptionPrice", gridStyle.OptionPriceIndex);
+					Dictionary<string, ColumnPosition> systemColumnPositions = new Dictionary<string, ColumnPosition>();
+					addToPositionDictionary(systemColumnPositions, "$OptionID", gridStyle.OptionIdIndex);
+					addToPositionDictionary(systemColumnPositions, "$OptionDesc", gridStyle.OptionDescriptionIndex);
+					addToPositionDictionary(systemColumnPositions, "$OptionLongDesc", gridStyle.OptionLongDescriptionIndex);
+					addToPositionDictionary(systemColumnPositions, "$OptionImage", gridStyle.OptionImageIndex);
+					addToPositionDictionary(systemColumnPositions, "$OptionPrice", gridStyle.OptionPriceIndex);
 					if (categoryOptions.IsConfigurable)
-						addToPositionDictionary(dictionary1, "$ChildConfigControls", gridStyle.ChildConfigControlsIndex);
-					addToPositionDictionary(dictionary1, "$OptionInfoLink", gridStyle.OptionInfoLinkIndex);
+						addToPositionDictionary(systemColumnPositions, "$ChildConfigControls", gridStyle.ChildConfigControlsIndex);
+					addToPositionDictionary(systemColumnPositions, "$OptionInfoLink", gridStyle.OptionInfoLinkIndex);
 					if (OptionSelectability.MultipleInstances == categoryOptions.OptionSelectability)
 					{
-						addToPositionDictionary(dictionary1, "$CloneOptionLink", gridStyle.CloneOptionLinkIndex);
-						addToPositionDictionary(dictionary1, "$NewOptionLink", gridStyle.NewOptionLinkIndex);
+						addToPositionDictionary(systemColumnPositions, "$CloneOptionLink", gridStyle.CloneOptionLinkIndex);
+						addToPositionDictionary(systemColumnPositions, "$NewOptionLink", gridStyle.NewOptionLinkIndex);
 					}
-					addToPositionDictionary(dictionary1, "$ObjectLinkSet", gridStyle.ObjectLinkIndex);
+					addToPositionDictionary(systemColumnPositions, "$ObjectLinkSet", gridStyle.ObjectLinkIndex);
 
 					int offset = 0;
 					// Groups are handled in enum order of Positioning, and offset keeps growing
 					// across groups, so each insertion shifts the ones that follow.
-					foreach (var grp in dictionary1.OrderBy(x => x.Value.Positioning).GroupBy(x => x.Value.Positioning))
+					foreach (var grp in systemColumnPositions.OrderBy(x => x.Value.Positioning).GroupBy(x => x.Value.Positioning))
 					{
 						int start;
 						IOrderedEnumerable<KeyValuePair<string, ColumnPosition>> order;

@@ -54,7 +54,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				OptionDisplayOrientation layoutDirection = Grid.PreviewOrientation;
 				int index = 0;
 
-				var grid2 = "tr".AsHtmlElement();
+				var columnsRow = "tr".AsHtmlElement();
 				for (int c = 0; c < cols; c++)
 				{
 					var td = "td".AsHtmlElement()
@@ -148,13 +148,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 					}
 
 					td.WithContent(table);
-					grid2.WithContent(td);
+					columnsRow.WithContent(td);
 				}
 
 				yield return "tr".AsHtmlElement()
 				   .WithContent("td".AsHtmlElement()
 					.WithContent("table".AsHtmlElement()
-						 .WithContent(grid2)));
+						 .WithContent(columnsRow)));
 			}
 
 			/// <summary>
