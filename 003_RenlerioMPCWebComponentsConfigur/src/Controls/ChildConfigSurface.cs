@@ -62,9 +62,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 
         protected override string WriteSpecialAttributes()
         {
-            var showCatBar = IsCategoryBarHidden();
+            var catBarHidden = IsCategoryBarHidden();
             // When IsCategoryBarHidden returns true, the "nocatbar" attribute text is added.
-            var x = showCatBar ? " nocatbar" : string.Empty;
+            var x = catBarHidden ? " nocatbar" : string.Empty;
             return x;
         }
 
