@@ -64,8 +64,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
         {
             var catBarHidden = IsCategoryBarHidden();
             // When IsCategoryBarHidden returns true, the "nocatbar" attribute text is added.
-            var x = catBarHidden ? " nocatbar" : string.Empty;
-            return x;
+            return catBarHidden ? " nocatbar" : string.Empty;
         }
 
         public void SetSelection(ConfigurableSelection sel)

@@ -68,8 +68,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
             if (!WebConfiguratorSettings.EnableSignalR)
                 return EmptyConfigStateChannel.Instance;
 
-            IConfigStateChannel configStateChannel = new ConfigStateChannel();
-            return configStateChannel;
+            return new ConfigStateChannel();
         }
     }
 }
