@@ -121,20 +121,20 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 				progressCounter++;
 			}
 
-			string f1 = string.Format("{0}.{1}", destTableName, PubSetIdName);
+			string pubSetIdField = string.Format("{0}.{1}", destTableName, PubSetIdName);
 			var destTableData = new List<FieldData>();
 			var fieldNames = new FieldNameList();
 
 			// The publish-set id column defaults to -1, and ExtDatabaseID defaults to an empty
 			// string.
-			destTableData.Add(new FieldData(f1, DataType.Int, (-1).ToString()));
+			destTableData.Add(new FieldData(pubSetIdField, DataType.Int, (-1).ToString()));
 			destTableData.Add(new FieldData("ExtDatabaseID", DataType.Char, string.Empty));
 			destTableData.Add(new FieldData("DbServer", DataType.String));
 			destTableData.Add(new FieldData("DbName", DataType.String));
 			destTableData.Add(new FieldData("UserName", DataType.String));
 			destTableData.Add(new FieldData("Password", DataType.String));
 
-			fieldNames.Add(f1);
+			fieldNames.Add(pubSetIdField);
 			fieldNames.Add(string.Format("{0}.ExtDatabaseID", destTableName));
 			fieldNames.Add(string.Format("{0}.DbServer", destTableName));
 			fieldNames.Add(string.Format("{0}.DbName", destTableName));
