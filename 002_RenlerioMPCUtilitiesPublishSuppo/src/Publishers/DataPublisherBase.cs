@@ -141,7 +141,7 @@ using Renlerio.Core.Utility.Xml;
                 }
             };
             using (var cm = new OleDbCommand(sql)) {
-                ((MpcContext)(object)Context).QueryEngine.GetData(cm, sl, fillList);
+                ((MpcContext)Context).QueryEngine.GetData(cm, sl, fillList);
             }
             return sl;
         }
@@ -154,7 +154,7 @@ using Renlerio.Core.Utility.Xml;
                 }
             };
             using (var cm = new OleDbCommand(sql)) {
-                ((MpcContext)(object)Context).QueryEngine.GetData(cm, sl, fillList);
+                ((MpcContext)Context).QueryEngine.GetData(cm, sl, fillList);
             }
             return sl;
         }
