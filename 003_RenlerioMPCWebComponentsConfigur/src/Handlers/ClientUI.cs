@@ -205,15 +205,15 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                         var result = new CategoryUpdateResponse(engine, postedCatIds, isInitialLoad, isPop, currentPopOutState, pinnedCatIds, tabId);
                         result.BuildResponseData();
 
-                        var aurizeHtmlWriter = new SimpleHtmlWriter();
+                        var templateScriptWriter = new SimpleHtmlWriter();
                         // Appends the property grid templates for this engine to the scripts, sent
                         // back as InitScripts.
-                        PropertyGridTemplateCache.RenderCachedItemsAppend(aurizeHtmlWriter.Writer, userState, engine);
+                        PropertyGridTemplateCache.RenderCachedItemsAppend(templateScriptWriter.Writer, userState, engine);
 
                         var respData = new ClientUIData()
                         {
                             BodyContent = result.GetJsonText(),
-                            InitScripts = aurizeHtmlWriter.GetText(),
+                            InitScripts = templateScriptWriter.GetText(),
                             FeatureActions = result.ActionStack
                         };
 

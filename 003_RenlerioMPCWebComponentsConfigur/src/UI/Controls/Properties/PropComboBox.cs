@@ -50,7 +50,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
 			var comboBoxDropDown = style.ComboBoxDropDown;
 			// The combo id joins the property client id with the option client id, or with ":$:"
 			// when none is given, so the same property under different options gets distinct ids.
-			string sComboKeol = "PC" + PropDefn.ClientId + (forOptionClientId ?? ":$:");
+			string sComboId = "PC" + PropDefn.ClientId + (forOptionClientId ?? ":$:");
 			string sWidth = style.GetControlWidth();
 
 			// Render any input helpers
@@ -62,8 +62,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
 
 			// Compose open tag for main control
 			writer.Write("<div");
-			writer.WriteSingleQuotedValuePair(" id", "cbo" + sComboKeol);
-			writer.WriteSingleQuotedValuePair(" comboId", sComboKeol);
+			writer.WriteSingleQuotedValuePair(" id", "cbo" + sComboId);
+			writer.WriteSingleQuotedValuePair(" comboId", sComboId);
 			if (PropDefn.Overridable)
 			{
 				writer.Write(" overridable=1");
