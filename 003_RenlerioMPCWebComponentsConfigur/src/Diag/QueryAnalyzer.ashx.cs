@@ -458,7 +458,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
 
 				string propVal = "#NA";
 				// Without a selection or a resolved property the value shows as #NA.
-				object val = selection == null || prop == null ? propVal : (object)engine.GetPropValue((ISelection)selection, prop.Row);
+				object val = selection == null || prop == null ? propVal : engine.GetPropValue(selection, prop.Row);
 
 				if (propertyDisplay == null)
 					propertyDisplay = catId + "." + propId;

@@ -14,7 +14,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             // The toolbar renders only with links or text, and without an engine or popup.
             if (tbs.LinkCount > 0 || !string.IsNullOrEmpty(tbs.ToolbarText))
             {
-                PageSectionToolbar.Render(writer, (CompatEngine)null, UserState, UserAccess, (PopupSettings)null, tbs, SectionId, FilePrefix, LocalizationData);
+                PageSectionToolbar.Render(writer, null, UserState, UserAccess, null, tbs, SectionId, FilePrefix, LocalizationData);
             }
             // asp:PlaceHolder element for custom page sections pulls its content from the
             // .ascx for the specific implementation

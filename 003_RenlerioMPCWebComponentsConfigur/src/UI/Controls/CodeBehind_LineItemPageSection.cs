@@ -81,7 +81,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         {
             if (this.tbs.LinkCount > 0 || !string.IsNullOrEmpty(tbs.ToolbarText))
             {
-                PageSectionToolbar.Render(writer, (CompatEngine)null, UserState, UserAccess, (PopupSettings)null, this.tbs, this.SectionId, this.FilePrefix, LocalizationData);
+                PageSectionToolbar.Render(writer, null, UserState, UserAccess, null, this.tbs, this.SectionId, this.FilePrefix, LocalizationData);
             }
 
             var lineItem = (LineItemPageSection)PageSectionDefn;

@@ -216,7 +216,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			// helper set at any level therefore reaches the cache.
 			if (gridLayoutPropertyStyle.InputHelper != null)
 			{
-				Renlerio.MPC.Common.StateManagement.UserState.Util.GetEngineDirect((Renlerio.MPC.Common.StateManagement.UserState)null)
+				Renlerio.MPC.Common.StateManagement.UserState.Util.GetEngineDirect(null)
 					.SetUITemplateCacheItem(categoryId, propertyId, gridLayoutPropertyStyle.InputHelper);
 			}
 
@@ -1113,7 +1113,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		{
 			// The link text is resolved through the string cache before it is passed to the
 			// builder, so LinkText may hold a token rather than literal text.
-			string linkText = StringCache.ResolveString(_linkText, (Renlerio.MPC.Common.StateManagement.UserState)null);
+			string linkText = StringCache.ResolveString(_linkText, null);
 			// PromptUser is on unless the merged value is exactly "False". The comparison is
 			// case-sensitive, so "false" still prompts.
 			bool promptUser = _promptUser != "False";
@@ -1151,13 +1151,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		}
 		public string GetOptionInfoLink()
 		{
-			string linkText = StringCache.ResolveString(_linkText, (Renlerio.MPC.Common.StateManagement.UserState)null);
+			string linkText = StringCache.ResolveString(_linkText, null);
 			ButtonAppearance appearance = Renlerio.Core.Utility.StringExt.ToEnumValue<ButtonAppearance>(_appearance, ButtonAppearance.Image, false);
 			return OptionInfoLink.BuildLink(appearance, linkText, _markup);
 		}
 		public string GetNewOptionLink(bool isOptionReorderingEnabled = false)
 		{
-			string linkText = StringCache.ResolveString(_linkText, (Renlerio.MPC.Common.StateManagement.UserState)null);
+			string linkText = StringCache.ResolveString(_linkText, null);
 			bool promptUser = _promptUser != "False";
 			// This link parses OptionCount the same way as the clone link. A non-integer value
 			// throws, and an unset value means 1.

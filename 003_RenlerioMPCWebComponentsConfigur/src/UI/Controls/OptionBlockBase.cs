@@ -221,7 +221,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
             var style = GetStyle();
             // Auto shows a pointer only for labels that select; an explicit Pointer always shows
             // one; any other value adds no cursor style.
-            var cursor = Cursor == CursorStyle.Auto ? DoesSelect ? "pointer" : (string)null : CursorStyle.Pointer == Cursor ? "pointer" : (string)null;
+            var cursor = Cursor == CursorStyle.Auto ? DoesSelect ? "pointer" : null : CursorStyle.Pointer == Cursor ? "pointer" : null;
             if (cursor != null)
             {
                 if (style == null)
@@ -491,7 +491,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                         WriteStyle(sb, "padding:", Padding);
                     if (!String.IsNullOrEmpty(Margin))
                         WriteStyle(sb, "margin:", Margin);
-                    var cursor = Cursor == CursorStyle.Auto ? DoesSelect ? "pointer" : (string)null : CursorStyle.Pointer == Cursor ? "pointer" : (string)null;
+                    var cursor = Cursor == CursorStyle.Auto ? DoesSelect ? "pointer" : null : CursorStyle.Pointer == Cursor ? "pointer" : null;
                     if (cursor != null)
                         WriteStyle(sb, "cursor:", cursor);
                     sb.Append("'");

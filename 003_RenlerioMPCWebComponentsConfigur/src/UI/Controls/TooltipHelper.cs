@@ -128,7 +128,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 		{
 			// The "None" option never looks at the tooltip text, so its tokens are not read.
 			if (isNoneOption)
-				return StringCache.GetStrings((UserState)null, null)["TOOLTIP_NONE"];
+				return StringCache.GetStrings(null, null)["TOOLTIP_NONE"];
 
 			// - "Not Selected"
 			// - Image
@@ -163,7 +163,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			// least one of the two tokens was found; the raw token text is appended, not its
 			// replacement.
 			StringBuilder tooltipHTML = new StringBuilder ();
-			tooltipHTML.Append(StringCache.GetStrings((UserState)null, null)["TOOLTIP_NOTSELECTED"]);
+			tooltipHTML.Append(StringCache.GetStrings(null, null)["TOOLTIP_NOTSELECTED"]);
 
 			if (hasOptImage || hasOptLongDesc)
 			{

@@ -155,14 +155,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls.Properties
     private NumericRange<double> getRange()
     {
       UserCategory forRow = this.PropDefn.UIDefn.Engine.CategoryOptionInfo.GetCategoryByRow(this.PropDefn.Property.Row);
-      return forRow.GetRange(forRow.GetProperty(this.PropId), (Selection) null);
+      return forRow.GetRange(forRow.GetProperty(this.PropId), null);
     }
 
     private bool tryGetPropertyValue(Constraint<double> constraint, out double result)
     {
       IUserCategoryOptionInfo categoryOptionInfo = this.PropDefn.UIDefn.Engine.CategoryOptionInfo;
       UserCategory userCategory = (constraint.IsRelativeProperty ? categoryOptionInfo.GetCategoryByRow(this.PropDefn.Property.Row) : categoryOptionInfo.GetCategoryById(constraint.CategoryId));
-      string s = userCategory.GetPropValue(userCategory.GetProperty(constraint.PropertyId), (Selection) null).ToString();
+      string s = userCategory.GetPropValue(userCategory.GetProperty(constraint.PropertyId), null).ToString();
       return double.TryParse(s, out result);
     }
 
