@@ -24,9 +24,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 var parent = ctl.Parent;
                 if (parent == null)
                     return null;
-                var obj = parent as CodeBehind_PageSectionRootBase;
-                if (obj != null)
-                    return obj;
+                var pageSection = parent as CodeBehind_PageSectionRootBase;
+                if (pageSection != null)
+                    return pageSection;
                 ctl = parent;
             }
         }
