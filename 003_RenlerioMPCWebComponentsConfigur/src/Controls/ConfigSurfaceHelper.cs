@@ -503,14 +503,14 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
         // a string.
         writer.WriteRawValue(panel.ClientPanelName);
 
-        var obj = panel.ClientSettings;
+        var clientSettings = panel.ClientSettings;
         // A panel without client settings still gets an entry with only its id. Compare this with
         // the action panels, where such panels are dropped.
-        if (obj != null)
+        if (clientSettings != null)
         {
           writer.WritePropertyName("settings");
           var serializer = new JsonSerializer();
-          serializer.Serialize(writer, obj);
+          serializer.Serialize(writer, clientSettings);
         }
 
         writer.WriteEndObject();
