@@ -9,6 +9,7 @@ using Renlerio.Common.IO;
 using Renlerio.Common.Utility;
 using Renlerio.MPC.Utilities.Publish.Support.Configuration;
 using Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers;
+using Renlerio.TableDesigner.Support;
 using Renlerio.TableDesigner.Support.Providers;
 using Renlerio.Core.Utility;
 using Renlerio.Core.Mpc.DataAccess;
@@ -145,7 +146,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers
         {
           // Only rows with SourceType 1 are read. Source is parsed for a
           // <LookupName>...</LookupName> element.
-          using(OleDbCommand command = new OleDbCommand(string.Format("SELECT ListID, Source FROM CT_ListMaster WHERE SourceType = {0}", 1)))
+          using(OleDbCommand command = new OleDbCommand(string.Format("SELECT ListID, Source FROM CT_ListMaster WHERE SourceType = {0}", (int)ConfigTableSourceType.LookupTable)))
           {
             command.CommandTimeout = 3600;
 
