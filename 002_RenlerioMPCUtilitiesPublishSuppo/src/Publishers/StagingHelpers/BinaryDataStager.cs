@@ -54,7 +54,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
             {
                 using (var cmd = new OleDbCommand(qInfo.SQL))
                 {
-                    cmd.CommandTimeout = 3600;
+                    cmd.CommandTimeout = TableStageParams.CommandTimeout;
                     // Once one query fails the loop exits, so later queries never run.
                     success &= pubContext.QueryEngine.GetData<bool, BinaryQueryInfo>(cmd, qInfo, callback, false);
                 }

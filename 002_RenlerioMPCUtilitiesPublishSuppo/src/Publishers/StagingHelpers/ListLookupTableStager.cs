@@ -110,8 +110,8 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 				// have a total.
 				using (var cmd = new OleDbCommand(string.Format("SELECT COUNT(*) FROM [{0}]", sourceTableName)))
 				{
-					// Timeout in seconds (3600 is one hour), to allow for large source tables.
-					cmd.CommandTimeout = 3600;
+					// Timeout in seconds (one hour), to allow for large source tables.
+					cmd.CommandTimeout = TableStageParams.CommandTimeout;
 
 					sourceTableRowCount = StagingParams.PubContext.QueryEngine.GetScalar<int>(cmd);
 				}
@@ -219,7 +219,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 				bool success;
 				using (var cmd = new OleDbCommand(string.Format("SELECT * FROM [{0}]", _tableInfo.InternalTableName)))
 				{
-					cmd.CommandTimeout = 3600;
+					cmd.CommandTimeout = TableStageParams.CommandTimeout;
 
 					success = _stagingParams.PubContext.QueryEngine.GetData(cmd, stageLookup_callback);
 				}

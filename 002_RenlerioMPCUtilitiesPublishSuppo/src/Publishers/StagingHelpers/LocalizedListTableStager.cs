@@ -127,7 +127,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 
                 using (var cmd = new System.Data.OleDb.OleDbCommand(System.String.Format("SELECT COUNT(*) FROM [{0}]", srcTable)))
                 {
-                    cmd.CommandTimeout = 3600;
+                    cmd.CommandTimeout = TableStageParams.CommandTimeout;
                     sourceRowCount = StagingParams.PubContext.QueryEngine.GetScalar<int>(cmd);
                 }
 

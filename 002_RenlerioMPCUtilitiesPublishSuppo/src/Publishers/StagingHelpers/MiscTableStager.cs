@@ -56,7 +56,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 			// matches the rows read.
 			using (var cmd = new OleDbCommand(string.Format("SELECT COUNT(*) FROM {0}", miscTableInfo.FromAndWhere)))
 			{
-				cmd.CommandTimeout = 3600;
+				cmd.CommandTimeout = TableStageParams.CommandTimeout;
 
 				sourceTableRowCount = StagingParams.PubContext.QueryEngine.GetScalar<int>(cmd);
 			}
@@ -188,7 +188,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 				bool success;
 				using (var cmd = new OleDbCommand(string.Format("SELECT {0} FROM {1}", _tableInfo.SelectColumns, _tableInfo.FromAndWhere)))
 				{
-					cmd.CommandTimeout = 3600;
+					cmd.CommandTimeout = TableStageParams.CommandTimeout;
 
 					success = _stagingParams.PubContext.QueryEngine.GetData(cmd, _writerContext, _tableInfo.TableWriter_callback);
 				}

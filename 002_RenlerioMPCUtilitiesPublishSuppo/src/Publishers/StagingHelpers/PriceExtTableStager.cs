@@ -79,7 +79,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
             // manifest row count; rows added between the two queries are not reflected in it.
             using (var cmd = new System.Data.OleDb.OleDbCommand("SELECT COUNT(*) FROM [" + srcTableName + "]"))
             {
-                cmd.CommandTimeout = 3600;
+                cmd.CommandTimeout = TableStageParams.CommandTimeout;
                 sourceRowCount = StagingParams.PubContext.QueryEngine.GetScalar<int>(cmd);
             }
 
@@ -183,7 +183,7 @@ FROM   CT_PriceListMaster m
                     DelimitedString.Build(_sourceColumnNames.Select(c => "x.[" + c + "]"), ", ", NullEmptyTreatment.KeepAsIs));
                 using (var cmd = new System.Data.OleDb.OleDbCommand(sql))
                 {
-                    cmd.CommandTimeout = 3600;
+                    cmd.CommandTimeout = TableStageParams.CommandTimeout;
                     success = _stagingParams.PubContext.QueryEngine.GetData<bool>(cmd, stageLookup_callback, true);
                 }
 

@@ -205,7 +205,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                 // tables.
                 using (OleDbCommand cmd = new OleDbCommand("SELECT COUNT(*) FROM [" + tableName + "] " + whereClause))
                 {
-                    cmd.CommandTimeout = 3600;
+                    cmd.CommandTimeout = TableStageParams.CommandTimeout;
                     srcRowCnt = _params.PubContext.QueryEngine.GetScalar<int>(cmd);
                 }
                 if (!stageTable(selectiveType, tableName, whereClause, srcRowCnt, destTablePath, destTableName))
@@ -338,7 +338,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
                 bool ok;
                 using (OleDbCommand cmd = new OleDbCommand(string.Format("SELECT * FROM [{0}] {1}", _srcTableName, _whereClause)))
                 {
-                    cmd.CommandTimeout = 3600;
+                    cmd.CommandTimeout = TableStageParams.CommandTimeout;
                     ok = _stagingParams.PubContext.QueryEngine.GetData(cmd, stageTable_callback, false);
                 }
 
