@@ -62,10 +62,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Controls
 
         protected override string WriteSpecialAttributes()
         {
-            var showCatBar = IsCategoryBarHidden();
+            var catBarHidden = IsCategoryBarHidden();
             // When IsCategoryBarHidden returns true, the "nocatbar" attribute text is added.
-            var x = showCatBar ? " nocatbar" : string.Empty;
-            return x;
+            return catBarHidden ? " nocatbar" : string.Empty;
         }
 
         public void SetSelection(ConfigurableSelection sel)

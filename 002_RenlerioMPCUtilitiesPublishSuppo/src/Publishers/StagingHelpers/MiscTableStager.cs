@@ -56,7 +56,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 			// matches the rows read.
 			using (var cmd = new OleDbCommand(string.Format("SELECT COUNT(*) FROM {0}", miscTableInfo.FromAndWhere)))
 			{
-				cmd.CommandTimeout = 3600;
+				cmd.CommandTimeout = TableStageParams.CommandTimeout;
 
 				sourceTableRowCount = StagingParams.PubContext.QueryEngine.GetScalar<int>(cmd);
 			}
@@ -121,20 +121,20 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 				progressCounter++;
 			}
 
-			string f1 = string.Format("{0}.{1}", destTableName, PubSetIdName);
+			string pubSetIdField = string.Format("{0}.{1}", destTableName, PubSetIdName);
 			var destTableData = new List<FieldData>();
 			var fieldNames = new FieldNameList();
 
 			// The publish-set id column defaults to -1, and ExtDatabaseID defaults to an empty
 			// string.
-			destTableData.Add(new FieldData(f1, DataType.Int, (-1).ToString()));
+			destTableData.Add(new FieldData(pubSetIdField, DataType.Int, (-1).ToString()));
 			destTableData.Add(new FieldData("ExtDatabaseID", DataType.Char, string.Empty));
 			destTableData.Add(new FieldData("DbServer", DataType.String));
 			destTableData.Add(new FieldData("DbName", DataType.String));
 			destTableData.Add(new FieldData("UserName", DataType.String));
 			destTableData.Add(new FieldData("Password", DataType.String));
 
-			fieldNames.Add(f1);
+			fieldNames.Add(pubSetIdField);
 			fieldNames.Add(string.Format("{0}.ExtDatabaseID", destTableName));
 			fieldNames.Add(string.Format("{0}.DbServer", destTableName));
 			fieldNames.Add(string.Format("{0}.DbName", destTableName));
@@ -188,7 +188,7 @@ namespace Renlerio.MPC.Utilities.Publish.Support.Publishers.StagingHelpers
 				bool success;
 				using (var cmd = new OleDbCommand(string.Format("SELECT {0} FROM {1}", _tableInfo.SelectColumns, _tableInfo.FromAndWhere)))
 				{
-					cmd.CommandTimeout = 3600;
+					cmd.CommandTimeout = TableStageParams.CommandTimeout;
 
 					success = _stagingParams.PubContext.QueryEngine.GetData(cmd, _writerContext, _tableInfo.TableWriter_callback);
 				}
