@@ -44,7 +44,6 @@ namespace Renlerio.MPC.Common
                 //(because the config has no Port options...)
                 //so the Port.Options QTYSEL formulas in CS don’t behave like browser starts,
                 //(meaning any list that gets it's count from CS would come back as having 0 items).
-                //8/3/2018  MPC-106734
                 invokeAllEngines(c => c.LoadComplete = false);
                 // InitComplete is set before the first compatibility check and LoadComplete stays
                 // false until after it, so the check runs in an initialized but not yet loaded
