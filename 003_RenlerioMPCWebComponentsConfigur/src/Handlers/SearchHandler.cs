@@ -437,9 +437,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
                 if (sortInfo != null && sortInfo.Length > 0) {
                     var sort = sortInfo[0];
                     if (sort.Direction == SortDirection.Ascending) {
-                        value.Results = value.Results.OrderBy(x => wv(x, sort)).ToList();
+                        value.Results = value.Results.OrderBy(x => getSortValue(x, sort)).ToList();
                     } else {
-                        value.Results = value.Results.OrderByDescending(x => wv(x, sort)).ToList();
+                        value.Results = value.Results.OrderByDescending(x => getSortValue(x, sort)).ToList();
                     }
                 }
 
@@ -951,7 +951,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers {
         /// Maps a sort field name to the value used as sort key. Keys of different types never mix,
         /// because one field is used per request.
         /// </summary>
-        private static object wv(SearchResult searchResult, ColumnSortInfo sort) {
+        private static object getSortValue(SearchResult searchResult, ColumnSortInfo sort) {
             if (sort.Column.FieldName.AreEqual("Type"))
                 return searchResult.Type;
             if (sort.Column.FieldName.AreEqual("ID"))

@@ -31,7 +31,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
     ///     PropertyStyleGlobal.._ctlWidth
     ///     PropertyStyleGlobal.._wordWrap
     /// </summary>
-    internal class FlowLayoutPropertyStyle : PropertyStyle1
+    internal class FlowLayoutPropertyStyle : PropertyRowStyle
     {
         // Textbox-specific
         string _maxLength;

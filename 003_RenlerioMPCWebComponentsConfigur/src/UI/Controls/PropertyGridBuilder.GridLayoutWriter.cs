@@ -792,13 +792,13 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 			#region Instance Data
 
 			private readonly JavascriptStringWriter _jsw;
-			private readonly PropertyStyle1 _style;
+			private readonly PropertyRowStyle _style;
 			private readonly PropertyBase _pb;
 			private readonly string _labelDelimiter;
 			private readonly string _gridId;
 			private readonly string _catClientId;
 			private readonly string _labelColWidth;
-			internal PropertyRowWriter(JavascriptStringWriter jsw, PropertyStyle1 style, PropertyBase pb,
+			internal PropertyRowWriter(JavascriptStringWriter jsw, PropertyRowStyle style, PropertyBase pb,
 				string labelDelimiter, string gridId, string catClientId)
 					: this(jsw, style, pb, labelDelimiter, gridId, catClientId, string.Empty) { }
 
@@ -812,7 +812,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 
 			#region Constructor
 
-			internal PropertyRowWriter(JavascriptStringWriter jsw, PropertyStyle1 style, PropertyBase pb,
+			internal PropertyRowWriter(JavascriptStringWriter jsw, PropertyRowStyle style, PropertyBase pb,
 				string labelDelimiter, string gridId, string catClientId, string labelColWidth)
 			{
 				this._jsw = jsw;

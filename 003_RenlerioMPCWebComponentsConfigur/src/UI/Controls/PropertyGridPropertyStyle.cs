@@ -18,7 +18,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
     /// <summary>
     /// Display style for one property, loaded from the XML style sheet.
     /// </summary>
-    internal class PropertyGridPropertyStyle : PropertyStyle1
+    internal class PropertyGridPropertyStyle : PropertyRowStyle
     {
 		internal static readonly PropertyGridPropertyStyle Empty = new PropertyGridPropertyStyle();
 

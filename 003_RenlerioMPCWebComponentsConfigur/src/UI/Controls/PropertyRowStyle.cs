@@ -4,7 +4,7 @@ using Renlerio.Common.Utility;
 
 namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 {
-    internal abstract class PropertyStyle1 : PropertyStyleBase
+    internal abstract class PropertyRowStyle : PropertyStyleBase
     {
         #region Public
         /// <summary>
@@ -123,7 +123,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
         protected string _labelPosition;
         protected string _mergeRow;
 
-        protected PropertyStyle1() { }
+        protected PropertyRowStyle() { }
         #endregion
     }
 }
