@@ -176,7 +176,7 @@ namespace Renlerio.MPC.Common.Picker
 				if (!string.IsNullOrWhiteSpace(settings.RelCategoryId)) queryInfo.RelCategoryId = settings.RelCategoryId;
 				if (string.IsNullOrWhiteSpace(queryInfo.RelCategoryId)) queryInfo.RelCategoryId = settings.AssociatedUiCategoryId;
 
-				string fnf(string token, string data)
+				string replaceToken(string token, string data)
 				{
 					switch (token.ToLowerInvariant())
 					{
@@ -186,8 +186,8 @@ namespace Renlerio.MPC.Common.Picker
 							return null;
 					}
 				}
-				queryInfo.TargetOptionId = new TokenString(queryInfo.TargetOptionId).PerformReplacement(fnf);
-				queryInfo.RelCategoryId = new TokenString(queryInfo.RelCategoryId).PerformReplacement(fnf);
+				queryInfo.TargetOptionId = new TokenString(queryInfo.TargetOptionId).PerformReplacement(replaceToken);
+				queryInfo.RelCategoryId = new TokenString(queryInfo.RelCategoryId).PerformReplacement(replaceToken);
 			}
 			else
 			{
