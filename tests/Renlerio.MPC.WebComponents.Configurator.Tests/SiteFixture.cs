@@ -23,7 +23,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
 
         protected SiteFixture(Func<string, string> editWebConfig, Func<string, string> editSettings = null)
         {
-            string project = Path.Combine(findRoot(), "003_RenlerioMPCWebComponentsConfigur");
+            string project = Path.Combine(findRoot(), "Renlerio.MPC.WebComponents.Configurator");
             _copy = Path.Combine(Path.GetTempPath(), "renlerio-site-" + Guid.NewGuid().ToString("N"));
             copyDir(Path.Combine(project, "site"), Path.Combine(_copy, "site"));
             copyDir(Path.Combine(project, "bin", "Debug", "net48"), Path.Combine(_copy, "bin", "Debug", "net48"));
@@ -125,9 +125,9 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
         private static string findRoot()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-                if (Directory.Exists(Path.Combine(dir.FullName, "003_RenlerioMPCWebComponentsConfigur")))
+                if (Directory.Exists(Path.Combine(dir.FullName, "Renlerio.MPC.WebComponents.Configurator")))
                     return dir.FullName;
-            throw new DirectoryNotFoundException("The repository root (with 003_RenlerioMPCWebComponentsConfigur) was not found.");
+            throw new DirectoryNotFoundException("The repository root (with Renlerio.MPC.WebComponents.Configurator) was not found.");
         }
 
         private static void copyDir(string from, string to)
