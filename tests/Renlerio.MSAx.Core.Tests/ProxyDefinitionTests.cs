@@ -53,5 +53,16 @@ namespace Renlerio.MSAx.Core.Tests
             var natives = (IList<object>)def.GetEntitiesAsNativeObject(new[] { draft }, assembly);
             Assert.Equal("DESK", Assert.IsType<AxdEntity_Exp_BomConfigurationTable>(natives.Single()).ItemId);
         }
+
+        [Fact]
+        public void Ax2012ProductVariantReadFromAReplyIsTaggedAsAVariant()
+        {
+            var def = (AxDynamicProxyDef)Activator.CreateInstance(typeof(AxDynamicProxyDef).Assembly.GetType("Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions.ProductVariantProxyDef"), true);
+            var variant = new AxdEntity_Exp_BomConfigurationTable { ItemId = "DESK-V1" };
+
+            var entity = def.GetFirstEntityFromResponse(new { Product = new object[] { variant } }, null);
+            Assert.Equal(MSAxConfigurableType.ProductVariants, entity.ObjectType);
+            Assert.Equal("DESK-V1", entity.GetValue("ItemId"));
+        }
     }
 }

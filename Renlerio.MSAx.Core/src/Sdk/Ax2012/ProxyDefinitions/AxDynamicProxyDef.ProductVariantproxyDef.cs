@@ -56,9 +56,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions
 
         public override MSAxEntity GetFirstEntityFromResponse(object responseObject, Assembly dynamicProxyAssembly)
         {
-            // Responses are read from the same Product list as base products, so the returned
-            // entity is tagged InventableTemplates rather than ProductVariants.
-            return base.GetFirstEntityFromResponse(responseObject, dynamicProxyAssembly);
+            // Responses are read from the same Product list as base products; the returned
+            // entity is tagged ProductVariants rather than InventableTemplates.
+            MSAxEntity entity = base.GetFirstEntityFromResponse(responseObject, dynamicProxyAssembly);
+            return entity == null ? null : new MSAxEntity(MSAxConfigurableType.ProductVariants, entity.SourceObject);
         }
 
         /// <summary>
