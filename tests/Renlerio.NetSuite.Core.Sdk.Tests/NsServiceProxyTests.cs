@@ -228,6 +228,13 @@ namespace Renlerio.NetSuite.Core.Sdk.Tests
         }
 
         [Fact]
+        public void N6_RoutingMetadataListsTheRoutingSteps()
+        {
+            var meta = _ns.Login().GetPropertyMetaData(NsRecordType.ManufacturingRouting);
+            Assert.Contains(meta.LineProperties, p => p.Name == "operationName");
+        }
+
+        [Fact]
         public void N7_WebServiceUrlFollowsTheVersion()
         {
             Assert.Equal("https://dc.example/services/NetSuitePort_2017_2?c=ACME", Globals.GetWebServiceUrlFromVersion(NsVersion.Ns2017_2, "https://dc.example", "ACME"));

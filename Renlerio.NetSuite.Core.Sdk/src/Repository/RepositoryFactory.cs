@@ -23,8 +23,8 @@ namespace Renlerio.NetSuite.Core.Sdk.Repository
                 case NsRecordType.WorkOrder:
                     return new WorkOrderRepository();
 
-                case NsRecordType.AssemblyBuild:
-                    // AssemblyBuild records go to RoutingRepository.
+                case NsRecordType.ManufacturingRouting:
+                    // ManufacturingRouting records go to RoutingRepository.
                     return new RoutingRepository();
 
                 case NsRecordType.Customer:
