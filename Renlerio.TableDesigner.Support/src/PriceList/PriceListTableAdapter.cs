@@ -286,17 +286,17 @@ namespace Renlerio.TableDesigner.Support.PriceList {
             var expectedCols = GetAllPriceListSpecificPropNames();
             var actualCols = GetPriceListPropColumns();
 
-            // Properties that are defined but have no column are added, and columns with no
-            // defined property are dropped. Adding can throw once the 30-column cap is hit. In
-            // that case the orphaned columns are not removed, because removal runs second.
+            // Columns with no defined property are dropped, and properties that are defined but
+            // have no column are added. Removal runs first, so the orphaned columns no longer
+            // count against the 30-column cap when the new ones are added.
             var stalePropIds = expectedCols.Except(actualCols);
             var orphanedIds = actualCols.Except(expectedCols);
 
-            foreach (var propId in stalePropIds) {
-                AddPriceListPropColumn(propId);
-            }
             foreach (var propId in orphanedIds) {
                 RemovePriceListPropColumn(propId);
+            }
+            foreach (var propId in stalePropIds) {
+                AddPriceListPropColumn(propId);
             }
         }
 
