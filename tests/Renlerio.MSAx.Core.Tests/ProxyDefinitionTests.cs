@@ -55,7 +55,7 @@ namespace Renlerio.MSAx.Core.Tests
         }
 
         [Fact]
-        public void Ax2012ProductVariantReadFromAReplyIsTaggedAsAVariant()
+        public void Ax2012ProductVariantAndMasterReadFromAReplyKeepTheirType()
         {
             var def = (AxDynamicProxyDef)Activator.CreateInstance(typeof(AxDynamicProxyDef).Assembly.GetType("Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions.ProductVariantProxyDef"), true);
             var variant = new AxdEntity_Exp_BomConfigurationTable { ItemId = "DESK-V1" };
@@ -63,6 +63,9 @@ namespace Renlerio.MSAx.Core.Tests
             var entity = def.GetFirstEntityFromResponse(new { Product = new object[] { variant } }, null);
             Assert.Equal(MSAxConfigurableType.ProductVariants, entity.ObjectType);
             Assert.Equal("DESK-V1", entity.GetValue("ItemId"));
+
+            var master = (AxDynamicProxyDef)Activator.CreateInstance(typeof(AxDynamicProxyDef).Assembly.GetType("Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions.ProductMasterProxyDef"), true);
+            Assert.Equal(MSAxConfigurableType.ProductMaster, master.GetFirstEntityFromResponse(new { Product = new object[] { variant } }, null).ObjectType);
         }
     }
 }

@@ -45,9 +45,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax2012.ProxyDefinitions
 
         public override MSAxEntity GetFirstEntityFromResponse(object responseObject, Assembly dynamicProxyAssembly)
         {
-            // Delegates unchanged to the product definition, so the response is read the same way
-            // as for plain products.
-            return base.GetFirstEntityFromResponse(responseObject, dynamicProxyAssembly);
+            // The response is read the same way as for plain products; the returned entity is
+            // tagged ProductMaster rather than InventableTemplates.
+            MSAxEntity entity = base.GetFirstEntityFromResponse(responseObject, dynamicProxyAssembly);
+            return entity == null ? null : new MSAxEntity(MSAxConfigurableType.ProductMaster, entity.SourceObject);
         }
 
         /// <summary>
