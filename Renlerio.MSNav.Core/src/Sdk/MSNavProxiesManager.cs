@@ -27,8 +27,8 @@ namespace Renlerio.MSNav.Core.Sdk
 		#region private methods
 
 		/// <summary>
-		/// Returns the single cached proxy for this entity type and Nav identifier, creating it on
-		/// first use.
+		/// Returns the single cached proxy for this entity type, Nav identifier and credential
+		/// override, creating it on first use.
 		/// </summary>
 		private static IMSNavEntityProxy getProxy(NavContext navContext, NetworkCredential credentialOverride,
 			MSNavEntityType entityType)
@@ -46,7 +46,8 @@ namespace Renlerio.MSNav.Core.Sdk
 			}
 
 			//// generate the proxy key
-			string proxyKey = string.Format("{0}:{1}", entityType.ToString(), webServiceInfo.GetHashCode());
+			string proxyKey = string.Format("{0}:{1}:{2}", entityType.ToString(), webServiceInfo.GetHashCode(),
+				(credentialOverride == null) ? 0 : $"{credentialOverride.Domain}:{credentialOverride.UserName}:{credentialOverride.Password}".GetHashCode());
 
 			// Every read and write of the cache happens inside the lock, since Dictionary is not
 			// safe for concurrent reads alongside an Add.
@@ -54,8 +55,8 @@ namespace Renlerio.MSNav.Core.Sdk
 			{
 				if (!_cachedProxies.ContainsKey(proxyKey))
 				{
-					// The credential override is captured only when the proxy is first built;
-					// later calls with another override reuse that cached proxy.
+					// The credential override is part of the key, so a call with another
+					// override builds its own proxy.
 					var proxy = NavProxyFactory.CreatePageProxy(navContext, credentialOverride, entityType);
 					_cachedProxies.Add(proxyKey, proxy);
 				}
