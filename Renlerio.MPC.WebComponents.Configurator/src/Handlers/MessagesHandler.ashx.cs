@@ -296,10 +296,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 var queryString = context.Request.QueryString;
                 var includeAll = getIncludeAllMessages(queryString);
                 var messageSettings = ExpSettings.Site.UserInterface.Dialogs.MessageDialog.MessageSettings;
-                // Order values from settings are cast straight to message types, so each
-                // configured value must match a UIMessageType. Duplicates would make ToDictionary
+                // Each configured setting type gives its message types the order of its place in the
+                // list, from 2 on, after the deferred messages below. Duplicates would make ToDictionary
                 // throw, which the outer catch logs.
-                var messageOrderMap = messageSettings?.Order?.Cast<int>().ToDictionary(x => (UIMessageType) x) ?? new Dictionary<UIMessageType, Int32>();
+                var messageOrderMap = messageSettings?.Order?.SelectMany((x, i) => convertMessageType(x).Select(t => new { t, i })).ToDictionary(x => x.t, x => x.i + 2) ?? new Dictionary<UIMessageType, Int32>();
 
                 // Ensure the deferred (finalization) message type is first; typically there's only one.
                 messageOrderMap[UIMessageType.DeferredRule] = 1;
