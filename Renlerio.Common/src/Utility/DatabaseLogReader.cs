@@ -241,8 +241,8 @@ namespace Renlerio.Common.Utility
             reader.XmlResolver = null;
             var message = serializer.Deserialize(reader) as LogMessage;
 
-            // Title, Body and every exception message are HTML-encoded before display.
-            message.Title = HttpUtility.HtmlEncode(message.Title);
+            // Body and every exception message are HTML-encoded before display; the title is
+            // encoded where it is displayed.
             message.Body = HttpUtility.HtmlEncode(message.Body);
             if (message.ExceptionStack != null)
             {

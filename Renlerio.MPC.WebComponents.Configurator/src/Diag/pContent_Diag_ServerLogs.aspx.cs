@@ -551,9 +551,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Diag
         {
             var serializer = new XmlSerializer(typeof(LogMessage));
             var msg = serializer.Deserialize(new XmlTextReader(msgXml, XmlNodeType.Document, null) { XmlResolver = null }) as LogMessage;
-            // The title and body are HTML-encoded on read, and logEntryObject encodes them again.
-            msg.Title = HttpUtility.HtmlEncode(msg.Title);
-            msg.Body = HttpUtility.HtmlEncode(msg.Body);
+            // The title and body stay as read: logEntryObject and getLogsResults encode them.
             if (msg.ExceptionStack != null)
             {
                 foreach (var ex in msg.ExceptionStack)
