@@ -164,9 +164,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
                 if (IsGhosted)
                 {
                     Renlerio.Common.Configuration.Settings.SiteSettings.UserInterfaceSettings uiSettings = ExpSettings.Site.UserInterface;
-                    if (uiSettings.EmptyPopupCategoryDisplayMode == EmptyPopupCategoryDisplayMode.Ghost
-                        || IsForPopOutWindow)
+                    if (IsForPopOutWindow)
                         styles.Append("filter:alpha(opacity=100);opacity:1;");
+                    else if (uiSettings.EmptyPopupCategoryDisplayMode == EmptyPopupCategoryDisplayMode.Ghost)
+                        styles.Append("filter:alpha(opacity=50);opacity:.5;");
                     else if (EmptyPopupCategoryDisplayMode.Hide == uiSettings.EmptyPopupCategoryDisplayMode)
                         styles.Append("display:none;");
                 }
