@@ -1,6 +1,9 @@
 using System.Net;
 using Renlerio.Core.Network;
 using Renlerio.Core.Network.Security;
+using Renlerio.Core.Utility.Collections;
+using Renlerio.MPC.Common.InboundPropQueries;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.RegexLib.Common.Query;
 using Xunit;
 
@@ -40,6 +43,22 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal(2, matches.Count);
             Assert.Equal(("Frame.Width", "Frame", "Width"), (matches[0].Groups["FULLPROPID"].Value, matches[0].Groups["CATID"].Value, matches[0].Groups["PROPID"].Value));
             Assert.Equal(("", "Depth"), (matches[1].Groups["CATID"].Value, matches[1].Groups["PROPID"].Value));
+        }
+
+        // fills a query's property tokens as the SQL and FetchXML runners do, from the values gathered so far
+        private sealed class TokenRunner : QueryRunnerBase
+        {
+            public TokenRunner() : base(null) { }
+            public override void RunQuery(InboundPropertyQuery query, CaseInsensitiveDictionary<string> props) { }
+            public override void CloseCachedConnections() { }
+            public string Fill(DynamicQueryType type, string text, string name) =>
+                ReplaceTokenParameters(new InboundPropertyQuery(null, "Q1", type, null, text, null), new CaseInsensitiveDictionary<string> { ["[MPC.Name]"] = name });
+        }
+
+        [Fact]
+        public void InboundQueryTokensTakeTheValuesGatheredSoFar()
+        {
+            Assert.Equal("SELECT * FROM t WHERE n = 'Oak'", new TokenRunner().Fill(DynamicQueryType.SqlQuery, "SELECT * FROM t WHERE n = '{[MPC.Name]}'", "Oak"));
         }
     }
 }

@@ -59,7 +59,7 @@ namespace Renlerio.MPC.Common.InboundPropQueries
                     var propId = match.Groups["PROPID"].Value;
                     var reverseFill = string.Empty;
 
-                    if (modelInboundProps.TryGetValue(fullPropId, out reverseFill) || tryResolveProperty(query.Model, catId, propId, out reverseFill))
+                    if (modelInboundProps.TryGetValue("[" + fullPropId + "]", out reverseFill) || tryResolveProperty(query.Model, catId, propId, out reverseFill))
                     {
                         parameterizedQuery = parameterizedQuery.Replace(match.Value, reverseFill);
                     }
