@@ -60,5 +60,12 @@ namespace Renlerio.MPC.Common.Tests
         {
             Assert.Equal("SELECT * FROM t WHERE n = 'Oak'", new TokenRunner().Fill(DynamicQueryType.SqlQuery, "SELECT * FROM t WHERE n = '{[MPC.Name]}'", "Oak"));
         }
+
+        [Fact]
+        public void InboundQueryValuesStayInsideTheirLiterals()
+        {
+            Assert.Equal("SELECT * FROM t WHERE n = 'O''Brien'", new TokenRunner().Fill(DynamicQueryType.SqlQuery, "SELECT * FROM t WHERE n = '{[MPC.Name]}'", "O'Brien"));
+            Assert.Equal("<condition value=\"Oak &amp; Ash\" />", new TokenRunner().Fill(DynamicQueryType.CrmFetchQuery, "<condition value=\"{[MPC.Name]}\" />", "Oak & Ash"));
+        }
     }
 }

@@ -61,7 +61,7 @@ namespace Renlerio.MPC.Common.InboundPropQueries
 
                     if (modelInboundProps.TryGetValue("[" + fullPropId + "]", out reverseFill) || tryResolveProperty(query.Model, catId, propId, out reverseFill))
                     {
-                        parameterizedQuery = parameterizedQuery.Replace(match.Value, reverseFill);
+                        parameterizedQuery = parameterizedQuery.Replace(match.Value, query.QueryType == DynamicQueryType.CrmFetchQuery ? System.Security.SecurityElement.Escape(reverseFill) : reverseFill?.Replace("'", "''"));
                     }
                 }
             }

@@ -151,7 +151,7 @@ namespace Renlerio.MPC.Common.Picker
 						if (string.IsNullOrEmpty(catId)) catId = _queryInfo.RelCategoryId;
 						var propId = match.Groups["PROPID"].Value;
 						var value = PropertyUtil.GetValue(catId, propId, _engine);
-						if (_cxnDataSource.ConnectionType != SavedConnectionType.CustomFetchQuery) value = value?.Replace("'", "''");
+						value = _cxnDataSource.ConnectionType != SavedConnectionType.CustomFetchQuery ? value?.Replace("'", "''") : System.Security.SecurityElement.Escape(value);
 						query = query.Replace(match.Value, value);
 					}
 				}
