@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Text;
 using Renlerio.Core.Network.Security;
 using Renlerio.MPC.Common.Integration;
+using Renlerio.MPC.Common.Integration.ConfigurableEntities;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSCrm;
 using Renlerio.MPC.Common.Integration.MSNav;
@@ -133,6 +135,16 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("https://contoso.crm.dynamics.com", clone.RootUrl);
             Assert.True(clone.IsOAuthRequired());
             Assert.Equal(id.GetUrl(IdentifierPathUrl.CrmWeb), clone.GetUrl(IdentifierPathUrl.CrmWeb));
+        }
+
+        [Fact]
+        public void ConfigurableEntityQuantityFlagsReadTheirOwnAttributes()
+        {
+            var xml = "<configurableEntities><entity integrationType=\"MSCrm\" entityName=\"quote\" supportsNegativeQuantity=\"false\" supportsZeroQuantity=\"true\" /></configurableEntities>";
+            var entity = ConfigurableEntityContext.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(xml))).Entities[0];
+
+            Assert.True(entity.SupportsZeroQuantity);
+            Assert.False(entity.SupportsNegativeQuantity);
         }
     }
 }

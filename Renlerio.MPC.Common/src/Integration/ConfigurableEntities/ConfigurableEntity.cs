@@ -45,14 +45,10 @@ namespace Renlerio.MPC.Common.Integration.ConfigurableEntities
         [XmlAttribute("supportsNegativePricing")]
         public bool SupportsNegativePricing { get; set; }
 
-        /// <summary>
-        /// The XML attribute names for these two flags are swapped relative to the property names,
-        /// so each flag is read from the other's attribute.
-        /// </summary>
-        [XmlAttribute("supportsNegativeQuantity")]
+        [XmlAttribute("supportsZeroQuantity")]
         public bool SupportsZeroQuantity { get; set; }
 
-        [XmlAttribute("supportsZeroQuantity")]
+        [XmlAttribute("supportsNegativeQuantity")]
         public bool SupportsNegativeQuantity { get; set; }
 
         [XmlElement("detailEntity", Type = typeof(ConfigurableDetailEntity))]
