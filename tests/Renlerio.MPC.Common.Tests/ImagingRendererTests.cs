@@ -67,6 +67,17 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void ASelectionAffectsACompositionThatReadsItsIndexRelatively()
+        {
+            // a script's Cpq.Get('[2]') reads the third selection of the composition's own category
+            var map = new ImagingDependencyMap(Composition.Deserialize(Desk));
+            map.AddDependency(null, null, 2, null);
+
+            Assert.True(map.OptionSelectionAffectsComposition("LEGS", "L1", 2));
+            Assert.False(map.OptionSelectionAffectsComposition("LEGS", "L1", 1));
+        }
+
+        [Fact]
         public void RenderQueryUniqueIdIsWrittenBackToTheQueryString()
         {
             Assert.Equal("q=[n=desk,rq=[f=Png,uid=7]]", new ImagingQuery("q=[n=desk,rq=[f=Png,uid=7]]").ToQueryString());

@@ -45,10 +45,9 @@ namespace Renlerio.MPC.Common.Imaging
         }
 
         /// <summary>
-        /// A composition counts as affected when its category is listed, or when any relative
-        /// selection index is recorded and selIndex differs from every one of them. With recorded
-        /// indexes {0, 2}, selIndex 1 gives true and selIndex 2 falls through to false. optId is
-        /// not consulted.
+        /// A composition counts as affected when its category is listed, or when selIndex is one
+        /// of the relative selection indexes recorded. With recorded indexes {0, 2}, selIndex 2
+        /// gives true and selIndex 1 falls through to false. optId is not consulted.
         /// </summary>
         public bool OptionSelectionAffectsComposition(string catId, string optId, int selIndex)
         {
@@ -58,7 +57,7 @@ namespace Renlerio.MPC.Common.Imaging
                 {
                     return true;
                 }
-                if (_relativeSelSelectionDependencies.Count > 0 && _relativeSelSelectionDependencies.All(x => x != selIndex))
+                if (_relativeSelSelectionDependencies.Count > 0 && _relativeSelSelectionDependencies.Any(x => x == selIndex))
                 {
                     return true;
                 }
