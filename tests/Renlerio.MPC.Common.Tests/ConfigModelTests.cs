@@ -1,4 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Renlerio.MPC.Common.ConfigurationParsing;
+using Renlerio.MPC.Common.Picker;
 using Renlerio.MPC.Common.Sdk.ConfigModel;
 using Renlerio.MPC.Common.Sdk.ConfigModel.Diff;
 using Renlerio.MPC.Common.Sdk.ConfigModel.IO;
@@ -85,6 +90,33 @@ namespace Renlerio.MPC.Common.Tests
             var base5 = ConfigurationReaderFactory.Read(Saved)["BASE"];
             base5.DeleteSelection(base5.AddSelection("STAR4", "RT1"));
             Assert.Equal(new[] { "STAR5" }, base5.Options.Select(o => o.Id).ToArray());
+        }
+
+        // a runtime category's options, noting the mode an import asks for
+        private sealed class ImportMode : IRuntimeCategoryOptionSet
+        {
+            public RuntimeCategoryOptionSet.ImportOptionMode? Mode;
+            public string CacheKey { get; set; }
+            public IEnumerable<ISelection> ImportOptions(ICompatEngine engine, RuntimeListCacheItemBase source, RuntimeCategoryOptionSet.ImportOptionMode mode) { Mode = mode; return new ISelection[0]; }
+            public IEnumerable<ISelection> ImportOptions(ICompatEngine engine, RuntimeListCacheItemBase source, IEnumerable<string> ids) => new ISelection[0];
+            public void Reset() { }
+            public RuntimeCategoryOptionTracker DeletedOptions => null;
+            public bool AllowAddByRule => false;
+            public RuntimeListCacheItemBase CacheItem => null;
+            public bool IsTrackingDeletedOptions => false;
+            public string[] GetOptionValues(string optionId) => null;
+        }
+
+        [Fact]
+        public void ParserProxyImportsRuntimeOptionsInTheModeAsked()
+        {
+            var options = new ImportMode();
+            var category = (UserCategory)FormatterServices.GetUninitializedObject(typeof(UserCategory));
+            typeof(UserCategory).GetField("<RuntimeOptions>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(category, options);
+
+            new ConfigParserEngineProxy(null).ImportOptions(category, null, RuntimeCategoryOptionSet.ImportOptionMode.Subset);
+
+            Assert.Equal(RuntimeCategoryOptionSet.ImportOptionMode.Subset, options.Mode);
         }
 
         [Fact]

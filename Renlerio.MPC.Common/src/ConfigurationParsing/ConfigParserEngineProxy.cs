@@ -358,8 +358,7 @@ namespace Renlerio.MPC.Common.ConfigurationParsing
         /// <param name="mode"></param>
         public void ImportOptions(IUserCategory category, Picker.RuntimeListCacheItemBase runtimeListSource, RuntimeCategoryOptionSet.ImportOptionMode mode)
         {
-            // The mode argument is not passed on; imports always use Initialization.
-            category.RuntimeOptions.ImportOptions(_engine, runtimeListSource, RuntimeCategoryOptionSet.ImportOptionMode.Initialization);
+            category.RuntimeOptions.ImportOptions(_engine, runtimeListSource, mode);
         }
     }
 }
