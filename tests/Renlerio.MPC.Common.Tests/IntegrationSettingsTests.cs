@@ -137,6 +137,27 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal(id.GetUrl(IdentifierPathUrl.CrmWeb), clone.GetUrl(IdentifierPathUrl.CrmWeb));
         }
 
+        // a host behind the older IWebIntegrator4 interface, which answers only once connected
+        private sealed class Host4 : IWebIntegrator4
+        {
+            private bool _connected;
+            public bool Connect(IWebIntegratorConnect connectParameters) => _connected = true;
+            public object this[string key] => null;
+            public WebIntegratorContext AcquireContext() => new WebIntegratorContext();
+            public string LoadConfiguration() => _connected ? "<mpcconfiguration />" : null;
+            public bool SaveConfiguration(string xmlConfiguration, SaveContext saveContext) => _connected;
+            public WebIntegratorExtensionBase Extension => null;
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void LegacyHostIsConnectedBeforeItsConfigurationLoads()
+        {
+            var result = new LegacyIntegrator(new Host4(), new WebIntegratorExecutionContext()).Load(new LoadParameters { PerformAcquireContext = false });
+
+            Assert.Equal("<mpcconfiguration />", ((FullXmlLoadResult)result).ConfigurationXml);
+        }
+
         [Fact]
         public void ConfigurableEntityQuantityFlagsReadTheirOwnAttributes()
         {

@@ -102,17 +102,17 @@ namespace Renlerio.MPC.Common.Integration
         public override LoadResult Load(LoadParameters parameters)
         {
             WebIntegratorContext acquiredContext;
-            // Connecting happens only before context acquisition; when no context is needed, the
-            // integrator is not connected before the configuration is loaded.
+            // Load always connects for IWebIntegrator4, whatever PerformAcquireContext says,
+            // because the host must be reached to load the XML.
+            var integrator = _integrator as IWebIntegrator4;
+            if (integrator != null)
+            {
+                if (!integrator.Connect(parameters.ConnectParameters))
+                    throw new Exception("Unable to connect to host system via integration library.");
+            }
+
             if (parameters.PerformAcquireContext)
             {
-                var integrator = _integrator as IWebIntegrator4;
-                if (integrator != null)
-                {
-                    if (!integrator.Connect(parameters.ConnectParameters))
-                        throw new Exception("Unable to connect to host system via integration library.");
-                }
-
                 acquiredContext = ((IWebIntegrator3)this).AcquireContext();
             }
             else
