@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Text;
 using Renlerio.Core.Network.Security;
 using Renlerio.MPC.Common.Integration;
+using Renlerio.MPC.Common.Integration.ConfigurableEntities;
 using Renlerio.MPC.Common.Integration.MSAx;
 using Renlerio.MPC.Common.Integration.MSCrm;
 using Renlerio.MPC.Common.Integration.MSNav;
@@ -133,6 +135,37 @@ namespace Renlerio.MPC.Common.Tests
             Assert.Equal("https://contoso.crm.dynamics.com", clone.RootUrl);
             Assert.True(clone.IsOAuthRequired());
             Assert.Equal(id.GetUrl(IdentifierPathUrl.CrmWeb), clone.GetUrl(IdentifierPathUrl.CrmWeb));
+        }
+
+        // a host behind the older IWebIntegrator4 interface, which answers only once connected
+        private sealed class Host4 : IWebIntegrator4
+        {
+            private bool _connected;
+            public bool Connect(IWebIntegratorConnect connectParameters) => _connected = true;
+            public object this[string key] => null;
+            public WebIntegratorContext AcquireContext() => new WebIntegratorContext();
+            public string LoadConfiguration() => _connected ? "<mpcconfiguration />" : null;
+            public bool SaveConfiguration(string xmlConfiguration, SaveContext saveContext) => _connected;
+            public WebIntegratorExtensionBase Extension => null;
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void LegacyHostIsConnectedBeforeItsConfigurationLoads()
+        {
+            var result = new LegacyIntegrator(new Host4(), new WebIntegratorExecutionContext()).Load(new LoadParameters { PerformAcquireContext = false });
+
+            Assert.Equal("<mpcconfiguration />", ((FullXmlLoadResult)result).ConfigurationXml);
+        }
+
+        [Fact]
+        public void ConfigurableEntityQuantityFlagsReadTheirOwnAttributes()
+        {
+            var xml = "<configurableEntities><entity integrationType=\"MSCrm\" entityName=\"quote\" supportsNegativeQuantity=\"false\" supportsZeroQuantity=\"true\" /></configurableEntities>";
+            var entity = ConfigurableEntityContext.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(xml))).Entities[0];
+
+            Assert.True(entity.SupportsZeroQuantity);
+            Assert.False(entity.SupportsNegativeQuantity);
         }
     }
 }

@@ -59,9 +59,9 @@ namespace Renlerio.MPC.Common.InboundPropQueries
                     var propId = match.Groups["PROPID"].Value;
                     var reverseFill = string.Empty;
 
-                    if (modelInboundProps.TryGetValue(fullPropId, out reverseFill) || tryResolveProperty(query.Model, catId, propId, out reverseFill))
+                    if (modelInboundProps.TryGetValue("[" + fullPropId + "]", out reverseFill) || tryResolveProperty(query.Model, catId, propId, out reverseFill))
                     {
-                        parameterizedQuery = parameterizedQuery.Replace(match.Value, reverseFill);
+                        parameterizedQuery = parameterizedQuery.Replace(match.Value, query.QueryType == DynamicQueryType.CrmFetchQuery ? System.Security.SecurityElement.Escape(reverseFill) : reverseFill?.Replace("'", "''"));
                     }
                 }
             }
