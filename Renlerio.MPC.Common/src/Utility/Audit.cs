@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using Microsoft.Data.SqlClient;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using Renlerio.Common.Utility;
 using Renlerio.Core.Mpc.DataAccess.Utility;
 using Renlerio.Core.Mpc.DataAccess;
@@ -318,13 +319,13 @@ namespace Renlerio.MPC.Common.Utility
             {
                 if (isAccess)
                 {
-                    // Access expects date literals inside # marks. SQL Server takes a quoted
-                    // string. Both use the current culture's DateTime.ToString format.
-                    return $"#{value}#";
+                    // Access expects date literals inside # marks, month first. SQL Server takes a
+                    // quoted ISO 8601 string, which it reads the same under any language setting.
+                    return $"#{((DateTime)value).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture)}#";
                 }
                 else
                 {
-                    return $"'{value}'";
+                    return $"'{((DateTime)value).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)}'";
                 }
             }
             else if (value != null)
