@@ -108,9 +108,10 @@ namespace Renlerio.MPC.Common.WebUpload
 
 				var input = cell.Text;
 				double output;
-				// Tries the current thread culture first, then the user's UI culture with any
-				// number style, so "1,5" can still parse under a comma-decimal culture.
-				if (double.TryParse(input, out output))
+				// Tries the current thread culture first without group separators, then the user's
+				// UI culture with any number style, so "1,5" can still parse under a comma-decimal
+				// culture instead of being read as 15.
+				if (double.TryParse(input, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out output))
 					return output;
 
 				if (double.TryParse(input, System.Globalization.NumberStyles.Any, ParseCulture, out output))
