@@ -2,8 +2,12 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
+using System.Threading.Tasks;
 using Renlerio.MPC.Common.Network.Services;
+using Renlerio.MPC.Common.Utility;
 using Renlerio.Stubs.PublisherServer;
 using Xunit;
 
@@ -62,6 +66,32 @@ namespace Renlerio.MPC.Common.Tests
             {
                 Assert.ThrowsAny<FaultException>(() => c.UploadFile(new UploadFileParameters { FileInfo = new NewFileInfo { File = "x.exe", Extensions = new[] { ".png" }, Contents = new byte[1] } }));
                 Assert.Null(c.FileExists(new GetFileExistsParameters { File = "x.exe" }).FileLastModified);
+            }
+        }
+
+        [Fact]
+        public void ASiteThatUsesBasicAuthenticationSendsItsUserName()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            // a publisher service that asks for basic authentication
+            var listener = new HttpListener { AuthenticationSchemes = AuthenticationSchemes.Basic };
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            try
+            {
+                var request = listener.GetContextAsync();
+                var creds = new PublisherServiceCredentials($"http://127.0.0.1:{port}{PublisherServiceHelper.PublisherServicePath}", PublisherServiceAuthType.Basic, new NetworkCredential("publisher", "secret"), null, null);
+                Task.Run(() => { using (var c = PublisherServiceHelper.CreateServiceClient(creds)) c.GetPublishSvcStatus(new GetPublishSvcStatusParameters()); });
+
+                Assert.True(request.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal(("publisher", "secret"), (request.Result.User.Identity.Name, ((HttpListenerBasicIdentity)request.Result.User.Identity).Password));
+            }
+            finally
+            {
+                listener.Close();
             }
         }
     }

@@ -103,11 +103,24 @@ namespace Renlerio.MPC.Common.Utility
       // with no security.
       SecurityMode mode = pubSvcUrl.StartsWith("https", System.StringComparison.InvariantCultureIgnoreCase) ? SecurityMode.Transport : SecurityMode.None;
       // A runtime without WSHttpContextBinding (Mono's WCF) reaches the service's BasicHttpBinding
-      // endpoint instead.
-      Binding binding = ContextBindingSupported ? CreateContextBinding(mode) : CreateBasicBinding(mode);
+      // endpoint instead, and so does a site that uses basic authentication: its user name and
+      // password go in the HTTP header, over plain http too, on the MTOM endpoint.
+      Binding binding = ContextBindingSupported && !svcCreds.PubServiceUsesBasicAuth ? CreateContextBinding(mode) : CreateBasicBinding(mode);
+      if (svcCreds.PubServiceUsesBasicAuth)
+      {
+        var basicBinding = (BasicHttpBinding)binding;
+        basicBinding.MessageEncoding = WSMessageEncoding.Mtom;
+        basicBinding.Security.Mode = mode == SecurityMode.Transport ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.TransportCredentialOnly;
+        basicBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+      }
 
       EndpointAddress ep_addr = new EndpointAddress(pubSvcUrl);
       PublishClient pubClient = new PublishClient(binding, ep_addr);
+      if (svcCreds.PubServiceUsesBasicAuth)
+      {
+        pubClient.ClientCredentials.UserName.UserName = svcCreds.PubServiceUserName;
+        pubClient.ClientCredentials.UserName.Password = svcCreds.PubServicePassword;
+      }
 
       // This replaces the process-wide default proxy, affecting every later WebRequest in the
       // application, not just this client.
@@ -141,7 +154,8 @@ namespace Renlerio.MPC.Common.Utility
     }
 
     /// <summary>
-    /// The same limits over SOAP 1.1, text-encoded: the binding where ContextBindingSupported is false.
+    /// The same limits over SOAP 1.1, text-encoded: the binding where ContextBindingSupported is false
+    /// (CreateServiceClient also starts from it for a site that uses basic authentication).
     /// </summary>
     public static Binding CreateBasicBinding(SecurityMode mode)
     {

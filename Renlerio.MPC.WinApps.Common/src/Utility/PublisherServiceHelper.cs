@@ -114,14 +114,28 @@ namespace Renlerio.MPC.WinApps.Common.Utility
                                         SecurityMode.None;
 
             // create service binding; a runtime without WSHttpContextBinding (Mono's WCF) reaches the
-            // service's BasicHttpBinding endpoint instead
-            Binding svcBnd = MPC.Common.Utility.PublisherServiceHelper.ContextBindingSupported ? CreateContextBinding(securityMode) : MPC.Common.Utility.PublisherServiceHelper.CreateBasicBinding(securityMode);
+            // service's BasicHttpBinding endpoint instead, and so does a site that uses basic
+            // authentication: its user name and password go in the HTTP header, over plain http too,
+            // on the MTOM endpoint
+            Binding svcBnd = MPC.Common.Utility.PublisherServiceHelper.ContextBindingSupported && !svcCreds.PubServiceUsesBasicAuth ? CreateContextBinding(securityMode) : MPC.Common.Utility.PublisherServiceHelper.CreateBasicBinding(securityMode);
+            if (svcCreds.PubServiceUsesBasicAuth)
+            {
+                BasicHttpBinding basicBnd = (BasicHttpBinding)svcBnd;
+                basicBnd.MessageEncoding = WSMessageEncoding.Mtom;
+                basicBnd.Security.Mode = securityMode == SecurityMode.Transport ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.TransportCredentialOnly;
+                basicBnd.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+            }
 
             // configure service endpoint
             EndpointAddress endpoint = new EndpointAddress(fullServiceUrl);
 
             // create service client
             PublishClient svcClnt = new PublishClient(svcBnd, endpoint);
+            if (svcCreds.PubServiceUsesBasicAuth)
+            {
+                svcClnt.ClientCredentials.UserName.UserName = svcCreds.PubServiceUserName;
+                svcClnt.ClientCredentials.UserName.Password = svcCreds.PubServicePassword;
+            }
 
             // check for proxy credentials
             if (svcCreds.HasProxyCredentials)
