@@ -54,12 +54,15 @@ namespace Renlerio.MPC.Common.Picker {
 			int itemCount 
 				= ucoi.ModelCategoryCount
 				+ ucoi.TotalSelectionCount
+				+ ucoi.TotalSelectionCount
 				+ compatEngine.RuleCount
-				+ MasterCache.GetPropertySet(ucoi.ModelInfo.ModelIdentifier, compatEngine.Graph.CurrentSeriesLanguageCulture).PropertyCount;
+				+ ucoi.EnumCategories().Sum(cat => cat.EnumProperties().Count())
+				+ (MasterCacheUtil.GetFormulas(ucoi.ModelInfo.ModelIdentifier)?.Count() ?? 0);
 
-			// Sized from the category, selection, rule and property counts. Writing past the end
-			// throws IndexOutOfRangeException, which the catch below logs; the rows queued before
-			// that point are still sorted and returned.
+			// Sized from the counts of what the enumerators below can queue: categories, selected
+			// options and selections (each at most the selection count), rules, every category's
+			// properties and the model's formulas. Any failure while queuing is logged by the
+			// catch below; the rows queued before that point are still sorted and returned.
 			var itemQueue = new string[itemCount, Headers.Length];
 			int i = 0;
 
