@@ -82,5 +82,14 @@ namespace Renlerio.Core.Mpc.DataAccess.Tests
             DatabaseSchemaHelper.SplitDataType("nvarchar(50)", out var baseType, out size);
             Assert.Equal(("nvarchar", 50), (baseType, size));
         }
+
+        [Fact]
+        public void AMissingAttributeReadsAsItsTypesDefaultAndIsNotAdded()
+        {
+            var element = new System.Xml.Linq.XElement("series");
+            Assert.Equal(string.Empty, (string)Renlerio.Core.Utility.Xml.XLinqExt.Attr<string>(element, "version"));
+            Assert.Equal(0, (int)Renlerio.Core.Utility.Xml.XLinqExt.Attr<int>(element, "size"));
+            Assert.False(element.HasAttributes);
+        }
     }
 }

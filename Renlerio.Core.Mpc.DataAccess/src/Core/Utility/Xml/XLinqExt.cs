@@ -8,9 +8,9 @@ namespace Renlerio.Core.Utility.Xml {
 		public static XAttribute Attr<T>(this XElement elem, string attributeName) {
 			var curAtt = elem.Attribute(XName.Get(attributeName));
 			// When the attribute is missing, a detached attribute holding default(T) is returned
-			// and the element stays unchanged. XAttribute rejects a null value, so reference types
-			// throw here.
-			return curAtt ?? new XAttribute(attributeName, default(T));
+			// and the element stays unchanged. XAttribute rejects a null value, so a reference
+			// type's default is held as "".
+			return curAtt ?? new XAttribute(attributeName, (object)default(T) ?? string.Empty);
 		}
 
 		public static XAttribute Attr<T>(this XElement elem, string attributeName, T defaultValue) {
