@@ -161,7 +161,7 @@ namespace Renlerio.Imaging.Lib.Tests
             var a = (Canvas)composition.FindVisualByName("a");
             var b = (Canvas)composition.FindVisualByName("b");
 
-            b.SetValue(ImagingElement.WidthProperty, new InlineScript("twice(size) + Math.Max(factor, 10) + String.Length('abcde') - 25"));
+            b.SetValue(ImagingElement.WidthProperty, new InlineScript("twice(size) + Math.Max(factor, 10) + String.Length('abcde') + String.IndexOf('abcde', 'cd') - 27"));
             Assert.Equal(50.0, b.Width);
 
             // A script can write host properties: b.Height is set while a.Opacity is computed.

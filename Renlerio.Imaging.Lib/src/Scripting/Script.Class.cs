@@ -76,10 +76,10 @@ namespace Renlerio.Imaging.Lib.Scripting
                 }
 
                 [Scriptable]
-                public double IndexOf(string input)
+                public double IndexOf(string input, string value)
                 {
-                    // Searches the input for itself, so a non-null input always gives 0.
-                    return input.IndexOf(input);
+                    // -1 when value is not found.
+                    return input.IndexOf(value);
                 }
             }
 
