@@ -84,6 +84,20 @@ namespace Renlerio.MPC.Common.Tests
         }
 
         [Fact]
+        public void AxIdentifierSurvivesBinarySerializationWithItsReservedCompany()
+        {
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            using (var stream = new MemoryStream())
+            {
+                formatter.Serialize(stream, new AxIdentifier(MSAxVersion.Ax2012, "DynamicsAx/Services", "aos", 8101, 8201, false, AxCompanyIdentifier.Prompt, null));
+                stream.Position = 0;
+                var copy = (AxIdentifier)formatter.Deserialize(stream);
+                Assert.Same(AxCompanyIdentifier.Prompt, copy.Company);
+                Assert.Same(AxCompanyIdentifier.Prompt, copy.Company.Clone());
+            }
+        }
+
+        [Fact]
         public void Ax7TargetSiteKeepsItsOAuthAuthorityThroughItsFile()
         {
             var site = new Integration.TargetSite("Ax7")

@@ -1,8 +1,10 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Renlerio.MPC.Common.Integration.MSAx
 {
-    public sealed class AxCompanyIdentifier : ICloneable
+    [Serializable]
+    public sealed class AxCompanyIdentifier : ICloneable, IObjectReference
     {
         private readonly ReservedType _reservedType = ReservedType.NotReserved;
         private readonly string _name;
@@ -46,6 +48,15 @@ namespace Renlerio.MPC.Common.Integration.MSAx
             // Unspecified or Prompt still holds after cloning; any other instance gets a new
             // object with the same name.
             return ReferenceEquals(this, Unspecified) ? Unspecified : ReferenceEquals(this, Prompt) ? Prompt : new AxCompanyIdentifier(_name);
+        }
+
+        /// <summary>
+        /// A deserialized reserved company is replaced by its shared instance, so reference
+        /// comparison against Unspecified or Prompt holds after a round trip.
+        /// </summary>
+        object IObjectReference.GetRealObject(StreamingContext context)
+        {
+            return _reservedType == ReservedType.Unspecified ? Unspecified : _reservedType == ReservedType.Prompt ? Prompt : this;
         }
 
         private enum ReservedType
