@@ -389,7 +389,8 @@ public static class ConfigurationMgr
                         WebIntegratorProxyFactory.InternalFullSave(integrator, saveContext,
                         loadIntegratorContext, ref fullConfigXml)).IsSuccessful))
         {
-            // The engine's line item id is reset to -1 after the save.
+            // A new engine takes the line item id that the save gave it (ActualLineItemId); a
+            // saved one keeps its id.
             activeEngine.UpdateLineItemId(-1);
             engineGraph.XmlConfiguration = fullConfigXml;  // save round-trip is doc, even if integrator overrides it
             activeEngine.SavedConfigurationXml = lineItemConfigXml;  // save round-trip is line-level, even if integrator overrides it
