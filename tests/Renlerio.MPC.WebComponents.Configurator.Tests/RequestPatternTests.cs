@@ -1,3 +1,6 @@
+using System.Collections.Specialized;
+using System.Reflection;
+using Renlerio.MPC.WebComponents.Configurator.Handlers;
 using Renlerio.RegexLib.WebConfig;
 using Xunit;
 
@@ -60,6 +63,17 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
             Assert.Equal("WIDTH", matches[2].Groups["PROPID"].Value);
             Assert.True(matches[3].Groups["PROPLABELOLD"].Success);
             Assert.Equal("P2", matches[3].Groups["TOKEN"].Value);
+        }
+
+        [Theory]
+        [InlineData(null, true)]
+        [InlineData("false", false)]
+        public void MessagesShowAllUnlessAskedNotTo(string allMessages, bool includeAll)
+        {
+            var query = new NameValueCollection();
+            if (allMessages != null) query["allMessages"] = allMessages;
+            var read = typeof(MessagesHandler).GetMethod("getIncludeAllMessages", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.Equal(includeAll, (bool)read.Invoke(null, new object[] { query }));
         }
     }
 }

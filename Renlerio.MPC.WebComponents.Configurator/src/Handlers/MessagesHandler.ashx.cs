@@ -336,7 +336,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                 if (!includeAll)
                 {
                     // Keeps only types whose setting is not flagged as priority. Types with no
-                    // setting type are always dropped here, including ParseError.
+                    // setting type cannot be filtered and are always kept, including ParseError.
                     messages = messages.Where(x =>
                     {
                         // See if this is potentially filterable
@@ -349,7 +349,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
                             return messageSettings?.Priority?.Contains(messageSettingType.Value) != true;
                         }
 
-                        return false;
+                        return true;
                     }).ToList();
                 }
 
@@ -371,10 +371,8 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
                         if (groupMessageSettingType != null)
                         {
-                            // This dereferences Priority without a null check, unlike the filter
-                            // above; a null Priority list throws here and is logged by the outer
-                            // catch.
-                            group.IsPriority = messageSettings.Priority.Contains(groupMessageSettingType.Value);
+                            // Without a priority list no group is a priority.
+                            group.IsPriority = messageSettings.Priority?.Contains(groupMessageSettingType.Value) == true;
                         }
 
                         if (priority == null)
@@ -422,10 +420,10 @@ namespace Renlerio.MPC.WebComponents.Configurator.Handlers
 
         private static Boolean getIncludeAllMessages(NameValueCollection queryString)
         {
-            // A missing parameter defaults to "True". The value is parsed as JSON, so only
+            // A missing parameter defaults to "true". The value is parsed as JSON, so only
             // lowercase or JSON-compatible booleans parse; anything else throws and goes to the
             // outer catch.
-            var allMessages = WebCommon.GetQueryStringValue(queryString, QS_AllMessages, Boolean.TrueString);
+            var allMessages = WebCommon.GetQueryStringValue(queryString, QS_AllMessages, JsonConvert.True);
 
             return JsonConvert.DeserializeObject<Boolean>(allMessages);
         }
