@@ -27,6 +27,16 @@ namespace Renlerio.MPC.WebComponents.Configurator.Tests
         }
 
         [Fact]
+        public void ACategorysOwnGridSettingsAreReadBesideItsOrientation()
+        {
+            var layout = (CategoryPropertyGridLayout)Activator.CreateInstance(typeof(CategoryPropertyGridLayout), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { "<gridLayout><category id=\"CAT\"><gridFields><gridSettings Orientation=\"Vertical\" ObjectLinkIndex=\"3\" /></gridFields></category></gridLayout>" }, null);
+            Assert.Equal("Vertical", layout.GetGridOrientation("CAT"));
+            object style = typeof(PropertyGridBuilder).GetNestedType("GridLayoutWriter", BindingFlags.NonPublic).GetMethod("GetGridSettingsStyle").Invoke(null, new object[] { "CAT", layout });
+            Assert.Equal("3", GridStyle.GetProperty("ObjectLinkIndex").GetValue(style));
+        }
+
+        [Fact]
         public void APropertysOwnInputHelperWinsOverTheDefault()
         {
             object generic = load("<field InputHelper='{\"url\":\"default.aspx\"}' />");

@@ -90,7 +90,7 @@ namespace Renlerio.MPC.WebComponents.Configurator.UI.Controls
 				GridLayoutPropertyStyle result = GridLayoutPropertyStyle.Empty;
 				var layoutDoc = gridLayout.GetNavigator();
 				var defaultSetting = layoutDoc?.SelectSingleNode("//gridLayout/category[@id='[DEFAULT]']/gridFields/gridSettings");
-				var nonDefaultSetting = layoutDoc?.SelectSingleNode($"//gridLayout/category[@id=\"{categoryId}\"]/gridLayout/gridSettings");
+				var nonDefaultSetting = layoutDoc?.SelectSingleNode($"//gridLayout/category[@id=\"{categoryId}\"]/gridFields/gridSettings");
 				if (nonDefaultSetting != null)
 				{
 					result = GridLayoutPropertyStyle.LoadForLayoutElement(nonDefaultSetting);
