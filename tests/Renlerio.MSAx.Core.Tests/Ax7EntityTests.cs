@@ -72,6 +72,8 @@ namespace Renlerio.MSAx.Core.Tests
                 Assert.Equal("PO-2", (string)server.Records("ExpSalesOrderHeaders").Single()["CustomerRequisitionNumber"]);
                 Assert.True(AxProxiesManager.IsProxyCached(context, MSAxConfigurableType.SalesOrder));
                 Assert.True(AxProxiesManager.IsProxyCached(context, MSAxConfigurableType.SalesOrderLine));
+                // The data service's one proxy also serves the company list.
+                Assert.Equal("ExpCompanyInfo", context.AxDataBridge.CreateIAxProxy(MSAxConfigurableType.Customer, null).GetEntityType(MSAxConfigurableType.Company).Name);
             }
         }
 

@@ -38,10 +38,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
                                 "}";
       }
       /// <summary>
-      /// Returns the ExpConfiguration type for any requested type, not a company type.
+      /// Returns the type of the ExpCompanyInfos set's entities.
       /// </summary>
       public override Type GetEntityType(MSAxConfigurableType type, Assembly DynamicProxyAssembly) {
-         return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpConfiguration");
+         return DynamicProxyAssembly.GetType("ODataClient.Microsoft.Dynamics.DataEntities.ExpCompanyInfo");
       }
 
       public override MSAxEntity GetFirstEntityFromResponse(Object responseObject, Assembly dynamicProxyAssembly) {
@@ -49,10 +49,10 @@ namespace Renlerio.MSAx.Core.Sdk.Ax7.ProxyDefinitions {
       }
 
       /// <summary>
-      /// Always builds a new ExpConfiguration object, whatever the entity's type.
+      /// Always builds a new ExpCompanyInfo object, whatever the entity's type.
       /// </summary>
       public override object GetEntityAsNativeObject(MSAxEntity entity, Assembly dynamicProxyAssembly) {
-         return DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpConfiguration");
+         return DynamicEntityUtil.CreateObjectFromDynamicEntity(entity, dynamicProxyAssembly, "ODataClient.Microsoft.Dynamics.DataEntities.ExpCompanyInfo");
       }
 
       /// <summary>
