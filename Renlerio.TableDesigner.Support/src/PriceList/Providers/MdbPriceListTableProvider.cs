@@ -1117,8 +1117,8 @@ namespace Renlerio.TableDesigner.Support.PriceList.Providers
         }
 
         /// <summary>
-        /// Iterator that keeps the connection open during enumeration. An empty property list means
-        /// no extra property columns are generated.
+        /// Iterator that keeps the connection open during enumeration. The ids of the category's
+        /// price list items, as text.
         /// </summary>
         internal override IEnumerable<string> GetPriceListItemsForCat(string catId)
         {
@@ -1127,7 +1127,7 @@ namespace Renlerio.TableDesigner.Support.PriceList.Providers
                 dbconn.Open();
 
                 var cmd = dbconn.CreateCommand();
-                cmd.CommandText = MdbPriceListSqlGenerator.GetPriceListItemsSQL(PublishSetIdent.PublishSetId, new List<string>(), null, false);
+                cmd.CommandText = MdbPriceListSqlGenerator.GetPriceListItemsForCat();
                 cmd.CommandType = CommandType.Text;
                 cmd.Parameters.AddWithValue("@publishSetID", PublishSetIdent.PublishSetId);
                 cmd.Parameters.AddWithValue("@catID", catId);
@@ -1136,7 +1136,7 @@ namespace Renlerio.TableDesigner.Support.PriceList.Providers
                 {
                     while (dr.Read())
                     {
-                        yield return dr.GetString(0);
+                        yield return Convert.ToString(dr.GetValue(0));
                     }
                 }
             }
