@@ -289,10 +289,10 @@ namespace Renlerio.MPC.Common.Utility
                 }
                 finally
                 {
-                    // Unless IsKeepConnectionAlive is set, the connection is closed and disposed
-                    // after each command. That includes a connection supplied by
-                    // ConnectionOverride.
-                    if (!this.IsKeepConnectionAlive)
+                    // The connection is closed and disposed after each command, unless
+                    // IsKeepConnectionAlive is set and it came from ConnectionOverride; one made
+                    // from ConnectionString is never reused.
+                    if (!this.IsKeepConnectionAlive || this.ConnectionOverride == null)
                     {
                         cmd.Connection.Close();
                         cmd.Connection.Dispose();
