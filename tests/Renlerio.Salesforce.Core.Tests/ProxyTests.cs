@@ -128,6 +128,9 @@ namespace Renlerio.Salesforce.Core.Tests
             sf.RemoveConfigReference(opportunity);
             Assert.Null(sf.GetConfig(opportunity));
             Assert.Empty(_server.Org.Records("Renlerio__ConfigurationChunk__c"));
+
+            // A failed look-up of the header is no "no configuration".
+            Assert.Equal("invalid_grant", Assert.Throws<SalesforceException>(() => proxy("wrong").GetConfig(opportunity)).ErrorCode);
         }
 
         private static string configuration(int lineItems)

@@ -353,7 +353,9 @@ namespace Renlerio.Salesforce.Core.Sdk {
         }
 
         return cfgHeader;
-      } catch (SalesforceException) {
+      } catch (SalesforceException e) when (e.ErrorCode == "INVALID_TYPE" || e.ErrorCode == "INVALID_FIELD") {
+        // The org lacks the configuration object or its fields, so it holds no configuration.
+        // Other failures, such as a failed sign-in or an unavailable service, reach the caller.
         return null;
       }
     }
