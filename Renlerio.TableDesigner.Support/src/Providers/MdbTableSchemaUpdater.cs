@@ -476,9 +476,9 @@ namespace Renlerio.TableDesigner.Support.Providers
                     // The language view always starts with _ID_ and LangID, then the base list
                     // detail columns other than the ListValue column.
                     List<string> viewColNames = new List<string>() { "_ID_", "LangID" };
-                    // This dereferences _newColumnDefs, so a list with localizations needs column
-                    // definitions passed in or disposal throws.
-                    string valueColumnName = _schemaUpdater._newColumnDefs
+                    // Without column definitions passed in there is no value column to leave
+                    // out; the detail columns never include it.
+                    string valueColumnName = _schemaUpdater._newColumnDefs?
                         .Where(c => c.SpecialColumn.HasFlag(SpecialColumnFlags.ListValue))
                         .Select(n => n.Name).FirstOrDefault();
 
