@@ -11,7 +11,7 @@ namespace Renlerio.MPC.Common.DAL.Interfaces
         /// <summary>
         /// One entry per category that has a state formula, with a flag for a state mask.
         /// </summary>
-        IEnumerable<(string CatId, bool IsCatNonStateFormula)> GetCatStateFormulaCatIds(int modelPublishSetId);
+        IEnumerable<(string catId, bool hasStateMask)> GetCatStateFormulaCatIds(int modelPublishSetId);
 
         /// <summary>
         /// Properties that have state formulas.

@@ -11,7 +11,7 @@ namespace Renlerio.MPC.Common.DAL.Services
 {
     public class CalcEngineContextDataService : ICalcEngineContextDataService
     {
-        public IEnumerable<(string CatId, bool IsCatNonStateFormula)> GetCatStateFormulaCatIds(int publishSetId)
+        public IEnumerable<(string catId, bool hasStateMask)> GetCatStateFormulaCatIds(int publishSetId)
         {
             // Only categories whose state formula exists in the same publish set are returned; a
             // dangling formula ID drops the category silently.
@@ -29,12 +29,12 @@ WHERE sc.PublishSetID = {publishSetId}
             {
                 while (dr.Read())
                 {
-                    // A formula type of "N" marks a non-state formula; every other type, including
-                    // a differently cased one if AreEqual compares exactly, counts as a state
-                    // formula.
+                    // A formula type of "N" marks a numeric formula, whose value is the category's
+                    // state mask; every other type, including a differently cased one if AreEqual
+                    // compares exactly, is a boolean state formula.
                     yield return (
-                        CatId: dr.GetString(0),
-                        IsCatNonStateFormula: dr.GetString(1).AreEqual("N")
+                        catId: dr.GetString(0),
+                        hasStateMask: dr.GetString(1).AreEqual("N")
                     );
                 }
             }
