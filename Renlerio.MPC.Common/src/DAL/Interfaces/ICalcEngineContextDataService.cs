@@ -29,7 +29,7 @@ namespace Renlerio.MPC.Common.DAL.Interfaces
         IEnumerable<string> GetRuntimeListPropIds(int publishSetId);
 
         /// <summary>
-        /// Each property is paired with the key that notifications use.
+        /// Each property that notifications evaluate is paired with its type data (its data type name).
         /// </summary>
         IEnumerable<(string PropId, string TypeData)> GetNotifyEvalProps(int publishSetId);
 
